@@ -1,0 +1,15 @@
+internal sealed class ApplyFlagAction : IInitializable
+{
+    private readonly ISettingsStore2 settings;
+
+    public ApplyFlagAction(ISettingsStore2 settings)
+    {
+        this.settings = settings;
+    }
+
+    void IInitializable.Initialize()
+    {
+        // Runs once at startup and always stores true, whatever value was saved before.
+        settings.SetValue(StringResolver.ResolveString(-1973057202), true);
+    }
+}

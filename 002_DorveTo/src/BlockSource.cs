@@ -1,0 +1,4 @@
+internal interface BlockSource
+{
+    void Release();
+}

@@ -1,0 +1,53 @@
+using System;
+
+internal sealed class CacheAdapter : IResettable5, IScopeTracer
+{
+    private readonly PerfTimer timer;
+    private bool enabled;
+
+    public CacheAdapter()
+    {
+        // The second argument to the timer is a fixed 1000.
+        timer = new PerfTimer(StringResolver.ResolveString(-1973131248), 1000d);
+    }
+
+    void IResettable5.ResetState()
+    {
+        // Nothing here sets enabled, so every call does nothing unless it becomes true.
+        if (enabled)
+        {
+            timer.Start();
+        }
+    }
+
+    string IResettable5.GetReport()
+    {
+        if (!enabled)
+        {
+            return null;
+        }
+
+        return timer.StopAndReport();
+    }
+
+    /// <summary>
+    /// Returns null when disabled, so callers must allow for a null scope before disposing it.
+    /// </summary>
+    IDisposable IScopeTracer.BeginScope(string name)
+    {
+        if (!enabled)
+        {
+            return null;
+        }
+
+        return timer.Measure(name);
+    }
+
+    void IScopeTracer.LogMetric(string category, string name, double value)
+    {
+        if (enabled)
+        {
+            timer.AddValue(category, name, value);
+        }
+    }
+}

@@ -1,0 +1,4 @@
+internal interface CalibrationModel
+{
+    void Repaint();
+}

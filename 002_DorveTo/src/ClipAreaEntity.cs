@@ -1,0 +1,46 @@
+using System;
+using System.Threading.Tasks;
+
+[Serializable]
+internal sealed class ClipAreaEntity : StyleBase
+{
+    private PathGraph _clipPolygon;
+
+    private double _level;
+
+    public PathGraph ClipPolygon
+    {
+        get
+        {
+            PathGraph result = _clipPolygon;
+            return result;
+        }
+        set
+        {
+            _clipPolygon = value;
+        }
+    }
+
+    public double Level
+    {
+        get
+        {
+            double result = _level;
+            return result;
+        }
+        set
+        {
+            _level = value;
+        }
+    }
+
+    /// <summary>
+    /// The operation does the work for this entity type. ExecuteAsync only hands itself over and
+    /// returns that task unchanged.
+    /// </summary>
+    protected override Task ExecuteAsync(ProjectOperationBase operation)
+    {
+        Task result = operation.RunMhlOperation(this);
+        return result;
+    }
+}

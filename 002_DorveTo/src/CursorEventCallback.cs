@@ -1,0 +1,13 @@
+/// <summary>
+/// Called from native code with the Winapi convention; keep the delegate alive while it is
+/// registered.
+/// </summary>
+[System.Runtime.InteropServices.UnmanagedFunctionPointer(System.Runtime.InteropServices.CallingConvention.Winapi)]
+internal delegate void CursorEventCallback(
+    NativeDispatchHandle handle,
+    NativeCursor cursor,
+    int eventId,
+    NativeSizeInfo sizeInfo,
+    int objectId,
+    nint wParam,
+    nint lParam);

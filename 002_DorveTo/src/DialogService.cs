@@ -1,0 +1,4 @@
+internal interface DialogService
+{
+    ICaptureHandle BeginCapture();
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace DorveTo.Core.Common.Domain.ProductVersion {
+    [Serializable]
+    internal partial class ProjectVersion : VersionBase {
+        /// <summary>
+        /// Never equal to AppVersion.Idle, because equality also compares the runtime type.
+        /// </summary>
+        public static ProjectVersion Idle => new ProjectVersion(0, 0, 0);
+    }
+}

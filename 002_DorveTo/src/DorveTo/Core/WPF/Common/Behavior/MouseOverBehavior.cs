@@ -1,0 +1,58 @@
+using System.Collections.Generic;
+
+namespace DorveTo.Core.WPF.Common.Behavior
+{
+    using System.Windows;
+    using System.Windows.Controls;
+
+    /// <summary>
+    /// Two-way attached property that writes the element's DataContext back to its binding when the
+    /// pointer enters the element.
+    /// </summary>
+    public static class MouseOverBehavior
+    {
+        public static readonly DependencyProperty MouseOverProperty = DependencyProperty.RegisterAttached(
+            "MouseOver",
+            typeof(object),
+            typeof(MouseOverBehavior),
+            new FrameworkPropertyMetadata(
+                false,
+                FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
+                OnMouseOverChanged)
+        );
+
+        private static readonly List<FrameworkElement> registeredElements = new List<FrameworkElement>();
+        private static readonly object LockObject = new object();
+
+        public static void SetMouseOver(FrameworkElement element, object value)
+        {
+            element.SetValue(MouseOverProperty, value);
+        }
+
+        private static void OnMouseOverChanged(DependencyObject depObj, DependencyPropertyChangedEventArgs args)
+        {
+            var element = depObj as FrameworkElement;
+            if (element == null) return;
+
+            // Elements are registered once and are never removed from the static list. This keeps
+            // every registered element alive.
+            if (registeredElements.Contains(element)) return;
+
+            lock (LockObject)
+            {
+                // Checked again inside the lock so two callers that both passed the first check
+                // cannot both subscribe.
+                if (registeredElements.Contains(element)) return;
+
+                registeredElements.Add(element);
+
+                element.MouseEnter += (sndr, e) =>
+                {
+                    // Setting the property here fires OnMouseOverChanged again. The registration
+                    // check makes that call return straight away.
+                    SetMouseOver((FrameworkElement)sndr, ((FrameworkElement)sndr).DataContext);
+                };
+            }
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace DorveTo.Core.WPF.View.View.Progress
+{
+    /// <summary>
+    /// ProjectLoadingProgressView.xaml の相互作用ロジック
+    /// </summary>
+    public partial class ProjectLoadingProgressView
+    {
+        /// <summary>
+        /// Only loads the XAML layout, which holds the bindings.
+        /// </summary>
+        public ProjectLoadingProgressView()
+        {
+            InitializeComponent();
+        }
+    }
+}

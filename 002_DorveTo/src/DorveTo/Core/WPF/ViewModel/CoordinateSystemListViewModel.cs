@@ -1,0 +1,15 @@
+using PostSharp.Patterns.Model;
+
+using DorveTo.Core.WPF.ViewModel.Search;
+
+namespace DorveTo.Core.WPF.ViewModel
+{
+    /// <summary>
+    /// The body is empty, so all list and search behaviour comes from the base class. The attribute
+    /// adds PostSharp change notification.
+    /// </summary>
+    [NotifyPropertyChanged]
+    internal class CoordinateSystemListViewModel<T> : SearchableListViewModel<T> where T : ISearchableItem
+    {
+    }
+}

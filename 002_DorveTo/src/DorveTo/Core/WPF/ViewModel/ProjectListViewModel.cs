@@ -1,0 +1,11 @@
+namespace DorveTo.Core.WPF.ViewModel
+{
+  using PostSharp.Patterns.Model;
+
+  /// <summary>
+  ///     Provides a view model the list of projects.
+  /// </summary>
+  [NotifyPropertyChanged]
+  public class ProjectListViewModel : SearchableListViewModel<ProjectsListItem>
+  { }
+}

@@ -1,0 +1,141 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using PostSharp.Patterns.Model;
+using DorveTo.Core.WPF.Common.CrudList;
+using DorveTo.Core.WPF.ViewModel.Infrastructure;
+
+namespace DorveTo.Core.WPF.ViewModel
+{
+    [NotifyPropertyChanged]
+    internal class TerrainStateBarViewModel : ViewModelBase
+    {
+        private readonly IAccessService _terrainStateFeatureService;
+        private readonly PropagationFlag _mustPropagateActiveTerrainStateIdToService;
+        private int _activeTerrainStateId;
+        private bool _allowAddAndRemoveTerrainStates;
+        private bool _allowRenameTerrainStates;
+
+        [SafeForDependencyAnalysis]
+        public CrudListCreatePlacement CreateControlPlacement => _allowAddAndRemoveTerrainStates ? CrudListCreatePlacement.Default : CrudListCreatePlacement.Hidden;
+
+        public List<TerrainStateDataModel> TerrainStates { get; set; }
+
+        public TerrainStateDataModel ActiveTerrainState { get; set; }
+
+        public bool IsTerrainStatesDropDownEnabled => TerrainStates != null && TerrainStates.Count > 0;
+
+        private async void SetActiveTerrainState(TerrainStateDataModel activeTerrainState)
+        {
+            // Only user-driven selections reach the service. Refreshes inside a
+            // NoPropertyChangedPropagationScope and null selections are ignored.
+            if (activeTerrainState != null && (bool)(StructBox<bool>)_mustPropagateActiveTerrainStateIdToService)
+            {
+                await _terrainStateFeatureService.SetTimeout(activeTerrainState.TerrainStateId);
+
+                RefreshActiveTerrainStateForGui();
+            }
+        }
+
+        private async Task ExecuteRenameCommand(TerrainStateDataModel terrainState, string header)
+        {
+            await _terrainStateFeatureService.CheckAccess(terrainState.TerrainStateId, header);
+
+            RefreshActiveTerrainStateForGui();
+        }
+
+        private async Task ExecuteDeleteCommand(TerrainStateDataModel terrainState)
+        {
+            await _terrainStateFeatureService.DismissNotification(terrainState.TerrainStateId);
+
+            RefreshActiveTerrainStateForGui();
+        }
+
+        private async Task ExecuteAddCommand(string header)
+        {
+            await _terrainStateFeatureService.CreateTerrainState(header);
+
+            RefreshActiveTerrainStateForGui();
+        }
+
+        private void RefreshActiveTerrainStateForGui()
+        {
+            // The scope suppresses propagation, so setting ActiveTerrainState here only syncs the
+            // GUI and sends nothing back to the service.
+            using(NoPropertyChangedPropagationScope.Activate(_mustPropagateActiveTerrainStateIdToService, this))
+            {
+                ActiveTerrainState = null;
+                // Clearing to null first makes the setter fire even when the same state is
+                // selected again, so the GUI picks up the rebuilt list. With no match the
+                // selection stays null.
+                ActiveTerrainState = TerrainStates.FirstOrDefault(state => state.TerrainStateId == _activeTerrainStateId);
+            }
+        }
+
+        private void RefreshTerrainStates(IReadOnlyList<KeyValuePair<int, string>> sortedLookup)
+        {
+            using(NoPropertyChangedPropagationScope.Activate(_mustPropagateActiveTerrainStateIdToService, this))
+            {
+                // Deletion is offered only when more than one state exists, so the last terrain
+                // state can never be removed.
+                var canDelete = sortedLookup.Count > 1 && _allowAddAndRemoveTerrainStates; // at least one terrain state must be provided
+                var canRename = _allowRenameTerrainStates;
+                // Every item gets the same CanDelete and CanRename values, so a permission change
+                // means rebuilding the whole list.
+                TerrainStates = sortedLookup.Select(pair => new TerrainStateDataModel{Header = pair.Value, CanDelete = canDelete, CanRename = canRename, TerrainStateId = pair.Key}).ToList();
+            }
+            // This runs after the list is rebuilt because the old selection object is no longer in
+            // the new list.
+            RefreshActiveTerrainStateForGui();
+        }
+
+        private void SetActiveTerrainStateId(int id)
+        {
+            using(NoPropertyChangedPropagationScope.Activate(_mustPropagateActiveTerrainStateIdToService, this))
+            {
+                this._activeTerrainStateId = id;
+            }
+            // The selection is re-resolved against the stored id, so an id missing from the list
+            // leaves nothing selected.
+            RefreshActiveTerrainStateForGui();
+        }
+
+        private void SetIsTerrainStateCreationEnabled(bool allowed)
+        {
+            this._allowAddAndRemoveTerrainStates = allowed;
+            // The current list is fed back through RefreshTerrainStates so the new permission
+            // reaches every item. TerrainStates must be non-null here.
+            RefreshTerrainStates(TerrainStates.Select(data => new KeyValuePair<int, string>(data.TerrainStateId, data.Header)).ToList());
+        }
+
+        private void SetIsTerrainStateRenamingEnabled(bool allowed)
+        {
+            this._allowRenameTerrainStates = allowed;
+            RefreshTerrainStates(TerrainStates.Select(data => new KeyValuePair<int, string>(data.TerrainStateId, data.Header)).ToList());
+        }
+
+        /// <summary>
+        /// This is async void, so an exception from the service is not observed by any caller.
+        /// </summary>
+        private async void AddTerrainState(string header)
+        {
+            await ExecuteAddCommand(header);
+        }
+
+        private async void DeleteTerrainState(TerrainStateDataModel terrainStateDataModel)
+        {
+            await ExecuteDeleteCommand(terrainStateDataModel);
+        }
+
+        private async void RenameTerrainState(Tuple<TerrainStateDataModel, string> tuple)
+        {
+            await ExecuteRenameCommand(tuple.Item1, tuple.Item2);
+        }
+
+        /// <summary>
+        /// Setter commands apply only to the currently active terrain state.
+        /// </summary>
+        private bool CanExecuteSetterCommand(TerrainStateDataModel state) => state.TerrainStateId == _activeTerrainStateId;
+    }
+}

@@ -1,0 +1,23 @@
+using PostSharp.Patterns.Model;
+
+using DorveTo.Core.WPF.ViewModel.Infrastructure;
+
+namespace DorveTo.Core.WPF.ViewModel
+{
+    /// <summary>
+    /// The aspect raises change notifications for LatestNotification, since its setter does not
+    /// call them itself.
+    /// </summary>
+    [NotifyPropertyChanged]
+    internal class ToastNotificationViewModel : ViewModelBase
+    {
+        private ToastNotificationDataModel _latestNotification;
+
+        public ToastNotificationDataModel LatestNotification
+        {
+            get { return _latestNotification; }
+            // Only this class may replace the latest notification.
+            private set { _latestNotification = value; }
+        }
+    }
+}

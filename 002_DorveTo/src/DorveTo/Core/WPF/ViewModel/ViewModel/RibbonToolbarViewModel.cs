@@ -1,0 +1,40 @@
+using System.Windows;
+using PostSharp.Patterns.Model;
+
+using DorveTo.Core.WPF.ViewModel.ViewModel.ShareProject;
+using DorveTo.Core.WPF.ViewModel.ViewModel.Dropbox;
+
+namespace DorveTo.Core.WPF.ViewModel.ViewModel
+{
+    /// <summary>
+    /// View Model for the <see cref="DorveTo.Core.WPF.ViewModel.View.RibbonToolBar"/>. 
+    /// </summary>
+    [NotifyPropertyChanged]
+    internal class RibbonToolBarViewModel
+    {
+        /// <summary>
+        /// Protected, so instances come only from a derived class; the three button view models are
+        /// taken as given and never replaced afterwards.
+        /// </summary>
+        protected RibbonToolBarViewModel( 
+            ConnectYourDropboxButtonViewModel connectYourDropboxButtonViewModel,
+            MoveToDropboxButtonsViewModel moveToDropboxButtonsViewModel,
+            ShareProjectButtonViewModel shareProjectButtonViewModel
+        )
+        {
+            this.ConnectYourDropboxButtonViewModel = connectYourDropboxButtonViewModel;
+            this.MoveToDropboxButtonsViewModel = moveToDropboxButtonsViewModel;
+            this.ShareProjectButtonViewModel = shareProjectButtonViewModel;
+        }
+
+        /// <summary>
+        /// Get-only, so [NotifyPropertyChanged] raises no change for the reference itself; bindings
+        /// track changes inside each button view model.
+        /// </summary>
+        public ConnectYourDropboxButtonViewModel ConnectYourDropboxButtonViewModel { get; }
+
+        public MoveToDropboxButtonsViewModel MoveToDropboxButtonsViewModel { get; }
+
+        public ShareProjectButtonViewModel ShareProjectButtonViewModel { get; }
+    }
+}

@@ -1,0 +1,45 @@
+using System.Windows.Input;
+using DorveTo.Core.WPF.ViewModel.Infrastructure;
+
+namespace DorveTo.Core.WPF.ViewModel.ViewModel.ShareProject
+{
+    [PostSharp.Patterns.Model.NotifyPropertyChanged]
+    internal class ShareProjectButtonViewModel : ViewModelBase
+    {
+        private readonly IActivatable2 _shareProjectViewService;
+
+        public bool IsShareButtonVisible { get; set; }
+
+        [PostSharp.Patterns.Model.IgnoreAutoChangeNotification]
+        public ICommand OpenShareProjectViewCommand
+        {
+            get
+            {
+                // The command is re-bound to IsInProjectRunNonBusy, so its enabled state is
+                // refreshed whenever project work starts or stops.
+                return PropertyBindingExtensions.BindProperty(
+                    new RelayCommand(ShowShareProjectView, CanExecuteShareProjectCommand),
+                    this, x => x.IsInProjectRunNonBusy);
+            }
+        }
+
+        /// <summary>
+        /// The share button is shown only while the running project is stored in the cloud, and it
+        /// is hidden otherwise.
+        /// </summary>
+        private void OnIsShareProjectSupportedAndGeoTagAssigned(bool isRunningCloudStorageProject)
+        {
+            IsShareButtonVisible = isRunningCloudStorageProject;
+        }
+
+        private void ShowShareProjectView()
+        {
+            _shareProjectViewService.Activate();
+        }
+
+        private bool CanExecuteShareProjectCommand()
+        {
+            return IsInProjectRunNonBusy;
+        }
+    }
+}

@@ -1,0 +1,27 @@
+using System.ComponentModel;
+using PostSharp.Patterns.Model;
+using DorveTo.Core.Resources;
+
+namespace DorveTo.Core.WPF.ViewModel
+{
+    /// <summary>
+    /// This is where we store the binding for the viewport tooltip
+    /// </summary>
+    [NotifyPropertyChanged]
+    public class ViewportTooltipViewModel  : INotifyPropertyChanged
+    {
+        /// <summary>
+        /// The aspect raises a change only when the whole array is replaced; writing single cells
+        /// in place leaves the bound grid unrefreshed.
+        /// </summary>
+        string[,] tooltipTexts;
+        bool tooltipEnabled;
+        bool tooltipPinned;
+        /// <summary>
+        /// Texts displayed in a grid
+        /// </summary>
+        public string[,] TooltipTexts { get => tooltipTexts; set => tooltipTexts = value; }
+
+        
+    }
+}

@@ -1,0 +1,108 @@
+using System;
+using OSGeo.OGR;
+using DorveTo.Core.Common.Logging;
+using DorveTo.Core.Common.ObjectExtensions;
+using DorveTo.Core.Common.Spatial.Styling;
+using DorveTo.Core.Common.Toolkit.Color;
+using DorveTo.Core.Common.Toolkit.Math;
+using DorveTo.Core.Common.ToolkitMvvm.Extensions;
+using DorveTo.Core.Data.Base;
+using DorveTo.Core.Data.Exports;
+using DorveTo.Core.Data.Exports.FileOutput;
+using DorveTo.Core.Data.Exports.More;
+using DorveTo.Core.Data.Features;
+using DorveTo.Core.Data.Features.Base;
+using DorveTo.Core.Data.Features.TiePoints;
+using DorveTo.Core.Data.Projects.Base;
+using DorveTo.Core.Data.Projects.Subsidiaries;
+using DorveTo.Core.Data.Projects.Subsidiaries.Enums;
+using DorveTo.Core.Data.Projects.Subsidiaries.Roots;
+using DorveTo.Core.Services.Spatial.Math;
+using DorveTo.Resources.Resources;
+
+namespace DorveTo.Shared.Data.Exports.Foundations.Base
+{
+	/// <summary>
+	/// Routes each kind of project feature to the legend writer chosen for the export's coordinate
+	/// system; every entry is tagged with the layer name it is given.
+	/// </summary>
+	internal sealed class FeatureLayerRenderer : ToolBase
+	{
+		private ILegendWriter legendWriter;
+		public FeatureLayerRenderer(SurveyExportBase exportBase, IUnitSettings2 unitSettings, ICoordinateTransform coordinateTransform, IToastPresenter toastPresenter) : base(exportBase, unitSettings, toastPresenter)
+		{
+			legendWriter = coordinateTransform.__nfc5938e05db8334d28ed816f(exportBase.GetCoordinateSystem());
+			// A coordinate system the transform cannot serve yields no writer, so construction
+			// fails here rather than on the first write.
+			if (legendWriter == null)
+			{
+				throw new System.ArgumentException(StringResolver.ResolveString(-1973150106));
+			}
+		}
+		private ViewState GetViewState()
+		{
+			// The context must be a ViewState; any other type throws an InvalidCastException.
+			return (ViewState)(this.GetContext());
+		}
+		protected override void OnExecute()
+		{
+			legendWriter.WriteTitle(GetViewState().GetName());
+		}
+		protected override void ApplyHwx(PointElement point, string layerName)
+		{
+			var location = point.__n008ad591d41e773c27cebf39();
+			legendWriter.WriteEntry(point.GetName(), location, point.__ncf3484c794567c646344343a(), layerName);
+		}
+		protected override void ApplyEvu(IStyledItem styledItem, string layerName)
+		{
+			legendWriter.WriteItem(styledItem.GetName(), styledItem.GetStyle(), styledItem.GetColor(), layerName);
+		}
+		protected override void ApplyJra(IMarkerStyle markerStyle, string layerName)
+		{
+			// Either the full triangulation is written, or only its traced outline: the leader
+			// shape first, then each member shape, all in the same colour.
+			if (markerStyle.get_ShowSurfaceTin())
+			{
+				legendWriter.WriteSymbol(markerStyle.GetName(), markerStyle.get_Tin(), markerStyle.__ndec5169dd559a8252d9ce376(), layerName);
+			}
+			else
+			{
+				var outline = MeshExtensions.TraceOutline(markerStyle.get_Tin());
+				legendWriter.WriteShape(markerStyle.GetName(), outline.GetLeader(), markerStyle.__ndec5169dd559a8252d9ce376(), layerName);
+				foreach (var member in outline.GetMembers())
+				{
+					legendWriter.WriteShape(markerStyle.GetName(), member, markerStyle.__ndec5169dd559a8252d9ce376(), layerName);
+				}
+			}
+			// Contours are written independently of the surface choice, so a surface can export as
+			// an outline plus contour lines.
+			if (markerStyle.get_ShowSurfaceContours())
+			{
+				foreach (var group in MeshExtensions.ContourGroups(markerStyle.get_Tin(), markerStyle.get_ContourInterval()))
+				{
+					foreach (var contour in group)
+					{
+						legendWriter.WriteItem(markerStyle.GetName(), contour, markerStyle.get_ContourLineColor(), layerName);
+					}
+				}
+			}
+		}
+		protected override void ApplyFjp(IStrokeStyleProvider strokeProvider, string layerName)
+		{
+			legendWriter.WriteShape(strokeProvider.GetName(), strokeProvider.GetStrokeStyle(), strokeProvider.GetStrokeColor(), layerName);
+		}
+		protected override void ApplyHxa(HighlightFeature feature, string layerName)
+		{
+			// Highlighted features always export in yellow, whatever their own colour is.
+			legendWriter.WriteGeometry(feature.GetName(), feature.__n985fa0db26e2128d25ddd7be(), Colors.Yellow, layerName);
+		}
+		protected override void ApplyImw(IPointSymbol symbol, string layerName)
+		{
+			// A symbol with no layers writes nothing.
+			foreach (var layer in symbol.GetLayers())
+			{
+				legendWriter.WriteEntry(symbol.GetName(), layer, symbol.GetColor(), layerName);
+			}
+		}
+	}
+}

@@ -1,0 +1,25 @@
+using System.Windows.Controls;
+
+using DorveTo.Core.WPF.View.Ribbon;
+using DorveTo.Core.WPF.View.View.CollapsibleRibbonTab;
+
+using Fluent;
+
+namespace DorveTo.Vs.WPF.View.Ribbon
+{
+    /// <summary>
+    /// Interaction logic for ValleyRibbonView.xaml
+    /// </summary>
+    public partial class ValleyRibbonView : RibbonViewBase
+    {
+        /// <summary>
+        /// Builds the tab from its XAML layout, so named elements stay null until
+        /// InitializeComponent has run.
+        /// </summary>
+        public ValleyRibbonView()
+        {
+            // Must be the first call; anything touching XAML-defined elements belongs after it.
+            InitializeComponent();
+        }
+    }
+}

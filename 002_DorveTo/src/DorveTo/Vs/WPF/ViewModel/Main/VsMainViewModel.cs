@@ -1,0 +1,153 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using PostSharp.Patterns.Model;
+using PostSharp.Patterns.Threading;
+using DorveTo.Core.WPF.ViewModel;
+using DorveTo.Core.WPF.ViewModel.Infrastructure;
+using DorveTo.Core.WPF.ViewModel.PreprocessList;
+using DorveTo.Core.WPF.ViewModel.ViewModel;
+using DorveTo.Core.WPF.ViewModel.WindowTitle;
+using DorveTo.Vs.WPF.ViewModel.Backstage;
+using DorveTo.Vs.WPF.ViewModel.ProjectContent;
+
+namespace DorveTo.Vs.WPF.ViewModel.Main
+{
+    // This view-model matches the application's root identity with a top-level application interface, and contains the autonomous top-level behavior of the application.
+    [NotifyPropertyChanged]
+    partial class VsMainViewModel : ViewModelBase
+    {
+        public RibbonViewModel RibbonViewModel => _RibbonViewModel;
+
+        /// <summary>
+        /// Outside a project run the full wallpaper sits on layer 3 and covers the layout; inside
+        /// one it drops to layer 1.
+        /// </summary>
+        public int FullWallpaperZIndex => IsInProjectRun ? 1 : 3;
+
+        /// <summary>
+        /// A zero width collapses the viewport column when no project is open; Auto lets it size to
+        /// content.
+        /// </summary>
+        public GridLength ViewportWidth => IsInProjectRun ? GridLength.Auto : new GridLength(0);
+
+        public GridLength ProjectViewAndViewportWidth => IsInProjectRun ? GridLength.Auto : new GridLength(0);
+
+        /// <summary>
+        /// Lifts the viewport wallpaper to layer 3 only while a project is open and the canvas is
+        /// hidden; otherwise it sits at 1.
+        /// </summary>
+        public int ViewportWallpaperZIndex => IsInProjectRunWithoutCanvas ? 3 : 1;
+
+        public ItemInfoDisplayViewModel ItemInfoDisplayViewModel => _ItemInfoDisplayViewModel;
+
+        public TerrainStateBarViewModel TerrainStateBarViewModel => _TerrainStateBarViewModel;
+
+        public WindowTitleViewModel WindowTitleViewModel => _WindowTitleViewModel;
+
+        public VsBackstageViewModel BackstageViewModel => _BackstageViewModel;
+
+        public VsStatusBarViewModel FooterBarViewModel => _FooterBarViewModel;
+
+        public PreprocessBoxListViewModel PreprocessListViewModel => _PreprocessListViewModel;
+
+        public ProfileLineViewModel ProfileLineViewModel => _ProfileLineViewModel;
+
+        public ProjectContentViewModel ProjectContentViewModel => _ProjectContentViewModel;
+
+        public MaterialViewModel MaterialViewModel => _MaterialViewModel;
+
+        public ToastNotificationViewModel ToastNotificationViewModel => _ToastNotificationViewModel;
+
+        /// <seealso cref="IsBusyImporting" />
+        public bool IsDragDropAllowedOnDropZone => IsInProjectRunNonBusy && !IsBusyImporting && !IsInViewOnlyProject;
+
+        /// <summary>
+        ///   <para>View-model for the <see cref="RibbonViewModel" /> component of this window.</para>
+        /// </summary>
+        RibbonViewModel _RibbonViewModel;
+
+        bool _IsInProjectRun;
+
+        bool _IsCanvasVisible;
+
+        readonly ItemInfoDisplayViewModel _ItemInfoDisplayViewModel;
+
+        /// <summary>
+        ///   <para>The view-model for the large application-wide terrain state bar.</para>
+        /// </summary>
+        readonly TerrainStateBarViewModel _TerrainStateBarViewModel;
+
+        /// <summary>
+        ///   <para>View-model for the interface's root server window title string.</para>
+        /// </summary>
+        readonly WindowTitleViewModel _WindowTitleViewModel;
+
+        /// <summary>
+        ///   <para>View-model for the app interface's backstage page that occupies the majority of the screens' space and is a
+        /// full-form substitute for the project-related interface.</para>
+        /// </summary>
+        readonly VsBackstageViewModel _BackstageViewModel;
+
+        /// <summary>
+        ///   <para>View-model for the <see cref="VsStatusBarViewModel" /> component of this window.</para>
+        /// </summary>
+        readonly VsStatusBarViewModel _FooterBarViewModel;
+
+        /// <summary>
+        ///   <para>View-model for the preprocess box tab-strip at the left sidebar panel.</para>
+        /// </summary>
+        readonly PreprocessBoxListViewModel _PreprocessListViewModel;
+
+        /// <summary>
+        ///   <para>Thew view-model for the <i>profile line centering</i> user interface, that rests atop the Cartesian viewport
+        /// and accepts user input for adjusting the horizontal working profile line.</para>
+        /// </summary>
+        readonly ProfileLineViewModel _ProfileLineViewModel;
+
+        readonly ProjectContentViewModel _ProjectContentViewModel;
+
+        readonly MaterialViewModel _MaterialViewModel;
+
+        /// <summary>
+        ///   <para>The view-model for the non-dialog popup alert.</para>
+        /// </summary>
+        readonly ToastNotificationViewModel _ToastNotificationViewModel;
+
+        bool _IsBusyImporting;
+
+        readonly ImportService _importService;
+
+        readonly IAsyncToggle2 _projectViewComponentsFeatureService;
+
+        void ShowProfileLineViewModel(bool show) => IsProfileLineViewVisible = show;
+
+        void ShowMaterialEditor(bool show) => IsMaterialEditorVisible = show;
+
+        /// <summary>
+        /// Async void, so the caller does not await it and cannot observe when the import finishes.
+        /// </summary>
+        async void ProjectContentViewModelProjectLifetimeOpen()
+        {
+            // Set before awaiting so IsDragDropAllowedOnDropZone turns false while the user is
+            // choosing properties.
+            IsBusyImporting = true;
+
+            IReadOnlyCollection<string> properties = await _importService.GetPropertiesToImportBySelection();
+
+            // The busy flag covers only the selection step and is cleared before the import itself
+            // runs, so the drop zone opens again once selection ends.
+            IsBusyImporting = false;
+
+            // An empty selection skips the import, so nothing is imported when the user picks no
+            // properties.
+            if (properties.Any()) await _importService.ImportAsync(properties);
+        }
+
+        /// <summary>
+        /// Turns selection-set rendering off once the project starts closing.
+        /// </summary>
+        async void ProjectContentViewModelProjectLifetimeBeginClose() => await _projectViewComponentsFeatureService.RenderSelectionSetAsync(false);
+    }
+}

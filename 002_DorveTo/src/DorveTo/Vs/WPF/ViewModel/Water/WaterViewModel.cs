@@ -1,0 +1,89 @@
+using PostSharp.Patterns.Model;
+using System;
+using DorveTo.Core.Common.Domain.MeasurementSystem;
+using DorveTo.Core.Common.Facade;
+using DorveTo.Core.WPF.ViewModel.Infrastructure;
+
+namespace DorveTo.Vs.WPF.ViewModel.Water
+{
+	[NotifyPropertyChanged]
+	internal partial class WaterViewModel : ViewModelBase
+	{
+		private const string DistanceDisplayFormatTemplate = "0.00 {0}";
+		private readonly IProgressReporter2 _waterFeatureService;
+		private readonly PropagationFlag _mustPropagateInfoToService;
+
+		[SafeForDependencyAnalysis]
+		public bool ShowClipWater => AllowsClipWater || AllowsWaterOperations;
+
+		[SafeForDependencyAnalysis]
+		public string DistanceDisplayFormat { get; private set; }
+
+		protected override void OnDisplayMeasurementSystemChanged(UnitSet? oldMeasurementSystem,
+			UnitSet? newMeasurementSystem)
+		{
+			double selectedLevel;
+			// Conversion needs both units; if either side is missing the number is kept unchanged.
+			if (oldMeasurementSystem.HasValue && newMeasurementSystem.HasValue)
+			{
+				selectedLevel = MeasurementSystemHelper.Convert(SelectedLevel, oldMeasurementSystem.Value.LengthUnit,
+					newMeasurementSystem.Value.LengthUnit);
+			}
+			else
+			{
+				selectedLevel = SelectedLevel;
+			}
+
+			// Without a new unit the suffix is empty, giving "0.00 ".
+			string distanceAbbreviation = newMeasurementSystem.HasValue
+				? MeasurementSystemHelper.Abbreviation(newMeasurementSystem.Value.LengthUnit)
+				: string.Empty;
+
+			// The format is updated before SelectedLevel so the new value is shown with the new
+			// unit, e.g. "0.00 m".
+			DistanceDisplayFormat = string.Format(DistanceDisplayFormatTemplate, distanceAbbreviation);
+			SelectedLevel = selectedLevel;
+		}
+
+		private async void SetSelectedLevel(double selectedLevel)
+		{
+			// Only send the level to the service while this flag allows it; the scope in
+			// OnSelectedLevelChanged turns it off so a value that came from the service is not
+			// sent back.
+			if ((bool)(StructBox<bool>)_mustPropagateInfoToService)
+			{
+				await _waterFeatureService.SetProgress(selectedLevel);
+			}
+		}
+
+		private void OnSelectedLevelChanged(double level)
+		{
+			// The scope wraps the assignment so that setting SelectedLevel here does not trigger
+			// propagation to the service, which would echo the level back.
+			using (NoPropertyChangedPropagationScope.Activate(_mustPropagateInfoToService, this))
+			{
+				SelectedLevel = level;
+			}
+		}
+
+		private void OnAllowsClipWaterChange(bool allows)
+		{
+			AllowsClipWater = allows;
+		}
+
+		private void OnAllowsWaterOperationsChange(bool allows)
+		{
+			AllowsWaterOperations = allows;
+		}
+
+		private async void ClipWater()
+		{
+			await _waterFeatureService.Complete();
+		}
+
+		private async void OperateOnWater()
+		{
+			await _waterFeatureService.Cancel();
+		}
+	}
+}

@@ -1,0 +1,86 @@
+/// <summary>
+/// Sends each survey item to a writer created from the export's description, coordinate system and
+/// name.
+/// </summary>
+internal sealed class ExportVisitor : ToolBase
+{
+	private readonly IListSelection selection;
+
+	private readonly ISettingsWriter writer;
+	public ExportVisitor(XmlSurveyExport export, IUnitSettings2 unitSettings, ICoordinateSystemFactory factory, IListSelection selection, IToastPresenter toastPresenter) : base(export, unitSettings, toastPresenter)
+	{
+		this.selection = selection;
+		writer = factory.CreateCoordinateSystem(export.GetDescription(), export.GetCoordinateSystem(), export.GetName3());
+	}
+
+	private XmlSurveyExport GetExport()
+	{
+		return (XmlSurveyExport)GetContext();
+	}
+
+	protected override void OnExecute()
+	{
+		writer.__n8b45d9db5f3e74fd2ec3f6bf(GetExport().GetName());
+	}
+
+	protected override void ApplyHwx(PointElement element, string layer)
+	{
+		writer.__n062904413b8bd3b19664ef99(layer, element.GetName(), element.__n008ad591d41e773c27cebf39());
+	}
+
+	protected override void ApplyEvu(IStyledItem item, string layer)
+	{
+		writer.__ne7af38bbd56384c17cd017a6(item.GetName(), item.GetStyle());
+	}
+
+	protected override void ApplyJra(IMarkerStyle surface, string layer)
+	{
+		// Without the TIN, the surface is written as its outer outline followed by each inner
+		// ring, all closed.
+		if (surface.ShowSurfaceTin)
+		{
+			writer.__n89f9c2a59b46ea0bc78f72b9(surface.GetName(), surface.GetOrder(), surface.Tin);
+		}
+		else
+		{
+			ElementGroup outline = MeshExtensions.TraceOutline(surface.Tin);
+			writer.__ne7af38bbd56384c17cd017a6(surface.GetName(), GeometryExtensions5.ToClosedRing(outline.GetLeader()));
+			foreach (ItemSequence member in outline.GetMembers())
+			{
+				writer.__ne7af38bbd56384c17cd017a6(surface.GetName(), GeometryExtensions5.ToClosedRing(member));
+			}
+		}
+		if (surface.ShowSurfaceContours)
+		{
+			// Contour lines are written on top of either the mesh or the outline.
+			foreach (System.Linq.IGrouping<double, ItemList> p in MeshExtensions.ContourGroups(surface.Tin, surface.ContourInterval))
+			{
+				foreach (ItemList h in p)
+				{
+					writer.__ne7af38bbd56384c17cd017a6(surface.GetName(), h);
+				}
+			}
+		}
+	}
+
+	protected override void ApplyFjp(IStrokeStyleProvider item, string layer)
+	{
+		writer.__ne7af38bbd56384c17cd017a6(item.GetName(), GeometryExtensions5.ToClosedRing(item.GetStrokeStyle()));
+	}
+
+	protected override void ApplyHxa(HighlightFeature feature, string layer)
+	{
+		writer.__n6525a3caa29121a2989f2496(feature.GetName(), GeometryExtensions5.ToClosedPolygon(feature.__n985fa0db26e2128d25ddd7be()));
+	}
+
+	/// <summary>
+	/// Each point of the symbol is written as a separate point under the same name.
+	/// </summary>
+	protected override void ApplyImw(IPointSymbol symbol, string layer)
+	{
+		foreach (Vector32 point in symbol.GetLayers())
+		{
+			writer.__n062904413b8bd3b19664ef99(layer, symbol.GetName(), point);
+		}
+	}
+}

@@ -1,0 +1,4 @@
+internal interface ExtentSource
+{
+    void Invalidate();
+}

@@ -1,0 +1,4 @@
+internal struct FloatPair {
+    internal float X;
+    internal float Y;
+}

@@ -1,0 +1,20 @@
+/// <summary>
+/// Converting through PointF narrows each coordinate to float, so precision can be lost in both
+/// directions.
+/// </summary>
+internal struct GridPoint
+{
+	public kgs x;
+
+	public kgs y;
+	public static implicit operator GridPoint(System.Drawing.PointF a)
+	{
+		GridPoint c = new GridPoint() { x = (kgs)a.X, y = (kgs)a.Y };
+		return c;
+	}
+
+	public static implicit operator System.Drawing.PointF(GridPoint a)
+	{
+		return new System.Drawing.PointF((float)a.x, (float)a.y);
+	}
+}

@@ -1,0 +1,4 @@
+internal interface IActivatable
+{
+    void Activate();
+}

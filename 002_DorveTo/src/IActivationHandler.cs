@@ -1,0 +1,7 @@
+internal interface IActivationHandler
+{
+    System.Threading.Tasks.Task HandleActivationAsync(
+        DorveTo.Core.Common.Domain.Activation.ActivationViewInfo info);
+    System.Threading.Tasks.Task HandleUrlAsync(
+        string url);
+}

@@ -1,0 +1,13 @@
+/// <summary>
+/// Lifecycle commands; each returns a Task the caller should await before issuing the next command.
+/// </summary>
+internal interface IAsyncCommands2 {
+    System.Threading.Tasks.Task StartAsync();
+    System.Threading.Tasks.Task StopAsync();
+    System.Threading.Tasks.Task PauseAsync();
+    System.Threading.Tasks.Task ResumeAsync();
+    System.Threading.Tasks.Task RefreshAsync();
+    System.Threading.Tasks.Task LoadAsync();
+    System.Threading.Tasks.Task SaveAsync();
+    System.Threading.Tasks.Task ResetAsync();
+}

@@ -1,0 +1,8 @@
+using System.Threading.Tasks;
+
+internal interface IAsyncOperation
+{
+    Task<bool> TryCompleteAsync();
+
+    Task StartAsync();
+}

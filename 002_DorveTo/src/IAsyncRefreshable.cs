@@ -1,0 +1,8 @@
+using System.Threading.Tasks;
+
+internal interface IAsyncRefreshable
+{
+    void Refresh();
+
+    Task RefreshAsync();
+}

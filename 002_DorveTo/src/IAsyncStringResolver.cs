@@ -1,0 +1,6 @@
+using System.Threading.Tasks;
+
+internal interface IAsyncStringResolver
+{
+    Task<string> ResolveAsync(RenderSession session);
+}

@@ -1,0 +1,11 @@
+using DorveTo.Core.Common.Toolkit.Color;
+
+/// <summary>
+/// Colour layer exposing the colour used where no data exists and an alpha byte.
+/// </summary>
+internal interface IColorLayer : ILabelSource, IDocumentPart, IDescribable, IInputStatus, IVisibleItem, IPropertyProvider, AnchorSource
+{
+    Color NoDataColor { get; }
+
+    byte GetAlpha();
+}

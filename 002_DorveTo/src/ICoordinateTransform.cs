@@ -1,0 +1,3 @@
+internal interface ICoordinateTransform {
+    ILegendWriter Create(DorveTo.Core.Common.Domain.CoordinateSystem.HorizontalCoordinateSystem system);
+}

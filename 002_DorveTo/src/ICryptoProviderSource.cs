@@ -1,0 +1,6 @@
+using System.Security.Cryptography;
+
+internal interface ICryptoProviderSource
+{
+    CngProvider GetCryptoProvider();
+}

@@ -1,0 +1,4 @@
+internal interface IDescribedPayload : IVersionedItem, IPayloadReceiver
+{
+    string GetDescription();
+}

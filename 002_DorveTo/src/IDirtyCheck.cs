@@ -1,0 +1,7 @@
+/// <summary>
+/// Reports unsaved changes.
+/// </summary>
+internal interface IDirtyCheck
+{
+    bool IsDirty();
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// Holds one selected open project, which can be set, read or cleared.
+/// </summary>
+internal interface IEditableSlot
+{
+    bool HasPending();
+    IOpenProject GetSelection();
+    void SetSelection(IOpenProject project);
+    void ClearSelection();
+}

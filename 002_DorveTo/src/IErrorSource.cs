@@ -1,0 +1,6 @@
+using System;
+
+internal interface IErrorSource
+{
+    IObservable<Exception> ObserveErrors();
+}

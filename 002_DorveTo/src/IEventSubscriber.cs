@@ -1,0 +1,6 @@
+/// <summary>
+/// Disposing ends the subscriptions made through Subscribe.
+/// </summary>
+internal interface IEventSubscriber : System.IDisposable {
+    void Subscribe(ProjectionGrid grid);
+}

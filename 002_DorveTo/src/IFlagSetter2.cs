@@ -1,0 +1,4 @@
+internal interface IFlagSetter2
+{
+    void SetActive(bool active);
+}

@@ -1,0 +1,7 @@
+internal interface IFlushable
+{
+    /// <summary>
+    /// Writes out buffered state.
+    /// </summary>
+    void Flush();
+}

@@ -1,0 +1,3 @@
+internal interface IHandlerFacade {
+    void Handle(Selection3 selection);
+}

@@ -1,0 +1,6 @@
+using System.Net.Http;
+
+public interface IHttpClientProvider
+{
+    HttpClient CreateHttpClient();
+}

@@ -1,0 +1,6 @@
+using DorveTo.Core.Common.Toolkit.Ipc;
+
+internal interface IIpcHandler
+{
+    IpcResult HandleMessage(IpcMessage message);
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Takes one property provider item.
+/// </summary>
+internal interface IItemAcceptor
+{
+    void Accept(IPropertyProvider item);
+}

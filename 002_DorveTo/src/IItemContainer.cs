@@ -1,0 +1,7 @@
+internal interface IItemContainer
+{
+    RowsCallback GetSelection();
+    void AddItem(IScopeTarget item);
+    void RemoveItem(IScopeTarget item);
+    void SetName(string name);
+}

@@ -1,0 +1,6 @@
+using System;
+
+internal interface IItemCountStream
+{
+    IObservable<Tuple<Rectangle2, int>> ItemChanges();
+}

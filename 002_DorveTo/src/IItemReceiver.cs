@@ -1,0 +1,7 @@
+/// <summary>
+/// Receives one property provider item.
+/// </summary>
+internal interface IItemReceiver
+{
+    void Receive(IPropertyProvider item);
+}

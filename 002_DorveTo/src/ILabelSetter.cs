@@ -1,0 +1,4 @@
+internal interface ILabelSetter
+{
+    void SetLabel(string label);
+}

@@ -1,0 +1,7 @@
+internal interface ILifecycle
+{
+    /// <summary>
+    /// One-time setup hook.
+    /// </summary>
+    void Initialize();
+}

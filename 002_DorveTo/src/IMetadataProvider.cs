@@ -1,0 +1,10 @@
+internal interface IMetadataProvider
+{
+    string GetAuthor();
+
+    string GetVersion();
+
+    string GetDescription();
+
+    int GetPriority();
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// The callback carries no data.
+/// </summary>
+internal interface INotifiable
+{
+	void OnNotified();
+}

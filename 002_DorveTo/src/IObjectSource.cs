@@ -1,0 +1,4 @@
+internal interface IObjectSource
+{
+    object GetPayload();
+}

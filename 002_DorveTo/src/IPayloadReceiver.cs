@@ -1,0 +1,4 @@
+internal interface IPayloadReceiver
+{
+    void Accept(MessageHandlerBase2 handler);
+}

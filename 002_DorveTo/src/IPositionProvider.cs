@@ -1,0 +1,8 @@
+using DorveTo.Core.Engine.Domain.Navigation;
+
+internal interface IPositionProvider
+{
+    Position GetPosition();
+
+    void SetPosition(Position position);
+}

@@ -1,0 +1,6 @@
+interface IRefreshable {
+    /// <summary>
+    /// Synchronous and returns nothing, so callers can neither await it nor check a result.
+    /// </summary>
+    void Refresh();
+}

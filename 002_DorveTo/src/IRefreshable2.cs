@@ -1,0 +1,4 @@
+internal interface IRefreshable2
+{
+    void Refresh();
+}

@@ -1,0 +1,4 @@
+internal interface IRefreshable3
+{
+    void Refresh();
+}

@@ -1,0 +1,7 @@
+internal interface IRefreshable6
+{
+	/// <summary>
+	/// Called with no arguments, so implementers refresh from their own state.
+	/// </summary>
+	void Refresh();
+}

@@ -1,0 +1,37 @@
+internal interface IRenderSettings2
+{
+	BrushValue GetForeground();
+
+	BrushValue GetBackground();
+
+	float GetOpacity();
+
+	Vector34 GetPrimaryColor();
+
+	Vector34 GetSecondaryColor();
+
+	Vector34 GetAccentColor();
+
+	float GetLineWidth();
+
+	Vector34 GetHighlightColor();
+
+	Quaternion2 GetFont();
+
+	int GetMarginX();
+
+	int GetMarginY();
+
+	float GetTextSize();
+
+	float GetLineSpacing();
+
+	/// <summary>
+	/// Style lookup is per point; GetPenFor below works on a rectangle.
+	/// </summary>
+	LocatedFeature GetStyleFor(Point22 point);
+
+	TetraFacets GetDefaultPen();
+
+	TetraFacets GetPenFor(Rectangle2 rectangle);
+}

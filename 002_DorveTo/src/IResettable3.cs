@@ -1,0 +1,7 @@
+/// <summary>
+/// Single-operation reset contract.
+/// </summary>
+internal interface IResettable3
+{
+    void Reset();
+}

@@ -1,0 +1,9 @@
+using System;
+
+internal interface ISelectionSetter
+{
+	/// <summary>
+	/// Null clears the selection.
+	/// </summary>
+	void SetSelectedId(Guid? id);
+}

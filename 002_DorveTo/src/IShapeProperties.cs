@@ -1,0 +1,38 @@
+using System;
+using System.Collections.Generic;
+using Color = DorveTo.Core.Common.Toolkit.Color.Color;
+
+internal interface IShapeProperties
+{
+    IObservable<bool> ActiveChanges();
+
+    bool IsActive();
+
+    bool IsHidden();
+
+    Vector34 GetMaterial();
+
+    void SetVertices(List<ShapeVertex> vertices);
+
+    void SetMaterial(Vector34 material);
+
+    void SetColor(Color color);
+
+    void SetOpacity(float opacity);
+
+    void SetVisible(bool visible);
+
+    int GetIndex();
+
+    ushort[] GetIndices();
+
+    float[] GetPositions();
+
+    byte[] GetColors();
+
+    float[] GetNormals();
+
+    float[] GetUVs();
+
+    byte[] GetBytes();
+}

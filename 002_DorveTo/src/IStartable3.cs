@@ -1,0 +1,7 @@
+internal interface IStartable3
+{
+	/// <summary>
+	/// A single entry point with no arguments.
+	/// </summary>
+	void Start();
+}

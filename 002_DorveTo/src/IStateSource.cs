@@ -1,0 +1,6 @@
+using System;
+
+internal interface IStateSource
+{
+    IObservable<bool> GetStateChanges();
+}

@@ -1,0 +1,9 @@
+using System;
+
+internal interface IStatusNotifier
+{
+	/// <summary>
+	/// Each CutFillLegend pushed is the newest status.
+	/// </summary>
+	IObservable<CutFillLegend> StatusChanges();
+}

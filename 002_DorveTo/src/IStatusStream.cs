@@ -1,0 +1,6 @@
+using System;
+
+internal interface IStatusStream
+{
+    IObservable<bool> StateChanges();
+}

@@ -1,0 +1,4 @@
+internal interface IStringHandler
+{
+    void Handle(string value);
+}

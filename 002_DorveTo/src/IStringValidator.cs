@@ -1,0 +1,3 @@
+internal interface IStringValidator : ICoordinateSystemResolver {
+    bool Validate(string value);
+}

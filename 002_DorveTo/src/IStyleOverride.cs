@@ -1,0 +1,11 @@
+internal interface IStyleOverride
+{
+    /// <summary>
+    /// The nullable getters return no value where the override leaves that property unset.
+    /// </summary>
+    bool IsActive();
+    DorveTo.Core.Common.Toolkit.Color.Color? GetFontColor();
+    DorveTo.Core.Common.Domain.Drawing.TextSize? GetTextSize();
+    bool IsBold();
+    void Accept(ItemVisitorBase2 visitor);
+}

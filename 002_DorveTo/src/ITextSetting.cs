@@ -1,0 +1,5 @@
+internal interface ITextSetting
+{
+    void SetValue(string value);
+    string GetValue();
+}

@@ -1,0 +1,38 @@
+using DorveTo.Core.Common.Domain.MeasurementSystem;
+
+internal interface IUnitSettings2
+{
+	/// <summary>
+	/// Nullable: null means no unit set is chosen, and GetDefaultUnitSet always returns one.
+	/// </summary>
+	UnitSet? GetUnitSet2();
+
+	UnitSet? GetUnitSet();
+
+	UnitSet GetDefaultUnitSet();
+
+	/// <summary>
+	/// Each conversion takes a plain double; the interface itself does not state the source unit.
+	/// </summary>
+	double ToMeters(double value);
+
+	double ToFeet(double value);
+
+	double ToYards(double value);
+
+	double ToMillimeters(double value);
+
+	double ToCentimeters(double value);
+
+	double ToInches(double value);
+
+	double ToKilometers(double value);
+
+	double ToMiles(double value);
+
+	string FormatMeters(double value);
+
+	string FormatFeet(double value);
+
+	string FormatInches(double value);
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Shows or hides the element.
+/// </summary>
+internal interface IVisibility
+{
+    void Show();
+    void Hide();
+}

@@ -1,0 +1,5 @@
+internal interface IVisibleElement : IFlagProvider2 {
+    bool IsVisible {
+        get;
+    }
+}

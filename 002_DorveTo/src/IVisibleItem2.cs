@@ -1,0 +1,4 @@
+internal interface IVisibleItem2 : IVisibility2, IPayloadReceiver
+{
+    bool IsVisible { get; }
+}

@@ -1,0 +1,1 @@
+internal delegate void ItemChangedHandler(object sender, BeforeNavigateEventArgs e);

@@ -1,0 +1,613 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using DorveTo.Core.Common.Domain.Drawing;
+using DorveTo.Core.Common.Domain.Property;
+using DorveTo.Core.Common.Toolkit.Color;
+
+internal sealed partial class ItemFactory
+    : IItemCountStream
+    , IStyleWriter
+    , IEntityVisitor
+    , IItemFactory
+{
+    /// <summary>
+    /// Captures the current value, applies the new one, notifies and flushes, then returns the
+    /// closure's delegate so the undo system can later produce the reverse step. Each style builder
+    /// below follows this same order: snapshot first, then set, then notify, then flush.
+    /// </summary>
+    private Func<Func<object>> BuildOffsetZChange(SurveyItem2 item, double offsetZ)
+    {
+        var closure = new OffsetZClosure();
+        closure.Owner = this;
+        closure.Source = item;
+        // The value kept for restore is read through GetWeight rather than an offset getter, and
+        // it must be captured before SetOffsetZ below overwrites the item.
+        closure.Ratio = closure.Source.GetWeight();
+        closure.Source.SetOffsetZ(offsetZ);
+        // Listeners hear about the change only after the value is stored, so they read the new
+        // value.
+        ankk.NotifyPropertyChanged(closure.Source, PropertyType.OffsetZ);
+        // Flush comes after the notification so pending changes are pushed out once, with the new
+        // value already in place.
+        ankc.Flush();
+        return closure.BuildRatioDelegate;
+    }
+
+    /// <summary>
+    /// Same capture-set-notify-flush order as the offset builder, applied to a layer's image
+    /// transparency.
+    /// </summary>
+    private Func<Func<object>> BuildTransparencyChange(BorderNode layer, float transparency)
+    {
+        var closure = new ScaledSourceCommand();
+        closure.Owner = this;
+        closure.Source = layer;
+        closure.Scale = closure.Source.GetImageTransparency();
+        closure.Source.SetImageTransparency(transparency);
+        ankk.NotifyPropertyChanged(closure.Source, PropertyType.ImageTransparency);
+        ankc.Flush();
+        return closure.CreateDelegate;
+    }
+
+    /// <summary>
+    /// The old colour is read before assignment; reversing these two lines would make undo restore
+    /// the new colour.
+    /// </summary>
+    private Func<Func<object>> BuildNoDataColorChange(BorderNode layer, Color color)
+    {
+        var closure = new NoDataColorClosure();
+        closure.Owner = this;
+        closure.Source = layer;
+        closure.OldColor = closure.Source.NoDataColor;
+        closure.Source.NoDataColor = color;
+        ankk.NotifyPropertyChanged(closure.Source, PropertyType.ImageNoDataColor);
+        ankc.Flush();
+        return closure.CreateDelegate;
+    }
+
+    private Func<Func<object>> BuildNoDataToleranceChange(BorderNode layer, byte tolerance)
+    {
+        var closure = new FlagsCommand();
+        closure.Owner = this;
+        closure.Source = layer;
+        // The value kept for restore is read through GetAlpha, not a tolerance getter; the
+        // closure's Tolerance field holds whatever that returns.
+        closure.Tolerance = closure.Source.GetAlpha();
+        closure.Source.SetNoDataTolerance(tolerance);
+        ankk.NotifyPropertyChanged(closure.Source, PropertyType.ImageNoDataTolerance);
+        ankc.Flush();
+        return closure.CreateDelegate;
+    }
+
+    /// <summary>
+    /// The reference state id is nullable, so null is captured and restored like any other value.
+    /// </summary>
+    private Func<Func<object>> BuildReferenceStateChange(FillElement element, int? referenceStateId)
+    {
+        var closure = new LimitCommand();
+        closure.Owner = this;
+        closure.Source = element;
+        closure.Limit = closure.Source.GetReferenceStateId();
+        closure.Source.SetReferenceStateId(referenceStateId);
+        ankk.NotifyPropertyChanged(closure.Source, PropertyType.ReferenceStateId);
+        ankc.Flush();
+        return closure.CreateDelegate;
+    }
+
+    private Func<Func<object>> BuildSurfaceTransparencyChange(CutFillStyleSettings settings, float transparency)
+    {
+        var closure = new SurfaceTransparencyClosure();
+        closure.Owner = this;
+        closure.Source = settings;
+        closure.Transparency = closure.Source.GetImageTransparency();
+        closure.Source.SetImageTransparency(transparency);
+        ankk.NotifyPropertyChanged(closure.Source, PropertyType.ImageTransparency);
+        ankc.Flush();
+        return closure.CreateDelegate;
+    }
+
+    /// <summary>
+    /// All four setters run before any notification, so listeners never observe a half-updated
+    /// cut/fill range; one flush follows all four notifications.
+    /// </summary>
+    private Func<Func<object>> BuildCutFillDifferenceChange(CutFillStyleSettings settings, double minCutDifference, double maxCutDifference, double minFillDifference, double maxFillDifference)
+    {
+        var closure = new BoundsCommand();
+        closure.Owner = this;
+        closure.Target = settings;
+        // Only the min-cut value is read by a matching getter; the other three snapshots come from
+        // GetStrokeWidth, GetShadowOffset and GetBlur, and the command restores from these four
+        // fields.
+        closure.Left = closure.Target.GetMinCutDifference();
+        closure.Top = closure.Target.GetStrokeWidth();
+        closure.Right = closure.Target.GetShadowOffset();
+        closure.Bottom = closure.Target.GetBlur();
+        closure.Target.SetMinCutDifference(minCutDifference);
+        closure.Target.SetMaxCutDifference(maxCutDifference);
+        closure.Target.SetMinFillDifference(minFillDifference);
+        closure.Target.SetMaxFillDifference(maxFillDifference);
+        ankk.NotifyPropertyChanged(closure.Target, PropertyType.MinCutDifference);
+        ankk.NotifyPropertyChanged(closure.Target, PropertyType.MaxCutDifference);
+        ankk.NotifyPropertyChanged(closure.Target, PropertyType.MinFillDifference);
+        ankk.NotifyPropertyChanged(closure.Target, PropertyType.MaxFillDifference);
+        ankc.Flush();
+        return closure.CreateDelegate;
+    }
+
+    /// <summary>
+    /// As with the ranges, all four colours are set before the four notifications and a single
+    /// flush.
+    /// </summary>
+    private Func<Func<object>> BuildCutFillColorChange(CutFillStyleSettings settings, Color minCutColor, Color maxCutColor, Color minFillColor, Color maxFillColor)
+    {
+        var closure = new ColorizeCommand();
+        closure.Owner = this;
+        closure.Target = settings;
+        // The snapshot uses GetFillColor, GetStrokeColor, GetHighlightColor and GetShadowColor,
+        // while the setters below write the min/max cut and fill colours; the closure restores
+        // from these captured values.
+        closure.FillColor = closure.Target.GetFillColor();
+        closure.StrokeColor = closure.Target.GetStrokeColor();
+        closure.TextColor = closure.Target.GetHighlightColor();
+        closure.OutlineColor = closure.Target.GetShadowColor();
+        closure.Target.SetMinCutColor(minCutColor);
+        closure.Target.SetMaxCutColor(maxCutColor);
+        closure.Target.SetMinFillColor(minFillColor);
+        closure.Target.SetMaxFillColor(maxFillColor);
+        ankk.NotifyPropertyChanged(closure.Target, PropertyType.MinCutColor);
+        ankk.NotifyPropertyChanged(closure.Target, PropertyType.MaxCutColor);
+        ankk.NotifyPropertyChanged(closure.Target, PropertyType.MinFillColor);
+        ankk.NotifyPropertyChanged(closure.Target, PropertyType.MaxFillColor);
+        ankc.Flush();
+        return closure.CreateDelegate;
+    }
+
+    /// <summary>
+    /// Each visitor reads the item's current index and hands a change builder to
+    /// PerformUndoableAction. The cast assumes the runtime type matches; a different type throws
+    /// InvalidCastException before any action is recorded.
+    /// </summary>
+    void IEntityVisitor.Visit(PointElement item)
+    {
+        var index = ankd.GetItemIndex(item);
+        var updater = BuildPointChange((PointSymbolItem)item, index);
+        ankk.PerformUndoableAction(updater);
+    }
+
+    void IEntityVisitor.Visit(IStyledItem item)
+    {
+        var index = ankd.GetItemIndex(item);
+        var updater = BuildLineChange((PolylineProperties)item, index);
+        ankk.PerformUndoableAction(updater);
+    }
+
+    void IEntityVisitor.Visit(IStrokeStyleProvider item)
+    {
+        var index = ankd.GetItemIndex(item);
+        var updater = BuildPolygonChange((StyledProjectItem)item, index);
+        ankk.PerformUndoableAction(updater);
+    }
+
+    void IEntityVisitor.Visit(IMarkerStyle item)
+    {
+        // The compound scope groups everything recorded inside it into one undo step; disposing it
+        // closes the group even if the builder throws.
+        using (ankk.BeginCompoundAction())
+        {
+            var index = ankd.GetItemIndex(item);
+            var updater = BuildTextChange((TinSurfaceStyle)item, index);
+            ankk.PerformUndoableAction(updater);
+        }
+    }
+
+    void IEntityVisitor.Visit(IScalableItem item)
+    {
+        using (ankk.BeginCompoundAction())
+        {
+            // A coordinate system is created only to get the grid's footprint for the zoom request
+            // and is disposed right after; the request is pushed before the item is registered.
+            using (var grid = ankl.CreateCoordinateSystem(item.GetName(), ankb.GetCoordinateSystem(), (float)item.GetWeight()))
+            {
+                // Each zoom request pairs a bounding rectangle with the item's height.
+                ankn.OnNext(new Tuple<Rectangle2, int>(GeometryExtensions.Footprint(grid.GetBounds()), item.GetHeight()));
+            }
+            var index = ankd.GetItemIndex(item);
+            var updater = BuildLineBatchChange((SurveyItem2)item, index);
+            ankk.PerformUndoableAction(updater);
+        }
+    }
+
+    void IEntityVisitor.Visit(IColorLayer item)
+    {
+        using (ankk.BeginCompoundAction())
+        {
+            var index = ankd.GetItemIndex(item);
+            var updater = BuildAreaChange((BorderNode)item, index);
+            ankk.PerformUndoableAction(updater);
+        }
+    }
+
+    void IEntityVisitor.Visit(ITerrainSource item)
+    {
+        using (ankk.BeginCompoundAction())
+        {
+            // The zoom request is emitted before the add action, inside the same compound scope.
+            ankn.OnNext(new Tuple<Rectangle2, int>(MeshExtensions.GetBoundingBox(item.GetTerrainSource()), item.GetHeight()));
+            var index = ankd.GetItemIndex(item);
+            var updater = BuildItemChange((BranchItemModel)item, index);
+            ankk.PerformUndoableAction(updater);
+        }
+    }
+
+    void IEntityVisitor.Visit(IDocumentModel2 item)
+    {
+        using (ankk.BeginCompoundAction())
+        {
+            ankn.OnNext(new Tuple<Rectangle2, int>(GeometryExtensions5.ToShape(item.GetGeometry()), item.GetHeight()));
+            var index = ankd.GetItemIndex(item);
+            var updater = BuildItemChange((SurveyItem)item, index);
+            ankk.PerformUndoableAction(updater);
+        }
+    }
+
+    void IEntityVisitor.Visit(AccountEvent item)
+    {
+        var index = ankd.GetItemIndex(item);
+        var updater = BuildItemChange((DrawingPropertySet)item, index);
+        ankk.PerformUndoableAction(updater);
+    }
+
+    void IEntityVisitor.Visit(PositionItem item)
+    {
+        var index = ankd.GetItemIndex(item);
+        var updater = BuildItemChange((PositionedItem)item, index);
+        ankk.PerformUndoableAction(updater);
+    }
+
+    void IEntityVisitor.Visit(ICompositeItem item)
+    {
+        using (ankk.BeginCompoundAction())
+        {
+            var index = ankd.GetItemIndex(item);
+            var updater = BuildSymbolChange((CutFillStyleSettings)item, index);
+            ankk.PerformUndoableAction(updater);
+        }
+    }
+
+    void IEntityVisitor.Visit(IScopedItem item)
+    {
+        var index = ankd.GetItemIndex(item);
+        var updater = BuildContourChange((LayerNode)item, index);
+        ankk.PerformUndoableAction(updater);
+    }
+
+    void IEntityVisitor.Visit(IPointSymbol item)
+    {
+        var index = ankd.GetItemIndex(item);
+        var updater = BuildGridChange((BorderElement)item, index);
+        ankk.PerformUndoableAction(updater);
+    }
+
+    void IEntityVisitor.Visit(IStyledLayer item)
+    {
+        var index = ankd.GetItemIndex(item);
+        var updater = BuildElevationChange((Callout)item, index);
+        ankk.PerformUndoableAction(updater);
+    }
+
+    void IEntityVisitor.Visit(AreaResult item)
+    {
+        var index = ankd.GetItemIndex(item);
+        var updater = BuildSpotChange((AreaItemData)item, index);
+        ankk.PerformUndoableAction(updater);
+    }
+
+    void IEntityVisitor.VisitItem(IPropertyProvider item)
+    {
+        ApplyItem(item);
+    }
+
+    /// <summary>
+    /// Works on a copy, so changes to the caller's sequence during the loop do not affect it. Items
+    /// are applied in their original order; an empty sequence does nothing.
+    /// </summary>
+    void IEntityVisitor.Visit(IEnumerable<IPropertyProvider> items)
+    {
+        var remaining = items.ToList();
+        while (remaining.Any())
+        {
+            ApplyItem(remaining[0]);
+            remaining.RemoveAt(0);
+        }
+    }
+
+    /// <summary>
+    /// Every add builder calls this before touching the item, so a null item throws before anything
+    /// is registered or indexed.
+    /// </summary>
+    private static void EnsureNotNull(IPropertyProvider item)
+    {
+        if (item == null)
+        {
+            throw new ArgumentNullException(StringResolver.ResolveString(-1973093885));
+        }
+    }
+
+    /// <summary>
+    /// Add builders share one order: store item and index in the closure, check for null, pass the
+    /// item to ankh.Accept, register it, restore its index, then flush. The index is written after
+    /// registration so it reflects the slot read by the visitor.
+    /// </summary>
+    private Func<Func<object>> BuildPointChange(PointSymbolItem item, int index)
+    {
+        var closure = new CountClosure();
+        closure.Owner = this;
+        closure.Source = item;
+        closure.Count = index;
+        EnsureNotNull(closure.Source);
+        ankh.Accept(closure.Source);
+        ankk.RegisterItem(closure.Source);
+        ankd.SetItemIndex(closure.Source, closure.Count);
+        ankc.Flush();
+        return closure.BuildCountDelegate;
+    }
+
+    private Func<Func<object>> BuildLineChange(PolylineProperties item, int index)
+    {
+        var closure = new LevelClosure();
+        closure.Owner = this;
+        closure.Source = item;
+        closure.Index = index;
+        EnsureNotNull(closure.Source);
+        ankh.Accept(closure.Source);
+        ankk.RegisterItem(closure.Source);
+        ankd.SetItemIndex(closure.Source, closure.Index);
+        ankc.Flush();
+        return closure.BuildLevelDelegate;
+    }
+
+    private Func<Func<object>> BuildPolygonChange(StyledProjectItem item, int index)
+    {
+        var closure = new LayerCountCommand();
+        closure.Owner = this;
+        closure.Source = item;
+        closure.Index = index;
+        EnsureNotNull(closure.Source);
+        ankh.Accept(closure.Source);
+        ankk.RegisterItem(closure.Source);
+        ankd.SetItemIndex(closure.Source, closure.Index);
+        ankc.Flush();
+        return closure.CreateDelegate;
+    }
+
+    private Func<Func<object>> BuildTextChange(TinSurfaceStyle item, int index)
+    {
+        var closure = new CountCommand();
+        closure.Owner = this;
+        closure.Source = item;
+        closure.Index = index;
+        EnsureNotNull(closure.Source);
+        ankh.Accept(closure.Source);
+        ankk.RegisterItem(closure.Source);
+        ankd.SetItemIndex(closure.Source, closure.Index);
+        ankc.Flush();
+        return closure.CreateDelegate;
+    }
+
+    private Func<Func<object>> BuildLineBatchChange(SurveyItem2 item, int index)
+    {
+        var closure = new GridDeferral();
+        closure.Owner = this;
+        closure.Source = item;
+        closure.Index = index;
+        EnsureNotNull(closure.Source);
+        ankh.Accept(closure.Source);
+        ankk.RegisterItem(closure.Source);
+        ankd.SetItemIndex(closure.Source, closure.Index);
+        ankc.Flush();
+        return closure.BuildGridDelegate;
+    }
+
+    private Func<Func<object>> BuildAreaChange(BorderNode item, int index)
+    {
+        var closure = new TextBatchClosure();
+        closure.Owner = this;
+        closure.Source = item;
+        closure.Index = index;
+        EnsureNotNull(closure.Source);
+        ankh.Accept(closure.Source);
+        ankk.RegisterItem(closure.Source);
+        ankd.SetItemIndex(closure.Source, closure.Index);
+        ankc.Flush();
+        return closure.BuildWeightDelegate;
+    }
+
+    private Func<Func<object>> BuildSymbolChange(CutFillStyleSettings item, int index)
+    {
+        var closure = new AreaChangeClosure();
+        closure.Owner = this;
+        closure.Source = item;
+        closure.Depth = index;
+        EnsureNotNull(closure.Source);
+        ankh.Accept(closure.Source);
+        ankk.RegisterItem(closure.Source);
+        ankd.SetItemIndex(closure.Source, closure.Depth);
+        ankc.Flush();
+        return closure.BuildDepthDelegate;
+    }
+
+    private Func<Func<object>> BuildItemChange(BranchItemModel item, int index)
+    {
+        var closure = new SurfaceDeferral();
+        closure.Owner = this;
+        closure.Source = item;
+        closure.Index = index;
+        EnsureNotNull(closure.Source);
+        ankh.Accept(closure.Source);
+        ankk.RegisterItem(closure.Source);
+        ankd.SetItemIndex(closure.Source, closure.Index);
+        ankc.Flush();
+        return closure.BuildSurfaceDelegate;
+    }
+
+    private Func<Func<object>> BuildItemChange(SurveyItem item, int index)
+    {
+        var closure = new SequenceClosure();
+        closure.Owner = this;
+        closure.Source = item;
+        closure.Sequence = index;
+        EnsureNotNull(closure.Source);
+        ankh.Accept(closure.Source);
+        ankk.RegisterItem(closure.Source);
+        ankd.SetItemIndex(closure.Source, closure.Sequence);
+        ankc.Flush();
+        return closure.BuildSequenceDelegate;
+    }
+
+    private Func<Func<object>> BuildItemChange(DrawingPropertySet item, int index)
+    {
+        var closure = new ItemIndexCommand();
+        closure.Owner = this;
+        closure.Item = item;
+        closure.Index = index;
+        EnsureNotNull(closure.Item);
+        ankh.Accept(closure.Item);
+        ankk.RegisterItem(closure.Item);
+        ankd.SetItemIndex(closure.Item, closure.Index);
+        ankc.Flush();
+        return closure.CreateDelegate;
+    }
+
+    private Func<Func<object>> BuildItemChange(PositionedItem item, int index)
+    {
+        var closure = new MarkerChangeClosure();
+        closure.Owner = this;
+        closure.Source = item;
+        closure.Index = index;
+        EnsureNotNull(closure.Source);
+        ankh.Accept(closure.Source);
+        ankk.RegisterItem(closure.Source);
+        ankd.SetItemIndex(closure.Source, closure.Index);
+        ankc.Flush();
+        return closure.BuildRouteLineDelegate;
+    }
+
+    private Func<Func<object>> BuildContourChange(LayerNode item, int index)
+    {
+        var closure = new ContourChangeClosure();
+        closure.Owner = this;
+        closure.Source = item;
+        closure.Index = index;
+        EnsureNotNull(closure.Source);
+        ankh.Accept(closure.Source);
+        ankk.RegisterItem(closure.Source);
+        ankd.SetItemIndex(closure.Source, closure.Index);
+        ankc.Flush();
+        return closure.BuildTraverseDelegate;
+    }
+
+    private Func<Func<object>> BuildGridChange(BorderElement item, int index)
+    {
+        var closure = new GridChangeClosure();
+        closure.Owner = this;
+        closure.Source = item;
+        closure.Index = index;
+        EnsureNotNull(closure.Source);
+        ankh.Accept(closure.Source);
+        ankk.RegisterItem(closure.Source);
+        ankd.SetItemIndex(closure.Source, closure.Index);
+        ankc.Flush();
+        return closure.CreateDelegate;
+    }
+
+    private Func<Func<object>> BuildElevationChange(Callout item, int index)
+    {
+        var closure = new ElevationChangeClosure();
+        closure.Owner = this;
+        closure.Source = item;
+        closure.Index = index;
+        EnsureNotNull(closure.Source);
+        ankh.Accept(closure.Source);
+        ankk.RegisterItem(closure.Source);
+        ankd.SetItemIndex(closure.Source, closure.Index);
+        ankc.Flush();
+        return closure.CreateDelegate;
+    }
+
+    private Func<Func<object>> BuildSpotChange(AreaItemData item, int index)
+    {
+        var closure = new SetIndexCommand();
+        closure.Owner = this;
+        closure.Source = item;
+        closure.Index = index;
+        EnsureNotNull(closure.Source);
+        ankh.Accept(closure.Source);
+        ankk.RegisterItem(closure.Source);
+        ankd.SetItemIndex(closure.Source, closure.Index);
+        ankc.Flush();
+        return closure.CreateDelegate;
+    }
+
+    /// <summary>
+    /// Attaches the item to ankm without recording an undo step.
+    /// </summary>
+    private void ApplyItem(IPropertyProvider item)
+    {
+        item.Attach(ankm);
+    }
+
+    PointElement IItemFactory.CreatePointStyle(string descriptor, int? number, int layerId, int terrainStateId, bool isVisible, Vector32 location, PointSymbolShape symbolShape, PointSymbolSize symbolSize, Color symbolColor, bool showNameAnnotation, bool showElevationAnnotation, bool showXyAnnotation, Color? annotationColor, TextSize? annotationSize)
+    {
+        // Returns null without creating anything when the location fails validation; callers must
+        // handle a null result.
+        if (!ItemValidator.CanImportLayers(new[] { location }))
+        {
+            return null;
+        }
+
+        // Annotation colour and size get defaults only when at least one annotation is shown;
+        // otherwise missing values stay null.
+        if (showNameAnnotation || showElevationAnnotation || showXyAnnotation)
+        {
+            if (!annotationColor.HasValue)
+            {
+                annotationColor = Colors.Black;
+            }
+            if (!annotationSize.HasValue)
+            {
+                annotationSize = TextSize.Normal;
+            }
+        }
+
+        // Every new point starts with IsLoaded set to false.
+        var point = new PointSymbolItem(new List<ItemProperty>
+        {
+            new ItemProperty<string>(PropertyType.Descriptor, descriptor),
+            new ItemProperty<int?>(PropertyType.Number, number),
+            new ItemProperty<int>(PropertyType.LayerId, layerId),
+            new ItemProperty<int>(PropertyType.TerrainStateId, terrainStateId),
+            new ItemProperty<bool>(PropertyType.IsVisible, isVisible),
+            new ItemProperty<Vector32>(PropertyType.Location, location),
+            new ItemProperty<PointSymbolShape>(PropertyType.SymbolShape, symbolShape),
+            new ItemProperty<PointSymbolSize>(PropertyType.SymbolSize, symbolSize),
+            new ItemProperty<Color>(PropertyType.SymbolColor, symbolColor),
+            new ItemProperty<bool>(PropertyType.ShowNameAnnotation, showNameAnnotation),
+            new ItemProperty<bool>(PropertyType.ShowElevationAnnotation, showElevationAnnotation),
+            new ItemProperty<bool>(PropertyType.ShowXyAnnotation, showXyAnnotation),
+            new ItemProperty<bool>(PropertyType.IsLoaded, false),
+            new ItemProperty<Color?>(PropertyType.AnnotationColor, annotationColor),
+            new ItemProperty<TextSize?>(PropertyType.AnnotationSize, annotationSize)
+        }.ToArray());
+
+        // The next free index is taken just before the add, so the point gets the slot after
+        // existing items.
+        var index = ankd.GetNextItemIndex();
+        var updater = DeferPointItem(point, index);
+        ankk.PerformUndoableAction(updater);
+        // Flushed again after the undoable action so its effects are pushed before the point is
+        // returned.
+        ankc.Flush();
+        return point;
+    }
+}

@@ -1,0 +1,4 @@
+/// <summary>
+/// Callback that receives a background job.
+/// </summary>
+delegate void ItemHandler(BackgroundJob job);

@@ -1,0 +1,23 @@
+using System.IO;
+using System.Xml.Serialization;
+using DorveTo.Core.Engine.Logic.Impl.LandXML;
+
+internal static class LandXmlReader
+{
+    #region Public Methods
+
+    public static LandXML Read( string pathToXmlData )
+    {
+	var landXmlSerializer = new XmlSerializer( typeof( LandXML ) );
+
+	// OpenOrCreate means a missing path creates an empty file, and deserializing that file then
+	// throws. Shared read and write access lets other processes keep the file open.
+	using ( var fileStream = File.Open( pathToXmlData, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite ) )
+	using ( var reader = new NamespaceFreeXmlReader( fileStream ) )
+	{
+	    return ( LandXML )landXmlSerializer.Deserialize( reader );
+	}
+    }
+
+    #endregion Public Methods
+}

@@ -1,0 +1,58 @@
+/// <summary>
+/// Maps each service interface or base type to the class that answers it; the registry decides
+/// lifetimes and how to resolve.
+/// </summary>
+internal static class LayerRegistrar
+{
+    /// <summary>
+    /// CaptureController answers several interfaces, as do CameraController, SurveyGridController
+    /// and PositionTracker, so one class can stand behind many contracts.
+    /// </summary>
+    public static void RegisterLayerTypes(ITypeRegistry registry)
+    {
+        // StaThreadHost answers task scheduling here and the unhandled exception relay at the end
+        // of this method.
+        registry.RegisterMapping<ITaskScheduling, StaThreadHost>();
+        registry.RegisterMapping<IVisibility, CaptureController>();
+        registry.RegisterMapping<IFlagSource3, CaptureController>();
+        registry.RegisterMapping<IGraticuleStyle, OverlayRenderer>();
+        registry.RegisterMapping<IFlightController, CameraController>();
+        registry.RegisterMapping<IRecordingStatus, CaptureController>();
+        registry.RegisterMapping<IViewportService, CameraController>();
+        registry.RegisterMapping<ITimedEventSource, StatusMonitor>();
+        registry.RegisterMapping<IDrawingFactory, SurveyDrawingFactory>();
+        registry.RegisterMapping<GraphicsLayer, ItemVisitor4>();
+        registry.RegisterMapping<EdgeColorizer, PositionTarget>();
+        registry.RegisterMapping<ICoordinateSystemTarget, SurveyGridController>();
+        registry.RegisterMapping<IDocumentModel, SurveyGridController>();
+        registry.RegisterMapping<ISelectionState, FeatureTarget>();
+        registry.RegisterMapping<IValueResolver, DistanceFilter>();
+        registry.RegisterMapping<DrawingLayer, ObjectVisibilityHandler>();
+        registry.RegisterMapping<IObservableSource, ProfileTarget>();
+        registry.RegisterMapping<DialogService, CaptureController>();
+        registry.RegisterMapping<IObjectSource, ObjectAccessor>();
+        registry.RegisterMapping<IGraphicsState, CaptureController>();
+        registry.RegisterMapping<ISelectionModel, TileLoader>();
+        registry.RegisterMapping<IGraphicsController, TerrainTileLayer>();
+        registry.RegisterMapping<IConverterResolver, TerrainTileLayer>();
+        registry.RegisterMapping<IBatchControl, CameraController>();
+        registry.RegisterMapping<IBoundsProvider, SurveyGridController>();
+        registry.RegisterMapping<AnnotationSource, SurveyGridController>();
+        registry.RegisterMapping<IValueConverter2, GeometryTransformer>();
+        registry.RegisterMapping<IRefreshable6, StatusMonitor>();
+        registry.RegisterMapping<IGeometryEditor, FeatureTarget>();
+        registry.RegisterMapping<IToggleSetting, RectangleSelectionTool>();
+        registry.RegisterMapping<BlockSource, BlockLayerTarget>();
+        registry.RegisterMapping<IItemSelectionState, BlockLayerTarget>();
+        registry.RegisterMapping<IViewportModeProvider, CameraController>();
+        registry.RegisterMapping<ICameraState, PositionTracker>();
+        registry.RegisterMapping<IStartable3, PositionTracker>();
+        registry.RegisterMapping<ExtentSource, OverlayRenderer>();
+        registry.RegisterMapping<ExtentTarget, TelemetryReporter>();
+        registry.RegisterMapping<ITracingScope, TelemetryReporter>();
+        registry.RegisterMapping<IResettable2, CaptureController>();
+        registry.RegisterMapping<GridLayerTarget, PositionTracker>();
+        registry.RegisterMapping<IUnhandledExceptionRelay, StaThreadHost>();
+        registry.RegisterMapping<IWindowController, CaptureController>();
+    }
+}

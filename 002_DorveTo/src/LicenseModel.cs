@@ -1,0 +1,4 @@
+internal interface LicenseModel
+{
+    void Flush();
+}

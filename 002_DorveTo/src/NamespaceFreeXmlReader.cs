@@ -1,0 +1,9 @@
+using System.Xml;
+
+internal sealed class NamespaceFreeXmlReader : XmlTextReader
+{
+    public override string NamespaceURI
+    {
+        get { return string.Empty; }
+    }
+}

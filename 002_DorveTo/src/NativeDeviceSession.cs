@@ -1,0 +1,322 @@
+internal sealed class NativeDeviceSession : INativeSession
+{
+    private INativeHandleHolder handleHolder;
+    private NativeHandle4 contextHandle;
+
+    #region Constructors
+    private NativeDeviceSession(INativeHandleHolder window)
+    {
+        if (window is NativeWindowHandle2)
+        {
+            SetHandleHolder(window);
+            return;
+        }
+
+        SetHandleHolder(new NativeWindowHandle2(NativeApi2.agye(window.GetHandle()), (NativeWindowHandle2)null));
+    }
+
+    public NativeDeviceSession(AssemblyInfo mode, INativeHandleHolder window, IBinding sharedContext, int major, int minor, CommandOptions flags)
+        : this(window)
+    {
+        lock (NativeApi2.agxt)
+        {
+            bool retry;
+            do
+            {
+                Configure(mode, sharedContext, major, minor, flags);
+                SetContextHandle(new NativeHandle4(NativeApi2.ghx.ahbb(GetHandleHolder().GetHandle())));
+                retry = GetContextHandle() == NativeHandle4.bpgn && ReflectionBinder.TryAdvance(ref mode);
+            } while (retry);
+
+            if (GetContextHandle() == NativeHandle4.bpgn)
+            {
+                string errorMessage = NativeApi2.agyw();
+                throw new EglException(errorMessage);
+            }
+
+            ahbn = ReadMode(GetContextHandle(), out flags);
+        }
+
+        ahbm = Factories.aarm();
+    }
+
+    private INativeHandleHolder GetHandleHolder()
+    {
+        return handleHolder;
+    }
+
+    private void SetHandleHolder(INativeHandleHolder holder)
+    {
+        handleHolder = holder;
+    }
+
+    private NativeHandle4 GetContextHandle()
+    {
+        return contextHandle;
+    }
+
+    private void SetContextHandle(NativeHandle4 handle)
+    {
+        contextHandle = handle;
+    }
+
+    private static AssemblyInfo ReadMode(NativeHandle4 handle, out CommandOptions flags)
+    {
+        flags = default(CommandOptions);
+        int accumRed;
+        NativeApi2.ghx.ahbd(ConfigKey.AccumRedSize, out accumRed);
+
+        int accumGreen;
+        NativeApi2.ghx.ahbd(ConfigKey.AccumGreenSize, out accumGreen);
+
+        int accumBlue;
+        NativeApi2.ghx.ahbd(ConfigKey.AccumBlueSize, out accumBlue);
+
+        int accumAlpha;
+        NativeApi2.ghx.ahbd(ConfigKey.AccumAlphaSize, out accumAlpha);
+
+        int buffers;
+        NativeApi2.ghx.ahbd(ConfigKey.DoubleBuffer, out buffers);
+
+        buffers++;
+
+        int red;
+        NativeApi2.ghx.ahbd(ConfigKey.RedSize, out red);
+
+        int green;
+        NativeApi2.ghx.ahbd(ConfigKey.GreenSize, out green);
+
+        int blue;
+        NativeApi2.ghx.ahbd(ConfigKey.BlueSize, out blue);
+
+        int alpha;
+        NativeApi2.ghx.ahbd(ConfigKey.AlphaSize, out alpha);
+
+        int depth;
+        NativeApi2.ghx.ahbd(ConfigKey.DepthSize, out depth);
+
+        int stencil;
+        NativeApi2.ghx.ahbd(ConfigKey.StencilSize, out stencil);
+
+        int samples;
+        NativeApi2.ghx.ahbd(ConfigKey.MultisampleSamples, out samples);
+
+        int stereo;
+        NativeApi2.ghx.ahbd(ConfigKey.Stereo, out stereo);
+
+        int majorVersion;
+        NativeApi2.ghx.ahbd(ConfigKey.MajorVersion, out majorVersion);
+
+        int minorVersion;
+        NativeApi2.ghx.ahbd(ConfigKey.MinorVersion, out minorVersion);
+
+        int contextFlags;
+        NativeApi2.ghx.ahbd(ConfigKey.ContextFlags, out contextFlags);
+
+        int embedded;
+        NativeApi2.ghx.ahbd(ConfigKey.EmbeddedContext, out embedded);
+
+        int profile;
+        NativeApi2.ghx.ahbd(ConfigKey.ProfileMask, out profile);
+
+        if (embedded != 0)
+        {
+            if ((profile & 4) != 0)
+                flags |= CommandOptions.Embedded;
+        }
+
+        if ((contextFlags & 1) != 0)
+            flags |= CommandOptions.Debug;
+
+        if ((profile & 1) != 0)
+            flags |= CommandOptions.ForwardCompatible;
+
+        ColorChannels color = new ColorChannels(red, green, blue, alpha);
+        ColorChannels accum = new ColorChannels(accumRed, accumGreen, accumBlue, accumAlpha);
+
+        return new AssemblyInfo(color, depth, stencil, samples, accum, buffers, stereo != 0);
+    }
+
+    private static void ResetAttributes()
+    {
+        NativeApi2.ghx.ahbj(ConfigKey.AccumAlphaSize, 0);
+        NativeApi2.ghx.ahbj(ConfigKey.AccumRedSize, 0);
+        NativeApi2.ghx.ahbj(ConfigKey.AccumGreenSize, 0);
+        NativeApi2.ghx.ahbj(ConfigKey.AccumBlueSize, 0);
+        NativeApi2.ghx.ahbj(ConfigKey.DoubleBuffer, 0);
+        NativeApi2.ghx.ahbj(ConfigKey.AlphaSize, 0);
+        NativeApi2.ghx.ahbj(ConfigKey.RedSize, 0);
+        NativeApi2.ghx.ahbj(ConfigKey.GreenSize, 0);
+        NativeApi2.ghx.ahbj(ConfigKey.BlueSize, 0);
+        NativeApi2.ghx.ahbj(ConfigKey.DepthSize, 0);
+        NativeApi2.ghx.ahbj(ConfigKey.MultisampleBuffers, 0);
+        NativeApi2.ghx.ahbj(ConfigKey.MultisampleSamples, 0);
+        NativeApi2.ghx.ahbj(ConfigKey.StencilSize, 0);
+        NativeApi2.ghx.ahbj(ConfigKey.Stereo, 0);
+        NativeApi2.ghx.ahbj(ConfigKey.MajorVersion, 1);
+        NativeApi2.ghx.ahbj(ConfigKey.MinorVersion, 0);
+        NativeApi2.ghx.ahbj(ConfigKey.ContextFlags, 0);
+        NativeApi2.ghx.ahbj(ConfigKey.EmbeddedContext, 0);
+        NativeApi2.ghx.ahbj(ConfigKey.ProfileMask, 0);
+        NativeApi2.ghx.ahbj(ConfigKey.ShareWithCurrent, 0);
+    }
+
+    private static void Configure(AssemblyInfo mode, IBinding sharedContext, int major, int minor, CommandOptions flags)
+    {
+        SurfaceFlags profile = default(SurfaceFlags);
+
+        ResetAttributes();
+
+        ColorChannels channels = mode.aini();
+        if (channels.arxj() > 0)
+        {
+            NativeApi2.ghx.ahbj(ConfigKey.AccumAlphaSize, channels.arxf());
+
+            NativeApi2.ghx.ahbj(ConfigKey.AccumRedSize, channels.arwz());
+
+            NativeApi2.ghx.ahbj(ConfigKey.AccumGreenSize, channels.arxb());
+
+            NativeApi2.ghx.ahbj(ConfigKey.AccumBlueSize, channels.arxd());
+        }
+
+        if (mode.ains() > 0)
+            NativeApi2.ghx.ahbj(ConfigKey.DoubleBuffer, mode.ains() > 1 ? 1 : 0);
+
+        if (mode.aing() > (ColorChannels)0)
+        {
+            channels = mode.aing();
+            NativeApi2.ghx.ahbj(ConfigKey.AlphaSize, channels.arxf());
+
+            channels = mode.aing();
+            NativeApi2.ghx.ahbj(ConfigKey.RedSize, channels.arwz());
+
+            channels = mode.aing();
+            NativeApi2.ghx.ahbj(ConfigKey.GreenSize, channels.arxb());
+
+            channels = mode.aing();
+            NativeApi2.ghx.ahbj(ConfigKey.BlueSize, channels.arxd());
+        }
+
+        if (mode.aink() > 0)
+            NativeApi2.ghx.ahbj(ConfigKey.DepthSize, mode.aink());
+
+        if (mode.aino() > 0)
+        {
+            NativeApi2.ghx.ahbj(ConfigKey.MultisampleBuffers, 1);
+            NativeApi2.ghx.ahbj(ConfigKey.MultisampleSamples, mode.aino());
+        }
+
+        if (mode.ainm() > 0)
+            NativeApi2.ghx.ahbj(ConfigKey.StencilSize, 1);
+
+        if (mode.ainq())
+            NativeApi2.ghx.ahbj(ConfigKey.Stereo, 1);
+
+        if (major > 0)
+        {
+            if (ContextRegistrar.awpt() && major >= 3 && (flags & CommandOptions.Embedded) == 0)
+            {
+                profile |= SurfaceFlags.Core;
+
+                if (major == 3 && minor < 2)
+                    minor = 2;
+            }
+
+            NativeApi2.ghx.ahbj(ConfigKey.MajorVersion, major);
+
+            NativeApi2.ghx.ahbj(ConfigKey.MinorVersion, minor);
+        }
+
+        if ((flags & CommandOptions.Debug) != 0)
+            NativeApi2.ghx.ahbj(ConfigKey.ContextFlags, ConfigValue.Debug);
+
+        if ((flags & CommandOptions.Embedded) != 0)
+        {
+            profile |= SurfaceFlags.Embedded;
+
+            NativeApi2.ghx.ahbj(ConfigKey.EmbeddedContext, 1);
+        }
+
+        if ((flags & CommandOptions.ForwardCompatible) != 0)
+            profile |= SurfaceFlags.Core;
+
+        if (profile != 0)
+            NativeApi2.ghx.ahbj(ConfigKey.ProfileMask, profile);
+
+        if (sharedContext != null)
+        {
+            if (sharedContext.IsStatusOk())
+            {
+                NativeApi2.ghx.ahbj(ConfigKey.ShareWithCurrent, 1);
+                return;
+            }
+
+            global::System.Diagnostics.Trace.WriteLine(StringResolver.ResolveString(-1973085477));
+        }
+    }
+    #endregion // Constructors
+
+    #region Public
+    public static NativeHandle4 QueryStatus()
+    {
+        return new NativeHandle4(NativeApi2.ghx.ahbe());
+    }
+
+    public override void ReleaseNativeHandle()
+    {
+        NativeApi2.ghx.ahbl(GetHandleHolder().GetHandle());
+    }
+
+    public override void __naba518b36c42324edf6ca840(INativeHandleHolder window)
+    {
+        int status;
+        if (window != null)
+        {
+            global::System.IntPtr windowPointer = window.GetHandle();
+
+            NativeHandle4 lockstate = GetContextHandle();
+            status = NativeApi2.ghx.ahbi(windowPointer, lockstate.bpgo());
+        }
+        else
+            status = NativeApi2.ghx.ahbi(global::System.IntPtr.Zero, global::System.IntPtr.Zero);
+    }
+
+    public override global::System.IntPtr ConvertHandle(global::System.IntPtr a)
+    {
+        return NativeApi2.ghx.ahbg(a);
+    }
+
+    public override bool IsStatusOk()
+    {
+        return Factories.aarm() == __n2e0e0bf91a64aef57580f9e6();
+    }
+
+    public override int GetSequence()
+    {
+        return NativeApi2.ghx.ahbh();
+    }
+
+    public override void SetSequence(int value)
+    {
+        NativeApi2.ghx.ahbk(value);
+    }
+    #endregion // Public
+
+    protected override void DisposeNativeResources(bool a)
+    {
+        if (!__nd0ea85644c667f3ac8e32ccf())
+        {
+            if (a)
+            {
+                lock (NativeApi2.agxt)
+                {
+                    NativeHandle4 lockstate = GetContextHandle();
+
+                    NativeApi2.ghx.ahbc(lockstate.bpgo());
+                }
+            }
+
+            ahbp(true);
+        }
+    }
+}

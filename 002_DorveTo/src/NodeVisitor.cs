@@ -1,0 +1,6 @@
+internal abstract class NodeVisitor
+{
+    public abstract void Visit(IColorLayer layer);
+
+    public abstract void Visit(ICompositeItem item);
+}

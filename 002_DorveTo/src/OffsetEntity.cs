@@ -1,0 +1,18 @@
+using System;
+using System.Threading.Tasks;
+
+[Serializable]
+internal sealed class OffsetEntity : StyleBase
+{
+  public PathGraph Geometry { get; set; }
+  public int ReadOrder { get; set; }
+  public double Offset { get; set; }
+
+  /// <summary>
+  /// Hands this entity to the operation, which decides what running it means.
+  /// </summary>
+  protected override Task ExecuteAsync(ProjectOperationBase operation)
+  {
+    return operation.RunKddOperation(this);
+  }
+}

@@ -1,0 +1,40 @@
+using System.Collections.Immutable;
+
+/// <summary>
+/// Base for coded items that carry a version and a code fixed at construction.
+/// </summary>
+internal abstract class OrderedItemBase : IVersionedItem, IPayloadReceiver
+{
+    private readonly int version;
+
+    private readonly string code;
+
+    public OrderedItemBase(int version, string code)
+    {
+        this.version = version;
+        this.code = code;
+    }
+
+    public int GetVersion()
+    {
+        int result = this.version;
+        return result;
+    }
+
+    public string GetCode()
+    {
+        string result = this.code;
+        return result;
+    }
+
+    protected abstract void Receive(MessageHandlerBase2 handler);
+
+    /// <summary>
+    /// The explicit interface member forwards to the protected override, so subclasses handle
+    /// payloads without exposing Receive publicly.
+    /// </summary>
+    void IPayloadReceiver.Receive(MessageHandlerBase2 handler)
+    {
+        this.Receive(handler);
+    }
+}

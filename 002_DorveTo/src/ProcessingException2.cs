@@ -1,0 +1,14 @@
+using System;
+
+[Serializable]
+internal partial class ProcessingException2 : Exception
+{
+    /// <summary>
+    /// The message is built from the job status and context before the exception is created.
+    /// </summary>
+    internal static ProcessingException2 Create(IJobStatus job, string context, string message)
+    {
+        message = ErrorMessageBuilder.bgzw(job, context, message);
+        return new ProcessingException2(message);
+    }
+}

@@ -1,0 +1,238 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Security;
+using DorveTo.Core.Common.Domain.ProductVersion;
+
+internal sealed class ProductBridge
+    : IProductCatalog
+{
+    private readonly SecureStringBridge m_StringDataStore;
+    private readonly AppCredentials m_AppCredentials;
+    private readonly EventBus m_EventBus;
+    private readonly SecondarySetting m_PrimarySetting;
+    private readonly SecondarySetting m_SecondarySetting;
+    private readonly IObservable<string> m_ProjectSelectedSubject;
+    private readonly IObservable<string> m_ProjectCreatedSubject;
+    private readonly IObservable<string> m_ProjectSavedSubject;
+    private readonly IObservable<string> m_ProjectFileOpenedSubject;
+    private List<string> m_RecentlyOpenedProjectPathList;
+    private readonly IObservable<string> m_ProjectCurrentlySavingPreprocessSubject;
+    private readonly IObservable<string> m_ProjectCurrentlySavingPostprocessSubject;
+    private readonly IObservable<IEnumerable<string>> m_RecentlyOpenedProjectsListChangedSubject;
+    private readonly IObservable<List<DropboxEntry>> m_DorveToReferenceVertexListChangedSubject;
+    private readonly IObservable<List<DropboxEntry>> m_TerrainCreatorReferenceVertexListChangedSubject;
+    private readonly IObservable<List<DropboxEntry>> m_DorveToAntennaVertexListChangedSubject;
+    private readonly IObservable<List<DropboxEntry>> m_TerrainCreatorAntennaVertexListChangedSubject;
+    private readonly string m_ProductApplicationDataFilePath;
+
+    private IObservable<string> ProjectSelectedSubject => m_ProjectSelectedSubject;
+    private IObservable<string> ProjectCreatedSubject => m_ProjectCreatedSubject;
+    private IObservable<string> ProjectSavedSubject => m_ProjectSavedSubject;
+    private IObservable<string> ProjectFileOpenedSubject => m_ProjectFileOpenedSubject;
+    private IObservable<string> ProjectCurrentlySavingPreprocessSubject => m_ProjectCurrentlySavingPreprocessSubject;
+    private IObservable<string> ProjectCurrentlySavingPostprocessSubject => m_ProjectCurrentlySavingPostprocessSubject;
+    private IObservable<IEnumerable<string>> RecentlyOpenedProjectsListChangedSubject => m_RecentlyOpenedProjectsListChangedSubject;
+    private IObservable<List<DropboxEntry>> DorveToReferenceVertexListChangedSubject => m_DorveToReferenceVertexListChangedSubject;
+    private IObservable<List<DropboxEntry>> TerrainCreatorReferenceVertexListChangedSubject => m_TerrainCreatorReferenceVertexListChangedSubject;
+    private IObservable<List<DropboxEntry>> DorveToAntennaVertexListChangedSubject => m_DorveToAntennaVertexListChangedSubject;
+    private IObservable<List<DropboxEntry>> TerrainCreatorAntennaVertexListChangedSubject => m_TerrainCreatorAntennaVertexListChangedSubject;
+
+    private List<string> RecentlyOpenedProjectPathList
+    {
+        get { return m_RecentlyOpenedProjectPathList; }
+        set { m_RecentlyOpenedProjectPathList = value; }
+    }
+
+    IObservable<string> IProductCatalog.ProjectSelectedSubject => ProjectSelectedSubject;
+    IObservable<string> IProductCatalog.ProjectCreatedSubject => ProjectCreatedSubject;
+    IObservable<string> IProductCatalog.ProjectSavedSubject => ProjectSavedSubject;
+    IObservable<string> IProductCatalog.ProjectFileOpenedSubject => ProjectFileOpenedSubject;
+    IObservable<IEnumerable<string>> IProductCatalog.RecentlyOpenedProjectsListChangedSubject => RecentlyOpenedProjectsListChangedSubject;
+    IObservable<List<DropboxEntry>> IProductCatalog.DorveToReferenceVertexListChangedSubject => DorveToReferenceVertexListChangedSubject;
+    IObservable<List<DropboxEntry>> IProductCatalog.TerrainCreatorReferenceVertexListChangedSubject => TerrainCreatorReferenceVertexListChangedSubject;
+    IObservable<List<DropboxEntry>> IProductCatalog.DorveToAntennaVertexListChangedSubject => DorveToAntennaVertexListChangedSubject;
+    IObservable<List<DropboxEntry>> IProductCatalog.TerrainCreatorAntennaVertexListChangedSubject => TerrainCreatorAntennaVertexListChangedSubject;
+    IObservable<string> IProductCatalog.ProjectCurrentlySavingPreprocessSubject => ProjectCurrentlySavingPreprocessSubject;
+    IObservable<string> IProductCatalog.ProjectCurrentlySavingPostprocessSubject => ProjectCurrentlySavingPostprocessSubject;
+
+    private static SecureString GetInitialPassword()
+    {
+        return (SecureString)ResourceLoader.CreateReader().Read(ResourceLoader.GetResourceStream(), string.Empty, null);
+    }
+
+    private string[] GetRecentlyOpenedProjectPathListForSerialization()
+    {
+        List<string> projectPathList = RecentlyOpenedProjectPathList;
+        return projectPathList
+            .Select(ConvertFromVmProjectPathToAppDataPath)
+            .ToArray();
+    }
+
+    private void SetM_RecentlyOpenedProjectPathListBySerialization(IEnumerable<string> recentlyOpenedProjectPathList)
+    {
+        RecentlyOpenedProjectPathList = recentlyOpenedProjectPathList.ToList();
+    }
+
+    private string ConvertFromVmProjectPathToAppDataPath(string vmProjectPath)
+    {
+        if (!string.IsNullOrEmpty(vmProjectPath))
+        {
+            return m_StringDataStore.InvokeMethod(vmProjectPath);
+        }
+
+        return null;
+    }
+
+    void IProductCatalog.AddRecentlyOpenedProject(string recentlyOpenedProjectPath)
+    {
+        RecentlyOpenedProjectPathList.Add(recentlyOpenedProjectPath);
+        string[] recentlyOpenedProjectPathListForSerialization = GetRecentlyOpenedProjectPathListForSerialization();
+        m_EventBus.Publish(SecondarySetting.RecentlyOpenedProjectPathList, recentlyOpenedProjectPathListForSerialization);
+    }
+
+    void IProductCatalog.RemoveRecentlyOpenedProject(string recentlyOpenedProjectPath)
+    {
+        RecentlyOpenedProjectPathList.Remove(recentlyOpenedProjectPath);
+        string[] recentlyOpenedProjectPathListForSerialization = GetRecentlyOpenedProjectPathListForSerialization();
+        m_EventBus.Publish(SecondarySetting.RecentlyOpenedProjectPathList, recentlyOpenedProjectPathListForSerialization);
+    }
+
+    void IProductCatalog.NotifyASuccessfulCreationTask(string projectPath, Product product)
+    {
+        SecondarySetting setting;
+        switch (product)
+        {
+            case Product.DorveTo:
+                {
+                    setting = SecondarySetting.DorveToProjectCreated;
+                    break;
+                }
+            case Product.TerrainCreator:
+                {
+                    setting = SecondarySetting.TerrainCreatorProjectCreated;
+                    break;
+                }
+            default:
+                {
+                    throw new System.ArgumentOutOfRangeException(nameof(product), product, null);
+                }
+        }
+
+        m_EventBus.Publish(setting, projectPath);
+    }
+
+    void IProductCatalog.NotifyASuccessfulOpeningTask(string projectPath, Product product)
+    {
+        SecondarySetting setting;
+        switch (product)
+        {
+            case Product.DorveTo:
+                {
+                    setting = SecondarySetting.DorveToProjectSelected;
+                    break;
+                }
+            case Product.TerrainCreator:
+                {
+                    setting = SecondarySetting.TerrainCreatorProjectSelected;
+                    break;
+                }
+            default:
+                {
+                    throw new System.ArgumentOutOfRangeException(nameof(product), product, null);
+                }
+        }
+
+        m_EventBus.Publish(setting, projectPath);
+    }
+
+    void IProductCatalog.NotifyASuccessfulSavingTask(string projectPath, Product product)
+    {
+        SecondarySetting setting;
+        switch (product)
+        {
+            case Product.DorveTo:
+                {
+                    setting = SecondarySetting.DorveToProjectSaved;
+                    break;
+                }
+            case Product.TerrainCreator:
+                {
+                    setting = SecondarySetting.TerrainCreatorProjectSaved;
+                    break;
+                }
+            default:
+                {
+                    throw new System.ArgumentOutOfRangeException(nameof(product), product, null);
+                }
+        }
+
+        m_EventBus.Publish(setting, projectPath);
+    }
+
+    void IProductCatalog.NotifyASuccessfulFileOpeningTask(string projectFilePath, Product product)
+    {
+        SecondarySetting setting;
+        switch (product)
+        {
+            case Product.DorveTo:
+                {
+                    setting = SecondarySetting.DorveToProjectFileOpened;
+                    break;
+                }
+            case Product.TerrainCreator:
+                {
+                    setting = SecondarySetting.TerrainCreatorProjectFileOpened;
+                    break;
+                }
+            default:
+                {
+                    throw new System.ArgumentOutOfRangeException(nameof(product), product, null);
+                }
+        }
+
+        m_EventBus.Publish(setting, projectFilePath);
+    }
+
+    void IProductCatalog.SaveCurrentlyOpenedReferenceVertexList(IEnumerable<DropboxEntry> currentlyOpenedReferenceVertexList, Product product)
+    {
+        switch (product)
+        {
+            case Product.DorveTo:
+                {
+                    m_EventBus.Publish(SecondarySetting.DorveToReferenceVertexList, currentlyOpenedReferenceVertexList.ToList());
+                    break;
+                }
+            case Product.TerrainCreator:
+                {
+                    m_EventBus.Publish(SecondarySetting.TerrainCreatorReferenceVertexList, currentlyOpenedReferenceVertexList.ToList());
+                    break;
+                }
+            default:
+                {
+                    throw new System.ArgumentOutOfRangeException(nameof(product), product, null);
+                }
+        }
+    }
+
+    void IProductCatalog.SaveCurrentlyOpenedAntennaVertexList(IEnumerable<DropboxEntry> currentlyOpenedAntennaVertexList, Product product)
+    {
+        switch (product)
+        {
+            case Product.DorveTo:
+                {
+                    m_EventBus.Publish(SecondarySetting.DorveToAntennaVertexList, currentlyOpenedAntennaVertexList.ToList());
+                    break;
+                }
+            case Product.TerrainCreator:
+                {
+                    m_EventBus.Publish(SecondarySetting.TerrainCreatorAntennaVertexList, currentlyOpenedAntennaVertexList.ToList());
+                    break;
+                }
+            default:
+                {
+                    throw new System.ArgumentOutOfRangeException(nameof(product), product, null);
+                }
+        }
+    }
+}

@@ -1,0 +1,115 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+internal sealed class ProviderRegistry : IRequestFactory
+{
+    private static readonly IDictionary<string, OpenResult> entries;
+    private static readonly ISet<string> knownNames;
+    private static readonly ISet<string> primaryNames;
+
+    static ProviderRegistry()
+    {
+        entries = new Dictionary<string, OpenResult>();
+        knownNames = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+        primaryNames = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+
+        var first = new OpenResult
+        {
+            cjfo = new[]
+            {
+                StringResolver.ResolveString(-1973316254),
+                StringResolver.ResolveString(-1973316350),
+                StringResolver.ResolveString(-1973316326),
+                StringResolver.ResolveString(-1973316304)
+            },
+            cjfm = StringResolver.ResolveString(-1973316254),
+            cjfn = StringResolver.ResolveString(-1973316350)
+        };
+        var second = new OpenResult
+        {
+            cjfo = new[] { StringResolver.ResolveString(-1973315894), StringResolver.ResolveString(-1973315851) },
+            cjfm = StringResolver.ResolveString(-1973315894),
+            cjfn = StringResolver.ResolveString(-1973315894)
+        };
+        var third = new OpenResult
+        {
+            cjfo = new[] { StringResolver.ResolveString(-1973315946) },
+            cjfm = StringResolver.ResolveString(-1973315946),
+            cjfn = StringResolver.ResolveString(-1973315946)
+        };
+        var fourth = new OpenResult
+        {
+            cjfo = new[] { StringResolver.ResolveString(-1973315927), StringResolver.ResolveString(-1973316024) },
+            cjfm = StringResolver.ResolveString(-1973315927),
+            cjfn = StringResolver.ResolveString(-1973315927)
+        };
+        var fifth = new OpenResult
+        {
+            cjfo = new[] { StringResolver.ResolveString(-1973315990) },
+            cjfm = StringResolver.ResolveString(-1973315990),
+            cjfn = StringResolver.ResolveString(-1973315990)
+        };
+
+        Register(first);
+        Register(second);
+        Register(third);
+        Register(fourth);
+        Register(fifth);
+        RegisterNames(first);
+    }
+
+    public static bool IsRegistered(string name) => primaryNames.Contains(name);
+
+    public OpenResult CreateRequest(string name, IEnumerable<string> names, ILogger2 logger)
+    {
+        if (names == null)
+        {
+            names = Enumerable.Empty<string>();
+        }
+
+        if (names.All(n => SetHelper.ajlr(knownNames, n)))
+        {
+            entries.TryGetValue(name, out var result);
+            logger.__n609dc66b2b66f55a21e888c5(string.Format(StringResolver.ResolveString(-1973316087), name, result != null));
+            return result;
+        }
+
+        logger.__nfea0cac1ed01584920fb8c73(
+            StringResolver.ResolveString(-1973315615) + string.Join(StringResolver.ResolveString(-1973307195), names) + StringResolver.ResolveString(-1973307195),
+            StringResolver.ResolveString(-1973315718));
+        return null;
+    }
+
+    public static bool IsExact(string name) => knownNames.Contains(name);
+
+    public static bool TryGetEntry(string name, out string entry)
+    {
+        if (entries.TryGetValue(name, out var result))
+        {
+            entry = result.cjfm;
+            return true;
+        }
+        entry = null;
+        return false;
+    }
+
+    public static IDictionary<string, OpenResult> GetEntries() => entries;
+
+    internal static void Register(OpenResult result)
+    {
+        foreach (var name in result.cjfo)
+        {
+            entries[name] = result;
+            knownNames.Add(name);
+        }
+    }
+
+    internal static void RegisterNames(OpenResult result)
+    {
+        foreach (var name in result.cjfo)
+        {
+            primaryNames.Add(name);
+        }
+    }
+}

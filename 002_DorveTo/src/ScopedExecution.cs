@@ -1,0 +1,26 @@
+/// <summary>
+/// Runs a load through a browser host that lives for the duration of the call.
+/// </summary>
+internal sealed class ScopedExecution : UriLoaderBase
+{
+	private BrowserHost browser;
+
+	public ScopedExecution(HostContext2 host, RenderSession session)
+	{
+		SetUserState(host?.bnbr());
+		SetSyncContext(host?.bnbj());
+		SetSession(session);
+	}
+
+	protected override AuthResult LoadCore()
+	{
+		BrowserHost host = new BrowserHost(GetUserState());
+		host.roo(GetSession());
+		browser = host;
+		// The host is disposed when this block ends, including when roy throws.
+		using (host)
+		{
+			return browser.roy(GetRequestUri(), GetBaseUri());
+		}
+	}
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Returns a custom enumerator state rather than an IEnumerator.
+/// </summary>
+internal interface SequenceBase<
+    T>
+    : ITemplateProvider
+{
+    EnumeratorState<T> GetEnumerator();
+}

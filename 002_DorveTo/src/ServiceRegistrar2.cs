@@ -1,0 +1,19 @@
+internal static class ServiceRegistrar2
+{
+    /// <summary>
+    /// Maps interfaces to their implementations; RemoteApiClient serves two interfaces.
+    /// </summary>
+    public static void RegisterAll(ITypeRegistry locator)
+    {
+        locator.RegisterMapping<IHttpApiClient, RemoteApiClient>();
+        locator.RegisterMapping<IResettable, RemoteApiClient>();
+        
+        locator.RegisterMapping<IAsyncValidator, RemoteDownloader>();
+        
+        locator.RegisterMapping<IEntityLookup, SurveyGatewayClient>();
+        
+        locator.RegisterMapping<IAuditLog, LeaseService>();
+        locator.RegisterMapping<IIdentitySettingsStore, SymbolSerializer>();
+        locator.RegisterMapping<IGuidStore, CompanyLogoService>();
+    }
+}

@@ -1,0 +1,9 @@
+internal static class ServiceRegistration2
+{
+	public static void RegisterDefaults(ITypeRegistry registry)
+	{
+		registry.RegisterMapping<ILinearSolver, LinearSystemSolver>();
+		// The implementation type here is itself an interface.
+		registry.RegisterMapping<ISeriesCombiner, IContourService>();
+	}
+}

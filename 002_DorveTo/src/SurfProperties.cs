@@ -1,0 +1,192 @@
+using System;
+using System.ComponentModel;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
+using DorveTo.Core.Common.Domain.Drawing;
+using DorveTo.Core.Common.Domain.Property;
+using DorveTo.Core.Common.Toolkit.Color;
+
+/// <summary>
+/// Cut-and-fill styling for a surface map. Every value sits in the property table under a
+/// PropertyType key, and each getter casts it to a fixed type, so a stored value of any other type
+/// throws InvalidCastException on read.
+/// </summary>
+internal sealed class CutFillStyleSettings : FillElement, ICompositeItem, HighlightFeature, IVisibleItem, IPropertyProvider, IStyleOverride, AnchorSource, ILabelSource, IDocumentPart
+{
+    public int GetReadOrder() => (int)GetPropertyTable()[PropertyType.ReadOrder].Value;
+
+    public void SetReadOrder(int value) => GetPropertyTable()[PropertyType.ReadOrder].Value = value;
+
+    public float GetImageTransparency() => (float)GetPropertyTable()[PropertyType.ImageTransparency].Value;
+
+    public void SetImageTransparency(float value) => GetPropertyTable()[PropertyType.ImageTransparency].Value = value;
+
+    /// <summary>
+    /// The value returned here is the one stored under MinCutColor, the same key SetMinCutColor
+    /// writes.
+    /// </summary>
+    public Color GetFillColor() => (Color)GetPropertyTable()[PropertyType.MinCutColor].Value;
+
+    public void SetMinCutColor(Color value) => GetPropertyTable()[PropertyType.MinCutColor].Value = value;
+
+    /// <summary>
+    /// Reads the value stored under MaxCutColor, the key SetMaxCutColor writes.
+    /// </summary>
+    public Color GetStrokeColor() => (Color)GetPropertyTable()[PropertyType.MaxCutColor].Value;
+
+    public void SetMaxCutColor(Color value) => GetPropertyTable()[PropertyType.MaxCutColor].Value = value;
+
+    public double GetMinCutDifference() => (double)GetPropertyTable()[PropertyType.MinCutDifference].Value;
+
+    public void SetMinCutDifference(double value) => GetPropertyTable()[PropertyType.MinCutDifference].Value = value;
+
+    /// <summary>
+    /// Reads the value stored under MaxCutDifference, the key SetMaxCutDifference writes.
+    /// </summary>
+    public double GetStrokeWidth() => (double)GetPropertyTable()[PropertyType.MaxCutDifference].Value;
+
+    public void SetMaxCutDifference(double value) => GetPropertyTable()[PropertyType.MaxCutDifference].Value = value;
+
+    /// <summary>
+    /// Reads the value stored under MinFillColor.
+    /// </summary>
+    public Color GetHighlightColor() => (Color)GetPropertyTable()[PropertyType.MinFillColor].Value;
+
+    public void SetMinFillColor(Color value) => GetPropertyTable()[PropertyType.MinFillColor].Value = value;
+
+    /// <summary>
+    /// Reads the value stored under MaxFillColor.
+    /// </summary>
+    public Color GetShadowColor() => (Color)GetPropertyTable()[PropertyType.MaxFillColor].Value;
+
+    public void SetMaxFillColor(Color value) => GetPropertyTable()[PropertyType.MaxFillColor].Value = value;
+
+    /// <summary>
+    /// Reads the value stored under MinFillDifference.
+    /// </summary>
+    public double GetShadowOffset() => (double)GetPropertyTable()[PropertyType.MinFillDifference].Value;
+
+    public void SetMinFillDifference(double value) => GetPropertyTable()[PropertyType.MinFillDifference].Value = value;
+
+    /// <summary>
+    /// Reads the value stored under MaxFillDifference.
+    /// </summary>
+    public double GetBlur() => (double)GetPropertyTable()[PropertyType.MaxFillDifference].Value;
+
+    public void SetMaxFillDifference(double value) => GetPropertyTable()[PropertyType.MaxFillDifference].Value = value;
+
+    public bool GetShowSpotHeightAnnotations() => (bool)GetPropertyTable()[PropertyType.ShowSpotHeightAnnotations].Value;
+
+    public void SetShowSpotHeightAnnotations(bool value) => GetPropertyTable()[PropertyType.ShowSpotHeightAnnotations].Value = value;
+
+    /// <summary>
+    /// Reads the value stored under SpotHeightSpacing, the key SetSpotHeightSpacing writes.
+    /// </summary>
+    public double GetRotation() => (double)GetPropertyTable()[PropertyType.SpotHeightSpacing].Value;
+
+    public void SetSpotHeightSpacing(double value) => GetPropertyTable()[PropertyType.SpotHeightSpacing].Value = value;
+
+    /// <summary>
+    /// Bold when any one of the three holds, so turning on spot height annotations alone is enough
+    /// to make this item bold.
+    /// </summary>
+    public override bool IsBold() => IsConfigured() || IsActive() || GetShowSpotHeightAnnotations();
+
+    /// <summary>
+    /// All three visitor entry points go to WriteTheme, so each kind of visitor handles this item
+    /// the same way.
+    /// </summary>
+    protected override void Accept(ItemVisitor3 visitor)
+    {
+        visitor.WriteTheme(this);
+    }
+
+    /// <summary>
+    /// Reports the interface type rather than this concrete class.
+    /// </summary>
+    public override Type GetValueType()
+    {
+        return typeof(ICompositeItem);
+    }
+
+    void ILabelSource.Accept(NodeVisitor visitor)
+    {
+        visitor.WriteTheme(this);
+    }
+
+    protected override void Accept(ItemVisitor2 visitor)
+    {
+        visitor.WriteTheme(this);
+    }
+}
+
+/// <summary>
+/// Slope measurement saved as JSON. The optional colour and text size fields use null to mean "not
+/// set".
+/// </summary>
+[Serializable]
+internal sealed class SlopeMeasurementAnnotation : StyleBase
+{
+    private ItemList _polyline;
+    private MeasurementKind _measurementType;
+    private Color? _lineColor;
+    private SlopeMeasurementStyle _slopeMeasurementStyle;
+    private Color? _textColor;
+    private TextSize? _textSize;
+
+    public ItemList Polyline
+    {
+        get => _polyline;
+        set => _polyline = value;
+    }
+
+    public MeasurementKind MeasurementType
+    {
+        get => _measurementType;
+        set => _measurementType = value;
+    }
+
+    /// <summary>
+    /// Populate makes a missing JSON field deserialize to the DefaultValue, here null, instead of
+    /// being left unset.
+    /// </summary>
+    [DefaultValue(null)]
+    [JsonProperty(DefaultValueHandling = DefaultValueHandling.Populate)]
+    public Color? LineColor
+    {
+        get => _lineColor;
+        set => _lineColor = value;
+    }
+
+    /// <summary>
+    /// A document without this field loads as RatioAndSlope.
+    /// </summary>
+    [DefaultValue(SlopeMeasurementStyle.RatioAndSlope)]
+    [JsonProperty(DefaultValueHandling = DefaultValueHandling.Populate)]
+    public SlopeMeasurementStyle SlopeMeasurementStyle
+    {
+        get => _slopeMeasurementStyle;
+        set => _slopeMeasurementStyle = value;
+    }
+
+    [DefaultValue(null)]
+    [JsonProperty(DefaultValueHandling = DefaultValueHandling.Populate)]
+    public Color? TextColor
+    {
+        get => _textColor;
+        set => _textColor = value;
+    }
+
+    [DefaultValue(null)]
+    [JsonProperty(DefaultValueHandling = DefaultValueHandling.Populate)]
+    public TextSize? TextSize
+    {
+        get => _textSize;
+        set => _textSize = value;
+    }
+
+    protected override Task AcceptAsync(ProjectOperationBase operation)
+    {
+        return operation.RunMklOperation(this);
+    }
+}

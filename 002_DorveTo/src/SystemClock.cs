@@ -1,0 +1,9 @@
+using System;
+
+internal sealed class SystemClock : IClock
+{
+    public DateTime GetUtcNow()
+    {
+        return DateTime.UtcNow;
+    }
+}

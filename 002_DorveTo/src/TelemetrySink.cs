@@ -1,0 +1,52 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+
+public sealed class TelemetrySink : IShellContext
+{
+    private readonly string title;
+
+    public TelemetrySink()
+    {
+        // Each instance gets a fresh random title.
+        this.title = GuidFactory.Format(Guid.NewGuid());
+    }
+
+    public Authority GetNavigator() => default;
+
+    public string GetTitle() => this.title;
+
+    public Action<IMetadataProvider3> GetPayloadHandler() => TraceProperties;
+
+    public IEnumerable<string> GetTags() => new List<string>();
+
+    private static void TraceProperties(IMetadataProvider3 payload)
+    {
+        var encoded = new PropertyBag();
+        // All four groups are merged into one bag, so a key repeated in a later group overwrites
+        // the earlier value and labels win.
+        foreach (var kvp in payload.GetFlags())
+        {
+            encoded[kvp.Key] = (Item)kvp.Value;
+        }
+
+        foreach (var kvp in payload.GetLimits())
+        {
+            encoded[kvp.Key] = (Item)kvp.Value;
+        }
+
+        foreach (var kvp in payload.GetCounters())
+        {
+            encoded[kvp.Key] = (Item)kvp.Value;
+        }
+
+        foreach (var kvp in payload.GetLabels())
+        {
+            encoded[kvp.Key] = (Item)kvp.Value;
+        }
+
+        Trace.TraceInformation(TraceFormatter.Format(encoded, TraceOptions.None));
+        // Flushes at once so the entry is written without waiting for a later flush.
+        Trace.Flush();
+    }
+}

@@ -1,0 +1,28 @@
+using System.Xml.Linq;
+
+internal sealed class TextNodeWrapper : XmlElementSource
+{
+    private XText GetText()
+    {
+        return (XText)this.GetRawValue();
+    }
+
+    public override string Value
+    {
+        get => this.GetText().Value;
+        set => this.GetText().Value = value;
+    }
+
+    /// <summary>
+    /// Returns null for a text node that is not attached to any element.
+    /// </summary>
+    public override IXmlNode Parent
+    {
+        get
+        {
+            if (this.GetText().Parent == null)
+                return null;
+            return XmlNodeBase.bowb(this.GetText().Parent);
+        }
+    }
+}

@@ -1,0 +1,11 @@
+/// <summary>
+/// Every lookup creates a new NativeRecordReader for the given name; names are not cached or
+/// checked here.
+/// </summary>
+internal sealed class TextValueFactory : IItemLookup2
+{
+	FactoryResult IItemLookup2.FindByName(string name)
+	{
+		return new NativeRecordReader(name);
+	}
+}

@@ -1,0 +1,4 @@
+internal interface UpdateModel
+{
+    void Refresh();
+}

@@ -1,0 +1,5 @@
+internal struct Vector2F
+{
+    public float X;
+    public float Y;
+}

@@ -1,0 +1,10 @@
+internal sealed class VisitableItem : OrderedItemBase, IAcceptor, IVersionedItem, IPayloadReceiver
+{
+    /// <summary>
+    /// Double dispatch: the handler picks its overload from this concrete type.
+    /// </summary>
+    protected override void Accept(MessageHandlerBase2 handler)
+    {
+        handler.Handle(this);
+    }
+}

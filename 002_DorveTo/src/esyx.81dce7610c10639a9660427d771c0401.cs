@@ -1,0 +1,37 @@
+/// <summary>
+/// Both credentials are never assigned in this class, so any access throws until they are set
+/// elsewhere.
+/// </summary>
+internal sealed class ContactInfo
+{
+    //fields
+    private AppCredentials emailCredential;
+    private AppCredentials secondaryEmailCredential;
+
+    //properties
+    public string Email
+    {
+        get
+        {
+            // Stored through AppCredentials instead of as a plain string field.
+            var email = this.emailCredential.GetValue();
+            return email;
+        }
+        set
+        {
+            this.emailCredential.SetValue(value);
+        }
+    }
+
+    //method
+    public string GetSecondaryEmail()
+    {
+        var secondaryEmail = this.secondaryEmailCredential.GetValue();
+        return secondaryEmail;
+    }
+
+    public void SetSecondaryEmail(string secondaryEmail)
+    {
+        this.secondaryEmailCredential.SetValue(secondaryEmail);
+    }
+}
