@@ -2,7 +2,7 @@
 /// A link with its relation and target address.
 /// </summary>
 [ModelMarker(Title = "links")]
-[Flag(IsArray = true)]
+[Flag(Enabled = true)]
 internal sealed class LinkElement
 {
     private string relation;

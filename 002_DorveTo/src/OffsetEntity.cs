@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 
 [Serializable]
-internal sealed class OffsetEntity : StyleBase
+internal sealed class OffsetEntity : TerrainLayerBase
 {
   public PathGraph Geometry { get; set; }
   public int ReadOrder { get; set; }
@@ -11,7 +11,7 @@ internal sealed class OffsetEntity : StyleBase
   /// <summary>
   /// Hands this entity to the operation, which decides what running it means.
   /// </summary>
-  protected override Task ExecuteAsync(ProjectOperationBase operation)
+  protected override Task ProcessAsync(ProjectOperationBase operation)
   {
     return operation.RunKddOperation(this);
   }

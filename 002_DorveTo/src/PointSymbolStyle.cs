@@ -9,7 +9,7 @@ using DorveTo.Core.Common.Toolkit.Color;
 
 [SuppressMessage("ReSharper", "ClassWithVirtualMembersNeverInherited.Global")]
 [Serializable]
-internal sealed class PointSymbolStyle : StyleBase
+internal sealed class PointSymbolStyle : TerrainLayerBase
 {
     public List<Vector32> Points { get; set;}
     public PointSymbolShape Symbol { get; set; }
@@ -38,7 +38,7 @@ internal sealed class PointSymbolStyle : StyleBase
     /// <summary>
     /// Dispatches to the visitor's operation for point symbol styles.
     /// </summary>
-    protected override Task AcceptVisitor(ProjectOperationBase visitor)
+    protected override Task ProcessAsync(ProjectOperationBase visitor)
     {
         return visitor.RunFuvOperation(this);
     }

@@ -7,7 +7,7 @@ using DorveTo.Core.Common.Domain.Drawing;
 using Color = DorveTo.Core.Common.Toolkit.Color.Color;
 
 [Serializable]
-internal sealed class PointSymbolStyle3 : StyleBase
+internal sealed class PointSymbolStyle3 : TerrainLayerBase
 {
     public Vector32 Location { get; set; }
 
@@ -36,5 +36,5 @@ internal sealed class PointSymbolStyle3 : StyleBase
     [JsonProperty(DefaultValueHandling = DefaultValueHandling.Populate)]
     public TextSize? TextSize { get; set; }
 
-    protected override Task AcceptVisitorAsync(ProjectOperationBase visitor) => visitor.RunLkaOperation(this);
+    protected override Task ProcessAsync(ProjectOperationBase visitor) => visitor.RunLkaOperation(this);
 }

@@ -4,7 +4,7 @@ using DorveTo.Core.Common.Domain.Drawing;
 using DorveTo.Core.Common.Toolkit.Color;
 
 [Serializable]
-internal sealed class PolygonStyle : StyleBase
+internal sealed class PolygonStyle : TerrainLayerBase
 {
   private LineThickness _width;
   private Color _lineColor;
@@ -41,6 +41,6 @@ internal sealed class PolygonStyle : StyleBase
   /// </summary>
   protected override System.Threading.Tasks.Task ProcessAsync(ProjectOperationBase v)
   {
-    return v.Visit(this);
+    return v.RunGhiOperation(this);
   }
 }

@@ -9,7 +9,7 @@ using Color = DorveTo.Core.Common.Toolkit.Color.Color;
 /// Style for a map polyline. It is serialized, so renaming properties changes the stored form.
 /// </summary>
 [Serializable]
-internal sealed class PolylineStyle : StyleBase
+internal sealed class PolylineStyle : TerrainLayerBase
 {
     public VertexHolder Polyline { get; set; }
 
@@ -34,8 +34,8 @@ internal sealed class PolylineStyle : StyleBase
     /// <summary>
     /// Double dispatch, so the operation runs its overload for PolylineStyle.
     /// </summary>
-    protected override Task AcceptVisitorAsync(ProjectOperationBase operation)
+    protected override Task ProcessAsync(ProjectOperationBase operation)
     {
-        return operation.VisitAsync(this);
+        return operation.RunJxsOperation(this);
     }
 }

@@ -14,25 +14,25 @@ internal sealed class ProtectedSettings : ProxyOptionVisitor
 
     public string ActivationStatusMessage2
     {
-        get => activationStatusMessage.tgc();
-        private set => activationStatusMessage.tgf(value);
+        get => activationStatusMessage.GetText();
+        private set => activationStatusMessage.SetText(value);
     }
 
-    public string GetStatusText() => statusText.tgc();
+    public string GetStatusText() => statusText.GetText();
 
-    private void SetStatusText(string value) => statusText.tgf(value);
+    private void SetStatusText(string value) => statusText.SetText(value);
 
-    public bool IsEnabled() => enabled.tks();
+    public bool IsEnabled() => enabled.IsSet();
 
-    private void SetEnabled(bool value) => enabled.tkt(value);
+    private void SetEnabled(bool value) => enabled.Set(value);
 
-    public bool IsVisible() => visible.tks();
+    public bool IsVisible() => visible.IsSet();
 
-    private void SetVisible(bool value) => visible.tkt(value);
+    private void SetVisible(bool value) => visible.Set(value);
 
-    private string GetPrimaryValue() => primaryValue.tgc();
+    private string GetPrimaryValue() => primaryValue.GetText();
 
-    private string GetSecondaryValue() => secondaryValue.tgc();
+    private string GetSecondaryValue() => secondaryValue.GetText();
 
     protected override void VisitValue01() => InvokeProtected(",9e9W-RP*)", this);
 

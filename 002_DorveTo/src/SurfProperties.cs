@@ -125,7 +125,7 @@ internal sealed class CutFillStyleSettings : FillElement, ICompositeItem, Highli
 /// set".
 /// </summary>
 [Serializable]
-internal sealed class SlopeMeasurementAnnotation : StyleBase
+internal sealed class SlopeMeasurementAnnotation : TerrainLayerBase
 {
     private ItemList _polyline;
     private MeasurementKind _measurementType;
@@ -185,7 +185,7 @@ internal sealed class SlopeMeasurementAnnotation : StyleBase
         set => _textSize = value;
     }
 
-    protected override Task AcceptAsync(ProjectOperationBase operation)
+    protected override Task ProcessAsync(ProjectOperationBase operation)
     {
         return operation.RunMklOperation(this);
     }

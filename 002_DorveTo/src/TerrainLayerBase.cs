@@ -15,6 +15,8 @@ internal abstract class TerrainLayerBase
 
     public int TerrainStateId { get; set; }
 
+    public bool IsVisible { get; set; }
+
     /// <summary>
     /// Derived layers do the actual update work; UpdateAsync awaits it, so its exceptions reach the
     /// caller of UpdateAsync.

@@ -1,7 +1,7 @@
 using System.Globalization;
 
 [ModelMarker]
-[Flag(Value = true)]
+[Flag(Enabled = true)]
 internal sealed class UserIdentity
 {
   [Configuration(Label = "uid")]
