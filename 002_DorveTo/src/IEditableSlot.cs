@@ -7,4 +7,8 @@ internal interface IEditableSlot
     IOpenProject GetSelection();
     void SetSelection(IOpenProject project);
     void ClearSelection();
+    /// <summary>
+    /// Tells the observers of the open project that it, or its storage, changed.
+    /// </summary>
+    void NotifyChanged();
 }

@@ -79,12 +79,12 @@ internal sealed class MaterialCatalog : IMaterialPalette, IMaterialNotifier
         return materialDictionaryChangesObservable;
     }
 
-    IObservable<string> IMaterialPalette.MaterialNameChanges()
+    IObservable<string> IMaterialPalette.ObserveName()
     {
         return nameChangesObservable;
     }
 
-    IObservable<Color> IMaterialPalette.NoDataColorChangesObservable()
+    IObservable<Color> IMaterialPalette.ObserveColor()
     {
         return noDataColorChangedObservable;
     }
@@ -109,7 +109,7 @@ internal sealed class MaterialCatalog : IMaterialPalette, IMaterialNotifier
         return partialTPUEnabledChangesObservable;
     }
 
-    void IMaterialPalette.SetMaterialName(string value)
+    void IMaterialPalette.SetName(string value)
     {
         // The stored name becomes empty on null, but listeners still receive the null that was
         // passed in.

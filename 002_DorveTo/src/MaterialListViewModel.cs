@@ -110,7 +110,7 @@ internal sealed class MaterialListViewModel : IMaterialStore, IStyleStreams
         // 活动材料颜色
         _activeMaterialColor = _materialService.ObserveMaterials2().Select(FilterColor).DistinctUntilChanged();
         // 活动材料名称
-        _activeMaterialName = _materialService.ObserveSelectedName();
+        _activeMaterialName = _materialService.ObserveName();
         // 是否有选中材料
         _hasSelection = _materialService.ObserveSelected();
     }
@@ -298,7 +298,7 @@ internal sealed class MaterialListViewModel : IMaterialStore, IStyleStreams
     /// </summary>
     /// <returns></returns>
     [Cache]
-    IObservable<string> IStyleStreams.SelectedNameStream()
+    IObservable<string> IStyleStreams.NameStream()
     {
         return _activeMaterialName;
     }
@@ -318,9 +318,9 @@ internal sealed class MaterialListViewModel : IMaterialStore, IStyleStreams
     /// </summary>
     /// <returns></returns>
     [Cache]
-    IObservable<Color> IStyleStreams.SelectedColorStream()
+    IObservable<Color> IStyleStreams.BackgroundColorStream()
     {
-        return _materialService.ObserveSelectedColor();
+        return _materialService.ObserveColor();
     }
     #endregion
 
@@ -357,7 +357,7 @@ internal sealed class MaterialListViewModel : IMaterialStore, IStyleStreams
     [Command]
     Task IMaterialStore.RemoveMaterial(int id)
     {
-        _materialService.RemoveMaterial(id);
+        _materialService.SelectIndex(id);
         // Refreshes straight away so the list reflects the removal without waiting on the service
         // stream.
         RefreshAggregate();
@@ -365,14 +365,14 @@ internal sealed class MaterialListViewModel : IMaterialStore, IStyleStreams
     }
 
     /// <summary>
-    /// 增加新的材料
+    /// 设置货币符号
     /// </summary>
-    /// <param name="name">材料名</param>
+    /// <param name="name">货币符号</param>
     /// <returns></returns>
     [Command]
-    Task IMaterialStore.CreateMaterial(string name)
+    Task IMaterialStore.SetCurrencySymbol(string name)
     {
-        _materialService.CreateMaterial(name);
+        _materialService.SetName(name);
         RefreshAggregate();
 
         return Task.CompletedTask;

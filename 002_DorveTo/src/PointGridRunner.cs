@@ -88,16 +88,16 @@ internal sealed class PointGridRunner : IEnumValueProvider
 
         // First throws if a kind has no localized description. Every kind listed here must
         // therefore exist in PointGridKind.
-        options.Add(allPointGenerationTypes.First(a => a.Value == PointGridKind.RandomPoint));
-        options.Add(allPointGenerationTypes.First(a => a.Value == PointGridKind.RegularPoint));
+        options.Add(allPointGenerationTypes.First(a => a.Value == PointGridKind.Triangular));
+        options.Add(allPointGenerationTypes.First(a => a.Value == PointGridKind.Rectangular));
 
         // Low-pass and data point grids are offered only in the Advanced and Expert categories.
         // General gets random and regular grids only.
         if (_currentValueSource.__nfab16d278c3fe550a0075ca5() == LogCategory2.Advanced ||
             _currentValueSource.__nfab16d278c3fe550a0075ca5() == LogCategory2.Expert)
         {
-            options.Add(allPointGenerationTypes.First(a => a.Value == PointGridKind.LowPassFilter));
-            options.Add(allPointGenerationTypes.First(a => a.Value == PointGridKind.DataPoint));
+            options.Add(allPointGenerationTypes.First(a => a.Value == PointGridKind.LowPass));
+            options.Add(allPointGenerationTypes.First(a => a.Value == PointGridKind.QPoints));
         }
 
         return Task.FromResult((IEnumerable<EnumValueDescription<PointGridKind>>) options);
@@ -151,7 +151,7 @@ internal sealed class PointGridRunner : IEnumValueProvider
         string pointDescriptor;
         switch (gridKind)
         {
-            case PointGridKind.DataPoint:
+            case PointGridKind.QPoints:
                 // Data point generation never removes points, so the removal callback is ignored
                 // here.
                 createSetOfPoints = (boundary, reportProgress, newPoints, deletedPoints) => CreateQPointsAsync(boundary, qPointIntervalMeters, reportProgress, newPoints);
@@ -159,19 +159,19 @@ internal sealed class PointGridRunner : IEnumValueProvider
                 cancelCaption = PointGridResources.PointGridProgressViewCancelCaption;
                 pointDescriptor = StringResources.QPoints;
                 break;
-            case PointGridKind.LowPassFilter:
+            case PointGridKind.LowPass:
                 createSetOfPoints = (boundary, reportProgress, newPoints, deletedPoints) => CreateLowPassPointsAsync(boundary, lowPassIntervalMeters, reportProgress, newPoints, deletedPoints);
                 progressCaption = PointGridResources.LowPassGridProgressViewCaption;
                 cancelCaption = PointGridResources.PointGridProgressViewCancelCaption;
                 pointDescriptor = PointGridResources.LowPassDescriptor;
                 break;
-            case PointGridKind.RegularPoint:
+            case PointGridKind.Rectangular:
                 createSetOfPoints = (boundary, reportProgress, newPoints, deletedPoints) => CreateRegularPointsAsync(boundary, horizontalIntervalMeters, verticalInterval, reportProgress, newPoints);
                 progressCaption = PointGridResources.RegularPointGridProgressViewCaption;
                 cancelCaption = PointGridResources.PointGridProgressViewCancelCaption;
                 pointDescriptor = StringResources.GridPoints;
                 break;
-            case PointGridKind.RandomPoint:
+            case PointGridKind.Triangular:
                 createSetOfPoints = (boundary, reportProgress, newPoints, deletedPoints) => CreateRandomPointsAsync(boundary, horizontalIntervalMeters, verticalInterval, reportProgress, newPoints);
                 progressCaption = PointGridResources.RegularPointGridProgressViewCaption;
                 cancelCaption = PointGridResources.PointGridProgressViewCancelCaption;
@@ -495,11 +495,11 @@ internal sealed class PointGridRunner : IEnumValueProvider
 
     private IEnumerable<Point2D> CalculateRegularPoints(ReadOnlyPointList boundary, double horizontalInterval, double verticalInterval)
     {
-        return _gridCalculator.__nc773c2851900120da017669e(boundary, horizontalInterval, verticalInterval);
+        return _gridCalculator.GetRotatedPath(boundary, horizontalInterval, verticalInterval);
     }
 
     private IEnumerable<Point2D> CalculateRandomPoints(ReadOnlyPointList boundary, double horizontalInterval, double verticalInterval)
     {
-        return _gridCalculator.__nba814842faff6f8ca8dad9ca(boundary, horizontalInterval, verticalInterval);
+        return _gridCalculator.GetOffsetPath(boundary, horizontalInterval, verticalInterval);
     }
 }

@@ -65,7 +65,7 @@ internal sealed class ProjectContentPresenter : IBatchOperations, IProjectConten
 
         currentValueSource.CurrentChanges().Subscribe(OnCurrentChanged);
 
-        projectStorageState.IsDirtyChanges().Subscribe(r => { UpdateIsModelLoaded(); });
+        projectStorageState.ObserveIsDirty().Subscribe(r => { UpdateIsModelLoaded(); });
 
         eventStreamProvider.NameChanges().Subscribe(u => SelectedLayerChanged());
         eventStreamProvider.StatusChanges().Subscribe(u => SelectedLayerChanged());

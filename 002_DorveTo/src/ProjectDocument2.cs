@@ -77,6 +77,19 @@ internal sealed class ProjectDocument2 : IOpenProject, IDisposable
         reader.Execute(stream, ",9e:]-RS=0", new object[] { this, title });
     }
 
+    /// <summary>
+    /// Throws when the project's lock is held under another id than this project's.
+    /// </summary>
+    public void CheckProjectUniqueId()
+    {
+        var lockInfo = GetLockInfo();
+
+        if (lockInfo?.Guid != null && lockInfo.Guid != m_projectId)
+        {
+            throw new InvalidOperationException(string.Format("The project is locked by {0}.", lockInfo.LockHolderFullName));
+        }
+    }
+
     public void Commit()
     {
         ILogger reader = ResourceLoader.CreateReader();

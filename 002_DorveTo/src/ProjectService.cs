@@ -968,7 +968,7 @@ internal sealed partial class ProjectService : IProjectService5, Cache2, IRecove
     {
         // A missing project, an unmodified project or an inactive session is not an error; the
         // method returns null, and callers treat null as success.
-        if (_openProjectSlot.GetSelection() == null || _openProjectSlot.GetSelection().IsUnmodified() || !_activityState.IsActive())
+        if (_openProjectSlot.GetSelection() == null || !_openProjectSlot.GetSelection().HasChanges() || !_activityState.IsActive())
         {
             return null;
         }

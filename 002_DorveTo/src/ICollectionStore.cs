@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// Holds a list of saved project items.
+/// </summary>
+internal interface ICollectionStore
+{
+    void AddItems(IEnumerable<TerrainLayerBase> newItems);
+    void Clear();
+    IReadOnlyCollection<TerrainLayerBase> GetItems();
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Saves a recovery point of the open project.
+/// </summary>
+internal interface IRecoveryService
+{
+    bool SaveRecoveryPoint();
+}
