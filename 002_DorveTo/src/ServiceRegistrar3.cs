@@ -1,4 +1,4 @@
-using Microsoft.Practices.Unity;
+using Unity;
 using PostSharp.Patterns.Threading;
 using DorveTo.Vs.Engine.Logic.Impl.Drawing;
 

@@ -1,4 +1,5 @@
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
 
 public sealed class UnityServiceRegistry : ITypeRegistry
 {
@@ -11,7 +12,7 @@ public sealed class UnityServiceRegistry : ITypeRegistry
 
   void ITypeRegistry.RegisterSingleton<TClass>()
   {
-    this._container.RegisterType<TClass>(new TransientLifetimeManager());
+    this._container.RegisterType<TClass>(new ContainerControlledLifetimeManager());
   }
 
   void ITypeRegistry.RegisterMapping<TClass>()

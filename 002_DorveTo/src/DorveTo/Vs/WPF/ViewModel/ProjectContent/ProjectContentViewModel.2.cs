@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using Microsoft.Practices.Unity;
+using Unity;
 using PostSharp.Extensibility;
 using PostSharp.Patterns.Model;
 using DorveTo.Core.Common.Domain.Project;

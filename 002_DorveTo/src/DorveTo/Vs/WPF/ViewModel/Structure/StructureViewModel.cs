@@ -1,5 +1,5 @@
 using System;
-using Microsoft.Practices.Unity;
+using Unity;
 using PostSharp.Patterns.Model;
 using DorveTo.Core.Interface;
 using DorveTo.Core.Interface.Factory.Features.Domain;

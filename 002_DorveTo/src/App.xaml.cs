@@ -1,0 +1,79 @@
+using System.Linq;
+using System.Windows;
+using Unity;
+using DorveTo.Core.Common.Domain.App;
+using DorveTo.Core.WPF.View;
+using DorveTo.Core.WPF.ViewModel;
+using DorveTo.Vs.WPF.View;
+using DorveTo.Vs.WPF.View.Ribbon;
+using DorveTo.Vs.WPF.ViewModel;
+using DorveTo.Vs.WPF.ViewModel.Backstage;
+using DorveTo.Vs.WPF.ViewModel.Main;
+using Viewport3D = DorveTo.Core.WPF.View.View.Viewport3D.Viewport3D;
+
+namespace DorveTo
+{
+    /// <summary>
+    /// The program's start: registers every type, runs the startup steps, shows the main view and
+    /// hands the command line (project, state name, DEM, ortho) to the backstage.
+    /// </summary>
+    public partial class App : Application
+    {
+        protected override async void OnStartup(StartupEventArgs e)
+        {
+            base.OnStartup(e);
+
+            var container = new UnityContainer();
+            ITypeRegistry registry = new UnityServiceRegistry(container);
+            CoreViewModelBootstrapper.Bootstrap(registry);
+            VsViewModelBootstrapper.Bootstrap(registry);
+            ViewBootstrapper.Bootstrap(registry);
+            VsWpfViewBootstrapper.Bootstrap(registry);
+            ServiceRegistrar2.RegisterAll(registry);
+            ServiceRegistrar3.RegisterComponents(registry);
+            ServiceRegistrations.RegisterServices(registry);
+            ServiceRegistration2.RegisterDefaults(registry);
+            MappingRegistry.RegisterMappings(registry);
+            MappingBootstrap.RegisterAllMappings(registry);
+            InterfaceRegistry.RegisterMappings(registry);
+            TypeRegistration.Register(registry);
+            LayerRegistrar.RegisterLayerTypes(registry);
+            ConverterRegistrar.RegisterConverters(registry);
+            ServiceRegistrar.RegisterServices(registry);
+            GenericInvoker.Dispatch(registry);
+            PipelineSteps.RunSteps(registry);
+            ReportExtensions.SubmitReport(registry);
+            SurfaceCommands.ApplyCommands(registry);
+
+            // Startup steps that the registries map and nothing else runs.
+            registry.Resolve<HeaderView>().PrepareForSequentialProcessing();
+            registry.Resolve<IStartable2>().Start();
+            registry.Resolve<IStartable3>().Start();
+            registry.Resolve<IInitializable>().Initialize();
+            registry.Resolve<IActionable>().Initialize();
+            await registry.Resolve<IStartable>().Initialize();
+
+            // Registered by their own type to be created at startup, where they subscribe.
+            foreach (var type in new[]
+                     {
+                         typeof(AnnotationSynchronizer), typeof(ProjectChangeRelay), typeof(SelectionRelay),
+                         typeof(LayerStyleCoordinator), typeof(StyleChangeRelay), typeof(ResourceSubscriptionManager),
+                         typeof(IpcMessageHandler), typeof(PositionSyncer), typeof(SubscriptionHandler),
+                         typeof(ProjectWatcher), typeof(StatusWatcher), typeof(ViewportInputBinder),
+                         typeof(BusyPeriodRecorder), typeof(DrawingEventRouter),
+                     })
+            {
+                container.Resolve(type);
+            }
+
+            var mainView = (VsMainView)registry.Resolve<IMainView>();
+            mainView.DataContext = registry.Resolve<VsMainViewModel>();
+            mainView.SetViewPort3D(registry.Resolve<Viewport3D>());
+            mainView.Show();
+
+            var args = e.Args;
+            await registry.Resolve<VsBackstageViewModel>().Init(new DorveToApplicationArguments(
+                args.ElementAtOrDefault(0), args.ElementAtOrDefault(1), args.ElementAtOrDefault(2), args.ElementAtOrDefault(3)));
+        }
+    }
+}
