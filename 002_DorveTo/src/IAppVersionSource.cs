@@ -1,7 +1,7 @@
 /// <summary>
 /// Emits the application version.
 /// </summary>
-internal interface IAppVersionSource
+internal partial interface IAppVersionSource
 {
     System.IObservable<DorveTo.Core.Common.Domain.ProductVersion.AppVersion> ObserveAppVersion();
 }

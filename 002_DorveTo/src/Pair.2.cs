@@ -2,27 +2,27 @@
 /// Mutable value type; copies are independent, so setting a field on a copy leaves the original
 /// unchanged.
 /// </summary>
-internal struct Pair<TFirst, TSecond>
+internal partial struct Pair<T0, T1>
 {
-    private TFirst first;
-    private TSecond second;
+    private T0 first;
+    private T1 second;
 
-    public TFirst GetFirst()
+    public T0 GetFirst()
     {
         return this.first;
     }
 
-    public void SetFirst(TFirst value)
+    public void SetFirst(T0 value)
     {
         this.first = value;
     }
 
-    public TSecond GetSecond()
+    public T1 GetSecond()
     {
         return this.second;
     }
 
-    public void SetSecond(TSecond value)
+    public void SetSecond(T1 value)
     {
         this.second = value;
     }

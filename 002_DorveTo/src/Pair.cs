@@ -1,7 +1,7 @@
 #pragma warning disable 108 // new keyword hiding
 #pragma warning disable CS1591
 [ImmutableStruct]
-internal struct Pair<T0, T1> : global::System.IEquatable<Pair<T0, T1>> {
+internal partial struct Pair<T0, T1> : global::System.IEquatable<Pair<T0, T1>> {
    public readonly T0 First;
    public readonly T1 Second;
    public Pair(T0 first, T1 second) {

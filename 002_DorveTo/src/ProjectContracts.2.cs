@@ -106,11 +106,9 @@ internal interface ITaskCommandSet
     Task Finish();
 }
 
-internal interface IAppVersionSource
+internal partial interface IAppVersionSource
 {
     AppVersion GetAppVersion();
-
-    IObservable<AppVersion> ObserveAppVersion();
 }
 
 internal interface IProjectRepository

@@ -18,6 +18,22 @@ internal sealed class ProxyConfigStore : IProxySettings
 		InitializeCredentials(ref credentials);
 	}
 
+	ProxyServerOption IProxySettings.GetProxyOption()
+	{
+		ProxyServerOption result;
+		try
+		{
+			result = this.settingsStore.Contains(StringResolver.ResolveString(-1973059023))
+				? this.settingsStore.GetValue<ProxyServerOption>(StringResolver.ResolveString(-1973059023))
+				: default(ProxyServerOption);
+		}
+		catch (Exception)
+		{
+			result = default(ProxyServerOption);
+		}
+		return result;
+	}
+
 	void IProxySettings.SetProxyOption(ProxyServerOption option)
 	{
 		this.settingsStore.SetValue<ProxyServerOption>(StringResolver.ResolveString(-1973059023), option);
@@ -28,7 +44,7 @@ internal sealed class ProxyConfigStore : IProxySettings
 		string result;
 		try
 		{
-			result = this.settingsStore.KeyExists(StringResolver.ResolveString(-1973058602))
+			result = this.settingsStore.Contains(StringResolver.ResolveString(-1973058602))
 				? this.settingsStore.GetValue(StringResolver.ResolveString(-1973058602))
 				: string.Empty;
 		}
@@ -44,6 +60,22 @@ internal sealed class ProxyConfigStore : IProxySettings
 		this.settingsStore.SetValue(StringResolver.ResolveString(-1973058602), host);
 	}
 
+	int IProxySettings.GetProxyPort()
+	{
+		int result;
+		try
+		{
+			result = this.settingsStore.Contains(StringResolver.ResolveString(-1973058586))
+				? this.settingsStore.GetValue<int>(StringResolver.ResolveString(-1973058586))
+				: 0;
+		}
+		catch (Exception)
+		{
+			result = 0;
+		}
+		return result;
+	}
+
 	void IProxySettings.SetProxyPort(int port)
 	{
 		this.settingsStore.SetValue<int>(StringResolver.ResolveString(-1973058586), port);
@@ -54,7 +86,7 @@ internal sealed class ProxyConfigStore : IProxySettings
 		string result;
 		try
 		{
-			result = this.settingsStore.KeyExists(StringResolver.ResolveString(-1973058570))
+			result = this.settingsStore.Contains(StringResolver.ResolveString(-1973058570))
 				? this.settingsStore.GetValue(StringResolver.ResolveString(-1973058570))
 				: string.Empty;
 		}
@@ -75,14 +107,14 @@ internal sealed class ProxyConfigStore : IProxySettings
 		string result;
 		try
 		{
-			if (!this.settingsStore.KeyExists(StringResolver.ResolveString(-1973058686)))
+			if (!this.settingsStore.Contains(StringResolver.ResolveString(-1973058686)))
 			{
 				result = string.Empty;
 			}
 			else
 			{
 				string encrypted = this.settingsStore.GetValue(StringResolver.ResolveString(-1973058686));
-				result = CryptoHelper.Decrypt(encrypted, credentials.GetEncryptionKey());
+				result = TextCodec.DecryptString(encrypted, credentials.GetText(), credentials.GetText());
 			}
 		}
 		catch (Exception)
@@ -94,7 +126,7 @@ internal sealed class ProxyConfigStore : IProxySettings
 
 	void IProxySettings.SetProxyPassword(string password)
 	{
-		string encrypted = CryptoHelper.Encrypt(password, credentials.GetEncryptionKey());
+		string encrypted = TextCodec.EncryptString(password, credentials.GetText(), credentials.GetText());
 		this.settingsStore.SetValue(StringResolver.ResolveString(-1973058686), encrypted);
 	}
 
