@@ -32,7 +32,7 @@ internal sealed class LanguageService : ILocalization, ICultureSource
     Task ILocalization.SetCultureAsync(CultureInfo cultureInfo)
     {
         var languageCode = cultureInfo.Name;
-        _eventBus.Publish(SecondarySetting.Language, languageCode);
+        _eventBus.SetCache(SecondarySetting.Language, languageCode);
         return Task.CompletedTask;
     }
 

@@ -88,14 +88,14 @@ internal sealed class ProductBridge
     {
         RecentlyOpenedProjectPathList.Add(recentlyOpenedProjectPath);
         string[] recentlyOpenedProjectPathListForSerialization = GetRecentlyOpenedProjectPathListForSerialization();
-        m_EventBus.Publish(SecondarySetting.RecentlyOpenedProjectPathList, recentlyOpenedProjectPathListForSerialization);
+        m_EventBus.SetCache(SecondarySetting.RecentlyOpenedProjectPathList, recentlyOpenedProjectPathListForSerialization);
     }
 
     void IProductCatalog.RemoveRecentlyOpenedProject(string recentlyOpenedProjectPath)
     {
         RecentlyOpenedProjectPathList.Remove(recentlyOpenedProjectPath);
         string[] recentlyOpenedProjectPathListForSerialization = GetRecentlyOpenedProjectPathListForSerialization();
-        m_EventBus.Publish(SecondarySetting.RecentlyOpenedProjectPathList, recentlyOpenedProjectPathListForSerialization);
+        m_EventBus.SetCache(SecondarySetting.RecentlyOpenedProjectPathList, recentlyOpenedProjectPathListForSerialization);
     }
 
     void IProductCatalog.NotifyASuccessfulCreationTask(string projectPath, Product product)
@@ -119,7 +119,7 @@ internal sealed class ProductBridge
                 }
         }
 
-        m_EventBus.Publish(setting, projectPath);
+        m_EventBus.SetCache(setting, projectPath);
     }
 
     void IProductCatalog.NotifyASuccessfulOpeningTask(string projectPath, Product product)
@@ -143,7 +143,7 @@ internal sealed class ProductBridge
                 }
         }
 
-        m_EventBus.Publish(setting, projectPath);
+        m_EventBus.SetCache(setting, projectPath);
     }
 
     void IProductCatalog.NotifyASuccessfulSavingTask(string projectPath, Product product)
@@ -167,7 +167,7 @@ internal sealed class ProductBridge
                 }
         }
 
-        m_EventBus.Publish(setting, projectPath);
+        m_EventBus.SetCache(setting, projectPath);
     }
 
     void IProductCatalog.NotifyASuccessfulFileOpeningTask(string projectFilePath, Product product)
@@ -191,7 +191,7 @@ internal sealed class ProductBridge
                 }
         }
 
-        m_EventBus.Publish(setting, projectFilePath);
+        m_EventBus.SetCache(setting, projectFilePath);
     }
 
     void IProductCatalog.SaveCurrentlyOpenedReferenceVertexList(IEnumerable<DropboxEntry> currentlyOpenedReferenceVertexList, Product product)
@@ -200,12 +200,12 @@ internal sealed class ProductBridge
         {
             case Product.DorveTo:
                 {
-                    m_EventBus.Publish(SecondarySetting.DorveToReferenceVertexList, currentlyOpenedReferenceVertexList.ToList());
+                    m_EventBus.SetCache(SecondarySetting.DorveToReferenceVertexList, currentlyOpenedReferenceVertexList.ToList());
                     break;
                 }
             case Product.TerrainCreator:
                 {
-                    m_EventBus.Publish(SecondarySetting.TerrainCreatorReferenceVertexList, currentlyOpenedReferenceVertexList.ToList());
+                    m_EventBus.SetCache(SecondarySetting.TerrainCreatorReferenceVertexList, currentlyOpenedReferenceVertexList.ToList());
                     break;
                 }
             default:
@@ -221,12 +221,12 @@ internal sealed class ProductBridge
         {
             case Product.DorveTo:
                 {
-                    m_EventBus.Publish(SecondarySetting.DorveToAntennaVertexList, currentlyOpenedAntennaVertexList.ToList());
+                    m_EventBus.SetCache(SecondarySetting.DorveToAntennaVertexList, currentlyOpenedAntennaVertexList.ToList());
                     break;
                 }
             case Product.TerrainCreator:
                 {
-                    m_EventBus.Publish(SecondarySetting.TerrainCreatorAntennaVertexList, currentlyOpenedAntennaVertexList.ToList());
+                    m_EventBus.SetCache(SecondarySetting.TerrainCreatorAntennaVertexList, currentlyOpenedAntennaVertexList.ToList());
                     break;
                 }
             default:

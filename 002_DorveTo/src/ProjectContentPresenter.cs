@@ -119,7 +119,7 @@ internal sealed class ProjectContentPresenter : IBatchOperations, IProjectConten
     }
 
     [UseThreadAffinity]
-    Task IBatchOperations.SetItemsVisibility(IReadOnlyCollection<int> ids, bool isVisible)
+    Task IBatchOperations.SetItemsVisible(IReadOnlyCollection<int> ids, bool isVisible)
     {
         var selections = _idConverter.FromIds(ids).Select(x => new ItemSelection(x, null));
 

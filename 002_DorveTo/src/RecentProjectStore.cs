@@ -163,7 +163,7 @@ internal sealed class RecentProjectStore : AccountEvents, IProjectSource
         return RecentDropboxProjects_DorveTo_Observable;
     }
 
-    IObservable<OpenableDropboxProjectsDto> AccountEvents.ObserveOpenableProjects2()
+    IObservable<OpenableDropboxProjectsDto> AccountEvents.ObserveDropboxProjects()
     {
         return ProjectBrowsingOpenableProjectsDto_Combine_Observable;
     }
@@ -191,7 +191,7 @@ internal sealed class RecentProjectStore : AccountEvents, IProjectSource
         recentLocalProjects.KeepFirst(100);
         // The list that was changed in memory is the one saved, so the cached list and the stored
         // setting for this product stay the same.
-        eventBus.Save(t2, recentLocalProjects);
+        eventBus.SetCache(t2, recentLocalProjects);
     }
 
     void AccountEvents.UnregisterProject(string localProjectFileFullName, Product product)
@@ -199,7 +199,7 @@ internal sealed class RecentProjectStore : AccountEvents, IProjectSource
         var recentLocalProjects = GetRecentLocalProjects(product);
         var recentProjectInfoListKind = GetRecentProjectInfoListKind(product);
         recentLocalProjects.RemoveAll(p => string.Equals(p.ProjectFileFullName, localProjectFileFullName, StringComparison.OrdinalIgnoreCase));
-        eventBus.Save(recentProjectInfoListKind, recentLocalProjects);
+        eventBus.SetCache(recentProjectInfoListKind, recentLocalProjects);
     }
 
 
@@ -314,10 +314,9 @@ internal sealed class RecentProjectStore : AccountEvents, IProjectSource
         productCatalog.SaveRecentDropboxProjects(new List<DropboxEntry>(), Product.DorveTo);
     }
 
-    void AccountEvents.ClearHistory_TerrainCreator()
+    void AccountEvents.RefreshDropboxProjects()
     {
-        // Despite the name, this clears the stored shared-with-me lists of both products, not just
-        // TerrainCreator.
+        // Clears the stored shared-with-me lists of both products.
         productCatalog.SaveSharedWithMeDropboxProjects(new List<DropboxEntry>(), Product.TerrainCreator);
         productCatalog.SaveSharedWithMeDropboxProjects(new List<DropboxEntry>(), Product.DorveTo);
     }
@@ -340,7 +339,7 @@ internal sealed class RecentProjectStore : AccountEvents, IProjectSource
     }
 
 
-    IObservable<OpenableDropboxProjectsDto> IProjectSource.ObserveOpenableProjects()
+    IObservable<OpenableDropboxProjectsDto> IProjectSource.ObserveOpenableDropboxProjects()
     {
         switch (ProductInfoHelper.Product)
         {

@@ -36,7 +36,7 @@ internal sealed class SurveyorViewModel : IGraphicsSettingsStore
     {
         // This only publishes the setting on the bus and completes at once; any work by
         // subscribers is not awaited.
-        _eventBus.Publish(DrawingSettingKey.GraphicsSetting, value);
+        _eventBus.SetCache(DrawingSettingKey.GraphicsSetting, value);
         return Task.CompletedTask;
     }
 

@@ -20,13 +20,13 @@ internal sealed class TemplateCatalog : IProjectService
         _fileDialogService = fileDialogService;
         _itemRepository = itemRepository;
         // Subscribers get an empty list at once, before the repository emits its first dictionary.
-        _namesOfPredefinedPositionTables = _itemRepository.Items()
+        _namesOfPredefinedPositionTables = _itemRepository.ItemsStream()
                                             .Select(FormatCore)
                                             .StartWith(new List<Tuple<Guid, string>>());
 
         // A null active item maps to Guid.Empty, the same id as the blank entry, so the blank
         // entry shows as selected.
-        _currentPredefinedPositionTableId = _itemRepository.ActiveItem()
+        _currentPredefinedPositionTableId = _itemRepository.SelectedItemStream()
                                                            .Select(x => x == null ? Guid.Empty : x.GetId())
                                                            .StartWith(Guid.Empty);
     }

@@ -26,12 +26,28 @@ internal sealed class TemplateStore : IItemRepository
 
     private Guid? loadingGuid;
 
-    IObservable<IDictionary<Guid, SurveyProfile>> IItemRepository.Templates()
+    /// <summary>
+    /// The templates and the selected template id are kept as settings; each change of either
+    /// setting comes back through the settings handlers below.
+    /// </summary>
+    public TemplateStore(EventBus eventBus)
+    {
+        this.eventBus = eventBus;
+        this.templates = new Dictionary<Guid, SurveyProfile>();
+        this.dictionarySubject = new BehaviorSubject<IDictionary<Guid, SurveyProfile>>(this.templates);
+        this.projectTemplateSubject = new BehaviorSubject<SurveyProfile>(null);
+        this.templatesObservable = this.dictionarySubject;
+        this.selectedTemplateObservable = this.projectTemplateSubject;
+        this.eventBus.Cache(SecondarySetting.ProjectTemplates, new List<ProjectTemplateDto>()).Subscribe(this.OnCollectionChanged);
+        this.eventBus.Cache(SecondarySetting.SelectedProjectTemplate, Guid.Empty).Subscribe(this.OnSelectionChanged);
+    }
+
+    IObservable<IDictionary<Guid, SurveyProfile>> IItemRepository.ItemsStream()
     {
         return this.templatesObservable;
     }
 
-    IObservable<SurveyProfile> IItemRepository.SelectedTemplate()
+    IObservable<SurveyProfile> IItemRepository.SelectedItemStream()
     {
         return this.selectedTemplateObservable;
     }
@@ -237,7 +253,7 @@ internal sealed class TemplateStore : IItemRepository
     private void OnSelectionChanged()
     {
         var guid = this.template?.GetId() ?? Guid.Empty;
-        this.eventBus.Publish(SecondarySetting.SelectedProjectTemplate, guid);
+        this.eventBus.SetCache(SecondarySetting.SelectedProjectTemplate, guid);
     }
 
     private void OnCollectionChanged()
@@ -248,7 +264,7 @@ internal sealed class TemplateStore : IItemRepository
             ProjectTemplateDto d = TemplateStore.Translate(template);
             a.Add(d);
         }
-        this.eventBus.Publish(SecondarySetting.ProjectTemplates, a);
+        this.eventBus.SetCache(SecondarySetting.ProjectTemplates, a);
     }
 
     private sealed class NameMatcher
