@@ -9,6 +9,7 @@ using Fluent;
 using DorveTo.Core.WPF.View.View.CustomControl;
 using ShortSeparator = DorveTo.Core.WPF.View.View.CustomControl.ShortSeparator;
 using RibbonTabItem = DorveTo.Core.WPF.View.View.CustomControl.RibbonTabItem;
+using RibbonGroupBox = Fluent.RibbonGroupBox;
 
 namespace DorveTo.Core.WPF.View.View.CollapsibleRibbonTab
 	{

@@ -1,0 +1,106 @@
+// Stand-in for the Fluent.Ribbon library, which no registry serves: the editors that DorveTo's
+// views and code name (TextBox, CheckBox, ComboBox, Spinner), as plain WPF controls with a header.
+using System;
+using System.Globalization;
+using System.Windows;
+
+namespace Fluent
+{
+    /// <summary>A text box with a header.</summary>
+    public class TextBox : System.Windows.Controls.TextBox
+    {
+        public static readonly DependencyProperty HeaderProperty =
+            DependencyProperty.Register(nameof(Header), typeof(object), typeof(TextBox));
+
+        public object Header
+        {
+            get => GetValue(HeaderProperty);
+            set => SetValue(HeaderProperty, value);
+        }
+    }
+
+    /// <summary>A check box with a header.</summary>
+    public class CheckBox : System.Windows.Controls.CheckBox
+    {
+        public static readonly DependencyProperty HeaderProperty =
+            DependencyProperty.Register(nameof(Header), typeof(object), typeof(CheckBox));
+
+        public object Header
+        {
+            get => GetValue(HeaderProperty);
+            set => SetValue(HeaderProperty, value);
+        }
+    }
+
+    /// <summary>A combo box with a header.</summary>
+    public class ComboBox : System.Windows.Controls.ComboBox
+    {
+        public static readonly DependencyProperty HeaderProperty =
+            DependencyProperty.Register(nameof(Header), typeof(object), typeof(ComboBox));
+
+        public object Header
+        {
+            get => GetValue(HeaderProperty);
+            set => SetValue(HeaderProperty, value);
+        }
+    }
+
+    /// <summary>
+    /// A number box: Value is shown with Format and read back from the text when the box loses
+    /// focus or Enter is pressed, held between Minimum and Maximum.
+    /// </summary>
+    public class Spinner : System.Windows.Controls.TextBox
+    {
+        public static readonly DependencyProperty HeaderProperty =
+            DependencyProperty.Register(nameof(Header), typeof(object), typeof(Spinner));
+
+        public static readonly DependencyProperty ValueProperty =
+            DependencyProperty.Register(nameof(Value), typeof(double), typeof(Spinner),
+                new FrameworkPropertyMetadata(0.0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
+                    (d, _) => ((Spinner)d).ShowValue(), (d, v) => ((Spinner)d).Clamp((double)v)));
+
+        public static readonly DependencyProperty MinimumProperty =
+            DependencyProperty.Register(nameof(Minimum), typeof(double), typeof(Spinner),
+                new PropertyMetadata(double.MinValue, (d, _) => d.CoerceValue(ValueProperty)));
+
+        public static readonly DependencyProperty MaximumProperty =
+            DependencyProperty.Register(nameof(Maximum), typeof(double), typeof(Spinner),
+                new PropertyMetadata(double.MaxValue, (d, _) => d.CoerceValue(ValueProperty)));
+
+        public static readonly DependencyProperty FormatProperty =
+            DependencyProperty.Register(nameof(Format), typeof(string), typeof(Spinner),
+                new PropertyMetadata("F1", (d, _) => ((Spinner)d).ShowValue()));
+
+        public static readonly DependencyProperty InputWidthProperty =
+            DependencyProperty.Register(nameof(InputWidth), typeof(double), typeof(Spinner),
+                new PropertyMetadata(double.NaN, (d, e) => ((Spinner)d).Width = (double)e.NewValue));
+
+        public Spinner()
+        {
+            ShowValue();
+            LostKeyboardFocus += (_, _) => ReadValue();
+            KeyDown += (_, e) =>
+            {
+                if (e.Key == System.Windows.Input.Key.Enter) ReadValue();
+            };
+        }
+
+        public object Header { get => GetValue(HeaderProperty); set => SetValue(HeaderProperty, value); }
+        public double Value { get => (double)GetValue(ValueProperty); set => SetValue(ValueProperty, value); }
+        public double Minimum { get => (double)GetValue(MinimumProperty); set => SetValue(MinimumProperty, value); }
+        public double Maximum { get => (double)GetValue(MaximumProperty); set => SetValue(MaximumProperty, value); }
+        public string Format { get => (string)GetValue(FormatProperty); set => SetValue(FormatProperty, value); }
+        public double InputWidth { get => (double)GetValue(InputWidthProperty); set => SetValue(InputWidthProperty, value); }
+
+        private object Clamp(double value) => Math.Max(Minimum, Math.Min(Maximum, value));
+
+        private void ShowValue() => Text = Value.ToString(Format, CultureInfo.CurrentCulture);
+
+        private void ReadValue()
+        {
+            if (double.TryParse(Text, NumberStyles.Float, CultureInfo.CurrentCulture, out var value))
+                Value = value;
+            ShowValue();
+        }
+    }
+}
