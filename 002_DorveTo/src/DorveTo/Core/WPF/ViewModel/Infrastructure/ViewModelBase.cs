@@ -128,13 +128,13 @@ namespace DorveTo.Core.WPF.ViewModel.Infrastructure
                     previousMeasurementSystem, newMeasurementSystem);
         }
         private void SetViewModelPropertiesForAppMode(ApplicationGuiMode appMode) {
-            // NoCanvas counts as a project run but not a normal one. Every mode except NotLicensed
+            // NoCanvas counts as a project run but not a normal one. Every mode except Unlicensed
             // counts as licensed.
             IsInNormalProjectRun = appMode == ApplicationGuiMode.Normal;
             IsInProjectRun = appMode == ApplicationGuiMode.Normal
                     || appMode == ApplicationGuiMode.NoCanvas;
             IsInProjectRunWithoutCanvas = appMode == ApplicationGuiMode.NoCanvas;
-            IsAppLicensed = appMode != ApplicationGuiMode.NotLicensed;
+            IsAppLicensed = appMode != ApplicationGuiMode.Unlicensed;
         }
     }
 

@@ -117,50 +117,8 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
         }
 
 
-        #region Fields
-
-        /// <summary>
-        /// PostSharp's Required contract rejects a null value, so the converter must be supplied
-        /// before use.
-        /// </summary>
-        [Required]
-        private ILengthConverter _contourLineService;
-        /// <summary>
-        /// This must be non-null, because Initialize reads the stored settings through it.
-        /// </summary>
-        [Required]
-        private IDrawStylingService _drawStylingService;
-
-        #endregion
 
         #region Properties
-
-        /// <summary>
-        /// Gets the thicknesses of a line as descriptions.
-        /// </summary>
-        public IEnumerable<EnumValueDescription<LineThickness>> LineThicknesses
-            => Enum<LineThickness>.ValuesWithoutDefault(GlobalResource.ResourceManager);
-
-        /// <summary>
-        /// Gets the draw colors as presets (as a maximum of 10).
-        /// </summary>
-        public Color[] PresetDrawColors
-        {
-            // Every read builds a new list and returns a copy of its array, so callers can change
-            // the returned colours without affecting later reads.
-            get
-            {
-                PresetColorList list = new PresetColorList(2);
-                list.AddColor(Colors.Black);
-                list.AddColor(Colors.Orange); list.AddColor(Colors.LightBlue);
-                list.AddColor(Colors.LightGreen); list.AddColor(Colors.Green);
-                list.AddColor(Colors.Yellow); list.AddColor(Colors.Red);
-                list.AddColor(Colors.DarkGreen); list.AddColor(Colors.Blue);
-                list.AddColor(Colors.Brown);
-                // The array is cloned so the caller never shares storage with the list.
-                return (Color[])list.GetList().Clone();
-            }
-        }
 
         /// <summary>
         /// Gets or sets all contour intervals in a collection (in general a list) with their

@@ -12,8 +12,7 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel;
 /// PostSharp weaves property-change notifications into every property. The Active* properties
 /// report the last value sent to the editor.
 /// </summary>
-[NotifyPropertyChanged]
-internal class StylingViewModel : ViewModelBase
+internal partial class StylingViewModel : ViewModelBase
 {
     Color? _selectionLineColor;
     LineThickness? optionalSecondaryLineThickness;
@@ -23,19 +22,7 @@ internal class StylingViewModel : ViewModelBase
     PointSymbolSize? _selectionPointSymbolSize;
     PointSymbolShape? _selectionPointSymbolShape;
 
-    /// <summary>
-    /// This flag is readonly and always true, so every non-null selection is propagated. It is
-    /// marked [Reference] so PostSharp does not treat it as part of the observable state.
-    /// </summary>
-    [Reference]
-    readonly Boolean _mustPropagateChangesToService = true;
 
-    /// <summary>
-    /// This is marked [Reference] because the editor is an external service, not a child of this
-    /// view model.
-    /// </summary>
-    [Reference]
-    readonly IDrawingStyleEditor _drawStylingService;
 
     public double? SelectionContourInterval
     {

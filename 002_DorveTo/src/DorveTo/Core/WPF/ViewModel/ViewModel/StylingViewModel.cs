@@ -77,7 +77,6 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
                                                               );
 
         [SafeForDependencyAnalysis]
-        public Dictionary<double, string> ContourIntervalDistancesForDisplay => UnitValueConverter.CreateDistanceLookupForDisplay();
 
         [SafeForDependencyAnalysis]
         public string ShowTinIconPath => IsTinDrawn ? ImageRes.hide_min : ImageRes.show_mini;

@@ -335,9 +335,7 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage
         {
             get
             {
-                return new RelayCommand(async () =>
-                {
-                }, () => IsCreateNewProjectButtonEnabled, true)
+                return new RelayCommand(() => OpenNewProject(null), () => IsCreateNewProjectButtonEnabled, true)
                     .BindProperty(this, x => x.IsCreateNewProjectButtonEnabled);
             }
         }

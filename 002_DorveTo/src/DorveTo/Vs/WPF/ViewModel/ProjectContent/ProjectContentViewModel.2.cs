@@ -23,7 +23,7 @@ namespace DorveTo.Vs.WPF.ViewModel.ProjectContent
     ///  because of the race condition stuff with signals.  We don't want to resync anything at this point, we already did it in the event handler.
     /// </summary>
     [NotifyPropertyChanged]
-    internal class ProjectContentViewModel:
+    internal partial class ProjectContentViewModel:
         ViewModelBase, IProjectContentViewModelService
     {
         #region constructor

@@ -178,7 +178,6 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
 
         [SafeForDependencyAnalysis] public string SelectedBreadcrumbPath { get; private set; }
 
-        public PathStorageInfo ProjectLocationStorageInfo { get; private set; }
 
         public string TeamDropboxProjectLocationPrefix { get; private set; }
 

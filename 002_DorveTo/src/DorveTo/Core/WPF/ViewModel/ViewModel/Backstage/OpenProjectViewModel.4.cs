@@ -60,14 +60,14 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
                     // The flag guards against re-entry: a second invocation while an open is in
                     // progress returns here instead of starting another dialog or open.
                     if (!(bool) CanOpenProjectFileFlag) return;
-                    CanOpenProjectFileFlag.awad(false);
+                    CanOpenProjectFileFlag.SetState(false);
 
                     var selectedProjectFileFullName = await getSelectedProjectFileToOpenFunc();
                     // A null or empty path means the user cancelled the picker, so the flag is
                     // restored and nothing else happens.
                     if (string.IsNullOrEmpty(selectedProjectFileFullName))
                     {
-                        CanOpenProjectFileFlag.awad(true);
+                        CanOpenProjectFileFlag.SetState(true);
                         return;
                     }
 
@@ -84,7 +84,7 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
 
                         // Re-enabled only after the open has finished, so the command stays
                         // blocked for the whole load.
-                        CanOpenProjectFileFlag.awad(true);
+                        CanOpenProjectFileFlag.SetState(true);
                     });
                     
                 }, () => IsAppLicensedNonBusy);

@@ -12,10 +12,6 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
 
         private ProjectStorageType _defaultStorageType2;
 
-        private readonly IObservable<bool> _hasOpenableProjectsObservable;
-
-        private string _breadcrumbWarningMessage;
-
         #endregion
 
         #region Properties
@@ -25,25 +21,6 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
         /// is whatever that view model currently holds, not a copy taken here.
         /// </summary>
         public IReadOnlyList<ProjectInfo> AllRecentProjectInfos => AllRecentProjects.ProjectInfos;
-
-        public ProjectListViewModel AllRecentProjects { get; }
-
-        public string BreadcrumbWarningMessage
-        {
-            get => _breadcrumbWarningMessage;
-            // Plain assignment with no change notification, so a view bound to this property only
-            // sees a new message if something else refreshes the binding.
-            set => _breadcrumbWarningMessage = value;
-        }
-
-        public IObservable<ObservableBoolean> CloudStorageConnectionInitializedObservable { get; }
-
-        /// <summary>
-        /// Private, so only code inside this class can trip or read the latch.
-        /// </summary>
-        private OneShotLatch CanOpenProjectFileFlag { get; }
-
-        public IObservable<bool> HasOpenableProjectsObservable => _hasOpenableProjectsObservable;
 
         #endregion
     }

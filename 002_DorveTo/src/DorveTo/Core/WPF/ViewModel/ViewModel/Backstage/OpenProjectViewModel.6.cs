@@ -29,7 +29,7 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
             }
 
             // Disables the Open Project button while the project is currently loading ...
-            CanOpenProjectFileFlag.Set(false);
+            CanOpenProjectFileFlag.SetState(false);
 
             var response = await openProjectfunc();
             if(response.HasWarnings() || response.HasErrors())
@@ -40,7 +40,7 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
 
             // Runs only after the open returns; if openProjectfunc throws, this line is skipped
             // and the flag stays false.
-            CanOpenProjectFileFlag.Set(true);
+            CanOpenProjectFileFlag.SetState(true);
         }
     }
 }

@@ -43,7 +43,7 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
         private IObservable<bool> openableProjectsObservable;
 
         private IObservable<ObservableBoolean> _cloudStorageConnectionInitializedObservable;
-        private OneShotLatch _canOpenProjectFileFlag;
+        private OneShotLatch _canOpenProjectFileFlag = new OneShotLatch(true);
 
         private PathStorageInfo localProjectBrowseDirectory;
         private PathStorageInfo backingTeamDropboxBrowseInfo;
@@ -63,7 +63,6 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
 
         public ProjectListViewModel SharedWithMeProjects { get; }
 
-        public IReadOnlyList<ProjectInfo> AllRecentProjectInfos => _allRecentProjects;
 
         public IReadOnlyList<ProjectInfo> RecentLocalProjectInfos { get; private set; }
 

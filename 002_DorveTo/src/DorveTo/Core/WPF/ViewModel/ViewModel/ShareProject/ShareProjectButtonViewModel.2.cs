@@ -4,7 +4,7 @@ using DorveTo.Core.WPF.ViewModel.Infrastructure;
 namespace DorveTo.Core.WPF.ViewModel.ViewModel.ShareProject
 {
     [PostSharp.Patterns.Model.NotifyPropertyChanged]
-    internal class ShareProjectButtonViewModel : ViewModelBase
+    internal partial class ShareProjectButtonViewModel : ViewModelBase
     {
         private readonly IActivatable2 _shareProjectViewService;
 

@@ -4,8 +4,7 @@ using PostSharp.Patterns.Model;
 namespace DorveTo.Core.WPF.ViewModel.ViewModel.ShareProject
 {
 	//=====================================================================================================================
-	[NotifyPropertyChanged]
-	public sealed partial class ShareProjectButtonViewModel
+	internal sealed partial class ShareProjectButtonViewModel
 	{
 	}
 }
