@@ -52,6 +52,16 @@ namespace DorveTo.Core.WPF.View.View.Backstage
         /// 
         /// Use ItemContainerStyle because we want to do this for each item
         /// </summary>
+        /// <summary>
+        /// A click on an entry runs its command, if it has one that can run.
+        /// </summary>
+        private void HandleMouseLeftButtonUpOnListItem(object sender, MouseButtonEventArgs e)
+        {
+            var tabMenuListItem = ((FrameworkElement)sender).DataContext as TabMenuListItem;
+            if (tabMenuListItem?.Command?.CanExecute(null) == true)
+                tabMenuListItem.Command.Execute(null);
+        }
+
         private void HandleKeyUpOnListItem(object sender, KeyEventArgs e)
         {
 
