@@ -194,7 +194,7 @@ internal sealed class LayerItemBuilder : ItemVisitor2
         item.LayerId = MapLayer(entity.GetLayerId());
         item.TerrainStateId = MapTerrainState(entity.GetHeight());
         item.ReadOrder = entity.GetReadOrder();
-        item.FileFullName = entity.GetFileFullName();
+        item.FileFullName = entity.GetValidatedFileText();
         var clipPolygon = entity.GetClipPolygon();
         // A missing clip polygon still gives a PathGraph, but one with null Vertices, so consumers
         // must check Vertices rather than ClipPolygon.
@@ -212,7 +212,7 @@ internal sealed class LayerItemBuilder : ItemVisitor2
         item.LayerId = MapLayer(entity.GetLayerId());
         item.TerrainStateId = MapTerrainState(entity.GetHeight());
         item.ReadOrder = entity.GetReadOrder();
-        item.FileFullName = entity.GetFileFullName();
+        item.FileFullName = entity.GetValidatedFileText();
         item.Transparency = entity.GetTransparency();
         item.NoDataColor = entity.NoDataColor;
         // The no-data tolerance is taken from GetAlpha.

@@ -3,6 +3,10 @@ using DorveTo.Core.Engine.Domain.Navigation;
 
 internal sealed class PositionedItem : ElementBase, PositionItem, IPropertyProvider
 {
+    public PositionedItem(params ItemProperty[] properties) : base(properties)
+    {
+    }
+
     /// <summary>
     /// Position is a fresh value built from the current location and rotation on every read;
     /// changing it does not write back.

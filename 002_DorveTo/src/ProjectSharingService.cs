@@ -84,8 +84,8 @@ internal sealed class ProjectSharingService : IAccessPermissionValidator
     IUserAccount localMember1 = access as IUserAccount;
     if (localMember1 != null)
     {
-      memberRecord.MemberName = localMember1.GetLocalUser().UserName;
-      memberRecord.SetOwnerName(localMember1.GetLocalUser().EmailAddress);
+      memberRecord.MemberName = localMember1.GetStorageUser().UserName;
+      memberRecord.SetOwnerName(localMember1.GetStorageUser().EmailAddress);
       memberRecord.SetLocked(false);
     }
     else
@@ -184,7 +184,7 @@ internal sealed class ProjectSharingService : IAccessPermissionValidator
       str1,
       path2
     };
-    list3.AddRange(filesToCopy.Select<IInputStatus, string>((Func<IInputStatus, string>) (f => f.GetCommitDataFileFullName())));
+    list3.AddRange(filesToCopy.Select<IInputStatus, string>((Func<IInputStatus, string>) (f => f.GetValidatedFile().GetText())));
     list3.AddRange((IEnumerable<string>) list2);
     // The comparison uses full paths and ignores case under the current culture. Only the names of
     // the files left over are shown to the user.
@@ -209,7 +209,7 @@ internal sealed class ProjectSharingService : IAccessPermissionValidator
     // The map holds only data files whose name is not yet in the folder. Files that are already
     // present are neither listed nor copied.
     IDictionary<IInputStatus, string> projectToLocalMap = ProjectSharingService.BuildProjectToLocalMap(shareFolderLocalPath, filesToCopy);
-    List<string> listItems = projectToLocalMap.Keys.Select<IInputStatus, string>((Func<IInputStatus, string>) (ftop => Path.GetFileName(ftop.GetCommitDataFileFullName()))).ToList<string>();
+    List<string> listItems = projectToLocalMap.Keys.Select<IInputStatus, string>((Func<IInputStatus, string>) (ftop => Path.GetFileName(ftop.GetValidatedFile().GetText()))).ToList<string>();
     // If every data file is already in the folder, no prompt is shown and nothing is copied.
     if ((listItems != null ? (listItems.Any<string>() ? 1 : 0) : 0) != 0)
     {
@@ -220,7 +220,7 @@ internal sealed class ProjectSharingService : IAccessPermissionValidator
     foreach (KeyValuePair<IInputStatus, string> keyValuePair in (IEnumerable<KeyValuePair<IInputStatus, string>>) projectToLocalMap)
     {
       // This File.Copy call does not overwrite. Each target was absent when the map was built.
-      File.Copy(keyValuePair.Key.GetCommitDataFileFullName(), keyValuePair.Value);
+      File.Copy(keyValuePair.Key.GetValidatedFile().GetText(), keyValuePair.Value);
       // After the copy, the source is pointed at the local copy and keeps its commit id, so the
       // project references the file inside the shared folder.
       shareFolderManager._presentationModeEventChannel.SetStyleSource(keyValuePair.Key, new TextFlag(keyValuePair.Value, keyValuePair.Key.GetCommitId()));
@@ -263,7 +263,7 @@ internal sealed class ProjectSharingService : IAccessPermissionValidator
     Dictionary<IInputStatus, string> projectToLocalMap = new Dictionary<IInputStatus, string>();
     foreach (IInputStatus file in filesToCopy)
     {
-      string withoutDirectory = Path.GetFileName(file.GetCommitDataFileFullName());
+      string withoutDirectory = Path.GetFileName(file.GetValidatedFile().GetText());
       string path2 = Path.Combine(localPath, withoutDirectory);
       if (!File.Exists(path2))
         projectToLocalMap.Add(file, path2);

@@ -238,8 +238,8 @@ internal sealed class ProjectSharingService2 : IProjectOperations, ISharingStatu
         // Only its permission and flags are copied.
         if (rule is IUserAccount userAccount)
         {
-            member.MemberName = userAccount.GetUser().UserName;
-            member.SetOwnerName(userAccount.GetUser().EmailAddress);
+            member.MemberName = userAccount.GetStorageUser().UserName;
+            member.SetOwnerName(userAccount.GetStorageUser().EmailAddress);
             member.SetLocked(false);
         }
         else if (rule is NamedStorageAccess namedAccess)
@@ -249,10 +249,10 @@ internal sealed class ProjectSharingService2 : IProjectOperations, ISharingStatu
             member.SetLocked(true);
         }
 
-        member.SetPermission(rule.GetPermission());
-        member.SetVisible(rule.GetVisible());
-        member.SetEditable(rule.GetEditable());
-        member.SetRecursive(rule.GetRecursive());
+        member.SetPermission(rule.GetAccessPermission());
+        member.SetVisible(rule.CanRevokeSharedAccess());
+        member.SetEditable(rule.CanAllowModify());
+        member.SetRecursive(rule.CanRevokeAccess());
         return member;
     }
 

@@ -1,4 +1,4 @@
-using MigraDoc.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel;
 
 /// <summary>
 /// Line widths are in millimetres; fonts and spacing below are in points.

@@ -62,7 +62,7 @@ internal sealed class StyledProjectItem : VisibilityItem, IStrokeStyleProvider, 
         visitor.Visit((IStrokeStyleProvider)this);
     }
 
-    protected override void AcceptVisitor(ItemVisitor2 visitor)
+    protected override void Accept(ItemVisitor2 visitor)
     {
         visitor.Visit((IStrokeStyleProvider)this);
     }

@@ -13,78 +13,82 @@ using DorveTo.Core.Common.Toolkit.Color;
 /// </summary>
 internal sealed class CutFillStyleSettings : FillElement, ICompositeItem, HighlightFeature, IVisibleItem, IPropertyProvider, IStyleOverride, AnchorSource, ILabelSource, IDocumentPart
 {
-    public int GetReadOrder() => (int)GetPropertyTable()[PropertyType.ReadOrder].Value;
+    public CutFillStyleSettings(params ItemProperty[] properties) : base(properties)
+    {
+    }
 
-    public void SetReadOrder(int value) => GetPropertyTable()[PropertyType.ReadOrder].Value = value;
+    public int GetReadOrder() => (int)GetProperties()[PropertyType.ReadOrder].Value;
 
-    public float GetImageTransparency() => (float)GetPropertyTable()[PropertyType.ImageTransparency].Value;
+    public void SetReadOrder(int value) => GetProperties()[PropertyType.ReadOrder].Value = value;
 
-    public void SetImageTransparency(float value) => GetPropertyTable()[PropertyType.ImageTransparency].Value = value;
+    public float GetImageTransparency() => (float)GetProperties()[PropertyType.ImageTransparency].Value;
+
+    public void SetImageTransparency(float value) => GetProperties()[PropertyType.ImageTransparency].Value = value;
 
     /// <summary>
     /// The value returned here is the one stored under MinCutColor, the same key SetMinCutColor
     /// writes.
     /// </summary>
-    public Color GetFillColor() => (Color)GetPropertyTable()[PropertyType.MinCutColor].Value;
+    public Color GetFillColor() => (Color)GetProperties()[PropertyType.MinCutColor].Value;
 
-    public void SetMinCutColor(Color value) => GetPropertyTable()[PropertyType.MinCutColor].Value = value;
+    public void SetMinCutColor(Color value) => GetProperties()[PropertyType.MinCutColor].Value = value;
 
     /// <summary>
     /// Reads the value stored under MaxCutColor, the key SetMaxCutColor writes.
     /// </summary>
-    public Color GetStrokeColor() => (Color)GetPropertyTable()[PropertyType.MaxCutColor].Value;
+    public Color GetStrokeColor() => (Color)GetProperties()[PropertyType.MaxCutColor].Value;
 
-    public void SetMaxCutColor(Color value) => GetPropertyTable()[PropertyType.MaxCutColor].Value = value;
+    public void SetMaxCutColor(Color value) => GetProperties()[PropertyType.MaxCutColor].Value = value;
 
-    public double GetMinCutDifference() => (double)GetPropertyTable()[PropertyType.MinCutDifference].Value;
+    public double GetMinCutDifference() => (double)GetProperties()[PropertyType.MinCutDifference].Value;
 
-    public void SetMinCutDifference(double value) => GetPropertyTable()[PropertyType.MinCutDifference].Value = value;
+    public void SetMinCutDifference(double value) => GetProperties()[PropertyType.MinCutDifference].Value = value;
 
     /// <summary>
     /// Reads the value stored under MaxCutDifference, the key SetMaxCutDifference writes.
     /// </summary>
-    public double GetStrokeWidth() => (double)GetPropertyTable()[PropertyType.MaxCutDifference].Value;
+    public double GetStrokeWidth() => (double)GetProperties()[PropertyType.MaxCutDifference].Value;
 
-    public void SetMaxCutDifference(double value) => GetPropertyTable()[PropertyType.MaxCutDifference].Value = value;
+    public void SetMaxCutDifference(double value) => GetProperties()[PropertyType.MaxCutDifference].Value = value;
 
     /// <summary>
     /// Reads the value stored under MinFillColor.
     /// </summary>
-    public Color GetHighlightColor() => (Color)GetPropertyTable()[PropertyType.MinFillColor].Value;
+    public Color GetHighlightColor() => (Color)GetProperties()[PropertyType.MinFillColor].Value;
 
-    public void SetMinFillColor(Color value) => GetPropertyTable()[PropertyType.MinFillColor].Value = value;
+    public void SetMinFillColor(Color value) => GetProperties()[PropertyType.MinFillColor].Value = value;
 
     /// <summary>
     /// Reads the value stored under MaxFillColor.
     /// </summary>
-    public Color GetShadowColor() => (Color)GetPropertyTable()[PropertyType.MaxFillColor].Value;
+    public Color GetShadowColor() => (Color)GetProperties()[PropertyType.MaxFillColor].Value;
 
-    public void SetMaxFillColor(Color value) => GetPropertyTable()[PropertyType.MaxFillColor].Value = value;
+    public void SetMaxFillColor(Color value) => GetProperties()[PropertyType.MaxFillColor].Value = value;
 
     /// <summary>
     /// Reads the value stored under MinFillDifference.
     /// </summary>
-    public double GetShadowOffset() => (double)GetPropertyTable()[PropertyType.MinFillDifference].Value;
+    public double GetShadowOffset() => (double)GetProperties()[PropertyType.MinFillDifference].Value;
 
-    public void SetMinFillDifference(double value) => GetPropertyTable()[PropertyType.MinFillDifference].Value = value;
+    public void SetMinFillDifference(double value) => GetProperties()[PropertyType.MinFillDifference].Value = value;
 
     /// <summary>
     /// Reads the value stored under MaxFillDifference.
     /// </summary>
-    public double GetBlur() => (double)GetPropertyTable()[PropertyType.MaxFillDifference].Value;
+    public double GetBlur() => (double)GetProperties()[PropertyType.MaxFillDifference].Value;
 
-    public void SetMaxFillDifference(double value) => GetPropertyTable()[PropertyType.MaxFillDifference].Value = value;
+    public void SetMaxFillDifference(double value) => GetProperties()[PropertyType.MaxFillDifference].Value = value;
 
-    public bool GetShowSpotHeightAnnotations() => (bool)GetPropertyTable()[PropertyType.ShowSpotHeightAnnotations].Value;
+    public bool GetShowSpotHeightAnnotations() => (bool)GetProperties()[PropertyType.ShowSpotHeightAnnotations].Value;
 
-    public void SetShowSpotHeightAnnotations(bool value) => GetPropertyTable()[PropertyType.ShowSpotHeightAnnotations].Value = value;
+    public void SetShowSpotHeightAnnotations(bool value) => GetProperties()[PropertyType.ShowSpotHeightAnnotations].Value = value;
 
     /// <summary>
     /// Reads the value stored under SpotHeightSpacing, the key SetSpotHeightSpacing writes.
     /// </summary>
-    public double GetRotation() => (double)GetPropertyTable()[PropertyType.SpotHeightSpacing].Value;
+    public double GetRotation() => (double)GetProperties()[PropertyType.SpotHeightSpacing].Value;
 
-    public void SetSpotHeightSpacing(double value) => GetPropertyTable()[PropertyType.SpotHeightSpacing].Value = value;
+    public void SetSpotHeightSpacing(double value) => GetProperties()[PropertyType.SpotHeightSpacing].Value = value;
 
     /// <summary>
     /// Bold when any one of the three holds, so turning on spot height annotations alone is enough

@@ -8,6 +8,10 @@ using Color = DorveTo.Core.Common.Toolkit.Color.Color;
 /// </summary>
 internal sealed class SurveyItem : VisibilityItem, IDocumentModel2, IAttachable2, IDocumentPart, IVisibleItem, IPropertyProvider
 {
+    public SurveyItem(params ItemProperty[] properties) : base(properties)
+    {
+    }
+
 	private bool isSelected;
 	private IVisibleColorItem source;
 	private IVisibleElement style;
@@ -93,7 +97,7 @@ internal sealed class SurveyItem : VisibilityItem, IDocumentModel2, IAttachable2
 		renderer.ApplyLayout(this);
 	}
 
-	protected override void AcceptVisitorCore(ItemVisitor2 visitor)
+	protected override void Accept(ItemVisitor2 visitor)
 	{
 		visitor.Visit(this);
 	}

@@ -10,6 +10,10 @@ using Color = DorveTo.Core.Common.Toolkit.Color.Color;
 /// </summary>
 internal sealed class TinSurfaceStyle : VisibilityItem, IMarkerStyle, IVisibleItem, IPropertyProvider, IStyleOverride
 {
+    public TinSurfaceStyle(params ItemProperty[] properties) : base(properties)
+    {
+    }
+
     private ICollection<IActiveSelectionView> tinFeatures;
     private ChildItem tinSurface;
     private ICollection<IActiveSelectionView> contourFeatures;

@@ -2,6 +2,10 @@ using DorveTo.Core.Common.Domain.Property;
 
 internal abstract class VisibilityItem : ElementBase, IVisibleItem, IPropertyProvider
 {
+    protected VisibilityItem(params ItemProperty[] properties) : base(properties)
+    {
+    }
+
     /// <summary>
     /// 画面表示要素として表示するかどうかを取得もしくは設定します。
     /// </summary>
