@@ -11,7 +11,8 @@ using DorveTo.Vs.WPF.ViewModel.Backstage;
 using DorveTo.Vs.WPF.ViewModel.Main;
 using Viewport3D = DorveTo.Core.WPF.View.View.Viewport3D.Viewport3D;
 
-namespace DorveTo
+// In a namespace of its own: a class App in DorveTo would hide the App.Views namespace from the views.
+namespace DorveTo.Startup
 {
     /// <summary>
     /// The program's start: registers every type, runs the startup steps, shows the main view and
