@@ -50,7 +50,7 @@ namespace SharpKml.Base
         public byte Red { get; }
 
         /// <summary>Reads aabbggrr hexadecimal (a leading '#' allowed); bad text throws FormatException.</summary>
-        public static Color32 Parse(string value)
+        internal static Color32 Parse(string value)
         {
             string text = (value ?? string.Empty).Trim().TrimStart('#');
             uint abgr = uint.Parse(text, NumberStyles.HexNumber, CultureInfo.InvariantCulture);
@@ -213,7 +213,7 @@ namespace SharpKml.Dom
 
         public IEnumerable<InnerBoundary> InnerBoundary => innerBoundaries;
 
-        public void AddInnerBoundary(InnerBoundary boundary)
+        internal void AddInnerBoundary(InnerBoundary boundary)
         {
             innerBoundaries.Add(Adopt(boundary));
         }
@@ -244,9 +244,7 @@ namespace SharpKml.Dom
             this.points.AddRange(points);
         }
 
-        public int Count => points.Count;
-
-        public void Add(Vector point)
+        internal void Add(Vector point)
         {
             points.Add(point);
         }
@@ -300,7 +298,7 @@ namespace SharpKml.Dom
     {
         private readonly List<Pair> pairs = new List<Pair>();
 
-        public void Add(Pair pair)
+        internal void Add(Pair pair)
         {
             pairs.Add(Adopt(pair));
         }
@@ -314,9 +312,9 @@ namespace SharpKml.Dom
     {
         private StyleSelector selector;
 
-        public string State { get; set; }
+        internal string State { get; set; }
 
-        public Uri StyleUrl { get; set; }
+        internal Uri StyleUrl { get; set; }
 
         /// <summary>The style given inline in the pair, if any.</summary>
         public StyleSelector Selector

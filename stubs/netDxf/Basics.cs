@@ -115,15 +115,13 @@ namespace netDxf
 
         public static AciColor ByLayer => new AciColor(256);
 
-        public static AciColor ByBlock => new AciColor(0);
+        internal short Index { get; }
 
-        public short Index { get; }
-
-        public bool UseTrueColor { get; }
+        internal bool UseTrueColor { get; }
 
         public bool IsByLayer => Index == 256 && !UseTrueColor;
 
-        public bool IsByBlock => Index == 0 && !UseTrueColor;
+        internal bool IsByBlock => Index == 0 && !UseTrueColor;
 
         public byte R => r;
 
@@ -222,6 +220,10 @@ namespace netDxf.Header
 
     public class HeaderVariables
     {
+        internal HeaderVariables()
+        {
+        }
+
         public Units.DrawingUnits InsUnits { get; set; } = Units.DrawingUnits.Unitless;
     }
 
@@ -289,6 +291,10 @@ namespace netDxf.Tables
     /// <summary>The active viewport (*Active): what the drawing shows when opened.</summary>
     public class VPort
     {
+        internal VPort()
+        {
+        }
+
         public Vector3 ViewTarget { get; set; }
 
         public Vector3 ViewDirection { get; set; } = new Vector3(0, 0, 1);

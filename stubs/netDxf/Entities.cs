@@ -30,7 +30,7 @@ namespace netDxf.Entities
 
     public class Line : EntityObject
     {
-        public Line(Vector3 startPoint, Vector3 endPoint)
+        internal Line(Vector3 startPoint, Vector3 endPoint)
         {
             StartPoint = startPoint;
             EndPoint = endPoint;
@@ -73,11 +73,11 @@ namespace netDxf.Entities
         {
         }
 
-        public string Value { get; set; }
+        internal string Value { get; }
 
-        public Vector3 Position { get; set; }
+        internal Vector3 Position { get; }
 
-        public double Height { get; set; }
+        internal double Height { get; }
 
         internal override EntityObject Placed(Placement map) => new Text(Value, map.Apply(Position), Height * map.Scale).StyledLike<Text>(this);
     }
@@ -116,7 +116,7 @@ namespace netDxf.Entities
         {
         }
 
-        public LwPolylineVertex(double x, double y, double bulge)
+        internal LwPolylineVertex(double x, double y, double bulge)
         {
             Position = new Vector2(x, y);
             Bulge = bulge;
@@ -125,7 +125,7 @@ namespace netDxf.Entities
         public Vector2 Position { get; set; }
 
         /// <summary>Tangent of a quarter of the arc's angle to the next vertex; positive counter-clockwise.</summary>
-        public double Bulge { get; set; }
+        internal double Bulge { get; set; }
     }
 
     /// <summary>A planar polyline at an elevation, whose segments may be arcs.</summary>
@@ -244,7 +244,7 @@ namespace netDxf.Entities
 
     public class PolyfaceMeshVertex
     {
-        public PolyfaceMeshVertex(Vector3 position)
+        internal PolyfaceMeshVertex(Vector3 position)
         {
             Position = position;
         }
@@ -255,7 +255,7 @@ namespace netDxf.Entities
     public class PolyfaceMeshFace
     {
         /// <summary>Vertex indexes counted from 1, as DXF stores them.</summary>
-        public PolyfaceMeshFace(IEnumerable<short> vertexIndexes)
+        internal PolyfaceMeshFace(IEnumerable<short> vertexIndexes)
         {
             VertexIndexes = vertexIndexes.ToList();
         }
@@ -265,7 +265,7 @@ namespace netDxf.Entities
 
     public class PolyfaceMesh : EntityObject
     {
-        public PolyfaceMesh(IEnumerable<PolyfaceMeshVertex> vertexes, IEnumerable<PolyfaceMeshFace> faces)
+        internal PolyfaceMesh(IEnumerable<PolyfaceMeshVertex> vertexes, IEnumerable<PolyfaceMeshFace> faces)
         {
             Vertexes = vertexes.ToList();
             Faces = faces.ToList();
@@ -282,15 +282,15 @@ namespace netDxf.Entities
 
     public class Circle : EntityObject
     {
-        public Circle(Vector3 center, double radius)
+        internal Circle(Vector3 center, double radius)
         {
             Center = center;
             Radius = radius;
         }
 
-        public Vector3 Center { get; set; }
+        internal Vector3 Center { get; }
 
-        public double Radius { get; set; }
+        internal double Radius { get; }
 
         /// <summary>A closed polyline of <paramref name="precision"/> vertices on the circle.</summary>
         public LwPolyline ToPolyline(int precision) =>
@@ -302,7 +302,7 @@ namespace netDxf.Entities
     public class Arc : EntityObject
     {
         /// <summary>Angles in degrees, counter-clockwise from the X axis.</summary>
-        public Arc(Vector3 center, double radius, double startAngle, double endAngle)
+        internal Arc(Vector3 center, double radius, double startAngle, double endAngle)
         {
             Center = center;
             Radius = radius;
@@ -310,13 +310,13 @@ namespace netDxf.Entities
             EndAngle = endAngle;
         }
 
-        public Vector3 Center { get; set; }
+        internal Vector3 Center { get; }
 
-        public double Radius { get; set; }
+        internal double Radius { get; }
 
-        public double StartAngle { get; set; }
+        internal double StartAngle { get; }
 
-        public double EndAngle { get; set; }
+        internal double EndAngle { get; }
 
         /// <summary>An open polyline of <paramref name="precision"/> pieces from the start to the end angle.</summary>
         public LwPolyline ToPolyline(int precision)
@@ -334,7 +334,7 @@ namespace netDxf.Entities
     {
         /// <summary>The major axis as a vector from the centre, the minor axis as its ratio, and the start
         /// and end as parameters in radians (0 and 2π for a whole ellipse).</summary>
-        public Ellipse(Vector3 center, Vector3 majorAxisEnd, double ratio, double startParameter, double endParameter)
+        internal Ellipse(Vector3 center, Vector3 majorAxisEnd, double ratio, double startParameter, double endParameter)
         {
             Center = center;
             MajorAxisEnd = majorAxisEnd;
@@ -343,17 +343,17 @@ namespace netDxf.Entities
             EndParameter = endParameter;
         }
 
-        public Vector3 Center { get; set; }
+        internal Vector3 Center { get; }
 
-        public Vector3 MajorAxisEnd { get; set; }
+        internal Vector3 MajorAxisEnd { get; }
 
-        public double Ratio { get; set; }
+        internal double Ratio { get; }
 
-        public double StartParameter { get; set; }
+        internal double StartParameter { get; }
 
-        public double EndParameter { get; set; }
+        internal double EndParameter { get; }
 
-        public bool IsFullEllipse => Math.Abs(Math.Abs(EndParameter - StartParameter) - 2 * Math.PI) < 1e-9;
+        internal bool IsFullEllipse => Math.Abs(Math.Abs(EndParameter - StartParameter) - 2 * Math.PI) < 1e-9;
 
         /// <summary>Closed with <paramref name="precision"/> vertices for a whole ellipse, else open with
         /// <paramref name="precision"/> pieces.</summary>
@@ -376,7 +376,7 @@ namespace netDxf.Entities
     /// <summary>A NURBS curve: degree, control points with weights, and knots.</summary>
     public class Spline : EntityObject
     {
-        public Spline(IEnumerable<Vector3> controlPoints, IEnumerable<double> weights, IEnumerable<double> knots, short degree, bool isClosed)
+        internal Spline(IEnumerable<Vector3> controlPoints, IEnumerable<double> weights, IEnumerable<double> knots, short degree, bool isClosed)
         {
             ControlPoints = controlPoints.ToList();
             Weights = weights.ToList();
@@ -387,13 +387,13 @@ namespace netDxf.Entities
 
         public IReadOnlyList<Vector3> ControlPoints { get; }
 
-        public IReadOnlyList<double> Weights { get; }
+        internal IReadOnlyList<double> Weights { get; }
 
         public IReadOnlyList<double> Knots { get; }
 
-        public short Degree { get; }
+        internal short Degree { get; }
 
-        public bool IsClosed { get; }
+        internal bool IsClosed { get; }
 
         /// <summary>The curve evaluated at <paramref name="precision"/> + 1 even steps of its parameter
         /// (<paramref name="precision"/> for a closed one). Knots that do not fit the control points throw.</summary>
@@ -471,10 +471,10 @@ namespace netDxf.Entities
 
         public Vector3 Position { get; set; }
 
-        public Vector3 Scale { get; set; }
+        internal Vector3 Scale { get; }
 
         /// <summary>Degrees counter-clockwise.</summary>
-        public double Rotation { get; set; }
+        internal double Rotation { get; }
 
         /// <summary>The block's entities as placed by this insert; those on layer 0 take the insert's layer
         /// and those coloured by block its colour.</summary>

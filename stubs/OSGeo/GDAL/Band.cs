@@ -9,7 +9,7 @@ namespace OSGeo.GDAL
     public class Band
     {
         private readonly Dataset owner;
-        internal readonly double[] Values;
+        private Cells cells;
         internal readonly Dictionary<string, string> Metadata = new Dictionary<string, string>();
         internal double? NoData;
         internal ColorInterp ColorInterpretation;
@@ -19,7 +19,16 @@ namespace OSGeo.GDAL
             this.owner = owner;
             DataType = type;
             ColorInterpretation = interpretation;
-            Values = new double[(long)owner.Width * owner.Height];
+        }
+
+        /// <summary>The cells, row after row; a file's are read when first asked for.</summary>
+        internal Cells Values
+        {
+            get
+            {
+                owner.Load();
+                return cells ?? (cells = new Cells(DataType, (long)owner.Width * owner.Height));
+            }
         }
 
         public DataType DataType { get; }
@@ -214,6 +223,70 @@ namespace OSGeo.GDAL
             {
                 throw new ApplicationException("Access window out of range in RasterIO().");
             }
+        }
+    }
+
+    /// <summary>Cell values kept as narrow as their type allows: bytes for 8-bit types, floats for
+    /// 16-bit and 32-bit float types, doubles for the rest.</summary>
+    internal sealed class Cells
+    {
+        private readonly byte[] bytes;
+        private readonly bool signed;
+        private readonly float[] floats;
+        private readonly double[] doubles;
+
+        public Cells(DataType type, long count)
+        {
+            Length = count;
+            signed = type == DataType.GDT_Int8;
+            switch (type)
+            {
+                case DataType.GDT_Byte:
+                case DataType.GDT_Int8:
+                    bytes = new byte[count];
+                    break;
+                case DataType.GDT_UInt16:
+                case DataType.GDT_Int16:
+                case DataType.GDT_Float32:
+                    floats = new float[count];
+                    break;
+                default:
+                    doubles = new double[count];
+                    break;
+            }
+        }
+
+        public long Length { get; }
+
+        public double this[long index]
+        {
+            get => bytes != null ? (signed ? (sbyte)bytes[index] : bytes[index]) : floats != null ? floats[index] : doubles[index];
+            set
+            {
+                if (bytes != null)
+                {
+                    bytes[index] = signed ? (byte)(sbyte)value : (byte)value;
+                }
+                else if (floats != null)
+                {
+                    floats[index] = (float)value;
+                }
+                else
+                {
+                    doubles[index] = value;
+                }
+            }
+        }
+
+        public double[] ToArray()
+        {
+            var copy = new double[Length];
+            for (long i = 0; i < Length; i++)
+            {
+                copy[i] = this[i];
+            }
+
+            return copy;
         }
     }
 }

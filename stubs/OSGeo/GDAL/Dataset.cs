@@ -19,6 +19,9 @@ namespace OSGeo.GDAL
         internal readonly Dictionary<string, string> Metadata = new Dictionary<string, string>();
         internal bool Dirty;
 
+        /// <summary>Reads the cells of a dataset opened from a file, once, when first needed.</summary>
+        internal Action<Dataset> Loader;
+
         internal Dataset(string path, Access access, int width, int height)
         {
             Path = path;
@@ -50,8 +53,6 @@ namespace OSGeo.GDAL
 
         public string GetProjection() => Projection;
 
-        public string GetProjectionRef() => Projection;
-
         /// <summary>Accepts WKT or "EPSG:n"; an empty string clears the projection.</summary>
         public int SetProjection(string prj)
         {
@@ -74,13 +75,6 @@ namespace OSGeo.GDAL
 
         public string GetMetadataItem(string pszName, string pszDomain) =>
             string.IsNullOrEmpty(pszDomain) && Metadata.TryGetValue(pszName, out string value) ? value : null;
-
-        public int SetMetadataItem(string pszName, string pszValue, string pszDomain)
-        {
-            Metadata[pszName] = pszValue;
-            MarkChanged();
-            return 0;
-        }
 
         public void FlushCache()
         {
@@ -131,6 +125,16 @@ namespace OSGeo.GDAL
             }
 
             return 0;
+        }
+
+        internal void Load()
+        {
+            Action<Dataset> loader = Loader;
+            if (loader != null)
+            {
+                Loader = null;
+                loader(this);
+            }
         }
 
         internal void MarkChanged()

@@ -246,7 +246,7 @@ namespace OSGeo.GDAL
         {
             Dataset owner = targetBand.Owner;
             int width = owner.Width, height = owner.Height;
-            double[] original = (double[])targetBand.Values.Clone();
+            double[] original = targetBand.Values.ToArray();
             bool Valid(int column, int row) =>
                 targetBand.IsData(original[(long)row * width + column]) && (maskBand == null || maskBand.Values[(long)row * width + column] != 0);
             var filled = new List<long>();
@@ -299,7 +299,7 @@ namespace OSGeo.GDAL
 
             for (int pass = 0; pass < smoothingIterations; pass++)
             {
-                double[] current = (double[])targetBand.Values.Clone();
+                double[] current = targetBand.Values.ToArray();
                 foreach (long index in filled)
                 {
                     int row = (int)(index / width), column = (int)(index % width);

@@ -57,7 +57,13 @@ namespace OSGeo.GDAL
                     dataset.Bands.Add(new Band(dataset, type, Interpretation(photometric, b)));
                 }
 
-                ReadCells(tiff, dataset, samples, bits / 8, planar);
+                dataset.Loader = loading =>
+                {
+                    using (Tiff cells = Tiff.Open(path, "r") ?? throw new ApplicationException("Cannot reopen " + path))
+                    {
+                        ReadCells(cells, loading, samples, bits / 8, planar);
+                    }
+                };
                 ReadGeoreference(tiff, dataset);
                 if (tiff.GetField(TiffTag.GDAL_NODATA) is FieldValue[] noData
                     && double.TryParse(Text(noData), NumberStyles.Float, CultureInfo.InvariantCulture, out double value))
@@ -77,6 +83,7 @@ namespace OSGeo.GDAL
         public static void Write(Dataset dataset)
         {
             Prepare();
+            dataset.Load();
             string folder = Path.GetDirectoryName(Path.GetFullPath(dataset.Path));
             Directory.CreateDirectory(folder);
             using (Tiff tiff = Tiff.Open(dataset.Path, "w") ?? throw new ApplicationException("Attempt to create new tiff file `" + dataset.Path + "' failed"))

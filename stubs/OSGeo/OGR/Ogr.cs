@@ -54,7 +54,7 @@ namespace OSGeo.OGR
 
     public static class Ogr
     {
-        public const string ShapefileDriverName = "ESRI Shapefile";
+        internal const string ShapefileDriverName = "ESRI Shapefile";
 
         public static Driver GetDriverByName(string name) =>
             string.Equals(name, ShapefileDriverName, StringComparison.OrdinalIgnoreCase) ? new Driver() : null;

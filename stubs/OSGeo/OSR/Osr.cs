@@ -64,7 +64,7 @@ namespace OSGeo.OSR
             this.name = name;
         }
 
-        public string auth_name { get; }
+        internal string auth_name { get; }
 
         public string code { get; }
 
