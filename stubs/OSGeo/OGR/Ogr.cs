@@ -113,7 +113,7 @@ namespace OSGeo.OGR
 
         public Layer GetLayerByIndex(int index) => index >= 0 && index < layers.Count ? layers[index] : null;
 
-        /// <summary>Options read: SHPT=POINT|ARC|POLYGON|MULTIPOINT with Z or M, and ENCODING.</summary>
+        /// <summary>Options read: SHPT=POINT|ARC|POLYGON|MULTIPOINT with Z or M (else the geometry type decides), and ENCODING.</summary>
         public Layer CreateLayer(string name, OSR.SpatialReference srs, wkbGeometryType geom_type, string[] options)
         {
             var layer = new Layer(name, srs, geom_type, Path.Combine(folder, name + ".shp"), options ?? new string[0]);

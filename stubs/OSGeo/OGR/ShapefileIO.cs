@@ -12,6 +12,7 @@ using NetTopologySuite.Geometries;
 using NetTopologySuite.IO.Esri;
 using NetTopologySuite.IO.Esri.Dbf;
 using NetTopologySuite.IO.Esri.Dbf.Fields;
+using NetTopologySuite.IO.Esri.Shapefiles.Readers;
 using NetTopologySuite.IO.Esri.Shapefiles.Writers;
 using NtsGeometry = NetTopologySuite.Geometries.Geometry;
 
@@ -21,7 +22,8 @@ namespace OSGeo.OGR
     {
         public static Layer Read(string path)
         {
-            using (var reader = Shapefile.OpenRead(path))
+            // Shapes that break the format's rules (such as ring order) are mended, not refused, as OGR reads them.
+            using (var reader = Shapefile.OpenRead(path, new ShapefileReaderOptions { GeometryBuilderMode = GeometryBuilderMode.QuickFixInvalidShapes }))
             {
                 bool hasZ = reader.ShapeType.HasZ();
                 bool hasM = reader.ShapeType.HasM() && !hasZ;
@@ -130,8 +132,10 @@ namespace OSGeo.OGR
                     case "POLYGONZM": return ShapeType.PolygonZM;
                     case "MULTIPOINTZ":
                     case "MULTIPOINTZM": return ShapeType.MultiPointZM;
-                    default: throw new ApplicationException("Unsupported SHPT: " + shpt);
                 }
+
+                // Any other value (DorveTo's own come through StringResolver) leaves the choice to
+                // the layer's geometry type, which names the same shape type.
             }
 
             bool z = ((int)layer.GeometryType & 0x80000000) != 0 || (int)layer.GeometryType / 1000 % 2 == 1;
@@ -247,8 +251,14 @@ namespace OSGeo.OGR
             }
 
             Coordinate[] Vertices(Geometry g) => g.Points.Select(p => hasZ ? new CoordinateZ(p.X, p.Y, double.IsNaN(p.Z) ? 0 : p.Z) : new Coordinate(p.X, p.Y)).ToArray();
-            Polygon ToPolygon(Geometry g) => factory.CreatePolygon(factory.CreateLinearRing(Vertices(g.Parts[0])),
-                g.Parts.Skip(1).Select(h => factory.CreateLinearRing(Vertices(h))).ToArray());
+            // The format wants outer rings clockwise and holes counter-clockwise.
+            LinearRing Ring(Geometry g, bool clockwise)
+            {
+                LinearRing ring = factory.CreateLinearRing(Vertices(g));
+                return ring.IsCCW == clockwise ? (LinearRing)ring.Reverse() : ring;
+            }
+
+            Polygon ToPolygon(Geometry g) => factory.CreatePolygon(Ring(g.Parts[0], true), g.Parts.Skip(1).Select(h => Ring(h, false)).ToArray());
 
             switch (((int)geometry.GetGeometryType() & 0xFFFF) % 1000)
             {
