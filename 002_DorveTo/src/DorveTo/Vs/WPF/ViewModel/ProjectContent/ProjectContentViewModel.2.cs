@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using Microsoft.Practices.Unity;
+using Unity;
 using PostSharp.Extensibility;
 using PostSharp.Patterns.Model;
 using DorveTo.Core.Common.Domain.Project;
@@ -23,7 +23,7 @@ namespace DorveTo.Vs.WPF.ViewModel.ProjectContent
     ///  because of the race condition stuff with signals.  We don't want to resync anything at this point, we already did it in the event handler.
     /// </summary>
     [NotifyPropertyChanged]
-    internal class ProjectContentViewModel:
+    internal partial class ProjectContentViewModel:
         ViewModelBase, IProjectContentViewModelService
     {
         #region constructor
