@@ -1,9 +1,10 @@
 using System.Threading.Tasks;
 
 /// <summary>
-/// Forwards lifecycle calls to the list; each returned task is already complete.
+/// The user's undo and redo: forwards them to the change list; each returned task is already
+/// complete.
 /// </summary>
-internal sealed class AsyncInterceptor : IAsyncLifecycle
+internal sealed class AsyncInterceptor : IStartupService
 {
     private readonly IObservableList list;
 
@@ -12,15 +13,15 @@ internal sealed class AsyncInterceptor : IAsyncLifecycle
         this.list = list;
     }
 
-    Task IAsyncLifecycle.InitializeAsync()
+    Task IStartupService.InitializeAsync()
     {
-        this.list.InitializeAsync();
+        this.list.Undo();
         return Task.CompletedTask;
     }
 
-    Task IAsyncLifecycle.ShutdownAsync()
+    Task IStartupService.ShutdownAsync()
     {
-        this.list.ShutdownAsync();
+        this.list.Redo();
         return Task.CompletedTask;
     }
 }

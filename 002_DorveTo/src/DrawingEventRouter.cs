@@ -38,7 +38,7 @@ internal sealed partial class DrawingEventRouter
         // An index equal to the count means the change was at the end; then every overlapping
         // clean record is invalidated, not just those that refer to the index.
         bool isLastIndex = _indexedSource.GetCount() == index;
-        using (_undoManager.BeginBatch())
+        using (_undoManager.BeginChange())
         {
             foreach (HighlightFeature feature in GetFeatures())
             {
@@ -78,7 +78,7 @@ internal sealed partial class DrawingEventRouter
     private void OnIndexRemoved(int index)
     {
         // One undo batch covers both passes, so removing an index undoes as one step.
-        using (_undoManager.BeginBatch())
+        using (_undoManager.BeginChange())
         {
             IList<HighlightFeature> features = GetFeatures();
             foreach (HighlightFeature feature in features)

@@ -282,6 +282,6 @@ internal sealed class ElementRegistrar : ItemVisitor2
 	/// </summary>
 	private void TrackElement(IPropertyProvider element)
 	{
-		_undoManager.Register(element);
+		_undoManager.ItemLoaded(element);
 	}
 }

@@ -178,10 +178,10 @@ internal sealed class GroupLayerRegistry : IEventStreamProvider, IIndexedSource,
             }
 
             IEnumerable<IPropertyProvider> nextShapes = shapesByGroup[groupId].SelectMany(entry => entry.Value);
-            using (undoManager.BeginTransaction())
+            using (undoManager.BeginChange())
             {
                 Func<Func<object>> undo = SwitchGroup(groupId, nextShapes, previousShapes);
-                undoManager.Execute(undo);
+                undoManager.Record(undo);
             }
         }
     }
@@ -234,7 +234,7 @@ internal sealed class GroupLayerRegistry : IEventStreamProvider, IIndexedSource,
         nextGroupId++;
         string uniqueName = MakeUniqueName(name, null);
         Func<Func<object>> undo = CreateGroup(groupId, uniqueName);
-        undoManager.Execute(undo);
+        undoManager.Record(undo);
         return groupId;
     }
 
@@ -242,7 +242,7 @@ internal sealed class GroupLayerRegistry : IEventStreamProvider, IIndexedSource,
     {
         string uniqueName = MakeUniqueName(name, groupId);
         Func<Func<object>> undo = RenameGroup(groupId, uniqueName);
-        undoManager.Execute(undo);
+        undoManager.Record(undo);
     }
 
     /// <summary>
@@ -252,11 +252,11 @@ internal sealed class GroupLayerRegistry : IEventStreamProvider, IIndexedSource,
     /// </summary>
     void IEventStreamProvider.RemoveAt(int groupId)
     {
-        using (undoManager.BeginTransaction())
+        using (undoManager.BeginChange())
         {
             groupRemovingSubject.OnNext(groupId);
             Func<Func<object>> undo = RemoveGroup(groupId, groupNames[groupId]);
-            undoManager.Execute(undo);
+            undoManager.Record(undo);
         }
     }
 

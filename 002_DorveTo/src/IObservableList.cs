@@ -1,11 +1,11 @@
 /// <summary>
-/// Connect returns a handle whose disposal ends the connection.
+/// DeferChanges returns a handle whose disposal ends the deferral and publishes what it held.
 /// </summary>
 internal interface IObservableList {
-    System.IObservable<System.Collections.Generic.IReadOnlyList<IPayloadReceiver>> ObserveItems();
-    System.IDisposable Connect();
-    bool IsConnected();
-    void Start();
-    void Stop();
+    System.IObservable<System.Collections.Generic.IReadOnlyList<IPayloadReceiver>> ObserveChanges();
+    System.IDisposable DeferChanges();
+    bool IsDeferring();
+    void Undo();
+    void Redo();
     void Clear();
 }

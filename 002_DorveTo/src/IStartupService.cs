@@ -1,5 +1,5 @@
 /// <summary>
-/// Startup and shutdown for the application, both asynchronous.
+/// The user's undo (InitializeAsync) and redo (ShutdownAsync), both asynchronous.
 /// </summary>
 internal interface IStartupService
 {

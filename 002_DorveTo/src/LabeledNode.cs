@@ -15,7 +15,7 @@
             return _string;
         }
 
-        protected override void __n741118dcc17fcec8a0c5f196(MessageHandlerBase2 context)
+        protected override void Accept(MessageHandlerBase2 context)
         {
             // Passes itself back so the context picks the overload for this type.
             context.Handle(this);

@@ -8,11 +8,11 @@ internal abstract class MessageHandlerBase2
 
     public abstract void Handle(IAcceptor item);
 
-    public abstract void Handle(hel item);
+    public abstract void Handle(ILayerRemovePayload item);
 
     public abstract void Handle(IDescribedPayload item);
 
-    public abstract void Handle(hzx item);
+    public abstract void Handle(ILayerRenamePayload item);
 
     public abstract void Handle(IProjectItemHandler item);
 

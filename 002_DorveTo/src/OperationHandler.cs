@@ -10,7 +10,7 @@ internal abstract class OperationHandler : IProjectItemOperation, IPayloadReceiv
 
 	public abstract ProjectItemOperationType GetOperationType();
 
-	protected abstract void Receive(MessageHandlerBase2 message);
+	protected abstract void Accept(MessageHandlerBase2 message);
 
 	public OperationHandler(IPropertyProvider itemContext, int index)
 	{
@@ -31,8 +31,8 @@ internal abstract class OperationHandler : IProjectItemOperation, IPayloadReceiv
 	/// <summary>
 	/// The explicit interface member keeps the receive entry point off the public surface.
 	/// </summary>
-	void IPayloadReceiver.Receive(MessageHandlerBase2 message)
+	void IPayloadReceiver.Accept(MessageHandlerBase2 message)
 	{
-		Receive(message);
+		Accept(message);
 	}
 }

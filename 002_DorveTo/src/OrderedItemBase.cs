@@ -1,5 +1,3 @@
-using System.Collections.Immutable;
-
 /// <summary>
 /// Base for coded items that carry a version and a code fixed at construction.
 /// </summary>
@@ -27,14 +25,14 @@ internal abstract class OrderedItemBase : IVersionedItem, IPayloadReceiver
         return result;
     }
 
-    protected abstract void Receive(MessageHandlerBase2 handler);
+    protected abstract void Accept(MessageHandlerBase2 handler);
 
     /// <summary>
     /// The explicit interface member forwards to the protected override, so subclasses handle
     /// payloads without exposing Receive publicly.
     /// </summary>
-    void IPayloadReceiver.Receive(MessageHandlerBase2 handler)
+    void IPayloadReceiver.Accept(MessageHandlerBase2 handler)
     {
-        this.Receive(handler);
+        this.Accept(handler);
     }
 }

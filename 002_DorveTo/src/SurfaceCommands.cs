@@ -46,6 +46,7 @@ internal static class SurfaceCommands
         registry.RegisterMapping<IPositionProvider, LayerNameRegistry>();
         registry.RegisterMapping<IProjectNamingSettings, LayerNameRegistry>();
         registry.RegisterMapping<IObservableList, ChangeTracker>();
+        registry.RegisterMapping<IStartupService, AsyncInterceptor>();
         registry.RegisterMapping<IHorizontalSystemSource, LayerNameRegistry>();
         registry.RegisterMapping<ICoordinateSystemSink, LayerNameRegistry>();
         registry.RegisterMapping<ITerrainLensSettings, TerrainLensViewModel>();

@@ -1,5 +1,9 @@
 internal sealed class VisitableItem : OrderedItemBase, IAcceptor, IVersionedItem, IPayloadReceiver
 {
+    public VisitableItem(int id, string name) : base(id, name)
+    {
+    }
+
     /// <summary>
     /// Double dispatch: the handler picks its overload from this concrete type.
     /// </summary>

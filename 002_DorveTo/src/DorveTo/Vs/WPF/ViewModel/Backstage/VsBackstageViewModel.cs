@@ -30,7 +30,7 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage
         private readonly IAsyncInitializer3 _vsProjectTemplateFeatureService;
         private readonly IProjectOperations _vsProjectFeatureService;
 
-        private readonly IUserUndoService _userUndoService;
+        private readonly IStartupService _userUndoService;
 
         private bool _isOpenTabSelected;
         private BackstageTab _selectedBackstageTab;
@@ -137,7 +137,7 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage
             IViewModelFactory viewModelFactory,
             IAsyncInitializer3 vsProjectTemplateFeatureService,
             IProjectOperations vsProjectFeatureService,
-            IUserUndoService userUndoService)
+            IStartupService userUndoService)
         {
             _applicationService = applicationService;
             _layoutService = layoutService;

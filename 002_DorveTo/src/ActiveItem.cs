@@ -1,0 +1,6 @@
+/// <summary>
+/// An item was removed.
+/// </summary>
+internal interface ActiveItem : IProjectItemOperation, IPayloadReceiver
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// An item was loaded into the project's content.
+/// </summary>
+internal interface IGroupItem : IProjectItemOperation, IPayloadReceiver
+{
+}

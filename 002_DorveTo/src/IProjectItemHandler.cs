@@ -1,0 +1,6 @@
+/// <summary>
+/// An item was created.
+/// </summary>
+internal interface IProjectItemHandler : IProjectItemOperation, IPayloadReceiver
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks a payload that carries a visibility.
+/// </summary>
+internal interface IVisibility2
+{
+}
