@@ -26,7 +26,7 @@ sealed class ApplicationModeManager : IGuiModeSource, IActionable
     unitObservables.FirstUnitStream().Subscribe(FirstUnitStream_Changed);
     unitObservables.SecondUnitStream().Subscribe(SecondUnitStream_Changed);
     documentSession.IsOpenChanges().Subscribe(DocumentSession_IsOpenHasChanged);
-    documentModel.ObserveDirty().Subscribe(WorkspaceViewModel_HasCanvasHasChanged);
+    documentModel.ForHasExtent().Subscribe(WorkspaceViewModel_HasCanvasHasChanged);
   }
 
   ApplicationGuiMode IGuiModeSource.GetGuiMode() => ApplicationMode;

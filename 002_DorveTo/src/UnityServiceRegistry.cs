@@ -23,7 +23,14 @@ public sealed class UnityServiceRegistry : ITypeRegistry
 
   void ITypeRegistry.RegisterMapping<TInterface, TImplementation>()
   {
-    this._container.RegisterType<TInterface, TImplementation>(new ContainerControlledLifetimeManager());
+    // The one instance belongs to the implementation, so every interface mapped to it shares it
+    // (in Unity 5 a lifetime given with the mapping would make one instance per interface).
+    if (!this._container.IsRegistered<TImplementation>())
+    {
+      this._container.RegisterType<TImplementation>(new ContainerControlledLifetimeManager());
+    }
+
+    this._container.RegisterType<TInterface, TImplementation>();
   }
 
   /// <summary>
