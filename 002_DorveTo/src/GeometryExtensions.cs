@@ -166,8 +166,8 @@ internal static class GeometryExtensions
             d.Y * Math.Abs(e.Y) +
             d.Z * Math.Abs(e.Z);
 
-        // This result is compared with the non-negative f, so it is taken as an unsigned distance.
-        double g = FacetFactory.DistanceTo(plane, c);
+        // Compared with the non-negative f, so the distance is taken unsigned.
+        double g = Math.Abs(FacetFactory.DistanceTo(plane, c));
 
         // 平面とBOXの中心との距離 <= 投影したBOXの半径
         return g <= f;

@@ -397,7 +397,7 @@ internal sealed class SurveyCommands : SurfaceFeatureService
 
     private async Task TriangulateAsync()
     {
-        var input = this.solver.GetInput();
+        var input = this.solver.GetPrimaryResult();
         // Missing input is reported before any progress dialog opens.
         if (input == null)
         {

@@ -71,7 +71,7 @@ internal sealed class TerrainStatePresenter : IAccessService, ITerrainStateQueri
 
     Task IAccessService.SetTimeout(int stateId) => ActivateState(stateId);
 
-    Task<bool> IAccessService.AddAsync(string stateName) => AddStateCore(stateName);
+    Task<bool> IAccessService.CheckKey(string stateName) => AddStateCore(stateName);
 
     Task<bool> IAccessService.CheckAccess(int stateId, string newName) => RenameStateCore(stateId, newName);
 

@@ -35,6 +35,15 @@ internal struct Triangle
     public readonly Vector32 Second() { return second; }
     public readonly Vector32 Third() { return third; }
 
+    public readonly Vector32 GetFirstCorner() => first;
+    public readonly Vector32 GetSecondCorner() => second;
+    public readonly Vector32 GetThirdCorner() => third;
+    public readonly Vector32 GetVertex0() => first;
+    public readonly Vector32 GetVertex1() => second;
+    public readonly Vector32 GetVertex2() => third;
+    public IReadOnlyCollection<Vector32> GetCorners() => ToList();
+
+
     /// <summary>
     /// Builds a new list on each call, in first, second, third order.
     /// </summary>

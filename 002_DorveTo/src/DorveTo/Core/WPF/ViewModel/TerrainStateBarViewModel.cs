@@ -54,7 +54,7 @@ namespace DorveTo.Core.WPF.ViewModel
 
         private async Task ExecuteAddCommand(string header)
         {
-            await _terrainStateFeatureService.CreateTerrainState(header);
+            await _terrainStateFeatureService.CheckKey(header);
 
             RefreshActiveTerrainStateForGui();
         }
