@@ -75,7 +75,7 @@ internal sealed class BoundaryCircleDrawingTool : SurveyMapViewModelBase
         return false;
     }
 
-    protected override bool IsMultiSelectEnabled()
+    protected override bool CanPublishSelection()
     {
         return false;
     }
@@ -105,7 +105,7 @@ internal sealed class BoundaryCircleDrawingTool : SurveyMapViewModelBase
         return false;
     }
 
-    protected override bool IsDrawingTool()
+    protected override bool CanCopyLabels()
     {
         return true;
     }

@@ -39,7 +39,7 @@ internal sealed partial class CoordinateSystemCatalog2 : ICoordinateSystemServic
         }
 
         // The three local ground systems cover the whole earth. Their codes 99999, 99998 and 99997
-        // are the keys that GetLocalHorizontalSystem and the WKT fallback look up. Their WKT
+        // are the keys that GetDefaultHorizontalSystemFor and the WKT fallback look up. Their WKT
         // strings must stay identical to the literals in ParseUnitSet.
         GeographicBBox world = GeographicBBox.FullEarthBbox;
         string useageDescription = string.Empty; // match what OSR returns so we don't confuse the user
@@ -490,7 +490,7 @@ internal sealed partial class CoordinateSystemCatalog2 : ICoordinateSystemServic
             && crs.Epsg != 3857);
     }
 
-    IEnumerable<HorizontalCoordinateSystem> ICoordinateSystemService.GetSupportedHorizontalSystems()
+    IEnumerable<HorizontalCoordinateSystem> ICoordinateSystemService.GetAllHorizontalSystems()
     {
         // Local systems are removed, and the rest are sorted case-insensitively by description for
         // display.
@@ -599,7 +599,7 @@ internal sealed partial class CoordinateSystemCatalog2 : ICoordinateSystemServic
     #region Epsg
     private HorizontalCoordinateSystem ImportHorizontalCoordinateSystemEpsg(int epsg)
     {
-        // An unknown code returns null rather than throwing. GetLocalHorizontalSystem uses the
+        // An unknown code returns null rather than throwing. GetDefaultHorizontalSystemFor uses the
         // indexer directly and does throw.
         return _horizontalCoordinateSystemMap.ContainsKey(epsg) ? _horizontalCoordinateSystemMap[epsg] : null;
     }
@@ -741,7 +741,7 @@ internal sealed partial class CoordinateSystemCatalog2 : ICoordinateSystemServic
         return ImportHorizontalCoordinateSystemEpsg(4326);
     }
 
-    HorizontalCoordinateSystem ICoordinateSystemService.GetLocalHorizontalSystem(MeasurementSystem measurementSystem)
+    HorizontalCoordinateSystem ICoordinateSystemService.GetDefaultHorizontalSystemFor(MeasurementSystem measurementSystem)
     {
         switch (measurementSystem)
         {

@@ -60,12 +60,9 @@ internal sealed class CoordinateSystemTransformer : IMeasurementSession, IDispos
         _lengthScale = MeasurementSystemHelper.ConvertTo(sourceLengthUnit, targetLengthUnit, 1.0);
     }
 
-    public bool HasTransformation
+    public bool IsAvailable()
     {
-        get
-        {
-            return _transformation != null;
-        }
+        return _transformation != null;
     }
 
     public CompoundCoordinateSystem GetCoordinateSystem()

@@ -107,7 +107,7 @@ internal sealed class CutFillExtractionTask : SurveyMapViewModelBase
     return false;
   }
 
-  protected override bool UseDensifyMethodInput()
+  protected override bool CanPublishSelection()
   {
     return false;
   }
@@ -137,7 +137,7 @@ internal sealed class CutFillExtractionTask : SurveyMapViewModelBase
     return true;
   }
 
-  protected override bool UseSlopeInput()
+  protected override bool CanCopyLabels()
   {
     return false;
   }

@@ -2,19 +2,6 @@ using System;
 
 using DorveTo.Core.Common.Domain.CoordinateSystem;
 
-using DorveTo.Core.Revit2023.Geometry;
-using DorveTo.Core.Revit2023.Geometry.Xyz;
-
-using DorveTo.Interface.Revit2023.ExternalApi;
-using DorveTo.Interface.Revit2023.Geometry;
-using DorveTo.Interface.Revit2023.RevitDb;
-
-using DorveTo.Core.Revit2023.RevitDb;
-
-using DorveTo.Interface.ExternalApi;
-
-using DorveTo.Interface.Geometry.Line;
-
 /// <summary>
 /// Visitor that records, for the last applied source, a factory producing the matching result
 /// object.

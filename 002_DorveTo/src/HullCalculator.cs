@@ -4,35 +4,6 @@ using PostSharp.Aspects;
 
 using DorveTo.Core.Common.Domain.CoordinateSystem;
 
-using DorveTo.Core.Revit2023.Computation.Vertex;
-using DorveTo.Core.Revit2023.RevitDb;
-using DorveTo.Core.Revit2023.Geometry;
-using DorveTo.Core.Revit2023.Geometry.Xyz;
-
-using DorveTo.Interface.Revit2023.ExternalApi;
-using DorveTo.Interface.Revit2023.Geometry;
-using DorveTo.Interface.Revit2023.Geometry.Mesh;
-using DorveTo.Interface.Revit2023.RevitDb;
-
-using DorveTo.Interface.Surface.Model;
-using DorveTo.Interface.WPF.Model.Point;
-using DorveTo.Interface.ExternalApi;
-
-using DorveTo.Core.WPF.Computation;
-
-using DorveTo.Core.WPF.ExternalApi;
-
-using DorveTo.Core.WPF.Helper;
-
-using DorveTo.Interface.Import.Factory.ProgressBar;
-using DorveTo.Interface.RevitDb;
-
-using DorveTo.Interface.WPF.Application.Command.CoordinateSystem;
-using DorveTo.Interface.WPF.Application.RevitCommnad;
-
-using DorveTo.Interface.WPF.HostApi;
-using DorveTo.Interface.WPF.Computation;
-
 using DorveTo.Core.Resources.L10N.Biz;
 
 /// <summary>

@@ -9,7 +9,7 @@ internal interface IJobScheduler
 {
     Task ReportProgress(TerrainBuildMode mode, int step, double progress, int total);
     Task ReportStep(TerrainBuildMode mode, int step, double progress);
-    Task Start();
+    Task CalculateAll();
     Task Cancel(Guid jobId);
     Task Complete();
 }

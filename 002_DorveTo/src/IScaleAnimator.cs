@@ -1,7 +1,8 @@
 /// <summary>
-/// Zoom uses a multiplicative factor, so a factor of 1 leaves the scale unchanged.
+/// Offsets the terrain by a level: under each drawn boundary stroke, or over the whole document
+/// extent.
 /// </summary>
 internal interface IScaleAnimator {
-    System.Threading.Tasks.Task ZoomAsync(double factor);
-    System.Threading.Tasks.Task RotateAsync(double angle);
+    System.Threading.Tasks.Task OffsetTerrainAsync(double offset);
+    System.Threading.Tasks.Task CreateExtentModifierAsync(double offset);
 }

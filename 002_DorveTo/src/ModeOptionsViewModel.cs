@@ -113,7 +113,7 @@ internal sealed class ModeOptionsViewModel : IJobScheduler,
         return CalculateCutFillAsync();
     }
 
-    async Task IStepRunner.RunStepAsync(HighlightFeature feature, Func<double, Task> progressCallback)
+    async Task IStepRunner.RunAsync(HighlightFeature feature, Func<double, Task> progressCallback)
     {
         // A feature is recomputed only if it has no record for the current index or its record is
         // dirty. A clean record is left as it is.

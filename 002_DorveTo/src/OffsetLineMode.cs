@@ -83,7 +83,7 @@ internal sealed class OffsetLineMode : SurveyMapViewModelBase
         return false;
     }
 
-    protected override bool IsSnappingEnabled()
+    protected override bool CanPublishSelection()
     {
         return true;
     }
@@ -113,7 +113,7 @@ internal sealed class OffsetLineMode : SurveyMapViewModelBase
         return false;
     }
 
-    protected override bool ShowsPreview()
+    protected override bool CanCopyLabels()
     {
         return true;
     }

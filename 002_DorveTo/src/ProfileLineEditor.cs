@@ -95,31 +95,31 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
     }
 
     /// <inheritdoc/>
-    protected override bool IsGroupingEnabled => false;
+    protected override bool IsGroupingEnabled() => false;
 
     /// <inheritdoc/>
-    protected override bool ShouldClearSelection => false;
+    protected override bool ShouldClearSelection() => false;
 
     /// <inheritdoc/>
-    protected override bool IsNavigationEnabled => canNavigate;
+    protected override bool CanPublishSelection() => canNavigate;
 
     /// <inheritdoc/>
-    protected override bool GetInitialSelection => false;
+    protected override bool GetInitialSelection() => false;
 
     /// <inheritdoc/>
-    protected override bool CanUpdateSelectionGroup => canNavigate;
+    protected override bool CanUpdateSelectionGroup() => canNavigate;
 
     /// <inheritdoc/>
-    protected override bool IsSelectionEnabled => true;
+    protected override bool IsSelectionEnabled() => true;
 
     /// <inheritdoc/>
-    protected override bool GetDefaultInputState => false;
+    protected override bool GetDefaultInputState() => false;
 
     /// <inheritdoc/>
-    protected override bool GetCurrentInputState => false;
+    protected override bool GetCurrentInputState() => false;
 
     /// <inheritdoc/>
-    protected override bool IsKeyboardNavigationEnabled => true;
+    protected override bool CanCopyLabels() => true;
 
     /// <inheritdoc/>
     protected override void OnDeactivated()

@@ -220,7 +220,7 @@ internal sealed class SurveyCommands : SurfaceFeatureService
         this.itemCollection.AddItems(newSurfaces);
     }
 
-    async Task SurfaceFeatureService.CalculateOverlapAsync()
+    async Task SurfaceFeatureService.RebuildAsync()
     {
         var logArguments = new object[]
         {

@@ -96,7 +96,7 @@ internal sealed class TinEditingController : SurveyMapViewModelBase
     }
 
     /// <inheritdoc/>
-    protected override bool IsMultiSelectEnabled()
+    protected override bool CanPublishSelection()
     {
         return false;
     }
@@ -133,7 +133,7 @@ internal sealed class TinEditingController : SurveyMapViewModelBase
     }
 
     /// <inheritdoc/>
-    protected override bool IsHighlightEnabled()
+    protected override bool CanCopyLabels()
     {
         return true;
     }

@@ -65,7 +65,7 @@ internal sealed class TinTerrainRemoveInput : SurveyMapViewModelBase
         return false;
     }
 
-    protected override bool IsSnappingEnabled()
+    protected override bool CanPublishSelection()
     {
         return false;
     }
@@ -95,7 +95,7 @@ internal sealed class TinTerrainRemoveInput : SurveyMapViewModelBase
         return false;
     }
 
-    protected override bool IsCursorVisible()
+    protected override bool CanCopyLabels()
     {
         return true;
     }

@@ -43,7 +43,6 @@ internal struct Triangle
     public readonly Vector32 GetVertex2() => third;
     public IReadOnlyCollection<Vector32> GetCorners() => ToList();
 
-
     /// <summary>
     /// Builds a new list on each call, in first, second, third order.
     /// </summary>

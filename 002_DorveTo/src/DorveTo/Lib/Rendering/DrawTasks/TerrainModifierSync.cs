@@ -34,7 +34,7 @@ namespace DorveTo.Lib.Rendering.DrawTasks
         }
 
 
-        System.Threading.Tasks.Task IScaleAnimator.CreateStrokeModifiersAsync(double offset)
+        System.Threading.Tasks.Task IScaleAnimator.OffsetTerrainAsync(double offset)
         {
             return this.CreateStrokeModifiers(offset);
         }

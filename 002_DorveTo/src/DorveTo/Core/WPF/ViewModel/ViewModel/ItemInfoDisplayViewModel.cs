@@ -94,7 +94,7 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
 
         private async void RefreshVolume()
         {
-            await _volumeFeatureService.RecalculateWithUpdateActiveSurvey();
+            await _volumeFeatureService.CalculateAll();
         }
 
         private async void RefreshDensity()
