@@ -20,4 +20,8 @@ internal sealed class Edge2
     public int Start => cjgj;
 
     public int End => cjgk;
+
+    public int First => cjgj;
+
+    public int Second => cjgk;
 }

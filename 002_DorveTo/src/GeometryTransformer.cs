@@ -20,7 +20,7 @@ internal sealed class GeometryTransformer : IValueConverter2
 		this.boundsProvider = boundsProvider;
 	}
 
-	float IValueConverter2.ComputeOffsetScale(double a)
+	float IValueConverter2.ToFloatX(double a)
 	{
 		Vector33 num1 = this.boundsProvider.GetPatternA();
 		// This is the same Z mapping as ToDevice, C.Z·(a − A.Z). With A.Z = 10 and C.Z = 2, a = 15
@@ -30,52 +30,52 @@ internal sealed class GeometryTransformer : IValueConverter2
 		return (float)(num1.Z * (a + num2));
 	}
 
-	float IValueConverter2.ScaleToFloat(double a)
+	float IValueConverter2.ToFloatY(double a)
 	{
 		// This applies scale only, with no origin offset. It fits heights and lengths, not
 		// positions.
 		return (float)(this.boundsProvider.GetPatternC().Z * a);
 	}
 
-	float IValueConverter2.ScaleByRotation(double a)
+	float IValueConverter2.ToFloatZ(double a)
 	{
 		// This uses B.Z, the scene-to-world factor, so it runs opposite to ScaleToFloat.
 		return (float)(this.boundsProvider.GetPatternB().Z * a);
 	}
 
-	Point2D IValueConverter2.TranslateToLocal(Point2D a)
+	Point2D IValueConverter2.Convert(Point2D a)
 	{
 		Point2D oPoint2 = a;
 		Point2D oPoint3 = this.ToDevice(oPoint2);
 		return oPoint3;
 	}
 
-	Vector32 IValueConverter2.TranslateToLocal(Vector32 a)
+	Vector32 IValueConverter2.Convert(Vector32 a)
 	{
 		Vector32 oPoint2 = a;
 		Vector32 oPoint3 = this.ToDevice(oPoint2);
 		return oPoint3;
 	}
 
-	Vector32 IValueConverter2.InverseTransformVector(Vector32 a)
+	Vector32 IValueConverter2.ConvertBack(Vector32 a)
 	{
 		return this.ToWorld(a);
 	}
 
-	Vector33 IValueConverter2.ScaleVector(Vector33 a)
+	Vector33 IValueConverter2.ConvertVector(Vector33 a)
 	{
 		Vector33 isg = a;
 		return this.ScaleSize(isg);
 	}
 
-	Direction3D IValueConverter2.MultiplyComponents(Direction3D a)
+	Direction3D IValueConverter2.ConvertDirection(Direction3D a)
 	{
 		// Directions are scaled by C but never shifted by the origin.
 		Vector33 num = this.boundsProvider.GetPatternC();
 		return Direction3D.FromComponents(a.X * num.X, a.Y * num.Y, a.Z * num.Z);
 	}
 
-	Measurement2 IValueConverter2.TransformPairValue(Measurement2 a)
+	Measurement2 IValueConverter2.ConvertMeasurement(Measurement2 a)
 	{
 		// The origin is scaled and then shifted by A, while the bounds are sizes and are only
 		// scaled. Both use B, so the result is in world terms.
@@ -84,7 +84,7 @@ internal sealed class GeometryTransformer : IValueConverter2
 		return new Measurement2(newValue, this.ScaleSize(a.Bounds));
 	}
 
-	TetraFacets IValueConverter2.BuildTransformSet(TetraFacets a)
+	TetraFacets IValueConverter2.ConvertFacets(TetraFacets a)
 	{
 		// Corners are read from F down to A and passed to the constructor in that order.
 		// Reordering these lines would swap corners in the result.
@@ -97,21 +97,21 @@ internal sealed class GeometryTransformer : IValueConverter2
 		return new TetraFacets(newValue1, newValue2, newValue3, newValue4, newValue5, newValue6);
 	}
 
-	ReadOnlyFrameList IValueConverter2.TransformPointCollection(ReadOnlyFrameList a)
+	ReadOnlyFrameList IValueConverter2.ConvertFrames(ReadOnlyFrameList a)
 	{
 		IList<Point2D> list = a.ToList<Point2D>();
 		ReadOnlyFrameList result = GeometryExtensions4.MakeValidPath(this.ToDevicePoints(list));
 		return result;
 	}
 
-	ReadOnlyPointList IValueConverter2.TransformShape(ReadOnlyPointList a)
+	ReadOnlyPointList IValueConverter2.ConvertPoints(ReadOnlyPointList a)
 	{
 		IList<Point2D> list = a.ToList<Point2D>();
 		ReadOnlyPointList result = GeometryExtensions5.BuildPolygon(this.ToDevicePoints(list));
 		return result;
 	}
 
-	ItemGroup IValueConverter2.TransformShape(ItemGroup a)
+	ItemGroup IValueConverter2.ConvertPoints(ItemGroup a)
 	{
 		// The primary ring and every item ring go through the same device transform, so the holes
 		// stay aligned with the outline.
@@ -122,34 +122,34 @@ internal sealed class GeometryTransformer : IValueConverter2
 		return result;
 	}
 
-	ItemList IValueConverter2.TransformVectorCollection(ItemList a)
+	ItemList IValueConverter2.ConvertItems(ItemList a)
 	{
 		IList<Vector32> list = a.ToList<Vector32>();
 		ItemList result = new ItemList(this.ToDevicePoints(list));
 		return result;
 	}
 
-	ItemList IValueConverter2.TransformVectorCollectionInverse(ItemList a)
+	ItemList IValueConverter2.ConvertItemsBack(ItemList a)
 	{
 		List<Vector32> points = a.ToList<Vector32>();
 		return new ItemList(this.ToWorldPoints(points));
 	}
 
-	ItemSequence IValueConverter2.TransformVectorSet(ItemSequence a)
+	ItemSequence IValueConverter2.ConvertSequence(ItemSequence a)
 	{
 		IList<Vector32> list = a.ToList<Vector32>();
 		ItemSequence result = GeometryExtensions5.WrapRing(this.ToDevicePoints(list));
 		return result;
 	}
 
-	ItemSequence IValueConverter2.TransformVectorSetInverse(ItemSequence a)
+	ItemSequence IValueConverter2.ConvertSequenceBack(ItemSequence a)
 	{
 		List<Vector32> points = a.ToList<Vector32>();
 		ItemSequence result = GeometryExtensions5.WrapRing(this.ToWorldPoints(points));
 		return result;
 	}
 
-	Surface2 IValueConverter2.BuildVectorBundle(Surface2 a)
+	Surface2 IValueConverter2.ConvertSurface(Surface2 a)
 	{
 		// Only the points are converted, and the lines are reused unchanged. Their indices stay
 		// valid because ToDevicePoints keeps both count and order.
@@ -159,7 +159,7 @@ internal sealed class GeometryTransformer : IValueConverter2
 		return result;
 	}
 
-	Surface2 IValueConverter2.BuildVectorBundleInverse(Surface2 a)
+	Surface2 IValueConverter2.ConvertSurfaceBack(Surface2 a)
 	{
 		IList<Vector32> points = this.ToWorldPoints(a.GetPoints().ToList<Vector32>());
 		IEnumerable<LineRecord> items = a.GetLines();

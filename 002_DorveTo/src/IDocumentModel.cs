@@ -2,19 +2,19 @@
 /// Coordinate-system document model with bounds, elevation limits and validation.
 /// </summary>
 internal interface IDocumentModel {
-    System.IObservable<DorveTo.Core.Common.Toolkit.Observable.ObservableBoolean> ObserveLoaded();
-    System.IObservable<bool> ObserveDirty();
+    System.IObservable<DorveTo.Core.Common.Toolkit.Observable.ObservableBoolean> ForChanged();
+    System.IObservable<bool> ForHasExtent();
     DorveTo.Core.Common.Domain.CoordinateSystem.CompoundCoordinateSystem GetCoordinateSystem();
-    System.IObservable<DorveTo.Core.Common.Domain.CoordinateSystem.CompoundCoordinateSystem> ObserveCoordinateSystem();
+    System.IObservable<DorveTo.Core.Common.Domain.CoordinateSystem.CompoundCoordinateSystem> ForCoordinateSystemChanged();
     DorveTo.Core.Common.Domain.CoordinateSystem.CoordinateSystemAxisX GetAxisX();
     DorveTo.Core.Common.Domain.CoordinateSystem.CoordinateSystemAxisY GetAxisY();
     /// <summary>
     /// When this is false, the elevation ceiling and floor may not be meaningful.
     /// </summary>
-    bool HasElevation();
-    double GetMinX();
+    bool HasExtent();
+    double GetMaximumExtent();
     double GetMinY();
-    double GetElevationCeiling();
+    double ElevationCeiling();
     double ElevationFloor();
     Envelope GetOptions();
     /// <summary>
@@ -24,8 +24,8 @@ internal interface IDocumentModel {
     /// <summary>
     /// Overloads check either 2D points or 3D points against the model.
     /// </summary>
-    bool Contains(Point2D[] points);
-    bool Contains(Vector32[] points);
-    bool IsValidName(string name);
-    bool IsValidPath(string path);
+    bool CanInclude(Point2D[] points);
+    bool CanInclude(Vector32[] points);
+    bool CanIncludeElevation(string name);
+    bool CanIncludeRaster(string path);
 }

@@ -244,7 +244,7 @@ internal sealed class SurveyGridController : IBoundsProvider, ICoordinateSystemT
 
     #region Interface: IBoundsProvider
 
-    IObservable<ObservableBoolean> IBoundsProvider.ForChanged() {
+    IObservable<ObservableBoolean> IBoundsProvider.ObserveVisibility() {
 
         return _changed;
     }
@@ -279,7 +279,7 @@ internal sealed class SurveyGridController : IBoundsProvider, ICoordinateSystemT
         return GetMinY();
     }
 
-    double IBoundsProvider.ElevationCeiling() {
+    double IBoundsProvider.GetCellSize() {
 
         return ElevationCeiling();
     }
@@ -294,7 +294,7 @@ internal sealed class SurveyGridController : IBoundsProvider, ICoordinateSystemT
         return _inverseScale ?? new Vector33(1d, 1d, 1d);
     }
 
-    Vector33 IBoundsProvider.GetScale() {
+    Vector33 IBoundsProvider.GetPatternC() {
 
         // Valid only after UpdateScale has run, that is after a coordinate system was set or a
         // reset happened. Before that the nullable has no value.
