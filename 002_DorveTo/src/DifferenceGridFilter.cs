@@ -28,7 +28,7 @@ internal sealed class DifferenceGridFilter : IEventSubscriber, IDisposable
 		otherSource?.Dispose();
 	}
 
-	void IEventSubscriber.__n1a89c0b7102d35ad22f5480a(ProjectionGrid a)
+	void IEventSubscriber.Accept(ProjectionGrid a)
 	{
 		// The cheap bounds test skips whole grids outside the outline before any per-point polygon
 		// test.

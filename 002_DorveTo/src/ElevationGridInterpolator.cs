@@ -20,7 +20,7 @@ internal sealed class ElevationGridInterpolator : IEventSubscriber, IDisposable
 		pointBounds = ((pointGroupResource != null) ? GeometryExtensions5.ToShape(pointGroupResource.GetAllItems()) : null);
 	}
 
-	void IEventSubscriber.__n1a89c0b7102d35ad22f5480a(ProjectionGrid region)
+	void IEventSubscriber.Accept(ProjectionGrid region)
 	{
 		float[,] originalHeights = region.Samples();
 		int xRawLength = originalHeights.GetLength(0);

@@ -1,6 +1,7 @@
 /// <summary>
-/// Disposing ends the subscriptions made through Subscribe.
+/// A terrain layer that writes its heights into a projection grid when it accepts one; disposing
+/// releases what it holds.
 /// </summary>
 internal interface IEventSubscriber : System.IDisposable {
-    void Subscribe(ProjectionGrid grid);
+    void Accept(ProjectionGrid grid);
 }

@@ -22,7 +22,7 @@ internal sealed class Point2D3 : IEventSubscriber, IDisposable
         terrainBounds = MeshExtensions.GetBoundingBox(tinTerrain);
     }
 
-    void IEventSubscriber.Apply(ProjectionGrid tin)
+    void IEventSubscriber.Accept(ProjectionGrid tin)
     {
         // Only the overlap of the grid and the surface is examined. With no overlap, the grid is
         // left untouched.

@@ -17,7 +17,7 @@ internal sealed class SurfaceOffsetModifier : IEventSubscriber, IDisposable
 		bounds = GeometryExtensions5.ToShape(polygon);
 	}
 
-	void IEventSubscriber.Apply(ProjectionGrid grid)
+	void IEventSubscriber.Accept(ProjectionGrid grid)
 	{
 		// A zero offset or a grid outside the polygon's bounds changes nothing, so the whole scan
 		// is skipped.
