@@ -116,7 +116,7 @@ internal sealed class ImportValidator : IImportValidator
         return _target.ContainsExtent( bounds, out _ );
     }
 
-    bool IImportValidator.CanImportWithVerticalOffset( ReadOnlyPointList points, double offset )
+    bool IImportValidator.CanImport( ReadOnlyPointList points, double offset )
     {
         double min = _document.GetMinY();
         double max = _document.GetMaxY();

@@ -333,12 +333,12 @@ internal sealed class SurveyGridController : IBoundsProvider, ICoordinateSystemT
         Reset();
     }
 
-    bool ICoordinateSystemTarget.Include(Envelope envelope, out bool changed) {
+    bool ICoordinateSystemTarget.ContainsExtent(Envelope envelope, out bool changed) {
 
         return Extend(envelope, true, out changed);
     }
 
-    bool ICoordinateSystemTarget.Include(Rectangle2 rectangle, out bool changed) {
+    bool ICoordinateSystemTarget.ContainsExtent(Rectangle2 rectangle, out bool changed) {
 
         return Extend(rectangle, true, out changed);
     }
