@@ -15,9 +15,9 @@ internal sealed class Edge : IFeatureSource, IValueSource
         this.label = label;
     }
 
-    public int GetCount() => first.Value;
+    public int GetCount() => first.Index;
 
-    public int GetCapacity() => second.Value;
+    public int GetCapacity() => second.Index;
 
     public int GetLimit() => label;
 

@@ -6,6 +6,19 @@ internal class ScaledPoint : Point2D4
     internal PointKind Kind;
     internal Cursor2 Cursor;
 
+    /// <summary>
+    /// The vertex's number in the mesh that holds it.
+    /// </summary>
+    internal int Index;
+
+    public ScaledPoint()
+    {
+    }
+
+    public ScaledPoint(double x, double y) : base(x, y)
+    {
+    }
+
     public ScaledPoint(double x, double y, int scale) : base(x, y, scale)
     {
         Kind = default(PointKind);

@@ -113,8 +113,9 @@ internal sealed class SurfaceExtractor : ISurfaceBuilder
         FlagState flags = new FlagState();
         flags.SetIsDirty(true);
         flags.SetRetryCount(2);
-        Triangulator triangulator = new Triangulator(new TriangulationSettings());
-        return triangulator.Triangulate(collection, flags);
+        // The default triangulation takes no predicate or pool providers.
+        Triangulator triangulator = new Triangulator(new TriangulationSettings(), null);
+        return triangulator.Build(collection, flags);
     }
 
     /// <summary>
@@ -166,7 +167,7 @@ internal sealed class SurfaceExtractor : ISurfaceBuilder
                 int[] corners = new int[3];
                 for (int corner = 0; corner < 3; corner++)
                 {
-                    int index = face.GetIndex(corner);
+                    int index = face.MapIndex(corner);
                     // The corner is first redirected to the surviving copy, then shifted past the
                     // removed slots.
                     corners[corner] = ShiftIndex(replacements.ContainsKey(index) ? replacements[index] : index, removed);
@@ -183,9 +184,9 @@ internal sealed class SurfaceExtractor : ISurfaceBuilder
         indices = new List<int>(catalog.GetAttachments().Count * 3);
         foreach (DataInfo face in catalog.GetAttachments())
         {
-            indices.Add(face.GetIndex(0));
-            indices.Add(face.GetIndex(1));
-            indices.Add(face.GetIndex(2));
+            indices.Add(face.MapIndex(0));
+            indices.Add(face.MapIndex(1));
+            indices.Add(face.MapIndex(2));
         }
 
         return new ColumnSet(vertices, indices);

@@ -13,7 +13,7 @@ using System.Runtime.InteropServices;
 /// </para></remarks>
 [Serializable]
 [StructLayout(LayoutKind.Sequential)]
-internal readonly struct UnitVector2 : IEquatable<UnitVector2>, IEquatable<Vector2D>, IFormattable, IScaleProvider
+public readonly struct UnitVector2 : IEquatable<UnitVector2>, IEquatable<Vector2D>, IFormattable, IScaleProvider
 {
 	private readonly double _x;
 	private readonly double _y;
