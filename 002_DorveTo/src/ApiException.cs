@@ -1,4 +1,5 @@
 using System;
+using Newtonsoft.Json;
 
 [Serializable]
 internal sealed class ApiException: ProcessingException2 {
@@ -35,7 +36,7 @@ internal sealed class ApiException: ProcessingException2 {
   internal static ApiException Create(JsonReader reader, string message, Exception? innerException){
     // The reader supplies job status only if it also implements IJobStatus; otherwise status is
     // null.
-    return Create(reader as IJobStatus, reader.GetPath(), message, innerException);
+    return Create(reader as IJobStatus, reader.Path, message, innerException);
   }
 
   internal static ApiException Create(IJobStatus? status, string source, string message, Exception? innerException){

@@ -1,4 +1,5 @@
 using System;
+using Newtonsoft.Json;
 
 [Serializable]
 internal sealed class CodedException : ProcessingException2
@@ -32,7 +33,7 @@ internal sealed class CodedException : ProcessingException2
 	internal static CodedException Create(JsonReader reader, string message, Exception innerException)
 	{
 		IJobStatus status = reader as IJobStatus;
-		return Create(status, reader.GetResourceName(), message, innerException);
+		return Create(status, reader.Path, message, innerException);
 	}
 
 	internal static CodedException Create(IJobStatus status, string resourceName, string message, Exception innerException)

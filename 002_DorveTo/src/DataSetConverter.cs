@@ -1,7 +1,8 @@
 using System;
+using Newtonsoft.Json;
 using System.Data;
 using JetBrains.Annotations;
-using IJsonToken = Microsoft.Identity.Json.JsonToken;
+using IJsonToken = Newtonsoft.Json.JsonToken;
 
 [UsedImplicitly]
 internal sealed class DataSetConverter : ValueSerializer

@@ -1,9 +1,10 @@
 using System;
+using Newtonsoft.Json;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
-using JsonToken = Microsoft.Identity.Json.JsonToken;
+using JsonToken = Newtonsoft.Json.JsonToken;
 
 /// <summary>
 /// Writes a DataTable as a JSON array of row objects with one property per column. Reads the same
@@ -20,7 +21,7 @@ internal sealed class DataTableJsonConverter : ValueSerializer
 		}
 
 		DataTable table = (DataTable)value;
-		NameResolver resolver = serializer.GetContractResolver() as NameResolver;
+		NameResolver resolver = serializer.ContractResolver as NameResolver;
 		writer.WriteStartArray();
 		foreach (DataRow row in table.Rows)
 		{
@@ -30,7 +31,7 @@ internal sealed class DataTableJsonConverter : ValueSerializer
 				object columnValue = row[column];
 				// With NullValueHandling.Ignore, null and DBNull cells are left out entirely
 				// instead of being written as null.
-				if (serializer.GetNullValueHandling() != NullValueHandling.Ignore || (columnValue != null && columnValue != DBNull.Value))
+				if (serializer.NullValueHandling != NullValueHandling.Ignore || (columnValue != null && columnValue != DBNull.Value))
 				{
 					// Only written names go through the resolver. Reading matches names as they
 					// stand, so a renaming resolver yields new columns on the way back.
@@ -45,7 +46,7 @@ internal sealed class DataTableJsonConverter : ValueSerializer
 
 	public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
 	{
-		if (reader.GetTokenType() == JsonToken.Null)
+		if (reader.TokenType == JsonToken.Null)
 		{
 			return null;
 		}
@@ -59,23 +60,23 @@ internal sealed class DataTableJsonConverter : ValueSerializer
 
 		// A leading property name becomes the table name. A null value after it gives an empty
 		// table with that name.
-		if (reader.GetTokenType() == JsonToken.PropertyName)
+		if (reader.TokenType == JsonToken.PropertyName)
 		{
 			table.TableName = (string)reader.Value;
 			reader.ReadAndAssert();
-			if (reader.GetTokenType() == JsonToken.Null)
+			if (reader.TokenType == JsonToken.Null)
 			{
 				return table;
 			}
 		}
 
-		if (reader.GetTokenType() != JsonToken.StartArray)
+		if (reader.TokenType != JsonToken.StartArray)
 		{
-			throw ApiException.Create(reader, MessageFormatter.FormatWith(StringResolver.ResolveString(-1973363637), CultureInfo.InvariantCulture, reader.GetTokenType()));
+			throw ApiException.Create(reader, MessageFormatter.FormatWith(StringResolver.ResolveString(-1973363637), CultureInfo.InvariantCulture, reader.TokenType));
 		}
 
 		reader.ReadAndAssert();
-		while (reader.GetTokenType() != JsonToken.EndArray)
+		while (reader.TokenType != JsonToken.EndArray)
 		{
 			ReadRow(reader, table, serializer);
 			reader.ReadAndAssert();
@@ -87,7 +88,7 @@ internal sealed class DataTableJsonConverter : ValueSerializer
 	{
 		DataRow row = table.NewRow();
 		reader.ReadAndAssert();
-		while (reader.GetTokenType() == JsonToken.PropertyName)
+		while (reader.TokenType == JsonToken.PropertyName)
 		{
 			string columnName = (string)reader.Value;
 			reader.ReadAndAssert();
@@ -105,12 +106,12 @@ internal sealed class DataTableJsonConverter : ValueSerializer
 			{
 				// The bracket is still current only for an existing column. When the column was
 				// just created, type detection has already read past it.
-				if (reader.GetTokenType() == JsonToken.StartArray)
+				if (reader.TokenType == JsonToken.StartArray)
 				{
 					reader.ReadAndAssert();
 				}
 				DataTable nestedTable = new DataTable();
-				while (reader.GetTokenType() != JsonToken.EndArray)
+				while (reader.TokenType != JsonToken.EndArray)
 				{
 					ReadRow(reader, nestedTable, serializer);
 					reader.ReadAndAssert();
@@ -119,12 +120,12 @@ internal sealed class DataTableJsonConverter : ValueSerializer
 			}
 			else if (column.DataType.IsArray && column.DataType != typeof(byte[]))
 			{
-				if (reader.GetTokenType() == JsonToken.StartArray)
+				if (reader.TokenType == JsonToken.StartArray)
 				{
 					reader.ReadAndAssert();
 				}
 				List<object> items = new List<object>();
-				while (reader.GetTokenType() != JsonToken.EndArray)
+				while (reader.TokenType != JsonToken.EndArray)
 				{
 					// Elements are raw token values, not passed through the serializer.
 					items.Add(reader.Value);
@@ -148,7 +149,7 @@ internal sealed class DataTableJsonConverter : ValueSerializer
 
 	private static Type GetColumnDataType(JsonReader reader)
 	{
-		JsonToken tokenType = reader.GetTokenType();
+		JsonToken tokenType = reader.TokenType;
 		switch (tokenType)
 		{
 			case JsonToken.Integer:
@@ -157,14 +158,14 @@ internal sealed class DataTableJsonConverter : ValueSerializer
 			case JsonToken.Boolean:
 			case JsonToken.Date:
 			case JsonToken.Bytes:
-				return reader.GetValueType();
+				return reader.ValueType;
 			case JsonToken.Null:
 			case JsonToken.Undefined:
 			case JsonToken.EndArray:
 				return typeof(string);
 			case JsonToken.StartArray:
 				reader.ReadAndAssert();
-				if (reader.GetTokenType() == JsonToken.StartObject)
+				if (reader.TokenType == JsonToken.StartObject)
 				{
 					return typeof(DataTable);
 				}

@@ -1,7 +1,7 @@
 internal sealed partial class DropboxConnectionService : IDropboxService2 {
     private readonly IAsyncSignal _signal;
     private readonly IDropboxService _dropboxService;
-    private readonly IProductCatalog _productCatalog;
+    private readonly DropboxConnectionStore _connectionStore;
     private readonly IDropboxConnectionService _connectionService;
     private readonly IObservableNotifier _notifier;
     private readonly AccountEvents _accountEvents;
@@ -18,11 +18,11 @@ internal sealed partial class DropboxConnectionService : IDropboxService2 {
     /// </summary>
     private readonly System.Reactive.Subjects.ISubject<System.Nullable<DorveTo.Core.Common.Domain.Storage.DropboxConnectionError>> _errors = new System.Reactive.Subjects.ReplaySubject<System.Nullable<DorveTo.Core.Common.Domain.Storage.DropboxConnectionError>>(1);
 
-    public DropboxConnectionService(IAsyncSignal signal, IDropboxService dropboxService, IDropboxConnectionService connectionService, IProductCatalog productCatalog, AccountEvents accountEvents, IObservableNotifier notifier) {
+    public DropboxConnectionService(IAsyncSignal signal, IDropboxService dropboxService, IDropboxConnectionService connectionService, DropboxConnectionStore connectionStore, AccountEvents accountEvents, IObservableNotifier notifier) {
         _signal = signal;
         _dropboxService = dropboxService;
         _connectionService = connectionService;
-        _productCatalog = productCatalog;
+        _connectionStore = connectionStore;
         _accountEvents = accountEvents;
         _notifier = notifier;
         // Every connection-pair change is rebuilt into a snapshot, with sync-app status checked
@@ -73,7 +73,7 @@ internal sealed partial class DropboxConnectionService : IDropboxService2 {
     /// The call goes through the command aspect, which then invokes AuthorizeCoreAsync through
     /// ConnectBinding.
     /// </summary>
-    async System.Threading.Tasks.Task IDropboxService2.AuthorizeAsync() {
+    async System.Threading.Tasks.Task IDropboxService2.ConnectStorageToDorveTo() {
         PostSharp.Aspects.Internals.AsyncMethodInterceptionArgsImpl interceptionArgs = new PostSharp.Aspects.Internals.AsyncMethodInterceptionArgsImpl(this, PostSharp.Aspects.Arguments.Empty);
         interceptionArgs.DeclarationIdentifier = new PostSharp.Reflection.DeclarationIdentifier(2892243694536687623L);
         interceptionArgs.Method = CommandAspectRegistry.CommandMethodHandle01;
@@ -181,15 +181,27 @@ internal sealed partial class DropboxConnectionService : IDropboxService2 {
     }
 
     private System.Threading.Tasks.Task ApplyConnectionAsync(DorveTo.Core.Common.Domain.Storage.DropboxConnection connection) {
-        // The token is set before the catalog refresh so the refresh can use it.
-        _productCatalog.SetRefreshToken(connection.RefreshToken);
-        // Account types other than Team or Personal set the token but refresh no catalog.
+        // The account's token is dropped first, then the project lists kept for that account are
+        // cleared.
+        _connectionStore.RemoveToken(connection.RefreshToken);
         if (connection.AccountType == DorveTo.Core.Common.Domain.Storage.DropboxAccountType.Team) {
             _accountEvents.RefreshCatalog();
         } else if (connection.AccountType == DorveTo.Core.Common.Domain.Storage.DropboxAccountType.Personal) {
-            _accountEvents.RefreshPersonalCatalog();
+            _accountEvents.RefreshDropboxProjects();
         }
         return System.Threading.Tasks.Task.CompletedTask;
+    }
+
+    /// <summary>
+    /// Runs the Dropbox sign-in; any signal from the notifier while it waits cancels it.
+    /// </summary>
+    private async System.Threading.Tasks.Task AuthorizeCoreAsync() {
+        SubscriptionScope scope = new SubscriptionScope();
+        scope.owner = this;
+        scope.cancellation = new System.Threading.CancellationTokenSource();
+        scope.subscription = System.ObservableExtensions.Subscribe(_notifier.ObserveChanges(), scope.CancelOnSignal);
+        System.ValueTuple<string, bool> result = await _dropboxService.GetAccountStatusAsync(scope.cancellation.Token);
+        scope.OnTokenResult(result);
     }
 
     private System.Threading.Tasks.Task ReportErrorCoreAsync(DorveTo.Core.Common.Domain.Storage.StorageType storageType, System.Nullable<DorveTo.Core.Common.Domain.Storage.DropboxConnectionError> error) {
@@ -262,7 +274,7 @@ internal sealed partial class DropboxConnectionService : IDropboxService2 {
             // signal is still raised.
             if (result.Item2) {
                 if (!string.IsNullOrEmpty(token)) {
-                    owner._productCatalog.SetAccessToken(token);
+                    owner._connectionStore.AddToken(token);
                 } else {
                     owner._connected.OnNext(false);
                 }

@@ -1,4 +1,4 @@
-using Microsoft.Identity.Json;
+using Newtonsoft.Json;
 
 /// <summary>
 /// Converts dynamic objects from JSON.
@@ -97,11 +97,8 @@ internal sealed class ExpandoObjectConverter : ValueSerializer
 		return objectType == typeof(System.Dynamic.ExpandoObject);
 	}
 
-	public override bool CanWrite
+	public override bool CanWrite()
 	{
-		get
-		{
-			return false;
-		}
+		return false;
 	}
 }

@@ -12,7 +12,7 @@ internal interface IDropboxService2
     IObservable<AvailableAndConnectedDropboxConnections> ObserveConnections();
     IObservable<bool> ObserveAuthorized();
 
-    Task DeleteDropboxConnectionAsync();
+    Task ConnectStorageToDorveTo();
     Task ConnectAsync(DropboxConnection connection);
     /// <summary>
     /// The error is nullable, so a report may carry a storage type with no specific connection

@@ -1,8 +1,9 @@
 #nullable enable
 using System;
+using Newtonsoft.Json;
 using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
-using JsonToken = Microsoft.Identity.Json.JsonToken;
+using JsonToken = Newtonsoft.Json.JsonToken;
 
 internal sealed partial class RegexJsonConverter : ValueSerializer
 {
@@ -18,7 +19,7 @@ internal sealed partial class RegexJsonConverter : ValueSerializer
 
         // A RegexWriter takes the regex as a single pattern-and-options value; any other writer
         // gets an object with two properties.
-        var regexWriter = writer as RegexWriter;
+        var regexWriter = writer as Newtonsoft.Json.Bson.BsonWriter;
         if (regexWriter != null)
         {
             WriteRegex(regexWriter, regex);
@@ -30,7 +31,7 @@ internal sealed partial class RegexJsonConverter : ValueSerializer
 
     private bool HasFlag(RegexOptions options, RegexOptions flag) => (options & flag) == flag;
 
-    private void WriteRegex(RegexWriter writer, Regex regex)
+    private void WriteRegex(Newtonsoft.Json.Bson.BsonWriter writer, Regex regex)
     {
         string? options = null;
 
@@ -55,7 +56,7 @@ internal sealed partial class RegexJsonConverter : ValueSerializer
 
     private void WriteRegexObject(JsonWriter writer, Regex regex, JsonSerializer serializer)
     {
-        var resolver = serializer.GetContractResolver() as NameResolver;
+        var resolver = serializer.ContractResolver as NameResolver;
 
         writer.WriteStartObject();
         // Property names go through the contract resolver when it is a NameResolver, so naming
@@ -74,7 +75,7 @@ internal sealed partial class RegexJsonConverter : ValueSerializer
 
     public override object? ReadJson(JsonReader reader, Type objectType, object? existingValue, JsonSerializer serializer)
     {
-        switch (reader.GetTokenType())
+        switch (reader.TokenType)
         {
             case JsonToken.StartObject:
                 return ReadRegexObject(reader, serializer);

@@ -1,4 +1,5 @@
 using System;
+using Newtonsoft.Json;
 
 [Serializable]
 internal sealed class ResourceException : ProcessingException2
@@ -31,7 +32,7 @@ internal sealed class ResourceException : ProcessingException2
         string message,
         Exception innerException)
     {
-        var resourceKey = writer.GetPath();
+        var resourceKey = writer.Path;
 
         return
             Create(

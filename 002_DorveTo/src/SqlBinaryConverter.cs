@@ -1,4 +1,5 @@
 using System;
+using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Data.SqlTypes;
 using System.Globalization;
@@ -53,7 +54,7 @@ internal sealed class SqlBinaryConverter : ValueSerializer
 
     public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
     {
-        if (reader.GetTokenType() == Microsoft.Identity.Json.JsonToken.Null)
+        if (reader.TokenType == Newtonsoft.Json.JsonToken.Null)
         {
             if (!JsonTypeHelper.IsNullableType(objectType))
             {
@@ -63,18 +64,18 @@ internal sealed class SqlBinaryConverter : ValueSerializer
         }
 
         byte[] data;
-        if (reader.GetTokenType() == Microsoft.Identity.Json.JsonToken.StartArray)
+        if (reader.TokenType == Newtonsoft.Json.JsonToken.StartArray)
         {
             data = ReadByteArray(reader);
         }
-        else if (reader.GetTokenType() == Microsoft.Identity.Json.JsonToken.String)
+        else if (reader.TokenType == Newtonsoft.Json.JsonToken.String)
         {
             // Strings are read as Base64, the form the writer uses for byte arrays.
             data = Convert.FromBase64String(reader.Value.ToString());
         }
         else
         {
-            throw ApiException.Create(reader, MessageFormatter.FormatWith(StringResolver.ResolveString(-1973363736), CultureInfo.InvariantCulture, reader.GetTokenType()));
+            throw ApiException.Create(reader, MessageFormatter.FormatWith(StringResolver.ResolveString(-1973363736), CultureInfo.InvariantCulture, reader.TokenType));
         }
 
         // Nullable wrappers are unwrapped so a SqlBinary? target yields a SqlBinary.
@@ -99,18 +100,18 @@ internal sealed class SqlBinaryConverter : ValueSerializer
         var bytes = new List<byte>();
         while (reader.Read())
         {
-            switch (reader.GetTokenType())
+            switch (reader.TokenType)
             {
-                case Microsoft.Identity.Json.JsonToken.Comment:
+                case Newtonsoft.Json.JsonToken.Comment:
                     break;
-                case Microsoft.Identity.Json.JsonToken.Integer:
+                case Newtonsoft.Json.JsonToken.Integer:
                     // Values outside 0 to 255 make Convert.ToByte throw an OverflowException.
                     bytes.Add(Convert.ToByte(reader.Value, CultureInfo.InvariantCulture));
                     break;
-                case Microsoft.Identity.Json.JsonToken.EndArray:
+                case Newtonsoft.Json.JsonToken.EndArray:
                     return bytes.ToArray();
                 default:
-                    throw ApiException.Create(reader, MessageFormatter.FormatWith(StringResolver.ResolveString(-1973363851), CultureInfo.InvariantCulture, reader.GetTokenType()));
+                    throw ApiException.Create(reader, MessageFormatter.FormatWith(StringResolver.ResolveString(-1973363851), CultureInfo.InvariantCulture, reader.TokenType));
             }
         }
 

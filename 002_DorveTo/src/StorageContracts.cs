@@ -18,7 +18,7 @@ internal interface IDropboxService
     /// </summary>
     Task<ValidationMessage> ValidateAccountAsync(DropboxAccountType accountType, string accountId, string folder, AccessPermission permission, string label, IEnumerable<Func<Task<bool>>> checks);
     Task<bool> CheckAccessAsync(DropboxAccountType accountType, string accountId, string folder, AccessPermission permission);
-    Task<bool> CheckConnectionAsync(DropboxAccountType accountType, string accountId, string folder);
+    Task<bool> UnshareFolderAsync(DropboxAccountType accountType, string accountId, string folder);
     /// <summary>
     /// Returns the request together with a token string.
     /// </summary>
@@ -27,7 +27,7 @@ internal interface IDropboxService
     /// Returns null when no permission is known for the account.
     /// </summary>
     AccessPermission? GetAccessPermission(DropboxAccountType accountType, string accountId);
-    string NormalizePath(string path);
+    string GetRootPathForLocalPath(string path);
     bool IsAccountValid(DropboxAccountType accountType, string accountId);
     bool IsAccountActive(DropboxAccountType accountType, string accountId);
     string GetAccountLabel(DropboxAccountType accountType, string accountId);

@@ -1,5 +1,5 @@
 using System;
-using Microsoft.Identity.Json;
+using Newtonsoft.Json;
 
 /// <summary>
 /// Read-only converter: a subclass supplies the instance and the serializer fills in its
@@ -15,7 +15,7 @@ internal abstract class TypedJsonConverter<T0> : ValueSerializer
     public override object ReadJson(JsonReader reader, System.Type objectType, object existingValue, JsonSerializer serializer)
     {
         // A JSON null gives null without calling CreateObject.
-        if (reader.GetTokenType() is JsonToken.Null)
+        if (reader.TokenType is JsonToken.Null)
         {
             return null;
         }
@@ -38,7 +38,7 @@ internal abstract class TypedJsonConverter<T0> : ValueSerializer
     /// </summary>
     public override bool CanConvert(System.Type objectType) => typeof(T0).IsAssignableFrom(objectType);
 
-    public override bool GetCanWrite() => false;
+    public override bool CanWrite() => false;
 
     public abstract T0 CreateObject(Type objectType);
 }

@@ -1,4 +1,5 @@
 using System;
+using Newtonsoft.Json;
 using System.Globalization;
 
 internal sealed class TypedObjectConverter : ValueSerializer
@@ -8,7 +9,7 @@ internal sealed class TypedObjectConverter : ValueSerializer
     public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
     {
         EnsureInvoker(value.GetType());
-        NameResolver resolver = serializer.GetContractResolver() as NameResolver;
+        NameResolver resolver = serializer.ContractResolver as NameResolver;
         string name = (string)invoker.GetValue(value, StringResolver.ResolveString(-1973363074));
         object content = invoker.GetValue(value, StringResolver.ResolveString(-1973303981));
         Type contentType = content != null ? content.GetType() : null;
@@ -42,7 +43,7 @@ internal sealed class TypedObjectConverter : ValueSerializer
     private static void ReadExpectedProperty(JsonReader reader, string propertyName)
     {
         reader.Read();
-        if (reader.GetTokenType() != Microsoft.Identity.Json.JsonToken.PropertyName
+        if (reader.TokenType != Newtonsoft.Json.JsonToken.PropertyName
             || !string.Equals(reader.Value.ToString(), propertyName, StringComparison.OrdinalIgnoreCase))
         {
             throw new ApiException(MessageFormatter.FormatWith(StringResolver.ResolveString(-1973363189), CultureInfo.InvariantCulture, propertyName));

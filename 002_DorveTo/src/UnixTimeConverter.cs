@@ -1,4 +1,5 @@
 using System;
+using Newtonsoft.Json;
 using System.Globalization;
 
 /// <summary>
@@ -37,7 +38,7 @@ internal sealed class UnixTimeConverter : DateAwareConverter
 	{
 		bool isNullable = JsonTypeHelper.IsNullableType(objectType);
 		// A null token is allowed only for nullable target types.
-		if (reader.GetTokenType() == Microsoft.Identity.Json.JsonToken.Null)
+		if (reader.TokenType == Newtonsoft.Json.JsonToken.Null)
 		{
 			if (!isNullable)
 			{
@@ -46,12 +47,12 @@ internal sealed class UnixTimeConverter : DateAwareConverter
 			return null;
 		}
 		long seconds;
-		if (reader.GetTokenType() == Microsoft.Identity.Json.JsonToken.Integer)
+		if (reader.TokenType == Newtonsoft.Json.JsonToken.Integer)
 		{
 			// Integer tokens are read as long; a string like "1700000000" is parsed as well.
 			seconds = (long)reader.Value;
 		}
-		else if (reader.GetTokenType() == Microsoft.Identity.Json.JsonToken.String)
+		else if (reader.TokenType == Newtonsoft.Json.JsonToken.String)
 		{
 			if (!long.TryParse((string)reader.Value, out seconds))
 			{
@@ -60,7 +61,7 @@ internal sealed class UnixTimeConverter : DateAwareConverter
 		}
 		else
 		{
-			throw ApiException.Create(reader, MessageFormatter.FormatWith(StringResolver.ResolveString(-1973365822), CultureInfo.InvariantCulture, reader.GetTokenType()));
+			throw ApiException.Create(reader, MessageFormatter.FormatWith(StringResolver.ResolveString(-1973365822), CultureInfo.InvariantCulture, reader.TokenType));
 		}
 		if (seconds >= 0L)
 		{

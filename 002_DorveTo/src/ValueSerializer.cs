@@ -1,4 +1,5 @@
 using System;
+using Newtonsoft.Json;
 
 /// <summary>
 /// Base for JSON converters. Reading and writing are both enabled unless a subclass overrides
