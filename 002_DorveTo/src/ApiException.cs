@@ -7,6 +7,14 @@ internal sealed class ApiException: ProcessingException2 {
   private readonly int subcode;
   private readonly string source;
 
+  public ApiException(string message)
+    : this(message, null, 0, 0, null){
+  }
+
+  public ApiException(string message, Exception innerException)
+    : this(message, null, 0, 0, innerException){
+  }
+
   /// <summary>
   /// Code and subcode are stored as given; Create sets them from the job status.
   /// </summary>

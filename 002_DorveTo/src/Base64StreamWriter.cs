@@ -19,7 +19,7 @@ internal sealed class Base64StreamWriter
         // 76 chars is the output of one 57-byte chunk (57 / 3 * 4 = 76), the largest any single
         // conversion here produces.
         this.lineChars = new char[76];
-        ArgumentGuard.aama(writer, StringResolver.ResolveString(-1973364709));
+        ArgumentGuard.NotNull(writer, StringResolver.ResolveString(-1973364709));
         this.writer = writer;
     }
 

@@ -18,7 +18,7 @@ internal sealed class CollectionAdapter<T0> : ICollection<T0>, IEnumerable<T0>, 
     {
         ICollection<T0> collection;
 
-        ArgumentGuard.aama(list, "list");
+        ArgumentGuard.NotNull(list, "list");
 
         // An IList that also implements ICollection<T0> is used through the generic interface.
         // That leaves list null, so index-based IList members throw for it.
@@ -34,7 +34,7 @@ internal sealed class CollectionAdapter<T0> : ICollection<T0>, IEnumerable<T0>, 
 
     public CollectionAdapter(ICollection<T0> list)
     {
-        ArgumentGuard.aama(list, "list");
+        ArgumentGuard.NotNull(list, "list");
         this.genericCollection = list;
     }
 
@@ -248,7 +248,7 @@ internal sealed class CollectionAdapter<T0> : ICollection<T0>, IEnumerable<T0>, 
         if (CollectionAdapter<T0>.IsCompatibleObject(value))
             return;
 
-        throw new ArgumentException(MessageFormatter.qzp(StringResolver.ResolveString(-1973193634), CultureInfo.InvariantCulture, value, typeof(T0)),
+        throw new ArgumentException(MessageFormatter.FormatWith(StringResolver.ResolveString(-1973193634), CultureInfo.InvariantCulture, value, typeof(T0)),
             "value");
     }
 

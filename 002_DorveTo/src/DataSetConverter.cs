@@ -17,9 +17,9 @@ internal sealed class DataSetConverter : ValueSerializer
 
         var set = (DataSet)value;
 
-        // Table names go through the NameResolver only when the serializer's reference resolver is
-        // one; otherwise the table's own name is written.
-        var container = serializer.ReferenceResolver as NameResolver;
+        // Table names go through the contract resolver when it is the default one; otherwise the
+        // table's own name is written.
+        var container = serializer.ContractResolver as Newtonsoft.Json.Serialization.DefaultContractResolver;
 
         var converter = new DataTableJsonConverter();
 
@@ -27,7 +27,7 @@ internal sealed class DataSetConverter : ValueSerializer
 
         foreach (DataTable table in set.Tables)
         {
-            writer.WritePropertyName(container?.GetName(table.TableName) ?? table.TableName);
+            writer.WritePropertyName(container?.GetResolvedPropertyName(table.TableName) ?? table.TableName);
 
             converter.WriteJson(writer, table, serializer);
         }

@@ -21,7 +21,7 @@ internal sealed class DataTableJsonConverter : ValueSerializer
 		}
 
 		DataTable table = (DataTable)value;
-		NameResolver resolver = serializer.ContractResolver as NameResolver;
+		Newtonsoft.Json.Serialization.DefaultContractResolver resolver = serializer.ContractResolver as Newtonsoft.Json.Serialization.DefaultContractResolver;
 		writer.WriteStartArray();
 		foreach (DataRow row in table.Rows)
 		{

@@ -3,7 +3,7 @@ using System.Text;
 
 internal static class JsonHelper {
     internal static string Serialize<T>(T value) {
-        return TraceFormatter.ajha(value);
+        return Newtonsoft.Json.JsonConvert.SerializeObject(value);
     }
 
     /// <summary>
@@ -15,7 +15,7 @@ internal static class JsonHelper {
 
         using (var stream = new MemoryStream(data))
         using (var reader = new StreamReader(stream, Encoding.UTF8)) {
-            return (T)JsonSerializer.bctp().bctt(reader, typeof(T));
+            return (T)Newtonsoft.Json.JsonSerializer.CreateDefault().Deserialize(reader, typeof(T));
         }
     }
 }

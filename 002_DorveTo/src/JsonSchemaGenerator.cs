@@ -14,8 +14,8 @@ internal sealed partial class JsonSchemaGenerator
 
 		public SchemaEntry(Type type, ModelSource schema)
 		{
-			ArgumentGuard.EnsureParamIsNonNull(type, StringResolver.ResolveString(-1973398784));
-			ArgumentGuard.EnsureParamIsNonNull(schema, StringResolver.ResolveString(-1973377481));
+			ArgumentGuard.NotNull(type, StringResolver.ResolveString(-1973398784));
+			ArgumentGuard.NotNull(schema, StringResolver.ResolveString(-1973377481));
 			this.m_type = type;
 			this.m_schema = schema;
 		}
@@ -142,8 +142,8 @@ internal sealed partial class JsonSchemaGenerator
 
 	public ModelSource Generate(Type type, DefaultSchemaResolver resolver, bool rootSchemaNullable)
 	{
-		ArgumentGuard.EnsureParamIsNonNull(type, StringResolver.ResolveString(-1973398784));
-		ArgumentGuard.EnsureParamIsNonNull(resolver, StringResolver.ResolveString(-1973377480));
+		ArgumentGuard.NotNull(type, StringResolver.ResolveString(-1973398784));
+		ArgumentGuard.NotNull(resolver, StringResolver.ResolveString(-1973377480));
 
 		this.m_resolver = resolver;
 
@@ -279,7 +279,7 @@ internal sealed partial class JsonSchemaGenerator
 				return schemaType | JsonSchemaType.String;
 			default:
 				// Type codes not listed above throw.
-				throw new ProcessingException2(MessageFormatter.FormatString(
+				throw new ProcessingException2(MessageFormatter.FormatWith(
 					StringResolver.ResolveString(-1973379859), CultureInfo.InvariantCulture, typeCode, type));
 		}
 	}

@@ -3,6 +3,16 @@ using System;
 [Serializable]
 internal partial class ProcessingException2 : Exception
 {
+    public ProcessingException2(string message)
+        : base(message)
+    {
+    }
+
+    public ProcessingException2(string message, Exception innerException)
+        : base(message, innerException)
+    {
+    }
+
     /// <summary>
     /// The message is built from the job status and context before the exception is created.
     /// </summary>

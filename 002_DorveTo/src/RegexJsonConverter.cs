@@ -56,10 +56,10 @@ internal sealed partial class RegexJsonConverter : ValueSerializer
 
     private void WriteRegexObject(JsonWriter writer, Regex regex, JsonSerializer serializer)
     {
-        var resolver = serializer.ContractResolver as NameResolver;
+        var resolver = serializer.ContractResolver as Newtonsoft.Json.Serialization.DefaultContractResolver;
 
         writer.WriteStartObject();
-        // Property names go through the contract resolver when it is a NameResolver, so naming
+        // Property names go through the contract resolver when it is the default one, so naming
         // rules also apply here.
         writer.WritePropertyName(resolver != null
             ? resolver.GetResolvedPropertyName(StringResolver.ResolveString(-1973366725))
@@ -108,6 +108,49 @@ internal sealed partial class RegexJsonConverter : ValueSerializer
         }
 
         throw ApiException.Create(reader, StringResolver.ResolveString(-1973366398));
+    }
+
+    /// <summary>
+    /// Reads the object form that WriteRegexObject writes: the pattern and the options, in either
+    /// order; the names match whatever case the contract resolver gave them.
+    /// </summary>
+    private Regex ReadRegexObject(JsonReader reader, JsonSerializer serializer)
+    {
+        string? pattern = null;
+        RegexOptions? options = null;
+
+        while (reader.Read())
+        {
+            switch (reader.TokenType)
+            {
+                case JsonToken.PropertyName:
+                    var name = reader.Value!.ToString();
+                    reader.ReadAndAssert();
+                    if (string.Equals(name, StringResolver.ResolveString(-1973366725), StringComparison.OrdinalIgnoreCase))
+                    {
+                        pattern = (string?)reader.Value;
+                    }
+                    else if (string.Equals(name, StringResolver.ResolveString(-1973366323), StringComparison.OrdinalIgnoreCase))
+                    {
+                        options = serializer.Deserialize<RegexOptions>(reader);
+                    }
+                    else
+                    {
+                        reader.Skip();
+                    }
+                    break;
+                case JsonToken.Comment:
+                    break;
+                case JsonToken.EndObject:
+                    if (pattern == null)
+                    {
+                        throw ApiException.Create(reader, "No pattern found when reading a Regex.");
+                    }
+                    return new Regex(pattern, options ?? RegexOptions.None);
+            }
+        }
+
+        throw ApiException.Create(reader, "Unexpected end when reading a Regex.");
     }
 
     /// <summary>

@@ -49,7 +49,7 @@ internal sealed class ResourceException : ProcessingException2
         // The message is reformatted to include the resource key, and the key is also kept
         // separately for GetResourceKey.
         message =
-            ErrorMessageBuilder.FormatMessage(
+            ErrorMessageBuilder.Build(
                 null,
                 resourceKey,
                 message);

@@ -40,7 +40,7 @@ internal sealed class ShimSerializationBinder : SerializationBinder, ITypeNameBi
                 }
             }
 #pragma warning restore S3267
-            if (assembly == null) { throw new ApiException(MessageFormatter.Format("Argument {0} not found", CultureInfo.InvariantCulture, ass)); }
+            if (assembly == null) { throw new ApiException(MessageFormatter.FormatWith("Argument {0} not found", CultureInfo.InvariantCulture, ass)); }
             Type Type = assembly.GetType(type);
             if (Type == null)
             {
@@ -54,10 +54,10 @@ internal sealed class ShimSerializationBinder : SerializationBinder, ITypeNameBi
                     }
                     catch (Exception ex)
                     {
-                        throw new ApiException(MessageFormatter.Format("Not found {0} in assembly {1}", CultureInfo.InvariantCulture, type, assembly.FullName), ex);
+                        throw new ApiException(MessageFormatter.FormatWith("Not found {0} in assembly {1}", CultureInfo.InvariantCulture, type, assembly.FullName), ex);
                     }
                 }
-                if (Type == null) { throw new ApiException(MessageFormatter.Format("Not found {0} in assembly {1}", CultureInfo.InvariantCulture, type, assembly.FullName)); }
+                if (Type == null) { throw new ApiException(MessageFormatter.FormatWith("Not found {0} in assembly {1}", CultureInfo.InvariantCulture, type, assembly.FullName)); }
             }
             return Type;
         }

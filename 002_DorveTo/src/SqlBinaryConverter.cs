@@ -79,7 +79,7 @@ internal sealed class SqlBinaryConverter : ValueSerializer
         }
 
         // Nullable wrappers are unwrapped so a SqlBinary? target yields a SqlBinary.
-        Type type = JsonTypeHelper.IsNullableValueType(objectType) ? Nullable.GetUnderlyingType(objectType) : objectType;
+        Type type = JsonTypeHelper.IsNullableType(objectType) ? Nullable.GetUnderlyingType(objectType) : objectType;
 
         if (type.FullName == StringResolver.ResolveString(-1973364125))
         {

@@ -45,7 +45,7 @@ public sealed class TelemetrySink : IShellContext
             encoded[kvp.Key] = (Item)kvp.Value;
         }
 
-        Trace.TraceInformation(TraceFormatter.Format(encoded, TraceOptions.None));
+        Trace.TraceInformation(Newtonsoft.Json.JsonConvert.SerializeObject(encoded, Newtonsoft.Json.Formatting.None));
         // Flushes at once so the entry is written without waiting for a later flush.
         Trace.Flush();
     }

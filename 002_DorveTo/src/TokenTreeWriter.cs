@@ -20,7 +20,7 @@ internal sealed class TokenTreeWriter : JsonWriter
 	/// </summary>
 	public TokenTreeWriter(JContainer container)
 	{
-		ArgumentGuard.aama(container, StringResolver.ResolveString(-1973378711));
+		ArgumentGuard.NotNull(container, StringResolver.ResolveString(-1973378711));
 		root = container;
 		parent = container;
 	}

@@ -9,7 +9,7 @@ internal sealed class TypedObjectConverter : ValueSerializer
     public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
     {
         EnsureInvoker(value.GetType());
-        NameResolver resolver = serializer.ContractResolver as NameResolver;
+        Newtonsoft.Json.Serialization.DefaultContractResolver resolver = serializer.ContractResolver as Newtonsoft.Json.Serialization.DefaultContractResolver;
         string name = (string)invoker.GetValue(value, StringResolver.ResolveString(-1973363074));
         object content = invoker.GetValue(value, StringResolver.ResolveString(-1973303981));
         Type contentType = content != null ? content.GetType() : null;

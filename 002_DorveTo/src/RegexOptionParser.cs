@@ -1,0 +1,35 @@
+using System.Text.RegularExpressions;
+
+/// <summary>
+/// Reads the option letters that follow a regular expression written as /pattern/options.
+/// </summary>
+internal static class RegexOptionParser
+{
+    /// <summary>
+    /// i, m, s and x give IgnoreCase, Multiline, Singleline and ExplicitCapture; other letters are
+    /// ignored.
+    /// </summary>
+    public static RegexOptions GetRegexOptions(string optionsText)
+    {
+        RegexOptions options = RegexOptions.None;
+        foreach (char c in optionsText)
+        {
+            switch (c)
+            {
+                case 'i':
+                    options |= RegexOptions.IgnoreCase;
+                    break;
+                case 'm':
+                    options |= RegexOptions.Multiline;
+                    break;
+                case 's':
+                    options |= RegexOptions.Singleline;
+                    break;
+                case 'x':
+                    options |= RegexOptions.ExplicitCapture;
+                    break;
+            }
+        }
+        return options;
+    }
+}
