@@ -38,7 +38,7 @@ internal sealed class CoordinateTransformer : IFeatureVisitor
         // converted location.
         Point2D converted = GetTransformation(item.GetCoordinateSystem(), item.GetLocation()).Convert(item.GetLocation());
         Vector32 position = source.GetSurfacePoint(converted.X, converted.Y);
-        SetCurrentGeometry(new PointFeature(item.GetName(), item.GetOrder(), item.GetDescription(), target, item.GetColor(), item.GetPointSymbolSize(), position));
+        SetCurrentGeometry(new PointFeature(item.GetTitle(), item.GetEpsgCode(), item.GetDescription(), target, item.GetColor(), item.GetPointSymbolSize(), position));
     }
 
     public override void VisitPointFeature(PointFeature item)
@@ -46,7 +46,7 @@ internal sealed class CoordinateTransformer : IFeatureVisitor
         // The first coordinate of the feature is the reference point used to choose the
         // transformation.
         Vector32 position = GetTransformation(item.GetCoordinateSystem(), GeometryHelper.ToPoint2D(item.GetPosition())).Convert(item.GetPosition());
-        SetCurrentGeometry(new PointFeature(item.GetName(), item.GetOrder(), item.GetDescription(), target, item.GetColor(), item.GetPointSymbolSize(), position));
+        SetCurrentGeometry(new PointFeature(item.GetTitle(), item.GetEpsgCode(), item.GetDescription(), target, item.GetColor(), item.GetPointSymbolSize(), position));
     }
 
     public override void VisitPolyline(PolygonShape item)
@@ -54,13 +54,13 @@ internal sealed class CoordinateTransformer : IFeatureVisitor
         // After conversion, polyline vertices get their heights from the surface, turning the 2D
         // shape into a 3D polyline.
         List<Vector32> points = GetTransformation(item.GetCoordinateSystem(), item.GetVertices()[0]).Convert(item.GetVertices()).Select(ToSurfacePoint).ToList();
-        SetCurrentGeometry(new Polyline3DFeature(item.GetName(), item.GetOrder(), item.GetDescription(), target, item.GetLineColor(), item.GetLineThickness(), points));
+        SetCurrentGeometry(new Polyline3DFeature(item.GetTitle(), item.GetEpsgCode(), item.GetDescription(), target, item.GetColor(), item.GetLineThickness(), points));
     }
 
     public override void VisitPolyline3D(Polyline3DFeature item)
     {
-        List<Vector32> points = GetTransformation(item.GetCoordinateSystem(), GeometryHelper.ToPoint2D(item.GetPoints3D()[0])).Convert(item.GetPoints3D()).ToList();
-        SetCurrentGeometry(new Polyline3DFeature(item.GetName(), item.GetOrder(), item.GetDescription(), target, item.GetLineColor(), item.GetLineThickness(), points));
+        List<Vector32> points = GetTransformation(item.GetCoordinateSystem(), GeometryHelper.ToPoint2D(item.GetPoints()[0])).Convert(item.GetPoints()).ToList();
+        SetCurrentGeometry(new Polyline3DFeature(item.GetTitle(), item.GetEpsgCode(), item.GetDescription(), target, item.GetColor(), item.GetLineThickness(), points));
     }
 
     public override void VisitRing(StyledFeature item)
@@ -76,14 +76,14 @@ internal sealed class CoordinateTransformer : IFeatureVisitor
             return;
         }
 
-        SetCurrentGeometry(new MeshShape(item.GetName(), item.GetOrder(), item.GetDescription(), target, item.GetLineColor(), item.GetLineThickness(), mesh));
+        SetCurrentGeometry(new MeshShape(item.GetTitle(), item.GetEpsgCode(), item.GetDescription(), target, item.GetColor(), item.GetLineThickness(), mesh));
     }
 
     public override void VisitMesh(MeshShape item)
     {
         // Triangle indices are kept as they are; only the vertex positions are converted.
         IndexedMesh mesh = new IndexedMesh(GetTransformation(item.GetCoordinateSystem(), GeometryHelper.ToPoint2D(item.GetMesh().Vertices[0])).Convert(item.GetMesh().Vertices), item.GetMesh().Triangles);
-        SetCurrentGeometry(new MeshShape(item.GetName(), item.GetOrder(), item.GetDescription(), target, item.GetLineColor(), item.GetLineThickness(), mesh));
+        SetCurrentGeometry(new MeshShape(item.GetTitle(), item.GetEpsgCode(), item.GetDescription(), target, item.GetColor(), item.GetLineThickness(), mesh));
     }
 
     private string GetKey(CompoundCoordinateSystem coordinateSystem)

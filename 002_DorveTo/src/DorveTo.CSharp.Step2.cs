@@ -241,7 +241,7 @@ internal sealed class PointItem : StyledCoordinateSystem
 
   protected override void ProcessCore(IFeatureVisitor visitor)
   {
-    visitor.Visit(this);
+    visitor.VisitPoint(this);
   }
 }
 

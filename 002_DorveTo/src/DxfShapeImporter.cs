@@ -17,7 +17,7 @@ internal sealed class DxfShapeImporter : IShapeSource, ICoordinateSystemResolver
     /// Loads the file and flattens every supported entity collection into drawable items; any load
     /// failure yields an empty result carrying the Cad.Read.001 message instead of throwing.
     /// </summary>
-    ImportResult ICoordinateSystemResolver.Read(string fullPath,
+    ImportResult ICoordinateSystemResolver.Import(string fullPath,
         Func<string, int?, HorizontalCoordinateSystem> readDelegate)
     {
         DxfDocument dxfDocument = null;

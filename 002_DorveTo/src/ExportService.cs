@@ -27,7 +27,7 @@ internal sealed class ExportService : IExportService5
     #region Methods
 
     [ExportAspect]
-    Task<ExportFormatSettings> IExportService5.GetFormatSettings()
+    Task<ExportFormatSettings> IExportService5.GetExportSettingContentAsync()
     {
         // A new settings object is built on every call, so callers never share one and edits to it
         // do not reach the selector.
@@ -43,7 +43,7 @@ internal sealed class ExportService : IExportService5
     }
 
     [ExportAspect]
-    Task IExportService5.SetSurveyFormat(SurveyExportFormat exportFormat)
+    Task IExportService5.SetSurveyExportFormatAsync(SurveyExportFormat exportFormat)
     {
         // The value goes to the selector unvalidated; the returned task is already complete.
         _formatSelector.SetSurveyFormat(exportFormat);
@@ -51,21 +51,21 @@ internal sealed class ExportService : IExportService5
     }
 
     [ExportAspect]
-    Task IExportService5.SetTerrainImageFormat(TerrainImageExportFormat exportFormat)
+    Task IExportService5.SetTerrainImageExportFormatAsync(TerrainImageExportFormat exportFormat)
     {
         _formatSelector.SetTerrainImageFormat(exportFormat);
         return Task.CompletedTask;
     }
 
     [ExportAspect]
-    Task IExportService5.SetStockpileFormat(StockpileExportFormat exportFormat)
+    Task IExportService5.SetStockPilePdfExportFormatAsync(StockpileExportFormat exportFormat)
     {
         _formatSelector.SetStockpileFormat(exportFormat);
         return Task.CompletedTask;
     }
 
     [ExportAspect]
-    Task IExportService5.SetProfileFormat(ProfileExportFormat exportFormat)
+    Task IExportService5.SetProfileExportFormatAsync(ProfileExportFormat exportFormat)
     {
         _formatSelector.SetProfileFormat(exportFormat);
         return Task.CompletedTask;

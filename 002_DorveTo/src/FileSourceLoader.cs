@@ -10,7 +10,7 @@ internal sealed class FileSourceLoader : FileLoaderBase, ICoordinateSystemResolv
 	/// A source that cannot be opened yields an empty item list carrying the validation message
 	/// rather than an exception.
 	/// </summary>
-	ImportResult ICoordinateSystemResolver.Import(string path, Func<string, int?, HorizontalCoordinateSystem> resolveCoordinateSystem)
+	public override ImportResult Import(string path, Func<string, int?, HorizontalCoordinateSystem> resolveCoordinateSystem)
 	{
 		ValidationMessage message;
 		DataSource dataSource = OgrFeatureReader.TryOpenDataSource(path, out message);

@@ -3,5 +3,5 @@ using DorveTo.Core.Common.Domain.CoordinateSystem;
 
 internal interface ICoordinateSystemResolver
 {
-    ImportResult Resolve(string definition, Func<string, int?, HorizontalCoordinateSystem> lookup);
+    ImportResult Import(string definition, Func<string, int?, HorizontalCoordinateSystem> lookup);
 }

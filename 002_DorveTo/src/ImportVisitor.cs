@@ -41,11 +41,11 @@ internal sealed class ImportVisitor : IFeatureVisitor
     {
         importedCount = value;
     }
-    public override void VisitText(PointItem item)
+    public override void VisitPoint(PointItem item)
     {
         throw new System.InvalidOperationException(StringResolver.ResolveString(-1973153756));
     }
-    public override void VisitPoint(PointFeature feature)
+    public override void VisitPointFeature(PointFeature feature)
     {
         // The indexer throws KeyNotFoundException if the description has no layer entry, so the
         // map must cover every description before visiting.
@@ -53,21 +53,21 @@ internal sealed class ImportVisitor : IFeatureVisitor
 
         AddPoint(feature.GetTitle(), feature.GetEpsgCode(), feature.GetPosition(), feature.GetColor(), layer);
     }
-    public override void VisitImage(PolygonShape shape)
+    public override void VisitPolyline(PolygonShape shape)
     {
         throw new System.InvalidOperationException(StringResolver.ResolveString(-1973153372));
     }
-    public override void VisitPolyline(Polyline3DFeature polyline)
+    public override void VisitPolyline3D(Polyline3DFeature polyline)
     {
         var layer = layers[polyline.GetDescription()];
 
-        AddPolyline(polyline.GetTitle(), polyline.GetEpsgCode(), polyline.GetPoints(), polyline.GetLineColor(), polyline.GetLineThickness(), layer);
+        AddPolyline(polyline.GetTitle(), polyline.GetEpsgCode(), polyline.GetPoints(), polyline.GetColor(), polyline.GetLineThickness(), layer);
     }
-    public override void VisitGroup(StyledFeature feature)
+    public override void VisitRing(StyledFeature feature)
     {
         throw new System.InvalidOperationException(StringResolver.ResolveString(-1973153497));
     }
-    public override void VisitSurface(MeshShape mesh)
+    public override void VisitMesh(MeshShape mesh)
     {
         var layer = layers[mesh.GetDescription()];
 
@@ -76,7 +76,7 @@ internal sealed class ImportVisitor : IFeatureVisitor
 
         if (surface != null)
         {
-            AddSurface(mesh.GetTitle(), mesh.GetEpsgCode(), surface, mesh.GetLineColor(), layer);
+            AddSurface(mesh.GetTitle(), mesh.GetEpsgCode(), surface, mesh.GetColor(), layer);
         }
     }
     private void AddPoint(string name, int? epsgCode, Vector32 position, Color? pointColor, int layer)

@@ -28,7 +28,7 @@ internal interface IItemLookup
 
 internal interface IMessageFactory
 {
-    ImportResult ImportFile(string path);
+    ImportResult Import(string path);
 }
 
 internal interface IAsyncCounter

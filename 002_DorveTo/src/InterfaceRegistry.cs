@@ -6,6 +6,6 @@ internal static class InterfaceRegistry
     public static void RegisterMappings(ITypeRegistry that)
     {
         that.RegisterMapping<ICoordinateTransform, CoordinateSystemConverter>();
-        that.RegisterMapping<ServiceType, KmlFileImporter>();
+        that.RegisterMapping<IDrawingImporter, KmlFileImporter>();
     }
 }

@@ -8,7 +8,7 @@ using DorveTo.Core.Common.Domain.Drawing;
 using DorveTo.Core.Common.Toolkit.Validation;
 using DorveTo.Core.Resources.L10N.Biz;
 
-internal sealed class KmlFileImporter : fud, ICoordinateSystemResolver
+internal sealed class KmlFileImporter : IDrawingImporter, ICoordinateSystemResolver
 {
 	private readonly ICoordinateSystemService coordinateSystemService;
 
@@ -21,7 +21,7 @@ internal sealed class KmlFileImporter : fud, ICoordinateSystemResolver
 	/// Any failure while opening or parsing is logged and turned into an empty item list with a
 	/// cannot-open message, so this never throws for a bad file.
 	/// </summary>
-	ImportResult ICoordinateSystemResolver.__nb35f61015daac27e6e5833d6(string filePath, Func<string, int?, DorveTo.Core.Common.Domain.CoordinateSystem.HorizontalCoordinateSystem> generateNewHorizontal)
+	ImportResult ICoordinateSystemResolver.Import(string filePath, Func<string, int?, DorveTo.Core.Common.Domain.CoordinateSystem.HorizontalCoordinateSystem> generateNewHorizontal)
 	{
 		List<DrawableItem> list = new List<DrawableItem>();
 		try

@@ -353,14 +353,14 @@ internal sealed partial class LandXmlImporter : IStringValidator, ICoordinateSys
                         Vector32 center = PointToPoint(curve.Center, pointDict);
                         Vector32 end = PointToPoint(curve.End, pointDict);
 
-                        Point2D point1 = start.ToModel();
-                        Point2D point2 = center.ToModel();
-                        Point2D point3 = end.ToModel();
+                        Point2D point1 = GeometryHelper.ToPoint2D(start);
+                        Point2D point2 = GeometryHelper.ToPoint2D(center);
+                        Point2D point3 = GeometryHelper.ToPoint2D(end);
                         var subpoints = ArcGeometry.ArcThroughPoints(point1, point2, point3, 60);
                         // Arc points take the start elevation, except the last, which takes the
                         // end elevation so the next element joins exactly.
-                        var points3D = subpoints.Select(p => p.ToPoint(start.Z)).ToList();
-                        points3D[points3D.Count - 1] = subpoints.Last().ToPoint(end.Z);
+                        var points3D = subpoints.Select(p => GeometryHelper.To3D(p, start.Z)).ToList();
+                        points3D[points3D.Count - 1] = GeometryHelper.To3D(subpoints.Last(), end.Z);
 
                         ItemList polyline3D = GeometryExtensions4.MakeValidRing(points3D);
                         if (polyline3D != null)
@@ -396,12 +396,12 @@ internal sealed partial class LandXmlImporter : IStringValidator, ICoordinateSys
                     Vector32 center = PointToPoint(curve.Center, pointDict);
                     Vector32 end = PointToPoint(curve.End, pointDict);
 
-                    Point2D point1 = start.ToModel();
-                    Point2D point2 = center.ToModel();
-                    Point2D point3 = end.ToModel();
+                    Point2D point1 = GeometryHelper.ToPoint2D(start);
+                    Point2D point2 = GeometryHelper.ToPoint2D(center);
+                    Point2D point3 = GeometryHelper.ToPoint2D(end);
                     var subpoints = ArcGeometry.ArcThroughPoints(point1, point2, point3, 60);
-                    var points3D = subpoints.Select(p => p.ToPoint(start.Z)).ToList();
-                    points3D[points3D.Count - 1] = subpoints.Last().ToPoint(end.Z);
+                    var points3D = subpoints.Select(p => GeometryHelper.To3D(p, start.Z)).ToList();
+                    points3D[points3D.Count - 1] = GeometryHelper.To3D(subpoints.Last(), end.Z);
 
                     ItemList polyline3D = GeometryExtensions4.MakeValidRing(points3D);
                     if (polyline3D != null)

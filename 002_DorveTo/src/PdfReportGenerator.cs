@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Shapes;
-using MigraDoc.DocumentObjectModel.Tables;
-using MigraDoc.Rendering;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Shapes;
+using MigraDocCore.DocumentObjectModel.Tables;
+using MigraDocCore.Rendering;
 using DorveTo.Core.Common.Facade;
 using Color = DorveTo.Core.Common.Toolkit.Color.Color;
-using Unit = MigraDoc.DocumentObjectModel.Unit;
+using Unit = MigraDocCore.DocumentObjectModel.Unit;
 using DorveTo.Core.Common.Domain.MeasurementSystem;
 using DorveTo.Core.Resources.L10N.Biz;
 using DorveTo.Core.Resources.L10N.Common;
@@ -23,7 +23,7 @@ internal sealed class PdfReportGenerator : IReportBuilder
         _imageLoader = imageLoader;
     }
 
-    string IReportBuilder.Generate(
+    string IReportBuilder.BuildReport(
         string directory,
         string outputPath,
         string author,
@@ -174,7 +174,7 @@ internal sealed class PdfReportGenerator : IReportBuilder
 
         var watermarkParagraph = watermarkFrame.AddParagraph(watermarkText);
         // An alpha of 10 out of 255 keeps the repeated text faint behind the content.
-        watermarkParagraph.Format.Font.Color = MigraDoc.DocumentObjectModel.Color.FromArgb(10, 10, 10, 10);
+        watermarkParagraph.Format.Font.Color = MigraDocCore.DocumentObjectModel.Color.FromArgb(10, 10, 10, 10);
         watermarkParagraph.Format.Font.Size = Unit.FromMillimeter(15);
     }
 
@@ -467,7 +467,7 @@ internal sealed class PdfReportGenerator : IReportBuilder
 
             // Material
             var colorCell = row.Cells[0];
-            colorCell.VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            colorCell.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
             colorCell.Format.Alignment = ParagraphAlignment.Center;
             
             var indicatorParagraph = colorCell.AddParagraph();
@@ -564,7 +564,7 @@ internal sealed class PdfReportGenerator : IReportBuilder
             row.Borders.Bottom.Width = ReportStyles.GetRowBorderWidth();
             row.Cells[0].AddParagraph(itemBill.GetTitle());
             var colorCell = row.Cells[1];
-            colorCell.VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            colorCell.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
             colorCell.Format.Alignment = ParagraphAlignment.Center;
             var indicatorParagraph = colorCell.AddParagraph();
             indicatorParagraph.Format.SpaceAfter = 0;

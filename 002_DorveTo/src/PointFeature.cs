@@ -37,6 +37,6 @@ internal sealed class PointFeature : StyledCoordinateSystem
 
     protected override void ProcessCore(IFeatureVisitor visitor)
     {
-        visitor.VisitTargetPoint(this);
+        visitor.VisitPointFeature(this);
     }
 }

@@ -1,4 +1,4 @@
-using MigraDoc.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel;
 
 /// <summary>
 /// Line widths are in millimetres; fonts and spacing below are in points.
@@ -90,7 +90,7 @@ internal static class ReportStyles
     /// </summary>
     public static Color ToMigraDocColor(this DorveTo.Core.Common.Toolkit.Color.Color color)
     {
-        return MigraDoc.DocumentObjectModel.Color.FromArgb(alpha: color.Alpha,
+        return MigraDocCore.DocumentObjectModel.Color.FromArgb(alpha: color.Alpha,
             red: color.Red,
             green: color.Green,
             blue: color.Blue);

@@ -5,7 +5,7 @@ using DorveTo.Core.Common.Toolkit.Validation;
 
 internal sealed class SourceImporter : DataSourceBase, ICoordinateSystemResolver
 {
-    ImportResult ICoordinateSystemResolver.ImportCoordinateSystems(
+    public override ImportResult Import(
         string location, Func<string, int?, HorizontalCoordinateSystem> coordinateSystemFactory)
     {
         // A null data source means the location could not be opened; the reader's message goes

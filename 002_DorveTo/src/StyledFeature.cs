@@ -4,7 +4,7 @@ using DorveTo.Core.Common.Domain.Drawing;
 using DorveTo.Core.Common.Toolkit.Color;
 
 [SuppressMessage("ReSharper", "InconsistentNaming")]
-internal sealed class StyledFeature : StyledItemBase
+internal sealed class StyledFeature : StyledFeature2
 {
     private readonly ListPair SOURCE;
 
@@ -28,18 +28,18 @@ internal sealed class StyledFeature : StyledItemBase
     /// <summary>
     /// Assumes the source holds at least one point.
     /// </summary>
-    public override Point2D GetFirstPoint()
+    public override Point2D GetOrigin()
     {
         return GetSource().GetPoints()[0];
     }
 
-    public override Rectangle2 GetBounds()
+    public override Rectangle2 GetGrid()
     {
         return GeometryExtensions.BoundsOf(GetSource().GetPoints());
     }
 
-    protected override void Accept(IFeatureVisitor visitor)
+    protected override void ProcessCore(IFeatureVisitor visitor)
     {
-        visitor.Visit(this);
+        visitor.VisitRing(this);
     }
 }

@@ -394,7 +394,7 @@ internal sealed class SurveyImporter : IItemRepository2
 
             foreach (List<Vector32> points in parts)
             {
-                split.Add(new Polyline3DFeature(polyline.GetName(), polyline.GetId(), polyline.GetLayer(), polyline.GetCoordinateSystem(), polyline.GetStyle(), polyline.GetProperties(), points));
+                split.Add(new Polyline3DFeature(polyline.GetTitle(), polyline.GetEpsgCode(), polyline.GetDescription(), polyline.GetCoordinateSystem(), polyline.GetColor(), polyline.GetLineThickness(), points));
             }
         }
 
@@ -441,7 +441,7 @@ internal sealed class SurveyImporter : IItemRepository2
             foreach (Surface2 surface in TopologyOptimizer.BuildPolygons(TriangulationMesh.Create(mesh.GetMesh())))
             {
                 IndexedMesh part = MeshExtensions.ToMesh(surface);
-                output.Add(new MeshShape(mesh.GetName(), mesh.GetId(), mesh.GetLayer(), mesh.GetCoordinateSystem(), mesh.GetStyle(), mesh.GetProperties(), part));
+                output.Add(new MeshShape(mesh.GetTitle(), mesh.GetEpsgCode(), mesh.GetDescription(), mesh.GetCoordinateSystem(), mesh.GetColor(), mesh.GetLineThickness(), part));
             }
         }
 
@@ -450,12 +450,12 @@ internal sealed class SurveyImporter : IItemRepository2
         {
             // Triangle layers are used as dictionary keys, so a null layer here throws
             // ArgumentNullException.
-            if (!trianglesByLayer.ContainsKey(triangle.GetLayer()))
+            if (!trianglesByLayer.ContainsKey(triangle.GetDescription()))
             {
-                trianglesByLayer.Add(triangle.GetLayer(), new List<Polyline3DFeature>());
+                trianglesByLayer.Add(triangle.GetDescription(), new List<Polyline3DFeature>());
             }
 
-            trianglesByLayer[triangle.GetLayer()].Add(triangle);
+            trianglesByLayer[triangle.GetDescription()].Add(triangle);
         }
 
         foreach (KeyValuePair<string, List<Polyline3DFeature>> group in trianglesByLayer)
@@ -472,13 +472,13 @@ internal sealed class SurveyImporter : IItemRepository2
                     foreach (Triangle face in MeshExtensions.GetFaceTriangles(surface))
                     {
                         var ring = new List<Vector32> { face.GetA(), face.GetB(), face.GetC(), face.GetA() };
-                        output.Add(new Polyline3DFeature(string.Empty, null, layer, template.GetCoordinateSystem(), template.GetStyle(), template.GetProperties(), ring));
+                        output.Add(new Polyline3DFeature(string.Empty, null, layer, template.GetCoordinateSystem(), template.GetColor(), template.GetLineThickness(), ring));
                     }
 
                     continue;
                 }
 
-                output.Add(new MeshShape(string.Empty, null, layer, template.GetCoordinateSystem(), template.GetStyle(), template.GetProperties(), MeshExtensions.ToMesh(surface)));
+                output.Add(new MeshShape(string.Empty, null, layer, template.GetCoordinateSystem(), template.GetColor(), template.GetLineThickness(), MeshExtensions.ToMesh(surface)));
             }
         }
 

@@ -23,16 +23,8 @@ namespace DorveTo.Core.Common.Toolkit.Csv
                 "East"
             };
 
-        /// <summary>
-        /// Altitude, CoordinateZ, CooZ and Height sit in the Y list; a header with one of those
-        /// names is read as the Y value.
-        /// </summary>
         public static readonly IReadOnlyList<string> YCoordinateLabels = new List<string>
             {
-                "Altitude",
-                "CoordinateZ",
-                "CooZ",
-                "Height",
                 "CoordY",
                 "CoordinateY",
                 "CooY",
@@ -55,7 +47,11 @@ namespace DorveTo.Core.Common.Toolkit.Csv
                  "Z",
                  "ZGOZ",
                  "ZTerrain",
-                 "H_ell"
+                 "H_ell",
+                 "Altitude",
+                 "CoordinateZ",
+                 "CooZ",
+                 "Height"
             };
 
         public static readonly IReadOnlyList<string> XAccuracyLabels = new List<string>

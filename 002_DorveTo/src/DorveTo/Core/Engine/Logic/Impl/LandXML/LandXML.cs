@@ -2,6 +2,29 @@ namespace DorveTo.Core.Engine.Logic.Impl.LandXML {
     
     
     /// <summary>
+    /// The document root: the parts of a LandXML file that the importer reads. Each stays null when
+    /// its element is missing.
+    /// </summary>
+    [System.Xml.Serialization.XmlRootAttribute(ElementName="LandXML")]
+    public class LandXML {
+        
+        [System.Xml.Serialization.XmlElementAttribute("CoordinateSystem", typeof(CoordinateSystem))]
+        public CoordinateSystem CoordinateSystem { get; set; }
+        
+        [System.Xml.Serialization.XmlElementAttribute("CgPoints", typeof(CgPoints))]
+        public System.Collections.Generic.List<CgPoints> CgPoints { get; set; }
+        
+        [System.Xml.Serialization.XmlElementAttribute("Surfaces", typeof(Surfaces))]
+        public Surfaces Surfaces { get; set; }
+        
+        [System.Xml.Serialization.XmlElementAttribute("PlanFeatures", typeof(PlanFeatures))]
+        public PlanFeatures PlanFeatures { get; set; }
+        
+        [System.Xml.Serialization.XmlElementAttribute("Parcels", typeof(Parcels))]
+        public Parcels Parcels { get; set; }
+    }
+    
+    /// <summary>
     /// Only applies when a CoordGeom is the document root. When nested, the parent's XmlElement
     /// name is used instead. No Namespace is given here or on the other types, so elements match
     /// only in the namespace the serializer is handed.

@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+using System.Xml.Serialization;
+
+namespace DorveTo.Core.Engine.Logic.Impl.LandXML
+{
+    /// <summary>
+    /// A named plan feature drawn by the lines and curves of its CoordGeom.
+    /// </summary>
+    [XmlRoot( ElementName = "PlanFeature" )]
+    public class PlanFeature
+    {
+        [XmlAttribute( AttributeName = "name" )]
+        public string Name { get; set; }
+
+        [XmlElement( ElementName = "CoordGeom" )]
+        public CoordGeom CoordGeom { get; set; }
+    }
+}
