@@ -33,7 +33,7 @@ internal sealed class DispatchedExceptionLogger : IExceptionLogger
     [Dispatched]
     void IExceptionLogger.LogTraced(Exception exception, bool flag)
     {
-        GetErrorReporter().ReportTraced(exception, flag);
+        GetErrorReporter().ReportWarning(exception, flag);
     }
 
     [Dispatched]
@@ -41,14 +41,14 @@ internal sealed class DispatchedExceptionLogger : IExceptionLogger
     {
         // The label is set before reporting, so the message shows even if reporting throws.
         GetLabelSetter().SetLabel(message);
-        GetErrorReporter().ReportTraced(exception, flag);
+        GetErrorReporter().ReportWarning(exception, flag);
     }
 
     [Dispatched]
     void IExceptionLogger.Log(Exception exception, string message, bool flag)
     {
         GetLabelSetter().SetLabel(message);
-        GetErrorReporter().Report(exception, flag);
+        GetErrorReporter().ReportError(exception, flag);
     }
 
     [Dispatched]

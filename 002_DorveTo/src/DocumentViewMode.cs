@@ -444,7 +444,7 @@ internal sealed class SurveyReportRenderer : ToolBase
 
     protected override void ApplyHwx(PointElement point, string layerName)
     {
-        writers[ExportKind.CheckPoint].WritePoint(point.GetLocation(),
+        writers[ExportKind.Point].WritePoint(point.GetLocation(),
             point.GetName(), point.GetOrder(), layerName);
     }
 
@@ -465,7 +465,7 @@ internal sealed class SurveyReportRenderer : ToolBase
             ? MeasurementSystemFacade.GetDescription(units.Value.MeasurementSystem)
             : default(string);
 
-        writers[ExportKind.Flat].WriteLine(item.GetStyle(), item.GetName(), item.GetOrder(),
+        writers[ExportKind.PolyLine].WriteLine(item.GetStyle(), item.GetName(), item.GetOrder(),
             distOnGrid, dist, percMatch, magneticInclination, deviation, unitsDesc, layerName);
     }
 
@@ -479,7 +479,7 @@ internal sealed class SurveyReportRenderer : ToolBase
         var unitsDesc = units.HasValue
             ? MeasurementSystemFacade.GetDescription(units.Value.MeasurementSystem)
             : default(string);
-        writers[ExportKind.CircleLayer].WriteCircle
+        writers[ExportKind.TriangleMesh].WriteCircle
         (ring, provider.GetName(), provider.GetOrder(), area, perimeter, outlineLength, unitsDesc, layerName);
     }
 
@@ -490,7 +490,7 @@ internal sealed class SurveyReportRenderer : ToolBase
     protected override void ApplyImw(IPointSymbol symbol, string layerName)
     {
         foreach (var point in symbol.GetLayers())
-            writers[ExportKind.CheckPoint].WritePoint(point,
+            writers[ExportKind.Point].WritePoint(point,
                 symbol.GetName(), symbol.GetOrder(), layerName);
     }
 
@@ -523,7 +523,7 @@ internal sealed class SurveyReportRenderer : ToolBase
             .Sum(tri => TriangleGeometry.Area(TriangleGeometry.ToTriangle2D(tri))));
         var planArea = host.ToMillimeters(GeometryExtensions5.GetArea(GeometryExtensions5.ToPolygon(outline.GetLeader())));
         var ringArea = host.ToMillimeters(GeometryExtensions5.GetArea(outline.GetLeader()));
-        writers[ExportKind.TriangleLayer].WriteCircles(perimeter,
+        writers[ExportKind.Surface].WriteCircles(perimeter,
             style.GetName(), style.GetOrder(), area, volume, planArea, ringArea, layerName, unitsDesc);
 
         // Contours are grouped by elevation at the style's interval, and each line in a group is
@@ -533,7 +533,7 @@ internal sealed class SurveyReportRenderer : ToolBase
             {
                 var elevation = host.ToMillimeters(group.Key);
                 foreach (var contour in group)
-                    writers[ExportKind.Contour].WriteContour(contour,
+                    writers[ExportKind.Line].WritePolyline(contour,
                         style.GetName(), style.GetOrder(), elevation, unitsDesc, layerName);
             }
     }
@@ -550,33 +550,33 @@ internal sealed class SurveyReportRenderer : ToolBase
         writers = new Dictionary<ExportKind, IDrawingWriter>(4)
         {
             {
-                ExportKind.CheckPoint,
+                ExportKind.Point,
                 fileTask.CreateQuery($"{nominal}_Points",
-                    ExportKind.CheckPoint, wkt)
+                    ExportKind.Point, wkt)
             },
 
             {
-                ExportKind.Flat,
+                ExportKind.PolyLine,
                 fileTask.CreateQuery($"{nominal}_FlatLines",
-                    ExportKind.Flat, wkt)
+                    ExportKind.PolyLine, wkt)
             },
 
             {
-                ExportKind.Contour,
+                ExportKind.Line,
                 fileTask.CreateQuery(nominal + StringResolver.ResolveString(-1973150904),
-                    ExportKind.Contour, wkt)
+                    ExportKind.Line, wkt)
             },
 
             {
-                ExportKind.CircleLayer,
+                ExportKind.TriangleMesh,
                 fileTask.CreateQuery($"{nominal}_FlatCircles",
-                    ExportKind.CircleLayer, wkt)
+                    ExportKind.TriangleMesh, wkt)
             },
 
             {
-                ExportKind.TriangleLayer,
+                ExportKind.Surface,
                 fileTask.CreateQuery($"{nominal}_Triangles",
-                    ExportKind.TriangleLayer, wkt)
+                    ExportKind.Surface, wkt)
             }
         };
     }

@@ -28,7 +28,7 @@ internal sealed class ErrorReporter2 : IErrorReporter, ILabelSetter
         sink.ReportError(exception, label, notifyUser);
     }
 
-    void IErrorReporter.ReportFatal(Exception exception)
+    void IErrorReporter.Report(Exception exception)
     {
         // Fatal errors skip the sink and are rethrown on the dispatcher instead.
         RaiseOnDispatcher(exception);

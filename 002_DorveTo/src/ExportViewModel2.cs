@@ -352,7 +352,7 @@ internal sealed partial class ExportViewModel2 : IExportService4, IStatusStreams
         // The recalculation runs only after the path check passes, so a rejected path costs no
         // processing.
         await this.ProcessItemsAsync(items);
-        var writer = this.fileTask.CreateQuery(outputPath, ExportKind.Volume, prjWkt);
+        var writer = this.fileTask.CreateQuery(outputPath, ExportKind.Polygon, prjWkt);
         var units = this.GetUnitsLabel();
         for (var i = 0; i < items.Count; i++)
         {
@@ -438,7 +438,7 @@ internal sealed partial class ExportViewModel2 : IExportService4, IStatusStreams
 
         // Unlike the volume report, this method starts no recalculation, so every item needs a
         // current record or the row factory throws.
-        var writer = this.fileTask.CreateQuery(outputPath, ExportKind.CutFill, prjWkt);
+        var writer = this.fileTask.CreateQuery(outputPath, ExportKind.Text, prjWkt);
         var units = this.GetUnitsLabel();
         for (var i = 0; i < items.Count; i++)
         {

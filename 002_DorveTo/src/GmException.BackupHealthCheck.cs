@@ -42,7 +42,7 @@ internal sealed class PerformanceReporter
 
     #region Implementation of interface IDateRangeRunner
 
-    Task IDateRangeRunner.__n5d629edba60c17708c36f6f9(
+    Task IDateRangeRunner.RunAsync(
         DateTime start,
         DateTime stop )
     {

@@ -53,7 +53,7 @@ internal static class MappingBootstrap
     registry.RegisterMapping<IEntryStore2, ProgressPresenter>();
     registry.RegisterMapping<ILocalSource, ProjectLoadingPresenter>();
     registry.RegisterMapping<IRenderLifecycle2, ProjectLoadingPresenter>();
-    registry.RegisterMapping<hyb, DispatchedExceptionLogger>();
+    registry.RegisterMapping<IExceptionLogger, DispatchedExceptionLogger>();
     registry.RegisterMapping<IBoundsSetter, CursorCoordinatesDispatcher>();
     registry.RegisterMapping<IStringHandler, DebugTextPresenter>();
     registry.RegisterMapping<ISelectionSink, SelectionEvaluator>();

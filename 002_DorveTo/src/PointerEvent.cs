@@ -42,14 +42,14 @@ internal struct PointerEvent {
     /// <summary>
     /// libinput returns a C int here; any nonzero value counts as true.
     /// </summary>
-    public bool HasAxis(Axis axis) {
+    public bool HasAxis(PointerAxis axis) {
         return PointerEvent.libinput_event_pointer_has_axis(this.Handle(), axis) != 0;
     }
 
     /// <summary>
     /// Check HasAxis first, since the axis value is only meaningful for axes the event reports.
     /// </summary>
-    public double AxisValue(Axis axis) {
+    public double AxisValue(PointerAxis axis) {
         return PointerEvent.libinput_event_pointer_get_axis_value(this.Handle(), axis);
     }
 
@@ -107,10 +107,10 @@ internal struct PointerEvent {
     private static extern KeyState libinput_event_pointer_get_button_state(IntPtr p0);
 
     [DllImport("libinput", CallingConvention = CallingConvention.Cdecl)]
-    private static extern int libinput_event_pointer_has_axis(IntPtr p0, Axis p1);
+    private static extern int libinput_event_pointer_has_axis(IntPtr p0, PointerAxis p1);
 
     [DllImport("libinput", CallingConvention = CallingConvention.Cdecl)]
-    private static extern double libinput_event_pointer_get_axis_value(IntPtr p0, Axis p1);
+    private static extern double libinput_event_pointer_get_axis_value(IntPtr p0, PointerAxis p1);
 
     [DllImport("libinput", CallingConvention = CallingConvention.Cdecl)]
     private static extern double libinput_event_pointer_get_dx(IntPtr p0);

@@ -172,7 +172,7 @@ internal sealed class ShapefileExporter : IDrawingWriter {
     /// <summary>
     /// measure fills the single numeric field that only the Line table defines.
     /// </summary>
-    void IDrawingWriter.WriteLineSegment(ItemList points, string layer, int? elevType, double measure, string comments, string source) {
+    void IDrawingWriter.WritePolyline(ItemList points, string layer, int? elevType, double measure, string comments, string source) {
         var feature = new Feature(_featureDefn);
         var geometry = new Geometry(wkbGeometryType.wkbLinearRing);
 

@@ -39,7 +39,7 @@ namespace DorveTo.Core.Common.Toolkit.Validation
         /// <param name="displayMessage">
         /// The display message.
         /// </param>
-        public ValidationMessage AddError( Enum errorCode, string displayMessage )
+        public ValidationMessage AddError( System.Enum errorCode, string displayMessage )
         {
             // The enum member's name, not its number, becomes the error code, and the property
             // path is null.

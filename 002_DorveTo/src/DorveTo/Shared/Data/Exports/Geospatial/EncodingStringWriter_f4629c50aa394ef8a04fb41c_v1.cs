@@ -2,7 +2,6 @@ using System.Globalization;
 using System.IO;
 using System.Runtime.Versioning;
 using System.Text;
-using DorveTo.Resources.Resources;
 using Encoding = System.Text.Encoding;
 
 namespace DorveTo.Shared.Data.Exports.Geospatial
