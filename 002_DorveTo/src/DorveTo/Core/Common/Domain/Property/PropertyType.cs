@@ -1,7 +1,7 @@
 namespace DorveTo.Core.Common.Domain.Property
 {
     /// <summary>
-    /// The properties of a project item that an edit can change.
+    /// The properties that a project item carries in its property list.
     /// </summary>
     internal enum PropertyType
     {
