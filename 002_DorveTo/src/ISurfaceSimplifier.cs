@@ -12,13 +12,13 @@ interface ISurfaceSimplifier
 
     Task SetSpacingAsync(double spacing);
 
-    Task SetSimplifyTypeAsync(SimplifyType type, double value);
+    Task SimplifyAsync(SimplifyType simplifyType, double tolerance);
 
     Task RunSimplificationAsync();
 
     Task CancelAsync();
 
-    Task ResetAsync();
+    Task ConvertToBoundaryAsync();
 
     Task ApplyAsync();
 }

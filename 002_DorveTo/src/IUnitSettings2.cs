@@ -9,7 +9,7 @@ internal interface IUnitSettings2
 
 	UnitSet? GetUnitSet();
 
-	UnitSet GetDefaultUnitSet();
+	UnitSet GetUnitSetOrDefault();
 
 	/// <summary>
 	/// Each conversion takes a plain double; the interface itself does not state the source unit.

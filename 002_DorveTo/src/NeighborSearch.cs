@@ -17,7 +17,7 @@ internal sealed class NeighborSearch : IPointGenerator
 	System.Collections.Generic.IEnumerable<System.Tuple<Vector32, bool, double>> IPointGenerator.__n0de07469e050073f255164bb(ReadOnlyPointList inputPoints, double inputTolerance)
 	{
 		SpatialBucketIndex bucketIndex = new SpatialBucketIndex(inputPoints);
-		DorveTo.Core.Common.Domain.MeasurementSystem.UnitSet unitSet = unitSettings.__ncce51edc2e5a26321187694d();
+		DorveTo.Core.Common.Domain.MeasurementSystem.UnitSet unitSet = unitSettings.GetUnitSetOrDefault();
 		double centimeter = DorveTo.Core.Common.Facade.MeasurementSystemHelper.ConvertTo(DorveTo.Core.Common.Domain.MeasurementSystem.LengthUnit.Meter, unitSet.LengthUnit, 0.01);
 		// Coarse samples are 8 cm apart, expressed in the project's length unit.
 		double sampleSpacing = centimeter * 8d;

@@ -165,7 +165,7 @@ internal static class OgrFeatureReader
             var compoundCoordinateSystem = horizontalCoordinateSystem == null ? null : CoordinateSystemFacade.WithEllipsoidalHeight(horizontalCoordinateSystem);
 
             Feature feature = layer.GetNextFeature();
-            using (ILogger3.ProgressScope(StringResolver.ResolveString(-1973044101)))
+            using (ILogger3.Start(StringResolver.ResolveString(-1973044101)))
             {
                 while (feature != null)
                 {

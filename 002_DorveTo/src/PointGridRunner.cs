@@ -93,8 +93,8 @@ internal sealed class PointGridRunner : IEnumValueProvider
 
         // Low-pass and data point grids are offered only in the Advanced and Expert categories.
         // General gets random and regular grids only.
-        if (_currentValueSource.__nfab16d278c3fe550a0075ca5() == LogCategory2.Advanced ||
-            _currentValueSource.__nfab16d278c3fe550a0075ca5() == LogCategory2.Expert)
+        if (_currentValueSource.GetCurrent() == LogCategory2.Advanced ||
+            _currentValueSource.GetCurrent() == LogCategory2.Expert)
         {
             options.Add(allPointGenerationTypes.First(a => a.Value == PointGridKind.LowPass));
             options.Add(allPointGenerationTypes.First(a => a.Value == PointGridKind.QPoints));
@@ -200,7 +200,7 @@ internal sealed class PointGridRunner : IEnumValueProvider
                 // The reported value is boundaryShare * value + completedShare. For example, on
                 // the third of 4 boundaries at half done, this gives 0.25 * 0.5 + 0.5 = 0.625.
                 Func<double, Task> displayProgress = value => progress.OnStartAsync().Invoke(boundaryShare * value + completedShare);
-                using (_observableList.__n793d75a7f3132a982eb5fe75())
+                using (_observableList.DeferChanges())
                 {
                     foreach (var eachBoundary in boundaries)
                     {
@@ -226,7 +226,7 @@ internal sealed class PointGridRunner : IEnumValueProvider
                                     symbol = _entityFactory.CreateCollection(pointList, pointDescriptor, typeOrder, selectedCount);
                                     return;
                                 }
-                                _styleWriter.__n91a9e031deded1fd8abe29fb(symbol, pointList);
+                                _styleWriter.SetPolylinePoints(symbol, pointList);
                             });
                         };
 
@@ -251,7 +251,7 @@ internal sealed class PointGridRunner : IEnumValueProvider
                             });
                         };
 
-                        using (_observableList.__n793d75a7f3132a982eb5fe75())
+                        using (_observableList.DeferChanges())
                         {
                             await createSetOfPoints(
                                 eachBoundary,
@@ -326,7 +326,7 @@ internal sealed class PointGridRunner : IEnumValueProvider
         var selectedItems = new List<Vector32>();
         var pendingItems = new List<Vector32>();
 
-        using (ILogger3.ProgressScope(StringResolver.ResolveString(-1973155020)).__n8676cf49c2bca0959d599ac1(StringResolver.ResolveString(-1973154613)))
+        using (ILogger3.Start(StringResolver.ResolveString(-1973155020)).WithTag(StringResolver.ResolveString(-1973154613)))
         {
             await Task.Run(() =>
             {
@@ -356,11 +356,11 @@ internal sealed class PointGridRunner : IEnumValueProvider
             });
         }
 
-        var unitSet = _unitSettings.__ncce51edc2e5a26321187694d();
+        var unitSet = _unitSettings.GetUnitSetOrDefault();
         // The area and spacing are converted to the user's units for the metrics only. The
         // generation itself always works in meters.
         var area = MeasurementSystemHelper.ConvertTo(unitSet.AreaUnit, AreaUnit.SquareMeter, GeometryExtensions5.ComputeArea(squareMeterBoundary));
-        unitSet = _unitSettings.__ncce51edc2e5a26321187694d();
+        unitSet = _unitSettings.GetUnitSetOrDefault();
         var spacing = MeasurementSystemHelper.ConvertTo(unitSet.LengthUnit, LengthUnit.Meter, distanceMetersBetweenPoints);
         // The duration covers the whole generation, including the batched map updates.
         var elapsedMilliseconds = (DateTime.UtcNow - startTime).TotalMilliseconds;

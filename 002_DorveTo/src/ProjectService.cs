@@ -1116,7 +1116,7 @@ internal sealed partial class ProjectService : IProjectService5, Cache2, IRecove
                 // leaves the current project and its state untouched.
                 ResetProjectState();
 
-                using (ILogger3.ProgressScope("ImportProject"))
+                using (ILogger3.Start("ImportProject"))
                 {
                     #region Try Find RecoveryRecord
 

@@ -538,10 +538,10 @@ internal sealed class RecentProjectStore : AccountEvents, IProjectSource
             var result = new List<ProjectInfo>();
             try
             {
-                using (ILogger3.StartTiming("GetLocalProjectInfosOrderedByLastOpenedUtc"))
+                using (ILogger3.StartWithDefaults("GetLocalProjectInfosOrderedByLastOpenedUtc"))
                 {
                     IReadOnlyList<string> localFileNames;
-                    using (ILogger3.ProgressScope(StringResolver.ResolveString(-1973058877)))
+                    using (ILogger3.Start(StringResolver.ResolveString(-1973058877)))
                     {
                         // Matches files whose names end in the product name, anywhere under the
                         // root, including subfolders.
@@ -549,7 +549,7 @@ internal sealed class RecentProjectStore : AccountEvents, IProjectSource
                         localFileNames = Directory.GetFiles(dropboxRootDirectoryFullName, searchPattern, SearchOption.AllDirectories).ToList();
                     }
 
-                    using (ILogger3.ProgressScope("listRecentEntries"))
+                    using (ILogger3.Start("listRecentEntries"))
                     {
                         // The account state is reset after the file listing and before permissions
                         // are read, so the permission lookups below use the reset state.

@@ -31,7 +31,7 @@ internal sealed class UnitSetTracker : IUnitSettings2, IMeasurementSystemSource,
         unitSetObservable = unitSetSubject;
         SetCoreUnitSet(null);
         ApplyUnitSet(null);
-        patchConstructorParameter.__ncbd549d2bd9d5a2be4c64128().Subscribe(OnCoordinateSystemChanged);
+        patchConstructorParameter.ForCoordinateSystemChanged().Subscribe(OnCoordinateSystemChanged);
     }
 
     public UnitSet? GetUnitSet2() => coreUnitSet;

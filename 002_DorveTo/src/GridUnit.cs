@@ -1,0 +1,6 @@
+/// <summary>
+/// The unit in which a grid's spacing is given.
+/// </summary>
+internal enum GridUnit
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Why a lease could not be taken.
+/// </summary>
+internal enum LeaseError
+{
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// How query parameters are combined.
+/// </summary>
+internal enum ParamFlag
+{
+    None,
+    Union
+}

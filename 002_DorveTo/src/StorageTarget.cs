@@ -1,0 +1,6 @@
+/// <summary>
+/// Where a leased item is stored.
+/// </summary>
+internal enum StorageTarget
+{
+}

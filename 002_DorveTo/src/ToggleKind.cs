@@ -1,0 +1,8 @@
+/// <summary>
+/// The state of a toggle setting.
+/// </summary>
+internal enum ToggleKind
+{
+    Off,
+    On
+}

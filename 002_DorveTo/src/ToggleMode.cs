@@ -1,0 +1,6 @@
+/// <summary>
+/// How a toggle setting changes its state.
+/// </summary>
+internal enum ToggleMode
+{
+}
