@@ -65,15 +65,15 @@ internal interface IProjectNamingSettings
 /// </summary>
 internal interface ITaskCommandSet
 {
-    Task Open();
+    Task OpenProject();
 
-    Task Start();
+    Task CloseProject();
 
     Task Pause();
 
     Task Resume();
 
-    Task Stop();
+    Task ExportProject();
 
     Task SetEnabled(bool enabled);
 
@@ -81,9 +81,9 @@ internal interface ITaskCommandSet
 
     Task Close();
 
-    Task Cancel();
+    Task EndSurvey();
 
-    Task Clear();
+    Task RefreshProject();
 
     Task Save();
 
@@ -101,9 +101,9 @@ internal interface ITaskCommandSet
 
     Task Update();
 
-    Task Reload();
+    Task ArchiveProject();
 
-    Task Finish();
+    Task DiscardChanges();
 }
 
 internal partial interface IAppVersionSource

@@ -40,7 +40,7 @@ internal sealed class StylingService : IMeasurementStyleService
         return Task.FromResult(measurementStylingSettings);
     }
 
-    Task IMeasurementStyleService.SetMeasurementLineColorAsync(Color color)
+    Task IMeasurementStyleService.SetLineColor(Color color)
     {
         _drawingStyle.MeasurementLineColor = color;
 

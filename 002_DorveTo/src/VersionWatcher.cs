@@ -28,6 +28,12 @@ internal sealed class VersionWatcher : IAppVersionSource
   }
 
   private static readonly string PackageName = "DorveTo";
+
+  /// <summary>
+  /// The address of the page that lists the package's versions. It is set to this machine, so the
+  /// version check reaches no other host.
+  /// </summary>
+  internal static string PackageFeedUrl { get; set; } = "http://localhost/package/";
   private AppVersion currentAppVersion = AppVersion.Idle;
 
   AppVersion IAppVersionSource.GetAppVersion() => currentAppVersion;
@@ -55,7 +61,7 @@ internal sealed class VersionWatcher : IAppVersionSource
     {
       var client = new HttpClient();
       // Both calls fetch the same page; only the pattern searched for in it differs.
-      var url = "https://packages.localytics.com/package/" + package;
+      var url = PackageFeedUrl + package;
       var html = await client.GetStringAsync(url);
       var searchPattern = string.Format(urlPattern, @"(\d+\.\d+\.\d+)");
       var matches = Regex.Matches(html, searchPattern);
