@@ -1,20 +1,13 @@
 using System;
 using System.Threading.Tasks;
 
+/// <summary>
+/// Camera position saved by the first project file version.
+/// </summary>
 [Serializable]
-internal sealed class IPositionSource : TerrainLayer
+internal sealed class IPositionSource : Annotation2
 {
-    private PoseDto _position;
+    public PoseDto Position { get; set; }
 
-    public PoseDto Position
-    {
-        get { return _position; }
-        set { _position = value; }
-    }
-
-    protected override Task ProcessAsync(ItemVisitorBase visitor)
-    {
-        // Dispatches to the visitor overload for this type.
-        return visitor.VisitAsync(this);
-    }
+    protected override Task Accept(ItemVisitorBase visitor) => visitor.VisitAsync(this);
 }

@@ -34,7 +34,7 @@ internal sealed class LayerSettings : Annotation2
     [DefaultValue(0), JsonProperty(DefaultValueHandling = DefaultValueHandling.Populate)]
     public byte NoDataTolerance { get; set; }
 
-    protected override Task AcceptVisitor(ItemVisitorBase visitor)
+    protected override Task Accept(ItemVisitorBase visitor)
     {
         return visitor.VisitAsync(this);
     }

@@ -25,7 +25,7 @@ internal sealed class ProfileMeasurement : Annotation2
     /// <summary>
     /// Dispatches to the visitor's overload for this type.
     /// </summary>
-    protected override Task AcceptAsync(ItemVisitorBase visitor)
+    protected override Task Accept(ItemVisitorBase visitor)
     {
         return visitor.VisitAsync(this);
     }

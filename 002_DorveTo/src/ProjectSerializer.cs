@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json;
 using DorveTo.Core.Common.Domain.ProductVersion;
 using DorveTo.Core.Common.Domain.Project;
@@ -24,7 +26,7 @@ internal sealed class ProjectSerializer : ISettingsStore
         return _pluginVersion.Major;
     }
 
-    TcpxStorable ISettingsStore.ConvertToLatestTcpxStorable()
+    TcpxStorable ISettingsStore.LoadStorable()
     {
         return new TcpxStorable
         {
@@ -41,7 +43,7 @@ internal sealed class ProjectSerializer : ISettingsStore
         };
     }
 
-    void ISettingsStore.WriteTcpxStorable(TcpxStorable tcpxStorable, string filename)
+    void ISettingsStore.SaveStorable(TcpxStorable tcpxStorable, string filename)
     {
         var json = string.Format(StringResolver.ResolveString(-1973059226), 0);
 
@@ -141,9 +143,101 @@ internal sealed class ProjectSerializer : ISettingsStore
         SecretCipher.EncryptFile(json, filename);
     }
 
+    /// <summary>
+    /// Reads a TerrainCreator file written by SaveStorable.
+    /// </summary>
+    ConfigSnapshot ISettingsStore.LoadEntry(string filename)
+    {
+        var text = SecretCipher.DecryptText(filename);
+
+        if (!TrySplitHeader(text, 0, out var version, out var json))
+        {
+            return NotReadable(MessageResources.ProjectLoadFailed_WarningMessage);
+        }
+
+        try
+        {
+            return new ConfigSnapshot(false, string.Empty, false, FromJson<TcpxStorable>(json), version.Major);
+        }
+        catch (JsonException e)
+        {
+            return NotReadable(e.Message);
+        }
+    }
+
+    /// <summary>
+    /// Reads a project file written by SaveEntry. A file of an older version is brought up to the
+    /// current one; a file of a newer version is not read. The snapshot's priority is the file's
+    /// major version.
+    /// </summary>
+    ConfigSnapshot ISettingsStore.ReadEntry(string filename)
+    {
+        var text = SecretCipher.DecryptText(filename);
+
+        if (!TrySplitHeader(text, _pluginVersion, out var version, out var json))
+        {
+            return NotReadable(MessageResources.ProjectLoadFailed_WarningMessage);
+        }
+
+        if (version.Major > _pluginVersion.Major)
+        {
+            return new ConfigSnapshot(false, string.Empty, true, null, version.Major);
+        }
+
+        try
+        {
+            MessageHandlerBase storable = version.Major < _pluginVersion.Major
+                ? (MessageHandlerBase)FromJson<ProjectData>(json)
+                : FromJson<SurveyProject>(json);
+
+            if (storable == null)
+            {
+                return NotReadable(MessageResources.ProjectLoadFailed_WarningMessage);
+            }
+
+            return new ConfigSnapshot(false, string.Empty, false, ConvertToLatestStorable(storable), version.Major);
+        }
+        catch (JsonException e)
+        {
+            return NotReadable(e.Message);
+        }
+    }
+
     #endregion
 
     #region Private methods.
+
+    private static ConfigSnapshot NotReadable(string reason)
+    {
+        return new ConfigSnapshot(true, reason, false, null, 0);
+    }
+
+    /// <summary>
+    /// Splits the text of a file into the version named by its header and the JSON after it. The
+    /// header is the one the save methods put first; where it names no version, the version given
+    /// here is taken. False when the text does not start with the header.
+    /// </summary>
+    private static bool TrySplitHeader(string text, object currentVersion, out Version version, out string json)
+    {
+        var header = StringResolver.ResolveString(-1973059226);
+        var placeholder = header.IndexOf("{0}", StringComparison.Ordinal);
+        var pattern = placeholder < 0
+            ? "^" + Regex.Escape(header)
+            : "^" + Regex.Escape(header.Substring(0, placeholder)) + "(?<version>[0-9]+(\\.[0-9]+)*)" + Regex.Escape(header.Substring(placeholder + 3));
+        var match = Regex.Match(text ?? string.Empty, pattern);
+
+        if (!match.Success)
+        {
+            version = null;
+            json = null;
+            return false;
+        }
+
+        var versionText = match.Groups["version"].Success ? match.Groups["version"].Value : currentVersion.ToString();
+        version = versionText.Contains(".") ? new Version(versionText) : new Version(int.Parse(versionText), 0);
+        json = text.Substring(match.Length);
+        return true;
+    }
 
     private static TStorable FromJson<TStorable>(string jsonString)
     {

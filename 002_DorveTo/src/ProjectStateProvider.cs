@@ -121,8 +121,9 @@ internal sealed class ProjectStateProvider
     }
 
     /// <summary>
-    /// Loads with loading suspended and list notifications deferred, then sends one reset after
-    /// deferral ends so views rebuild once. Dropbox only changes the progress wording.
+    /// Loads with loading suspended and list notifications deferred, then clears the change history
+    /// after deferral ends, so the load itself cannot be undone. Dropbox only changes the progress
+    /// wording.
     /// </summary>
     async Task<ProjectLoadResult> IPropertyNode.ProcessAsync( object value_, string path_, Func<double, string, Task> progress_, bool isDropbox_ )
     {
@@ -138,7 +139,7 @@ internal sealed class ProjectStateProvider
         _refreshable.Refresh();
         using ( _loadSuspender.Suspend() )
         {
-            using ( _observableList.DeferNotifications() )
+            using ( _observableList.DeferChanges() )
             {
                 unchanged = await LoadProjectAsync(
                     project,
@@ -146,14 +147,14 @@ internal sealed class ProjectStateProvider
                     ( bytesCurrent_, bytesTotal_, isItemStep_, itemsDone_, itemsTotal_ ) =>
                         ReportProgressAsync( progress_, bytesCurrent_, bytesTotal_, isItemStep_, itemsDone_, itemsTotal_, isDropbox_ ) );
             }
-            _observableList.NotifyReset();
+            _observableList.Clear();
         }
         return new ProjectLoadResult( unchanged, false );
     }
 
     ConfigSnapshot IPropertyNode.GetChild( string name_ )
     {
-        var snapshot = _settingsStore.GetSnapshot( name_ );
+        var snapshot = _settingsStore.ReadEntry( name_ );
         return snapshot;
     }
 

@@ -36,13 +36,13 @@ internal static class ServiceRegistrar3
         registrations.RegisterMapping<IDirtyState, DirtyStateTracker>();
         registrations.RegisterMapping<DefaultStyles, StyleSettingService>();
         registrations.RegisterMapping<ISelectionFilterSource, SurveyPositionService>();
-        registrations.RegisterMapping<IFileDownloader, FileDownloader>();
+        registrations.RegisterMapping<IFileDownloader, TileStatsCalculator>();
         registrations.RegisterMapping<IStepRunner, ModeOptionsViewModel>();
         // ProjectStateProvider also serves IPropertyNode further down.
         registrations.RegisterMapping<IWorkflowRunner, ProjectStateProvider>();
         registrations.RegisterMapping<ICollectionStore, SelectionPublisher>();
-        registrations.RegisterMapping<IProjectOperationsService, ProjectOperationsService>();
-        registrations.RegisterMapping<IActivityState, ActivityState>();
+        registrations.RegisterMapping<IProjectOperationsService, TerrainProjectStore>();
+        registrations.RegisterMapping<IActivityState, StatusMonitor2>();
         registrations.RegisterMapping<IReprojectionService, ReprojectionService>();
         registrations.RegisterMapping<IPageCounter, SelectionSynchronizer>();
         registrations.RegisterMapping<IResettable3, ShutdownSequence>();
@@ -58,7 +58,7 @@ internal static class ServiceRegistrar3
         registrations.RegisterMapping<IPointGenerator, NeighborSearch>();
         registrations.RegisterMapping<IStartable, ProjectContentPresenter>();
         registrations.RegisterMapping<IProjectItemNamer, ProjectItemNamer>();
-        registrations.RegisterMapping<IItemProvider, DrawingItemProvider>();
+        registrations.RegisterMapping<IItemProvider, ProfileOverlayPresenter>();
         // DrawingItemFactory backs three factory interfaces. Replacing it means providing all
         // three.
         registrations.RegisterMapping<IConverterFactory, DrawingItemFactory>();
@@ -75,6 +75,7 @@ internal static class ServiceRegistrar3
         registrations.RegisterMapping<IGroupProcessor, ImportPreprocessor2>();
         registrations.RegisterMapping<IStringFilter, FileImportService>();
         registrations.RegisterMapping<IPropertyNode, ProjectStateProvider>();
+        registrations.RegisterMapping<ILoadSuspender, LoadSuspender>();
         registrations.RegisterMapping<IStringBatchProcessor, ImportCoordinator>();
         registrations.RegisterMapping<IAsyncLifecycle, ProjectSessionController>();
         registrations.RegisterMapping<ITaskCommandSet, ProjectInputController>();
@@ -137,9 +138,9 @@ internal static class ServiceRegistrar3
         registrations.RegisterMapping<ISelectionService, SelectionService>();
         // DrawingItemProvider is also mapped for IItemProvider above. It therefore covers items,
         // drawing commands and feed streams.
-        registrations.RegisterMapping<IDrawingCommands, DrawingItemProvider>();
+        registrations.RegisterMapping<IDrawingCommands, ProfileOverlayPresenter>();
         registrations.RegisterMapping<IBatchOperations, ProjectContentPresenter>();
-        registrations.RegisterMapping<IFeedStreams, DrawingItemProvider>();
+        registrations.RegisterMapping<IFeedStreams, ProfileOverlayPresenter>();
         registrations.RegisterMapping<IProjectContentChanges, ProjectContentPresenter>();
         registrations.RegisterMapping<IAsyncStarter, TerrainModificationJob>();
         registrations.RegisterMapping<ILensSettings, TerrainLensViewModel2>();

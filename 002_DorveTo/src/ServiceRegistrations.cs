@@ -10,9 +10,9 @@ internal static class ServiceRegistrations
     {
         registry.RegisterMapping<IStepController, ImportPreprocessor>();
         registry.RegisterMapping<IFileCleaner, FileNameAllocator>();
-        registry.RegisterMapping<IAppVersionSource, AppVersionSource>();
+        registry.RegisterMapping<IAppVersionSource, VersionWatcher>();
         registry.RegisterMapping<IGuiModeSource, ApplicationModeManager>();
-        registry.RegisterMapping<ICultureSetter, CultureSetter>();
+        registry.RegisterMapping<ICultureSetter, CultureSettings>();
         registry.RegisterMapping<IStatusMonitor, SubscriptionTracker>();
         registry.RegisterMapping<ITextStream, TextStream>();
         registry.RegisterMapping<ILogoPathSource, CompanyLogoSettings>();
@@ -44,7 +44,7 @@ internal static class ServiceRegistrations
         registry.RegisterMapping<IRetryPolicy, UpdateChecker>();
         registry.RegisterMapping<IRetryRunner, UpdateChecker>();
         registry.RegisterMapping<IObservableNotifier, UsageReporter>();
-        registry.RegisterMapping<ILogWriter, LogWriter>();
+        registry.RegisterMapping<ILogWriter, MessageLog3>();
         registry.RegisterMapping<IProxySettings, ProxyConfigStore>();
         registry.RegisterMapping<IErrorSource, ErrorLog>();
         registry.RegisterMapping<IToggleState, ObservableToggle>();
@@ -64,7 +64,7 @@ internal static class ServiceRegistrations
         registry.RegisterMapping<IDropboxService2, DropboxConnectionService>();
         registry.RegisterMapping<IValidationSession, CompanyLogoSettings>();
         registry.RegisterMapping<IAsyncToggle, ReloadCoordinator2>();
-        registry.RegisterMapping<IUserProvider, UserProvider>();
+        registry.RegisterMapping<IUserProvider, VirtualMachineDetector>();
         registry.RegisterMapping<IGraphicsSettingsStore, SurveyorViewModel>();
         registry.RegisterMapping<ITaskRunner, InterceptedSurveyService>();
         registry.RegisterMapping<IFlightCommands, ViewportPresenter>();

@@ -122,7 +122,7 @@ internal sealed class ShapeEditor : ISurfaceSimplifier
             // there is something to drape.
             if (boundaries.Any() || lines.Any() || points.Any() || symbols.Any())
             {
-                using (_observableList.SuspendNotifications())
+                using (_observableList.DeferChanges())
                 {
                     foreach (var point in points)
                     {
@@ -262,7 +262,7 @@ internal sealed class ShapeEditor : ISurfaceSimplifier
         IStyledItem mergedLine;
         // Creation and removal happen inside one notification suspension, so observers see the
         // swap as a single change. The merged line is selected only after notifications resume.
-        using (_observableList.SuspendNotifications())
+        using (_observableList.DeferChanges())
         {
             mergedLine = _itemFactory.CreateLineStyle(name, _itemNamer.GetTypeOrder(ProjectItemType.SurveyLine), _listSelection.GetSelectedCount(), _eventStreamProvider.GetIndex(), true, path, thickness, color, false, null, null);
             if (mergedLine == null)
@@ -307,7 +307,7 @@ internal sealed class ShapeEditor : ISurfaceSimplifier
         }
 
         IStrokeStyleProvider created;
-        using (_observableList.SuspendNotifications())
+        using (_observableList.DeferChanges())
         {
             // The boundary takes the first line's name, order, layer, height and style, even when
             // several lines were chained. The source lines are removed only when creation
@@ -343,7 +343,7 @@ internal sealed class ShapeEditor : ISurfaceSimplifier
         }
 
         IPointSymbol merged;
-        using (_observableList.SuspendNotifications())
+        using (_observableList.DeferChanges())
         {
             // The set drops duplicate positions, so coincident points collapse into a single
             // vertex of the merged set.
@@ -501,7 +501,7 @@ internal sealed class ShapeEditor : ISurfaceSimplifier
 
         if (boundaries.Any() || lines.Any())
         {
-            using (_observableList.SuspendNotifications())
+            using (_observableList.DeferChanges())
             {
                 foreach (var line in lines)
                 {
@@ -541,7 +541,7 @@ internal sealed class ShapeEditor : ISurfaceSimplifier
             return;
         }
 
-        using (_observableList.SuspendNotifications())
+        using (_observableList.DeferChanges())
         {
             using (var progress = await _progressDialogService.ShowAsync(StringResources.CalculatingDots, StringResources.CancelingDots))
             {
