@@ -180,9 +180,9 @@ internal struct AffineMatrix2 : IEquatable<AffineMatrix2>
 
 	public void SetDiagonal(Vector34 diagonal)
 	{
-		Row0.afxg = diagonal.bzwg;
-		Row1.afxh = diagonal.bzwh;
-		Row2.afxi = diagonal.bzwi;
+		Row0.afxg = diagonal.X;
+		Row1.afxh = diagonal.Y;
+		Row2.afxi = diagonal.Z;
 	}
 
 	public float Trace()
@@ -249,10 +249,10 @@ internal struct AffineMatrix2 : IEquatable<AffineMatrix2>
 	{
 		// Called on the by-value copy, so the caller's axis is not altered; a zero-length axis has
 		// no direction to rotate about.
-		axis.bzwu();
-		float x = axis.bzwg;
-		float y = axis.bzwh;
-		float z = axis.bzwi;
+		axis.Normalize();
+		float x = axis.X;
+		float y = axis.Y;
+		float z = axis.Z;
 		float cos = (float)Math.Cos(angle);
 		float sin = (float)Math.Sin(angle);
 		float oneMinusCos = 1f - cos;
@@ -434,15 +434,15 @@ internal struct AffineMatrix2 : IEquatable<AffineMatrix2>
 		result.Row0.afxg = 1f;
 		result.Row0.afxh = 0f;
 		result.Row0.afxi = 0f;
-		result.Row0.afxj = position.bzwg;
+		result.Row0.afxj = position.X;
 		result.Row1.afxg = 0f;
 		result.Row1.afxh = 1f;
 		result.Row1.afxi = 0f;
-		result.Row1.afxj = position.bzwh;
+		result.Row1.afxj = position.Y;
 		result.Row2.afxg = 0f;
 		result.Row2.afxh = 0f;
 		result.Row2.afxi = 1f;
-		result.Row2.afxj = position.bzwi;
+		result.Row2.afxj = position.Z;
 	}
 
 	public static AffineMatrix2 CreateTranslation(float x, float y, float z)
@@ -453,7 +453,7 @@ internal struct AffineMatrix2 : IEquatable<AffineMatrix2>
 
 	public static AffineMatrix2 CreateTranslation(Vector34 position)
 	{
-		CreateTranslation(position.bzwg, position.bzwh, position.bzwi, out var result);
+		CreateTranslation(position.X, position.Y, position.Z, out var result);
 		return result;
 	}
 
@@ -464,7 +464,7 @@ internal struct AffineMatrix2 : IEquatable<AffineMatrix2>
 
 	public static AffineMatrix2 CreateScale(Vector34 scale)
 	{
-		return CreateScale(scale.bzwg, scale.bzwh, scale.bzwi);
+		return CreateScale(scale.X, scale.Y, scale.Z);
 	}
 
 	/// <summary>
@@ -514,27 +514,27 @@ internal struct AffineMatrix2 : IEquatable<AffineMatrix2>
 		float m21 = matrix.Row2.afxh;
 		float m22 = matrix.Row2.afxi;
 		float m23 = matrix.Row2.afxj;
-		float v0x = vectors.asie.bzwg;
-		float v0y = vectors.asie.bzwh;
-		float v0z = vectors.asie.bzwi;
-		float v1x = vectors.asif.bzwg;
-		float v1y = vectors.asif.bzwh;
-		float v1z = vectors.asif.bzwi;
-		float v2x = vectors.asig.bzwg;
-		float v2y = vectors.asig.bzwh;
-		float v2z = vectors.asig.bzwi;
-		float v3x = vectors.asih.bzwg;
-		float v3y = vectors.asih.bzwh;
-		float v3z = vectors.asih.bzwi;
-		result.awly.bzwg = m00 * v0x + m01 * v1x + m02 * v2x + m03 * v3x;
-		result.awly.bzwh = m00 * v0y + m01 * v1y + m02 * v2y + m03 * v3y;
-		result.awly.bzwi = m00 * v0z + m01 * v1z + m02 * v2z + m03 * v3z;
-		result.awlz.bzwg = m10 * v0x + m11 * v1x + m12 * v2x + m13 * v3x;
-		result.awlz.bzwh = m10 * v0y + m11 * v1y + m12 * v2y + m13 * v3y;
-		result.awlz.bzwi = m10 * v0z + m11 * v1z + m12 * v2z + m13 * v3z;
-		result.awma.bzwg = m20 * v0x + m21 * v1x + m22 * v2x + m23 * v3x;
-		result.awma.bzwh = m20 * v0y + m21 * v1y + m22 * v2y + m23 * v3y;
-		result.awma.bzwi = m20 * v0z + m21 * v1z + m22 * v2z + m23 * v3z;
+		float v0x = vectors.asie.X;
+		float v0y = vectors.asie.Y;
+		float v0z = vectors.asie.Z;
+		float v1x = vectors.asif.X;
+		float v1y = vectors.asif.Y;
+		float v1z = vectors.asif.Z;
+		float v2x = vectors.asig.X;
+		float v2y = vectors.asig.Y;
+		float v2z = vectors.asig.Z;
+		float v3x = vectors.asih.X;
+		float v3y = vectors.asih.Y;
+		float v3z = vectors.asih.Z;
+		result.awly.X = m00 * v0x + m01 * v1x + m02 * v2x + m03 * v3x;
+		result.awly.Y = m00 * v0y + m01 * v1y + m02 * v2y + m03 * v3y;
+		result.awly.Z = m00 * v0z + m01 * v1z + m02 * v2z + m03 * v3z;
+		result.awlz.X = m10 * v0x + m11 * v1x + m12 * v2x + m13 * v3x;
+		result.awlz.Y = m10 * v0y + m11 * v1y + m12 * v2y + m13 * v3y;
+		result.awlz.Z = m10 * v0z + m11 * v1z + m12 * v2z + m13 * v3z;
+		result.awma.X = m20 * v0x + m21 * v1x + m22 * v2x + m23 * v3x;
+		result.awma.Y = m20 * v0y + m21 * v1y + m22 * v2y + m23 * v3y;
+		result.awma.Z = m20 * v0z + m21 * v1z + m22 * v2z + m23 * v3z;
 	}
 
 	public static AffineMatrix2 Multiply(AffineMatrix2 left, AffineMatrix2 right)
@@ -655,14 +655,14 @@ internal struct AffineMatrix2 : IEquatable<AffineMatrix2>
 		// transpose.
 		Matrix3x3 rotation = new Matrix3x3(matrix.GetColumn0(), matrix.GetColumn1(), matrix.GetColumn2());
 		// Example: a uniform scale of 2 gives a column length² of 4, so the entry 2 becomes 0.5.
-		rotation.awly /= rotation.awly.bzws();
-		rotation.awlz /= rotation.awlz.bzws();
-		rotation.awma /= rotation.awma.bzws();
+		rotation.awly /= rotation.awly.LengthSquared();
+		rotation.awlz /= rotation.awlz.LengthSquared();
+		rotation.awma /= rotation.awma.LengthSquared();
 		Vector34 translation = new Vector34(matrix.Row0.afxj, matrix.Row1.afxj, matrix.Row2.afxj);
 		// New translation is −R⁻¹·t, one dot product per inverse row.
-		result.Row0 = new AngleAxis(rotation.awly, 0f - Vector34.bzxj(rotation.awly, translation));
-		result.Row1 = new AngleAxis(rotation.awlz, 0f - Vector34.bzxj(rotation.awlz, translation));
-		result.Row2 = new AngleAxis(rotation.awma, 0f - Vector34.bzxj(rotation.awma, translation));
+		result.Row0 = new AngleAxis(rotation.awly, 0f - Vector34.Dot(rotation.awly, translation));
+		result.Row1 = new AngleAxis(rotation.awlz, 0f - Vector34.Dot(rotation.awlz, translation));
+		result.Row2 = new AngleAxis(rotation.awma, 0f - Vector34.Dot(rotation.awma, translation));
 	}
 
 	public static Matrix3x4 ToColumnVectors(AffineMatrix2 matrix)

@@ -38,8 +38,8 @@ internal struct CubicBezier
         Point22 point = default(Point22);
         // Bernstein form with u = 1 - t; at t = 0 this gives StartPoint and at t = 1 EndPoint.
         float u = 1f - t;
-        point.xcn = this.StartPoint.xcn * u * u * u + this.ControlPoint1.xcn * 3f * t * u * u + this.ControlPoint2.xcn * 3f * t * t * u + this.EndPoint.xcn * t * t * t;
-        point.xco = this.StartPoint.xco * u * u * u + this.ControlPoint1.xco * 3f * t * u * u + this.ControlPoint2.xco * 3f * t * t * u + this.EndPoint.xco * t * t * t;
+        point.X = this.StartPoint.X * u * u * u + this.ControlPoint1.X * 3f * t * u * u + this.ControlPoint2.X * 3f * t * t * u + this.EndPoint.X * t * t * t;
+        point.Y = this.StartPoint.Y * u * u * u + this.ControlPoint1.Y * 3f * t * u * u + this.ControlPoint2.Y * 3f * t * t * u + this.EndPoint.Y * t * t * t;
         // Exact float comparison: only a true zero offset skips the tangent work.
         if (this.Offset == 0f)
         {
@@ -62,15 +62,15 @@ internal struct CubicBezier
         }
         // The direction is transformed before scaling, so Offset is measured in point units along
         // the result; its sign picks the side.
-        return point + Point22.xdb(direction).xcy() * this.Offset;
+        return point + Point22.Perpendicular(direction).Normalized() * this.Offset;
     }
 
     private Point22 QuadraticPointAt(float t)
     {
         Point22 point = default(Point22);
         float u = 1f - t;
-        point.xcn = u * u * this.StartPoint.xcn + 2f * t * u * this.ControlPoint1.xcn + t * t * this.ControlPoint2.xcn;
-        point.xco = u * u * this.StartPoint.xco + 2f * t * u * this.ControlPoint1.xco + t * t * this.ControlPoint2.xco;
+        point.X = u * u * this.StartPoint.X + 2f * t * u * this.ControlPoint1.X + t * t * this.ControlPoint2.X;
+        point.Y = u * u * this.StartPoint.Y + 2f * t * u * this.ControlPoint1.Y + t * t * this.ControlPoint2.Y;
         return point;
     }
 
@@ -88,7 +88,7 @@ internal struct CubicBezier
         for (float t = step; t < 1f + step; t += step)
         {
             Point22 current = this.PointAt(t);
-            length += (current - previous).xcv();
+            length += (current - previous).Length();
             previous = current;
         }
         return length;

@@ -12,17 +12,6 @@ internal interface IPlottedItem : IFlagProvider2
     Vector32 GetGeometry();
 }
 
-internal interface IPoint3D
-{
-    double X { get; }
-
-    double Y { get; }
-
-    double Z { get; }
-
-    double Length { get; }
-}
-
 /// <summary>
 /// Every colour index is nullable, so a caller can write an entity with no index at all, and every
 /// implementation has to accept null there.

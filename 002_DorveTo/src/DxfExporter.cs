@@ -51,9 +51,9 @@ internal sealed class DxfExporter : IDrawingSurface
 
         // Views straight down onto the bounds reference point, with the height taken from the
         // larger of the two bounds extents so the whole drawing fits.
-        document.Viewport.ViewTarget = new Vector3(bounds.bmov().X, bounds.bmov().Y, bounds.bmoq());
+        document.Viewport.ViewTarget = new Vector3(bounds.GetCenter().X, bounds.GetCenter().Y, bounds.GetCenter().Z);
         document.Viewport.ViewDirection = new Vector3(0.0, 0.0, 1.0);
-        document.Viewport.ViewHeight = Math.Max(bounds.bmor(), bounds.bmos());
+        document.Viewport.ViewHeight = Math.Max(bounds.GetWidth(), bounds.GetHeight());
         document.Save(filePath);
     }
 
@@ -186,7 +186,7 @@ internal sealed class DxfExporter : IDrawingSurface
             var bounds = GeometryExtensions.BoundsOf(points3D);
             if (points2D.Any())
             {
-                double z = bounds.bmov().Z;
+                double z = bounds.GetCenter().Z;
                 var planarBounds = GeometryExtensions.BoundsOf(points2D.Select(pf => GeometryHelper.abxg(pf, z)).ToList());
                 bounds = GeometryExtensions.UnionWith(bounds, new[] { planarBounds });
             }

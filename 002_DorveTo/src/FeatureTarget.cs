@@ -656,7 +656,7 @@ sealed class FeatureTarget : ISelectionState, IGeometryEditor {
     }
 
     Vector2D viewSize = camera.GetViewSize ();
-    double scaleFactor = _converter.ToWorldLength (viewSize.GetWidth () * 0.5) * 2f;
+    double scaleFactor = _converter.ToWorldLength (viewSize.GetX () * 0.5) * 2f;
     return (a, b) => b * scaleFactor;
   }
 

@@ -15,10 +15,10 @@ internal struct FloatRect : IEquatable<FloatRect>
 
     public FloatRect(Point22 leftTop, Point22 rightBottom)
     {
-        this.Left = leftTop.xcn;
-        this.Top = leftTop.xco;
-        this.Right = rightBottom.xcn;
-        this.Bottom = rightBottom.xco;
+        this.Left = leftTop.X;
+        this.Top = leftTop.Y;
+        this.Right = rightBottom.X;
+        this.Bottom = rightBottom.Y;
     }
 
     public FloatRect(float left, float top, float right, float bottom)
@@ -44,7 +44,7 @@ internal struct FloatRect : IEquatable<FloatRect>
     /// <summary>
     /// The second point is a width and height, not a corner.
     /// </summary>
-    public static FloatRect FromPoints(Point22 location, Point22 size) => FromLocationSize(location.xcn, location.xco, size.xcn, size.xco);
+    public static FloatRect FromPoints(Point22 location, Point22 size) => FromLocationSize(location.X, location.Y, size.X, size.Y);
 
     /// <summary>
     /// Edges may be in either order, so the size is never negative.
@@ -61,20 +61,20 @@ internal struct FloatRect : IEquatable<FloatRect>
     /// NaN coordinate is never inside.
     /// </summary>
     public bool Contains(Point22 point, bool inclusive) => 
-        (inclusive == Left <= Right ? !(point.xcn >= Left == point.xcn > Right) : !(point.xcn > Left == point.xcn >= Right))
-        & (inclusive == Top <= Bottom ? !(point.xco >= Top == point.xco > Bottom) : !(point.xco > Top == point.xco >= Bottom));
+        (inclusive == Left <= Right ? !(point.X >= Left == point.X > Right) : !(point.X > Left == point.X >= Right))
+        & (inclusive == Top <= Bottom ? !(point.Y >= Top == point.Y > Bottom) : !(point.Y > Top == point.Y >= Bottom));
 
-    public FloatRect Translate(Point22 offset) => new FloatRect(Left + offset.xcn, Top + offset.xco, Right + offset.xcn, Bottom + offset.xco);
+    public FloatRect Translate(Point22 offset) => new FloatRect(Left + offset.X, Top + offset.Y, Right + offset.X, Bottom + offset.Y);
 
     /// <summary>
     /// Changes this value in place, so calling it on a copy leaves the original unmoved.
     /// </summary>
     public void Shift(Point22 offset)
     {
-        Left += offset.xcn;
-        Right += offset.xcn;
-        Top += offset.xco;
-        Bottom += offset.xco;
+        Left += offset.X;
+        Right += offset.X;
+        Top += offset.Y;
+        Bottom += offset.Y;
     }
 
     public static bool operator ==(FloatRect a, FloatRect b) => a.Bottom == b.Bottom && a.Top == b.Top && a.Left == b.Left && a.Right == b.Right;

@@ -70,11 +70,11 @@ internal sealed class GeometryFactory
 			// Minimum Y is the origin plus the height scale times the extent height, and maximum Y
 			// uses the base height instead. With origin Y 10, extent height 4, scale 0.25 and base
 			// 1, Y runs from 11 to 14.
-			Vector34 minimum = new Vector34(position.bzwg, position.bzwh + samples.GetHeightScale() * size.bzwh, position.bzwi);
-			Vector34 maximum = new Vector34(position.bzwg + size.bzwg, position.bzwh + samples.GetBaseHeight() * size.bzwh, position.bzwi + size.bzwi);
+			Vector34 minimum = new Vector34(position.X, position.Y + samples.GetHeightScale() * size.Y, position.Z);
+			Vector34 maximum = new Vector34(position.X + size.X, position.Y + samples.GetBaseHeight() * size.Y, position.Z + size.Z);
 			// Envelope takes X, Z, Y order for each corner, unlike the vectors above, which hold
 			// X, Y, Z.
-			Envelope envelope = new Envelope(minimum.bzwg, minimum.bzwi, minimum.bzwh, maximum.bzwg, maximum.bzwi, maximum.bzwh);
+			Envelope envelope = new Envelope(minimum.X, minimum.Z, minimum.Y, maximum.X, maximum.Z, maximum.Y);
 			// The tile is flagged as outside when its envelope is not within the facets of the
 			// current layer snapshot.
 			bool outside = !GeometryExtensions2.IsWithinBounds(facets, envelope);

@@ -138,7 +138,7 @@ internal static class RouteBuilder2
         // Runs until every tour edge is closed, or until no open edge has a nearest point left.
         while (closedEdges.Count < tour.Count)
         {
-            var bestPoint = Point2D.absb();
+            var bestPoint = Point2D.Invalid();
             var bestIndex = -1;
             var bestRatio = double.MaxValue;
 

@@ -44,12 +44,12 @@ internal static class TrackValidator
                     errors++;
                     log.WriteWithContext(string.Format("Ensemble {0} Location Data is null.", idx), "kmiBoatTrackMissingLocation");
                 }
-                else if (double.IsNaN(loc.Easting) || double.IsNaN(loc.Northing))
+                else if (double.IsNaN(loc.X) || double.IsNaN(loc.Y))
                 {
                     errors++;
                     log.WriteWithContext(string.Format("Ensemble {0} Location Data contains missing values", idx), "kmiBoatTrackMissingLocation");
                 }
-                else if (double.IsInfinity(loc.Easting) || double.IsInfinity(loc.Northing))
+                else if (double.IsInfinity(loc.X) || double.IsInfinity(loc.Y))
                 {
                     errors++;
                     log.WriteWithContext(string.Format("Ensemble {0} Location Data contains missing values", idx), "kmiBoatTrackMissingLocation");
@@ -76,7 +76,7 @@ internal static class TrackValidator
             ScaledPoint prev = t.GetFeature(1);
             // Exact floating-point equality, so two positions differing by any tiny amount do not
             // count as a duplicate.
-            if (next.Easting == prev.Easting && next.Northing == prev.Northing)
+            if (next.X == prev.X && next.Y == prev.Y)
             {
                 errors++;
                 log.WriteWithContext(string.Format("The pair at index {0} with eastings {1} and {2} is a duplicate location.", idx, next.Index, prev.Index), "kmiBoatTrackMissingLocation");
@@ -181,12 +181,12 @@ internal static class TrackValidator
 
     private static double DotProduct(Point2D4 first, Point2D4 middle, Point2D4 last)
     {
-        return (first.Easting - middle.Easting) * (last.Easting - middle.Easting) + (first.Northing - middle.Northing) * (last.Northing - middle.Northing);
+        return (first.X - middle.X) * (last.X - middle.X) + (first.Y - middle.Y) * (last.Y - middle.Y);
     }
 
     private static double CrossProduct(Point2D4 first, Point2D4 middle, Point2D4 last)
     {
-        return (first.Easting - middle.Easting) * (last.Northing - middle.Northing) - (first.Northing - middle.Northing) * (last.Easting - middle.Easting);
+        return (first.X - middle.X) * (last.Y - middle.Y) - (first.Y - middle.Y) * (last.X - middle.X);
     }
 
     /// <summary>

@@ -119,7 +119,7 @@ internal sealed class VoronoiSweep : DiagramBuilderBase
             second = queue[0].Site;
             HeapRemoveAt(queue, count, 0);
             count--;
-            if (first.bqdn == second.bqdn && first.bqdo == second.bqdo)
+            if (first.X == second.X && first.Y == second.Y)
             {
                 if (MessageLog.IsEnabled())
                 {
@@ -129,7 +129,7 @@ internal sealed class VoronoiSweep : DiagramBuilderBase
                 _triangulation.xrx++;
             }
         }
-        while (first.bqdn == second.bqdn && first.bqdo == second.bqdo);
+        while (first.X == second.X && first.Y == second.Y);
         edgeA.SetNextVertex(first);
         edgeA.SetPrevVertex(second);
         edgeB.SetNextVertex(second);
@@ -177,7 +177,7 @@ internal sealed class VoronoiSweep : DiagramBuilderBase
                 ScaledPoint site = current.Site;
                 // Sites leave the heap sorted by bqdo, then bqdn, so an exact duplicate always
                 // comes right after its twin among sites, and comparing with lastSite catches it.
-                if (site.bqdn == lastSite.bqdn && site.bqdo == lastSite.bqdo)
+                if (site.X == lastSite.X && site.Y == lastSite.Y)
                 {
                     if (MessageLog.IsEnabled())
                     {
@@ -384,8 +384,8 @@ internal sealed class VoronoiSweep : DiagramBuilderBase
         {
             CircleEvent siteEvent = new CircleEvent();
             siteEvent.Site = value;
-            siteEvent.Position = value.bqdn;
-            siteEvent.Priority = value.bqdo;
+            siteEvent.Position = value.X;
+            siteEvent.Priority = value.Y;
             HeapInsert(heap, index++, siteEvent);
         }
     }
@@ -590,14 +590,14 @@ internal sealed class VoronoiSweep : DiagramBuilderBase
         Point2D4 point = new Point2D4();
         Cursor2 located = default(Cursor2);
         double area = _calculator.__nace4fa3ba0cf95d7288228dd(a, b, c);
-        double dx1 = a.bqdn - c.bqdn;
-        double dy1 = a.bqdo - c.bqdo;
-        double dx2 = b.bqdn - c.bqdn;
-        double dy2 = b.bqdo - c.bqdo;
+        double dx1 = a.X - c.X;
+        double dy1 = a.Y - c.Y;
+        double dx2 = b.X - c.X;
+        double dy2 = b.Y - c.Y;
         double squared1 = dx1 * dx1 + dy1 * dy1;
         double squared2 = dx2 * dx2 + dy2 * dy2;
-        point.bqdn = c.bqdn - (dy1 * squared2 - dy2 * squared1) / (2.0 * area);
-        point.bqdo = priority;
+        point.X = c.X - (dy1 * squared2 - dy2 * squared1) / (2.0 * area);
+        point.Y = priority;
         BeachNode splayed = SplayLocate(root, point, ref located);
         return InsertBeachNode(splayed, cursor, point);
     }
@@ -611,21 +611,21 @@ internal sealed class VoronoiSweep : DiagramBuilderBase
         Counters.akjo++;
         ScaledPoint from = cursor.GetPrevVertex();
         ScaledPoint to = cursor.GetVertex();
-        if (from.bqdo < to.bqdo || (from.bqdo == to.bqdo && from.bqdn < to.bqdn))
+        if (from.Y < to.Y || (from.Y == to.Y && from.X < to.X))
         {
-            if (point.bqdn >= to.bqdn)
+            if (point.X >= to.X)
             {
                 return true;
             }
         }
-        else if (point.bqdn <= from.bqdn)
+        else if (point.X <= from.X)
         {
             return false;
         }
-        double dx1 = from.bqdn - point.bqdn;
-        double dy1 = from.bqdo - point.bqdo;
-        double dx2 = to.bqdn - point.bqdn;
-        double dy2 = to.bqdo - point.bqdo;
+        double dx1 = from.X - point.X;
+        double dy1 = from.Y - point.Y;
+        double dx2 = to.X - point.X;
+        double dy2 = to.Y - point.Y;
         return dy1 * (dx2 * dx2 + dy2 * dy2) > dy2 * (dx1 * dx1 + dy1 * dy1);
     }
 
@@ -637,16 +637,16 @@ internal sealed class VoronoiSweep : DiagramBuilderBase
     private double CirclePriority(ScaledPoint a, ScaledPoint b, ScaledPoint c, double area)
     {
         Counters.akjq++;
-        double num = a.bqdn - c.bqdn;
-        double num2 = a.bqdo - c.bqdo;
-        double num3 = b.bqdn - c.bqdn;
-        double num4 = b.bqdo - c.bqdo;
-        double num5 = a.bqdn - b.bqdn;
-        double num6 = a.bqdo - b.bqdo;
+        double num = a.X - c.X;
+        double num2 = a.Y - c.Y;
+        double num3 = b.X - c.X;
+        double num4 = b.Y - c.Y;
+        double num5 = a.X - b.X;
+        double num6 = a.Y - b.Y;
         double num7 = num * num + num2 * num2;
         double num8 = num3 * num3 + num4 * num4;
         double num9 = num5 * num5 + num6 * num6;
-        return c.bqdo + (num * num8 - num3 * num7 + Math.Sqrt(num7 * num8 * num9)) / (2.0 * area);
+        return c.Y + (num * num8 - num3 * num7 + Math.Sqrt(num7 * num8 * num9)) / (2.0 * area);
     }
 
     /// <summary>

@@ -149,10 +149,10 @@ internal sealed class WaterDrawingTool : SurveyMapViewModelBase
             // cross.
             var corners = new[]
             {
-                new Point2D(heightRange.MinCornerEasting, heightRange.MinCornerNorthing),
-                new Point2D(heightRange.MinCornerEasting, heightRange.MaxCornerNorthing),
-                new Point2D(heightRange.MaxCornerEasting, heightRange.MaxCornerNorthing),
-                new Point2D(heightRange.MaxCornerEasting, heightRange.MinCornerNorthing)
+                new Point2D(heightRange.GetMinX(), heightRange.GetMinY()),
+                new Point2D(heightRange.GetMinX(), heightRange.GetMaxY()),
+                new Point2D(heightRange.GetMaxX(), heightRange.GetMaxY()),
+                new Point2D(heightRange.GetMaxX(), heightRange.GetMinY())
             };
 
             var filterPolygon = GeometryExtensions5.BuildPolygon(corners);

@@ -51,10 +51,10 @@ namespace DorveTo.Lib.Rendering.DrawTasks
             // rectangle in order around its edge.
             return GeometryExtensions5.BuildPolygon(new Point2D[4]
             {
-        new Point2D(documentModel.GetOptions().MinX(), documentModel.GetOptions().MinY()),
-        new Point2D(documentModel.GetOptions().MinX(), documentModel.GetOptions().MaxY()),
-        new Point2D(documentModel.GetOptions().MaxX(), documentModel.GetOptions().MaxY()),
-        new Point2D(documentModel.GetOptions().MaxX(), documentModel.GetOptions().MinY())
+        new Point2D(documentModel.GetOptions().GetMinX(), documentModel.GetOptions().GetMinY()),
+        new Point2D(documentModel.GetOptions().GetMinX(), documentModel.GetOptions().GetMaxY()),
+        new Point2D(documentModel.GetOptions().GetMaxX(), documentModel.GetOptions().GetMaxY()),
+        new Point2D(documentModel.GetOptions().GetMaxX(), documentModel.GetOptions().GetMinY())
             });
         }
 

@@ -1,0 +1,68 @@
+using System;
+
+/// <summary>
+/// A unit vector in three dimensions: every way of making one scales the components to length 1.
+/// </summary>
+internal readonly struct Direction3D : IPoint3D, IEquatable<Direction3D>
+{
+    private Direction3D(double x, double y, double z)
+    {
+        X = x;
+        Y = y;
+        Z = z;
+    }
+
+    public double X { get; }
+
+    public double Y { get; }
+
+    public double Z { get; }
+
+    public double Length => Math.Sqrt(X * X + Y * Y + Z * Z);
+
+    public static Direction3D UnitX() => new Direction3D(1d, 0d, 0d);
+
+    public static Direction3D UnitY() => new Direction3D(0d, 1d, 0d);
+
+    public static Direction3D UnitZ() => new Direction3D(0d, 0d, 1d);
+
+    public static Direction3D Create(double x, double y, double z) => balb(x, y, z);
+
+    public static Direction3D FromComponents(double x, double y, double z) => balb(x, y, z);
+
+    /// <summary>
+    /// The unit vector along (x, y, z); a zero or non-finite vector has no direction and throws.
+    /// </summary>
+    public static Direction3D balb(double x, double y, double z)
+    {
+        Direction3D? result = balc(x, y, z);
+        if (result == null)
+        {
+            throw new ArgumentException("A zero-length vector has no direction.");
+        }
+        return result.Value;
+    }
+
+    /// <summary>
+    /// The unit vector along (x, y, z), or null when the vector has no length.
+    /// </summary>
+    public static Direction3D? balc(double x, double y, double z)
+    {
+        double length = Math.Sqrt(x * x + y * y + z * z);
+        if (length <= 0d || double.IsNaN(length) || double.IsInfinity(length))
+        {
+            return null;
+        }
+        return new Direction3D(x / length, y / length, z / length);
+    }
+
+    public static Direction3D operator -(Direction3D a) => new Direction3D(-a.X, -a.Y, -a.Z);
+
+    public bool Equals(Direction3D other) => X == other.X && Y == other.Y && Z == other.Z;
+
+    public override bool Equals(object obj) => obj is Direction3D other && Equals(other);
+
+    public override int GetHashCode() => (X, Y, Z).GetHashCode();
+
+    public override string ToString() => $"({X}, {Y}, {Z})";
+}
