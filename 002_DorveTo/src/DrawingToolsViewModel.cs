@@ -75,7 +75,7 @@ internal sealed class DrawingToolsViewModel : IToggleSource, ElevationGrid2, IDr
         // sees the start value twice in a row when the first change repeats it.
         EditTinModeChanged = editTinModeSubject.StartWith(this.editTinMode).DistinctUntilChanged();
 
-        this.profile = AnalysisProfile.Mitered;
+        this.profile = AnalysisProfile.Miter;
         this.lineDrawingMode = LineDrawingMode.Free;
 
         // Any GUI mode notification resets line mode and snapping; the pushed value itself is

@@ -1,3 +1,5 @@
+using DorveTo.Core.Common.Toolkit.Observable;
+
 interface IProjectContentChanges {
     /// <summary>
     /// Operations arrive as a List, while their count comes on a separate stream.

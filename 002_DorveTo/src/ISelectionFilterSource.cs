@@ -1,3 +1,5 @@
+using DorveTo.Core.Common.Toolkit.Observable;
+
 interface ISelectionFilterSource {
     System.IObservable<Vector32> SelectionChanges();
     System.IObservable<ObservableBoolean> StateChanges();

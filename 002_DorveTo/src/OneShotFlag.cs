@@ -1,7 +1,13 @@
 using System;
+using DorveTo.Core.WPF.ViewModel.Infrastructure;
 
 internal sealed partial class OneShotFlag : PropagationFlag
 {
+    public OneShotFlag(bool initialValue)
+        : base(initialValue)
+    {
+    }
+
     /// <summary>
     /// Setting true while already true throws, so the flag can be raised only once; setting false
     /// is always allowed.

@@ -34,7 +34,7 @@ namespace DorveTo.Core.WPF.ViewModel
             // a duplicate key would make Add throw.
             foreach (var availableMeasurementSystem in new[] { MeasurementSystem.Metric, MeasurementSystem.ImperialUS, MeasurementSystem.ImperialIntl })
             {
-                availableDisplayMeasurementSystemsLookup.Add(new(availableMeasurementSystem), MeasurementSystemFacade.GetDescription(availableMeasurementSystem));
+                availableDisplayMeasurementSystemsLookup.Add(availableMeasurementSystem, MeasurementSystemFacade.GetDescription(availableMeasurementSystem));
             }
 
             return availableDisplayMeasurementSystemsLookup;

@@ -1,0 +1,8 @@
+/// <summary>
+/// How the corners of an offset line are joined.
+/// </summary>
+internal enum AnalysisProfile
+{
+    Miter,
+    Round
+}
