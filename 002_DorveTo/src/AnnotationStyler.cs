@@ -45,7 +45,7 @@ internal sealed class AnnotationStyler : IAnnotationStyler
 
         // All writes happen inside one suspension, so the list raises no notification per item.
         // The using block ends the suspension even if a write throws.
-        using (m_observableList.SuspendNotifications())
+        using (m_observableList.DeferChanges())
         {
             foreach (var item in items)
             {
@@ -75,7 +75,7 @@ internal sealed class AnnotationStyler : IAnnotationStyler
         var textColor = m_drawingStyle.TextColor;
         var textSize = m_drawingStyle.TextSize;
 
-        using (m_observableList.SuspendNotifications())
+        using (m_observableList.DeferChanges())
         {
             foreach (var point in points)
             {
@@ -120,7 +120,7 @@ internal sealed class AnnotationStyler : IAnnotationStyler
         var textColor = m_drawingStyle.TextColor;
         var textSize = m_drawingStyle.TextSize;
 
-        using (m_observableList.SuspendNotifications())
+        using (m_observableList.DeferChanges())
         {
             foreach (var point in points)
             {
@@ -162,7 +162,7 @@ internal sealed class AnnotationStyler : IAnnotationStyler
         var textColor = m_drawingStyle.TextColor;
         var textSize = m_drawingStyle.TextSize;
 
-        using (m_observableList.SuspendNotifications())
+        using (m_observableList.DeferChanges())
         {
             foreach (var feature in features)
             {
@@ -209,7 +209,7 @@ internal sealed class AnnotationStyler : IAnnotationStyler
         var textColor = m_drawingStyle.TextColor;
         var textSize = m_drawingStyle.TextSize;
 
-        using (m_observableList.SuspendNotifications())
+        using (m_observableList.DeferChanges())
         {
             foreach (var item in items)
             {
@@ -238,7 +238,7 @@ internal sealed class AnnotationStyler : IAnnotationStyler
         var textColor = m_drawingStyle.TextColor;
         var textSize = m_drawingStyle.TextSize;
 
-        using (m_observableList.SuspendNotifications())
+        using (m_observableList.DeferChanges())
         {
             foreach (var item in items)
             {
@@ -270,7 +270,7 @@ internal sealed class AnnotationStyler : IAnnotationStyler
             .Where(item => item.GetMeasurements().Any())
             .ToList();
 
-        using (m_observableList.SuspendNotifications())
+        using (m_observableList.DeferChanges())
         {
             foreach (var item in items)
             {
@@ -304,7 +304,7 @@ internal sealed class AnnotationStyler : IAnnotationStyler
             .OfType<IStyleOverride>()
             .ToList();
 
-        using (m_observableList.SuspendNotifications())
+        using (m_observableList.DeferChanges())
         {
             foreach (var item in items)
             {
@@ -330,7 +330,7 @@ internal sealed class AnnotationStyler : IAnnotationStyler
             .OfType<IStyleOverride>()
             .ToList();
 
-        using (m_observableList.SuspendNotifications())
+        using (m_observableList.DeferChanges())
         {
             foreach (var item in items)
             {

@@ -197,7 +197,7 @@ internal sealed partial class AnnotationSynchronizer
                     {
                         // The item list's indicator wraps the visibility writes so they happen as
                         // one grouped change.
-                        using(_itemList.CreateRaiiIndicator())
+                        using(_itemList.DeferChanges())
                         {
                             for(int i = reallocatedCounter; i < items.Count; i++)
                             {
@@ -211,7 +211,7 @@ internal sealed partial class AnnotationSynchronizer
                 // even after a cancel, so rejections from before the cancel are still applied.
                 if(failedToAny.Any())
                 {
-                    using(_itemList.CreateRaiiIndicator())
+                    using(_itemList.DeferChanges())
                     {
                         foreach(var item in failedToAny)
                         {

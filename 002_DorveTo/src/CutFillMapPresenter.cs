@@ -110,7 +110,7 @@ internal sealed class CutFillMapPresenter : CutFillMapFeatureService, IStatusNot
             // per redraw; the filter in the constructor drops those events while the scope is
             // open.
             using (_isSettingSubject.CloseScope())
-            using (_observableList.EnterToggledMode())
+            using (_observableList.DeferChanges())
             {
                 foreach (var cutFillCellMap in cutFillCellMaps)
                 {
@@ -137,7 +137,7 @@ internal sealed class CutFillMapPresenter : CutFillMapFeatureService, IStatusNot
             var xMeters = _unitSettings.ToMeters(x);
             var yMeters = _unitSettings.ToMeters(y);
             using (_isSettingSubject.CloseScope())
-            using (_observableList.EnterToggledMode())
+            using (_observableList.DeferChanges())
             {
                 foreach (var gridRasterImage in rasterCellMaps)
                 {
@@ -162,7 +162,7 @@ internal sealed class CutFillMapPresenter : CutFillMapFeatureService, IStatusNot
         if (rasterCellMaps.Any())
         {
             using (_isSettingSubject.CloseScope())
-            using (_observableList.EnterToggledMode())
+            using (_observableList.DeferChanges())
             {
                 foreach (var gridRasterImage in rasterCellMaps)
                 {
@@ -279,7 +279,7 @@ internal sealed class CutFillMapPresenter : CutFillMapFeatureService, IStatusNot
         {
             // Unlike the other bulk operations this does not close the flag, so its changes can
             // still republish the legend.
-            using (_observableList.EnterToggledMode())
+            using (_observableList.DeferChanges())
             {
                 (double, double) maxMin = default;
                 foreach (var cellMap in cutFillCellMaps)

@@ -67,7 +67,7 @@ internal sealed class FeatureEditTool : SurveyMapViewModelBase
             OnActiveMeshObjectChanged));
 
         subscriptions.Add(new ObservableSubscription<ObservableBoolean>(
-            payloads.GetChanges()
+            payloads.ObserveChanges()
                 .Where(IsTargetPayload)
                 .Select(i => ObservableBoolean.Default),
             i => OnTargetPayloadsChanged()));

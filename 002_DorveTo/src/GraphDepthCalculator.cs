@@ -123,7 +123,7 @@ sealed partial class GraphDepthCalculator : IStatisticsProvider
 
     private static IDictionary<int, IDocumentPart> RepatriateToEndOfStations(List<IDocumentPart> allStations)
     {
-        return allStations.OrderBy(i => i.GetIndex())
+        return allStations.OrderBy(i => i.GetReadOrder())
                 .Select((i, index) => (station: i, index: index))
                 .ToDictionary(i => i.index, i => i.station);
     }

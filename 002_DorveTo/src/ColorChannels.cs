@@ -1,0 +1,8 @@
+/// <summary>
+/// The channel layout of an image surface.
+/// </summary>
+internal enum ColorChannels
+{
+    None,
+    Rgba
+}
