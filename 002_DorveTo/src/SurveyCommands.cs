@@ -220,7 +220,7 @@ internal sealed class SurveyCommands : SurfaceFeatureService
         this.itemCollection.AddItems(newSurfaces);
     }
 
-    async Task SurfaceFeatureService.CalculateOverlapAsync()
+    async Task SurfaceFeatureService.RebuildAsync()
     {
         var logArguments = new object[]
         {
@@ -397,7 +397,7 @@ internal sealed class SurveyCommands : SurfaceFeatureService
 
     private async Task TriangulateAsync()
     {
-        var input = this.solver.GetInput();
+        var input = this.solver.GetPrimaryResult();
         // Missing input is reported before any progress dialog opens.
         if (input == null)
         {

@@ -244,7 +244,7 @@ internal sealed class SurveyGridController : IBoundsProvider, ICoordinateSystemT
 
     #region Interface: IBoundsProvider
 
-    IObservable<ObservableBoolean> IBoundsProvider.ForChanged() {
+    IObservable<ObservableBoolean> IBoundsProvider.ObserveVisibility() {
 
         return _changed;
     }
@@ -279,7 +279,7 @@ internal sealed class SurveyGridController : IBoundsProvider, ICoordinateSystemT
         return GetMinY();
     }
 
-    double IBoundsProvider.ElevationCeiling() {
+    double IBoundsProvider.GetCellSize() {
 
         return ElevationCeiling();
     }
@@ -294,7 +294,7 @@ internal sealed class SurveyGridController : IBoundsProvider, ICoordinateSystemT
         return _inverseScale ?? new Vector33(1d, 1d, 1d);
     }
 
-    Vector33 IBoundsProvider.GetScale() {
+    Vector33 IBoundsProvider.GetPatternC() {
 
         // Valid only after UpdateScale has run, that is after a coordinate system was set or a
         // reset happened. Before that the nullable has no value.
@@ -333,12 +333,12 @@ internal sealed class SurveyGridController : IBoundsProvider, ICoordinateSystemT
         Reset();
     }
 
-    bool ICoordinateSystemTarget.Include(Envelope envelope, out bool changed) {
+    bool ICoordinateSystemTarget.ContainsExtent(Envelope envelope, out bool changed) {
 
         return Extend(envelope, true, out changed);
     }
 
-    bool ICoordinateSystemTarget.Include(Rectangle2 rectangle, out bool changed) {
+    bool ICoordinateSystemTarget.ContainsExtent(Rectangle2 rectangle, out bool changed) {
 
         return Extend(rectangle, true, out changed);
     }
