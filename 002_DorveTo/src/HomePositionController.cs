@@ -43,7 +43,7 @@ internal sealed partial class HomePositionController : IPlaybackController
         _viewportService = viewportService;
         // The subscription is made once in the constructor; from then on each flag emission flies
         // the camera home.
-        System.ObservableExtensions.Subscribe<bool>(flagSource.__nd349de8a150d52de2c1c1243(), new System.Action<bool>(OnFlagChanged));
+        System.ObservableExtensions.Subscribe<bool>(flagSource.OnShown(), new System.Action<bool>(OnFlagChanged));
     }
 
     System.Threading.Tasks.Task IPlaybackController.WaitForFramesAsync(int id)

@@ -1,8 +1,7 @@
 /// <summary>
-/// Load and Save persist the identities that GetIdentity looks up by Guid.
+/// Looks up the settings of an identity by Guid and saves the current identity's settings.
 /// </summary>
 internal interface IIdentityProvider {
-    DorveTo.Core.Dto.IdentitySetting.IIdentitySettingRoot GetIdentity(System.Guid id);
-    void Load();
-    void Save();
+    DorveTo.Core.Dto.IdentitySetting.IIdentitySettingRoot GetIdentitySetting(System.Guid id);
+    void SaveCurrent();
 }
