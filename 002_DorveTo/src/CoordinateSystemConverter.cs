@@ -10,7 +10,7 @@ internal sealed class CoordinateSystemConverter : ICoordinateTransform
         this.coordinateSystemService = coordinateSystemService;
     }
 
-    ILegendWriter ICoordinateTransform.CreateExporter(HorizontalCoordinateSystem coordinateSystem)
+    ILegendWriter ICoordinateTransform.Create(HorizontalCoordinateSystem coordinateSystem)
     {
         // Local systems and null get no exporter; callers must handle a null result.
         if (coordinateSystem == null || coordinateSystem.Type == HorizontalCoordinateSystemType.Local)

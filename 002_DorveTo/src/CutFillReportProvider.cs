@@ -56,7 +56,7 @@ internal sealed class CutFillReportProvider : IMeshBuilder
         _viewportService = viewportService;
     }
 
-    Task IMeshBuilder.InitializeAsync()
+    Task IMeshBuilder.RebuildAsync()
     {
         return _startable.Initialize();
     }

@@ -65,7 +65,7 @@ internal sealed class FileImportService : IStringFilter
     /// A zalveren file qualifies only if the created grid reports it can import/export; the grid
     /// is disposed in either case. A numeric text path is accepted without opening it.
     /// </summary>
-    bool IStringFilter.CanPreprocess(string filePath)
+    bool IStringFilter.Matches(string filePath)
     {
         if (i_ValidationRules.IsZalveRenFile(filePath))
         {
@@ -86,7 +86,7 @@ internal sealed class FileImportService : IStringFilter
         return false;
     }
 
-    bool IStringFilter.CanAddCoordinateSystemAfterwards(string filePath)
+    bool IStringFilter.Excludes(string filePath)
     {
         string name;
         // Either a code or a display name read from the file is enough; the found name itself is
@@ -102,7 +102,7 @@ internal sealed class FileImportService : IStringFilter
     /// Cancellation, including the one thrown by EnsureCoordinateSystem when the user picks
     /// nothing, ends preprocessing silently; other exceptions propagate to the caller.
     /// </summary>
-    async Task IStringFilter.PerformPreprocessing(string filePath)
+    async Task IStringFilter.ApplyAsync(string filePath)
     {
         try
         {
@@ -126,7 +126,7 @@ internal sealed class FileImportService : IStringFilter
 
     #region Preprocess ZalveRen
 
-    void IStringFilter.OpenChangeCoordinateSystemBox(Func<IReadOnlyCollection<string>, Task> importCallback, List<string> pathList, ref List<string> errorFilePathList)
+    void IStringFilter.Filter(Func<IReadOnlyCollection<string>, Task> importCallback, List<string> pathList, ref List<string> errorFilePathList)
     {
         // The items are materialised with ToList before the loop, so parsing runs once and every
         // item is either rejected into errorFilePathList or given a configured step.
@@ -274,7 +274,7 @@ internal sealed class FileImportService : IStringFilter
         if (coordinateSystem == null)
         {
             var settings = new CoordinateSettings(null, i_CoordinateSystemService.GetAvailableCoordinateSystems().ToList(), false, null);
-            var result = await i_RemoteGateway.RequestCoordinateSystemAsync(settings);
+            var result = await i_RemoteGateway.ConfigureImportCoordinateSettingsForm(settings);
 
             if (result.GetSelectedCoordinateSystem() != null)
             {
@@ -511,7 +511,7 @@ internal sealed class FileImportService : IStringFilter
             current.IsMagneticNorthEnabled(),
             current.ManuallySelectedMeasurementSystem);
 
-        var result = await i_RemoteGateway.RequestCoordinateSystemAsync(coordinateSettings);
+        var result = await i_RemoteGateway.ConfigureImportCoordinateSettingsForm(coordinateSettings);
 
         var updated = new SurveyDisplaySettings();
         updated.SetSelectedCoordinateSystem(result.GetSelectedCoordinateSystem());

@@ -6,5 +6,5 @@ using System.Threading.Tasks;
 internal interface IRemoteGateway
 {
     Task<ProjectSettings> SaveAsync(CoordinateSystemOptions options);
-    Task<CoordinateImportResult> ImportAsync(CoordinateSettings settings);
+    Task<CoordinateImportResult> ConfigureImportCoordinateSettingsForm(CoordinateSettings settings);
 }

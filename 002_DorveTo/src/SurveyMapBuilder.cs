@@ -203,7 +203,7 @@ internal sealed class SurveyMapBuilder
 
               if (generateTopographicGrid)
               {
-                topoBag?.WriteRasteriezedPoints(
+                topoBag?.FillSheet(
                   res.Item1.GetWidth(),
                   res.Item1.GetHeight(),
                   res.Item1.GetStride(),
@@ -270,7 +270,7 @@ internal sealed class SurveyMapBuilder
 
         if (generateTopographicGrid)
         {
-          topoBag?.WriteRasteriezedPoints(
+          topoBag?.FillSheet(
             res.Item1.GetWidth(),
             res.Item1.GetHeight(),
             res.Item1.GetStride(),

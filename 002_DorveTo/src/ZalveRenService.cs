@@ -169,7 +169,7 @@ internal sealed class ZalveRenService : IValidationRules2
         }
     }
 
-    bool IValidationRules2.IsCoordinateReport(string filePath)
+    bool IValidationRules2.IsZalveRenFile(string filePath)
     {
         using (var report =
                coordinateSystemFactory.CreateCoordinateSystem(
