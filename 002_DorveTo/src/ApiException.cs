@@ -1,10 +1,19 @@
 using System;
+using Newtonsoft.Json;
 
 [Serializable]
 internal sealed class ApiException: ProcessingException2 {
   private readonly int code;
   private readonly int subcode;
   private readonly string source;
+
+  public ApiException(string message)
+    : this(message, null, 0, 0, null){
+  }
+
+  public ApiException(string message, Exception innerException)
+    : this(message, null, 0, 0, innerException){
+  }
 
   /// <summary>
   /// Code and subcode are stored as given; Create sets them from the job status.
@@ -35,7 +44,7 @@ internal sealed class ApiException: ProcessingException2 {
   internal static ApiException Create(JsonReader reader, string message, Exception? innerException){
     // The reader supplies job status only if it also implements IJobStatus; otherwise status is
     // null.
-    return Create(reader as IJobStatus, reader.GetPath(), message, innerException);
+    return Create(reader as IJobStatus, reader.Path, message, innerException);
   }
 
   internal static ApiException Create(IJobStatus? status, string source, string message, Exception? innerException){

@@ -1,7 +1,8 @@
 using System;
+using Newtonsoft.Json;
 using System.Data;
 using JetBrains.Annotations;
-using IJsonToken = Microsoft.Identity.Json.JsonToken;
+using IJsonToken = Newtonsoft.Json.JsonToken;
 
 [UsedImplicitly]
 internal sealed class DataSetConverter : ValueSerializer
@@ -16,9 +17,9 @@ internal sealed class DataSetConverter : ValueSerializer
 
         var set = (DataSet)value;
 
-        // Table names go through the NameResolver only when the serializer's reference resolver is
-        // one; otherwise the table's own name is written.
-        var container = serializer.ReferenceResolver as NameResolver;
+        // Table names go through the contract resolver when it is the default one; otherwise the
+        // table's own name is written.
+        var container = serializer.ContractResolver as Newtonsoft.Json.Serialization.DefaultContractResolver;
 
         var converter = new DataTableJsonConverter();
 
@@ -26,7 +27,7 @@ internal sealed class DataSetConverter : ValueSerializer
 
         foreach (DataTable table in set.Tables)
         {
-            writer.WritePropertyName(container?.GetName(table.TableName) ?? table.TableName);
+            writer.WritePropertyName(container?.GetResolvedPropertyName(table.TableName) ?? table.TableName);
 
             converter.WriteJson(writer, table, serializer);
         }

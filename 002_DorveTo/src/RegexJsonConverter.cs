@@ -1,8 +1,9 @@
 #nullable enable
 using System;
+using Newtonsoft.Json;
 using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
-using JsonToken = Microsoft.Identity.Json.JsonToken;
+using JsonToken = Newtonsoft.Json.JsonToken;
 
 internal sealed partial class RegexJsonConverter : ValueSerializer
 {
@@ -18,7 +19,7 @@ internal sealed partial class RegexJsonConverter : ValueSerializer
 
         // A RegexWriter takes the regex as a single pattern-and-options value; any other writer
         // gets an object with two properties.
-        var regexWriter = writer as RegexWriter;
+        var regexWriter = writer as Newtonsoft.Json.Bson.BsonWriter;
         if (regexWriter != null)
         {
             WriteRegex(regexWriter, regex);
@@ -30,7 +31,7 @@ internal sealed partial class RegexJsonConverter : ValueSerializer
 
     private bool HasFlag(RegexOptions options, RegexOptions flag) => (options & flag) == flag;
 
-    private void WriteRegex(RegexWriter writer, Regex regex)
+    private void WriteRegex(Newtonsoft.Json.Bson.BsonWriter writer, Regex regex)
     {
         string? options = null;
 
@@ -55,10 +56,10 @@ internal sealed partial class RegexJsonConverter : ValueSerializer
 
     private void WriteRegexObject(JsonWriter writer, Regex regex, JsonSerializer serializer)
     {
-        var resolver = serializer.GetContractResolver() as NameResolver;
+        var resolver = serializer.ContractResolver as Newtonsoft.Json.Serialization.DefaultContractResolver;
 
         writer.WriteStartObject();
-        // Property names go through the contract resolver when it is a NameResolver, so naming
+        // Property names go through the contract resolver when it is the default one, so naming
         // rules also apply here.
         writer.WritePropertyName(resolver != null
             ? resolver.GetResolvedPropertyName(StringResolver.ResolveString(-1973366725))
@@ -74,7 +75,7 @@ internal sealed partial class RegexJsonConverter : ValueSerializer
 
     public override object? ReadJson(JsonReader reader, Type objectType, object? existingValue, JsonSerializer serializer)
     {
-        switch (reader.GetTokenType())
+        switch (reader.TokenType)
         {
             case JsonToken.StartObject:
                 return ReadRegexObject(reader, serializer);
@@ -107,6 +108,49 @@ internal sealed partial class RegexJsonConverter : ValueSerializer
         }
 
         throw ApiException.Create(reader, StringResolver.ResolveString(-1973366398));
+    }
+
+    /// <summary>
+    /// Reads the object form that WriteRegexObject writes: the pattern and the options, in either
+    /// order; the names match whatever case the contract resolver gave them.
+    /// </summary>
+    private Regex ReadRegexObject(JsonReader reader, JsonSerializer serializer)
+    {
+        string? pattern = null;
+        RegexOptions? options = null;
+
+        while (reader.Read())
+        {
+            switch (reader.TokenType)
+            {
+                case JsonToken.PropertyName:
+                    var name = reader.Value!.ToString();
+                    reader.ReadAndAssert();
+                    if (string.Equals(name, StringResolver.ResolveString(-1973366725), StringComparison.OrdinalIgnoreCase))
+                    {
+                        pattern = (string?)reader.Value;
+                    }
+                    else if (string.Equals(name, StringResolver.ResolveString(-1973366323), StringComparison.OrdinalIgnoreCase))
+                    {
+                        options = serializer.Deserialize<RegexOptions>(reader);
+                    }
+                    else
+                    {
+                        reader.Skip();
+                    }
+                    break;
+                case JsonToken.Comment:
+                    break;
+                case JsonToken.EndObject:
+                    if (pattern == null)
+                    {
+                        throw ApiException.Create(reader, "No pattern found when reading a Regex.");
+                    }
+                    return new Regex(pattern, options ?? RegexOptions.None);
+            }
+        }
+
+        throw ApiException.Create(reader, "Unexpected end when reading a Regex.");
     }
 
     /// <summary>
