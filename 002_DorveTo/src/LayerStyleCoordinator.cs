@@ -185,7 +185,7 @@ internal sealed class LayerStyleCoordinator
         var tolerance = _documentModel.ToleranceMeters();
         var floor = _documentModel.ElevationFloor();
         var layers = CreateLayerFactory(index);
-        return new ItemEntry(index, tolerance, floor, _documentModel.GetGridOrigin(), _documentModel.GetGridSize(), layers);
+        return new ItemEntry(index, tolerance, floor, _documentModel.GetAxisX(), _documentModel.GetAxisY(), layers);
     }
 
     /// <summary>
@@ -248,7 +248,7 @@ internal sealed class LayerStyleCoordinator
 
     private void ResetSelection()
     {
-        _selectionEditor.Reset();
+        _selectionEditor.ClearItems();
     }
 
     private void RefreshAll()

@@ -20,11 +20,11 @@ internal sealed class TerrainSurfaceFactory : IItemResolver2
             -1,
             0.1,
             0d,
-            _documentModel.GetCoordinateSystem(),
-            _documentModel.GetTerrainState(),
+            _documentModel.GetAxisX(),
+            _documentModel.GetAxisY(),
             () => new List<IEventSubscriber> { modifier });
 
-        return _pagedSource.Create(entry);
+        return _pagedSource.GetItem(entry);
     }
 
     IMeasurementSource IItemResolver2.Merge(IMeasurementSource first, IMeasurementSource second, ReadOnlyPointList points)
@@ -35,10 +35,10 @@ internal sealed class TerrainSurfaceFactory : IItemResolver2
             -1,
             0.1,
             0d,
-            _documentModel.GetCoordinateSystem(),
-            _documentModel.GetTerrainState(),
+            _documentModel.GetAxisX(),
+            _documentModel.GetAxisY(),
             () => new List<IEventSubscriber> { filter });
 
-        return _pagedSource.Create(entry);
+        return _pagedSource.GetItem(entry);
     }
 }
