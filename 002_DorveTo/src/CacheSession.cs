@@ -66,7 +66,7 @@ internal sealed class CacheSession : ITelemetrySession, IDisposable
 			suffix,
 			shellContext.GetTitle(),
 			count);
-		INamed cacheWriter = new TokenCacheWriter(shellContext.GetCacheFolder(), settingsReader, settings.GetPath());
+		INamed cacheWriter = new TokenCacheWriter(shellContext.GetPayloadHandler(), settingsReader, settings.GetPath());
 		// The log is passed as the step runner, the entry store as the plugin host and the expiry
 		// policy as the document source. Sessions built here are always exclusive.
 		return new CacheSession(settings, settingsReader, messageLog, cacheWriter, entryStore, expiryPolicy, telemetryContext, true);

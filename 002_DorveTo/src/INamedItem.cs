@@ -1,11 +1,22 @@
 /// <summary>
-/// A named XML node that also supplies display texts.
+/// An XML document type seen through IXmlNode: its name, system id, public id and internal subset.
 /// </summary>
 internal interface INamedItem : IXmlNode
 {
     string Name { get; }
 
+    /// <summary>
+    /// The system id.
+    /// </summary>
     string GetTitle();
+
+    /// <summary>
+    /// The public id.
+    /// </summary>
     string GetDescription();
+
+    /// <summary>
+    /// The internal subset.
+    /// </summary>
     string GetHint();
 }

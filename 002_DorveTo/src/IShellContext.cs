@@ -12,5 +12,5 @@ public interface IShellContext
 	/// <summary>
 	/// Returns a callback, not data.
 	/// </summary>
-	Action<IMetadataProvider3> GetMetadataCallback();
+	Action<IMetadataProvider3> GetPayloadHandler();
 }

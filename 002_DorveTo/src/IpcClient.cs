@@ -6,6 +6,7 @@ using System.Security.Principal;
 using System.Threading;
 using System.Threading.Tasks;
 using DorveTo.Core.Common.Toolkit.Ipc;
+using Newtonsoft.Json;
 
 internal sealed partial class IpcClient
 {
@@ -85,5 +86,16 @@ internal sealed partial class IpcClient
         public NamedPipeClientStream Pipe;
         public IpcMessage Message;
         public IpcClient Client;
+
+        /// <summary>
+        /// Sends the message as a line of JSON and reads the result back the same way.
+        /// </summary>
+        public IpcResult Exchange()
+        {
+            var writer = new System.IO.StreamWriter(Pipe) { AutoFlush = true };
+            writer.WriteLine(JsonConvert.SerializeObject(Message));
+            var reader = new System.IO.StreamReader(Pipe);
+            return JsonConvert.DeserializeObject<IpcResult>(reader.ReadLine() ?? "null");
+        }
     }
 }

@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 
 /// <summary>
-/// Type questions that the JSON converters ask.
+/// Type questions that the JSON converters ask, and the attributes that a type or member carries.
 /// </summary>
 internal static class JsonTypeHelper
 {
@@ -11,5 +14,33 @@ internal static class JsonTypeHelper
     public static bool IsNullableType(Type type)
     {
         return type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Nullable<>);
+    }
+
+    /// <summary>
+    /// The attributes of a type, member, parameter, module or assembly, of the given type (all when
+    /// it is null).
+    /// </summary>
+    public static IList<Attribute> GetAttributes(object provider, Type attributeType, bool inherit)
+    {
+        Type wanted = attributeType ?? typeof(Attribute);
+        Attribute[] found;
+        switch (provider)
+        {
+            case MemberInfo member:
+                found = Attribute.GetCustomAttributes(member, wanted, inherit);
+                break;
+            case ParameterInfo parameter:
+                found = Attribute.GetCustomAttributes(parameter, wanted, inherit);
+                break;
+            case Module module:
+                found = Attribute.GetCustomAttributes(module, wanted, inherit);
+                break;
+            case Assembly assembly:
+                found = Attribute.GetCustomAttributes(assembly, wanted, inherit);
+                break;
+            default:
+                throw new ArgumentException("Cannot get attributes from " + provider + ".");
+        }
+        return found.ToList();
     }
 }

@@ -28,7 +28,7 @@ internal sealed class NodeConfig : IShellContext
     {
         _label = label;
     }
-    public Action<IMetadataProvider3> GetHandler()
+    public Action<IMetadataProvider3> GetPayloadHandler()
     {
         return _handler;
     }

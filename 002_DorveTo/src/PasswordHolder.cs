@@ -1,6 +1,4 @@
-using System.Collections.Immutable;
 using System.Security;
-using DorveTo.Core.Common.Newtonsoft.Json.Conversion;
 
 /// <summary>
 /// Holds a password as a SecureString so it is not kept as a plain managed string.

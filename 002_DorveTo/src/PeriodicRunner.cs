@@ -52,6 +52,14 @@ internal abstract class PeriodicRunner : IProgressReporter, IDisposable
 
     public Func<double, string, Task> OnNotifyAsync { get; }
 
+    Func<double, Task> IProgressReporter.OnStartAsync() => OnStartAsync;
+
+    Func<double, Task> IProgressReporter.OnStepAsync() => OnStepAsync;
+
+    Func<double, string, Task> IProgressReporter.OnMessageAsync() => OnMessageAsync;
+
+    Func<double, string, Task> IProgressReporter.OnNotifyAsync() => OnNotifyAsync;
+
     public CancellationToken GetCancellationToken()
     {
         return _cancellationToken;

@@ -18,7 +18,7 @@ internal partial class ProcessingException2 : Exception
     /// </summary>
     internal static ProcessingException2 Create(IJobStatus job, string context, string message)
     {
-        message = ErrorMessageBuilder.bgzw(job, context, message);
+        message = ErrorMessageBuilder.Build(job, context, message);
         return new ProcessingException2(message);
     }
 }

@@ -4,13 +4,13 @@ using System.Threading.Tasks;
 
 public sealed class RefreshTokenRequestBuilder : icn<RefreshTokenRequestBuilder>
 {
-    private readonly gat parameters = new gat();
+    private readonly RefreshTokenParameters parameters = new RefreshTokenParameters();
 
     internal RefreshTokenRequestBuilder(ILayerSource source) : base(source)
     {
     }
 
-    private gat GetParameters()
+    private RefreshTokenParameters GetParameters()
     {
         return parameters;
     }
@@ -29,7 +29,7 @@ public sealed class RefreshTokenRequestBuilder : icn<RefreshTokenRequestBuilder>
 
     internal RefreshTokenRequestBuilder WithScope(string value)
     {
-        GetParameters().adoq(value);
+        GetParameters().SetRefreshToken(value);
         return this;
     }
 
@@ -50,7 +50,7 @@ public sealed class RefreshTokenRequestBuilder : icn<RefreshTokenRequestBuilder>
     public RefreshTokenRequestBuilder WithForceRefresh(bool forceRefresh)
     {
         btur().SetStatus(ErrorKind.ForceRefresh);
-        GetParameters().ados(forceRefresh);
+        GetParameters().SetForceRefresh(forceRefresh);
         return this;
     }
 }

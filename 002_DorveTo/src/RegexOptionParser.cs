@@ -1,7 +1,8 @@
 using System.Text.RegularExpressions;
 
 /// <summary>
-/// Reads the option letters that follow a regular expression written as /pattern/options.
+/// Reads the option letters that follow a regular expression written as /pattern/options, and the
+/// local part of a qualified XML name.
 /// </summary>
 internal static class RegexOptionParser
 {
@@ -31,5 +32,14 @@ internal static class RegexOptionParser
             }
         }
         return options;
+    }
+
+    /// <summary>
+    /// The part of a qualified XML name after its prefix: "a:b" gives "b".
+    /// </summary>
+    public static string GetLocalName(string qualifiedName)
+    {
+        int colon = qualifiedName.IndexOf(':');
+        return colon == -1 ? qualifiedName : qualifiedName.Substring(colon + 1);
     }
 }

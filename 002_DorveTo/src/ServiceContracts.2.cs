@@ -87,7 +87,7 @@ internal interface ILayerSource
     /// </summary>
     Task<ApiResponse> HandleAsync(ConnectionInfo connection, AccountRecord account, CancellationToken cancellationToken);
 
-    Task<ApiResponse> HandleAsync(ConnectionInfo connection, gat request, CancellationToken cancellationToken);
+    Task<ApiResponse> HandleAsync(ConnectionInfo connection, RefreshTokenParameters request, CancellationToken cancellationToken);
 }
 
 internal interface ILayerProcessor

@@ -8,6 +8,11 @@ internal sealed class XmlElementWrapper : XmlNodeBase, IXmlContainer, IXmlNode
 {
     private List<IXmlNode> _canonicalElements;
 
+    public XmlElementWrapper(XElement element)
+        : base(element)
+    {
+    }
+
     private XElement Element()
     {
         return (XElement) GetRawValue();
@@ -31,7 +36,7 @@ internal sealed class XmlElementWrapper : XmlNodeBase, IXmlContainer, IXmlNode
             {
                 // Shared empty list returned when there is nothing to report; callers must not add
                 // to it.
-                _canonicalElements = EmptyNodeLists.apan;
+                _canonicalElements = EmptyNodeLists.Empty;
             }
             else
             {

@@ -199,9 +199,14 @@ internal sealed class StaThreadHost : IUnhandledExceptionRelay, IUnhandledExcept
         return ScheduleJob(action).RequestAsync();
     }
 
-    Task ITaskScheduling.RunOnUi(Func<Task> action)
+    Task ITaskScheduling.RunOnUiAsync(Func<Task> action)
     {
         return ScheduleJob(action).RequestAsync();
+    }
+
+    Task<T> ITaskScheduling.RunOnUiAsync<T>(Func<Task<T>> action)
+    {
+        return SessionManager.GetSession().Schedule(action).RequestAsync<T>();
     }
 
     void ITaskScheduling.FireAndForget(Func<Task> action)
@@ -227,7 +232,7 @@ internal sealed class StaThreadHost : IUnhandledExceptionRelay, IUnhandledExcept
         return dispatcher.Schedule(action);
     }
 
-    private static AsyncBackgroundJob ScheduleJob(Func<Task> action)
+    private static TaskJob ScheduleJob(Func<Task> action)
     {
         QueuedWorkDispatcher dispatcher = SessionManager.GetSession();
         return dispatcher.Schedule(action);

@@ -73,14 +73,14 @@ internal interface IAsyncNameChecker
 internal interface IFileSystemPaths : IXmlNode
 {
     IXmlNode CombinePath(string path);
-    IXmlNode GetParent(string path);
-    IXmlNode GetFileName(string path);
+    IXmlNode CreateText(string path);
+    IXmlNode CreateCData(string path);
     IXmlNode GetExtension(string path);
-    IXmlNode GetFileNameWithoutExtension(string path);
+    IXmlNode CreateSignificantWhitespace(string path);
     /// <summary>
-    /// The CombineTwo, CombineThree and CombineFour overloads join 2, 3 or 4 path parts.
+    /// CreateXmlDeclaration, CombineFour and CombineTwo take 3, 4 or 2 parts.
     /// </summary>
-    IXmlNode CombineThree(string first, string second, string third);
+    IXmlNode CreateXmlDeclaration(string first, string second, string third);
     IXmlNode CombineFour(string first, string second, string third, string fourth);
     IXmlNode CombineTwo(string first, string second);
     IXmlContainer OpenFile(string path);

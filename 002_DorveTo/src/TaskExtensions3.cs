@@ -30,7 +30,7 @@ internal static class TaskExtensions3
 		}
 		catch (AggregateException ex)
 		{
-			throw ExceptionUnwrapper.Unwrap(ex.InnerException);
+			throw ExceptionUnwrapper.Rethrow(ex.InnerException);
 		}
 	}
 
@@ -56,7 +56,7 @@ internal static class TaskExtensions3
 		}
 		catch (AggregateException ex)
 		{
-			throw ExceptionUnwrapper.Unwrap(ex.InnerException);
+			throw ExceptionUnwrapper.Rethrow(ex.InnerException);
 		}
 	}
 

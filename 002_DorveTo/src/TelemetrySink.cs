@@ -22,27 +22,27 @@ public sealed class TelemetrySink : IShellContext
 
     private static void TraceProperties(IMetadataProvider3 payload)
     {
-        var encoded = new PropertyBag();
+        var encoded = new Newtonsoft.Json.Linq.JObject();
         // All four groups are merged into one bag, so a key repeated in a later group overwrites
         // the earlier value and labels win.
         foreach (var kvp in payload.GetFlags())
         {
-            encoded[kvp.Key] = (Item)kvp.Value;
+            encoded[kvp.Key] = (Newtonsoft.Json.Linq.JToken)kvp.Value;
         }
 
         foreach (var kvp in payload.GetLimits())
         {
-            encoded[kvp.Key] = (Item)kvp.Value;
+            encoded[kvp.Key] = (Newtonsoft.Json.Linq.JToken)kvp.Value;
         }
 
         foreach (var kvp in payload.GetCounters())
         {
-            encoded[kvp.Key] = (Item)kvp.Value;
+            encoded[kvp.Key] = (Newtonsoft.Json.Linq.JToken)kvp.Value;
         }
 
         foreach (var kvp in payload.GetLabels())
         {
-            encoded[kvp.Key] = (Item)kvp.Value;
+            encoded[kvp.Key] = (Newtonsoft.Json.Linq.JToken)kvp.Value;
         }
 
         Trace.TraceInformation(Newtonsoft.Json.JsonConvert.SerializeObject(encoded, Newtonsoft.Json.Formatting.None));

@@ -2,6 +2,11 @@ using System.Xml.Linq;
 
 internal sealed class TextNodeWrapper : XmlElementSource
 {
+    public TextNodeWrapper(XText text)
+        : base(text)
+    {
+    }
+
     private XText GetText()
     {
         return (XText)this.GetRawValue();
@@ -16,13 +21,10 @@ internal sealed class TextNodeWrapper : XmlElementSource
     /// <summary>
     /// Returns null for a text node that is not attached to any element.
     /// </summary>
-    public override IXmlNode Parent
+    public override IXmlNode GetParent()
     {
-        get
-        {
-            if (this.GetText().Parent == null)
-                return null;
-            return XmlNodeBase.bowb(this.GetText().Parent);
-        }
+        if (this.GetText().Parent == null)
+            return null;
+        return XmlNodeBase.WrapNode(this.GetText().Parent);
     }
 }

@@ -1,7 +1,7 @@
 using System;
 
 [ModelMarker]
-[Flag(bfhk = true)]
+[Flag(Enabled = true)]
 internal sealed class TokenClaims {
 	private Lazy<long> lazyIssuedAt;
 	private long issuedAtValue;

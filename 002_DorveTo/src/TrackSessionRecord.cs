@@ -14,7 +14,7 @@ internal sealed class TrackSessionRecord
 
 	private bool isClosed;
 
-	private hxz syncedLicenseTrackSession;
+	private TrackSession syncedLicenseTrackSession;
 
 	/// <summary>
 	/// Holds the individual licence sessions, while the field above holds the synced one.
@@ -56,7 +56,7 @@ internal sealed class TrackSessionRecord
 		}
 	}
 
-	public hxz SyncedLicenseTrackSession
+	public TrackSession SyncedLicenseTrackSession
 	{
 		get
 		{

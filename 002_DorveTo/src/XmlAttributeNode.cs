@@ -7,6 +7,11 @@ using System.Xml.Serialization;
 
 internal sealed class XmlAttributeNode : XmlElementSource
 {
+    public XmlAttributeNode(global::System.Xml.Linq.XAttribute attribute)
+        : base(attribute)
+    {
+    }
+
     private global::System.Xml.Linq.XAttribute GetAttribute()
     {
         return (global::System.Xml.Linq.XAttribute)this.GetRawValue();
@@ -26,28 +31,28 @@ internal sealed class XmlAttributeNode : XmlElementSource
     }
 
     [global::System.Runtime.CompilerServices.SpecialNameAttribute]
-    public override string LocalName()
+    public override string GetName()
     {
         string localName = this.GetAttribute().Name.LocalName;
         return localName;
     }
 
     [global::System.Runtime.CompilerServices.SpecialNameAttribute]
-    public override string NamespaceName()
+    public override string GetInnerText()
     {
         string namespaceName = this.GetAttribute().Name.NamespaceName;
         return namespaceName;
     }
 
     [global::System.Runtime.CompilerServices.SpecialNameAttribute]
-    public override IXmlNode Parent()
+    public override IXmlNode GetParent()
     {
         if (this.GetAttribute().Parent == null)
         {
             return null;
         }
 
-        return XmlNodeBase.FromElement(this.GetAttribute().Parent);
+        return XmlNodeBase.WrapNode(this.GetAttribute().Parent);
     }
 }
 #pragma warning restore

@@ -29,7 +29,7 @@ internal sealed class XmlDocumentWrapper : XmlNodeWrapper, IFileSystemPaths, IXm
         return new XmlNodeWrapper(_document.CreateSignificantWhitespace(text));
     }
 
-    public IXmlNode CreateDeclaration(string version, string encoding, string standalone)
+    public IXmlNode CreateXmlDeclaration(string version, string encoding, string standalone)
     {
         return new XmlDeclarationWrapper(_document.CreateXmlDeclaration(version, encoding, standalone));
     }

@@ -4,6 +4,11 @@ using System.Xml.Linq;
 
 internal sealed class XmlDocumentWrapper2 : XmlNodeBase, IFileSystemPaths, IXmlNode
 {
+    public XmlDocumentWrapper2(XDocument document)
+        : base(document)
+    {
+    }
+
     private XDocument GetDocument()
     {
         return (XDocument) GetRawValue();
@@ -54,7 +59,7 @@ internal sealed class XmlDocumentWrapper2 : XmlNodeBase, IFileSystemPaths, IXmlN
     /// <summary>
     /// Whitespace is stored as an ordinary text node.
     /// </summary>
-    public IXmlNode CreateWhitespace(string text)
+    public IXmlNode CreateSignificantWhitespace(string text)
     {
         return new XmlElementSource(new XText(text));
     }
@@ -82,9 +87,9 @@ internal sealed class XmlDocumentWrapper2 : XmlNodeBase, IFileSystemPaths, IXmlN
 
     public IXmlContainer OpenFileWithMode(string prefix, string localName)
     {
-        // The prefix passes through RegexOptionParser.bdla to form the namespace before it is
-        // joined with the local name.
-        return new XmlElementWrapper(new XElement(XName.Get(RegexOptionParser.bdla(prefix), localName)));
+        // The local name is taken from the qualified name (the first argument); the second is the
+        // namespace.
+        return new XmlElementWrapper(new XElement(XName.Get(RegexOptionParser.GetLocalName(prefix), localName)));
     }
 
     public IXmlNode ChangeExtension(string name, string value)
@@ -94,7 +99,7 @@ internal sealed class XmlDocumentWrapper2 : XmlNodeBase, IFileSystemPaths, IXmlN
 
     public IXmlNode ChangeExtensionWithDir(string prefix, string localName, string value)
     {
-        return new XmlAttributeNode(new XAttribute(XName.Get(RegexOptionParser.bdla(prefix), localName), value));
+        return new XmlAttributeNode(new XAttribute(XName.Get(RegexOptionParser.GetLocalName(prefix), localName), value));
     }
 
     /// <summary>
@@ -113,7 +118,7 @@ internal sealed class XmlDocumentWrapper2 : XmlNodeBase, IFileSystemPaths, IXmlN
         // node is returned.
         if (newChild is DeclarationNode declaration)
         {
-            GetDocument().Declaration = declaration.bsas();
+            GetDocument().Declaration = declaration.GetDeclaration();
             return declaration;
         }
 

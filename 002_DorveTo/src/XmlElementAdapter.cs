@@ -13,7 +13,7 @@ internal sealed class XmlElementAdapter : XmlNodeWrapper, IXmlContainer, IXmlNod
         this._element = element;
     }
 
-    public void AttachAttribute(IXmlNode attribute)
+    public void AddChild(IXmlNode attribute)
     {
         // Throws InvalidCastException if the attribute is not an XmlNodeWrapper around an
         // XmlAttribute.
@@ -22,12 +22,12 @@ internal sealed class XmlElementAdapter : XmlNodeWrapper, IXmlContainer, IXmlNod
         this._element.SetAttributeNode((XmlAttribute)wrapper.GetRawValue());
     }
 
-    public string LookupNamespacePrefix(string namespaceUri)
+    public string GetPrefix(string namespaceUri)
     {
         return this._element.GetPrefixOfNamespace(namespaceUri);
     }
 
-    public bool IsEmpty()
+    public bool HasNoContent()
     {
         return this._element.IsEmpty;
     }

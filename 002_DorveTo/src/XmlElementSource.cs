@@ -33,12 +33,12 @@ internal class XmlElementSource : IXmlNode
 
   public virtual List<IXmlNode> GetChildren()
   {
-    return EmptyNodeLists.apan;
+    return EmptyNodeLists.Empty;
   }
 
   public virtual List<IXmlNode> GetAttributes()
   {
-    return EmptyNodeLists.apan;
+    return EmptyNodeLists.Empty;
   }
 
   public virtual IXmlNode GetParent()

@@ -1,0 +1,7 @@
+/// <summary>
+/// Whose telemetry a session collects; the default accepts every unit.
+/// </summary>
+public enum Authority
+{
+    Default
+}

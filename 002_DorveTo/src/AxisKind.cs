@@ -1,0 +1,8 @@
+/// <summary>
+/// How an activity ended.
+/// </summary>
+internal enum AxisKind
+{
+    Success,
+    Failure
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Told that something has changed.
+/// </summary>
+internal interface ChangeNotifier
+{
+    void NotifyChanged();
+}
