@@ -17,7 +17,7 @@ internal class BoundValue : ObjectNode
     /// <summary>
     /// Reports the kind given at construction as the owner.
     /// </summary>
-    public override NodeKind GetOwner()
+    public override NodeKind GetKind()
     {
         return _kind;
     }

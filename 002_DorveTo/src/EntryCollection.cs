@@ -14,7 +14,7 @@ internal sealed class EntryCollection : ObjectNode, IEnumerable<NamedValue> {
       Name = new TypedSetting(name, false),
       Value = value,
     });
-    value.btvf(this);
+    value.SetParent(this);
   }
   [global::System.Runtime.CompilerServices.SpecialName]
   public override NodeKind GetKind() {

@@ -75,7 +75,7 @@ internal sealed class PerformanceReporter
 
         var measurement = new MetricEntry< double > { Name = StringResolver.ResolveString( -1973042945 ) };
 
-        measurement.awyj( milliseconds );
+        measurement.SetValue( milliseconds );
 
         var list = new List< IReportEntry > { measurement };
 

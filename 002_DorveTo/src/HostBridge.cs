@@ -43,6 +43,6 @@ internal static class HostBridge
     public static void EndSession(EntryBase entry)
     {
         var treeItemApi = Api();
-        treeItemApi?.CompleteEntry(entry);
+        treeItemApi?.RemoveEntry(entry);
     }
 }

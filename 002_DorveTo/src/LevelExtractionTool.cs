@@ -101,11 +101,11 @@ internal sealed class LevelExtractionTool : SurveyMapViewModelBase
             List<IReportEntry> metrics = new List<IReportEntry>();
             MetricEntry<int> countEntry = new MetricEntry<int>();
             countEntry.Name = StringResolver.ResolveString(-1973149908);
-            countEntry.awyj(_captureCount);
+            countEntry.SetValue(_captureCount);
             metrics.Add(countEntry);
             MetricEntry<double> durationEntry = new MetricEntry<double>();
             durationEntry.Name = StringResolver.ResolveString(-1973042945);
-            durationEntry.awyj(elapsedMilliseconds);
+            durationEntry.SetValue(elapsedMilliseconds);
             metrics.Add(durationEntry);
             HostBridge.BeginSession(StringResolver.ResolveString(-1973153586), string.Empty, ApplicationInfo.Application, _sessionStart, metrics, false);
             // The count is zeroed after reporting so the same captures are not reported twice.

@@ -35,7 +35,7 @@ internal sealed class NodeCollection : ObjectNode, IEnumerable<ObjectNode>
         value.SetParent(this);
     }
 
-    public override NodeKind Kind()
+    public override NodeKind GetKind()
     {
         // Reports the Array kind, even when the collection has no children.
         return NodeKind.Array;

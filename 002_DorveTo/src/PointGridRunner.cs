@@ -367,16 +367,16 @@ internal sealed class PointGridRunner : IEnumValueProvider
 
         var metrics = new List<IReportEntry>();
         var spacingMetric = new MetricEntry<double> { Name = StringResolver.ResolveString(-1973154585) };
-        spacingMetric.awyj(spacing);
+        spacingMetric.SetValue(spacing);
         metrics.Add(spacingMetric);
         var counterMetric = new MetricEntry<int> { Name = StringResolver.ResolveString(-1973154575) };
-        counterMetric.awyj(valueCounter);
+        counterMetric.SetValue(valueCounter);
         metrics.Add(counterMetric);
         var areaMetric = new MetricEntry<double> { Name = StringResolver.ResolveString(-1973154669) };
-        areaMetric.awyj(area);
+        areaMetric.SetValue(area);
         metrics.Add(areaMetric);
         var durationMetric = new MetricEntry<double> { Name = StringResolver.ResolveString(-1973042945) };
-        durationMetric.awyj(elapsedMilliseconds);
+        durationMetric.SetValue(elapsedMilliseconds);
         metrics.Add(durationMetric);
 
         HostBridge.BeginSession(StringResolver.ResolveString(-1973154645), string.Empty, ApplicationInfo.Application, startTime, metrics, false);

@@ -34,7 +34,7 @@ internal sealed class PointStatisticsExporter : IPointImporter
     /// The records come back in the same order as the points. If the list is empty, the loop never
     /// runs, so the division by a zero total never happens.
     /// </summary>
-    async Task<List<MeasurementRecord>> IPointImporter.BuildRecordsAsync(IReadOnlyList<Tuple<string, int?, Vector32>> points, IMeasurementSource heightResolver, Func<double, Task> progressCallback)
+    async Task<List<MeasurementRecord>> IPointImporter.ImportPointsAsync(IReadOnlyList<Tuple<string, int?, Vector32>> points, IMeasurementSource heightResolver, Func<double, Task> progressCallback)
     {
         double processed = 0;
         double total = points.Count;

@@ -367,7 +367,7 @@ internal sealed class SurveyExportHandler : IExportService3
     /// 计算点要素的测量数据并保存
     /// </summary>
     [AsyncInterception]
-    async Task IExportService3.CalculateMeasurementsAsync()
+    async Task IExportService3.ExportCheckPointsAsync()
     {
         if (!await inputModeGuard.CanEnterMode(InputMode.Default))
         {
@@ -399,7 +399,7 @@ internal sealed class SurveyExportHandler : IExportService3
             using (var progress = await progressDialogService.ShowAsync(StringResources.CalculatingDots, StringResources.CancelingDots))
             using (var source = pagedSource.GetItemAt(null, 100))
             {
-                records = await pointImporter.ComputeMeasurementsAsync(layers, source, progress.OnStartAsync());
+                records = await pointImporter.ImportPointsAsync(layers, source, progress.OnStartAsync());
             }
         }
         catch (OperationCanceledException)

@@ -33,7 +33,7 @@ internal sealed class ValueSentinel : ObjectNode
     /// <returns>
     /// <inheritdoc/>
     /// </returns>
-    public override NodeKind GetValue()
+    public override NodeKind GetKind()
     {
         // The value is only ever Null or Undefined, fixed when each sentinel is built.
         return _kind;
