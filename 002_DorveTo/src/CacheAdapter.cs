@@ -1,6 +1,6 @@
 using System;
 
-internal sealed class CacheAdapter : IResettable5, IScopeTracer
+internal sealed class CacheAdapter : ExtentTarget, IScopeTracer
 {
     private readonly PerfTimer timer;
     private bool enabled;
@@ -11,7 +11,7 @@ internal sealed class CacheAdapter : IResettable5, IScopeTracer
         timer = new PerfTimer(StringResolver.ResolveString(-1973131248), 1000d);
     }
 
-    void IResettable5.ResetState()
+    void ExtentTarget.BeginFrame()
     {
         // Nothing here sets enabled, so every call does nothing unless it becomes true.
         if (enabled)
@@ -20,7 +20,7 @@ internal sealed class CacheAdapter : IResettable5, IScopeTracer
         }
     }
 
-    string IResettable5.GetReport()
+    string ExtentTarget.EndFrame()
     {
         if (!enabled)
         {

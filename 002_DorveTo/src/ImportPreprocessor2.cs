@@ -122,14 +122,14 @@ internal sealed class ImportPreprocessor2 : IGroupProcessor
         string baseFileName = analyze.GetLabel() + OutputFileSuffix;
         // Every output path is registered for cleanup up front. Only the paths the user kept are
         // released on completion, so unselected outputs are left to the cleaner.
-        string firstOutputPath = fileCleaner.RegisterFile(
+        string firstOutputPath = fileCleaner.AllocateFileName(
             Path.Combine(outputFolder, StringResolver.ResolveString(-1973152781) + baseFileName));
-        string secondOutputPath = fileCleaner.RegisterFile(
+        string secondOutputPath = fileCleaner.AllocateFileName(
             Path.Combine(outputFolder, StringResolver.ResolveString(-1973152889) + baseFileName));
-        string thirdOutputPath = fileCleaner.RegisterFile(
+        string thirdOutputPath = fileCleaner.AllocateFileName(
             Path.Combine(outputFolder, StringResolver.ResolveString(-1973152886) + baseFileName));
         string auxiliaryFileName = analyze.GetLabel() + AuxiliaryOutputFileSuffix;
-        string auxiliaryOutputPath = fileCleaner.RegisterFile(Path.Combine(outputFolder, auxiliaryFileName));
+        string auxiliaryOutputPath = fileCleaner.AllocateFileName(Path.Combine(outputFolder, auxiliaryFileName));
 
         var settings = new SurveySettings();
         // The survey's trimmed state seeds both refraction and the auxiliary output. Snap-to-grid
@@ -166,22 +166,22 @@ internal sealed class ImportPreprocessor2 : IGroupProcessor
                 if (result.GetTiltCorrected())
                 {
                     outputPaths.Add(firstOutputPath);
-                    fileCleaner.ReleaseFile(firstOutputPath);
+                    fileCleaner.ReleaseFileName(firstOutputPath);
                 }
                 if (result.GetShowGrid())
                 {
                     outputPaths.Add(secondOutputPath);
-                    fileCleaner.ReleaseFile(secondOutputPath);
+                    fileCleaner.ReleaseFileName(secondOutputPath);
                 }
                 if (result.GetShowLabels())
                 {
                     outputPaths.Add(thirdOutputPath);
-                    fileCleaner.ReleaseFile(thirdOutputPath);
+                    fileCleaner.ReleaseFileName(thirdOutputPath);
                 }
                 if (result.GetMagneticEnabled())
                 {
                     outputPaths.Add(auxiliaryOutputPath);
-                    fileCleaner.ReleaseFile(auxiliaryOutputPath);
+                    fileCleaner.ReleaseFileName(auxiliaryOutputPath);
                 }
                 return onImportDone(outputPaths);
             },

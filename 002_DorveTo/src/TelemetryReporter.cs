@@ -13,13 +13,13 @@ public TelemetryReporter()
 this.logger = new PerfTimer(StringResolver.ResolveString(-1973125275), 1000d);
 }
 
-void ExtentTarget.Start()
+void ExtentTarget.BeginFrame()
 {
 if (this.enabled)
 this.logger.Start();
 }
 
-string ExtentTarget.Stop()
+string ExtentTarget.EndFrame()
 {
 // Callers get null from Stop and BeginScope when disabled, so they must handle a null report and a
 // null scope.
