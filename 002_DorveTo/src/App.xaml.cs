@@ -1,7 +1,12 @@
+using System;
 using System.Linq;
+using System.Reactive.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Windows;
 using Unity;
 using DorveTo.Core.Common.Domain.App;
+using DorveTo.Core.Common.Domain.GuiProfile;
 using DorveTo.Core.WPF.View;
 using DorveTo.Core.WPF.ViewModel;
 using DorveTo.Vs.WPF.View;
@@ -72,9 +77,34 @@ namespace DorveTo.Startup
             mainView.SetViewPort3D(registry.Resolve<Viewport3D>());
             mainView.Show();
 
+            // The ribbon of the licence's tier, shown again whenever the tier changes.
+            var ribbonViews = registry.Resolve<IAsyncCommandSet>();
+            registry.Resolve<IGuiModeSource2>().GuiProfileStream()
+                .DistinctUntilChanged()
+                .ObserveOn(SynchronizationContext.Current)
+                .Subscribe(profile => ShowRibbonOfTier(ribbonViews, profile));
+
             var args = e.Args;
             await registry.Resolve<VsBackstageViewModel>().Init(new DorveToApplicationArguments(
                 args.ElementAtOrDefault(0), args.ElementAtOrDefault(1), args.ElementAtOrDefault(2), args.ElementAtOrDefault(3)));
+        }
+
+        /// <summary>The commands run in order of rank, Valley first.</summary>
+        private static Task ShowRibbonOfTier(IAsyncCommandSet ribbonViews, GuiProfile profile)
+        {
+            switch (profile)
+            {
+                case GuiProfile.Valley:
+                    return ribbonViews.RunFirstCommand();
+                case GuiProfile.Ridge:
+                    return ribbonViews.RunSecondCommand();
+                case GuiProfile.Mountain:
+                    return ribbonViews.RunThirdCommand();
+                case GuiProfile.Peak:
+                    return ribbonViews.RunFourthCommand();
+                default:
+                    throw new ArgumentOutOfRangeException(nameof(profile));
+            }
         }
     }
 }

@@ -20,7 +20,7 @@ public sealed class RelayCommand : ICommand
     private ICollection<IPropertyChangedEventHandlerDisposable> _idsForDispose =
         new HashSet<IPropertyChangedEventHandlerDisposable>();
 
-    public RelayCommand(Action executeMethod, Func<bool> canExecuteMethod, bool isAutomaticRequeryDisabled)
+    public RelayCommand(Action executeMethod, Func<bool> canExecuteMethod = null, bool isAutomaticRequeryDisabled = false)
     {
         if (executeMethod == null)
         {

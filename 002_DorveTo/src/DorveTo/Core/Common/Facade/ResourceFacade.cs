@@ -9,7 +9,7 @@ namespace DorveTo.Core.Common.Facade
     internal static class ResourceFacade
     {
         private static readonly string ResourceAssemblyRootNamespace = "DorveTo.Core.Resources";
-        public static string ImageRootUri { get; } = "pack://application:,,,/" + ResourceAssemblyRootNamespace + ";component";
+        public static string ImageRootUri { get; } = "pack://application:,,,/DorveTo;component/Images/";
 
 
         public static string GetImageSourceUri(string imageFileShortName)

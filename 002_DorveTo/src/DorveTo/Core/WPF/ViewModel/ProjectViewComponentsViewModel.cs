@@ -25,9 +25,9 @@ namespace DorveTo.Core.WPF.ViewModel
         /// The status-bar icon follows ShowMaterialEditor, switching between the on and off image
         /// under the shared image root.
         /// </summary>
-        [SafeForDependencyAnalysis] public string MaterialEditorStatusBarImageSourceUri => ShowMaterialEditor ? ResourceFacade.ImageRootUri + @"/material_Editor.png" : ResourceFacade.ImageRootUri + @"/material_Editor-Off.png";
+        [SafeForDependencyAnalysis] public string MaterialEditorStatusBarImageSourceUri => ShowMaterialEditor ? ResourceFacade.ImageRootUri + @"material_Editor.png" : ResourceFacade.ImageRootUri + @"material_Editor-Off.png";
 
-        [SafeForDependencyAnalysis] public string ProfileViewStatusBarImageSourceUri => ShowProfileView ? ResourceFacade.ImageRootUri + @"/Profile_View.png" : ResourceFacade.ImageRootUri + @"/Profile_View-Off.png";
+        [SafeForDependencyAnalysis] public string ProfileViewStatusBarImageSourceUri => ShowProfileView ? ResourceFacade.ImageRootUri + @"Profile_View.png" : ResourceFacade.ImageRootUri + @"Profile_View-Off.png";
 
         private async void SetShowProfileView(bool showProfileView)
         {

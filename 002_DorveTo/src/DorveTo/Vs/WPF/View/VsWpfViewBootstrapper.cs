@@ -19,5 +19,7 @@ public static class VsWpfViewBootstrapper
         container.RegisterSingleton<RidgeRibbonView>();
         container.RegisterSingleton<MountainRibbonView>();
         container.RegisterSingleton<PeakRibbonView>();
+        // Shows the ribbon of a tier in the main window; the start runs it for the licence's tier.
+        container.RegisterMapping<IAsyncCommandSet, RibbonViewSwitcher>();
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Reactive.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -11,8 +12,28 @@ using DorveTo.Core.Common.Domain.ApplicationMode;
 namespace DorveTo.Core.WPF.ViewModel.Infrastructure
 {
     [NotifyPropertyChanged]
-    abstract partial class ViewModelBase
+    abstract partial class ViewModelBase : INotifyPropertyChanged
     {
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>The display units; null until the first unit set arrives.</summary>
+        public UnitSet? DisplayedMeasurementSystem { get; private set; }
+
+        public bool IsAppBusy { get; private set; }
+
+        public bool IsInViewOnlyProject { get; private set; }
+
+        public GuiProfile ActiveGuiProfile { get; private set; }
+
+        /// <summary>A project is open and has a canvas.</summary>
+        public bool IsInNormalProjectRun { get; private set; }
+
+        /// <summary>A project is open, with or without a canvas.</summary>
+        public bool IsInProjectRun { get; private set; }
+
+        public bool IsInProjectRunWithoutCanvas { get; private set; }
+
+        public bool IsAppLicensed { get; private set; }
 
         private UnitSet _previousMeasurementSystem;
         protected static readonly UnitSet DefaultMeasurementSystem =
@@ -117,6 +138,21 @@ namespace DorveTo.Core.WPF.ViewModel.Infrastructure
                             throw new ArgumentOutOfRangeException();
                     }
         }
+        /// <summary>Called with the old and the new display units each time they change.</summary>
+        protected virtual void OnDisplayMeasurementSystemChanged(UnitSet? oldMeasurementSystem, UnitSet? newMeasurementSystem)
+        {
+        }
+
+        /// <summary>Called when a licensed project run begins.</summary>
+        protected virtual void ResetToDefaultForProject()
+        {
+        }
+
+        /// <summary>Called when a licensed project run is closing.</summary>
+        protected virtual void ResetToDefaultForIdleMode()
+        {
+        }
+
         private void HandleDisplayMeasurementSystemChanged
                 (UnitSet? newMeasurementSystem) {
             // The old value is read before the property is overwritten, so overrides get both the

@@ -246,7 +246,7 @@ public partial class VsMainView : RibbonWindow, IMainView, IMainViewComponentSer
         var resources1 = new ResourceDictionary
         {
             Source = new Uri(
-                "pack://application:,,,/DorveTo.Vs.WPF;component/View/Style/Color/Size/Scrolling.xaml",
+                "pack://application:,,,/DorveTo;component/View/Style/Color/Size/Scrolling.xaml",
                 UriKind.Absolute)
         };
         Application.Current.Resources.MergedDictionaries.Add(resources1);
@@ -254,7 +254,7 @@ public partial class VsMainView : RibbonWindow, IMainView, IMainViewComponentSer
         var resources2 = new ResourceDictionary
         {
             Source = new Uri(
-                "pack://application:,,,/DorveTo.Vs.WPF;component/View/Style/Theme/Theme.xaml",
+                "pack://application:,,,/DorveTo;component/View/Style/Theme/Theme.xaml",
                 UriKind.Absolute)
         };
         Application.Current.Resources.MergedDictionaries.Add(resources2);
@@ -262,7 +262,7 @@ public partial class VsMainView : RibbonWindow, IMainView, IMainViewComponentSer
         var resources3 = new ResourceDictionary
         {
             Source = new Uri(
-                "pack://application:,,,/DorveTo.Vs.WPF;component/View/Style/Control/VsFluentControl.xaml",
+                "pack://application:,,,/DorveTo;component/View/Style/Control/VsFluentControl.xaml",
                 UriKind.Absolute)
         };
         Application.Current.Resources.MergedDictionaries.Add(resources3);
@@ -270,7 +270,7 @@ public partial class VsMainView : RibbonWindow, IMainView, IMainViewComponentSer
         var resources4 = new ResourceDictionary
         {
             Source = new Uri(
-                "pack://application:,,,/DorveTo.Vs.WPF;component/View/Style/Control/VsWpfControlProperty.xaml",
+                "pack://application:,,,/DorveTo;component/View/Style/Control/VsWpfControlProperty.xaml",
                 UriKind.Absolute)
         };
         Application.Current.Resources.MergedDictionaries.Add(resources4);
@@ -278,7 +278,7 @@ public partial class VsMainView : RibbonWindow, IMainView, IMainViewComponentSer
         var resources5 = new ResourceDictionary
         {
             Source = new Uri(
-                "pack://application:,,,/DorveTo.Vs.WPF;component/View/Style/Control/VsWpfControlStyle.xaml",
+                "pack://application:,,,/DorveTo;component/View/Style/Control/VsWpfControlStyle.xaml",
                 UriKind.Absolute)
         };
         Application.Current.Resources.MergedDictionaries.Add(resources5);

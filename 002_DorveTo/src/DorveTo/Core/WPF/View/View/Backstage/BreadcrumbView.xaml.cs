@@ -446,13 +446,13 @@ namespace DorveTo.Core.WPF.View.View.Backstage
         {
             if (CurrentPathIsDefault)
             {
-                this.SetDefaultButton.ImageSourceUri = "pack://application:,,,/DorveTo.Core.Resources;component/Images/Icons/Point.png";
+                this.SetDefaultButton.ImageSourceUri = "pack://application:,,,/DorveTo;component/Images/Icons/Point.png";
             }
             else
             {
                 this.SetDefaultButton.ImageSourceUri = this.SetDefaultButton.IsMouseOver ?
-                    "pack://application:,,,/DorveTo.Core.Resources;component/Images/Icons/Point.png" :
-                    "pack://application:,,,/DorveTo.Core.Resources;component/Images/Icons/HollowPoint.png";
+                    "pack://application:,,,/DorveTo;component/Images/Icons/Point.png" :
+                    "pack://application:,,,/DorveTo;component/Images/Icons/HollowPoint.png";
             }
         }
 

@@ -12,7 +12,7 @@ namespace DorveTo.Core.WPF.View.View.Popup
     /// </summary>
     public partial class PopupMessageBox
     {
-        private const string IconSourceUriTemplate = "pack://application:,,,/DorveTo.Core.Resources;component/Images/MessageBox/{0}";
+        private const string IconSourceUriTemplate = "pack://application:,,,/DorveTo;component/Images/MessageBox/{0}";
 
         private MessageBoxResult _popupMessageBoxResult;
 
