@@ -56,9 +56,9 @@ namespace DorveTo.Tests.Core
         public void DensityConvertsByMassOverVolume()
         {
             var tonnesPerCubicMeter = new DensityUnit(MassUnit.Tonne, VolumeUnit.CubicMeter);
-            var kilogramsPerCubicMeter = new DensityUnit(MassUnit.Kilogram, VolumeUnit.CubicMeter);
+            var shortTonsPerCubicYard = new DensityUnit(MassUnit.ShortTon, VolumeUnit.CubicYard);
 
-            Assert.Equal(1600d, MeasurementSystemHelper.Convert(1.6, tonnesPerCubicMeter, kilogramsPerCubicMeter), 9);
+            Assert.Equal(1.6 * 0.764554857984 / 0.90718474, MeasurementSystemHelper.Convert(1.6, tonnesPerCubicMeter, shortTonsPerCubicYard), 9);
             Assert.Equal("t/m³", tonnesPerCubicMeter.Abbreviation());
         }
 
@@ -78,7 +78,7 @@ namespace DorveTo.Tests.Core
             try
             {
                 var unitSet = new UnitSet(MeasurementSystem.ImperialUS, LengthUnit.USSurveyFoot, AreaUnit.SquareUSSurveyFoot,
-                    VolumeUnit.CubicUSSurveyYard, VelocityUnit.MilePerHour, MassUnit.ShortTon,
+                    VolumeUnit.CubicUSSurveyYard, VelocityUnit.USSurveyFootPerSecond, MassUnit.ShortTon,
                     new DensityUnit(MassUnit.ShortTon, VolumeUnit.CubicUSSurveyYard), 3);
 
                 Assert.Equal("12.346 ft", unitSet.PrintLength(12.3456));

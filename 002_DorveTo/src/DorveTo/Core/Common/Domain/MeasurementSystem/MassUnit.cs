@@ -12,20 +12,8 @@ namespace DorveTo.Core.Common.Domain.MeasurementSystem
         [UnitAbbr("t")]
         Tonne,
 
-        [ToDefaultUnitConversionFactor(0.001)]
-        [UnitAbbr("kg")]
-        Kilogram,
-
         [ToDefaultUnitConversionFactor(0.90718474)]
         [UnitAbbr("ton")]
         ShortTon,
-
-        [ToDefaultUnitConversionFactor(1.0160469088)]
-        [UnitAbbr("LT")]
-        LongTon,
-
-        [ToDefaultUnitConversionFactor(0.00045359237)]
-        [UnitAbbr("lb")]
-        Pound,
     }
 }

@@ -12,16 +12,12 @@ namespace DorveTo.Core.Common.Domain.MeasurementSystem
         [UnitAbbr("m/s")]
         MeterPerSecond,
 
-        [ToDefaultUnitConversionFactor(1.0 / 3.6)]
-        [UnitAbbr("km/h")]
-        KilometerPerHour,
-
         [ToDefaultUnitConversionFactor(0.3048)]
         [UnitAbbr("ft/s")]
         FootPerSecond,
 
-        [ToDefaultUnitConversionFactor(0.44704)]
-        [UnitAbbr("mph")]
-        MilePerHour,
+        [ToDefaultUnitConversionFactor(1200.0 / 3937.0)]
+        [UnitAbbr("ft/s")]
+        USSurveyFootPerSecond,
     }
 }
