@@ -47,4 +47,12 @@ internal abstract class CoordinateOverlayItem : DrawableItem
 	{
 		ProcessCore(visitor);
 	}
+
+	void DrawableItem.AssignCoordinateSystem(CompoundCoordinateSystem coordinateSystem) => SetCoordinateSystem(coordinateSystem);
+
+	Point2D DrawableItem.GetReferencePoint() => GetOrigin();
+
+	string DrawableItem.GetLayer() => GetTitle();
+
+	Rectangle2 DrawableItem.GetBounds() => GetGrid();
 }
