@@ -581,7 +581,7 @@ abstract partial class LineDrawingTool : SurveyMapViewModelBase
 			var thisCoordinate	= GeometryHelper.ToPoint2D(_Coordinates.Last());
 			var targetCoordinate= GeometryHelper.ToPoint2D(_CurrentLocation.Value);
 			var thisDistance	= GeometryHelper.GetDistance(targetCoordinate, thisCoordinate);
-			var newDistance		= snapCalculator.SnapDistance(thisDistance, true);
+			var newDistance		= snapCalculator.Snap(thisDistance, true);
 
 			if (newDistance.HasValue)
 			{

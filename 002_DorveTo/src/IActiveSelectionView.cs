@@ -1,0 +1,10 @@
+/// <summary>
+/// A selectable item on the map: whether its selection shows and whether it is locked against
+/// selection.
+/// </summary>
+internal interface IActiveSelectionView
+{
+	bool IsSelectionVisible();
+
+	bool IsSelectionLocked();
+}
