@@ -1,5 +1,5 @@
 /// <summary>
-/// The outcome of a timed activity.
+/// How an activity ended.
 /// </summary>
 internal enum AxisKind
 {

@@ -1,5 +1,5 @@
 /// <summary>
-/// A part of the document drawn in order: a lower read order is drawn first.
+/// A part of the document that is drawn in its read order.
 /// </summary>
 internal interface IDocumentPart
 {

@@ -6,6 +6,7 @@ namespace DorveTo.Core.Common.Toolkit.Observable
     internal interface IObservableSubscription
     {
         void Subscribe();
+
         void Dispose();
     }
 }
