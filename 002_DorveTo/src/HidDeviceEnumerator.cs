@@ -65,7 +65,7 @@ internal sealed class HidDeviceEnumerator : IPointSource
                     continue;
                 }
 
-                if (device.Type != NativeBlock.Mouse && device.Type != NativeBlock.HID)
+                if (device.Type != NativeBlock.MOUSE && device.Type != NativeBlock.HID)
                 {
                     continue;
                 }
