@@ -34,7 +34,7 @@ internal sealed class SessionManager2 : ILocalizationService
   async Task<bool> ILocalizationService.HasPendingChanges()
   {
     // Started before awaiting the cached token so both loads overlap.
-    _userTask = _userProvider.GetUserAsync();
+    _userTask = _userProvider.GetAsync();
 
     var token = await _textStream.ReadCachedAsync();
     if (string.IsNullOrEmpty(token))

@@ -1,0 +1,9 @@
+using System;
+
+/// <summary>
+/// Tells the changes of a result stream.
+/// </summary>
+internal interface IChangeFeed
+{
+    IObservable<ObserverState> ChangesStream();
+}
