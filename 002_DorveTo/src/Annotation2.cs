@@ -18,5 +18,5 @@ internal abstract class Annotation2
 
     protected abstract Task Accept(ItemVisitorBase visitor);
 
-    public Task AcceptAsync(ItemVisitorBase visitor) => Accept(visitor);
+    public Task DispatchAsync(ItemVisitorBase visitor) => Accept(visitor);
 }

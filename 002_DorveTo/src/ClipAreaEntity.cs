@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 
 [Serializable]
-internal sealed class ClipAreaEntity : StyleBase
+internal sealed class ClipAreaEntity : TerrainLayerBase
 {
     private PathGraph _clipPolygon;
 
@@ -38,7 +38,7 @@ internal sealed class ClipAreaEntity : StyleBase
     /// The operation does the work for this entity type. ExecuteAsync only hands itself over and
     /// returns that task unchanged.
     /// </summary>
-    protected override Task ExecuteAsync(ProjectOperationBase operation)
+    protected override Task ProcessAsync(ProjectOperationBase operation)
     {
         Task result = operation.RunMhlOperation(this);
         return result;

@@ -32,7 +32,7 @@ internal sealed class DrawingOrderItem : Annotation2
     /// <summary>
     /// Double dispatch: the visitor receives this concrete type, not the Annotation2 base type.
     /// </summary>
-    protected override Task AcceptVisitorAsync(ItemVisitorBase visitor)
+    protected override Task Accept(ItemVisitorBase visitor)
     {
         return visitor.VisitAsync(this);
     }

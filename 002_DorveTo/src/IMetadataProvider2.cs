@@ -9,5 +9,5 @@ internal interface IMetadataProvider2
     /// The format depends on the cache entry passed in.
     /// </summary>
     string GetFormat(CacheEntry2 entry);
-    string GetTitle();
+    string GetDescription();
 }

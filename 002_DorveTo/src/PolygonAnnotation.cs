@@ -13,7 +13,7 @@ using DorveTo.Core.Common.Toolkit.Color;
 internal sealed class PolygonAnnotation : Annotation2
 {
 	/**************************************************************************************************************/
-	public MeshDto Polygon { get; set; }
+	public VertexHolder Polygon { get; set; }
 
 	//-----------------------------------------------------------------------------------------------
 	public LineThickness Width { get; set; }
@@ -26,7 +26,7 @@ internal sealed class PolygonAnnotation : Annotation2
 	public bool ShowNameAnnotation { get; set; }
 
 	/**************************************************************************************************************/
-	protected override Task AcceptAsync(ItemVisitorBase visitor)
+	protected override Task Accept(ItemVisitorBase visitor)
 	{
 		// Double dispatch: passes the concrete type so the visitor picks its polygon overload.
 		return visitor.VisitAsync(this);

@@ -12,7 +12,7 @@ internal sealed class PolygonStyle : TerrainLayerBase
   /// <summary>
   /// Holds the mesh for the polygon. It is null when no mesh is set.
   /// </summary>
-  public MeshDto? Polygon { get; set; }
+  public VertexHolder Polygon { get; set; }
 
   public LineThickness Width { get => this._width; set => this._width = value; }
 

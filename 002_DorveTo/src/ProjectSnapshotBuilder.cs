@@ -40,7 +40,7 @@ internal sealed class ProjectSnapshotBuilder : ReportSink
         };
         foreach (var item in items.Where(list => list != null).SelectMany(list => list))
         {
-            item.AcceptAsync(converter).GetAwaiter().GetResult();
+            item.DispatchAsync(converter).GetAwaiter().GetResult();
         }
 
         // The naming rules of profiles, water and stockpiles are kept apart from the lookup, as in a

@@ -222,7 +222,7 @@ internal sealed class ReprojectionService : IReprojectionService
         public override Task RunGhiOperation(PolygonStyle style)
         {
             IReadOnlyList<Vector32> vertices = transformation.Convert(style.Polygon.Vertices);
-            style.Polygon = new MeshDto { Vertices = vertices.ToList() };
+            style.Polygon = new VertexHolder { Vertices = vertices.ToList() };
             return Task.CompletedTask;
         }
 

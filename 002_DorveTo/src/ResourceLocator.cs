@@ -27,22 +27,22 @@ internal sealed class ResourceLocator : IMetadataProvider
 
     public override string ToString()
     {
-        return FormatHelper.BuildDisplayText(_prefix, _name, StringResolver.ResolveString(-1973313474), _location, _suffix, null, Array.Empty<string>());
+        return FormatHelper.FormatFull(_prefix, _name, StringResolver.ResolveString(-1973313474), _location, _suffix, null, Array.Empty<string>());
     }
 
     public string GetAuthor()
     {
-        return FormatHelper.BuildAuthorText(_prefix, _name);
+        return FormatHelper.FormatAuthor(_prefix, _name);
     }
 
     public string GetVersion()
     {
-        return FormatHelper.BuildVersionText(StringResolver.ResolveString(-1973313474), _location, _suffix);
+        return FormatHelper.FormatVersion(StringResolver.ResolveString(-1973313474), _location, _suffix);
     }
 
     public string GetDescription()
     {
-        return FormatHelper.BuildDescriptionText(StringResolver.ResolveString(-1973313474), _location, _suffix, null, Array.Empty<string>());
+        return FormatHelper.FormatDescription(StringResolver.ResolveString(-1973313474), _location, _suffix, null, Array.Empty<string>());
     }
 
     public int GetPriority()

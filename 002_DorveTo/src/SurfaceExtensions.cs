@@ -74,14 +74,14 @@ internal static class SurfaceExtensions
         return model;
     }
 
-    public static MeshDto ToSurfaceModel(this ItemSequence items)
+    public static VertexHolder ToSurfaceModel(this ItemSequence items)
     {
         if (items == null)
         {
             return null;
         }
 
-        MeshDto model = new MeshDto();
+        VertexHolder model = new VertexHolder();
         model.Vertices = Enumerable.ToList<Vector32>(items);
         return model;
     }

@@ -5,7 +5,7 @@ using DorveTo.Core.Common.Domain.Surface;
 
 [SuppressMessage("ReSharper", "ClassWithVirtualMembersNeverInherited.Global")]
 [Serializable]
-internal sealed class TinTerrainModifier2 : StyleBase
+internal sealed class TinTerrainModifier2 : TerrainLayerBase
 {
     #region Serialized properties
     public IndexedMesh Geometry { get; set; }
@@ -18,7 +18,7 @@ internal sealed class TinTerrainModifier2 : StyleBase
     /// Dispatches to the visitor's operation for this modifier type; the returned task is passed
     /// through unchanged.
     /// </summary>
-    protected override Task AcceptVisitor(ProjectOperationBase visitor)
+    protected override Task ProcessAsync(ProjectOperationBase visitor)
     {
         return visitor.RunFuuOperation(this);
     }
