@@ -1,0 +1,7 @@
+/// <summary>
+/// An item that the item visitors can visit.
+/// </summary>
+internal interface AnchorSource
+{
+    void Accept(ItemVisitor3 visitor);
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks an item that carries a description.
+/// </summary>
+internal interface IDescribable
+{
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// An item that the node visitors can visit.
+/// </summary>
+internal interface ILabelSource
+{
+    void Accept(NodeVisitor visitor);
+}
