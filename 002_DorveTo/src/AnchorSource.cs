@@ -1,5 +1,5 @@
 /// <summary>
-/// An item that the item visitors can visit.
+/// An item with a clip polygon or anchor points that an ItemVisitor3 can read and change.
 /// </summary>
 internal interface AnchorSource
 {

@@ -1,12 +1,7 @@
 /// <summary>
-/// An item backed by a file of its own.
+/// An item read from a file: the file, checked when the item was loaded.
 /// </summary>
 internal interface IInputStatus
 {
-    string GetName();
-
-    /// <summary>
-    /// The full path of the item's file.
-    /// </summary>
-    string GetValidatedFileText();
+    TextFlag GetValidatedFile();
 }

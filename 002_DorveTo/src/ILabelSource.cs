@@ -1,5 +1,5 @@
 /// <summary>
-/// An item that the node visitors can visit.
+/// An item whose label style a NodeVisitor can read and change.
 /// </summary>
 internal interface ILabelSource
 {

@@ -3,7 +3,7 @@ namespace DorveTo.Core.Common.Domain.MeasurementSystem
     using DorveTo.Core.Common.Toolkit.Enum;
 
     /// <summary>
-    /// Factors convert to metric tonnes.
+    /// Factors convert to metric tons (1000 kg), the unit that stockpile tonnage is reported in.
     /// </summary>
     enum MassUnit
     {
@@ -12,9 +12,6 @@ namespace DorveTo.Core.Common.Domain.MeasurementSystem
         [UnitAbbr("t")]
         Tonne,
 
-        /// <summary>
-        /// The short ton is 2000 lb of 0.45359237 kg.
-        /// </summary>
         [ToDefaultUnitConversionFactor(0.90718474)]
         [UnitAbbr("ton")]
         ShortTon,

@@ -16,7 +16,7 @@ namespace DorveTo.Core.Common.Domain.MeasurementSystem
         [UnitAbbr("ft/s")]
         FootPerSecond,
 
-        [ToDefaultUnitConversionFactor(0.3048006096012192)]
+        [ToDefaultUnitConversionFactor(1200.0 / 3937.0)]
         [UnitAbbr("ft/s")]
         USSurveyFootPerSecond,
     }

@@ -3,7 +3,8 @@ namespace DorveTo.Core.Common.Domain.MeasurementSystem
     using DorveTo.Core.Common.Toolkit.Enum;
 
     /// <summary>
-    /// Factors convert to cubic meters.
+    /// Factors convert to cubic meters; each is the cube of its length unit's factor, except the
+    /// acre-foot (43,560 ft³) and the US fluid ounce.
     /// </summary>
     enum VolumeUnit
     {
@@ -12,32 +13,28 @@ namespace DorveTo.Core.Common.Domain.MeasurementSystem
         [UnitAbbr("m³")]
         CubicMeter,
 
-        /// <summary>
-        /// 0.3048 cubed.
-        /// </summary>
         [ToDefaultUnitConversionFactor(0.028316846592)]
         [UnitAbbr("ft³")]
         CubicFoot,
 
-        /// <summary>
-        /// 0.9144 cubed.
-        /// </summary>
         [ToDefaultUnitConversionFactor(0.764554857984)]
         [UnitAbbr("yd³")]
         CubicYard,
 
-        /// <summary>
-        /// The US survey foot is 1200/3937 m.
-        /// </summary>
-        [ToDefaultUnitConversionFactor(0.028317016493759155)]
+        [ToDefaultUnitConversionFactor(1200.0 / 3937.0 * (1200.0 / 3937.0) * (1200.0 / 3937.0))]
         [UnitAbbr("ft³")]
         CubicUSSurveyFoot,
 
-        /// <summary>
-        /// Three US survey feet, cubed.
-        /// </summary>
-        [ToDefaultUnitConversionFactor(0.7645594453314973)]
+        [ToDefaultUnitConversionFactor(3600.0 / 3937.0 * (3600.0 / 3937.0) * (3600.0 / 3937.0))]
         [UnitAbbr("yd³")]
         CubicUSSurveyYard,
+
+        [ToDefaultUnitConversionFactor(43560.0 * (1200.0 / 3937.0) * (1200.0 / 3937.0) * (1200.0 / 3937.0))]
+        [UnitAbbr("ac-ft")]
+        AcreFoot,
+
+        [ToDefaultUnitConversionFactor(0.0000295735295625)]
+        [UnitAbbr("fl oz")]
+        FluidOunce,
     }
 }
