@@ -39,15 +39,12 @@ internal sealed class CutFillMapPresenter : CutFillMapFeatureService, IStatusNot
         itemCollection.GetItemChanges().Subscribe(MessageSelectedChanged);
         // Events pass only while the flag is open, so batches run inside CloseScope do not feed
         // MessageRasterChanged.
-        observableList.Changed.Where(f => _isSettingSubject.IsOpen()).Subscribe(MessageRasterChanged);
+        observableList.ObserveChanges().Where(f => _isSettingSubject.IsOpen()).Subscribe(MessageRasterChanged);
     }
 
-    IObservable<CutFillLegend> IStatusNotifier.StatusChanges
+    IObservable<CutFillLegend> IStatusNotifier.StatusChanges()
     {
-        get
-        {
-            return this._rasterChanged;
-        }
+        return this._rasterChanged;
     }
 
     private static Color PositiveColorMin()
@@ -98,7 +95,7 @@ internal sealed class CutFillMapPresenter : CutFillMapFeatureService, IStatusNot
         }
     }
 
-    Task CutFillMapFeatureService.ColorRastersAsync(CutFillColors cutFillColors)
+    Task CutFillMapFeatureService.SetColorForSelectedCutFillMapItemsAsync(CutFillColors cutFillColors)
     {
         var cutFillCellMaps = _itemCollection.GetBaseItems().OfType<ICompositeItem>().ToList();
 
@@ -127,7 +124,7 @@ internal sealed class CutFillMapPresenter : CutFillMapFeatureService, IStatusNot
         return Task.CompletedTask;
     }
 
-    Task CutFillMapFeatureService.OffsetRastersAsync(double x, double y)
+    Task CutFillMapFeatureService.SetMinAndStretchToForSelectedCutFillMapItemsAsync(double x, double y)
     {
         var rasterCellMaps = _itemCollection.GetBaseItems().OfType<ICompositeItem>().ToList();
         if (rasterCellMaps.Any())
@@ -154,7 +151,7 @@ internal sealed class CutFillMapPresenter : CutFillMapFeatureService, IStatusNot
         return Task.CompletedTask;
     }
 
-    Task CutFillMapFeatureService.RotateRasters(int angle)
+    Task CutFillMapFeatureService.SetReferenceStateForSelectedCutFillMapItemsAsync(int angle)
     {
         // Rotation selects HighlightFeature items, not ICompositeItem as the other operations do,
         // and passes the angle through as a layer index.
@@ -271,7 +268,7 @@ internal sealed class CutFillMapPresenter : CutFillMapFeatureService, IStatusNot
         return (min, max);
     }
 
-    Task CutFillMapFeatureService.SynchronizeColorsAsync()
+    Task CutFillMapFeatureService.RetryCutFillMapItemsRefreshAsync()
     {
         var cutFillCellMaps = _itemCollection.GetBaseItems().OfType<ICompositeItem>().ToList();
 
