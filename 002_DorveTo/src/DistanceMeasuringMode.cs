@@ -5,9 +5,9 @@ using DorveTo.Core.Common.Domain.Input;
 /// </summary>
 internal sealed class DistanceMeasuringMode : MeasurementToolBase
 {
-    protected override MeasurementKind ResolveTextStyle => MeasurementKind.Distance;
+    protected override MeasurementKind ResolveTextStyle() => MeasurementKind.Distance;
 
-    protected override bool IsTwoPointMode => false;
+    protected override bool IsTwoPointMode() => false;
 
     protected override InputMode ReadInputMode() => InputMode.DistanceMeasuring;
 }

@@ -65,7 +65,7 @@ internal abstract class MeasurementToolBase : SurveyMapViewModelBase
     protected override bool ShouldClearSelection() => false;
 
     [System.Runtime.CompilerServices.SpecialName]
-    protected override bool IsEditingEnabled() => false;
+    protected override bool CanPublishSelection() => false;
 
     [System.Runtime.CompilerServices.SpecialName]
     protected override bool GetInitialSelection() => false;
@@ -83,7 +83,7 @@ internal abstract class MeasurementToolBase : SurveyMapViewModelBase
     protected override bool GetCurrentInputState() => false;
 
     [System.Runtime.CompilerServices.SpecialName]
-    protected override bool IsDrawingTool() => true;
+    protected override bool CanCopyLabels() => true;
 
     protected override void OnDeactivated() { }
 

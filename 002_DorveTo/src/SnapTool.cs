@@ -45,7 +45,7 @@ internal sealed class SnapTool : SurveyPointEditor
         return InputMode.OnTerrainEditing;
     }
 
-    protected override void __ndfd0af8bb713944cadeecdbb(Vector32 vertex)
+    protected override void OnDragStarted(Vector32 vertex)
     {
     }
 
@@ -103,7 +103,7 @@ internal sealed class SnapTool : SurveyPointEditor
         return vertex;
     }
 
-    protected override Vector32? __nbc373319fded480b897daa89(IReadOnlyList<Vector32> vertices, IReadOnlyList<int> selectedIndices)
+    protected override Vector32? GetSelectionAnchor(IReadOnlyList<Vector32> vertices, IReadOnlyList<int> selectedIndices)
     {
         // A single vertex is returned only when exactly one is selected; zero or several give
         // null.

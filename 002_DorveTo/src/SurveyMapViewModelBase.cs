@@ -152,7 +152,7 @@ internal abstract class SurveyMapViewModelBase : IAsyncWorkflow, IInputControlle
 	protected abstract bool GetDefaultInputState();
 	protected abstract bool GetCurrentInputState();
 	protected abstract bool CanCopyLabels();
-	protected abstract LogCategory2[] CreateStyleEntries();
+	protected virtual LogCategory2[] CreateStyleEntries() => new LogCategory2[0];
 	protected abstract void OnDeactivated();
 	protected abstract void ResetDrawingState();
 	protected abstract ToolKind GetPageKey();

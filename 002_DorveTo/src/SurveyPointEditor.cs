@@ -128,7 +128,7 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
         return false;
     }
 
-    protected override bool CanRefreshSelection()
+    protected override bool CanPublishSelection()
     {
         return _canUpdate;
     }
@@ -158,7 +158,7 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
         return false;
     }
 
-    protected override bool SupportsVertexEditing()
+    protected override bool CanCopyLabels()
     {
         return true;
     }
