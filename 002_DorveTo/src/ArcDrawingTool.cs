@@ -109,34 +109,31 @@ internal sealed class ArcDrawingTool : SurveyMapViewModelBase
         }));
     }
 
-    protected override bool IsGroupingEnabled => false;
+    protected override bool IsGroupingEnabled() => false;
 
-    protected override bool ShouldClearSelection => false;
+    protected override bool ShouldClearSelection() => false;
 
-    protected override bool ClearDynamicDrawingsOnReset => false;
+    protected override bool CanPublishSelection() => false;
 
-    protected override bool GetInitialSelection => false;
+    protected override bool GetInitialSelection() => false;
 
-    protected override bool CanUpdateSelectionGroup => false;
+    protected override bool CanUpdateSelectionGroup() => false;
 
-    protected override bool IsSelectionEnabled
+    protected override bool IsSelectionEnabled()
     {
-        get
-        {
-            // Selection is held off while choosing the bulge so the click is read as the arc
-            // point.
-            if (state == ArcSurveyLineState.SettingArcPoint)
-                return false;
+        // Selection is held off while choosing the bulge so the click is read as the arc
+        // point.
+        if (state == ArcSurveyLineState.SettingArcPoint)
+            return false;
 
-            return dirtyState.IsDirty();
-        }
+        return dirtyState.IsDirty();
     }
 
-    protected override bool GetDefaultInputState => true;
+    protected override bool GetDefaultInputState() => true;
 
-    protected override bool GetCurrentInputState => false;
+    protected override bool GetCurrentInputState() => false;
 
-    protected override bool RequireCurvePriorityActiveToApply => true;
+    protected override bool CanCopyLabels() => true;
 
     protected override void OnDeactivated()
     {

@@ -219,7 +219,7 @@ internal sealed class BoundaryCircleDrawingTool : SurveyMapViewModelBase
         {
             Point2D center;
             Point2D edge;
-            if (elevationGrid.IsCenterMode())
+            if (elevationGrid.IsEnabled())
             {
                 center = GeometryHelper.ToPoint(startPoint.Value);
                 edge = GeometryHelper.ToPoint(location.Value);
@@ -259,8 +259,8 @@ internal sealed class BoundaryCircleDrawingTool : SurveyMapViewModelBase
         ItemList line = null;
         if (lineDrawingState.IsSnapping() && startPoint.HasValue && location.HasValue)
         {
-            Vector32 from = elevationGrid.IsCenterMode() ? startPoint.Value : location.Value;
-            Vector32 to = elevationGrid.IsCenterMode() ? location.Value : startPoint.Value;
+            Vector32 from = elevationGrid.IsEnabled() ? startPoint.Value : location.Value;
+            Vector32 to = elevationGrid.IsEnabled() ? location.Value : startPoint.Value;
             double height = from.Z;
             var flatTo = new Vector32(to.X, to.Y, height);
             line = GeometryExtensions4.MakeValidRing(new List<Vector32> { from, flatTo });

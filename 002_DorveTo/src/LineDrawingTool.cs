@@ -100,15 +100,15 @@ abstract partial class LineDrawingTool : SurveyMapViewModelBase
 
 	protected IMeasurementSource GetPointCache() => pointCache;
 
-	protected override bool IsGroupingEnabled => false;
-	protected override bool	ShouldClearSelection => false;
-	protected override bool	SupportsPointMode => false;
-	protected override bool	GetInitialSelection => false;
-	protected override bool	CanUpdateSelectionGroup => false;
-	protected override bool	IsSelectionEnabled => dirtyState.IsDirty();
-	protected override bool	GetDefaultInputState => true;
-	protected override bool	GetCurrentInputState => false;
-	protected override bool	SupportsVesselTab => true;
+	protected override bool IsGroupingEnabled() => false;
+	protected override bool	ShouldClearSelection() => false;
+	protected override bool	CanPublishSelection() => false;
+	protected override bool	GetInitialSelection() => false;
+	protected override bool	CanUpdateSelectionGroup() => false;
+	protected override bool	IsSelectionEnabled() => dirtyState.IsDirty();
+	protected override bool	GetDefaultInputState() => true;
+	protected override bool	GetCurrentInputState() => false;
+	protected override bool	CanCopyLabels() => true;
 
 	protected override void OnDeactivated()
 	{

@@ -228,7 +228,7 @@ internal sealed class OffsetLineMode : SurveyMapViewModelBase
     {
         // Updating switches to a fixed height step and notifies listeners of the change.
         _offsetSettings.SetOffsetZMethod(OffsetZMethod.DeltaZ);
-        _notifier.NotifyChangedAsync();
+        _notifier.NotifyAsync();
         return base.UpdateCoreAsync();
     }
 
