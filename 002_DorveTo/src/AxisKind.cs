@@ -1,8 +1,0 @@
-/// <summary>
-/// How an activity ended.
-/// </summary>
-internal enum AxisKind
-{
-    Success,
-    Failure
-}
