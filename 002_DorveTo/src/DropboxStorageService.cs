@@ -328,17 +328,17 @@ internal sealed class DropboxStorageService : IDropboxService
             return error;
         }
 
-        if (PathHelper.qsf(rootPath, personalPath))
+        if (PathHelper.PathEquals(rootPath, personalPath))
         {
-            if (!PathHelper.qsd(path, rootPath, true))
+            if (!PathHelper.IsSubPathOf(path, rootPath, true))
             {
                 error = StringResolver.ResolveString(-1973041332);
                 return error;
             }
         }
-        else if (!PathHelper.qsd(path, rootPath, false))
+        else if (!PathHelper.IsSubPathOf(path, rootPath, false))
         {
-            error = PathHelper.qsf(path, rootPath)
+            error = PathHelper.PathEquals(path, rootPath)
                 ? MessageResources.NewProject_DropboxProjectLocationTopLevelWarning
                 : StringResolver.ResolveString(-1973041332);
             return error;
@@ -869,7 +869,7 @@ internal sealed class DropboxStorageService : IDropboxService
 
     private async Task ListenCallback(HttpListener httpListener, CancellationToken ct)
     {
-        var cancelTask = TaskHelper.zna(ct);
+        var cancelTask = TaskHelper.WhenCancelled(ct);
         var contextTask = httpListener.GetContextAsync();
         var result = await Task.WhenAny(contextTask, cancelTask);
         if (result == cancelTask)
@@ -1049,7 +1049,7 @@ internal sealed class DropboxStorageService : IDropboxService
             if (sharingInfo?.SharedFolderId != null)
             {
                 var listFolderMemberResult = await GetFolderMembersAsync(client, metadata.SharingInfo.SharedFolderId);
-                var memberEmails = listFolderMemberResult.OfType<IUserAccount>().Select(member => member.bhpc().EmailAddress);
+                var memberEmails = listFolderMemberResult.OfType<IUserAccount>().Select(member => member.GetStorageUser().EmailAddress);
                 if (EnumerableExtensions.Contains(memberEmails, email, StringComparison.OrdinalIgnoreCase))
                 {
                     return ValidationMessage.CreateWarningMessage(string.Format(MessageResources.ShareFolder_HasAccessAlready, email));
@@ -1123,13 +1123,13 @@ internal sealed class DropboxStorageService : IDropboxService
         var sharedFolderId = sharingInfo.SharedFolderId;
         var members = (await GetFolderMembersAsync(client, sharedFolderId))
             .OfType<IUserAccount>()
-            .Where(member => member.bhpc().EmailAddress.Equals(email, StringComparison.OrdinalIgnoreCase))
+            .Where(member => member.GetStorageUser().EmailAddress.Equals(email, StringComparison.OrdinalIgnoreCase))
             .ToList();
 
         foreach (var member in members)
         {
             var memberResult = await client.GetClient().Sharing.RemoveFolderMemberAsync(
-                sharedFolderId, new MemberSelector.Email(member.bhpc().EmailAddress), false);
+                sharedFolderId, new MemberSelector.Email(member.GetStorageUser().EmailAddress), false);
             if (memberResult.IsAsyncJobId)
             {
                 var checkRemove = await client.GetClient().Sharing.CheckRemoveMemberJobStatusAsync(memberResult.AsAsyncJobId.Value);

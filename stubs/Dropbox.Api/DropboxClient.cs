@@ -269,3 +269,18 @@ namespace Dropbox.Api.Common
         }
     }
 }
+
+namespace Dropbox.Api
+{
+    /// <summary>
+    /// The certificate pinning check. This stand-in reaches no Dropbox host and pins no
+    /// certificate, so it knows no root key and accepts none.
+    /// </summary>
+    public static class DropboxCertHelper
+    {
+        public static bool IsKnownRootCertPublicKey(string publicKeyString)
+        {
+            return false;
+        }
+    }
+}

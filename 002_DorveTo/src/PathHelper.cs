@@ -1,0 +1,42 @@
+using System;
+using System.IO;
+
+/// <summary>
+/// Compares file system paths as Windows does: whole and case-insensitive, with no regard to a
+/// trailing separator.
+/// </summary>
+internal static class PathHelper
+{
+    private static string Normalize(string path)
+    {
+        return Path.GetFullPath(path).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+    }
+
+    public static bool PathEquals(string first, string second)
+    {
+        if (first == null || second == null)
+        {
+            return first == second;
+        }
+        return string.Equals(Normalize(first), Normalize(second), StringComparison.OrdinalIgnoreCase);
+    }
+
+    /// <summary>
+    /// True when the path lies inside the root folder, or is the root itself when allowEqual is set.
+    /// A path that only starts with the root's name ("C:\ab" for the root "C:\a") is not inside it.
+    /// </summary>
+    public static bool IsSubPathOf(string path, string root, bool allowEqual)
+    {
+        if (path == null || root == null)
+        {
+            return false;
+        }
+        string normalizedPath = Normalize(path);
+        string normalizedRoot = Normalize(root);
+        if (string.Equals(normalizedPath, normalizedRoot, StringComparison.OrdinalIgnoreCase))
+        {
+            return allowEqual;
+        }
+        return normalizedPath.StartsWith(normalizedRoot + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase);
+    }
+}
