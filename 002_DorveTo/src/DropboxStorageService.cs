@@ -679,7 +679,7 @@ internal sealed class DropboxStorageService : IDropboxService
             };
             client = new DropboxClient(
                 accessToken,
-                DropboxAppName.tgc(),
+                DropboxAppName.GetText(),
                 dropboxClientConfig);
         }
         catch (HttpException e)
@@ -769,7 +769,7 @@ internal sealed class DropboxStorageService : IDropboxService
                 PKCEOAuthFlow pkceOauth = new PKCEOAuthFlow();
                 Process.Start(pkceOauth.GetAuthorizeUri(
                     OAuthResponseType.Code,
-                    DropboxAppName.tgc(),
+                    DropboxAppName.GetText(),
                     _localListeningUriAuth.ToString(),
                     state,
                     tokenAccessType: TokenAccessType.Online).ToString());
@@ -784,7 +784,7 @@ internal sealed class DropboxStorageService : IDropboxService
                 OAuth2Response oauth2response = null;
                 try
                 {
-                    oauth2response = await pkceOauth.ProcessCodeFlowAsync(redirectUri, DropboxAppName.tgc(),
+                    oauth2response = await pkceOauth.ProcessCodeFlowAsync(redirectUri, DropboxAppName.GetText(),
                         _localListeningUriAuth.ToString(), state);
                 }
                 catch (Exception)

@@ -14,24 +14,24 @@ internal sealed class ContactInfo
         get
         {
             // Stored through AppCredentials instead of as a plain string field.
-            var email = this.emailCredential.GetValue();
+            var email = this.emailCredential.GetText();
             return email;
         }
         set
         {
-            this.emailCredential.SetValue(value);
+            this.emailCredential.SetText(value);
         }
     }
 
     //method
     public string GetSecondaryEmail()
     {
-        var secondaryEmail = this.secondaryEmailCredential.GetValue();
+        var secondaryEmail = this.secondaryEmailCredential.GetText();
         return secondaryEmail;
     }
 
     public void SetSecondaryEmail(string secondaryEmail)
     {
-        this.secondaryEmailCredential.SetValue(secondaryEmail);
+        this.secondaryEmailCredential.SetText(secondaryEmail);
     }
 }
