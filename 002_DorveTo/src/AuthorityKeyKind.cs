@@ -1,5 +1,5 @@
 /// <summary>
-/// The kind of entry that an AuthorityKey names.
+/// The kind of entry that an AuthorityKey names; its callers name no value of it.
 /// </summary>
 internal enum AuthorityKeyKind
 {
