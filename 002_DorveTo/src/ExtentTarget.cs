@@ -1,14 +1,11 @@
 /// <summary>
-/// Times one frame of a message loop: a report comes back from EndFrame only when the frame took
-/// too long.
+/// Times the frames of a message loop: BeginFrame and EndFrame bracket one frame, and EndFrame
+/// names what kept a slow frame from processing messages (null or empty when the frame was on
+/// time).
 /// </summary>
 internal interface ExtentTarget
 {
     void BeginFrame();
 
-    /// <summary>
-    /// Null or empty when the frame stayed within its limit; else what the frame spent its time
-    /// on.
-    /// </summary>
     string EndFrame();
 }
