@@ -111,11 +111,11 @@ internal sealed class BinaryValueWriter {
                     } else if (GetDateKind() == DateTimeKind.Local) {
                         dateTime = dateTime.ToLocalTime();
                     }
-                    ticks = DateConverter.ToEpochTicks(dateTime, false);
+                    ticks = DateConverter.GetUnixMilliseconds(dateTime, false);
                 } else {
                     var dateTimeOffset = (DateTimeOffset)value.Value;
                     // Offset values are taken as UTC, and the offset goes to the converter.
-                    ticks = DateConverter.ToEpochTicks(dateTimeOffset.UtcDateTime, dateTimeOffset.Offset);
+                    ticks = DateConverter.GetUnixMilliseconds(dateTimeOffset.UtcDateTime, dateTimeOffset.Offset);
                 }
                 writer.Write(ticks);
                 return;
@@ -146,7 +146,7 @@ internal sealed class BinaryValueWriter {
                 return;
             default:
                 throw new ArgumentOutOfRangeException(StringResolver.ResolveString(-1973360668),
-                    MessageFormatter.Format(StringResolver.ResolveString(-1973360661), CultureInfo.InvariantCulture, node.GetKind()));
+                    MessageFormatter.FormatWith(StringResolver.ResolveString(-1973360661), CultureInfo.InvariantCulture, node.GetKind()));
         }
     }
 
@@ -262,7 +262,7 @@ internal sealed class BinaryValueWriter {
             }
             default:
                 throw new ArgumentOutOfRangeException(StringResolver.ResolveString(-1973360739),
-                    MessageFormatter.Format(StringResolver.ResolveString(-1973360661), CultureInfo.InvariantCulture, node.GetKind()));
+                    MessageFormatter.FormatWith(StringResolver.ResolveString(-1973360661), CultureInfo.InvariantCulture, node.GetKind()));
         }
     }
 }

@@ -16,7 +16,7 @@ internal sealed class FileNameAllocator : IFileCleaner
         string key = path.ToLowerInvariant();
         lock (syncRoot)
         {
-            string[] extensions = ProductSettings.KnownExtensions;
+            string[] extensions = ProductSettings.KnownSuffixes;
             string result = path;
             // Numbering starts at 1 and goes up until a free name is found. The suffix is placed
             // between the base name and the known extension, so a multi-part extension stays

@@ -6,6 +6,10 @@ using Microsoft.Win32.SafeHandles;
 
 internal sealed class SafeAlgorithmHandle : SafeHandleZeroOrMinusOneIsInvalid
 {
+    private SafeAlgorithmHandle() : base(true)
+    {
+    }
+
     [DllImport("bcrypt.dll", EntryPoint = "BCryptCloseAlgorithmProvider")]
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
     [SuppressUnmanagedCodeSecurity]

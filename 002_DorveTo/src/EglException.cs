@@ -1,0 +1,11 @@
+using System;
+
+/// <summary>
+/// Raised when an EGL call fails; the message carries the EGL error.
+/// </summary>
+internal class EglException : Exception
+{
+    public EglException(string message) : base(message)
+    {
+    }
+}
