@@ -52,7 +52,7 @@ internal abstract class CoordinateOverlayItem : DrawableItem
 
 	Point2D DrawableItem.GetReferencePoint() => GetOrigin();
 
-	string DrawableItem.GetLayer() => GetTitle();
+	string DrawableItem.GetLayer() => GetDescription();
 
 	Rectangle2 DrawableItem.GetBounds() => GetGrid();
 }
