@@ -77,7 +77,7 @@ internal static class ServiceRegistrations
         registry.RegisterMapping<IAsyncCommands, InterceptedService>();
         registry.RegisterMapping<IGuiModeSource2, AppStateViewModel>();
         registry.RegisterMapping<ICultureSource, LanguageService>();
-        registry.RegisterMapping<IAppVersionProvider, AppVersionProvider>();
+        registry.RegisterMapping<IAppVersionService, AppVersionProvider>();
         registry.RegisterMapping<IObservableFlags, ObservableToggle>();
         registry.RegisterMapping<IDropboxBrowser, DropboxStorageAdapter>();
         registry.RegisterMapping<IProjectSource, RecentProjectStore>();
