@@ -10,7 +10,7 @@ namespace DorveTo.Core.WPF.View.Ribbon
     /// The main window as the services see it: its key events, the ribbon of the active tier, its
     /// progress views and the 3D viewport it unloads.
     /// </summary>
-    public interface IMainView
+    internal interface IMainView
     {
         IObservable<KeyEventArgs> KeyDownEventSource { get; }
 

@@ -32,7 +32,7 @@ namespace DorveTo.Core.WPF.ViewModel.Biz
             // closing one. Swapping them swaps what screens see.
             _enteredLicensedProjectRunObservable = appModeObservables.FirstBooStream();
             _isClosingLicensedProjectRunObservable = appModeObservables.SecondBooStream();
-            _isInViewOnlyProjectObservable = projectFeatureObservables.InViewOnlyProjectObservable();
+            _isInViewOnlyProjectObservable = projectFeatureObservables.SharingStatus;
             _activeGuiProfileObservable = appModeObservables.GuiProfileStream();
         }
 

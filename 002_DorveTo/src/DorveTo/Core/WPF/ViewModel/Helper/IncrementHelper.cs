@@ -135,8 +135,8 @@ namespace DorveTo.Core.WPF.ViewModel.Helper
 
 	static class ThemeColorHelper
 	{
-		public readonly static Common.Toolkit.Color.Color ThemeColor = Common.Facade.ColorFacade.ToColorFromHex(Core.Resources.ColorStrings.DefaultThemeColor);
-		public readonly static Common.Toolkit.Color.Color[] DrawThemeColors = new[]
+		public readonly static DorveTo.Core.Common.Toolkit.Color.Color ThemeColor = DorveTo.Core.Common.Facade.ColorFacade.ToColorFromHex(DorveTo.Core.Resources.ColorStrings.DefaultThemeColor);
+		public readonly static DorveTo.Core.Common.Toolkit.Color.Color[] DrawThemeColors = new[]
 		{
 			DorveTo.Core.Common.Toolkit.Color.Colors.Red,
 			DorveTo.Core.Common.Toolkit.Color.Colors.Yellow,

@@ -7,7 +7,7 @@ namespace DorveTo.Core.WPF.ViewModel.Ribbon
     /// Tells a collapsible ribbon tab when the set of visible tabs is about to change and when it
     /// may have changed, so the tab can keep its selection across the change.
     /// </summary>
-    public interface ICollapsibleTabChangeViewModelObservables
+    internal interface ICollapsibleTabChangeViewModelObservables
     {
         IObservable<ObservableBoolean> CollapsibleTabMightGoingToBeChangedObservable { get; }
 

@@ -147,7 +147,7 @@ public partial class VsMainView : RibbonWindow, IMainView, IMainViewComponentSer
         ContentRendered += (_, _) => viewPort3D.SetWindowContentRendered();
     }
 
-    public IMainView ActiveMainView =>
+    IMainView IMainView.ActiveMainView =>
         this;
 
     public bool HasActiveMainView =>

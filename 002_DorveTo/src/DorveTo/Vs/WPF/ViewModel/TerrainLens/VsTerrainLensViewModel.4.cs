@@ -2,7 +2,6 @@ using System;
 using PostSharp.Patterns.Threading;
 using DorveTo.Core.Common.Domain.TerrainLens;
 using DorveTo.Core.WPF.ViewModel.Infrastructure;
-using DorveTo.Core.Service.TerrainLens;
 using PostSharp.Patterns.Model;
 using PostSharp.Aspects;
 
@@ -33,7 +32,7 @@ namespace DorveTo.Vs.WPF.ViewModel.TerrainLens
                     // service always receives both together.
                     var palette = GetSlopeColorPaletteForString(SelectedSlopeSteepnessColorPalette);
                     var bankAngle = SlopePercentageToAngle(SelectedSlopeSteepnessThresholdPercentage).ToDegrees();
-                    await _userTerrainLensService.SetSlopeColorPaletteAsync(palette, bankAngle);
+                    await _userTerrainLensService.SetSlopePalette(palette, bankAngle);
                 }
             }
         }
@@ -47,7 +46,7 @@ namespace DorveTo.Vs.WPF.ViewModel.TerrainLens
                 {
                     // The service takes the inverse: enabling a custom maximum turns the automatic
                     // reset off.
-                    await _userTerrainLensService.SetResetMaximumAsync(!enableCustomMaximum);
+                    await _userTerrainLensService.SetSmoothShading(!enableCustomMaximum);
                 }
             }
         }
@@ -58,7 +57,7 @@ namespace DorveTo.Vs.WPF.ViewModel.TerrainLens
             if ((bool)_mustPropagateElevationColorPaletteToService)
             {
                 var elevationPalette = GetElevationColorPaletteForString(palette);
-                await _userTerrainLensService.SetElevationLensColorPaletteAsync(elevationPalette);
+                await _userTerrainLensService.SetElevationPalette(elevationPalette);
             }
         }
 
@@ -67,7 +66,7 @@ namespace DorveTo.Vs.WPF.ViewModel.TerrainLens
             if ((bool)_mustPropagateSlopeColorPaletteToService)
             {
                 var slopePalette = GetSlopeColorPaletteForString(palette);
-                await _userTerrainLensService.SetSlopeColorPaletteAsync(slopePalette,SlopePercentageToAngle(SelectedSlopeSteepnessThresholdPercentage).ToDegrees());
+                await _userTerrainLensService.SetSlopePalette(slopePalette,SlopePercentageToAngle(SelectedSlopeSteepnessThresholdPercentage).ToDegrees());
             }
         }
 
@@ -81,7 +80,7 @@ namespace DorveTo.Vs.WPF.ViewModel.TerrainLens
                     // The display property is written first and then sent, so the service gets the
                     // same two-decimal value the user sees, e.g. 2.3456 becomes 2.35.
                     ContourIntervalForDisplay = Math.Round(contourInterval,2);
-                    await _userTerrainLensService.SetContourIntervalAsync(ContourIntervalForDisplay);
+                    await _userTerrainLensService.SetContourInterval(ContourIntervalForDisplay);
                 }
             }
         }
@@ -94,7 +93,7 @@ namespace DorveTo.Vs.WPF.ViewModel.TerrainLens
                     // The maximum is rounded to two decimals for display and the service receives
                     // that rounded value.
                     HeightMapMaximumForDisplay = Math.Round(maximum,2);
-                    await _userTerrainLensService.SetMaximumAsync(HeightMapMaximumForDisplay);
+                    await _userTerrainLensService.SetOpacity(HeightMapMaximumForDisplay);
                 }
             }
         }
@@ -106,7 +105,7 @@ namespace DorveTo.Vs.WPF.ViewModel.TerrainLens
                 using (var must = NoPropertyChangedPropagationScope.Activate(_mustPropagateHeightMapMinMaxToService, this))
                 {
                     HeightMapMinimumForDisplay = Math.Round(minimum, 2);
-                    await _userTerrainLensService.SetMinimumAsync(HeightMapMinimumForDisplay);
+                    await _userTerrainLensService.SetScale(HeightMapMinimumForDisplay);
                 }
             }
         }

@@ -2,10 +2,7 @@ namespace DorveTo.Vs.WPF.ViewModel.TerrainLens
 {
    using System;
    using System.Windows.Media;
-   using Core.ServiceInterface.Terrain;
-   using Core.ViewModel.Infrastructure;
    using Core.WPF.Common.Color;
-   using Core.WPF.Proxies;
    using Core.WPF.ViewModel.Infrastructure;
 
    internal partial class VsTerrainLensViewModel : ViewModelBase
@@ -20,7 +17,7 @@ namespace DorveTo.Vs.WPF.ViewModel.TerrainLens
          if ((bool)value)
          {
             // ConfigureAwait(false) means nothing after this await may rely on the UI thread.
-            await _userTerrainLensService.SetMajorContourColorAsync(color.ToColor()).ConfigureAwait(false);
+            await _userTerrainLensService.SetMidColor(color.ToColor()).ConfigureAwait(false);
          }
          return;
       }
@@ -30,7 +27,7 @@ namespace DorveTo.Vs.WPF.ViewModel.TerrainLens
          StructBox<bool> value = _mustPropagateMinorContourColorToService;
          if ((bool)value)
          {
-            await _userTerrainLensService.SetMinorContourColorAsync(color.ToColor()).ConfigureAwait(false);
+            await _userTerrainLensService.SetHighColor(color.ToColor()).ConfigureAwait(false);
          }
          return;
       }
@@ -40,7 +37,7 @@ namespace DorveTo.Vs.WPF.ViewModel.TerrainLens
          StructBox<bool> value = _mustPropagateSlopeDirectionArrowColorToService;
          if ((bool)value)
          {
-            await _userTerrainLensService.SetSlopeDirectionArrowColorAsync(color.ToColor()).ConfigureAwait(false);
+            await _userTerrainLensService.SetLowColor(color.ToColor()).ConfigureAwait(false);
          }
          return;
       }
@@ -58,7 +55,7 @@ namespace DorveTo.Vs.WPF.ViewModel.TerrainLens
             // a change echoed back from the service is not forwarded to it again.
             using (NoPropertyChangedPropagationScope.Activate(_mustPropagateUseDynamicContourIntervalToService, this))
             {
-               await _userTerrainLensService.SetUseDynamicContourIntervalAsync(!useUserContourInterval).ConfigureAwait(false);
+               await _userTerrainLensService.SetShowLegend(!useUserContourInterval).ConfigureAwait(false);
             }
          }
          return;

@@ -3,8 +3,8 @@ using PostSharp.Patterns.Threading;
 using DorveTo.Core.Common.Domain.MeasurementSystem;
 using DorveTo.Core.Common.Domain.TerrainLens;
 using DorveTo.Core.Common.Facade;
-using DorveTo.Core.WPF.Service.TerrainLens;
-using DorveTo.Core.WPF.Service.TerrainLens.Interface;
+using DorveTo.Core.WPF.Common.Color;
+using DorveTo.Core.WPF.ViewModel.Contract;
 using DorveTo.Core.WPF.ViewModel.Infrastructure;
 using System;
 using System.Windows.Media;
@@ -71,9 +71,133 @@ namespace DorveTo.Vs.WPF.ViewModel.TerrainLens
         [SafeForDependencyAnalysis]
         public string ContourIntervalDisplayFormat { get; set; }
         [SafeForDependencyAnalysis]
-        public string SelectedElevationColorPalette { get; set; }
+        public string SelectedElevationColorPalette
+        {
+            get => elevationColorPalette;
+            set { elevationColorPalette = value; SendElevationLensColorPaletteToServiceAsync(value); }
+        }
         [SafeForDependencyAnalysis]
-        public string SelectedSlopeSteepnessColorPalette { get; set; }
+        public string SelectedSlopeSteepnessColorPalette
+        {
+            get => selectedSlopeSteepnessColorPaletteName;
+            set { selectedSlopeSteepnessColorPaletteName = value; SendSlopeColorPaletteToServiceAsync(value); }
+        }
+
+        // Each lens and setting below is sent to the service when the user changes it, unless its
+        // flag is down because the value came from the service (the Set… methods of the pieces).
+        public bool IsHeightMapLensActive
+        {
+            get => cijd;
+            set { cijd = value; if (_mustPropagateIsHeightMapLensActiveToService) SetIsHeightMapLensActive(value); }
+        }
+
+        public bool IsSlopeMapLensActive
+        {
+            get => cije;
+            set { cije = value; if (_mustPropagateIsSlopeMapLensActiveToService) SetIsSlopeMapLensActive(value); }
+        }
+
+        public bool IsSlopeDirectionLensActive
+        {
+            get => isSlopeDirectionLensActive;
+            set { isSlopeDirectionLensActive = value; if (_mustPropagateIsSlopeDirectionLensActiveToService) SetIsSlopeDirectionLensActive(value); }
+        }
+
+        public bool IsContourMapLensActive
+        {
+            get => cijk;
+            set { cijk = value; if (_mustPropagateIsContourMapLensActiveToService) SetIsContourMapLensActive(value); }
+        }
+
+        public bool IsGraticuleLensActive
+        {
+            get => showSlopeBands;
+            set { showSlopeBands = value; if (_mustPropagateIsGraticuleLensActiveToService) SetIsGraticuleLensActive(value); }
+        }
+
+        public bool IsTransparentLensActive
+        {
+            get => isTransparentLensActive;
+            set { isTransparentLensActive = value; if (_mustPropagateIsTransparentLensActiveToService) SetIsTransparentLensActive(value); }
+        }
+
+        public double SelectedSlopeSteepnessThresholdPercentage
+        {
+            get => contourInterval3;
+            set { contourInterval3 = value; SendSlopeThresholdToServicAsync(value); }
+        }
+
+        public double ContourIntervalForDisplay
+        {
+            get => contourIntervalValue;
+            set { contourIntervalValue = value; SendContourIntervalToServiceAsync(value); }
+        }
+
+        public double HeightMapMinimumForDisplay
+        {
+            get => contourOpacity;
+            set { contourOpacity = value; SendMinimumElevationToServiceAsync(value); }
+        }
+
+        public double HeightMapMaximumForDisplay
+        {
+            get => contourLineWidth;
+            set { contourLineWidth = value; SendMaximumElevationToServiceAsync(value); }
+        }
+
+        public double GraticuleIntervalForDisplay
+        {
+            get => contourInterval2;
+            set { contourInterval2 = value; if (_mustPropagateGraticuleIntervalToService) SetGraticuleInterval(value); }
+        }
+
+        public bool UseUserContourInterval
+        {
+            get => cija;
+            set { cija = value; HandleTargetOfLocalCopyOfDisplayedUseDynamicContourIntervalChanged(value); }
+        }
+
+        public bool EnableCustomMinimum
+        {
+            get => isCustomMinimumEnabled;
+            set { isCustomMinimumEnabled = value; if (_mustPropagateAutoUpdateMinimumElevationToService) SetAutoUpdateHeightMapMinimum(value); }
+        }
+
+        public bool EnableCustomMaximum
+        {
+            get => isAutoUpdateMinimumEnabled;
+            set { isAutoUpdateMinimumEnabled = value; SendResetMaximumElevationToServiceAsync(value); }
+        }
+
+        public Color SlopeDirectionArrowColor
+        {
+            get => cijs;
+            set { cijs = value; HandleTargetOfLocalCopyOfDisplayedSlopeDirectionArrowColorChanged(value); }
+        }
+
+        public Color MajorContourColor
+        {
+            get => majorContourColor;
+            set { majorContourColor = value; HandleTargetOfLocalCopyOfDisplayedMajorContourColorChanged(value); }
+        }
+
+        public Color MinorContourColor
+        {
+            get => minorContourColor;
+            set { minorContourColor = value; HandleTargetOfLocalCopyOfDisplayedMinorContourColorChanged(value); }
+        }
+
+        public Color GraticuleColor
+        {
+            get => flatColor;
+            set { flatColor = value; if (_mustPropagateGraticuleColorToService) SetGraticuleColor(value); }
+        }
+
+        /// <summary>The threshold can be set while the slope map lens is on.</summary>
+        public bool SlopeSteepnessThresholdIsEnabled { get; private set; }
+
+        /// <summary>The slope palettes come with the Ridge tier and above.</summary>
+        public bool SlopeSteepnessPaletteIsEnabled { get; private set; }
 
         [SafeForDependencyAnalysis]
         public double SlopeThresholdDecrement
@@ -111,6 +235,76 @@ namespace DorveTo.Vs.WPF.ViewModel.TerrainLens
         }
 
         #endregion Properties
+
+        // Backing state of the properties above and of the pass-through properties of the pieces.
+        private UnitSet? localCopyOfDisplayedMeasurementSystem;
+        private Color[] elevationPaletteColors;
+        private string elevationColorPalette, selectedSlopeSteepnessColorPaletteName, contourIntervalFormat, cijo, elevationUnitLabel;
+        private bool cija, cijd, cije, cijk, isTransparentLensActive, isSlopeDirectionLensActive, showSlopeBands;
+        private bool isCustomMinimumEnabled, isAutoUpdateMinimumEnabled, isHeightMapMinMaxVisible, isDisplayedInFoot;
+        private double contourIntervalValue, contourInterval2, contourInterval3, contourOpacity, contourLineWidth;
+        private Color cijs, majorContourColor, minorContourColor, flatColor;
+
+        /// <summary>
+        /// Follows the terrain lens service: each value it reports is shown without being sent back
+        /// (the Set… methods lower the matching flag). The graticule lens has no stream of its own.
+        /// </summary>
+        public VsTerrainLensViewModel(IViewModelObservables viewModelObservables, ILensSettings userTerrainLensService, ITerrainLensChanges terrainLensChanges)
+            : base(viewModelObservables, false)
+        {
+            _userTerrainLensService = userTerrainLensService;
+            _mustPropagateSlopeThresholdToService = true;
+            _mustPropagateIsSlopeMapLensActiveToService = true;
+            _mustPropagateIsHeightMapLensActiveToService = true;
+            _mustPropagateIsTransparentLensActiveToService = true;
+            _mustPropagateIsSlopeDirectionLensActiveToService = true;
+            _mustPropagateIsContourMapLensActiveToService = true;
+            _mustPropagateIsGraticuleLensActiveToService = true;
+            _mustPropagateHeightMapMinMaxToService = true;
+            _mustPropagateElevationColorPaletteToService = true;
+            _mustPropagateSlopeColorPaletteToService = true;
+            _mustPropagateContourIntervalToService = true;
+            _mustPropagateGraticuleIntervalToService = true;
+            _mustPropagateUseDynamicContourIntervalToService = true;
+            _mustPropagateAutoUpdateMinimumElevationToService = true;
+            _mustPropagateAutoUpdateMaximumElevationToService = true;
+            _mustPropagateSlopeDirectionArrowColorToService = true;
+            _mustPropagateMajorContourColorToService = true;
+            _mustPropagateMinorContourColorToService = true;
+            _mustPropagateGraticuleColorToService = true;
+
+            // The start-up values are the view's own and are not sent.
+            using (NoPropertyChangedPropagationScope.Activate(_mustPropagateElevationColorPaletteToService))
+            using (NoPropertyChangedPropagationScope.Activate(_mustPropagateSlopeColorPaletteToService))
+            using (NoPropertyChangedPropagationScope.Activate(_mustPropagateSlopeThresholdToService))
+            {
+                InitializeViewModel();
+            }
+
+            terrainLensChanges.IsSelectedChanges().Subscribe(SetHeightMapLensActive);
+            terrainLensChanges.IsLockedChanges().Subscribe(SetSlopeMapLensActive);
+            terrainLensChanges.IsHighlightedChanges().Subscribe(SetSlopeDirectionLensActive);
+            terrainLensChanges.IsActiveChanges().Subscribe(SetContourMapLensActive);
+            terrainLensChanges.IsVisibleChanges().Subscribe(SetTransparentLensActive);
+            terrainLensChanges.OpacityChanges().Subscribe(SetHeightMapMinimumForDisplay);
+            terrainLensChanges.ScaleChanges().Subscribe(SetHeightMapMaximumForDisplay);
+            terrainLensChanges.MinimumChanges().Subscribe(SetContourIntervalForDisplay);
+            terrainLensChanges.MaximumChanges().Subscribe(SetGraticuleIntervalForDisplay);
+            terrainLensChanges.IsAutoRangeChanges().Subscribe(SetEnableCustomMinimum);
+            terrainLensChanges.IsCappedChanges().Subscribe(SetEnableCustomMaximum);
+            terrainLensChanges.IsGridChanges().Subscribe(SetUseUserContourInterval);
+            terrainLensChanges.StyleChanges().Subscribe(SetSlopeThresholdPercentage);
+            terrainLensChanges.ElevationPaletteChanges().Subscribe(SetElevationColorPalette);
+            terrainLensChanges.SlopePaletteChanges().Subscribe(SetSlopeColorPalette);
+            terrainLensChanges.LowColorChanges().Subscribe(SetSlopeDirectionArrowColor2);
+            terrainLensChanges.MidColorChanges().Subscribe(SetMajorContourColor2);
+            terrainLensChanges.HighColorChanges().Subscribe(SetMinorContourColor2);
+            terrainLensChanges.OutlineColorChanges().Subscribe(SetGraticuleColor2);
+            viewModelObservables.ActiveGuiProfileObservable.Subscribe(UpdatePaletteEnabledForGuiProfile);
+            terrainLensChanges.IsLockedChanges().Subscribe(ApplyThresholdVisibility);
+
+            InitializeViewModelBase();
+        }
 
         #region Event handlers
 
@@ -243,106 +437,107 @@ namespace DorveTo.Vs.WPF.ViewModel.TerrainLens
         [Dispatched]
         private async void SetIsHeightMapLensActive(bool isActive)
         {
-            await _userTerrainLensService.SetIsHeightMapLensActive(isActive);
+            await _userTerrainLensService.SetShowShading(isActive);
         }
 
         [Dispatched]
         private async void SetIsSlopeMapLensActive(bool isActive)
         {
-            await _userTerrainLensService.SetIsSlopeMapLensActive(isActive);
+            await _userTerrainLensService.SetShowSlope(isActive);
         }
 
         [Dispatched]
         private async void SetIsSlopeDirectionLensActive(bool isActive)
         {
-            await _userTerrainLensService.SetIsSlopeDirectionLensActive(isActive);
+            await _userTerrainLensService.SetShowWater(isActive);
         }
 
         [Dispatched]
         private async void SetIsContourMapLensActive(bool isActive)
         {
-            await _userTerrainLensService.SetIsContourMapLensActive(isActive);
+            await _userTerrainLensService.SetShowContours(isActive);
         }
 
         [Dispatched]
         private async void SetIsGraticuleLensActive(bool isActive)
         {
-            await _userTerrainLensService.SetIsGraticuleLensActive(isActive);
+            await _userTerrainLensService.SetShowGrid(isActive);
         }
 
         [Dispatched]
         private async void SetSlopeDirectionArrowColor(Color color)
         {
-            await _userTerrainLensService.SetSlopeDirectionArrowColor(color.ToDomain());
+            await _userTerrainLensService.SetLowColor(color.ToColor());
         }
 
         [Dispatched]
         private async void SetMajorContourColor(Color color)
         {
-            await _userTerrainLensService.SetMajorContourColor(color.ToDomain());
+            await _userTerrainLensService.SetMidColor(color.ToColor());
         }
 
         [Dispatched]
         private async void SetMinorContourColor(Color color)
         {
-            await _userTerrainLensService.SetMinorContourColor(color.ToDomain());
+            await _userTerrainLensService.SetHighColor(color.ToColor());
         }
 
         [Dispatched]
         private async void SetGraticuleColor(Color color)
         {
-            await _userTerrainLensService.SetGraticuleColor(color.ToDomain());
+            await _userTerrainLensService.SetNoDataColor(color.ToColor());
         }
 
         [Dispatched]
         private async void SetIsTransparentLensActive(bool isActive)
         {
-            await _userTerrainLensService.SetIsTransparentLensActive(isActive);
+            await _userTerrainLensService.SetShowOverlay(isActive);
         }
 
         [Dispatched]
         private async void SetActiveContourInterval(double contourInterval)
         {
             // The value is sent in the current display unit, as shown in the contour field.
-            await _userTerrainLensService.SetUserContourInterval(contourInterval);
+            await _userTerrainLensService.SetContourInterval(contourInterval);
         }
 
         [Dispatched]
         private async void SetUseDynamicContourInterval(bool useUserContourInterval)
         {
-            // The parameter names the user interval, and the service call is
-            // SetUseUserContourInterval, so true selects the user interval.
-            await _userTerrainLensService.SetUseUserContourInterval(useUserContourInterval);
+            // The parameter names the user interval; the service takes the dynamic interval, so
+            // true (the user interval) is sent as false.
+            await _userTerrainLensService.SetShowLegend(!useUserContourInterval);
         }
 
         [Dispatched]
         private async void SetActiveHeightMapMinimum(double minimum)
         {
-            await _userTerrainLensService.SetHeightMapMinimum(minimum);
+            await _userTerrainLensService.SetScale(minimum);
         }
 
         [Dispatched]
         private async void SetActiveHeightMapMaximum(double maximum)
         {
-            await _userTerrainLensService.SetHeightMapMaximum(maximum);
+            await _userTerrainLensService.SetOpacity(maximum);
         }
 
         [Dispatched]
         private async void SetGraticuleInterval(double interval)
         {
-            await _userTerrainLensService.SetGraticuleInterval(interval);
+            await _userTerrainLensService.SetBrightness(interval);
         }
 
         [Dispatched]
         private async void SetAutoUpdateHeightMapMinimum(bool enableCustomMinimum)
         {
-            await _userTerrainLensService.SetAutoUpdateHeightMapMinimum(enableCustomMinimum);
+            // The service takes the automatic update, the opposite of a custom minimum.
+            await _userTerrainLensService.SetInvertLighting(!enableCustomMinimum);
         }
 
         [Dispatched]
         private async void SetAutoUpdateHeightMapMaximum(bool enableCustomMaximum)
         {
-            await _userTerrainLensService.SetAutoUpdateHeightMapMaximum(enableCustomMaximum);
+            await _userTerrainLensService.SetSmoothShading(!enableCustomMaximum);
         }
 
         [Dispatched]
@@ -350,21 +545,21 @@ namespace DorveTo.Vs.WPF.ViewModel.TerrainLens
         {
             // An unknown palette string throws inside this dispatched call before the service is
             // reached.
-            await _userTerrainLensService.SetElevationLensColorPalette(GetElevationColorPaletteForString(palette));
+            await _userTerrainLensService.SetElevationPalette(GetElevationColorPaletteForString(palette));
         }
 
         [Dispatched]
         private async void SetActiveSlopeSteepnessColorPalette(string palette)
         {
-            await _userTerrainLensService.SetSlopeSteepnessColorPalette(GetSlopeColorPaletteForString(palette));
+            await _userTerrainLensService.SetSlopePalette(GetSlopeColorPaletteForString(palette), SlopePercentageToAngle(SelectedSlopeSteepnessThresholdPercentage).ToDegrees());
         }
 
         [Dispatched]
         private async void SetActiveSlopeSteepnessThresholdDegrees(double slopeSteepnessThresholdPercentage)
         {
             // The value passed in is a percentage and is converted to an angle before sending,
-            // despite the Degrees in the method name.
-            await _userTerrainLensService.SetSlopeSteepnessThresholdAngle(SlopePercentageToAngle(slopeSteepnessThresholdPercentage));
+            // despite the Degrees in the method name; the palette goes with it in the same call.
+            await _userTerrainLensService.SetSlopePalette(GetSlopeColorPaletteForString(SelectedSlopeSteepnessColorPalette), SlopePercentageToAngle(slopeSteepnessThresholdPercentage).ToDegrees());
         }
 
         private bool IsDisplayedInFoot()
