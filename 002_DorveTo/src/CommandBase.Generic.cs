@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Input;
 using DorveTo.Core.Common.Toolkit.Dependency;
 
-public sealed class RelayCommand : ICommand
+internal sealed class RelayCommand : ICommand
 {
     private readonly Action _executeMethod;
 

@@ -1,3 +1,4 @@
+using System.Windows.Input;
 using Microsoft.Win32;
 using PostSharp.Aspects;
 using PostSharp.Patterns.Model;
@@ -23,13 +24,20 @@ namespace DorveTo.Core.WPF.ViewModel
 
 
 		/// <summary>
-		/// Protected, so instances come only from derived classes; the service is stored as given,
-		/// with no null check.
+		/// Public, so that the container can build it (it is registered by its own type); the
+		/// service is stored as given, with no null check.
 		/// </summary>
-		protected HelpViewModel(IAsyncCommands helpFeatureService)
+		public HelpViewModel(IAsyncCommands helpFeatureService)
 		{
 			_helpFeatureService = helpFeatureService;
 		}
+
+		// The ribbon's help buttons run the handlers below.
+		public ICommand CommandLineInterfaceCommand => new RelayCommand(ExecuteCommandLineInterface);
+		public ICommand SoftwareLicenseCommand => new RelayCommand(ExecuteSoftwareLicense);
+		public ICommand GettingStartedCommand => new RelayCommand(ExecuteGettingStarted);
+		public ICommand ViewingSplitScreenCommand => new RelayCommand(ExecuteViewingSplitScreen);
+		public ICommand ViewingTilesCommand => new RelayCommand(ExecuteViewingTiles);
 
 		/// <summary>
 		/// These private handlers are reached from XAML by name, which is why the unused-member

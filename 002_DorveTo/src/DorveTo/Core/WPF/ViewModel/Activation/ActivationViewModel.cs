@@ -19,7 +19,7 @@ namespace DorveTo.Core.WPF.ViewModel.Activation
         private readonly IAsyncLifecycle _authenticationFeatureService;
         private readonly IAsyncOperation _productUpdateService;
 
-        protected ActivationViewModel(
+        public ActivationViewModel(
             IConnectionControl activationService,
             IAsyncLifecycle authenticationFeatureService,
             ILatestAvailableProductVersionObservable latestAvailableProductVersionObservable,

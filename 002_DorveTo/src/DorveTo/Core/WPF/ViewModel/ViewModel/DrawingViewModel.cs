@@ -1,3 +1,4 @@
+using System.Windows.Input;
 using System;
 using PostSharp.Patterns.Model;
 using DorveTo.Core.Common.Adapters.Input;
@@ -267,6 +268,14 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
 				IsPerpendicularSnappingEnabled = isEnabled;
 			}
 		}
+
+		// The ribbon's drawing buttons run the handlers below.
+		public ICommand ___DrawBoundaryCommand => new RelayCommand(Execute___DrawBoundaryCommand);
+		public ICommand ___DrawCircleCommand => new RelayCommand(Execute___DrawCircleCommand);
+		public ICommand ___DrawRectangleCommand => new RelayCommand(Execute___DrawRectangleCommand);
+		public ICommand ___DrawPolylineCommand => new RelayCommand(Execute___DrawPolylineCommand);
+		public ICommand ___DrawArcCommand => new RelayCommand(Execute___DrawArcCommand);
+		public ICommand ___EnableAdaptiveTransparencyCommand => new RelayCommand(Execute___EnableAdaptiveTransparencyCommand);
 
 		/// <summary>
 		/// The commands differ only in the mode they pass. Boundary group commands go through the

@@ -8,6 +8,9 @@ namespace DorveTo.Vs.WPF.ViewModel.Drawing
   using DorveTo.Core.Common.Domain.GuiProfile;
   using DorveTo.Core.Common.Domain.MeasurementSystem;
   using DorveTo.Core.Common.Facade;
+  using System.Windows.Input;
+
+  using DorveTo.Core.WPF.ViewModel.Contract;
   using DorveTo.Core.WPF.ViewModel.Infrastructure;
 
   using ViewModelBase = DorveTo.Core.WPF.ViewModel.Infrastructure.ViewModelBase;
@@ -98,6 +101,49 @@ namespace DorveTo.Vs.WPF.ViewModel.Drawing
     private string CoordinateFormat;
 
     private double MaximumElevationForSpinner;
+
+    #endregion
+
+    /// <summary>
+    /// Follows the input mode, the point under edit and the tier of the licence; a mode or a point
+    /// reported by a service is shown without being sent back.
+    /// </summary>
+    public EditViewModel(
+      IViewModelObservables viewModelObservables,
+      IViewModelInputModeKeeper viewModelInputModeKeeper,
+      IPointSelector editVertexService,
+      InputModeFeatureService inputModeFeatureService,
+      SurfaceFeatureService surfaceFeatureService)
+      : base(viewModelObservables, viewModelInputModeKeeper, false)
+    {
+      this._editVertexService = editVertexService;
+      this._inputModeFeatureService = inputModeFeatureService;
+      this._surfaceFeatureService = surfaceFeatureService;
+      this._mustPropagateChangesToService = true;
+
+      inputModeFeatureService.ObserveInputMode().Subscribe(this.ActiveInputMode_Changed);
+      editVertexService.ObserveSelectedPoint().Subscribe(this.SetEditableVertexLocationForDisplay);
+      viewModelObservables.ActiveGuiProfileObservable.Subscribe(this.GuiProfile_Changed);
+
+      this.InitializeViewModelBase();
+    }
+
+    #region Commands
+
+    // The ribbon's vertex editing and surface buttons run the handlers below.
+    public ICommand SetEditVertexCommand => new RelayCommand(this.SetEditVertex);
+
+    public ICommand EditVertex_EditXYCommand => new RelayCommand(this.EditVertex_EditXY);
+
+    public ICommand EditVertex_EditZCommand => new RelayCommand(this.EditVertex_EditZ);
+
+    public ICommand ApplyEditVertexCommand => new RelayCommand(this.ApplyEditVertex);
+
+    public ICommand RebuildSurfaceFeaturesCommand => new RelayCommand(this.RebuildSurfaceFeatures);
+
+    public ICommand UpdateSurfaceFeaturesCommand => new RelayCommand(this.UpdateSurfaceFeatures);
+
+    public ICommand ResetSurfaceFeaturesCommand => new RelayCommand(this.ResetSurfaceFeatures);
 
     #endregion
 

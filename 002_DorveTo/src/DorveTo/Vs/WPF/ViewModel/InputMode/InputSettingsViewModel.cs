@@ -1,10 +1,13 @@
 using System;
+using System.ComponentModel;
+using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using PostSharp.Patterns.Model;
 using DorveTo.Core.Common.Domain.GuiProfile;
 using DorveTo.Core.Common.Domain.Input;
 using DorveTo.Core.Common.Domain.MeasurementSystem;
 using DorveTo.Core.Common.Facade;
+using DorveTo.Core.WPF.ViewModel.Contract;
 using DorveTo.Core.WPF.ViewModel.Infrastructure;
 using DorveTo.Vs.WPF.ViewModel.Drawing;
 
@@ -45,6 +48,71 @@ namespace DorveTo.Vs.WPF.ViewModel.InputMode
 		public EditViewModel EditViewModel { get; }
 		public IObservable<bool> FocusOnOffsetDeltaZObservable { get; }
 		public string DistanceFormatForDisplay { get; private set; }
+
+		private bool _isStartCircleWithCenterEnabled, _isGeometrySnappingEnabled, _isDistanceSnappingEnabled, _isPerpendicularSnappingEnabled;
+		private LineDrawingMode _activeLineDrawingMode;
+		private EditTinMode _activeEditTinMode;
+		private double _offsetDeltaZ, _offsetSlopeZDegrees;
+		private AnalysisProfile _offsetCornerType;
+		private OffsetZMethod _offsetZMethod;
+
+		/// <summary>
+		/// Follows the drawing, snapping, TIN editing and offset line services: each value they
+		/// report is shown without being sent back. The offset height takes the focus when the offset
+		/// line mode starts.
+		/// </summary>
+		public InputSettingsViewModel(IViewModelObservables viewModelObservables, IViewModelInputModeKeeper viewModelInputModeKeeper,
+			EditViewModel editViewModel, IToggleSource circleDrawingSettingsFeatureService, IDrawingController lineDrawingSettingsService,
+			IAnalysisSettings offsetLineSettingsFeatureService, IBooleanSignal snapSettingsFeatureService, IEditTinModeService editTinSettingsFeatureService)
+			: base(viewModelObservables, viewModelInputModeKeeper, true)
+		{
+			EditViewModel = editViewModel;
+			_circleDrawingSettingsFeatureService = circleDrawingSettingsFeatureService;
+			_lineDrawingSettingsService = lineDrawingSettingsService;
+			_offsetLineSettingsFeatureService = offsetLineSettingsFeatureService;
+			_snapSettingsFeatureService = snapSettingsFeatureService;
+			_editTinSettingsFeatureService = editTinSettingsFeatureService;
+			_mustPropagateIsStartCircleWithCenterEnabledToService = true;
+			_mustPropagateActiveLineDrawingModeToService = true;
+			_mustPropagateIsGeometrySnappingEnabledToService = true;
+			_mustPropagateIsDistanceSnappingEnabledToService = true;
+			_mustPropagateIsPerpendicularSnappingEnabledToService = true;
+			_mustPropagateEditTinModeToService = true;
+			_mustPropagateOffsetDeltaZToService = true;
+			_mustPropagateOffsetSlopeZToService = true;
+			_mustPropagateOffsetCornerTypeToService = true;
+			_mustPropagateOffsetZMethodToService = true;
+			_focusOnOffsetDeltaZEmitter = new Subject<bool>();
+			FocusOnOffsetDeltaZObservable = _focusOnOffsetDeltaZEmitter;
+
+			circleDrawingSettingsFeatureService.ObserveEnabled().Subscribe(ApplyIsStartCircleWithCenterEnabled);
+			lineDrawingSettingsService.LineModeChanges().Subscribe(ApplyActiveLineDrawingMode);
+			lineDrawingSettingsService.SnapChanges().Subscribe(ApplyIsDistanceSnappingEnabled);
+			lineDrawingSettingsService.GridChanges().Subscribe(ApplyIsPerpendicularSnappingEnabled);
+			snapSettingsFeatureService.Observe().Subscribe(ApplyIsGeometrySnappingEnabled);
+			editTinSettingsFeatureService.ObserveEditMode().Subscribe(ApplyActiveEditTinMode);
+			offsetLineSettingsFeatureService.ThresholdChanges().Subscribe(ApplyOffsetDeltaZ);
+			offsetLineSettingsFeatureService.ModeChanges().Subscribe(ApplyOffsetSlopeZ);
+			offsetLineSettingsFeatureService.ProfileChanges().Subscribe(ApplyOffsetCornerType);
+			offsetLineSettingsFeatureService.OffsetZMethodChanges().Subscribe(ApplyOffsetZMethod);
+
+			var activeInputModeObservable = Observable
+				.FromEventPattern<PropertyChangedEventHandler, PropertyChangedEventArgs>(
+					handler => viewModelInputModeKeeper.PropertyChanged += handler,
+					handler => viewModelInputModeKeeper.PropertyChanged -= handler)
+				.Where(change => change.EventArgs.PropertyName == nameof(IViewModelInputModeKeeper.ActiveInputMode))
+				.Select(change => viewModelInputModeKeeper.ActiveInputMode)
+				.StartWith(viewModelInputModeKeeper.ActiveInputMode);
+			viewModelObservables.ActiveGuiProfileObservable
+				.CombineLatest(activeInputModeObservable, Tuple.Create)
+				.Subscribe(SetActiveGuiProfileActiveInputModeTuple);
+			activeInputModeObservable
+				.Where(inputMode => inputMode == InputMode.OffsetLine)
+				.Subscribe(inputMode => _focusOnOffsetDeltaZEmitter.OnNext(true));
+		}
+
+		/// <summary>The offset settings belong to the offset line mode.</summary>
+		public bool AreOffsetControlsVisible => ActiveInputMode == InputMode.OffsetLine;
 
 		/// <summary>
 		/// This uses the same three modes as distance and perpendicular snapping visibility:
@@ -171,7 +239,11 @@ namespace DorveTo.Vs.WPF.ViewModel.InputMode
 			}
 		}
 
-		public bool IsStartCircleWithCenterEnabled { get; set; }
+		public bool IsStartCircleWithCenterEnabled
+		{
+			get => _isStartCircleWithCenterEnabled;
+			set { _isStartCircleWithCenterEnabled = value; SetIsStartCircleWithCenterEnabled(value); }
+		}
 
 		/// <summary>
 		/// Applies a value that originates from the circle drawing service without propagating it
@@ -201,7 +273,11 @@ namespace DorveTo.Vs.WPF.ViewModel.InputMode
 			}
 		}
 
-		public LineDrawingMode ActiveLineDrawingMode { get; set; }
+		public LineDrawingMode ActiveLineDrawingMode
+		{
+			get => _activeLineDrawingMode;
+			set { _activeLineDrawingMode = value; SetActiveLineDrawingMode(value); }
+		}
 
 		private void ApplyActiveLineDrawingMode(LineDrawingMode lineDrawingMode)
 		{
@@ -219,9 +295,21 @@ namespace DorveTo.Vs.WPF.ViewModel.InputMode
 			}
 		}
 
-		public bool IsGeometrySnappingEnabled { get; set; }
-		public bool IsDistanceSnappingEnabled { get; set; }
-		public bool IsPerpendicularSnappingEnabled { get; set; }
+		public bool IsGeometrySnappingEnabled
+		{
+			get => _isGeometrySnappingEnabled;
+			set { _isGeometrySnappingEnabled = value; SetIsGeometrySnappingEnabled(value); }
+		}
+		public bool IsDistanceSnappingEnabled
+		{
+			get => _isDistanceSnappingEnabled;
+			set { _isDistanceSnappingEnabled = value; SetIsDistanceSnappingEnabled(value); }
+		}
+		public bool IsPerpendicularSnappingEnabled
+		{
+			get => _isPerpendicularSnappingEnabled;
+			set { _isPerpendicularSnappingEnabled = value; SetIsPerpendicularSnappingEnabled(value); }
+		}
 
 		private void ApplyIsGeometrySnappingEnabled(bool isEnabled)
 		{
@@ -235,7 +323,7 @@ namespace DorveTo.Vs.WPF.ViewModel.InputMode
 		{
 			if (_mustPropagateIsGeometrySnappingEnabledToService)
 			{
-				await _snapSettingsFeatureService.SetGeometrySnappingEnabled(isEnabled);
+				await _snapSettingsFeatureService.SetAsync(isEnabled);
 			}
 		}
 
@@ -253,7 +341,7 @@ namespace DorveTo.Vs.WPF.ViewModel.InputMode
 			{
 				// Distance snapping is sent to the line drawing service, not to the snap settings
 				// service that handles geometry snapping.
-				await _lineDrawingSettingsService.SetDistanceSnappingEnabled(isEnabled);
+				await _lineDrawingSettingsService.ToggleSnap(isEnabled);
 			}
 		}
 
@@ -274,7 +362,11 @@ namespace DorveTo.Vs.WPF.ViewModel.InputMode
 			}
 		}
 
-		public EditTinMode ActiveEditTinMode { get; set; }
+		public EditTinMode ActiveEditTinMode
+		{
+			get => _activeEditTinMode;
+			set { _activeEditTinMode = value; SetActiveEditTinMode(value); }
+		}
 
 		private void ApplyActiveEditTinMode(EditTinMode activeTinMode)
 		{
@@ -294,7 +386,11 @@ namespace DorveTo.Vs.WPF.ViewModel.InputMode
 
         public bool IsGuidedBreaklineDrawingVisible { get; private set; }
         public bool IsArcDrawingVisible { get; private set; }
-		public double OffsetDeltaZ { get; set; }
+		public double OffsetDeltaZ
+		{
+			get => _offsetDeltaZ;
+			set { _offsetDeltaZ = value; SetOffsetDeltaZ(value); }
+		}
 
         private void ApplyOffsetDeltaZ(double offsetDeltaZ)
         {
@@ -308,11 +404,15 @@ namespace DorveTo.Vs.WPF.ViewModel.InputMode
         {
 	        if (_mustPropagateOffsetDeltaZToService)
 	        {
-		        await _offsetLineSettingsFeatureService.SetOffsetDeltaZ(offsetDeltaZ);
+		        await _offsetLineSettingsFeatureService.SetThreshold(offsetDeltaZ);
 	        }
         }
 
-		public double OffsetSlopeZDegrees { get; set; }
+		public double OffsetSlopeZDegrees
+		{
+			get => _offsetSlopeZDegrees;
+			set { _offsetSlopeZDegrees = value; SetOffsetSlopeZ(value); }
+		}
 
 		private void ApplyOffsetSlopeZ(Angle offsetSlopeZ)
 		{
@@ -328,11 +428,15 @@ namespace DorveTo.Vs.WPF.ViewModel.InputMode
 		{
 			if (_mustPropagateOffsetSlopeZToService)
 			{
-				await _offsetLineSettingsFeatureService.SetOffsetSlopeZ(Angle.FromDegrees(offsetSlopeDegrees));
+				await _offsetLineSettingsFeatureService.SetMode(Angle.FromDegrees(offsetSlopeDegrees));
 			}
 		}
 
-		public AnalysisProfile OffsetCornerType { get; set; }
+		public AnalysisProfile OffsetCornerType
+		{
+			get => _offsetCornerType;
+			set { _offsetCornerType = value; SetOffsetCornerType(value); }
+		}
 
         private void ApplyOffsetCornerType(AnalysisProfile cornerType)
         {
@@ -350,7 +454,11 @@ namespace DorveTo.Vs.WPF.ViewModel.InputMode
 	        }
         }
 
-		public OffsetZMethod OffsetZMethod { get; set; }
+		public OffsetZMethod OffsetZMethod
+		{
+			get => _offsetZMethod;
+			set { _offsetZMethod = value; SetOffsetZMethod(value); }
+		}
 
 		private void ApplyOffsetZMethod(OffsetZMethod method)
 		{

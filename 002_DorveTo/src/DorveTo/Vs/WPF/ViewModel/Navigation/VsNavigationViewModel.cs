@@ -1,3 +1,4 @@
+using System.Windows.Input;
 using System;
 using PostSharp.Patterns.Model;
 using DorveTo.Core.Common.Domain.MeasurementSystem;
@@ -181,6 +182,20 @@ namespace DorveTo.Vs.WPF.ViewModel.Navigation
         ActiveViewportMode = navigationMode ;
       }
     }
+
+    // The ribbon's navigation and fly-through buttons.
+    public ICommand SetViewportMode2DCommand => new RelayCommand( OnSetViewportMode2DCommandExecuted ) ;
+    public ICommand SetViewportMode3DCommand => new RelayCommand( OnSetViewportMode3DCommandExecuted ) ;
+    public ICommand ActivateFlightCommand => new RelayCommand( OnActivateFlightCommandExecuted ) ;
+    public ICommand CancelFlightCommand => new RelayCommand( OnCancelFlightCommandExecuted ) ;
+    public ICommand FlyLineCommand => new RelayCommand( OnFlyLineCommandExecuted ) ;
+    public ICommand FlyArcCommand => new RelayCommand( OnFlyArcCommandExecuted ) ;
+    public ICommand FlyCircleCommand => new RelayCommand( OnFlyCircleCommandExecuted ) ;
+    public ICommand FlyOvalCommand => new RelayCommand( OnFlyOvalCommandExecuted ) ;
+    public ICommand PauseFlyThroughCommand => new RelayCommand( OnPauseFlyThroughCommandExecuted ) ;
+    public ICommand ResumeFlyThroughCommand => new RelayCommand( OnResumeFlyThroughCommandExecuted ) ;
+    public ICommand StopFlyThroughCommand => new RelayCommand( OnStopFlyThroughCommandExecuted ) ;
+    public ICommand SeekFlyThroughCommand => new RelayCommand( OnSeekFlyThroughCommandExecuted ) ;
 
     private void OnStopFlyThroughCommandExecuted() => _navigationService.StopAsync() ;
     private void OnResumeFlyThroughCommandExecuted() => _navigationService.ResumeAsync() ;

@@ -1,3 +1,4 @@
+using System.Windows.Input;
 using System;
 using System.Collections.Generic;
 
@@ -233,6 +234,14 @@ namespace DorveTo.Vs.WPF.ViewModel.Transform {
         private void ResetToDefaultForProject(ObservableBoolean signal) {
             ResetToDefaultForProject();
         }
+
+        // The ribbon's transform buttons run the handlers below.
+        public ICommand ApplyDensifyCommand => new RelayCommand(OnApplyDensifyCommand);
+        public ICommand ApplySimplifyCommand => new RelayCommand(OnApplySimplifyCommand);
+        public ICommand RunSimplificationCommand => new RelayCommand(OnRunSimplificationCommand);
+        public ICommand CancelCommand => new RelayCommand(OnCancelCommand);
+        public ICommand ExecuteCommand => new RelayCommand(OnExecuteCommand);
+        public ICommand ApplyCommand => new RelayCommand(OnApplyCommand);
 
         /// <summary>
         /// Values are passed in the current display unit. No conversion happens here.
