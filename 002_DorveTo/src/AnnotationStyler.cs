@@ -352,7 +352,7 @@ internal sealed class AnnotationStyler : IAnnotationStyler
     /// </summary>
     private void ApplyDefaultTextStyle(IStyleOverride item, TextSize size, Color color)
     {
-        if (!item.GetTextSize().HasValue)
+        if (!item.GetAnnotationSize().HasValue)
         {
             m_styleWriter.SetTextSize(item, size);
         }
@@ -369,7 +369,7 @@ internal sealed class AnnotationStyler : IAnnotationStyler
     /// </summary>
     private void ClearTextStyle(IStyleOverride item)
     {
-        if (item.GetTextSize().HasValue)
+        if (item.GetAnnotationSize().HasValue)
         {
             m_styleWriter.SetTextSize(item, null);
         }

@@ -23,7 +23,7 @@ internal sealed class Callout : VisibilityItem, IStyledLayer, IVisibleItem, IPro
     {
         // All styling values live in the property bag keyed by PropertyType. Each cast throws if
         // the stored value has a different type.
-        return (ReadOnlyFrameList)GetItemProperties()[PropertyType.ProfileLine].Value;
+        return (ReadOnlyFrameList)GetProperties()[PropertyType.ProfileLine].Value;
     }
 
     /// <summary>
@@ -31,7 +31,7 @@ internal sealed class Callout : VisibilityItem, IStyledLayer, IVisibleItem, IPro
     /// </summary>
     public void SetProfileLine(ReadOnlyFrameList profileLine)
     {
-        GetItemProperties()[PropertyType.ProfileLine].Value = profileLine;
+        GetProperties()[PropertyType.ProfileLine].Value = profileLine;
     }
 
     /// <summary>
@@ -41,7 +41,7 @@ internal sealed class Callout : VisibilityItem, IStyledLayer, IVisibleItem, IPro
     {
         // Unboxing to a non-nullable Color throws if the stored value is null. The same applies to
         // the bool flag below.
-        return (Color)GetItemProperties()[PropertyType.LineColor].Value;
+        return (Color)GetProperties()[PropertyType.LineColor].Value;
     }
 
     /// <summary>
@@ -49,7 +49,7 @@ internal sealed class Callout : VisibilityItem, IStyledLayer, IVisibleItem, IPro
     /// </summary>
     public void SetLineColor(Color color)
     {
-        GetItemProperties()[PropertyType.LineColor].Value = color;
+        GetProperties()[PropertyType.LineColor].Value = color;
     }
 
     /// <summary>
@@ -57,7 +57,7 @@ internal sealed class Callout : VisibilityItem, IStyledLayer, IVisibleItem, IPro
     /// </summary>
     public bool IsActive()
     {
-        return (bool)GetItemProperties()[PropertyType.ShowNameAnnotation].Value;
+        return (bool)GetProperties()[PropertyType.ShowNameAnnotation].Value;
     }
 
     /// <summary>
@@ -65,7 +65,7 @@ internal sealed class Callout : VisibilityItem, IStyledLayer, IVisibleItem, IPro
     /// </summary>
     public void SetShowNameAnnotation(bool show)
     {
-        GetItemProperties()[PropertyType.ShowNameAnnotation].Value = show;
+        GetProperties()[PropertyType.ShowNameAnnotation].Value = show;
     }
 
     /// <summary>
@@ -74,7 +74,7 @@ internal sealed class Callout : VisibilityItem, IStyledLayer, IVisibleItem, IPro
     public Color? GetFontColor()
     {
         // The nullable casts accept a stored null and return it unchanged.
-        return (Color?)GetItemProperties()[PropertyType.AnnotationColor].Value;
+        return (Color?)GetProperties()[PropertyType.AnnotationColor].Value;
     }
 
     /// <summary>
@@ -82,7 +82,7 @@ internal sealed class Callout : VisibilityItem, IStyledLayer, IVisibleItem, IPro
     /// </summary>
     public void SetAnnotationColor(Color? color)
     {
-        GetItemProperties()[PropertyType.AnnotationColor].Value = color;
+        GetProperties()[PropertyType.AnnotationColor].Value = color;
     }
 
     /// <summary>
@@ -90,7 +90,7 @@ internal sealed class Callout : VisibilityItem, IStyledLayer, IVisibleItem, IPro
     /// </summary>
     public TextSize? GetAnnotationSize()
     {
-        return (TextSize?)GetItemProperties()[PropertyType.AnnotationSize].Value;
+        return (TextSize?)GetProperties()[PropertyType.AnnotationSize].Value;
     }
 
     /// <summary>
@@ -98,7 +98,7 @@ internal sealed class Callout : VisibilityItem, IStyledLayer, IVisibleItem, IPro
     /// </summary>
     public void SetAnnotationSize(TextSize? size)
     {
-        GetItemProperties()[PropertyType.AnnotationSize].Value = size;
+        GetProperties()[PropertyType.AnnotationSize].Value = size;
     }
 
     /// <summary>
@@ -148,7 +148,7 @@ internal sealed class Callout : VisibilityItem, IStyledLayer, IVisibleItem, IPro
     /// Serves the ItemVisitor2 hierarchy. Accept below serves ItemVisitorBase2, so both hierarchies
     /// reach Visit(Callout).
     /// </summary>
-    protected override void AcceptVisitor(ItemVisitor2 visitor)
+    protected override void Accept(ItemVisitor2 visitor)
     {
         visitor.Visit(this);
     }

@@ -33,7 +33,7 @@ internal sealed class CoordinateEventHandler : ItemVisitor2
 
     public override void Visit(PointElement element)
     {
-        Vector32 position = element.GetPosition();
+        Vector32 position = element.GetLocation();
         // With no coordinate system or measurement system, the default length unit is used for the
         // margin.
         LengthUnit lengthUnit = horizontalCoordinateSystem?.MeasurementSystem != null
@@ -94,7 +94,7 @@ internal sealed class CoordinateEventHandler : ItemVisitor2
 
     public override void Visit(AccountEvent accountEvent)
     {
-        flightController.SetOptions(GeometryExtensions.BoundsOf(GeometryExtensions4.ToVertexList(accountEvent.GetStyle())));
+        flightController.SetOptions(GeometryExtensions.BoundsOf(GeometryExtensions4.ToVertexList(accountEvent.Polyline3D)));
     }
 
     public override void Visit(PositionItem item)
@@ -102,14 +102,14 @@ internal sealed class CoordinateEventHandler : ItemVisitor2
         // Switches to 3D unless already in 3D or the camera looks nearly straight down, where the
         // current mode can show the view.
         if (viewportService.GetViewportMode() != ViewportMode.Mode3D
-            && !NavigationHelper.CameraResultIsCloseToNadir(item.GetCamera().Rotation))
+            && !NavigationHelper.CameraResultIsCloseToNadir(item.Position.Rotation))
         {
             viewportService.SetViewportMode(ViewportMode.Mode3D);
         }
 
         // The camera rotation is handed over before its location.
-        flightController.AddItem(item.GetCamera().Rotation);
-        flightController.AddWaypoint(item.GetCamera().Location);
+        flightController.AddItem(item.Position.Rotation);
+        flightController.AddWaypoint(item.Position.Location);
     }
 
     public override void Visit(ICompositeItem item)

@@ -41,9 +41,9 @@ internal sealed class CsvExportWriter : ToolBase
         var values = new List<string>
         {
             order.HasValue ? order.Value.ToString() : string.Empty,
-            numberFormatter.Format(point.GetPosition().X),
-            numberFormatter.Format(point.GetPosition().Y),
-            numberFormatter.Format(point.GetPosition().Z),
+            numberFormatter.Format(point.GetLocation().X),
+            numberFormatter.Format(point.GetLocation().Y),
+            numberFormatter.Format(point.GetLocation().Z),
             point.GetName(),
             layerName
         };

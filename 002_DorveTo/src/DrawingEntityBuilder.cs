@@ -42,14 +42,14 @@ internal sealed class DrawingEntityBuilder : ItemVisitor2
             LayerId = point.GetLayerId(),
             TerrainStateId = point.GetHeight(),
             Location = point.GetLocation(),
-            Symbol = point.GetShape(),
-            SymbolColor = point.GetColor(),
-            SymbolSize = point.GetSize(),
+            Symbol = point.GetSymbolShape(),
+            SymbolColor = point.GetSymbolColor(),
+            SymbolSize = point.GetSymbolSize(),
             ShowNameAnnotation = point.IsActive(),
-            ShowElevationAnnotation = point.IsFilled(),
-            ShowXyAnnotation = point.IsOutlined(),
+            ShowElevationAnnotation = point.GetShowElevationAnnotation(),
+            ShowXyAnnotation = point.GetShowXyAnnotation(),
             TextColor = point.GetFontColor(),
-            TextSize = point.GetTextSize()
+            TextSize = point.GetAnnotationSize()
         };
 
         theObjects.Add(serializable);
@@ -69,7 +69,7 @@ internal sealed class DrawingEntityBuilder : ItemVisitor2
             Width = polyline.Width,
             ShowNameAnnotation = polyline.IsActive(),
             TextColor = polyline.GetFontColor(),
-            TextSize = polyline.GetTextSize()
+            TextSize = polyline.GetAnnotationSize()
         };
 
         theObjects.Add(serializable);
@@ -90,7 +90,7 @@ internal sealed class DrawingEntityBuilder : ItemVisitor2
             ShowNameAnnotation = polygon.IsActive(),
             ShowAreaAnnotation = polygon.IsStrokeEnabled(),
             TextColor = polygon.GetFontColor(),
-            TextSize = polygon.GetTextSize()
+            TextSize = polygon.GetAnnotationSize()
         };
 
         theObjects.Add(serializable);
@@ -114,7 +114,7 @@ internal sealed class DrawingEntityBuilder : ItemVisitor2
             TinGeometry = MeshExtensions.ToMesh(tin.Tin),
             ShowNameAnnotation = tin.IsActive(),
             TextColor = tin.GetFontColor(),
-            TextSize = tin.GetTextSize()
+            TextSize = tin.GetAnnotationSize()
         };
 
         theObjects.Add(serializable);
@@ -205,12 +205,12 @@ internal sealed class DrawingEntityBuilder : ItemVisitor2
             Number = text.GetOrder(),
             LayerId = text.GetLayerId(),
             TerrainStateId = text.GetHeight(),
-            MeasurementType = text.GetMeasurementType(),
-            Polyline = text.GetPolyline(),
-            TextColor = text.GetFontColor(),
-            TextSize = text.GetTextSize(),
-            LineColor = text.GetLineColor(),
-            SlopeMeasurementStyle = text.GetSlopeMeasurementStyle()
+            MeasurementType = text.MeasurementType,
+            Polyline = text.Polyline3D,
+            TextColor = text.AnnotationColor,
+            TextSize = text.AnnotationSize,
+            LineColor = text.LineColor,
+            SlopeMeasurementStyle = text.SlopeMeasurementStyle
         };
 
         theObjects.Add(serializable);
@@ -226,7 +226,7 @@ internal sealed class DrawingEntityBuilder : ItemVisitor2
             Number = position.GetOrder(),
             LayerId = position.GetLayerId(),
             TerrainStateId = position.GetHeight(),
-            Position = SurfaceExtensions.ToPose(position.GetPosition())
+            Position = SurfaceExtensions.ToPose(position.Position)
         };
 
         theObjects.Add(serializable);
@@ -263,7 +263,7 @@ internal sealed class DrawingEntityBuilder : ItemVisitor2
             ClipPolygon = GetGeometry(cutFill.GetClipPolygon()),
             ReferenceTin = MeshExtensions.ToMesh(cutFill.GetReferenceTin()),
             TextColor = cutFill.GetFontColor(),
-            TextSize = cutFill.GetTextSize()
+            TextSize = cutFill.GetAnnotationSize()
         };
 
         theObjects.Add(serializable);
@@ -291,7 +291,7 @@ internal sealed class DrawingEntityBuilder : ItemVisitor2
             ClipPolygon = clipPolygon == null ? null : SurfaceExtensions.ToPolygonDto(clipPolygon),
             ReferenceStateId = cutFill.GetReferenceStateId(),
             TextColor = cutFill.GetFontColor(),
-            TextSize = cutFill.GetTextSize()
+            TextSize = cutFill.GetAnnotationSize()
         };
 
         theObjects.Add(serializable);
@@ -320,7 +320,7 @@ internal sealed class DrawingEntityBuilder : ItemVisitor2
                 ShowElevationAnnotation = points.IsFilled(),
                 ShowXyAnnotation = points.IsOutlined(),
                 TextColor = points.GetFontColor(),
-                TextSize = points.GetTextSize()
+                TextSize = points.GetAnnotationSize()
             };
 
             theObjects.Add(serializable);
@@ -349,7 +349,7 @@ internal sealed class DrawingEntityBuilder : ItemVisitor2
                 ShowElevationAnnotation = points.IsFilled(),
                 ShowXyAnnotation = points.IsOutlined(),
                 TextColor = points.GetFontColor(),
-                TextSize = points.GetTextSize()
+                TextSize = points.GetAnnotationSize()
             };
 
             theObjects.Add(serializable);
@@ -387,7 +387,7 @@ internal sealed class DrawingEntityBuilder : ItemVisitor2
             LineColor = profileView.GetLayerColor(),
             ShowNameAnnotation = profileView.IsActive(),
             TextColor = profileView.GetFontColor(),
-            TextSize = profileView.GetTextSize()
+            TextSize = profileView.GetAnnotationSize()
         };
 
         theObjects.Add(serializable);

@@ -126,10 +126,10 @@ internal sealed class DrawingPropertySet : VisibilityItem, AccountEvent, IVisibl
         return i.Concat(this.GetExtras()).ToList();
     }
 
-    public override Type GetValueType
+    public override Type GetValueType()
     {
         // Reports AccountEvent rather than this concrete type.
-        get { return typeof(AccountEvent); }
+        return typeof(AccountEvent);
     }
 
     protected override void Accept(ItemVisitor2 a)

@@ -25,7 +25,7 @@ internal sealed class ExportVisitor : ToolBase
 
 	protected override void ApplyHwx(PointElement element, string layer)
 	{
-		writer.__n062904413b8bd3b19664ef99(layer, element.GetName(), element.__n008ad591d41e773c27cebf39());
+		writer.__n062904413b8bd3b19664ef99(layer, element.GetName(), element.GetLocation());
 	}
 
 	protected override void ApplyEvu(IStyledItem item, string layer)

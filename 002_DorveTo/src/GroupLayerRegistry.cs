@@ -630,7 +630,7 @@ internal sealed class GroupLayerRegistry : IEventStreamProvider, IIndexedSource,
         // no conversion is done.
         string format = toUnits?.NumberFormat ?? StringResolver.ResolveString(-1973035297);
         string text = sign + converted.ToString(format) + unit;
-        return drawingFactory.CreateText(anchor, text, feature.GetFontColor().Value, feature.GetTextSize().Value, FontStyle.Center, ITextStyle.Center, feature.IsVisible);
+        return drawingFactory.CreateText(anchor, text, feature.GetFontColor().Value, feature.GetAnnotationSize().Value, FontStyle.Center, ITextStyle.Center, feature.IsVisible);
     }
 
     private ShapeVisitor CreateUnitVisitor(UnitSet? fromUnits, UnitSet? toUnits, IMeasurementSource terrain)

@@ -13,6 +13,8 @@ internal interface IPropertyProvider
 
     int GetWidth();
 
+    int GetLayerId();
+
     int GetHeight();
 
     bool IsReadOnly();

@@ -5,7 +5,7 @@ internal interface IStyleOverride
     /// </summary>
     bool IsActive();
     DorveTo.Core.Common.Toolkit.Color.Color? GetFontColor();
-    DorveTo.Core.Common.Domain.Drawing.TextSize? GetTextSize();
+    DorveTo.Core.Common.Domain.Drawing.TextSize? GetAnnotationSize();
     bool IsBold();
     void Accept(ItemVisitorBase2 visitor);
 }

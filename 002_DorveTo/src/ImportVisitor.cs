@@ -97,8 +97,8 @@ internal sealed class ImportVisitor : IFeatureVisitor
     private void AddPolyline(string name, int? epsgCode, List<Vector32> vertices, Color? lineColor, LineThickness? lineThickness, int layer)
     {
         // Missing style values fall back to the project defaults.
-        var color = lineColor ?? defaultStyles.GetLineColor();
-        var thickness = lineThickness ?? defaultStyles.GetLineThickness();
+        var color = lineColor ?? defaultStyles.PolyLineColor;
+        var thickness = lineThickness ?? defaultStyles.PolyLineThickness;
 
         // First() throws on an empty vertex list. Equal first and last vertices mark the line as
         // closed, so it becomes a boundary instead of an open line.
@@ -143,7 +143,7 @@ internal sealed class ImportVisitor : IFeatureVisitor
     {
         // Only the color is passed through; line thickness is fixed at Thin for every imported
         // surface.
-        var color = surfaceColor ?? defaultStyles.GetSurfaceColor();
+        var color = surfaceColor ?? defaultStyles.TinLineColor;
 
         if (string.IsNullOrEmpty(name))
         {

@@ -98,11 +98,11 @@ internal sealed class ItemInfoVisitor : ItemVisitor2
             new ItemInfoRecord(StringResources.Descriptor, GetDescriptorString(point), false),
             new ItemInfoRecord(StringResources.Number, GetNumberString(point), false),
             new ItemInfoRecord(StringResolver.ResolveString(-1973331365),
-                GetDistanceString(point.GetCoords().X), false),
+                GetDistanceString(point.GetLocation().X), false),
             new ItemInfoRecord(StringResolver.ResolveString(-1973204360),
-                GetDistanceString(point.GetCoords().Y), false),
+                GetDistanceString(point.GetLocation().Y), false),
             new ItemInfoRecord(StringResolver.ResolveString(-1973092050),
-                GetDistanceString(point.GetCoords().Z), false)
+                GetDistanceString(point.GetLocation().Z), false)
         });
 
         SetShowDirtyWarning(false);
@@ -382,8 +382,8 @@ internal sealed class ItemInfoVisitor : ItemVisitor2
 
         // Indexing [0] assumes the style has at least one point. With a single point both ends
         // coincide, so dz and the distances are 0.
-        var point1 = multiLine.GetStyle()[0];
-        var point2 = multiLine.GetStyle()[multiLine.GetStyle().Count - 1];
+        var point1 = multiLine.Polyline3D[0];
+        var point2 = multiLine.Polyline3D[multiLine.Polyline3D.Count - 1];
 
         // dz is an absolute height difference, so it is the same whichever end is higher.
         var dz = Math.Abs(point1.Z - point2.Z);
@@ -391,12 +391,12 @@ internal sealed class ItemInfoVisitor : ItemVisitor2
 
         // Distances are summed per edge, so they follow the whole polyline. Slope and azimuth use
         // only the two end points.
-        var edges = GeometryExtensions4.GetEdges(multiLine.GetStyle());
+        var edges = GeometryExtensions4.GetEdges(multiLine.Polyline3D);
         var distance2d = edges.Sum(edge => GeometryExtensions3.ProjectTo2D(edge).GetLength());
         var distance3d = edges.Sum(edge => edge.ComputeDistance());
         var horizontalAzimuth = GeometryHelper.GetAzimuth(point1, point2).ToDegrees();
 
-        switch (multiLine.GetMeasurementKind())
+        switch (multiLine.MeasurementType)
         {
             case MeasurementKind.Slope:
                 GetItemInfos().Add(new ItemInfoRecord(StringResources.Slope,

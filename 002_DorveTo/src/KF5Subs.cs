@@ -169,7 +169,7 @@ internal sealed class SurveyCalculation : IdleMessage
         stateChanges = stateSubject;
     }
 
-    bool IdleMessage.IsIdle()
+    bool IdleMessage.IsHidden()
         => IsActive() == false;
 
     Envelope IdleMessage.GetEnvelope()

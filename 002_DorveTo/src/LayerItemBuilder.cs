@@ -86,14 +86,14 @@ internal sealed class LayerItemBuilder : ItemVisitor2
         item.LayerId = MapLayer(entity.GetLayerId());
         item.TerrainStateId = MapTerrainState(entity.GetHeight());
         item.Location = entity.GetLocation();
-        item.Symbol = entity.GetShape();
-        item.SymbolColor = entity.GetColor();
-        item.SymbolSize = entity.GetSize();
+        item.Symbol = entity.GetSymbolShape();
+        item.SymbolColor = entity.GetSymbolColor();
+        item.SymbolSize = entity.GetSymbolSize();
         item.ShowNameAnnotation = entity.IsActive();
-        item.ShowElevationAnnotation = entity.IsFilled();
-        item.ShowXyAnnotation = entity.IsOutlined();
+        item.ShowElevationAnnotation = entity.GetShowElevationAnnotation();
+        item.ShowXyAnnotation = entity.GetShowXyAnnotation();
         item.TextColor = entity.GetFontColor();
-        item.TextSize = entity.GetTextSize();
+        item.TextSize = entity.GetAnnotationSize();
         GetPointLayers().Add(item);
     }
 
@@ -112,7 +112,7 @@ internal sealed class LayerItemBuilder : ItemVisitor2
         item.Width = entity.Width;
         item.ShowNameAnnotation = entity.IsActive();
         item.TextColor = entity.GetFontColor();
-        item.TextSize = entity.GetTextSize();
+        item.TextSize = entity.GetAnnotationSize();
         GetPolylineLayers().Add(item);
     }
 
@@ -130,7 +130,7 @@ internal sealed class LayerItemBuilder : ItemVisitor2
         item.ShowNameAnnotation = entity.IsActive();
         item.ShowAreaAnnotation = entity.IsStrokeEnabled();
         item.TextColor = entity.GetFontColor();
-        item.TextSize = entity.GetTextSize();
+        item.TextSize = entity.GetAnnotationSize();
         GetPolygonLayers().Add(item);
     }
 
@@ -151,7 +151,7 @@ internal sealed class LayerItemBuilder : ItemVisitor2
         item.TinGeometry = MeshExtensions.ToMesh(entity.Tin);
         item.ShowNameAnnotation = entity.IsActive();
         item.TextColor = entity.GetFontColor();
-        item.TextSize = entity.GetTextSize();
+        item.TextSize = entity.GetAnnotationSize();
         GetTinLayers().Add(item);
     }
 
@@ -232,12 +232,12 @@ internal sealed class LayerItemBuilder : ItemVisitor2
         item.Number = entity.GetOrder();
         item.LayerId = MapLayer(entity.GetLayerId());
         item.TerrainStateId = MapTerrainState(entity.GetHeight());
-        item.MeasurementType = entity.GetMeasurementType();
-        item.Polyline = entity.GetStyle();
-        item.TextColor = entity.GetFontColor();
-        item.TextSize = entity.GetTextSize();
-        item.LineColor = entity.GetColor();
-        item.SlopeMeasurementStyle = entity.GetSlopeMeasurementStyle();
+        item.MeasurementType = entity.MeasurementType;
+        item.Polyline = entity.Polyline3D;
+        item.TextColor = entity.AnnotationColor;
+        item.TextSize = entity.AnnotationSize;
+        item.LineColor = entity.LineColor;
+        item.SlopeMeasurementStyle = entity.SlopeMeasurementStyle;
         GetMeasurementLayers().Add(item);
     }
 
@@ -251,7 +251,7 @@ internal sealed class LayerItemBuilder : ItemVisitor2
         item.Number = entity.GetOrder();
         item.LayerId = MapLayer(entity.GetLayerId());
         item.TerrainStateId = MapTerrainState(entity.GetHeight());
-        item.Position = SurfaceExtensions.ToPose(entity.GetPosition());
+        item.Position = SurfaceExtensions.ToPose(entity.Position);
         GetPositionLayers().Add(item);
     }
 
@@ -299,7 +299,7 @@ internal sealed class LayerItemBuilder : ItemVisitor2
         item.ClipPolygon = SurfaceExtensions.ToPolygonDto(entity.GetClipPolygon());
         item.ReferenceTin = MeshExtensions.ToMesh(entity.GetReferenceTin());
         item.TextColor = entity.GetFontColor();
-        item.TextSize = entity.GetTextSize();
+        item.TextSize = entity.GetAnnotationSize();
         GetVolumeLayers().Add(item);
     }
 
@@ -333,7 +333,7 @@ internal sealed class LayerItemBuilder : ItemVisitor2
         item.ClipPolygon = clipPolygon == null ? null : SurfaceExtensions.ToPolygonDto(clipPolygon);
         item.ReferenceStateId = referenceStateId;
         item.TextColor = entity.GetFontColor();
-        item.TextSize = entity.GetTextSize();
+        item.TextSize = entity.GetAnnotationSize();
         GetMaterialVolumeLayers().Add(item);
     }
 
@@ -354,7 +354,7 @@ internal sealed class LayerItemBuilder : ItemVisitor2
         item.ShowElevationAnnotation = entity.IsFilled();
         item.ShowXyAnnotation = entity.IsOutlined();
         item.TextColor = entity.GetFontColor();
-        item.TextSize = entity.GetTextSize();
+        item.TextSize = entity.GetAnnotationSize();
         GetMultiPointLayers().Add(item);
     }
 
@@ -388,7 +388,7 @@ internal sealed class LayerItemBuilder : ItemVisitor2
         item.LineColor = entity.GetLayerColor();
         item.ShowNameAnnotation = entity.IsActive();
         item.TextColor = entity.GetFontColor();
-        item.TextSize = entity.GetTextSize();
+        item.TextSize = entity.GetAnnotationSize();
         Profiles.Add(item);
     }
 

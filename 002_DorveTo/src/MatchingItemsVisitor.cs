@@ -39,7 +39,7 @@ internal sealed class MatchingItemsVisitor : ItemVisitor2
     public override void Visit(PointElement item)
     {
         // Point-like items match if their single position lies in the area, within tolerance.
-        SetHasMatches(GeometryExtensions5.ContainsPointWithTolerance(_area, GeometryHelper.ToPlanarPoint(item.GetPosition())));
+        SetHasMatches(GeometryExtensions5.ContainsPointWithTolerance(_area, GeometryHelper.ToPlanarPoint(item.GetLocation())));
         SetMatchedItems(null);
     }
 
@@ -92,7 +92,7 @@ internal sealed class MatchingItemsVisitor : ItemVisitor2
 
     public override void Visit(AccountEvent item)
     {
-        SetHasMatches(item.GetStyle().Any(point => GeometryExtensions5.ContainsPointWithTolerance(_area, GeometryHelper.ToPlanarPoint(point))));
+        SetHasMatches(item.Polyline3D.Any(point => GeometryExtensions5.ContainsPointWithTolerance(_area, GeometryHelper.ToPlanarPoint(point))));
         SetMatchedItems(null);
     }
 

@@ -1041,9 +1041,9 @@ internal sealed class ModeOptionsViewModel : IJobScheduler,
                         // batch.
                         using (observableList.BeginUpdate())
                         {
-                            var pointColor = defaultStyles.GetPointColor();
-                            var pointShape = defaultStyles.GetPointShape();
-                            var pointSize = defaultStyles.GetPointSize();
+                            var pointColor = defaultStyles.PointSymbolColor;
+                            var pointShape = defaultStyles.PointSymbolShape;
+                            var pointSize = defaultStyles.PointSymbolSize;
 
                             if (centerOfCut.HasValue)
                             {

@@ -70,7 +70,7 @@ internal static class PositionHelper
             hasText = true;
         }
 
-        if (point.ShowsCoordinates())
+        if (point.GetShowXyAnnotation())
         {
             coordinatesShown = true;
             string abbreviation = null;
@@ -99,7 +99,7 @@ internal static class PositionHelper
             hasText = true;
         }
 
-        if (point.ShowsElevation())
+        if (point.GetShowElevationAnnotation())
         {
             double z = (sourceUnits.HasValue && targetUnits.HasValue) ? DorveTo.Core.Common.Facade.MeasurementSystemHelper.ConvertTo(sourceUnits.Value.LengthUnit, targetUnits.Value.LengthUnit, point.GetLocation().Z) : point.GetLocation().Z;
             string zSuffix = targetUnits.HasValue ? DorveTo.Core.Common.Facade.MeasurementSystemHelper.Abbreviation(targetUnits.Value.LengthUnit) : string.Empty;

@@ -219,12 +219,12 @@ internal sealed class MeasurementLabelWriter : ToolBase
 
     protected override void ApplyHwx(PointElement point, string layer)
     {
-        Vector32 position = point.GetPosition();
-        surface.DrawKflMarker(position, point.GetColor(), layer);
+        Vector32 position = point.GetLocation();
+        surface.DrawKflMarker(position, point.GetSymbolColor(), layer);
         string text = PositionHelper.FormatReading(point, host.GetUnitSet2(), host.GetUnitSet());
         if (!string.IsNullOrEmpty(text))
         {
-            Vector32 labelPosition = PositionHelper.RaisePosition(point.GetPosition(), host.GetCurrentUnitSet().LengthUnit);
+            Vector32 labelPosition = PositionHelper.RaisePosition(point.GetLocation(), host.GetCurrentUnitSet().LengthUnit);
             surface.DrawKflLabel(text, labelPosition, layer);
         }
     }

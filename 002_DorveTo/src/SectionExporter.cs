@@ -147,12 +147,12 @@ internal sealed class SectionExporter : IMoveCommands
                 ElementGroup outline = MeshExtensions.TraceOutline(marker.Tin);
                 // The traced outline's leader ring becomes one line, and each further member
                 // becomes its own line. All of them take the marker's name and order.
-                IStrokeStyleProvider stroke = _itemFactory.CreateExtendedLineStyle(marker.GetName(), marker.GetOrder(), selectedCount, index, true, outline.GetLeader(), _defaultStyles.GetLineThickness(), _defaultStyles.GetLineColor(), false, false, null, null);
+                IStrokeStyleProvider stroke = _itemFactory.CreateExtendedLineStyle(marker.GetName(), marker.GetOrder(), selectedCount, index, true, outline.GetLeader(), _defaultStyles.PolyLineThickness, _defaultStyles.PolyLineColor, false, false, null, null);
                 created.Add(stroke);
 
                 foreach (ItemSequence member in outline.GetMembers())
                     {
-                    stroke = _itemFactory.CreateExtendedLineStyle(marker.GetName(), marker.GetOrder(), selectedCount, index, true, member, _defaultStyles.GetLineThickness(), _defaultStyles.GetLineColor(), false, false, null, null);
+                    stroke = _itemFactory.CreateExtendedLineStyle(marker.GetName(), marker.GetOrder(), selectedCount, index, true, member, _defaultStyles.PolyLineThickness, _defaultStyles.PolyLineColor, false, false, null, null);
                     created.Add(stroke);
                     }
 
@@ -168,7 +168,7 @@ internal sealed class SectionExporter : IMoveCommands
                     // Each ring point is sampled through the measurement source to get its
                     // elevation before the ring is closed.
                     ItemSequence outer = GeometryExtensions5.BuildRing(group.GetPrimary().Select(p => source.Sample(p)));
-                    IStrokeStyleProvider stroke = _itemFactory.CreateExtendedLineStyle(feature.GetName(), feature.GetOrder(), selectedCount, index, true, outer, _defaultStyles.GetLineThickness(), _defaultStyles.GetLineColor(), false, false, null, null);
+                    IStrokeStyleProvider stroke = _itemFactory.CreateExtendedLineStyle(feature.GetName(), feature.GetOrder(), selectedCount, index, true, outer, _defaultStyles.PolyLineThickness, _defaultStyles.PolyLineColor, false, false, null, null);
                     created.Add(stroke);
 
                     // Each inner ring of the group becomes a separate line with the feature's
@@ -176,7 +176,7 @@ internal sealed class SectionExporter : IMoveCommands
                     foreach (ReadOnlyPointList hole in group.GetItems())
                         {
                         ItemSequence inner = GeometryExtensions5.BuildRing(hole.Select(p => source.Sample(p)));
-                        stroke = _itemFactory.CreateExtendedLineStyle(feature.GetName(), feature.GetOrder(), selectedCount, index, true, inner, _defaultStyles.GetLineThickness(), _defaultStyles.GetLineColor(), false, false, null, null);
+                        stroke = _itemFactory.CreateExtendedLineStyle(feature.GetName(), feature.GetOrder(), selectedCount, index, true, inner, _defaultStyles.PolyLineThickness, _defaultStyles.PolyLineColor, false, false, null, null);
                         created.Add(stroke);
                         }
                     }

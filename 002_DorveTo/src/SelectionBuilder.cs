@@ -132,7 +132,7 @@ internal sealed class SelectionBuilder : IAsyncSolver
             PointElement pointElement = selectedItem as PointElement;
             if (pointElement != null)
             {
-                points.Add(pointElement.GetPosition());
+                points.Add(pointElement.GetLocation());
                 continue;
             }
             IPointSymbol pointSymbol = selectedItem as IPointSymbol;

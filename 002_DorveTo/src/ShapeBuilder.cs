@@ -285,9 +285,9 @@ internal sealed class ShapeBuilder : FeatureLookup, ILabelBuilder
         AccountEvent item)
     {
         return BuildPoints(
-            item.GetStyle(),
-            item.GetMeasurementKind(),
-            item.GetSlopeStyle(),
+            item.Polyline3D,
+            item.MeasurementType,
+            item.SlopeMeasurementStyle,
             item.IsVisible,
             true);
     }
@@ -298,11 +298,11 @@ internal sealed class ShapeBuilder : FeatureLookup, ILabelBuilder
         MeasurementSystem.UnitSet? displayUnits)
     {
         return BuildLengthLabels(
-            item.GetStyle(),
-            item.GetMeasurementKind(),
-            item.GetSlopeStyle(),
-            item.GetFontColor(),
-            item.GetTextSize(),
+            item.Polyline3D,
+            item.MeasurementType,
+            item.SlopeMeasurementStyle,
+            item.AnnotationColor,
+            item.AnnotationSize,
             item.IsVisible,
             units,
             displayUnits);
@@ -313,11 +313,11 @@ internal sealed class ShapeBuilder : FeatureLookup, ILabelBuilder
         MeasurementSystem.UnitSet units)
     {
         return BuildPercentLabels(
-            item.GetStyle(),
-            item.GetMeasurementKind(),
-            item.GetSlopeStyle(),
-            item.GetFontColor(),
-            item.GetTextSize(),
+            item.Polyline3D,
+            item.MeasurementType,
+            item.SlopeMeasurementStyle,
+            item.AnnotationColor,
+            item.AnnotationSize,
             item.IsVisible,
             units);
     }
@@ -326,10 +326,10 @@ internal sealed class ShapeBuilder : FeatureLookup, ILabelBuilder
         AccountEvent item)
     {
         return BuildLines(
-            item.GetStyle(),
-            item.GetColor(),
-            item.GetMeasurementKind(),
-            item.GetSlopeStyle(),
+            item.Polyline3D,
+            item.LineColor,
+            item.MeasurementType,
+            item.SlopeMeasurementStyle,
             item.IsVisible,
             true);
     }

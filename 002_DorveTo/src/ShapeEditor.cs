@@ -247,8 +247,8 @@ internal sealed class ShapeEditor : ISurfaceSimplifier
         var sameColor = lines.All(l => l.GetColor() == color);
         var sameThickness = lines.All(l => l.Width == thickness);
         name = sameName ? name : _itemNamer.GetTypeName(ProjectItemType.SurveyLine);
-        color = sameColor ? color : _defaultStyles.GetLineColor();
-        thickness = sameThickness ? thickness : _defaultStyles.GetLineThickness();
+        color = sameColor ? color : _defaultStyles.PolyLineColor;
+        thickness = sameThickness ? thickness : _defaultStyles.PolyLineThickness;
 
         // A null result or a self-intersecting path rejects the merge before anything is created.
         // It uses the same end-point message as a failed join.
@@ -313,7 +313,7 @@ internal sealed class ShapeEditor : ISurfaceSimplifier
             // several lines were chained. The source lines are removed only when creation
             // succeeded.
             var source = lines[0];
-            created = _itemFactory.CreateExtendedLineStyle(source.GetName(), source.GetOrder(), source.GetLayerIndex(), source.GetHeight(), true, boundary, source.Width, source.GetColor(), source.IsActive(), false, source.GetFontColor(), source.GetTextSize());
+            created = _itemFactory.CreateExtendedLineStyle(source.GetName(), source.GetOrder(), source.GetLayerIndex(), source.GetHeight(), true, boundary, source.Width, source.GetColor(), source.IsActive(), false, source.GetFontColor(), source.GetAnnotationSize());
             if (created != null)
             {
                 foreach (var line in lines)
@@ -350,9 +350,9 @@ internal sealed class ShapeEditor : ISurfaceSimplifier
             var positions = new HashSet<Vector32>();
             foreach (var point in points)
             {
-                if (!positions.Contains(point.GetPosition()))
+                if (!positions.Contains(point.GetLocation()))
                 {
-                    positions.Add(point.GetPosition());
+                    positions.Add(point.GetLocation());
                 }
 
                 _entityVisitor.Remove(point);
@@ -422,9 +422,9 @@ internal sealed class ShapeEditor : ISurfaceSimplifier
                 {
                     names.Add(point.GetName());
                     orders.Add(point.GetOrder());
-                    shapes.Add(point.GetShape());
-                    colors.Add(point.GetColor());
-                    sizes.Add(point.GetSize());
+                    shapes.Add(point.GetSymbolShape());
+                    colors.Add(point.GetSymbolColor());
+                    sizes.Add(point.GetSymbolSize());
                 }
 
                 foreach (var symbol in selectedSymbols)
@@ -440,9 +440,9 @@ internal sealed class ShapeEditor : ISurfaceSimplifier
                 // Otherwise the Multipoint type name or the default style is used.
                 name = names.Count == 1 ? names.First() : _itemNamer.GetTypeName(ProjectItemType.Multipoint);
                 order = orders.Count == 1 ? orders.First() : _itemNamer.GetTypeOrder(ProjectItemType.Multipoint);
-                shape = shapes.Count == 1 ? shapes.First() : _defaultStyles.GetPointShape();
-                color = colors.Count == 1 ? colors.First() : _defaultStyles.GetPointColor();
-                size = sizes.Count == 1 ? sizes.First() : _defaultStyles.GetPointSize();
+                shape = shapes.Count == 1 ? shapes.First() : _defaultStyles.PointSymbolShape;
+                color = colors.Count == 1 ? colors.First() : _defaultStyles.PointSymbolColor;
+                size = sizes.Count == 1 ? sizes.First() : _defaultStyles.PointSymbolSize;
                 layerIndex = _listSelection.GetSelectedCount();
             }
 
@@ -578,7 +578,7 @@ internal sealed class ShapeEditor : ISurfaceSimplifier
 
     private void DrapePoint(IMeasurementSource surface, PointElement point)
     {
-        var projected = surface.ProjectPoint(point.GetPosition().X, point.GetPosition().Y);
+        var projected = surface.ProjectPoint(point.GetLocation().X, point.GetLocation().Y);
         _styleWriter.SetGeometry(point, projected);
     }
 

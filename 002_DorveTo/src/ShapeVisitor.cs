@@ -46,7 +46,7 @@ internal sealed class ShapeVisitor : ItemVisitor2
     /// </summary>
     public override void Visit(PointElement point)
     {
-        var position = PositionHelper.RaisePosition(point.GetPosition(), _defaultMetricUnitSet.LengthUnit);
+        var position = PositionHelper.RaisePosition(point.GetLocation(), _defaultMetricUnitSet.LengthUnit);
         var text = PositionHelper.FormatReading(point, _metricUnitSet, _imperialUnitSet);
         var symbol = (PointSymbolItem)(object)point;
 
@@ -70,7 +70,7 @@ internal sealed class ShapeVisitor : ItemVisitor2
         {
             // Size and color are only required when there is text to show, so items without them
             // can still clear their labels.
-            if (!point.GetTextSize().HasValue || !point.GetFontColor().HasValue)
+            if (!point.GetAnnotationSize().HasValue || !point.GetFontColor().HasValue)
                 throw new InvalidOperationException(StringResolver.ResolveString(-1973092926));
 
             // The visibility of the owner is copied only at creation; later updates change text,
@@ -81,7 +81,7 @@ internal sealed class ShapeVisitor : ItemVisitor2
                     position,
                     text,
                     point.GetFontColor().Value,
-                    point.GetTextSize().Value,
+                    point.GetAnnotationSize().Value,
                     FontStyle.Center,
                     ITextStyle.Bottom,
                     symbol.IsVisible
@@ -96,7 +96,7 @@ internal sealed class ShapeVisitor : ItemVisitor2
                 // along.
                 _textRectangleUpdater.UpdateMetricUnitSet(symbol.GetScope(), position);
                 _textRectangleUpdater.UpdateFillColor(symbol.GetScope(), point.GetFontColor().Value);
-                _textRectangleUpdater.UpdateSize(symbol.GetScope(), point.GetTextSize().Value);
+                _textRectangleUpdater.UpdateSize(symbol.GetScope(), point.GetAnnotationSize().Value);
             }
         }
     }
@@ -123,7 +123,7 @@ internal sealed class ShapeVisitor : ItemVisitor2
         }
         else
         {
-            if (!item.GetTextSize().HasValue || !item.GetFontColor().HasValue)
+            if (!item.GetAnnotationSize().HasValue || !item.GetFontColor().HasValue)
                 throw new InvalidOperationException(StringResolver.ResolveString(-1973092926));
 
             if (polyline.GetParent() == null)
@@ -132,7 +132,7 @@ internal sealed class ShapeVisitor : ItemVisitor2
                     position,
                     lengthString,
                     item.GetFontColor().Value,
-                    item.GetTextSize().Value,
+                    item.GetAnnotationSize().Value,
                     FontStyle.Center,
                     ITextStyle.Bottom,
                     polyline.IsVisible
@@ -145,7 +145,7 @@ internal sealed class ShapeVisitor : ItemVisitor2
                 _textRectangleUpdater.UpdateString(polyline.GetParent(), lengthString);
                 _textRectangleUpdater.UpdateMetricUnitSet(polyline.GetParent(), position);
                 _textRectangleUpdater.UpdateFillColor(polyline.GetParent(), item.GetFontColor().Value);
-                _textRectangleUpdater.UpdateSize(polyline.GetParent(), item.GetTextSize().Value);
+                _textRectangleUpdater.UpdateSize(polyline.GetParent(), item.GetAnnotationSize().Value);
             }
         }
     }
@@ -169,7 +169,7 @@ internal sealed class ShapeVisitor : ItemVisitor2
         }
         else
         {
-            if (!provider.GetTextSize().HasValue || !provider.GetFontColor().HasValue)
+            if (!provider.GetAnnotationSize().HasValue || !provider.GetFontColor().HasValue)
                 throw new InvalidOperationException(StringResolver.ResolveString(-1973092926));
 
             // The area label is placed from the stroke outline turned into a polygon and is
@@ -183,7 +183,7 @@ internal sealed class ShapeVisitor : ItemVisitor2
                     position,
                     areaString,
                     provider.GetFontColor().Value,
-                    provider.GetTextSize().Value,
+                    provider.GetAnnotationSize().Value,
                     FontStyle.Center,
                     ITextStyle.Center,
                     styledItem.IsVisible
@@ -196,7 +196,7 @@ internal sealed class ShapeVisitor : ItemVisitor2
                 _textRectangleUpdater.UpdateString(styledItem.GetStyle(), areaString);
                 _textRectangleUpdater.UpdateMetricUnitSet(styledItem.GetStyle(), position);
                 _textRectangleUpdater.UpdateFillColor(styledItem.GetStyle(), provider.GetFontColor().Value);
-                _textRectangleUpdater.UpdateSize(styledItem.GetStyle(), provider.GetTextSize().Value);
+                _textRectangleUpdater.UpdateSize(styledItem.GetStyle(), provider.GetAnnotationSize().Value);
             }
         }
     }
@@ -218,7 +218,7 @@ internal sealed class ShapeVisitor : ItemVisitor2
         }
         else
         {
-            if (!style.GetTextSize().HasValue || !style.GetFontColor().HasValue)
+            if (!style.GetAnnotationSize().HasValue || !style.GetFontColor().HasValue)
                 throw new InvalidOperationException(StringResolver.ResolveString(-1973092926));
 
             // The heading label is placed on the traced outline of the surface mesh, which is
@@ -232,7 +232,7 @@ internal sealed class ShapeVisitor : ItemVisitor2
                     position,
                     text,
                     style.GetFontColor().Value,
-                    style.GetTextSize().Value,
+                    style.GetAnnotationSize().Value,
                     FontStyle.Center,
                     ITextStyle.Center,
                     surfaceStyle.IsVisible
@@ -245,7 +245,7 @@ internal sealed class ShapeVisitor : ItemVisitor2
                 _textRectangleUpdater.UpdateString(surfaceStyle.GetTinSurface(), text);
                 _textRectangleUpdater.UpdateMetricUnitSet(surfaceStyle.GetTinSurface(), position);
                 _textRectangleUpdater.UpdateFillColor(surfaceStyle.GetTinSurface(), style.GetFontColor().Value);
-                _textRectangleUpdater.UpdateSize(surfaceStyle.GetTinSurface(), style.GetTextSize().Value);
+                _textRectangleUpdater.UpdateSize(surfaceStyle.GetTinSurface(), style.GetAnnotationSize().Value);
             }
         }
     }
@@ -332,7 +332,7 @@ internal sealed class ShapeVisitor : ItemVisitor2
         }
         else
         {
-            if (!item.GetTextSize().HasValue || !item.GetFontColor().HasValue)
+            if (!item.GetAnnotationSize().HasValue || !item.GetFontColor().HasValue)
                 throw new InvalidOperationException(StringResolver.ResolveString(-1973092926));
 
             var position = PositionHelper.ComputeRouteLocation(item.GetBoundary(), _measurementSource, _defaultMetricUnitSet.LengthUnit);
@@ -343,7 +343,7 @@ internal sealed class ShapeVisitor : ItemVisitor2
                     position,
                     volumeString,
                     item.GetFontColor().Value,
-                    item.GetTextSize().Value,
+                    item.GetAnnotationSize().Value,
                     FontStyle.Center,
                     ITextStyle.Center,
                     fillElement.IsVisible
@@ -356,7 +356,7 @@ internal sealed class ShapeVisitor : ItemVisitor2
                 _textRectangleUpdater.UpdateString(fillElement.GetLabel(), volumeString);
                 _textRectangleUpdater.UpdateMetricUnitSet(fillElement.GetLabel(), position);
                 _textRectangleUpdater.UpdateFillColor(fillElement.GetLabel(), item.GetFontColor().Value);
-                _textRectangleUpdater.UpdateSize(fillElement.GetLabel(), item.GetTextSize().Value);
+                _textRectangleUpdater.UpdateSize(fillElement.GetLabel(), item.GetAnnotationSize().Value);
             }
         }
     }
@@ -378,7 +378,7 @@ internal sealed class ShapeVisitor : ItemVisitor2
         }
         else
         {
-            if (!item.GetTextSize().HasValue || !item.GetFontColor().HasValue)
+            if (!item.GetAnnotationSize().HasValue || !item.GetFontColor().HasValue)
                 throw new InvalidOperationException(StringResolver.ResolveString(-1973092926));
 
             var position = PositionHelper.ComputeRouteLocation(item.GetBoundary(), _measurementSource, _defaultMetricUnitSet.LengthUnit);
@@ -389,7 +389,7 @@ internal sealed class ShapeVisitor : ItemVisitor2
                     position,
                     volumeString,
                     item.GetFontColor().Value,
-                    item.GetTextSize().Value,
+                    item.GetAnnotationSize().Value,
                     FontStyle.Center,
                     ITextStyle.Center,
                     layerNode.IsVisible
@@ -402,7 +402,7 @@ internal sealed class ShapeVisitor : ItemVisitor2
                 _textRectangleUpdater.UpdateString(layerNode.GetLabel(), volumeString);
                 _textRectangleUpdater.UpdateMetricUnitSet(layerNode.GetLabel(), position);
                 _textRectangleUpdater.UpdateFillColor(layerNode.GetLabel(), item.GetFontColor().Value);
-                _textRectangleUpdater.UpdateSize(layerNode.GetLabel(), item.GetTextSize().Value);
+                _textRectangleUpdater.UpdateSize(layerNode.GetLabel(), item.GetAnnotationSize().Value);
             }
         }
     }
@@ -442,7 +442,7 @@ internal sealed class ShapeVisitor : ItemVisitor2
             }
 
             // This check uses a message id different from the other visits.
-            if (!symbol.GetFontColor().HasValue || !symbol.GetTextSize().HasValue)
+            if (!symbol.GetFontColor().HasValue || !symbol.GetAnnotationSize().HasValue)
                 throw new InvalidOperationException(StringResolver.ResolveString(-1973092869));
 
             if (entry.GetSecondaryValue() == null)
@@ -451,7 +451,7 @@ internal sealed class ShapeVisitor : ItemVisitor2
                     position,
                     text,
                     symbol.GetFontColor().Value,
-                    symbol.GetTextSize().Value,
+                    symbol.GetAnnotationSize().Value,
                     FontStyle.Center,
                     ITextStyle.Bottom,
                     border.IsVisible
@@ -466,7 +466,7 @@ internal sealed class ShapeVisitor : ItemVisitor2
                 _textRectangleUpdater.UpdateString(entry.GetSecondaryValue(), text);
                 _textRectangleUpdater.UpdateMetricUnitSet(entry.GetSecondaryValue(), position);
                 _textRectangleUpdater.UpdateFillColor(entry.GetSecondaryValue(), symbol.GetFontColor().Value);
-                _textRectangleUpdater.UpdateSize(entry.GetSecondaryValue(), symbol.GetTextSize().Value);
+                _textRectangleUpdater.UpdateSize(entry.GetSecondaryValue(), symbol.GetAnnotationSize().Value);
             }
         }
     }
@@ -495,7 +495,7 @@ internal sealed class ShapeVisitor : ItemVisitor2
         }
         else
         {
-            if (!layer.GetTextSize().HasValue || !layer.GetFontColor().HasValue)
+            if (!layer.GetAnnotationSize().HasValue || !layer.GetFontColor().HasValue)
                 throw new InvalidOperationException(StringResolver.ResolveString(-1973092926));
 
             if (callout.GetLabel() == null)
@@ -504,7 +504,7 @@ internal sealed class ShapeVisitor : ItemVisitor2
                     position,
                     distanceString,
                     layer.GetFontColor().Value,
-                    layer.GetTextSize().Value,
+                    layer.GetAnnotationSize().Value,
                     FontStyle.Center,
                     ITextStyle.Bottom,
                     callout.IsVisible
@@ -517,7 +517,7 @@ internal sealed class ShapeVisitor : ItemVisitor2
                 _textRectangleUpdater.UpdateString(callout.GetLabel(), distanceString);
                 _textRectangleUpdater.UpdateMetricUnitSet(callout.GetLabel(), position);
                 _textRectangleUpdater.UpdateFillColor(callout.GetLabel(), layer.GetFontColor().Value);
-                _textRectangleUpdater.UpdateSize(callout.GetLabel(), layer.GetTextSize().Value);
+                _textRectangleUpdater.UpdateSize(callout.GetLabel(), layer.GetAnnotationSize().Value);
             }
         }
     }

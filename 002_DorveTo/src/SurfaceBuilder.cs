@@ -28,9 +28,9 @@ internal sealed class SurfaceBuilder : IRendererFactory
         {
             if (candidate is PointElement pointElement)
             {
-                if (isInside(GeometryHelper.ToPoint2D(pointElement.GetPosition())))
+                if (isInside(GeometryHelper.ToPoint2D(pointElement.GetLocation())))
                 {
-                    points.Add(pointElement.GetPosition());
+                    points.Add(pointElement.GetLocation());
                 }
             }
             else if (candidate is IStyledItem styledItem)

@@ -207,7 +207,7 @@ internal sealed class SurveyCommands : SurfaceFeatureService
                         surface.ContourInterval,
                         surface.IsActive(),
                         surface.GetFontColor(),
-                        surface.GetTextSize());
+                        surface.GetAnnotationSize());
                     newSurfaces.Add(newSurface);
                 }
             }
@@ -384,7 +384,7 @@ internal sealed class SurveyCommands : SurfaceFeatureService
                         surface.ContourInterval,
                         surface.IsActive(),
                         surface.GetFontColor(),
-                        surface.GetTextSize());
+                        surface.GetAnnotationSize());
                     newSurfaces.Add(newSurface);
                 }
             }
@@ -475,12 +475,12 @@ internal sealed class SurveyCommands : SurfaceFeatureService
                             index,
                             true,
                             surface,
-                            this.defaultStyles.GetSurfaceColor(),
-                            this.defaultStyles.GetTinLineThickness(),
+                            this.defaultStyles.TinLineColor,
+                            this.defaultStyles.TinLineThickness,
                             true,
                             false,
-                            this.defaultStyles.GetContourLineColor(),
-                            this.defaultStyles.GetContourInterval(),
+                            this.defaultStyles.ContourLineColor,
+                            this.defaultStyles.ContourInterval,
                             false,
                             null,
                             null);

@@ -380,7 +380,7 @@ internal sealed class SurveyExportHandler : IExportService3
         var layers = new List<Tuple<string, int?, Vector32>>();
         foreach (var point in blocks.OfType<PointElement>().ToList())
         {
-            layers.Add(new Tuple<string, int?, Vector32>(point.GetName(), point.GetOrder(), point.GetPosition()));
+            layers.Add(new Tuple<string, int?, Vector32>(point.GetName(), point.GetOrder(), point.GetLocation()));
         }
 
         foreach (var symbol in blocks.OfType<IPointSymbol>().ToList())

@@ -17,7 +17,7 @@ namespace DorveTo.Core.Engine.Domain.Navigation
 		/// The properties are get-only, so a new Position is needed to move or turn an object; the
 		/// comment above calls it immutable, which holds only if both parts are immutable too.
 		/// </summary>
-		public Position(Vector3Location location, Orientation rotation)
+		public Position(Vector32 location, Quaternion rotation)
 		{
 			Location = location;
 			Rotation = rotation;
@@ -26,11 +26,11 @@ namespace DorveTo.Core.Engine.Domain.Navigation
 		/// <summary>
 		///   Location of this <see cref="Position" />.
 		/// </summary>
-		public Vector3Location Location { get; }
+		public Vector32 Location { get; }
 
 		/// <summary>
 		///   Direction of this <see cref="Position" />.
 		/// </summary>
-		public Orientation Rotation { get; }
+		public Quaternion Rotation { get; }
 	}
 }

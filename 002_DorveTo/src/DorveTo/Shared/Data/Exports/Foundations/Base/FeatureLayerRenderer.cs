@@ -50,8 +50,8 @@ namespace DorveTo.Shared.Data.Exports.Foundations.Base
 		}
 		protected override void ApplyHwx(PointElement point, string layerName)
 		{
-			var location = point.__n008ad591d41e773c27cebf39();
-			legendWriter.WriteEntry(point.GetName(), location, point.__ncf3484c794567c646344343a(), layerName);
+			var location = point.GetLocation();
+			legendWriter.WriteEntry(point.GetName(), location, point.GetSymbolColor(), layerName);
 		}
 		protected override void ApplyEvu(IStyledItem styledItem, string layerName)
 		{
