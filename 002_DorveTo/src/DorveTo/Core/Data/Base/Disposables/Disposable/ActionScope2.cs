@@ -1,5 +1,4 @@
 using System;
-using DorveTo.Core.Common.ObjectExtensions;
 
 namespace DorveTo.Core.Data.Base.Disposables.Disposable
 {
