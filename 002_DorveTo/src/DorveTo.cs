@@ -122,7 +122,7 @@ sealed class JsonSettingsStore : ISettingsStore2
         StoreSetting(key, value);
     }
 
-    bool ISettingsStore2.Exists(string key)
+    bool ISettingsStore2.Contains(string key)
     {
         return SettingExists(key);
     }
