@@ -12,11 +12,11 @@ internal struct DisplayTag {
         // Clears every nullable field so unused shapes stay without a value.
         this = default (DisplayTag);
         if (a) {
-            SetKind(DisplayKind.Index);
+            SetKind(DisplayKind.Axis);
             SetIndex(b);
             return;
         }
-        SetKind(DisplayKind.Number);
+        SetKind(DisplayKind.Button);
         SetNumber(b);
     }
     /// <summary>
@@ -24,7 +24,7 @@ internal struct DisplayTag {
     /// </summary>
     public DisplayTag(ControlId a, HatDirection b) {
         this = default (DisplayTag);
-        SetKind(DisplayKind.Key);
+        SetKind(DisplayKind.Hat);
         SetKey(a);
         extra = b;
     }

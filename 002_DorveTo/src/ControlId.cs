@@ -1,0 +1,7 @@
+/// <summary>
+/// A joystick hat, by its number.
+/// </summary>
+internal enum ControlId
+{
+    Hat0
+}
