@@ -44,7 +44,7 @@ internal sealed class AuthResult
 
         // remove '?' so split is on & and not the first param value
         p = p.Substring(1);
-        var inputs = QueryStringParser.Split(p, '&', true, null);
+        var inputs = QueryStringParser.Parse(p, '&', true, null);
 
         return Parse(inputs, uri);
 
@@ -65,7 +65,7 @@ internal sealed class AuthResult
         // Decoded with the system default code page. Trailing NUL characters are trimmed so zero
         // padding after the text does not end up in the last value. The whole text is split as a
         // query, with no '?' removed.
-        Dictionary<string, string> inputs = QueryStringParser.Split(System.Text.Encoding.Default.GetString(urlBytes).TrimEnd('\0'), '&', true, null);
+        Dictionary<string, string> inputs = QueryStringParser.Parse(System.Text.Encoding.Default.GetString(urlBytes).TrimEnd('\0'), '&', true, null);
         // No original address is passed, so the result needs an explicit redirect parameter or it
         // becomes MissingParameters.
         return Parse(inputs, null);

@@ -10,9 +10,9 @@ internal sealed class HttpHeaderParser
         if (global::System.String.IsNullOrEmpty(auth))
             return output;
 
-        foreach (var part in QueryStringParser.bczz(auth, ','))
+        foreach (var part in QueryStringParser.SplitWithQuotes(auth, ','))
         {
-            var pair = QueryStringParser.bczz(part, '=');
+            var pair = QueryStringParser.SplitWithQuotes(part, '=');
             if (pair.Count == 2)
                 output.Add(pair[0].Trim(), pair[1].Trim().Replace(StringResolver.ResolveString(-1973410240), global::System.String.Empty));
         }
