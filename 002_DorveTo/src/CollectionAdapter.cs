@@ -257,15 +257,14 @@ internal sealed class CollectionAdapter<T0> : ICollection<T0>, IEnumerable<T0>, 
         if (value is T0)
             return true;
 
-        // Null counts as compatible when IsValueTypeKind is false for T0 or bdlo is true for it.
-        if (value == null && (!ReflectionExtensions.IsValueTypeKind(typeof(T0)) || JsonTypeHelper.bdlo(typeof(T0))))
+        // Null counts as compatible when T0 is no value type, or is Nullable<>.
+        if (value == null && (!ReflectionExtensions.IsValueTypeKind(typeof(T0)) || JsonTypeHelper.IsNullableType(typeof(T0))))
             return true;
 
         return false;
     }
 
-    [System.Runtime.CompilerServices.SpecialName]
-    public object __n2dfec06991a90fdaf43c845f()
+    public object GetCurrentItem()
     {
         // Returns whichever underlying collection is wrapped.
         return genericCollection ?? (object)list;

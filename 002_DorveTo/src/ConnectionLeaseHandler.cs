@@ -48,7 +48,7 @@ internal sealed class ConnectionLeaseHandler : DelegatingHandler
             try
             {
                 ServicePoint sp = ServicePointManager.FindServicePoint(uri);
-                sp.ConnectionLeaseTimeout = (int)HttpClientConfig.ConnectionLeaseTimeout.TotalMilliseconds;
+                sp.ConnectionLeaseTimeout = (int)HttpClientConfig.Timeout.TotalMilliseconds;
             }
             catch (NotImplementedException)
             {

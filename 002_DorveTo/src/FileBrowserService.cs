@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using DorveTo.Core.Common.Domain.FileFormat;
 using DorveTo.Core.Common.Domain.ToastNotification;
 using DorveTo.Core.Resources.L10N.Biz;
 using DorveTo.Core.Resources.L10N.Common;
@@ -29,7 +28,7 @@ internal sealed class FileBrowserService : ITextService
         _fileResolver = fileResolver;
     }
 
-    async Task<string> ITextService.BrowseFolderAsync()
+    async Task<string> ITextService.GetDefault()
     {
         string description = MessageResources.NewProject_BrowseForFolderDialogDescription;
         string path = _dropboxService.GetDropboxTeamPath();
@@ -55,7 +54,7 @@ internal sealed class FileBrowserService : ITextService
         return value;
     }
 
-    async Task<string> ITextService.BrowseOpenFileAsync(string path, int mode, string extension)
+    async Task<string> ITextService.Describe(string path, int mode, string extension)
     {
         try
         {
@@ -188,7 +187,7 @@ internal sealed class FileBrowserService : ITextService
         return result;
     }
 
-    async Task<IReadOnlyCollection<string>> ITextService.BrowseFilesAsync(string path, int mode, string filter)
+    async Task<IReadOnlyCollection<string>> ITextService.GetSuggestions(string path, int mode, string filter)
     {
         string text = _dropboxService.GetLastRemotePath();
 

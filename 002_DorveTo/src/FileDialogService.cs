@@ -9,7 +9,7 @@ using PostSharp.Patterns.Threading;
 [Dispatched]
 internal sealed class FileDialogService : ITextFileService, IFileResolver
 {
-    Task<string> IFileResolver.ShowSaveFileDialogAsync(string filter, int filterIndex, string initialDirectory, string defaultFileName)
+    Task<string> IFileResolver.ResolveAsync(string filter, int filterIndex, string initialDirectory, string defaultFileName)
     {
         // The helper always returns a tuple, so this yields the path, or null on cancel.
         var tuple = SaveFileDialogStatic(filter, filterIndex, initialDirectory, defaultFileName);
@@ -77,7 +77,7 @@ internal sealed class FileDialogService : ITextFileService, IFileResolver
         return Task.FromResult(selectedPath);
     }
 
-    Task<Tuple<string, string>> IFileResolver.SaveFileDialogAndRetrieveExtensionAsync(string filter, int filterIndex, string initialDirectory, string defaultFileName)
+    Task<Tuple<string, string>> IFileResolver.ResolveWithNameAsync(string filter, int filterIndex, string initialDirectory, string defaultFileName)
     {
         var tuple = SaveFileDialogStatic(filter, filterIndex, initialDirectory, defaultFileName);
 

@@ -9,6 +9,22 @@ using System.Reflection;
 internal static class JsonTypeHelper
 {
     /// <summary>
+    /// The type itself, or for a by-reference type (ref T) the type it refers to.
+    /// </summary>
+    public static Type Unwrap(Type type)
+    {
+        return type.IsByRef ? type.GetElementType() : type;
+    }
+
+    /// <summary>
+    /// True when a value of the type can be null: a reference type or Nullable&lt;T&gt;.
+    /// </summary>
+    public static bool AllowsNull(Type type)
+    {
+        return !type.IsValueType || IsNullableType(type);
+    }
+
+    /// <summary>
     /// True for Nullable&lt;T&gt;.
     /// </summary>
     public static bool IsNullableType(Type type)

@@ -1,10 +1,35 @@
 using System;
 
 /// <summary>
-/// Questions about a type's place in its hierarchy.
+/// Questions about a type: its kind, and its place in its hierarchy.
 /// </summary>
 internal static class ReflectionExtensions
 {
+    public static bool IsValueTypeKind(Type type)
+    {
+        return type.IsValueType;
+    }
+
+    public static bool IsEnumType(Type type)
+    {
+        return type.IsEnum;
+    }
+
+    public static bool IsSealedType(Type type)
+    {
+        return type.IsSealed;
+    }
+
+    public static bool IsInterfaceType(Type type)
+    {
+        return type.IsInterface;
+    }
+
+    public static bool IsAbstractType(Type type)
+    {
+        return type.IsAbstract;
+    }
+
     /// <summary>
     /// True when the type, or one of its base types (and, when asked, one of its interfaces), has
     /// the given full name.
