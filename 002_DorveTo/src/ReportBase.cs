@@ -1,0 +1,6 @@
+/// <summary>
+/// A set of sign-in request details that can be written to the log.
+/// </summary>
+internal interface ReportBase
+{
+}
