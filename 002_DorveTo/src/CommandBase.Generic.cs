@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Input;
 using DorveTo.Core.Common.Toolkit.Dependency;
 
-internal sealed class RelayCommand : ICommand
+public sealed class RelayCommand : ICommand
 {
     private readonly Action _executeMethod;
 
@@ -88,12 +88,12 @@ internal sealed class RelayCommand : ICommand
         _isAutomaticRequeryDisabled = value;
     }
 
-    public ICollection<IPropertyChangedEventHandlerDisposable> GetPropertyHandlers()
+    internal ICollection<IPropertyChangedEventHandlerDisposable> GetPropertyHandlers()
     {
         return _idsForDispose;
     }
 
-    public void SetPropertyHandlers(ICollection<IPropertyChangedEventHandlerDisposable> value)
+    internal void SetPropertyHandlers(ICollection<IPropertyChangedEventHandlerDisposable> value)
     {
         _idsForDispose = value;
     }

@@ -128,7 +128,7 @@ internal sealed class DrawingToolsViewModel : IToggleSource, ElevationGrid2, IDr
         get;
     }
 
-    LineDrawingMode ILineDrawingState.CurrentLineMode()
+    LineDrawingMode ILineDrawingState.GetLineMode()
     {
         return this.lineDrawingMode;
     }
@@ -153,22 +153,22 @@ internal sealed class DrawingToolsViewModel : IToggleSource, ElevationGrid2, IDr
         return this.isGridVisible;
     }
 
-    double IOffsetSettings.CurrentScaledValue()
+    double IOffsetSettings.GetOffset()
     {
         return this.scaledValue;
     }
 
-    Angle IOffsetSettings.CurrentTolerance()
+    Angle IOffsetSettings.GetAngle()
     {
         return this.tolerance;
     }
 
-    AnalysisProfile IOffsetSettings.CurrentProfile()
+    AnalysisProfile IOffsetSettings.GetProfile()
     {
         return this.profile;
     }
 
-    OffsetZMethod IOffsetSettings.CurrentOffsetZMethod()
+    OffsetZMethod IOffsetSettings.GetOffsetZMethod()
     {
         return this.offsetZMethod;
     }
@@ -218,7 +218,7 @@ internal sealed class DrawingToolsViewModel : IToggleSource, ElevationGrid2, IDr
         return this.OffsetZMethodChanged;
     }
 
-    IObservable<EditTinMode> IEditTinModeService.EditModeChanges()
+    IObservable<EditTinMode> IEditTinModeService.ObserveEditMode()
     {
         return this.EditTinModeChanged;
     }
@@ -232,7 +232,7 @@ internal sealed class DrawingToolsViewModel : IToggleSource, ElevationGrid2, IDr
         return this.OnCommandEnabled(value);
     }
 
-    Task IDrawingController.SetSnapping(bool value)
+    Task IDrawingController.ToggleSnap(bool value)
     {
         return this.OnCommandSnapping(value);
     }
@@ -260,12 +260,12 @@ internal sealed class DrawingToolsViewModel : IToggleSource, ElevationGrid2, IDr
         return this.OnCommandGridVisible(value);
     }
 
-    Task IAnalysisSettings.SetScaledValue(double value)
+    Task IAnalysisSettings.SetThreshold(double value)
     {
         return this.OnCommandScaledValue(value);
     }
 
-    Task IAnalysisSettings.SetTolerance(Angle value)
+    Task IAnalysisSettings.SetMode(Angle value)
     {
         return this.OnCommandTolerance(value);
     }

@@ -7,5 +7,10 @@ namespace DorveTo.Core.WPF.ViewModel
   /// </summary>
   [NotifyPropertyChanged]
   public class ProjectListViewModel : SearchableListViewModel<ProjectsListItem>
-  { }
+  {
+    public ProjectListViewModel(System.Collections.Generic.IEnumerable<ProjectsListItem> items)
+      : base(items)
+    {
+    }
+  }
 }

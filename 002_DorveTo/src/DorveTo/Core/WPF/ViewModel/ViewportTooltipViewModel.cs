@@ -10,6 +10,8 @@ namespace DorveTo.Core.WPF.ViewModel
     [NotifyPropertyChanged]
     public class ViewportTooltipViewModel  : INotifyPropertyChanged
     {
+        public event PropertyChangedEventHandler PropertyChanged;
+
         /// <summary>
         /// The aspect raises a change only when the whole array is replaced; writing single cells
         /// in place leaves the bound grid unrefreshed.

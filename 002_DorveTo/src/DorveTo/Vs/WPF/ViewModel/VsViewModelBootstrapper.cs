@@ -71,6 +71,8 @@ namespace DorveTo.Vs.WPF.ViewModel {
             // instance depends on ITypeRegistry's lifetime rules, which are not set in this
             // method.
             container.RegisterMapping<Core.WPF.ViewModel.Backstage.IBackstageViewModelService, VsBackstageViewModel>();
+            // The backstage makes its pages through the factory, which joins each to it.
+            container.RegisterMapping<IViewModelFactory, ViewModelFactory>();
         
         }
     }

@@ -22,7 +22,7 @@ namespace DorveTo.Core.WPF.ViewModel.Activation
         public ActivationViewModel(
             IConnectionControl activationService,
             IAsyncLifecycle authenticationFeatureService,
-            ILatestAvailableProductVersionObservable latestAvailableProductVersionObservable,
+            IAppVersionSource latestAvailableProductVersionObservable,
             IAsyncOperation productUpdateService)
         {
             // Holds the latest pane-visibility decision so that a subscriber arriving after
@@ -88,6 +88,8 @@ namespace DorveTo.Core.WPF.ViewModel.Activation
         public bool MustShowActivationStatusInvitation { get; private set; }
 
         public bool MustShowStartHere { get; private set; }
+
+        public bool MustShowContactSupportInvitation { get; private set; }
 
         public bool MustShowNewerVersionAvailable { get; private set; }
 

@@ -37,6 +37,19 @@ namespace DorveTo.Core.WPF.ViewModel.Backstage
         private IList<IObservableSubscription> _availablePairConnectionEnabledSubscriptions = new List<IObservableSubscription>();
 
         public ObservableCollection<TabMenuListItem> TabMenuItems { get; }
+
+        /// <summary>
+        /// The tab menu is composed again at each change of the Dropbox connections; the connect
+        /// entry follows whether Dropbox can be signed in to.
+        /// </summary>
+        protected CloudStorageConnectionViewModelBase(Contract.IViewModelObservables viewModelObservables, IDropboxService2 cloudStorageConnectionFeatureService)
+            : base(viewModelObservables)
+        {
+            _cloudStorageConnectionFeatureService = cloudStorageConnectionFeatureService;
+            TabMenuItems = new ObservableCollection<TabMenuListItem>();
+            cloudStorageConnectionFeatureService.ObserveConnections().Subscribe(connections =>
+                SetupTabPageAtConnectionChange(connections, cloudStorageConnectionFeatureService.ObserveAuthorized()));
+        }
         public IEnumerable<ConnectedCloudStorageConnectionViewModel> ConnectedConnections { get; private set; }
         public IEnumerable<AvailableCloudStorageConnectionViewModel> AvailableConnections { get; private set; }
         [SafeForDependencyAnalysis]

@@ -16,6 +16,8 @@ namespace DorveTo.Core.WPF.ViewModel.ListItem
         /// </summary>
         public bool IsBusyRenaming { get; private set; } = false;
 
+        public bool IsNotRenaming => !IsBusyRenaming;
+
         /// <summary>
         /// <para>Indicates whether another list item is busy renaming.</para>
         /// <para>
@@ -78,6 +80,13 @@ namespace DorveTo.Core.WPF.ViewModel.ListItem
         /// to reflect the view data in this item's data model.
         /// </para>
         /// </summary>
+        /// <summary>Enters renaming mode with the text box focused.</summary>
+        public void StartRenaming()
+        {
+            IsBusyRenaming = true;
+            TextBoxNeedsFocus = true;
+        }
+
         public async void StopRenaming()
         {
             // Flags are cleared before EditItem is awaited, so the view leaves renaming mode and

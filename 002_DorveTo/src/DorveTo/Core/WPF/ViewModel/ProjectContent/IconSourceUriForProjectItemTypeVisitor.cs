@@ -1,13 +1,13 @@
 namespace DorveTo.Core.WPF.ViewModel.ProjectContent
 {
-  using Common.Facade;
+  using DorveTo.Core.Common.Facade;
 
   /// <summary>
   /// Visitor that records an icon path for one project item type. The result is read from
   /// IconSourceUri after a visit; each visit replaces the previous value, so one instance reused
   /// across items holds only the last visited type.
   /// </summary>
-  internal class IconSourceUriForProjectItemTypeVisitor : Common.Domain.ProjectItem.ProjectItemTypeVisitor
+  internal class IconSourceUriForProjectItemTypeVisitor : DorveTo.Core.Common.Domain.ProjectItem.ProjectItemTypeVisitor
   {
     /// <summary>
     /// Stays null until a Visit method has run.

@@ -13,6 +13,8 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
     [NotifyPropertyChanged]
     partial class ItemInfoDisplayViewModel:INotifyPropertyChanged
     {
+        public event PropertyChangedEventHandler PropertyChanged;
+
         private List<SelectionCountInfo> _selectionCountInfo;
 
         public List<SelectionCountInfo> SelectionCountInfo
@@ -51,6 +53,14 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
         }
 
         private bool _refreshButtonIsVisible;
+
+        /// <summary>Shown while a record is stale and the item allows recalculating it.</summary>
+        public bool RefreshButtonIsVisible
+        {
+            get => _refreshButtonIsVisible;
+            private set => _refreshButtonIsVisible = value;
+        }
+
         private const string PointInfoDisplayTextFormat = "{0}: {1}; {2}: {3}; {4}: {5}";
         private readonly ISelectionService _itemInfoFeatureService;
         private readonly IJobScheduler _volumeFeatureService;

@@ -51,6 +51,22 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage
 
         #endregion Private fields
 
+        /// <summary>
+        /// Follows the project templates and the active one; the Dropbox tabs follow the cloud
+        /// storage connections (the base class).
+        /// </summary>
+        public NewProjectViewModel(DorveTo.Core.WPF.ViewModel.Contract.IViewModelObservables viewModelObservables,
+            IDropboxService2 cloudStorageConnectionFeatureService, IProjectService5 projectFeatureService,
+            IProjectOperations vsProjectFeatureService, IProjectService projectTemplateFeatureService)
+            : base(viewModelObservables, cloudStorageConnectionFeatureService)
+        {
+            _projectFeatureService = projectFeatureService;
+            _vsProjectFeatureService = vsProjectFeatureService;
+
+            projectTemplateFeatureService.ProjectNamesStream().Subscribe(UpdateSortedProjectTemplates);
+            projectTemplateFeatureService.ActiveProjectChanges().Subscribe(SetActiveProjectTemplateId);
+        }
+
         #region Public properties
 
         public IReadOnlyList<Tuple<Guid, string>> SortedProjectTemplates

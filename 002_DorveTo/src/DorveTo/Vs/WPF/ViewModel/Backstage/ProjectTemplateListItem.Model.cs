@@ -38,6 +38,8 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage
         /// <summary>
         /// The name suggested for the list item while it is renamed.
         /// </summary>
+        public Guid ProjectTemplateId => _projectTemplateId;
+
         public string SuggestedProjectTemplateName
         {
             get => _suggestedProjectTemplateName;
@@ -63,6 +65,17 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage
         /// <summary>
         /// Saves a renamed list item in the backing store.
         /// </summary>
+        /// <summary>A cancelled rename starts again from the template's name.</summary>
+        protected override void ResetEditFields()
+        {
+            SuggestedProjectTemplateName = ProjectTemplateName;
+        }
+
+        protected override void NotifyBusyRenaming(bool isBusyRenaming)
+        {
+            _notifyBusyRenamingAction?.Invoke(ProjectTemplateId, isBusyRenaming);
+        }
+
         protected override async Task EditItem()
         {
             // The suggested name is saved, not ProjectTemplateName, because the suggested name

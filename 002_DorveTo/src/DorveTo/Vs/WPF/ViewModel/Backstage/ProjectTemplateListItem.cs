@@ -1,7 +1,6 @@
 using PostSharp.Patterns.Model;
 using PostSharp.Patterns.Threading;
 using System;
-using DorveTo.Core.Resources;
 using DorveTo.Core.WPF.ViewModel.ListItem;
 
 namespace DorveTo.Vs.WPF.ViewModel.Backstage
@@ -20,12 +19,12 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage
             IProjectService projectTemplateFeatureService,
             Guid projectTemplateId,
             string suggestedProjectTemplateName)
-            : base(Images.TeamworkCloud16, projectTemplateId, suggestedProjectTemplateName)
         {
-            // The id and the suggested name go only to the base class, so the template name stays
-            // unset until it is assigned later. The service is the one value this part keeps, and
-            // both remove and rename depend on it.
+            // The template name stays unset until it is assigned later. Remove and rename depend on
+            // the service.
             _projectTemplateFeatureService = projectTemplateFeatureService;
+            _projectTemplateId = projectTemplateId;
+            _suggestedProjectTemplateName = suggestedProjectTemplateName;
         }
 
         #endregion

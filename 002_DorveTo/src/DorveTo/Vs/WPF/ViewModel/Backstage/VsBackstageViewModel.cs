@@ -9,6 +9,7 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage
     using Core.Common.Domain.Project;
 
     using Core.WPF.ViewModel.Activation;
+    using Core.WPF.ViewModel.Contract;
     using Core.WPF.ViewModel.Backstage;
     using Core.WPF.ViewModel.Infrastructure;
     using Core.WPF.ViewModel.ViewModel.Backstage;
@@ -33,6 +34,7 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage
         private readonly IStartupService _userUndoService;
 
         private bool _isOpenTabSelected;
+        private bool _isBackstageOpen;
         private BackstageTab _selectedBackstageTab;
 
         private ActivationViewModel _activationViewModel;
@@ -68,6 +70,40 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage
                 }
 
                 return false;
+            }
+        }
+
+        /// <summary>Opening the backstage resets the project view; closing it clears the pages.</summary>
+        public bool IsBackstageOpen
+        {
+            get => _isBackstageOpen;
+            set
+            {
+                if (_isBackstageOpen == value)
+                {
+                    return;
+                }
+
+                _isBackstageOpen = value;
+                HandleBackstageOpenChanged(value);
+            }
+        }
+
+        public BackstageTab SelectedBackstageTab
+        {
+            get => _selectedBackstageTab;
+            set => _selectedBackstageTab = value;
+        }
+
+        public bool IsOpenTabSelected
+        {
+            get => _selectedBackstageTab == BackstageTab.Open;
+            set
+            {
+                if (value)
+                {
+                    _selectedBackstageTab = BackstageTab.Open;
+                }
             }
         }
 
@@ -130,6 +166,7 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage
 
 
         public VsBackstageViewModel(
+            IViewModelObservables viewModelObservables,
             IAsyncCheck applicationService,
             IStartStop layoutService,
             IProjectService5 projectFeatureService,
@@ -138,6 +175,7 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage
             IAsyncInitializer3 vsProjectTemplateFeatureService,
             IProjectOperations vsProjectFeatureService,
             IStartupService userUndoService)
+            : base(viewModelObservables, true)
         {
             _applicationService = applicationService;
             _layoutService = layoutService;
@@ -239,6 +277,31 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage
             _openProjectViewModel.SelectConnectionsTab();
         }
 
+
+        public void StartRenamingProjectTemplateInSettings(Guid projectTemplateId, bool isRenaming)
+        {
+            IsBackstageOpen = true;
+            SelectedBackstageTab = BackstageTab.Settings;
+            _settingsViewModel.StartRenamingProjectTemplate(projectTemplateId, isRenaming);
+        }
+
+        public void OpenProxySettings()
+        {
+            IsBackstageOpen = true;
+            SelectedBackstageTab = BackstageTab.Settings;
+        }
+
+        /// <summary>The backstage closes before the action runs.</summary>
+        private void CloseBackstageAndDo(Action action)
+        {
+            IsBackstageOpen = false;
+            action();
+        }
+
+        private void ClearBackstageValidationMessages()
+        {
+            _newProjectViewModel.NewProjectValidationWarning = string.Empty;
+        }
 
         private async Task CloseCurrentProject()
         {
@@ -346,7 +409,7 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage
         /// <summary>
         /// False closes the backstage and leaves the selected tab as it was.
         /// </summary>
-        private void SelectionChanged(bool showNewTab)
+        public void SelectionChanged(bool showNewTab)
         {
             IsBackstageOpen = showNewTab;
             if (showNewTab)
@@ -358,7 +421,7 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage
         /// <summary>
         /// False closes the backstage and leaves the selected tab as it was.
         /// </summary>
-        private void ShowOpenTab(bool shopOpenTab)
+        public void ShowOpenTab(bool shopOpenTab)
         {
             IsBackstageOpen = shopOpenTab;
             if (shopOpenTab)

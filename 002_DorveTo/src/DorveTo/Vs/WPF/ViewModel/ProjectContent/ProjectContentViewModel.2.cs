@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Windows.Input;
+using System.Reactive.Linq;
 using Unity;
 using PostSharp.Extensibility;
 using PostSharp.Patterns.Model;
@@ -40,6 +42,60 @@ namespace DorveTo.Vs.WPF.ViewModel.ProjectContent
         }
 
         #endregion
+
+        /// <summary>
+        /// Follows the operations of the project content service and resets the list when the service
+        /// reports a new state. No part of the program asks for a layer to be renamed from here.
+        /// </summary>
+        public ProjectContentViewModel(IViewModelObservables viewModelObservables, IBatchOperations projectContentFeatureService,
+            IProjectContentChanges projectContentChanges, IAsyncControl cutCopyPasteFeatureService, IOptionCatalog layerFeatureService,
+            IPlaybackController navigationFeatureService)
+            : base(viewModelObservables, true)
+        {
+            _projectContentFeatureService = projectContentFeatureService;
+            _cutCopyPasteFeatureService = cutCopyPasteFeatureService;
+            _layerFeatureService = layerFeatureService;
+            _navigationFeatureService = navigationFeatureService;
+            _itemLayerLookup = new Dictionary<int, int>();
+            _layerViewModelLookup = new Dictionary<int, ProjectLayerViewModel>();
+            _itemViewModelLookup = new Dictionary<int, ProjectItemViewModel>();
+            _layers = new ObservableCollection<ProjectLayerViewModel>();
+            _layerRenameRequestObservable = Observable.Never<int>();
+
+            projectContentChanges.OperationsChanges().Subscribe(HandleProjectContentChanged);
+            projectContentChanges.StatusChanges().Subscribe(HandleAppBusyChanged);
+        }
+
+        /// <summary>Empties the list; the service's next operations fill it again.</summary>
+        private void ResetProjectContent()
+        {
+            _layers.Clear();
+            _itemLayerLookup.Clear();
+            _layerViewModelLookup.Clear();
+            _itemViewModelLookup.Clear();
+        }
+
+        // The list's buttons run the handlers of the other piece.
+        public ICommand HideAllItemsCommand => new RelayCommand(ExecuteHideAllItemsCommand);
+
+        public ICommand ShowAllItemsCommand => new RelayCommand(ExecuteShowAllItemsCommand);
+
+        public ICommand TurnAllOnCommand => new RelayCommand(ExecuteTurnAllOnCommand);
+
+        public ICommand TurnAllOffCommand => new RelayCommand(ExecuteTurnAllOffCommand);
+
+        public ICommand TurnSelectionOnCommand => new RelayCommand(ExecuteTurnSelectionOnCommand);
+
+        public ICommand TurnSelectionOffCommand => new RelayCommand(ExecuteTurnSelectionOffCommand);
+
+        public ICommand PinSelectionCommand => new RelayCommand(ExecutePinSelectionCommand);
+
+        public ICommand UnpinSelectionCommand => new RelayCommand(ExecuteUnpinSelectionCommand);
+
+        public ICommand SaveLayerChangesCommand => new RelayCommand(ExecuteSaveLayerChangesCommandAsync);
+
+        public ICommand CommitProjectContentCommand => new RelayCommand(ExecuteCommitProjectContentCommandAsync);
+
         #region fields
 
         private IObservable<int> _layerRenameRequestObservable;
@@ -158,6 +214,76 @@ namespace DorveTo.Vs.WPF.ViewModel.ProjectContent
 
             return result;
         }
+
+        public bool PinningAllowed
+        {
+            get => _pinningAllowed;
+            private set => _pinningAllowed = value;
+        }
+
+        public bool MultipleTerrainStatesAvailable
+        {
+            get => _multipleTerrainStatesAvailable;
+            private set => _multipleTerrainStatesAvailable = value;
+        }
+
+        public bool CanPaste
+        {
+            get => _canPaste;
+            private set => _canPaste = value;
+        }
+
+        /// <summary>The context menu opens while the list can be edited.</summary>
+        public bool IsContextMenuEnabled => IsEnabled && !IsInViewOnlyProject;
+
+        // The project content service holds the selection: replacing, adding and removing items.
+        void IProjectContentViewModelService.SetSelectedItems(List<int> itemIds)
+            => _projectContentFeatureService.DeleteItems(itemIds);
+
+        /// <summary>Selected items leave the selection and the others join it.</summary>
+        void IProjectContentViewModelService.ToggleSelectedItems(List<int> itemIds)
+        {
+            var selected = Layers.SelectMany(layer => layer.ProjectItems).Where(item => item.IsSelected).Select(item => item.Id).ToList();
+            _projectContentFeatureService.CopyItems(itemIds.Where(selected.Contains).ToList());
+            _projectContentFeatureService.MoveItems(itemIds.Where(id => !selected.Contains(id)).ToList());
+        }
+
+        void IProjectContentViewModelService.SetItemVisibility(List<int> itemIds, bool isVisible)
+            => _projectContentFeatureService.SetItemsVisible(itemIds, isVisible);
+
+        void IProjectContentViewModelService.PinItems(List<int> itemIds, bool isPinned)
+            => _projectContentFeatureService.SetItemsLocked(itemIds, isPinned);
+
+        void IProjectContentViewModelService.RenameItem(int itemId, string descriptor, int? number)
+            => _projectContentFeatureService.InsertItem(itemId, descriptor, number);
+
+        void IProjectContentViewModelService.FlyToItem(int itemId)
+            => _navigationFeatureService.WaitForFramesAsync(itemId);
+
+        void IProjectContentViewModelService.MoveItemsToLayer(int layerId, List<int> itemIds)
+            => _projectContentFeatureService.AssignItems(layerId, itemIds);
+
+        void IProjectContentViewModelService.SetLayerActive(int layerId)
+            => _projectContentFeatureService.RemoveItem(layerId);
+
+        void IProjectContentViewModelService.RenameLayer(int layerId, string name)
+            => _layerFeatureService.TryRenameItem(layerId, name);
+
+        void IProjectContentViewModelService.DeleteLayer(int layerId)
+            => _layerFeatureService.DeleteItemAsync(layerId);
+
+        // Cut, copy and paste go through the cut/copy/paste service; deleting asks first.
+        void IProjectContentViewModelService.PasteToLayer(int layerId)
+            => _cutCopyPasteFeatureService.SeekAsync(layerId);
+
+        void IProjectContentViewModelService.CutSelectedItems()
+            => _cutCopyPasteFeatureService.StartAsync();
+
+        void IProjectContentViewModelService.CopySelectedItems()
+            => _cutCopyPasteFeatureService.StopAsync();
+
+        void IProjectContentViewModelService.DeleteSelectedItems()
+            => _projectContentFeatureService.Initialize();
 
         Dictionary<int, string> IProjectContentViewModelService.GetAllLayers()
         {

@@ -2,6 +2,7 @@ using PostSharp.Extensibility;
 using PostSharp.Patterns.Model;
 using PostSharp.Patterns.Threading;
 using System;
+using DorveTo.Core.WPF.ViewModel.Contract;
 using DorveTo.Core.WPF.ViewModel.Infrastructure;
 using DorveTo.Core.Resources;
 
@@ -12,6 +13,11 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
     {
         private Action<bool> _showBackstageTab;
 
+        protected BackstageViewModelBase(IViewModelObservables viewModelObservables)
+            : base(viewModelObservables, true)
+        {
+        }
+
         public Action<bool> ShowBackstageTab
         {
             get
@@ -19,7 +25,7 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
                 // Reading before a callback is assigned throws at once with a resolved message, so
                 // a missing callback is caught here rather than surfacing later.
                 if (_showBackstageTab == null)
-                    throw new NullReferenceException(NameResolver.ResolveString(-1973146642));
+                    throw new NullReferenceException(StringResolver.ResolveString(-1973146642));
                 return _showBackstageTab;
             }
             set { _showBackstageTab = value; }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reactive.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows.Input;
@@ -56,6 +57,26 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
 
         private string backingStorageRootImageSourceUri;
         private string lastOpenedProjectPath;
+
+        /// <summary>
+        /// Follows the recent and the Dropbox projects; there are openable projects while the recent
+        /// list holds one, and the cloud storage is ready at its first list of connections.
+        /// </summary>
+        public OpenProjectViewModel(Contract.IViewModelObservables viewModelObservables, IDropboxService2 cloudStorageConnectionFeatureService,
+            IDropboxBrowser projectBrowseDirectoryFeatureService, IProjectService5 projectFeatureService, IProjectSource recentProjectSource)
+            : base(viewModelObservables, cloudStorageConnectionFeatureService)
+        {
+            _projectBrowseDirectoryFeatureService = projectBrowseDirectoryFeatureService;
+            _projectFeatureService = projectFeatureService;
+            AllRecentProjects = new ProjectListViewModel(Array.Empty<ProjectsListItem>());
+            SharedWithMeProjects = new ProjectListViewModel(Array.Empty<ProjectsListItem>());
+
+            recentProjectSource.ObserveProjects().Subscribe(SetRecentLocalProjectInfos);
+            recentProjectSource.ObserveOpenableDropboxProjects().Subscribe(SetDropboxProjectInfos);
+            openableProjectsObservable = recentProjectSource.ObserveProjects().Select(projects => projects.Count > 0);
+            _cloudStorageConnectionInitializedObservable = cloudStorageConnectionFeatureService.ObserveConnections()
+                .Select(connections => ObservableBoolean.Changed);
+        }
 
         public PathStorageInfo ProjectLocationStorageInfo { get; private set; }
 

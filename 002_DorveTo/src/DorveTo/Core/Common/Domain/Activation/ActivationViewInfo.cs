@@ -1,0 +1,38 @@
+using DorveTo.Core.Common.Domain.ProductVersion;
+
+namespace DorveTo.Core.Common.Domain.Activation
+{
+    /// <summary>
+    /// One snapshot of the sign-in and licence state, as the account page shows it.
+    /// </summary>
+    internal sealed class ActivationViewInfo
+    {
+        public bool IsAuthenticated { get; set; }
+
+        public string IdentityFullName { get; set; }
+
+        public string IdentityEmail { get; set; }
+
+        public string ActivationStatusMessage { get; set; }
+
+        public bool IsWarningActivationStatus { get; set; }
+
+        public bool IsErrorActivationStatus { get; set; }
+
+        public string ActivationStatusInvitation { get; set; }
+
+        public bool MustShowGoToPortalInvitation { get; set; }
+
+        public bool MustShowContactSupport { get; set; }
+
+        public string LicenseTypeDescription { get; set; }
+
+        public string AppProfileDescription { get; set; }
+
+        public string CurrentProductVersion { get; set; }
+
+        public Product CurrentProduct { get; set; }
+
+        public string DeviceId { get; set; }
+    }
+}
