@@ -1,7 +1,7 @@
 using System;
 
 /// <summary>
-/// A timed scope: disposing it ends the timing, and a tag can be given to it before then.
+/// A timed scope: tagged while open, ended on Dispose.
 /// </summary>
 internal interface ProjectLock : IDisposable
 {

@@ -1,7 +1,7 @@
 namespace DorveTo.Core.Common.Domain.ViewMode
 {
     /// <summary>
-    /// The view a TerrainCreator project opens in.
+    /// How a stored TCPX project is viewed.
     /// </summary>
     internal enum TcViewMode
     {
