@@ -1,0 +1,6 @@
+/// <summary>
+/// One entry of a project's stored settings.
+/// </summary>
+internal sealed class EntryInfo
+{
+}
