@@ -44,17 +44,17 @@ internal sealed class ProductBridge
         set { m_RecentlyOpenedProjectPathList = value; }
     }
 
-    IObservable<string> IProductCatalog.ProjectSelectedSubject => ProjectSelectedSubject;
-    IObservable<string> IProductCatalog.ProjectCreatedSubject => ProjectCreatedSubject;
-    IObservable<string> IProductCatalog.ProjectSavedSubject => ProjectSavedSubject;
-    IObservable<string> IProductCatalog.ProjectFileOpenedSubject => ProjectFileOpenedSubject;
-    IObservable<IEnumerable<string>> IProductCatalog.RecentlyOpenedProjectsListChangedSubject => RecentlyOpenedProjectsListChangedSubject;
-    IObservable<List<DropboxEntry>> IProductCatalog.DorveToReferenceVertexListChangedSubject => DorveToReferenceVertexListChangedSubject;
-    IObservable<List<DropboxEntry>> IProductCatalog.TerrainCreatorReferenceVertexListChangedSubject => TerrainCreatorReferenceVertexListChangedSubject;
-    IObservable<List<DropboxEntry>> IProductCatalog.DorveToAntennaVertexListChangedSubject => DorveToAntennaVertexListChangedSubject;
-    IObservable<List<DropboxEntry>> IProductCatalog.TerrainCreatorAntennaVertexListChangedSubject => TerrainCreatorAntennaVertexListChangedSubject;
-    IObservable<string> IProductCatalog.ProjectCurrentlySavingPreprocessSubject => ProjectCurrentlySavingPreprocessSubject;
-    IObservable<string> IProductCatalog.ProjectCurrentlySavingPostprocessSubject => ProjectCurrentlySavingPostprocessSubject;
+    IObservable<string> IProductCatalog.ObserveStatus() => ProjectSelectedSubject;
+    IObservable<string> IProductCatalog.ObserveError() => ProjectCreatedSubject;
+    IObservable<string> IProductCatalog.ObserveRootPath() => ProjectSavedSubject;
+    IObservable<string> IProductCatalog.ObserveTeamPath() => ProjectFileOpenedSubject;
+    IObservable<IEnumerable<string>> IProductCatalog.ObserveNames() => RecentlyOpenedProjectsListChangedSubject;
+    IObservable<List<DropboxEntry>> IProductCatalog.ObserveFolders() => DorveToReferenceVertexListChangedSubject;
+    IObservable<List<DropboxEntry>> IProductCatalog.ObserveFiles() => TerrainCreatorReferenceVertexListChangedSubject;
+    IObservable<List<DropboxEntry>> IProductCatalog.ObserveImages() => DorveToAntennaVertexListChangedSubject;
+    IObservable<List<DropboxEntry>> IProductCatalog.ObserveModels() => TerrainCreatorAntennaVertexListChangedSubject;
+    IObservable<string> IProductCatalog.ObservePersonalPath() => ProjectCurrentlySavingPreprocessSubject;
+    IObservable<string> IProductCatalog.ObserveCurrentPath() => ProjectCurrentlySavingPostprocessSubject;
 
     private static SecureString GetInitialPassword()
     {
@@ -84,21 +84,21 @@ internal sealed class ProductBridge
         return null;
     }
 
-    void IProductCatalog.AddRecentlyOpenedProject(string recentlyOpenedProjectPath)
+    void IProductCatalog.SelectFolder(string recentlyOpenedProjectPath)
     {
         RecentlyOpenedProjectPathList.Add(recentlyOpenedProjectPath);
         string[] recentlyOpenedProjectPathListForSerialization = GetRecentlyOpenedProjectPathListForSerialization();
         m_EventBus.SetCache(SecondarySetting.RecentlyOpenedProjectPathList, recentlyOpenedProjectPathListForSerialization);
     }
 
-    void IProductCatalog.RemoveRecentlyOpenedProject(string recentlyOpenedProjectPath)
+    void IProductCatalog.OpenFolder(string recentlyOpenedProjectPath)
     {
         RecentlyOpenedProjectPathList.Remove(recentlyOpenedProjectPath);
         string[] recentlyOpenedProjectPathListForSerialization = GetRecentlyOpenedProjectPathListForSerialization();
         m_EventBus.SetCache(SecondarySetting.RecentlyOpenedProjectPathList, recentlyOpenedProjectPathListForSerialization);
     }
 
-    void IProductCatalog.NotifyASuccessfulCreationTask(string projectPath, Product product)
+    void IProductCatalog.Upload(string projectPath, Product product)
     {
         SecondarySetting setting;
         switch (product)
@@ -122,7 +122,7 @@ internal sealed class ProductBridge
         m_EventBus.SetCache(setting, projectPath);
     }
 
-    void IProductCatalog.NotifyASuccessfulOpeningTask(string projectPath, Product product)
+    void IProductCatalog.Download(string projectPath, Product product)
     {
         SecondarySetting setting;
         switch (product)
@@ -146,7 +146,7 @@ internal sealed class ProductBridge
         m_EventBus.SetCache(setting, projectPath);
     }
 
-    void IProductCatalog.NotifyASuccessfulSavingTask(string projectPath, Product product)
+    void IProductCatalog.Delete(string projectPath, Product product)
     {
         SecondarySetting setting;
         switch (product)
@@ -170,7 +170,7 @@ internal sealed class ProductBridge
         m_EventBus.SetCache(setting, projectPath);
     }
 
-    void IProductCatalog.NotifyASuccessfulFileOpeningTask(string projectFilePath, Product product)
+    void IProductCatalog.Rename(string projectFilePath, Product product)
     {
         SecondarySetting setting;
         switch (product)
@@ -194,7 +194,7 @@ internal sealed class ProductBridge
         m_EventBus.SetCache(setting, projectFilePath);
     }
 
-    void IProductCatalog.SaveCurrentlyOpenedReferenceVertexList(IEnumerable<DropboxEntry> currentlyOpenedReferenceVertexList, Product product)
+    void IProductCatalog.UploadEntries(IEnumerable<DropboxEntry> currentlyOpenedReferenceVertexList, Product product)
     {
         switch (product)
         {
@@ -215,7 +215,7 @@ internal sealed class ProductBridge
         }
     }
 
-    void IProductCatalog.SaveCurrentlyOpenedAntennaVertexList(IEnumerable<DropboxEntry> currentlyOpenedAntennaVertexList, Product product)
+    void IProductCatalog.DownloadEntries(IEnumerable<DropboxEntry> currentlyOpenedAntennaVertexList, Product product)
     {
         switch (product)
         {

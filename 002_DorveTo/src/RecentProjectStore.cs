@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
+using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Threading.Tasks;
 using DorveTo.Core.Common.Domain.Project;
@@ -70,6 +71,60 @@ internal sealed class RecentProjectStore : AccountEvents, IProjectSource
     /// </summary>
     private readonly ISubject<ObservableBoolean> recentLocalProjectsInvalidatedSubject;
 
+
+    /// <summary>
+    /// The recent local projects of each product are kept as settings; the recent and
+    /// shared-with-me Dropbox projects come from the product catalog and are resolved against the
+    /// connected Dropbox accounts. Clearing the recent list empties and stores the local lists.
+    /// </summary>
+    public RecentProjectStore(IProductCatalog productCatalog, IDropboxService dropboxService, IDropboxConnectionService connectionService, EventBus eventBus)
+    {
+        this.productCatalog = productCatalog;
+        this.dropboxService = dropboxService;
+        this.eventBus = eventBus;
+        recentLocalProjectsInvalidatedSubject = new Subject<ObservableBoolean>();
+
+        SetRecentLocalProjects_DorveTo(new List<RecentProjectEntry>());
+        SetRecentLocalProjects_TerrainCreator(new List<RecentProjectEntry>());
+        SetRecentDropboxProjects_DorveTo(new List<DropboxEntry>());
+        SetRecentDropboxProjects_TerrainCreator(new List<DropboxEntry>());
+        SetSharedWithMeProjects_DorveTo(new List<DropboxEntry>());
+        SetSharedWithMeProjects_TerrainCreator(new List<DropboxEntry>());
+
+        var localDorveTo = eventBus.Cache(DrawingSettingKey.RecentProjectsDorveTo, new List<RecentProjectEntry>());
+        var localTerrainCreator = eventBus.Cache(DrawingSettingKey.RecentProjectsTerrainCreator, new List<RecentProjectEntry>());
+        localDorveTo.Subscribe(AddToRecentLocalProjects_DorveTo);
+        localTerrainCreator.Subscribe(AddToRecentLocalProjects_TerrainCreator);
+        productCatalog.ObserveFolders().Subscribe(AddToRecentDropboxProjects_DorveTo);
+        productCatalog.ObserveFiles().Subscribe(AddToRecentDropboxProjects_TerrainCreator);
+        productCatalog.ObserveImages().Subscribe(AddToSharedWithMeProjects_DorveTo);
+        productCatalog.ObserveModels().Subscribe(AddToSharedWithMeProjects_TerrainCreator);
+
+        recentLocalProjectsInvalidatedSubject.Subscribe(_ =>
+        {
+            foreach (var product in new[] { Product.DorveTo, Product.TerrainCreator })
+            {
+                var recentLocalProjects = GetRecentLocalProjects(product);
+                recentLocalProjects.Clear();
+                eventBus.SetCache(GetRecentProjectInfoListKind(product), recentLocalProjects);
+            }
+        });
+
+        recentDropboxProjects_DorveTo_Observable = localDorveTo.Select(list => GetProjectInfos(list));
+        recentDropboxProjects_TerrainCreator_Observable = localTerrainCreator.Select(list => GetProjectInfos(list));
+
+        var connections = connectionService.ObserveConnectionPairs();
+        ProjectBrowsingOpenableProjectsDto_Combine_Observable = CreateCombineProjectBrowsingObservable(
+            connections.Select(pair => GetLocalProjects(pair?.TeamAccount, RecentDropboxProjects_DorveTo)),
+            connections.Select(pair => GetSharedWithMeProjects(pair?.TeamAccount, SharedWithMeProjects_DorveTo)));
+        ProjectBrowsingOpenableProjectsDto_Merge_Observable = CreateMergeProjectBrowsingObservable(
+            CreateCombineProjectBrowsingObservable(
+                connections.Select(pair => GetLocalProjects(pair?.TeamAccount, RecentDropboxProjects_TerrainCreator)),
+                connections.Select(pair => GetSharedWithMeProjects(pair?.TeamAccount, SharedWithMeProjects_TerrainCreator))),
+            CreateCombineProjectBrowsingObservable(
+                connections.Select(pair => GetLocalShareProjects_PersonalOnly(pair?.PersonalAccount, RecentDropboxProjects_TerrainCreator)),
+                connections.Select(pair => GetSharedWithMeProjects_PersonalOnly(pair?.PersonalAccount, SharedWithMeProjects_TerrainCreator))));
+    }
 
     #region 属性方法
 
@@ -226,7 +281,7 @@ internal sealed class RecentProjectStore : AccountEvents, IProjectSource
         list.RemoveAll(p => string.Equals(p.ProjectFileRelativeToRootName, dropboxRelativeProjectFileFullName, StringComparison.OrdinalIgnoreCase));
         list.Insert(0, t);
         list.KeepFirst(100);
-        productCatalog.SaveRecentDropboxProjects(list, product);
+        productCatalog.UploadEntries(list, product);
     }
 
     void AccountEvents.UnpinProject(string dropboxRelativeProjectFileFullName, Product product)
@@ -253,7 +308,7 @@ internal sealed class RecentProjectStore : AccountEvents, IProjectSource
         list.KeepFirst(100);
         // Saves the cached shared list after the change, so that memory and storage hold the same
         // entries.
-        productCatalog.SaveSharedWithMeDropboxProjects(list, product);
+        productCatalog.DownloadEntries(list, product);
     }
 
 
@@ -275,7 +330,7 @@ internal sealed class RecentProjectStore : AccountEvents, IProjectSource
         // Only removes entries; nothing is inserted. Removing a path that is not in the list still
         // saves the list unchanged.
         recentDropboxProjects.RemoveAll(p => string.Equals(p.ProjectFileRelativeToRootName, dropboxRelativeProjectFileFullName, StringComparison.OrdinalIgnoreCase));
-        productCatalog.SaveRecentDropboxProjects(recentDropboxProjects, product);
+        productCatalog.UploadEntries(recentDropboxProjects, product);
     }
 
     void AccountEvents.DeleteProject(string dropboxRelativeProjectFileFullName, Product product)
@@ -296,7 +351,7 @@ internal sealed class RecentProjectStore : AccountEvents, IProjectSource
         // Removes the path from the shared-with-me list of the product, matching it
         // case-insensitively, and then saves the list.
         sharedWithMeDropboxProjects.RemoveAll(p => string.Equals(p.ProjectFileRelativeToRootName, dropboxRelativeProjectFileFullName, StringComparison.OrdinalIgnoreCase));
-        productCatalog.SaveSharedWithMeDropboxProjects(sharedWithMeDropboxProjects, product);
+        productCatalog.DownloadEntries(sharedWithMeDropboxProjects, product);
     }
     #endregion
 
@@ -310,15 +365,15 @@ internal sealed class RecentProjectStore : AccountEvents, IProjectSource
     {
         // Stores empty recent cloud-folder lists for both products. This changes only storage; the
         // cached lists in this object are left as they are.
-        productCatalog.SaveRecentDropboxProjects(new List<DropboxEntry>(), Product.TerrainCreator);
-        productCatalog.SaveRecentDropboxProjects(new List<DropboxEntry>(), Product.DorveTo);
+        productCatalog.UploadEntries(new List<DropboxEntry>(), Product.TerrainCreator);
+        productCatalog.UploadEntries(new List<DropboxEntry>(), Product.DorveTo);
     }
 
     void AccountEvents.RefreshDropboxProjects()
     {
         // Clears the stored shared-with-me lists of both products.
-        productCatalog.SaveSharedWithMeDropboxProjects(new List<DropboxEntry>(), Product.TerrainCreator);
-        productCatalog.SaveSharedWithMeDropboxProjects(new List<DropboxEntry>(), Product.DorveTo);
+        productCatalog.DownloadEntries(new List<DropboxEntry>(), Product.TerrainCreator);
+        productCatalog.DownloadEntries(new List<DropboxEntry>(), Product.DorveTo);
     }
     #endregion
 
