@@ -156,7 +156,7 @@ internal sealed class AnnotationStyler : IAnnotationStyler
         // Only highlight features with at least one measurement are restyled.
         var features = m_items.GetBaseItems()
             .OfType<HighlightFeature>()
-            .Where(feature => feature.GetMeasurements().Any())
+            .Where(feature => feature.GetRecords().Any())
             .ToList();
 
         var textColor = m_drawingStyle.TextColor;

@@ -39,7 +39,7 @@ internal sealed partial class AnnotationSynchronizer
             .Subscribe(_ => PropogateSettingsFromProject());
         _ = pagedSource.ObserveCounts()
             .Subscribe(OnWatchedQueueCountChanged);
-        _ = drawingStateSource.ObserveOperations()
+        _ = drawingStateSource.GetProjectItemOperations()
             .Subscribe(OnCollectionChanged);
     }
 
@@ -50,9 +50,9 @@ internal sealed partial class AnnotationSynchronizer
     private IMeasurementSource QueryWatchedItems(HighlightFeature h)
     {
         var maxCount = _pagedSource.GetItemAt(null, 100);
-        IMeasurementSource result = h.IsInclusive()
-            ? _itemResolver.Resolve(h.AsIfInclusive())
-            : _pagedSource.GetItemAt(h.TryGetMinCount().Value, 100);
+        IMeasurementSource result = h.HasSurface()
+            ? _itemResolver.Resolve(h.GetSurface())
+            : _pagedSource.GetItemAt(h.GetReferenceStateId().Value, 100);
         return _itemResolver.Merge(maxCount, result, null);
     }
 
@@ -146,7 +146,7 @@ internal sealed partial class AnnotationSynchronizer
         // progressReporter stays null and reporting becomes a no-op.
         if(items.Any(x => x.IsDirty()))
         {
-            progressReporter = await _progressDialogService.CreateOperationWithCancel(
+            progressReporter = await _progressDialogService.LoadAdditionalContent(
                 UpdatingAnnotations,
                 CancelingDots);
         }

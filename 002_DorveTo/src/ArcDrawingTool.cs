@@ -357,7 +357,7 @@ internal sealed class ArcDrawingTool : SurveyMapViewModelBase
     {
         if (arcLine != null)
         {
-            graphicsLayer.Remove(arcLine);
+            graphicsLayer.Visit(arcLine);
             arcLine = null;
         }
 
@@ -368,7 +368,7 @@ internal sealed class ArcDrawingTool : SurveyMapViewModelBase
     {
         if (chordLine != null)
         {
-            graphicsLayer.Remove(chordLine);
+            graphicsLayer.Visit(chordLine);
             chordLine = null;
         }
     }
@@ -377,13 +377,13 @@ internal sealed class ArcDrawingTool : SurveyMapViewModelBase
     {
         if (startMarker != null)
         {
-            graphicsLayer.Remove(startMarker);
+            graphicsLayer.Visit(startMarker);
             startMarker = null;
         }
 
         if (endMarker != null)
         {
-            graphicsLayer.Remove(endMarker);
+            graphicsLayer.Visit(endMarker);
             endMarker = null;
         }
     }
@@ -439,8 +439,8 @@ internal sealed class ArcDrawingTool : SurveyMapViewModelBase
                 return;
             }
 
-            edgeColorizer.UpdateLinePath(arcLine, path);
-            edgeColorizer.SetLineColor(arcLine, color);
+            edgeColorizer.SetBoundaryPoints(arcLine, path);
+            edgeColorizer.SetBoundaryColor(arcLine, color);
         }
 
         void UpdateChord()
@@ -453,7 +453,7 @@ internal sealed class ArcDrawingTool : SurveyMapViewModelBase
                 return;
             }
 
-            edgeColorizer.UpdateLinePath(chordLine, path);
+            edgeColorizer.SetBoundaryPoints(chordLine, path);
         }
 
         void UpdateMarkers()
@@ -466,8 +466,8 @@ internal sealed class ArcDrawingTool : SurveyMapViewModelBase
             }
             else
             {
-                edgeColorizer.MovePoint(startMarker, startPoint);
-                edgeColorizer.SetPointColor(startMarker, startColor);
+                edgeColorizer.SetMarkerPosition(startMarker, startPoint);
+                edgeColorizer.SetMarkerColor(startMarker, startColor);
             }
 
             Color endColor = (snappedCandidate?.IsEndSnap() ?? false) ? Colors.Green : vertexColor;
@@ -478,8 +478,8 @@ internal sealed class ArcDrawingTool : SurveyMapViewModelBase
                 return;
             }
 
-            edgeColorizer.MovePoint(endMarker, endPoint);
-            edgeColorizer.SetPointColor(endMarker, endColor);
+            edgeColorizer.SetMarkerPosition(endMarker, endPoint);
+            edgeColorizer.SetMarkerColor(endMarker, endColor);
         }
     }
 

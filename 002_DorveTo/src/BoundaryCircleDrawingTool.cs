@@ -124,7 +124,7 @@ internal sealed class BoundaryCircleDrawingTool : SurveyMapViewModelBase
         SetDrawingMode(BreaklineStatus.None);
         if (circlePreview != null)
         {
-            graphicsLayer.Remove(circlePreview);
+            graphicsLayer.Visit(circlePreview);
         }
         measurementSource?.Dispose();
     }
@@ -325,12 +325,12 @@ internal sealed class BoundaryCircleDrawingTool : SurveyMapViewModelBase
             }
             else
             {
-                edgeColorizer.UpdateGeometry(circlePreview, outline);
+                edgeColorizer.SetBoundaryPoints(circlePreview, outline);
             }
         }
         else if (circlePreview != null)
         {
-            graphicsLayer.Remove(circlePreview);
+            graphicsLayer.Visit(circlePreview);
             circlePreview = null;
         }
 
@@ -349,8 +349,8 @@ internal sealed class BoundaryCircleDrawingTool : SurveyMapViewModelBase
             }
             else
             {
-                edgeColorizer.UpdateText(radiusLabel, text);
-                edgeColorizer.UpdatePosition(radiusLabel, labelPosition);
+                edgeColorizer.SetLabelText(radiusLabel, text);
+                edgeColorizer.SetLabelPosition(radiusLabel, labelPosition);
             }
 
             if (radiusLine == null)
@@ -360,18 +360,18 @@ internal sealed class BoundaryCircleDrawingTool : SurveyMapViewModelBase
                 // there is no radius line.
                 return;
             }
-            edgeColorizer.UpdateGeometry(radiusLine, radius);
+            edgeColorizer.SetBoundaryPoints(radiusLine, radius);
             return;
         }
 
         if (radiusLabel != null)
         {
-            graphicsLayer.Remove(radiusLabel);
+            graphicsLayer.Visit(radiusLabel);
             radiusLabel = null;
         }
         if (radiusLine != null)
         {
-            graphicsLayer.Remove(radiusLine);
+            graphicsLayer.Visit(radiusLine);
             radiusLine = null;
         }
     }

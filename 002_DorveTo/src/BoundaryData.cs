@@ -25,7 +25,7 @@ internal sealed class BoundaryData : IActiveSelectionView, IFlagProvider2 {
     /// Visibility and enabled state always come from the wrapped shape.
     /// </summary>
     bool IActiveSelectionView.IsSelectionVisible() {
-        return GetInner().IsVisible();
+        return GetInner().IsVisible;
     }
 
     public ItemList GetSelectionTarget() {

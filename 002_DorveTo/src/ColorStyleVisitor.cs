@@ -55,7 +55,7 @@ internal sealed class ColorStyleVisitor : ItemVisitorBase2
             symbol.SetAnnotationColor(_color);
             if (symbol.GetScope() != null && _color.HasValue)
             {
-                _edgeColorizer.ApplyColor(symbol.GetScope(), _color.Value);
+                _edgeColorizer.SetLabelColor(symbol.GetScope(), _color.Value);
             }
             SetColorChanged(true);
         }
@@ -73,14 +73,14 @@ internal sealed class ColorStyleVisitor : ItemVisitorBase2
             border.SetAnnotationColor(_color);
             if (_color.HasValue)
             {
-                foreach (var key in border.GetSegments().Keys)
+                foreach (var key in border.GetMultipoints().Keys)
                 {
                     // Looks the segment up again by key on each pass. Segments with a null
                     // secondary value are skipped.
-                    var segment = border.GetSegments()[key];
+                    var segment = border.GetMultipoints()[key];
                     if (segment.GetSecondaryValue() != null)
                     {
-                        _edgeColorizer.ApplyColor(segment.GetSecondaryValue(), _color.Value);
+                        _edgeColorizer.SetLabelColor(segment.GetSecondaryValue(), _color.Value);
                     }
                 }
             }
@@ -98,7 +98,7 @@ internal sealed class ColorStyleVisitor : ItemVisitorBase2
             style.AnnotationColor = _color;
             if (style.GetTinSurface() != null && _color.HasValue)
             {
-                _edgeColorizer.ApplyColor(style.GetTinSurface(), _color.Value);
+                _edgeColorizer.SetLabelColor(style.GetTinSurface(), _color.Value);
             }
             SetColorChanged(true);
         }
@@ -114,7 +114,7 @@ internal sealed class ColorStyleVisitor : ItemVisitorBase2
             properties.SetAnnotationColor(_color);
             if (properties.GetParent() != null && _color.HasValue)
             {
-                _edgeColorizer.ApplyColor(properties.GetParent(), _color.Value);
+                _edgeColorizer.SetLabelColor(properties.GetParent(), _color.Value);
             }
             SetColorChanged(true);
         }
@@ -130,7 +130,7 @@ internal sealed class ColorStyleVisitor : ItemVisitorBase2
             projectItem.SetAnnotationColor(_color);
             if (projectItem.GetStyle() != null && _color.HasValue)
             {
-                _edgeColorizer.ApplyColor(projectItem.GetStyle(), _color.Value);
+                _edgeColorizer.SetLabelColor(projectItem.GetStyle(), _color.Value);
             }
             SetColorChanged(true);
         }
@@ -149,7 +149,7 @@ internal sealed class ColorStyleVisitor : ItemVisitorBase2
             {
                 if (fill.GetOwner() != null)
                 {
-                    _edgeColorizer.ApplyColor(fill.GetOwner(), _color.Value);
+                    _edgeColorizer.SetLabelColor(fill.GetOwner(), _color.Value);
                 }
                 if (fill.GetChildren() != null)
                 {
@@ -157,7 +157,7 @@ internal sealed class ColorStyleVisitor : ItemVisitorBase2
                     {
                         if (child != null)
                         {
-                            _edgeColorizer.ApplyColor(child, _color.Value);
+                            _edgeColorizer.SetLabelColor(child, _color.Value);
                         }
                     }
                 }
@@ -176,7 +176,7 @@ internal sealed class ColorStyleVisitor : ItemVisitorBase2
             layer.SetAnnotationColor(_color);
             if (layer.GetOwner() != null && _color.HasValue)
             {
-                _edgeColorizer.ApplyColor(layer.GetOwner(), _color.Value);
+                _edgeColorizer.SetLabelColor(layer.GetOwner(), _color.Value);
             }
             SetColorChanged(true);
         }
@@ -192,7 +192,7 @@ internal sealed class ColorStyleVisitor : ItemVisitorBase2
             callout.SetAnnotationColor(_color);
             if (callout.GetAnchor() != null && _color.HasValue)
             {
-                _edgeColorizer.ApplyColor(callout.GetAnchor(), _color.Value);
+                _edgeColorizer.SetLabelColor(callout.GetAnchor(), _color.Value);
             }
             SetColorChanged(true);
         }

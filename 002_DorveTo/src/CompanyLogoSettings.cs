@@ -385,7 +385,7 @@ internal sealed partial class CompanyLogoSettings : IValidationSession, ILogoPat
     {
         var key = FormatCompanyLogoRepositoryId(companyLogoRepoId);
 
-        mEventBus.SetAppSetting(SecondarySetting.CustomCompanyLogoRepositoryId,
+        mEventBus.SetCache(SecondarySetting.CustomCompanyLogoRepositoryId,
                                 key);
     }
 

@@ -132,11 +132,11 @@ internal sealed class CoordinateEventHandler : ItemVisitor2
 
     public override void Visit(AreaResult result)
     {
-        Rectangle2 bounds = GeometryExtensions5.ToShape(result.GetOutline());
+        Rectangle2 bounds = GeometryExtensions5.ToShape(result.GetClipPolygon());
         // Pads a flat area by 1 unit above and below its elevation, so the envelope is not zero
         // high.
         double margin = 1d;
-        Envelope envelope = new Envelope(bounds.GetMinX(), bounds.GetMinY(), result.GetElevation() - margin, bounds.GetMaxX(), bounds.GetMaxY(), result.GetElevation() + margin);
+        Envelope envelope = new Envelope(bounds.GetMinX(), bounds.GetMinY(), result.GetWaterLevel() - margin, bounds.GetMaxX(), bounds.GetMaxY(), result.GetWaterLevel() + margin);
         flightController.SetOptions(envelope);
     }
 

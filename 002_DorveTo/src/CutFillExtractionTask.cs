@@ -231,7 +231,7 @@ internal sealed class CutFillExtractionTask : SurveyMapViewModelBase
   {
     if (!this.criticalSectionFlag.IsOpen())
       return;
-    Vector32? clickedPoint = this.selectionState.GetClickedPoint();
+    Vector32? clickedPoint = this.selectionState.GetSelectedKfl();
     if (!clickedPoint.HasValue)
       return;
     // Extraction is posted to the scheduler rather than run inline from the change notification.
@@ -247,7 +247,7 @@ internal sealed class CutFillExtractionTask : SurveyMapViewModelBase
         return;
       try
       {
-        using (IProgressReporter progress = await this.progressDialogService.ShowProgressAsync(StringResources.ExtractingCutFillArea, StringResources.CancelingDots))
+        using (IProgressReporter progress = await this.progressDialogService.LoadAdditionalContent(StringResources.ExtractingCutFillArea, StringResources.CancelingDots))
         {
           // With fresh contours the whole progress range goes to area extraction.
           Func<double, Task> reporter = progress.OnStartAsync();
@@ -272,8 +272,8 @@ internal sealed class CutFillExtractionTask : SurveyMapViewModelBase
   private async Task ExtractArea(Point2D point, Func<double, Task> reporter)
   {
     IMeasurementSource surfaceSource;
-    if (this.compositeItem.UsesReferenceSurface())
-      surfaceSource = this.itemResolver.Resolve(this.compositeItem.GetReferenceSurface());
+    if (this.compositeItem.HasSurface())
+      surfaceSource = this.itemResolver.Resolve(this.compositeItem.GetSurface());
     else
       surfaceSource = this.pagedSource.GetItemAt(this.compositeItem.GetSourceIndex().Value, 100);
     IMeasurementSource baseSource = this.pagedSource.GetItemAt(null, 100);
@@ -331,8 +331,8 @@ internal sealed class CutFillExtractionTask : SurveyMapViewModelBase
       Surface2 clippedSurface = null;
       // Only with a reference surface is a surface slice clipped to the region attached to the
       // item.
-      if (this.compositeItem.UsesReferenceSurface())
-        clippedSurface = MeshExtensions.SliceByPolygon(this.compositeItem.GetReferenceSurface(), area);
+      if (this.compositeItem.HasSurface())
+        clippedSurface = MeshExtensions.SliceByPolygon(this.compositeItem.GetSurface(), area);
       // Item creation happens within one batched list update.
       using (this.observableList.BeginUpdate())
       {
@@ -353,14 +353,14 @@ internal sealed class CutFillExtractionTask : SurveyMapViewModelBase
     if (unitSet.HasValue)
       interval = MeasurementSystemHelper.ConvertTo(LengthUnit.Meter, unitSet.Value.LengthUnit, 0.25);
     IMeasurementSource surfaceSource;
-    if (this.compositeItem.UsesReferenceSurface())
+    if (this.compositeItem.HasSurface())
     {
       UnitSet currentUnitSet = this.unitSettings.GetCurrentUnitSet();
       double verticalOffset = MeasurementSystemHelper.ConvertTo(LengthUnit.Meter, currentUnitSet.LengthUnit, 0.2);
       // The reference surface is expanded by six intervals horizontally; with a 0.25 m interval
       // that is 1.5 m.
       double horizontalOffset = 6.0 * interval;
-      Surface2 expandedSurface = this.ExpandSurface(this.compositeItem.GetReferenceSurface(), horizontalOffset, verticalOffset);
+      Surface2 expandedSurface = this.ExpandSurface(this.compositeItem.GetSurface(), horizontalOffset, verticalOffset);
       surfaceSource = this.itemResolver.Resolve(expandedSurface);
     }
     else

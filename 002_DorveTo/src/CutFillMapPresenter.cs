@@ -246,10 +246,10 @@ internal sealed class CutFillMapPresenter : CutFillMapFeatureService, IStatusNot
 
         // Prefers the entry matching the current stream index and the excluded value; otherwise
         // falls back to the first entry, and with no entries keeps 0 and 10.
-        var cutFill = cellMap.CutFillArray
+        var cutFill = cellMap.GetRecords()
             .FirstOrDefault(
                 c => c.GetFirstIndex() == _eventStreamProvider.GetIndex()
-                     && c.GetSecondIndex() == cellMap.ExcludedValue);
+                     && c.GetSecondIndex() == cellMap.GetReferenceStateId());
 
         if (cutFill != null)
         {
@@ -260,7 +260,7 @@ internal sealed class CutFillMapPresenter : CutFillMapFeatureService, IStatusNot
         }
         else
         {
-            var backUp = cellMap.CutFillArray.FirstOrDefault();
+            var backUp = cellMap.GetRecords().FirstOrDefault();
             if (backUp != null)
             {
                 min = Math.Min(backUp.GetHeight(), Math.Abs(backUp.GetZ()));

@@ -67,7 +67,7 @@ internal sealed class CutFillReportProvider : IMeshBuilder
     /// </summary>
     string[,] IMeshBuilder.GetLabels()
     {
-        var cursorPosition = _selectionState.GetCursorPosition();
+        var cursorPosition = _selectionState.GetSelectedKfl();
 
         if (!cursorPosition.HasValue)
         {

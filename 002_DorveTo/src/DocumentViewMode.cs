@@ -124,10 +124,10 @@ internal abstract class PolylineEditor : SurveyMapViewModelBase
 
     protected sealed override void ResetDrawingState()
     {
-        foreach (var item in vertexMarks) graphicsLayer.Remove(item);
-        if (polygonMark != null) graphicsLayer.Remove(polygonMark);
-        if (lineMark != null) graphicsLayer.Remove(lineMark);
-        if (cursorLineMark != null) graphicsLayer.Remove(cursorLineMark);
+        foreach (var item in vertexMarks) graphicsLayer.Visit(item);
+        if (polygonMark != null) graphicsLayer.Visit(polygonMark);
+        if (lineMark != null) graphicsLayer.Visit(lineMark);
+        if (cursorLineMark != null) graphicsLayer.Visit(cursorLineMark);
     }
 
     protected sealed override void OnExitDrawingMode()
@@ -354,26 +354,26 @@ internal abstract class PolylineEditor : SurveyMapViewModelBase
         {
             foreach (var temp in vertexMarks)
             {
-                graphicsLayer.Remove(temp);
+                graphicsLayer.Visit(temp);
             }
 
             vertexMarks.Clear();
 
             if (polygonMark != null)
             {
-                graphicsLayer.Remove(polygonMark);
+                graphicsLayer.Visit(polygonMark);
                 polygonMark = null;
             }
 
             if (lineMark != null)
             {
-                graphicsLayer.Remove(lineMark);
+                graphicsLayer.Visit(lineMark);
                 lineMark = null;
             }
 
             if (cursorLineMark != null)
             {
-                graphicsLayer.Remove(cursorLineMark);
+                graphicsLayer.Visit(cursorLineMark);
                 cursorLineMark = null;
             }
 

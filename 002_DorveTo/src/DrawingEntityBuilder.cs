@@ -366,7 +366,7 @@ internal sealed class DrawingEntityBuilder : ItemVisitor2
             LayerId = area.GetLayerId(),
             TerrainStateId = area.GetHeight(),
             ClipPolygon = GetGeometry(area.GetClipPolygon()),
-            Level = area.GetLevel()
+            Level = area.GetWaterLevel()
         };
 
         theObjects.Add(serializable);

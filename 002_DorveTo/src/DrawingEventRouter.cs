@@ -42,7 +42,7 @@ internal sealed partial class DrawingEventRouter
         {
             foreach (HighlightFeature feature in GetFeatures())
             {
-                if (!GeometryExtensions.Overlaps(GeometryExtensions.BoundsOf(GeometryExtensions5.ToPointList(feature.GetShape())), area))
+                if (!GeometryExtensions.Overlaps(GeometryExtensions.BoundsOf(GeometryExtensions5.ToPointList(feature.GetOutline())), area))
                 {
                     continue;
                 }

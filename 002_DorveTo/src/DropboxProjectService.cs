@@ -271,7 +271,7 @@ internal sealed class DropboxProjectService : IDropboxService3
 				// MarkSix keeps its local project folder under its own key; every other product
 				// shares the secondary key.
 				var optionSharingFolderPath = product == Product.MarkSix ? DrawingSettingKey.LocalProjectDirectory : DrawingSettingKey.SecondaryLocalProjectDirectory;
-				eventBus.SaveSetting(optionSharingFolderPath, fullDirectory);
+				eventBus.SetCache(optionSharingFolderPath, fullDirectory);
 				break;
 			case ProjectStorageType.DropboxTeam:
 				// The team path is stored relative to the primary connection's root, so this
@@ -322,26 +322,26 @@ internal sealed class DropboxProjectService : IDropboxService3
 	{
 		// As with the local project folder, MarkSix uses its own key and every other product
 		// shares the secondary one.
-		eventBus.SaveSetting(ProductInfoHelper.Product == Product.MarkSix ? DrawingSettingKey.LocalSharedFolder : DrawingSettingKey.SecondaryLocalSharedFolder, localSharedFolderPath);
+		eventBus.SetCache(ProductInfoHelper.Product == Product.MarkSix ? DrawingSettingKey.LocalSharedFolder : DrawingSettingKey.SecondaryLocalSharedFolder, localSharedFolderPath);
 	}
 
 	//==============================================================================================================
 	void IDropboxService3.SetExportFolderPath(string path)
 	{
 		// Export, import and report folders each use one key shared by all products.
-		eventBus.SaveSetting(DrawingSettingKey.ExportFolderPath, path);
+		eventBus.SetCache(DrawingSettingKey.ExportFolderPath, path);
 	}
 
 	//==============================================================================================================
 	void IDropboxService3.SetImportFolderPath(string path)
 	{
-		eventBus.SaveSetting(DrawingSettingKey.ImportFolderPath, path);
+		eventBus.SetCache(DrawingSettingKey.ImportFolderPath, path);
 	}
 
 	//==============================================================================================================
 	void IDropboxService3.SetReportFolderPath(string path)
 	{
-		eventBus.SaveSetting(DrawingSettingKey.ReportFolderPath, path);
+		eventBus.SetCache(DrawingSettingKey.ReportFolderPath, path);
 	}
 
 	//==============================================================================================================

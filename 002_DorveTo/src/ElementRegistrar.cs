@@ -238,7 +238,7 @@ internal sealed class ElementRegistrar : ItemVisitor2
 				ColorValue shape = PointSymbolConverter.ConvertShape(border.GetShape());
 				IPlottedItem plotted = _drawingFactory.CreatePoint(
 					layer, border.IsVisible, border.GetColor(), shape, border.GetSize(), true);
-				border.GetPoints()[layer] = new ValuePair(plotted, null);
+				border.GetMultipoints()[layer] = new ValuePair(plotted, null);
 				_elementLookup.Add((IFlagProvider2)plotted, border);
 			}
 
@@ -268,7 +268,7 @@ internal sealed class ElementRegistrar : ItemVisitor2
 			// The clip polygon is lifted to the area's single elevation before being closed into a
 			// ring, so the arrow surface is flat.
 			Surface2 surface = ContourBuilder.BuildShape(GeometryExtensions5.BuildRing(
-				result.GetClipPolygon().Select(point => new Vector32(point.X, point.Y, area.GetElevation()))));
+				result.GetClipPolygon().Select(point => new Vector32(point.X, point.Y, area.GetWaterLevel()))));
 			// Fixed color with alpha 128, about half transparent.
 			area.SetArrow(_drawingFactory.CreateArrow(surface, Color.FromArgb(128, 16, 144, 255), area.IsVisible, true));
 			_elementLookup.Add((IFlagProvider2)area.GetArrow(), area);

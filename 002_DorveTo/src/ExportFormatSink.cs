@@ -81,27 +81,27 @@ internal sealed class ExportFormatSink : IExportFormatSelector
     /// </summary>
     void IExportFormatSelector.SetSurveyFormat(SurveyExportFormat format)
     {
-        eventBus.Publish(DrawingSettingKey.SurveyExportFormat, format);
+        eventBus.SetCache(DrawingSettingKey.SurveyExportFormat, format);
     }
 
     void IExportFormatSelector.SetTerrainImageFormat(TerrainImageExportFormat format)
     {
-        eventBus.Publish(DrawingSettingKey.TerrainImageExportFormat, format);
+        eventBus.SetCache(DrawingSettingKey.TerrainImageExportFormat, format);
     }
 
     void IExportFormatSelector.SetStockpileFormat(StockpileExportFormat format)
     {
-        eventBus.Publish(DrawingSettingKey.StockpileExportFormat, format);
+        eventBus.SetCache(DrawingSettingKey.StockpileExportFormat, format);
     }
 
     void IExportFormatSelector.SetCutFillMapFormat(CutFillMapExportFormat format)
     {
-        eventBus.Publish(DrawingSettingKey.CutFillMapExportFormat, format);
+        eventBus.SetCache(DrawingSettingKey.CutFillMapExportFormat, format);
     }
 
     void IExportFormatSelector.SetProfileFormat(ProfileExportFormat format)
     {
-        eventBus.Publish(DrawingSettingKey.ProfileExportFormat, format);
+        eventBus.SetCache(DrawingSettingKey.ProfileExportFormat, format);
     }
 
     /// <summary>

@@ -139,7 +139,7 @@ internal sealed partial class ExportViewModel2 : IExportService4, IStatusStreams
 
         // The dialog is disposed when the using block ends, so it closes after the last step even
         // if a step throws.
-        using (var progress = await this.progressDialogService.ShowProgressAsync(
+        using (var progress = await this.progressDialogService.LoadAdditionalContent(
                    VolumeOperationsResources.VolumeCalculationProgressViewCaption,
                    StringResources.CancelingDots))
         {

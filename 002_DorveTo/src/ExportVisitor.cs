@@ -70,7 +70,7 @@ internal sealed class ExportVisitor : ToolBase
 
 	protected override void ApplyHxa(HighlightFeature feature, string layer)
 	{
-		writer.__n6525a3caa29121a2989f2496(feature.GetName(), GeometryExtensions5.ToClosedPolygon(feature.__n985fa0db26e2128d25ddd7be()));
+		writer.__n6525a3caa29121a2989f2496(feature.GetName(), GeometryExtensions5.ToClosedPolygon(feature.GetOutline()));
 	}
 
 	/// <summary>

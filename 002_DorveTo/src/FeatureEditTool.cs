@@ -107,19 +107,19 @@ internal sealed class FeatureEditTool : SurveyMapViewModelBase
     {
         if (mLineToDelete != null)
         {
-            mGraphicsLayer.Delete(mLineToDelete);
+            mGraphicsLayer.Visit(mLineToDelete);
             mLineToDelete = null;
         }
 
         if (mLineToRedraw != null)
         {
-            mGraphicsLayer.Delete(mLineToRedraw);
+            mGraphicsLayer.Visit(mLineToRedraw);
             mLineToRedraw = null;
         }
 
         foreach (var i in mPointRenderingInfos)
         {
-            mGraphicsLayer.Delete(i);
+            mGraphicsLayer.Visit(i);
         }
 
         SetTargetVisibility(true);
@@ -293,7 +293,7 @@ internal sealed class FeatureEditTool : SurveyMapViewModelBase
 
         // Only markers owned by this tool count; the first selected one found becomes the
         // highlight, and anything else clears it.
-        var meshPointRenderingInfos = mSelectionState.GetSelectedItems()
+        var meshPointRenderingInfos = mSelectionState.GetSelectedList()
             .Select(i => i.GetDrawable())
             .OfType<IPlottedItem>();
 
@@ -334,13 +334,13 @@ internal sealed class FeatureEditTool : SurveyMapViewModelBase
 
         if (mLineToDelete != null)
         {
-            mGraphicsLayer.Delete(mLineToDelete);
+            mGraphicsLayer.Visit(mLineToDelete);
             mLineToDelete = null;
         }
 
         if (mLineToRedraw != null)
         {
-            mGraphicsLayer.Delete(mLineToRedraw);
+            mGraphicsLayer.Visit(mLineToRedraw);
             mLineToRedraw = null;
         }
 
@@ -353,7 +353,7 @@ internal sealed class FeatureEditTool : SurveyMapViewModelBase
 
         foreach (var i in mPointRenderingInfos)
         {
-            mGraphicsLayer.Delete(i);
+            mGraphicsLayer.Visit(i);
         }
         // Old markers are deleted before the list is cleared so no drawn item is left without a
         // reference.
@@ -460,12 +460,12 @@ internal sealed class FeatureEditTool : SurveyMapViewModelBase
             }
             else
             {
-                mEdgeColorizer.UpdateLine(mLineToRedraw, polygon);
+                mEdgeColorizer.SetBoundaryPoints(mLineToRedraw, polygon);
             }
         }
         else if (mLineToRedraw != null)
         {
-            mGraphicsLayer.Delete(mLineToRedraw);
+            mGraphicsLayer.Visit(mLineToRedraw);
             mLineToRedraw = null;
         }
 
@@ -480,7 +480,7 @@ internal sealed class FeatureEditTool : SurveyMapViewModelBase
                 color = SurveyColors.Highlight;
             }
 
-            mEdgeColorizer.Recolor(mPointRenderingInfos[i], color);
+            mEdgeColorizer.SetMarkerColor(mPointRenderingInfos[i], color);
         }
     }
 

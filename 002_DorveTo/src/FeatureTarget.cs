@@ -778,9 +778,9 @@ sealed class FeatureTarget : ISelectionState, IGeometryEditor {
     IList<BoundaryData> boundaries = _segmentBoundaries [segment];
     for (int i = boundaries.Count - 1; i >= 0; i--) {
       BoundaryData boundary = boundaries [i];
-      if (boundary.GetInner ().IsVisible || boundary.GetInner ().IsHighlighted ()) {
+      if (boundary.GetInner ().IsVisible || boundary.GetInner ().IsSelected) {
         // Boundaries snap within twice their snap radius, for example 6 for a radius of 3.
-        float tolerance = boundary.GetInner ().GetSnapRadius () * 2f;
+        float tolerance = boundary.GetInner ().LineWidth * 2f;
         TimedSample? snap = PointSnapper.FindSnapTarget (segment, target, tolerance, scale);
         if (snap.HasValue) {
           results.Add (new Tuple<TimedSample, IFlagProvider2> (snap.Value, boundary));

@@ -63,7 +63,7 @@ internal sealed class SelectionStore
                 }
             } );
 
-        drawingStateSource.__ncf8d017ab895131685d8741d().Subscribe(
+        drawingStateSource.GetPropertyDescriptors().Subscribe(
             l =>
             {
                 foreach( var descriptor in l )

@@ -481,7 +481,7 @@ internal sealed class GroupLayerRegistry : IEventStreamProvider, IIndexedSource,
                 }
 
                 shapeOwners.Remove(label);
-                graphicsLayer.Remove(label);
+                graphicsLayer.Visit(label);
             }
 
             settings.SetGridLabels(null);
@@ -584,7 +584,7 @@ internal sealed class GroupLayerRegistry : IEventStreamProvider, IIndexedSource,
                 if (label != null)
                 {
                     shapeOwners.Remove(label);
-                    graphicsLayer.Remove(label);
+                    graphicsLayer.Visit(label);
                     settings.GetGridLabels()[point] = null;
                 }
 
@@ -605,7 +605,7 @@ internal sealed class GroupLayerRegistry : IEventStreamProvider, IIndexedSource,
     /// </summary>
     private static bool HasNoReference(HighlightFeature feature)
     {
-        return !feature.GetReferenceSurfaceId().HasValue && !feature.UsesFlatReference();
+        return !feature.GetReferenceStateId().HasValue && !feature.HasSurface();
     }
 
     /// <summary>
@@ -665,7 +665,7 @@ internal sealed class GroupLayerRegistry : IEventStreamProvider, IIndexedSource,
         foreach (IActiveSelectionView feature in style.GetTinFeatures())
         {
             shapeOwners.Remove(feature);
-            graphicsLayer.Remove(feature);
+            graphicsLayer.Visit(feature);
         }
 
         style.SetTinFeatures(features.ToList());
@@ -683,7 +683,7 @@ internal sealed class GroupLayerRegistry : IEventStreamProvider, IIndexedSource,
         foreach (IActiveSelectionView feature in style.GetContourFeatures())
         {
             shapeOwners.Remove(feature);
-            graphicsLayer.Remove(feature);
+            graphicsLayer.Visit(feature);
         }
 
         style.SetContourFeatures(features.ToList());
@@ -701,14 +701,14 @@ internal sealed class GroupLayerRegistry : IEventStreamProvider, IIndexedSource,
         ColorValue shape = PointSymbolConverter.ConvertShape(border.GetShape());
         foreach (Vector32 position in positions)
         {
-            if (border.GetMarkers().ContainsKey(position))
+            if (border.GetMultipoints().ContainsKey(position))
             {
                 continue;
             }
 
             IPlottedItem marker = drawingFactory.CreatePoint(position, border.IsVisible, border.GetColor(), shape, border.GetSize(), true);
             shapeOwners.Add(marker, border);
-            border.GetMarkers().Add(position, new ValuePair(marker, null));
+            border.GetMultipoints().Add(position, new ValuePair(marker, null));
         }
     }
 
@@ -720,32 +720,32 @@ internal sealed class GroupLayerRegistry : IEventStreamProvider, IIndexedSource,
     {
         foreach (Vector32 position in positions)
         {
-            if (!border.GetMarkers().ContainsKey(position))
+            if (!border.GetMultipoints().ContainsKey(position))
             {
                 continue;
             }
 
-            ValuePair markers = border.GetMarkers()[position];
+            ValuePair markers = border.GetMultipoints()[position];
             shapeOwners.Remove(markers.GetPrimaryValue());
-            graphicsLayer.Remove(markers.GetPrimaryValue());
+            graphicsLayer.Visit(markers.GetPrimaryValue());
             if (markers.GetSecondaryValue() != null)
             {
                 shapeOwners.Remove(markers.GetSecondaryValue());
-                graphicsLayer.Remove(markers.GetSecondaryValue());
+                graphicsLayer.Visit(markers.GetSecondaryValue());
             }
 
-            border.GetMarkers().Remove(position);
+            border.GetMultipoints().Remove(position);
         }
     }
 
     void IMapLayerUpdater.ApplyLayer(AreaItemData area)
     {
         // The new outline is built before the lock so the lock is held only for the swap.
-        Surface2 outline = ContourBuilder.BuildShape(GeometryExtensions5.BuildRing(area.GetOutline().Select(point => new Vector32(point.X, point.Y, area.GetElevation()))));
+        Surface2 outline = ContourBuilder.BuildShape(GeometryExtensions5.BuildRing(area.GetClipPolygon().Select(point => new Vector32(point.X, point.Y, area.GetWaterLevel()))));
         lock (objectSource.GetPayload())
         {
             shapeOwners.Remove(area.GetArrow());
-            graphicsLayer.Remove(area.GetArrow());
+            graphicsLayer.Visit(area.GetArrow());
             // The old arrow's color and selection lock are read before it is replaced, so the new
             // arrow keeps them.
             area.SetArrow(drawingFactory.CreateArrow(outline, area.GetArrow().Color, area.IsVisible, area.GetArrow().IsSelectionLocked()));
@@ -763,13 +763,13 @@ internal sealed class GroupLayerRegistry : IEventStreamProvider, IIndexedSource,
             foreach (IPlottedItem label in propertySet.GetLabels())
             {
                 shapeOwners.Remove(label);
-                graphicsLayer.Remove(label);
+                graphicsLayer.Visit(label);
             }
 
             foreach (IActiveSelectionView note in propertySet.GetNotes())
             {
                 shapeOwners.Remove(note);
-                graphicsLayer.Remove(note);
+                graphicsLayer.Visit(note);
             }
 
             propertySet.GetLabels().Clear();
@@ -810,13 +810,13 @@ internal sealed class GroupLayerRegistry : IEventStreamProvider, IIndexedSource,
             if (node.GetHighlight() != null)
             {
                 shapeOwners.Remove(node.GetHighlight());
-                graphicsLayer.Remove(node.GetHighlight());
+                graphicsLayer.Visit(node.GetHighlight());
             }
 
             foreach (IVisibleElement part in node.GetParts())
             {
                 shapeOwners.Remove(part);
-                graphicsLayer.Remove(part);
+                graphicsLayer.Visit(part);
             }
 
             Tuple<List<IVisibleElement>, IVisibleColorItem> parts = featureLookup.CreateFilterParts(node);

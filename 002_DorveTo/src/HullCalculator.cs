@@ -65,7 +65,7 @@ internal sealed class HullCalculator : ITimedOperation
 
         ItemSequence result;
 
-        using (var progress = await _progressDialogService.ShowProgressAsync(
+        using (var progress = await _progressDialogService.LoadAdditionalContent(
             ProgressBarResources.HullCalculationProgressViewCaption,
             ProgressBarResources.HullCalculationProgressViewCancelCaption))
         {

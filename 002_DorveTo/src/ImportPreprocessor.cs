@@ -42,7 +42,7 @@ internal sealed class ImportPreprocessor : IStepController
             DisposePreprocess();
         });
 
-        taskControllerRepository.Add(BackgroundTask);
+        taskControllerRepository.RegisterBeforeCloseCheck(BackgroundTask);
     }
 
     void IStepController.Configure(

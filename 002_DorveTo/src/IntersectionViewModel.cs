@@ -136,7 +136,7 @@ internal sealed class IntersectionViewModel : IProgressReporter2 {
 
         using (observableList.BeginBatchUpdate()) {
             try {
-                using (var rc = await progressDialogService.ShowProgressAsync(StringResources.CalculatingIntersectionDots, StringResources.CancelingDots)) {
+                using (var rc = await progressDialogService.LoadAdditionalContent(StringResources.CalculatingIntersectionDots, StringResources.CancelingDots)) {
                     // Each area gets an equal share of the progress range. With 4 areas the share
                     // is 0.25, so area 2 reports from 0.5 to 0.75.
                     var seedOffset = 1d / triangles.Count;

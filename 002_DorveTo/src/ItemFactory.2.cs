@@ -31,7 +31,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
     {
         var state = new GroupItemCommand { Owner = this, Item = item, OldLocation = item.GetLocation() };
         item.SetLocation(location);
-        drawingContext.UpdateLocation(item.GetContext(), location);
+        drawingContext.SetMarkerPosition(item.GetContext(), location);
         ankk.RegisterChange(item, PropertyType.Location);
         ankc.Flush();
         return state.CreateDelegate;
@@ -41,7 +41,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
     {
         var state = new ForegroundColorClosure { Owner = this, Source = item, Color = item.GetSymbolColor() };
         item.SetSymbolColor(color);
-        drawingContext.UpdateSymbolColor(item.GetContext(), color);
+        drawingContext.SetMarkerColor(item.GetContext(), color);
         ankk.RegisterChange(item, PropertyType.SymbolColor);
         ankc.Flush();
         return state.BuildForegroundColorDelegate;
@@ -52,7 +52,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         var state = new PointShapeClosure { Owner = this, Source = item, Shape = item.GetSymbolShape() };
         item.SetSymbolShape(shape);
         ColorValue shapeValue = PointSymbolConverter.ConvertShape(shape);
-        drawingContext.UpdateSymbolShape(item.GetContext(), shapeValue);
+        drawingContext.SetMarkerColorValue(item.GetContext(), shapeValue);
         ankk.RegisterChange(item, PropertyType.SymbolShape);
         ankc.Flush();
         return state.BuildShapeDelegate;
@@ -62,7 +62,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
     {
         var state = new PointSizeClosure { Owner = this, Source = item, PointSize = item.GetSymbolSize() };
         item.SetSymbolSize(size);
-        drawingContext.UpdateSymbolSize(item.GetContext(), size);
+        drawingContext.SetMarkerSize(item.GetContext(), size);
         ankk.RegisterChange(item, PropertyType.SymbolSize);
         ankc.Flush();
         return state.BuildPointSizeDelegate;
@@ -137,13 +137,13 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
             {
                 // The point-map indexer throws if the old position is not a key, so every non-null
                 // old entry must be present in the element's point map.
-                ValuePair pair = element.GetPointMap()[oldPoint.Value];
-                drawingContext.UpdateLocation(pair.GetPrimaryValue(), newPoint.Value);
+                ValuePair pair = element.GetMultipoints()[oldPoint.Value];
+                drawingContext.SetMarkerPosition(pair.GetPrimaryValue(), newPoint.Value);
                 // The old key is removed before the new one is added. Add throws on a duplicate
                 // key, so two slots that move to the same new position, or a move onto a point
                 // that is still present, will fail at this step.
-                element.GetPointMap().Remove(oldPoint.Value);
-                element.GetPointMap().Add(newPoint.Value, pair);
+                element.GetMultipoints().Remove(oldPoint.Value);
+                element.GetMultipoints().Add(newPoint.Value, pair);
             }
             else
             {
@@ -173,13 +173,13 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
 
     private Func<Func<object>> SetMultipointSymbolColor(BorderElement element, Color color)
     {
-        var state = new ColorClosure { Owner = this, Source = element, Color = element.GetSymbolColor() };
+        var state = new ColorClosure { Owner = this, Source = element, Color = element.GetColor() };
         element.SetSymbolColor(color);
         // The element holds a single colour, but each plotted point is drawn on its own, so every
         // point is updated to keep the view in step with the stored value.
-        foreach (IPlottedItem point in element.GetPoints())
+        foreach (IPlottedItem point in element.GetFeatures())
         {
-            drawingContext.UpdateSymbolColor(point, color);
+            drawingContext.SetMarkerColor(point, color);
         }
         ankk.RegisterChange(element, PropertyType.SymbolColor);
         ankc.Flush();
@@ -188,14 +188,14 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
 
     private Func<Func<object>> SetMultipointSymbolShape(BorderElement element, PointSymbolShape shape)
     {
-        var state = new MultipointShapeState { Owner = this, Element = element, Shape = element.GetSymbolShape() };
+        var state = new MultipointShapeState { Owner = this, Element = element, Shape = element.GetShape() };
         element.SetSymbolShape(shape);
         // The shape is converted once, outside the loop, and the same value is applied to every
         // point.
         ColorValue shapeValue = PointSymbolConverter.ConvertShape(shape);
-        foreach (IPlottedItem point in element.GetPoints())
+        foreach (IPlottedItem point in element.GetFeatures())
         {
-            drawingContext.UpdateSymbolShape(point, shapeValue);
+            drawingContext.SetMarkerColorValue(point, shapeValue);
         }
         ankk.RegisterChange(element, PropertyType.SymbolShape);
         ankc.Flush();
@@ -204,11 +204,11 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
 
     private Func<Func<object>> SetMultipointSymbolSize(BorderElement element, PointSymbolSize size)
     {
-        var state = new MultipointSizeState { Owner = this, Element = element, Size = element.GetSymbolSize() };
+        var state = new MultipointSizeState { Owner = this, Element = element, Size = element.GetSize() };
         element.SetSymbolSize(size);
-        foreach (IPlottedItem point in element.GetPoints())
+        foreach (IPlottedItem point in element.GetFeatures())
         {
-            drawingContext.UpdateSymbolSize(point, size);
+            drawingContext.SetMarkerSize(point, size);
         }
         ankk.RegisterChange(element, PropertyType.SymbolSize);
         ankc.Flush();
@@ -237,7 +237,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
     {
         var state = new AnchorClosure { Owner = this, Properties = properties, OldPolyline = properties.GetStyle() };
         properties.SetPolyline3D(polyline);
-        drawingContext.UpdateGeometry(properties.GetOwner(), polyline);
+        drawingContext.SetBoundaryPoints(properties.GetOwner(), polyline);
         ankk.RegisterChange(properties, PropertyType.Polyline3D);
         // This runs after the geometry and the change record are updated, so it checks the vertex
         // list that has already been applied.
@@ -250,7 +250,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
     {
         var state = new FillColorClosure { Owner = this, Source = properties, Color = properties.GetColor() };
         properties.SetLineColor(color);
-        drawingContext.UpdateLineColor(properties.GetOwner(), color);
+        drawingContext.SetBoundaryColor(properties.GetOwner(), color);
         ankk.RegisterChange(properties, PropertyType.LineColor);
         ankc.Flush();
         return state.BuildFillColorDelegate;
@@ -260,7 +260,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
     {
         var state = new LineThicknessState { Owner = this, Properties = properties, Thickness = properties.Width };
         properties.Width = thickness;
-        drawingContext.UpdateLineThickness(properties.GetOwner(), thickness);
+        drawingContext.SetBoundaryThickness(properties.GetOwner(), thickness);
         ankk.RegisterChange(properties, PropertyType.LineThickness);
         ankc.Flush();
         return state.CreateDelegate;
@@ -270,7 +270,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
     {
         var state = new ProfileLineState { Owner = this, Source = callout, ProfileLine = callout.GetProfileLine() };
         callout.SetProfileLine(profileLine);
-        drawingContext.UpdateProfileLine(callout.GetOwner(), profileLine);
+        drawingContext.SetFrames(callout.GetOwner(), profileLine);
         ankk.RegisterChange(callout, PropertyType.ProfileLine);
         ItemValidator.CanImportPoints(profileLine);
         ankc.Flush();
@@ -281,7 +281,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
     {
         var state = new FeatureColorCommand { Owner = this, Callout = callout, Color = callout.GetColor() };
         callout.SetColor(color);
-        drawingContext.UpdateProfileLineColor(callout.GetOwner(), color);
+        drawingContext.SetFramesColor(callout.GetOwner(), color);
         ankk.RegisterChange(callout, PropertyType.LineColor);
         ankc.Flush();
         return state.CreateDelegate;
@@ -293,7 +293,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         item.SetPolygon3D(polygon);
         // The stored polygon stays as given, while the drawing receives a closed ring built from
         // it.
-        drawingContext.UpdateGeometry(item.GetOwner(), GeometryExtensions5.ToClosedRing(polygon));
+        drawingContext.SetBoundaryPoints(item.GetOwner(), GeometryExtensions5.ToClosedRing(polygon));
         ankk.RegisterChange(item, PropertyType.Polygon3D);
         ItemValidator.CanImportLayers(polygon);
         ankc.Flush();
@@ -304,7 +304,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
     {
         var state = new BoundaryDeferral { Owner = this, Item = item, Color = item.GetStrokeColor() };
         item.SetLineColor(color);
-        drawingContext.UpdateLineColor(item.GetOwner(), color);
+        drawingContext.SetBoundaryColor(item.GetOwner(), color);
         ankk.RegisterChange(item, PropertyType.LineColor);
         ankc.Flush();
         return state.BuildBoundaryDelegate;
@@ -314,7 +314,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
     {
         var state = new PolygonThicknessState { Owner = this, Item = item, Thickness = item.Width };
         item.Width = thickness;
-        drawingContext.UpdateLineThickness(item.GetOwner(), thickness);
+        drawingContext.SetBoundaryThickness(item.GetOwner(), thickness);
         ankk.RegisterChange(item, PropertyType.LineThickness);
         ankc.Flush();
         return state.CreateDelegate;
@@ -362,7 +362,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         // annotation, so all segments are updated.
         foreach (ChildItem segment in propertySet.GetAllSegments())
         {
-            drawingContext.UpdateAnnotationColor(segment, color);
+            drawingContext.SetLabelColor(segment, color);
         }
         ankk.RegisterChange(propertySet, PropertyType.AnnotationColor);
         ankc.Flush();
@@ -375,7 +375,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         propertySet.SetAnnotationSize(textSize);
         foreach (ChildItem segment in propertySet.GetAllSegments())
         {
-            drawingContext.UpdateAnnotationSize(segment, textSize);
+            drawingContext.SetLabelSize(segment, textSize);
         }
         ankk.RegisterChange(propertySet, PropertyType.AnnotationSize);
         ankc.Flush();
@@ -480,7 +480,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         {
             foreach (IActiveSelectionView feature in style.GetTinFeatures())
             {
-                drawingContext.UpdateLineColor(feature, color);
+                drawingContext.SetBoundaryColor(feature, color);
             }
         }
         ankk.RegisterChange(style, PropertyType.TinLineColor);
@@ -496,7 +496,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         {
             foreach (IActiveSelectionView feature in style.GetTinFeatures())
             {
-                drawingContext.UpdateLineThickness(feature, thickness);
+                drawingContext.SetBoundaryThickness(feature, thickness);
             }
         }
         ankk.RegisterChange(style, PropertyType.TinLineThickness);
@@ -512,7 +512,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         {
             foreach (IActiveSelectionView feature in style.GetContourFeatures())
             {
-                drawingContext.UpdateLineColor(feature, color);
+                drawingContext.SetBoundaryColor(feature, color);
             }
         }
         ankk.RegisterChange(style, PropertyType.ContourLineColor);

@@ -495,7 +495,7 @@ internal sealed class ItemInfoVisitor : ItemVisitor2
 
         // && binds tighter than ||. The Volume category therefore needs a reference surface before
         // the warning shows, while Stockpile and Inventory always show it.
-        var showDirtyWarning = surface.GetReferenceSurface() != null && _activeCategory == LogCategory2.Volume ||
+        var showDirtyWarning = surface.GetSurface() != null && _activeCategory == LogCategory2.Volume ||
                                _activeCategory == LogCategory2.Stockpile ||
                                _activeCategory == LogCategory2.Inventory;
 
@@ -830,17 +830,17 @@ internal sealed class ItemInfoVisitor : ItemVisitor2
 
     private string GetReferenceString(HighlightFeature volumeOp)
     {
-        var refId = volumeOp.GetReferenceId();
+        var refId = volumeOp.GetReferenceStateId();
         // Without a reference id, the name falls back to the unknown-reference text.
         var referenceName = refId == null
             ? VolumeOperationsResources.UnknownVolumeReferenceName
             : _eventStreamProvider.GetNameAt(refId.Value);
         // A reference surface overrides the name. A flat surface, where min Z equals max Z, is
         // shown as its single elevation; any other surface gets the generic surface label.
-        if (volumeOp.GetReferenceSurface() != null)
+        if (volumeOp.GetSurface() != null)
         {
-            var minZ = MeshExtensions.GetMinZ(volumeOp.GetReferenceSurface());
-            var maxZ = MeshExtensions.GetMaxZ(volumeOp.GetReferenceSurface());
+            var minZ = MeshExtensions.GetMinZ(volumeOp.GetSurface());
+            var maxZ = MeshExtensions.GetMaxZ(volumeOp.GetSurface());
             referenceName = minZ == maxZ
                 ? GetDistanceString(minZ)
                 : StringResources.Surface;

@@ -101,7 +101,7 @@ internal sealed class LabelMoveVisitor : ItemVisitor2
             {
                 foreach (IActiveSelectionView feature in settings.GetFeatures())
                 {
-                    _colorizer.ApplyToView(feature, _isSelected);
+                    _colorizer.SetBoundaryVisible(feature, _isSelected);
                 }
             }
         }
@@ -117,7 +117,7 @@ internal sealed class LabelMoveVisitor : ItemVisitor2
             {
                 foreach (IActiveSelectionView feature in node.GetFeatures())
                 {
-                    _colorizer.ApplyToView(feature, _isSelected);
+                    _colorizer.SetBoundaryVisible(feature, _isSelected);
                 }
             }
 
@@ -137,7 +137,7 @@ internal sealed class LabelMoveVisitor : ItemVisitor2
         // collection replaces those entries, and an empty one selects nothing.
         if (_flags == null)
         {
-            flags = border.GetEntries().Values.Select(pair => pair.GetPrimaryValue()).ToList();
+            flags = border.GetMultipoints().Values.Select(pair => pair.GetPrimaryValue()).ToList();
         }
         else
         {
@@ -177,12 +177,12 @@ internal sealed class LabelMoveVisitor : ItemVisitor2
             {
                 foreach (IVisibleElement element in branch.GetElements())
                 {
-                    _colorizer.ApplyToElement(element, _isSelected);
+                    _colorizer.SetFramesVisible(element, _isSelected);
                 }
 
                 if (branch.GetSource() != null)
                 {
-                    _colorizer.ApplyToSource(branch.GetSource(), _isSelected);
+                    _colorizer.SetItemVisible(branch.GetSource(), _isSelected);
                 }
             }
         }
@@ -198,12 +198,12 @@ internal sealed class LabelMoveVisitor : ItemVisitor2
             {
                 if (item.GetStyle() != null)
                 {
-                    _colorizer.ApplyToElement(item.GetStyle(), _isSelected);
+                    _colorizer.SetFramesVisible(item.GetStyle(), _isSelected);
                 }
 
                 if (item.GetSource() != null)
                 {
-                    _colorizer.ApplyToSource(item.GetSource(), _isSelected);
+                    _colorizer.SetItemVisible(item.GetSource(), _isSelected);
                 }
             }
         }

@@ -366,7 +366,7 @@ internal sealed class LayerItemBuilder : ItemVisitor2
         item.Number = entity.GetOrder();
         item.LayerId = MapLayer(entity.GetLayerId());
         item.TerrainStateId = MapTerrainState(entity.GetHeight());
-        item.Level = entity.GetLevel();
+        item.Level = entity.GetWaterLevel();
         // No null check on the clip polygon here, unlike the image and raster visits.
         item.ClipPolygon = new PathGraph { Vertices = GeometryExtensions5.ToPointList(entity.GetClipPolygon()).ToList() };
         GetLevelLayers().Add(item);

@@ -27,7 +27,7 @@ internal sealed class LayerItemManager : IOptionCatalog
 		// Both a drawing state change and a selection change rebuild the whole group list. The
 		// payload of either event is ignored, so subscribers always get a full, freshly ordered
 		// snapshot.
-		notifyGroupsChanged = Observable.Merge(log.StateChanges()
+		notifyGroupsChanged = Observable.Merge(log.GetVersionedItems()
 																.Select(_Pri_UpdateCurrentLayerGroups),
 			branch.SelectionChanges()
 				.Select(

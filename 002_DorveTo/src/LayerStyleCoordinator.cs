@@ -66,7 +66,7 @@ internal sealed class LayerStyleCoordinator
 
         // These subscriptions are never disposed, so this object lives as long as the source
         // streams do.
-        drawingStateSource.OperationBatches().Subscribe(OnOperations);
+        drawingStateSource.GetProjectItemOperations().Subscribe(OnOperations);
         documentModel.SettingsChanges().Subscribe(_ => RefreshAll());
         eventStreamProvider.ValueChanges().Subscribe(OnValueChanged);
         eventStreamProvider.StatusChanges().Subscribe(OnStatusChanged);

@@ -166,7 +166,7 @@ internal sealed class LevelExtractionTool : SurveyMapViewModelBase
             ResourceLoader.GetResourceStream(),
             ",9e:Z-RQAN",
             new object[] { LogCategory2.Tools, LogCategory2.Level, StringResolver.ResolveString(-1973153563) });
-        Vector32? location = _selectionState.__nabce391a0ef8823b8d918557();
+        Vector32? location = _selectionState.GetSelectedKfl();
         // A capture counts only when a selected location and a snapped level both exist and the
         // location is within tolerance.
         if (location.HasValue && _snappedLevel.HasValue)

@@ -391,13 +391,13 @@ abstract partial class LineDrawingTool : SurveyMapViewModelBase
 		{
 			if (pathLine != null)
 			{
-				graphicsLayer.Remove(pathLine);
+				graphicsLayer.Visit(pathLine);
 				pathLine = null;
 			}
 
 			foreach (var item in temporaryCoordinateMarkers)
 			{
-				graphicsLayer.Remove(item);
+				graphicsLayer.Visit(item);
 			}
 			temporaryCoordinateMarkers.Clear();
 
@@ -606,22 +606,22 @@ abstract partial class LineDrawingTool : SurveyMapViewModelBase
 		{
 			if (informationCoordinate1 != null)
 			{
-				graphicsLayer.Remove(informationCoordinate1);
+				graphicsLayer.Visit(informationCoordinate1);
 				informationCoordinate1 = null;
 			}
 			if (informationCoordinate2 != null)
 			{
-				graphicsLayer.Remove(informationCoordinate2);
+				graphicsLayer.Visit(informationCoordinate2);
 				informationCoordinate2 = null;
 			}
 			if (informationValue1 != null)
 			{
-				graphicsLayer.Remove(informationValue1);
+				graphicsLayer.Visit(informationValue1);
 				informationValue1 = null;
 			}
 			if (informationValue2 != null)
 			{
-				graphicsLayer.Remove(informationValue2);
+				graphicsLayer.Visit(informationValue2);
 				informationValue2 = null;
 			}
 			if (_Coordinates.Count > 0 && _CurrentLocation.HasValue)
@@ -739,33 +739,33 @@ abstract partial class LineDrawingTool : SurveyMapViewModelBase
 	{
 		foreach (var item in temporaryCoordinateMarkers)
 		{
-			graphicsLayer.Remove(item);
+			graphicsLayer.Visit(item);
 		}
 		temporaryCoordinateMarkers.Clear();
 
 		if (pathLine != null)
 		{
-			graphicsLayer.Remove(pathLine);
+			graphicsLayer.Visit(pathLine);
 			pathLine = null;
 		}
 		if (informationCoordinate1 != null)
 		{
-			graphicsLayer.Remove(informationCoordinate1);
+			graphicsLayer.Visit(informationCoordinate1);
 			informationCoordinate1 = null;
 		}
 		if (informationCoordinate2 != null)
 		{
-			graphicsLayer.Remove(informationCoordinate2);
+			graphicsLayer.Visit(informationCoordinate2);
 			informationCoordinate2 = null;
 		}
 		if (informationValue1 != null)
 		{
-			graphicsLayer.Remove(informationValue1);
+			graphicsLayer.Visit(informationValue1);
 			informationValue1 = null;
 		}
 		if (informationValue2 != null)
 		{
-			graphicsLayer.Remove(informationValue2);
+			graphicsLayer.Visit(informationValue2);
 			informationValue2 = null;
 		}
 

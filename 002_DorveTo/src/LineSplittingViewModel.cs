@@ -172,14 +172,14 @@ internal sealed class LineSplittingViewModel : SurveyMapViewModelBase
     {
         if (outline != null)
         {
-            graphicsLayer.__n53edc3dcd009715725768c3f(outline);
+            graphicsLayer.Visit(outline);
             outline = null;
         }
 
         // Clear any side-effects on the document
         foreach (IPlottedItem marker in vertexMarkers)
         {
-            graphicsLayer.__n53edc3dcd009715725768c3f(marker);
+            graphicsLayer.Visit(marker);
         }
 
         vertexMarkers.Clear();
@@ -293,7 +293,7 @@ internal sealed class LineSplittingViewModel : SurveyMapViewModelBase
 
         bool found = false;
 
-        IReadOnlyList<ISelectableItem> selection = selectionState.__n1ddc5fbabe72c8f88ca1fd13();
+        IReadOnlyList<ISelectableItem> selection = selectionState.GetSelectedList();
 
         IEnumerable<IPlottedItem> selectedMarkers = selection
             .Select(item => item.ymn())
@@ -339,7 +339,7 @@ internal sealed class LineSplittingViewModel : SurveyMapViewModelBase
         {
             SelectVertex(-1);
 
-            IReadOnlyList<ISelectableItem> current = selectionState.__n1ddc5fbabe72c8f88ca1fd13();
+            IReadOnlyList<ISelectableItem> current = selectionState.GetSelectedList();
 
             splitPosition = null;
 
@@ -384,11 +384,11 @@ internal sealed class LineSplittingViewModel : SurveyMapViewModelBase
         {
             if (posToUse.HasValue)
             {
-                edgeColorizer.__n3a70aa3751feead22e399f29(splitMarker, posToUse.Value);
+                edgeColorizer.SetMarkerPosition(splitMarker, posToUse.Value);
             }
             else
             {
-                graphicsLayer.__n53edc3dcd009715725768c3f(splitMarker);
+                graphicsLayer.Visit(splitMarker);
                 splitMarker = null;
             }
         }
@@ -450,7 +450,7 @@ internal sealed class LineSplittingViewModel : SurveyMapViewModelBase
                 color = highlightColor;
             }
 
-            edgeColorizer.__n698189c33e15e83b3be0b615(vertexMarkers[index], color);
+            edgeColorizer.SetMarkerColor(vertexMarkers[index], color);
         }
     }
 
@@ -582,7 +582,7 @@ internal sealed class LineSplittingViewModel : SurveyMapViewModelBase
         // Clear the list of points
         foreach (IPlottedItem item in vertexMarkers)
         {
-            graphicsLayer.__n53edc3dcd009715725768c3f(item);
+            graphicsLayer.Visit(item);
         }
 
         vertexMarkers.Clear();
@@ -601,7 +601,7 @@ internal sealed class LineSplittingViewModel : SurveyMapViewModelBase
         // Now add the outline of the line
         if (outline != null)
         {
-            graphicsLayer.__n53edc3dcd009715725768c3f(outline);
+            graphicsLayer.Visit(outline);
             outline = null;
         }
 

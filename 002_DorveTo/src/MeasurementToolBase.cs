@@ -252,7 +252,7 @@ internal abstract class MeasurementToolBase : SurveyMapViewModelBase
         {
             foreach (var renderedItem in _renderedItems)
             {
-                graphicsLayer.Remove(renderedItem);
+                graphicsLayer.Visit(renderedItem);
             }
 
             _renderedItems.Clear();

@@ -366,7 +366,7 @@ internal sealed class ModeOptionsViewModel : IJobScheduler,
 
         var progressViewCaption = VolumeOperationsResources.VolumeCalculationProgressViewCaption;
         var progressViewCancelCaption = VolumeOperationsResources.VolumeCalculationProgressViewCancelCaption;
-        var progressView = await progressDialogService.ShowAsync(progressViewCaption, progressViewCancelCaption);
+        var progressView = await progressDialogService.LoadAdditionalContent(progressViewCaption, progressViewCancelCaption);
 
         try
         {
@@ -645,7 +645,7 @@ internal sealed class ModeOptionsViewModel : IJobScheduler,
         }
         else if (!feature.HasSurface())
         {
-            elevation = feature.GetElevation();
+            elevation = feature.GetReferenceStateId();
         }
 
         // A feature with neither a surface nor an elevation has nothing to compare against, so it
@@ -894,7 +894,7 @@ internal sealed class ModeOptionsViewModel : IJobScheduler,
             return;
         }
 
-        var progressView = await progressDialogService.ShowAsync(
+        var progressView = await progressDialogService.LoadAdditionalContent(
             VolumeOperationsResources.VolumeCalculationProgressViewCaption,
             VolumeOperationsResources.VolumeCalculationProgressViewCancelCaption);
 
@@ -977,7 +977,7 @@ internal sealed class ModeOptionsViewModel : IJobScheduler,
 
         var progressViewCaption = VolumeOperationsResources.VolumeCalculationProgressViewCaption;
         var progressViewCancelCaption = VolumeOperationsResources.VolumeCalculationProgressViewCancelCaption;
-        var progressView = await progressDialogService.ShowAsync(progressViewCaption, progressViewCancelCaption);
+        var progressView = await progressDialogService.LoadAdditionalContent(progressViewCaption, progressViewCancelCaption);
 
         try
         {
@@ -1005,7 +1005,7 @@ internal sealed class ModeOptionsViewModel : IJobScheduler,
 
                         // Items with neither a surface nor an elevation are skipped. Their
                         // progress slice is never reported, so the bar jumps ahead.
-                        if (feature.GetSurface() == null && !feature.GetElevation().HasValue)
+                        if (feature.GetSurface() == null && !feature.GetReferenceStateId().HasValue)
                         {
                             continue;
                         }
@@ -1020,7 +1020,7 @@ internal sealed class ModeOptionsViewModel : IJobScheduler,
                                 // the feature's own surface. It is disposed together with the base
                                 // range.
                                 var targetRange = feature.GetSurface() == null
-                                    ? pagedSource.GetItemAt(feature.GetElevation().Value, 100)
+                                    ? pagedSource.GetItemAt(feature.GetReferenceStateId().Value, 100)
                                     : itemResolver.Resolve(feature.GetSurface());
 
                                 using (targetRange)

@@ -245,7 +245,7 @@ internal sealed class NativeDeviceSession : INativeSession
 
         if (sharedContext != null)
         {
-            if (sharedContext.IsStatusOk())
+            if (sharedContext.GetInnerReady())
             {
                 NativeApi2.ghx.ahbj(ConfigKey.ShareWithCurrent, 1);
                 return;

@@ -22,6 +22,20 @@ internal abstract partial class ObservableItem : IBinding, IDisposable, IHandleR
 
     protected abstract void Dispose2(bool disposing);
 
+    void IBinding.Refresh() => Reset3();
+
+    void IBinding.Activate(INativeHandleHolder holder) => Attach(holder);
+
+    bool IBinding.GetInnerReady() => IsActive();
+
+    bool IBinding.IsAlive() => IsDisposed();
+
+    int IBinding.GetInnerCount() => Count();
+
+    void IBinding.SetInnerCount(int value) => SetCount(value);
+
+    void IBinding.ForwardUpdate(INativeHandleHolder holder) => OnChanged(holder);
+
     /// <summary>
     /// Reports only the flag set through SetDisposed; the public Dispose path never sets it, so the
     /// derived Dispose2 decides when this turns true.

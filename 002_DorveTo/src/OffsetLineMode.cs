@@ -416,18 +416,18 @@ internal sealed class OffsetLineMode : SurveyMapViewModelBase
     {
         if (_connectorLine != null)
         {
-            _graphicsLayer.Remove(_connectorLine);
+            _graphicsLayer.Visit(_connectorLine);
             _connectorLine = null;
         }
 
         if (_testBase != null)
         {
-            _graphicsLayer.Remove(_testBase);
+            _graphicsLayer.Visit(_testBase);
             _testBase = null;
         }
 
         foreach (IActiveSelectionView line in _offsetPreviewLines)
-            _graphicsLayer.Remove(line);
+            _graphicsLayer.Visit(line);
 
         _offsetPreviewLines.Clear();
     }

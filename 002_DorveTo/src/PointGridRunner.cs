@@ -184,7 +184,7 @@ internal sealed class PointGridRunner : IEnumValueProvider
         }
 
         var progress =
-            await _progressDialogService.__ndae9d7a3be35ab846baeb1c5(
+            await _progressDialogService.LoadAdditionalContent(
                 progressCaption,
                 cancelCaption);
 

@@ -134,13 +134,13 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
         TryEndDrag();
         if (area != null)
         {
-            graphicsLayer.Remove(area);
+            graphicsLayer.Visit(area);
             area = null;
         }
 
         foreach (var point in vertexPoints)
         {
-            graphicsLayer.Remove(point);
+            graphicsLayer.Visit(point);
         }
 
         UpdateInsertionMarker(null);
@@ -323,7 +323,7 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
 
             // The area and the vertex drawings are updated in place after the save instead of
             // being rebuilt, so vertexPoints stays index-aligned with vertices.
-            edgeColorizer.UpdateArea(area, BuildPath());
+            edgeColorizer.SetFrames(area, BuildPath());
             var point = drawingFactory.CreatePoint(vertex, true, SurveyColors.Vertex, ColorValue.Outline, PointSymbolSize.Normal, true);
             drawingLayer.Add(point, true);
             vertexPoints.Insert(index.Value, point);
@@ -331,7 +331,7 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
             pendingVertex = null;
             if (insertionMarker != null)
             {
-                graphicsLayer.Remove(insertionMarker);
+                graphicsLayer.Visit(insertionMarker);
                 insertionMarker = null;
             }
 
@@ -353,10 +353,10 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
             vertices[index] = location;
             if (area != null)
             {
-                edgeColorizer.UpdateArea(area, BuildPath());
+                edgeColorizer.SetFrames(area, BuildPath());
             }
 
-            edgeColorizer.MovePoint(vertexPoints[index], location);
+            edgeColorizer.SetMarkerPosition(vertexPoints[index], location);
             SetValid(IsValidPath(vertices));
             // A move is saved only when the path stays valid, or when the line holds a single
             // vertex, since such a line gets no area path and is still written.
@@ -505,12 +505,12 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
         {
             index = indices[i];
             vertices.RemoveAt(index);
-            graphicsLayer.Remove(vertexPoints[index]);
+            graphicsLayer.Visit(vertexPoints[index]);
             vertexPoints.RemoveAt(index);
             i++;
         }
 
-        edgeColorizer.UpdateArea(area, BuildPath());
+        edgeColorizer.SetFrames(area, BuildPath());
         using (saveGuard.CloseScope())
         {
             SaveVertices();
@@ -612,12 +612,12 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
             foreach (var pair in positions)
             {
                 vertices[pair.Key] = pair.Value;
-                edgeColorizer.MovePoint(vertexPoints[pair.Key], pair.Value);
+                edgeColorizer.SetMarkerPosition(vertexPoints[pair.Key], pair.Value);
             }
 
             if (area != null)
             {
-                edgeColorizer.UpdateArea(area, BuildPath());
+                edgeColorizer.SetFrames(area, BuildPath());
             }
 
             SetValid(IsValidPath(vertices));
@@ -628,7 +628,7 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
             bool nothingHovered = true;
             // A vertex counts as hovered when its drawing is among the items under the pointer.
             // Hovering a vertex cancels any pending insertion point.
-            foreach (var point in selectionState.GetSelectedItems().Select(item => item.GetSource()).OfType<IPlottedItem>())
+            foreach (var point in selectionState.GetSelectedList().Select(item => item.GetSource()).OfType<IPlottedItem>())
             {
                 for (int i = 0; i < vertexPoints.Count; i++)
                 {
@@ -649,7 +649,7 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
             {
                 SetHoveredIndex(-1);
                 pendingVertex = null;
-                Vector32? cursor = selectionState.GetCursorLocation();
+                Vector32? cursor = selectionState.GetSelectedKfl();
                 if (cursor.HasValue)
                 {
                     // With no vertex hovered, the nearest point on the layer's line to the cursor
@@ -822,7 +822,7 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
         vertices.AddRange(ReadLayerVertices());
         if (area != null)
         {
-            graphicsLayer.Remove(area);
+            graphicsLayer.Visit(area);
             area = null;
         }
 
@@ -834,7 +834,7 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
 
         foreach (var point in vertexPoints)
         {
-            graphicsLayer.Remove(point);
+            graphicsLayer.Visit(point);
         }
 
         vertexPoints.Clear();
@@ -933,7 +933,7 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
                 color = SurveyColors.SelectedVertex;
             }
 
-            edgeColorizer.SetPointColor(vertexPoints[i], color);
+            edgeColorizer.SetMarkerColor(vertexPoints[i], color);
         }
     }
 
@@ -962,12 +962,12 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
                 foreach (var pair in selectionOrigins)
                 {
                     vertices[pair.Key] = pair.Value;
-                    edgeColorizer.MovePoint(vertexPoints[pair.Key], pair.Value);
+                    edgeColorizer.SetMarkerPosition(vertexPoints[pair.Key], pair.Value);
                 }
 
                 if (area != null)
                 {
-                    edgeColorizer.UpdateArea(area, BuildPath());
+                    edgeColorizer.SetFrames(area, BuildPath());
                 }
 
                 SetValid(true);
@@ -1016,11 +1016,11 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
         {
             if (location.HasValue)
             {
-                edgeColorizer.MovePoint(insertionMarker, location.Value);
+                edgeColorizer.SetMarkerPosition(insertionMarker, location.Value);
                 return;
             }
 
-            graphicsLayer.Remove(insertionMarker);
+            graphicsLayer.Visit(insertionMarker);
             insertionMarker = null;
         }
     }
@@ -1070,7 +1070,7 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
             isValid = valid;
             if (area != null)
             {
-                edgeColorizer.SetOutlineColor(area, isValid ? Colors.Green : Colors.Red);
+                edgeColorizer.SetFramesColor(area, isValid ? Colors.Green : Colors.Red);
             }
         }
     }

@@ -152,7 +152,7 @@ internal sealed partial class ProfileOverlayPresenter : IDrawingCommands, IFeedS
         indexSource.ObserveColorMap().Subscribe(OnColorMapChanged);
         measurementSystemSource.ObserveUnitSet().Subscribe(OnUnitSetChanged);
         pagedSource.ObserveCounts().Subscribe(OnCountsChanged);
-        drawingStateSource.ObserveOperations().Subscribe(OnOperations);
+        drawingStateSource.GetProjectItemOperations().Subscribe(OnOperations);
         unitObservables.ThirdUnitStream().Subscribe(OnUnitsReset);
         itemCollection.GetItemChanges().Subscribe(OnItemsChanged);
         eventSourceHub.ObserveReset().Subscribe(cy => ResetGraphics());
@@ -523,20 +523,20 @@ internal sealed partial class ProfileOverlayPresenter : IDrawingCommands, IFeedS
     {
         foreach (var marker in m_Markers)
         {
-            m_GraphicsLayer.Remove(marker);
+            m_GraphicsLayer.Visit(marker);
         }
 
         m_Markers.Clear();
 
         if (m_UpperLine != null)
         {
-            m_GraphicsLayer.Remove(m_UpperLine);
+            m_GraphicsLayer.Visit(m_UpperLine);
             m_UpperLine = null;
         }
 
         if (m_LowerLine != null)
         {
-            m_GraphicsLayer.Remove(m_LowerLine);
+            m_GraphicsLayer.Visit(m_LowerLine);
             m_LowerLine = null;
         }
     }
@@ -737,7 +737,7 @@ internal sealed partial class ProfileOverlayPresenter : IDrawingCommands, IFeedS
 
         foreach (var profileLine in m_ProfileLines)
         {
-            m_GraphicsLayer.Remove(profileLine);
+            m_GraphicsLayer.Visit(profileLine);
         }
 
         m_ProfileLines.Clear();

@@ -1471,7 +1471,7 @@ internal sealed partial class ProjectService : IProjectService5, Cache2, IRecove
 
         try
         {
-            using (var progress = await _progressDialogService.StartProgressAsync())
+            using (var progress = await _progressDialogService.UnloadContent())
             {
                 await progress.OnNotifyAsync()(0.05, MessageResources.LoadingProject_ProgressCaption);
 

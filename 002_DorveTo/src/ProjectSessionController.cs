@@ -77,7 +77,7 @@ internal sealed class ProjectSessionController : IAsyncLifecycle
                 return;
             }
 
-            if (await this.cache.IsCanceledAsync())
+            if (await this.cache.CanCloseAsync())
             {
                 return;
             }

@@ -72,7 +72,7 @@ internal sealed class ProjectSharingService2 : IProjectOperations, ISharingStatu
     {
         var response = new ValidatedResponse();
 
-        if (await _projectCache.IsProjectCloseCancelledAsync())
+        if (await _projectCache.CanCloseAsync())
         {
             response.ValidationResult.AddWarning((object)CreateError.ProjectNotClosed.ToString(), GeneralProjectFunctionsResources.ProjectCreationCancelledProjectNotClosedWarningMessage);
             return new Tuple<ProjectStorageInfo, ValidatedResponse>(null, response);
@@ -381,7 +381,7 @@ internal sealed class ProjectSharingService2 : IProjectOperations, ISharingStatu
 
         // This save stores the repointed style sources in the project at its new location, before
         // the old file is removed.
-        await _projectCache.SaveProjectAsync();
+        await _projectCache.SaveCurrentProjectAsync();
 
         try
         {
@@ -405,7 +405,7 @@ internal sealed class ProjectSharingService2 : IProjectOperations, ISharingStatu
     /// </summary>
     private async Task<SaveResponse> SaveProjectAsAsync(ProjectStorageInfo storageInfo)
     {
-        SaveResponse response = await _projectCache.SaveProjectAsAsync(storageInfo);
+        SaveResponse response = await _projectCache.SaveProjectAsync(storageInfo);
         if (!response.HasWarnings() && !response.HasErrors())
         {
             switch (storageInfo.ProjectStorageType)

@@ -297,13 +297,13 @@ internal sealed class RectangleDrawTool : SurveyMapViewModelBase
             }
             else
             {
-                this.edgeColorizer.SetShape(this.lineSegmentItem, shape);
-                this.edgeColorizer.SetColor(this.lineSegmentItem, lineBoxAndTextColor);
+                this.edgeColorizer.SetBoundaryPoints(this.lineSegmentItem, shape);
+                this.edgeColorizer.SetBoundaryColor(this.lineSegmentItem, lineBoxAndTextColor);
             }
         }
         else if (this.lineSegmentItem != null)
         {
-            this.graphicsLayer.Remove(this.lineSegmentItem);
+            this.graphicsLayer.Visit(this.lineSegmentItem);
             this.lineSegmentItem = null;
         }
 
@@ -311,7 +311,7 @@ internal sealed class RectangleDrawTool : SurveyMapViewModelBase
         // on every refresh.
         if (this.textAnnotationItem != null)
         {
-            this.graphicsLayer.Remove(this.textAnnotationItem);
+            this.graphicsLayer.Visit(this.textAnnotationItem);
             this.textAnnotationItem = null;
         }
 

@@ -96,7 +96,7 @@ internal sealed class ReformatVisitor : ItemVisitor2
         BorderElement border = (BorderElement)element;
         // A null selection means every entry of the border. An empty selection reformats nothing.
         IReadOnlyCollection<IFlagProvider2> items = selection
-            ?? border.GetEntries().Values.Select(entry => entry.GetPrimaryValue()).ToList();
+            ?? border.GetMultipoints().Values.Select(entry => entry.GetPrimaryValue()).ToList();
         foreach (IFlagProvider2 item in items)
         {
             // Items that are not IPlottedItem are skipped rather than rejected.

@@ -13,7 +13,7 @@ internal sealed class ResourceSubscriptionManager
   public ResourceSubscriptionManager(IDrawingStateSource drawingState, EventSourceHub eventHub, ICoordinateSystemFactory2 coordinateSystemFactory)
   {
     this.coordinateSystemFactory = coordinateSystemFactory;
-    drawingState.ObserveOperations().Subscribe(this.OnOperations);
+    drawingState.GetProjectItemOperations().Subscribe(this.OnOperations);
     // A reset disposes every resource and empties the map, so later operations start from nothing.
     eventHub.ObserveReset().Subscribe(_ => this.DisposeAll());
   }

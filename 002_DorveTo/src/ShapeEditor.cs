@@ -543,7 +543,7 @@ internal sealed class ShapeEditor : ISurfaceSimplifier
 
         using (_observableList.SuspendNotifications())
         {
-            using (var progress = await _progressDialogService.ShowAsync(StringResources.CalculatingDots, StringResources.CancelingDots))
+            using (var progress = await _progressDialogService.LoadAdditionalContent(StringResources.CalculatingDots, StringResources.CancelingDots))
             {
                 try
                 {

@@ -59,7 +59,7 @@ internal sealed class ShapeVisitor : ItemVisitor2
                 // Detaching comes before removal from the layer, the reverse of creation, where
                 // the label is made first and attached afterwards.
                 _detachAction((IFlagProvider2)symbol.GetScope());
-                _textRectangleVisibilityModifier.Remove(symbol.GetScope());
+                _textRectangleVisibilityModifier.Visit(symbol.GetScope());
 
                 // Clearing the reference lets the next non-empty reading create a fresh label
                 // instead of updating one that has been removed.
@@ -91,12 +91,12 @@ internal sealed class ShapeVisitor : ItemVisitor2
             }
             else
             {
-                _textRectangleUpdater.UpdateString(symbol.GetScope(), text);
+                _textRectangleUpdater.SetLabelText(symbol.GetScope(), text);
                 // The position is recomputed on every visit, so a moved point carries its label
                 // along.
-                _textRectangleUpdater.UpdateMetricUnitSet(symbol.GetScope(), position);
-                _textRectangleUpdater.UpdateFillColor(symbol.GetScope(), point.GetFontColor().Value);
-                _textRectangleUpdater.UpdateSize(symbol.GetScope(), point.GetAnnotationSize().Value);
+                _textRectangleUpdater.SetLabelPosition(symbol.GetScope(), position);
+                _textRectangleUpdater.SetLabelColor(symbol.GetScope(), point.GetFontColor().Value);
+                _textRectangleUpdater.SetLabelSize(symbol.GetScope(), point.GetAnnotationSize().Value);
             }
         }
     }
@@ -116,7 +116,7 @@ internal sealed class ShapeVisitor : ItemVisitor2
             if (polyline.GetParent() != null)
             {
                 _detachAction((IFlagProvider2)polyline.GetParent());
-                _textRectangleVisibilityModifier.Remove(polyline.GetParent());
+                _textRectangleVisibilityModifier.Visit(polyline.GetParent());
 
                 polyline.SetParent(null);
             }
@@ -142,10 +142,10 @@ internal sealed class ShapeVisitor : ItemVisitor2
             }
             else
             {
-                _textRectangleUpdater.UpdateString(polyline.GetParent(), lengthString);
-                _textRectangleUpdater.UpdateMetricUnitSet(polyline.GetParent(), position);
-                _textRectangleUpdater.UpdateFillColor(polyline.GetParent(), item.GetFontColor().Value);
-                _textRectangleUpdater.UpdateSize(polyline.GetParent(), item.GetAnnotationSize().Value);
+                _textRectangleUpdater.SetLabelText(polyline.GetParent(), lengthString);
+                _textRectangleUpdater.SetLabelPosition(polyline.GetParent(), position);
+                _textRectangleUpdater.SetLabelColor(polyline.GetParent(), item.GetFontColor().Value);
+                _textRectangleUpdater.SetLabelSize(polyline.GetParent(), item.GetAnnotationSize().Value);
             }
         }
     }
@@ -162,7 +162,7 @@ internal sealed class ShapeVisitor : ItemVisitor2
             if (styledItem.GetStyle() != null)
             {
                 _detachAction((IFlagProvider2)styledItem.GetStyle());
-                _textRectangleVisibilityModifier.Remove(styledItem.GetStyle());
+                _textRectangleVisibilityModifier.Visit(styledItem.GetStyle());
 
                 styledItem.SetStyle(null);
             }
@@ -193,10 +193,10 @@ internal sealed class ShapeVisitor : ItemVisitor2
             }
             else
             {
-                _textRectangleUpdater.UpdateString(styledItem.GetStyle(), areaString);
-                _textRectangleUpdater.UpdateMetricUnitSet(styledItem.GetStyle(), position);
-                _textRectangleUpdater.UpdateFillColor(styledItem.GetStyle(), provider.GetFontColor().Value);
-                _textRectangleUpdater.UpdateSize(styledItem.GetStyle(), provider.GetAnnotationSize().Value);
+                _textRectangleUpdater.SetLabelText(styledItem.GetStyle(), areaString);
+                _textRectangleUpdater.SetLabelPosition(styledItem.GetStyle(), position);
+                _textRectangleUpdater.SetLabelColor(styledItem.GetStyle(), provider.GetFontColor().Value);
+                _textRectangleUpdater.SetLabelSize(styledItem.GetStyle(), provider.GetAnnotationSize().Value);
             }
         }
     }
@@ -211,7 +211,7 @@ internal sealed class ShapeVisitor : ItemVisitor2
             if (surfaceStyle.GetTinSurface() != null)
             {
                 _detachAction((IFlagProvider2)surfaceStyle.GetTinSurface());
-                _textRectangleVisibilityModifier.Remove(surfaceStyle.GetTinSurface());
+                _textRectangleVisibilityModifier.Visit(surfaceStyle.GetTinSurface());
 
                 surfaceStyle.SetTinSurface(null);
             }
@@ -242,10 +242,10 @@ internal sealed class ShapeVisitor : ItemVisitor2
             }
             else
             {
-                _textRectangleUpdater.UpdateString(surfaceStyle.GetTinSurface(), text);
-                _textRectangleUpdater.UpdateMetricUnitSet(surfaceStyle.GetTinSurface(), position);
-                _textRectangleUpdater.UpdateFillColor(surfaceStyle.GetTinSurface(), style.GetFontColor().Value);
-                _textRectangleUpdater.UpdateSize(surfaceStyle.GetTinSurface(), style.GetAnnotationSize().Value);
+                _textRectangleUpdater.SetLabelText(surfaceStyle.GetTinSurface(), text);
+                _textRectangleUpdater.SetLabelPosition(surfaceStyle.GetTinSurface(), position);
+                _textRectangleUpdater.SetLabelColor(surfaceStyle.GetTinSurface(), style.GetFontColor().Value);
+                _textRectangleUpdater.SetLabelSize(surfaceStyle.GetTinSurface(), style.GetAnnotationSize().Value);
             }
         }
     }
@@ -286,7 +286,7 @@ internal sealed class ShapeVisitor : ItemVisitor2
         foreach (var label in propertySet.GetAllSegments())
         {
             _detachAction((IFlagProvider2)label);
-            _textRectangleVisibilityModifier.Remove(label);
+            _textRectangleVisibilityModifier.Visit(label);
         }
 
         propertySet.GetSegments().Clear();
@@ -325,7 +325,7 @@ internal sealed class ShapeVisitor : ItemVisitor2
             if (fillElement.GetLabel() != null)
             {
                 _detachAction((IFlagProvider2)fillElement.GetLabel());
-                _textRectangleVisibilityModifier.Remove(fillElement.GetLabel());
+                _textRectangleVisibilityModifier.Visit(fillElement.GetLabel());
 
                 fillElement.SetLabel(null);
             }
@@ -353,10 +353,10 @@ internal sealed class ShapeVisitor : ItemVisitor2
             }
             else
             {
-                _textRectangleUpdater.UpdateString(fillElement.GetLabel(), volumeString);
-                _textRectangleUpdater.UpdateMetricUnitSet(fillElement.GetLabel(), position);
-                _textRectangleUpdater.UpdateFillColor(fillElement.GetLabel(), item.GetFontColor().Value);
-                _textRectangleUpdater.UpdateSize(fillElement.GetLabel(), item.GetAnnotationSize().Value);
+                _textRectangleUpdater.SetLabelText(fillElement.GetLabel(), volumeString);
+                _textRectangleUpdater.SetLabelPosition(fillElement.GetLabel(), position);
+                _textRectangleUpdater.SetLabelColor(fillElement.GetLabel(), item.GetFontColor().Value);
+                _textRectangleUpdater.SetLabelSize(fillElement.GetLabel(), item.GetAnnotationSize().Value);
             }
         }
     }
@@ -371,7 +371,7 @@ internal sealed class ShapeVisitor : ItemVisitor2
             if (layerNode.GetLabel() != null)
             {
                 _detachAction((IFlagProvider2)layerNode.GetLabel());
-                _textRectangleVisibilityModifier.Remove(layerNode.GetLabel());
+                _textRectangleVisibilityModifier.Visit(layerNode.GetLabel());
 
                 layerNode.SetLabel(null);
             }
@@ -399,10 +399,10 @@ internal sealed class ShapeVisitor : ItemVisitor2
             }
             else
             {
-                _textRectangleUpdater.UpdateString(layerNode.GetLabel(), volumeString);
-                _textRectangleUpdater.UpdateMetricUnitSet(layerNode.GetLabel(), position);
-                _textRectangleUpdater.UpdateFillColor(layerNode.GetLabel(), item.GetFontColor().Value);
-                _textRectangleUpdater.UpdateSize(layerNode.GetLabel(), item.GetAnnotationSize().Value);
+                _textRectangleUpdater.SetLabelText(layerNode.GetLabel(), volumeString);
+                _textRectangleUpdater.SetLabelPosition(layerNode.GetLabel(), position);
+                _textRectangleUpdater.SetLabelColor(layerNode.GetLabel(), item.GetFontColor().Value);
+                _textRectangleUpdater.SetLabelSize(layerNode.GetLabel(), item.GetAnnotationSize().Value);
             }
         }
     }
@@ -413,7 +413,7 @@ internal sealed class ShapeVisitor : ItemVisitor2
 
         // One label per key in the label map; keys are positions that are raised before they are
         // used as anchors.
-        foreach (var key in border.GetLabels().Keys)
+        foreach (var key in border.GetMultipoints().Keys)
         {
             var position = PositionHelper.RaisePosition(key, _defaultMetricUnitSet.LengthUnit);
             var text = PositionHelper.FormatLocation(
@@ -425,7 +425,7 @@ internal sealed class ShapeVisitor : ItemVisitor2
                 _metricUnitSet,
                 _imperialUnitSet
             );
-            var entry = border.GetLabels()[key];
+            var entry = border.GetMultipoints()[key];
 
             if (text == string.Empty)
             {
@@ -435,7 +435,7 @@ internal sealed class ShapeVisitor : ItemVisitor2
                     continue;
 
                 _detachAction((IFlagProvider2)entry.GetSecondaryValue());
-                _textRectangleVisibilityModifier.Remove(entry.GetSecondaryValue());
+                _textRectangleVisibilityModifier.Visit(entry.GetSecondaryValue());
 
                 entry.SetSecondaryValue(null);
                 continue;
@@ -463,10 +463,10 @@ internal sealed class ShapeVisitor : ItemVisitor2
             }
             else
             {
-                _textRectangleUpdater.UpdateString(entry.GetSecondaryValue(), text);
-                _textRectangleUpdater.UpdateMetricUnitSet(entry.GetSecondaryValue(), position);
-                _textRectangleUpdater.UpdateFillColor(entry.GetSecondaryValue(), symbol.GetFontColor().Value);
-                _textRectangleUpdater.UpdateSize(entry.GetSecondaryValue(), symbol.GetAnnotationSize().Value);
+                _textRectangleUpdater.SetLabelText(entry.GetSecondaryValue(), text);
+                _textRectangleUpdater.SetLabelPosition(entry.GetSecondaryValue(), position);
+                _textRectangleUpdater.SetLabelColor(entry.GetSecondaryValue(), symbol.GetFontColor().Value);
+                _textRectangleUpdater.SetLabelSize(entry.GetSecondaryValue(), symbol.GetAnnotationSize().Value);
             }
         }
     }
@@ -488,7 +488,7 @@ internal sealed class ShapeVisitor : ItemVisitor2
             if (callout.GetLabel() != null)
             {
                 _detachAction((IFlagProvider2)callout.GetLabel());
-                _textRectangleVisibilityModifier.Remove(callout.GetLabel());
+                _textRectangleVisibilityModifier.Visit(callout.GetLabel());
 
                 callout.SetLabel(null);
             }
@@ -514,10 +514,10 @@ internal sealed class ShapeVisitor : ItemVisitor2
             }
             else
             {
-                _textRectangleUpdater.UpdateString(callout.GetLabel(), distanceString);
-                _textRectangleUpdater.UpdateMetricUnitSet(callout.GetLabel(), position);
-                _textRectangleUpdater.UpdateFillColor(callout.GetLabel(), layer.GetFontColor().Value);
-                _textRectangleUpdater.UpdateSize(callout.GetLabel(), layer.GetAnnotationSize().Value);
+                _textRectangleUpdater.SetLabelText(callout.GetLabel(), distanceString);
+                _textRectangleUpdater.SetLabelPosition(callout.GetLabel(), position);
+                _textRectangleUpdater.SetLabelColor(callout.GetLabel(), layer.GetFontColor().Value);
+                _textRectangleUpdater.SetLabelSize(callout.GetLabel(), layer.GetAnnotationSize().Value);
             }
         }
     }

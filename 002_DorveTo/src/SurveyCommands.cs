@@ -243,7 +243,7 @@ internal sealed class SurveyCommands : SurfaceFeatureService
             // Both disposables stay alive for the whole loop. The measurement source is used by
             // the point conversion callback passed to the optimizer.
             using (var measurementSource = this.pagedSource.GetItemAt(null, 100))
-            using (var progress = await this.progressDialogService.ShowAsync(StringResources.CalculatingDots, StringResources.CancelingDots))
+            using (var progress = await this.progressDialogService.LoadAdditionalContent(StringResources.CalculatingDots, StringResources.CancelingDots))
             using (this.observableList.SuspendNotifications())
             {
                 var start = DateTime.UtcNow;
@@ -410,7 +410,7 @@ internal sealed class SurveyCommands : SurfaceFeatureService
         try
         {
             using (this.pagedSource.GetItemAt(null, 100))
-            using (var progress = await this.progressDialogService.ShowAsync(TriangulationResources.TriangulationProgressViewCaption, StringResources.CancelingDots))
+            using (var progress = await this.progressDialogService.LoadAdditionalContent(TriangulationResources.TriangulationProgressViewCaption, StringResources.CancelingDots))
             {
                 var surface = this.rendererFactory.CreateRenderer(input, null);
                 // A null renderer means the input could not be triangulated. Nothing is added, and
@@ -447,7 +447,7 @@ internal sealed class SurveyCommands : SurfaceFeatureService
             var newItems = new List<IPropertyProvider>();
             using (this.observableList.SuspendNotifications())
             {
-                using (var progress = await this.progressDialogService.ShowAsync(TriangulationResources.TriangulationProgressViewCaption, StringResources.CancelingDots))
+                using (var progress = await this.progressDialogService.LoadAdditionalContent(TriangulationResources.TriangulationProgressViewCaption, StringResources.CancelingDots))
                 {
                     // The index and selected count are read once, before the loop. Every surface
                     // created here shares the same two values.

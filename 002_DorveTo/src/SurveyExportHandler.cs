@@ -319,7 +319,7 @@ internal sealed class SurveyExportHandler : IExportService3
                 var lprogress = ToolBase.Create(lexportor, numberFormatter, unitSettings, eventStreamProvider, fileTask, unitConverter, coordinateSystemFactory, coordinateTransform, listSelection, toastPresenter);
 
                 //创建进度条显示窗体
-                using (var lcaller = await progressDialogService.ShowAsync(ImportExportResources.ExportProgressViewCaption, ImportExportResources.ExportProgressViewCaption))
+                using (var lcaller = await progressDialogService.LoadAdditionalContent(ImportExportResources.ExportProgressViewCaption, ImportExportResources.ExportProgressViewCaption))
                 {
                     // This is the share of progress per survey. For example, with 4 surveys each
                     // is worth 0.25, and a report of 3 maps to 0.75.
@@ -396,7 +396,7 @@ internal sealed class SurveyExportHandler : IExportService3
         {
             // Both dialogs are disposed before the records are saved, so the save runs with no
             // progress dialog showing.
-            using (var progress = await progressDialogService.ShowAsync(StringResources.CalculatingDots, StringResources.CancelingDots))
+            using (var progress = await progressDialogService.LoadAdditionalContent(StringResources.CalculatingDots, StringResources.CancelingDots))
             using (var source = pagedSource.GetItemAt(null, 100))
             {
                 records = await pointImporter.ImportPointsAsync(layers, source, progress.OnStartAsync());

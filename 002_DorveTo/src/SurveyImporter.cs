@@ -223,7 +223,7 @@ internal sealed class SurveyImporter : IItemRepository2
     async Task IItemRepository2.ProcessImportedAsync(List<ImportResult> results)
     {
         var context = new ImportContext();
-        context.Progress = await progressDialogService.ShowProgressAsync(ImportExportResources.ImportProgressViewCaption, ImportExportResources.ImportProgressViewCancelCaption);
+        context.Progress = await progressDialogService.LoadAdditionalContent(ImportExportResources.ImportProgressViewCaption, ImportExportResources.ImportProgressViewCancelCaption);
         context.StepShare = 1d / results.Count;
         using (context.Progress)
         {

@@ -50,7 +50,7 @@ internal abstract class SurveyMapViewModelBase : IAsyncWorkflow, IInputControlle
 		subscriptions.Add(new ObservableSubscription<ObservableBoolean>(
 			timedEventSource.FailedStream(), _ => PublishCurrentSelection()));
 		subscriptions.Add(new ObservableSubscription<IReadOnlyList<IItemHandle>>(
-			drawingStateSource.RemovedItemsStream(), OnItemsRemoved));
+			drawingStateSource.GetItemHandles(), OnItemsRemoved));
 		// Labels are copied when the delayed stream fires, 500 ms after the timed event.
 		subscriptions.Add(new ObservableSubscription<ObservableBoolean>(
 			timedEventSource.DelayedStream(TimeSpan.FromMilliseconds(500d)), _ => CopyLabelsToClipboard()));
@@ -401,7 +401,7 @@ internal abstract class SurveyMapViewModelBase : IAsyncWorkflow, IInputControlle
 		// ShowLocation draws no marker for that case.
 		if (_exportPipeline == null)
 		{
-			Vector32? position = _selectionState.GetSelectedPosition();
+			Vector32? position = _selectionState.GetSelectedKfl();
 			location = position.HasValue ? new ContextPair(position.Value, null) : null;
 		}
 		else
@@ -455,7 +455,7 @@ internal abstract class SurveyMapViewModelBase : IAsyncWorkflow, IInputControlle
 	{
 		var toolKind = GetPageKey();
 		_messageSender.ActivateToolAsync(toolKind);
-		_selectionState.SetInitialSelection(GetInitialSelection());
+		_selectionState.SetSelectionEnabled(GetInitialSelection());
 		_flightController.SetPaused(GetDefaultInputState());
 		_flightController.SetInputState(GetCurrentInputState());
 	}
@@ -472,7 +472,7 @@ internal abstract class SurveyMapViewModelBase : IAsyncWorkflow, IInputControlle
 		{
 			// The first selected item that resolves, can be labelled and passes CanExport wins. If
 			// none qualifies, or selection is disabled, the pipeline is reset to null.
-			foreach (var selectedItem in _selectionState.GetSelectedItems())
+			foreach (var selectedItem in _selectionState.GetSelectedList())
 			{
 				var item = _itemResolver.ResolveItem(selectedItem.GetFlagProvider());
 				if (item == null || !LabelHelper.CanLabel(item)) continue;
@@ -538,12 +538,12 @@ internal abstract class SurveyMapViewModelBase : IAsyncWorkflow, IInputControlle
 	{
 		if (_locationMarker != null)
 		{
-			_graphicsLayer.Remove(_locationMarker);
+			_graphicsLayer.Visit(_locationMarker);
 			_locationMarker = null;
 		}
 		foreach (var vertexMarker in _vertexMarkers)
 		{
-			_graphicsLayer.Remove(vertexMarker);
+			_graphicsLayer.Visit(vertexMarker);
 		}
 		_vertexMarkers.Clear();
 	}

@@ -38,7 +38,7 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
     private readonly List<Vector32> _vertices;
     private ITreeNode _editedNode;
     private bool _isValid;
-    private IPlottedItem _outline;
+    private IActiveSelectionView _outline;
     private IPlottedItem _insertionMarker;
     private int _hoveredIndex;
     private int _currentIndex;
@@ -190,12 +190,12 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
         ApplyEdit();
         if (_outline != null)
         {
-            _graphicsLayer.Remove(_outline);
+            _graphicsLayer.Visit(_outline);
             _outline = null;
         }
         foreach (IPlottedItem marker in _vertexMarkers)
         {
-            _graphicsLayer.Remove(marker);
+            _graphicsLayer.Visit(marker);
         }
         UpdateInsertionMarker(null);
         _selectionFilterSource.SetSelection(null);
@@ -340,11 +340,11 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
             foreach (KeyValuePair<int, Vector32> update in updates)
             {
                 _vertices[update.Key] = update.Value;
-                _edgeColorizer.SetPosition(_vertexMarkers[update.Key], update.Value);
+                _edgeColorizer.SetMarkerPosition(_vertexMarkers[update.Key], update.Value);
             }
             if (_outline != null)
             {
-                _edgeColorizer.SetOutlinePath(_outline, BuildOutlinePath());
+                _edgeColorizer.SetBoundaryPoints(_outline, BuildOutlinePath());
             }
             SetValidity(IsValidShape(_vertices));
             WriteGeometry();
@@ -499,10 +499,10 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
         {
             int index = indices[i];
             _vertices.RemoveAt(index);
-            _graphicsLayer.Remove(_vertexMarkers[index]);
+            _graphicsLayer.Visit(_vertexMarkers[index]);
             _vertexMarkers.RemoveAt(index);
         }
-        _edgeColorizer.SetOutlinePath(_outline, BuildOutlinePath());
+        _edgeColorizer.SetBoundaryPoints(_outline, BuildOutlinePath());
         // The scope suppresses the Reload that our own write would otherwise trigger.
         using (_updateFlag.CloseScope())
         {
@@ -669,7 +669,7 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
         _vertices.AddRange(ReadVertices());
         if (_outline != null)
         {
-            _graphicsLayer.Remove(_outline);
+            _graphicsLayer.Visit(_outline);
             _outline = null;
         }
         ItemList path = BuildOutlinePath();
@@ -680,7 +680,7 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
         }
         foreach (IPlottedItem marker in _vertexMarkers)
         {
-            _graphicsLayer.Remove(marker);
+            _graphicsLayer.Visit(marker);
         }
         _vertexMarkers.Clear();
         for (int i = 0; i < _vertices.Count; i++)
@@ -824,11 +824,11 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
             foreach (KeyValuePair<int, Vector32> update in updates)
             {
                 _vertices[update.Key] = update.Value;
-                _edgeColorizer.SetPosition(_vertexMarkers[update.Key], update.Value);
+                _edgeColorizer.SetMarkerPosition(_vertexMarkers[update.Key], update.Value);
             }
             if (_outline != null)
             {
-                _edgeColorizer.SetOutlinePath(_outline, BuildOutlinePath());
+                _edgeColorizer.SetBoundaryPoints(_outline, BuildOutlinePath());
             }
             SetValidity(IsValidShape(_vertices));
             return;
@@ -836,7 +836,7 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
         bool noneHovered = true;
         // Hover is taken from whichever vertex marker sits under the input; if no marker is there,
         // a hit on the outline becomes the candidate insertion point.
-        foreach (IPlottedItem marker in _selectionState.GetSelectedItems().Select(item => item.GetDrawing()).OfType<IPlottedItem>())
+        foreach (IPlottedItem marker in _selectionState.GetSelectedList().Select(item => item.GetDrawing()).OfType<IPlottedItem>())
         {
             for (int i = 0; i < _vertexMarkers.Count; i++)
             {
@@ -854,7 +854,7 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
         if (noneHovered)
         {
             SetHoveredIndex(-1);
-            IReadOnlyList<ISelectableItem> selected = _selectionState.GetSelectedItems();
+            IReadOnlyList<ISelectableItem> selected = _selectionState.GetSelectedList();
             _insertionPoint = null;
             foreach (ISelectableItem item in selected)
             {
@@ -963,11 +963,11 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
                 foreach (KeyValuePair<int, Vector32> original in _originalVertices)
                 {
                     _vertices[original.Key] = original.Value;
-                    _edgeColorizer.SetPosition(_vertexMarkers[original.Key], original.Value);
+                    _edgeColorizer.SetMarkerPosition(_vertexMarkers[original.Key], original.Value);
                 }
                 if (_outline != null)
                 {
-                    _edgeColorizer.SetOutlinePath(_outline, BuildOutlinePath());
+                    _edgeColorizer.SetBoundaryPoints(_outline, BuildOutlinePath());
                 }
                 SetValidity(true);
             }
@@ -978,11 +978,11 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
                     foreach (int index in selectedIndices)
                     {
                         _vertices[index] = NormalizeVertex(_vertices[index]);
-                        _edgeColorizer.SetPosition(_vertexMarkers[index], _vertices[index]);
+                        _edgeColorizer.SetMarkerPosition(_vertexMarkers[index], _vertices[index]);
                     }
                     if (_outline != null)
                     {
-                        _edgeColorizer.SetOutlinePath(_outline, BuildOutlinePath());
+                        _edgeColorizer.SetBoundaryPoints(_outline, BuildOutlinePath());
                     }
                     bool isValid = IsValidShape(_vertices);
                     SetValidity(isValid);
@@ -1055,7 +1055,7 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
             {
                 color = SurveyColors.SelectedVertex;
             }
-            _edgeColorizer.SetColor(_vertexMarkers[i], color);
+            _edgeColorizer.SetMarkerColor(_vertexMarkers[i], color);
         }
     }
 
@@ -1087,10 +1087,10 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
         {
             if (location.HasValue)
             {
-                _edgeColorizer.SetPosition(_insertionMarker, location.Value);
+                _edgeColorizer.SetMarkerPosition(_insertionMarker, location.Value);
                 return;
             }
-            _graphicsLayer.Remove(_insertionMarker);
+            _graphicsLayer.Visit(_insertionMarker);
             _insertionMarker = null;
         }
     }
@@ -1142,7 +1142,7 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
             _isValid = isValid;
             if (_outline != null)
             {
-                _edgeColorizer.SetLineColor(_outline, _isValid ? Colors.Green : Colors.Red);
+                _edgeColorizer.SetMarkerColor(_outline, _isValid ? Colors.Green : Colors.Red);
             }
         }
     }
@@ -1174,7 +1174,7 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
                     ApplyToPreviousLocation(vertex);
                 }
             }
-            _edgeColorizer.SetOutlinePath(_outline, BuildOutlinePath());
+            _edgeColorizer.SetBoundaryPoints(_outline, BuildOutlinePath());
             IPlottedItem marker = _drawingFactory.CreatePoint(vertex, true, SurveyColors.Vertex, ColorValue.Solid, PointSymbolSize.Normal, true);
             _drawingLayer.Add(marker, true);
             _vertexMarkers.Insert(index.Value, marker);
@@ -1182,7 +1182,7 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
             _insertionPoint = null;
             if (_insertionMarker != null)
             {
-                _graphicsLayer.Remove(_insertionMarker);
+                _graphicsLayer.Visit(_insertionMarker);
                 _insertionMarker = null;
             }
             return true;
@@ -1203,9 +1203,9 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
                 _vertices[index] = location;
                 if (_outline != null)
                 {
-                    _edgeColorizer.SetOutlinePath(_outline, BuildOutlinePath());
+                    _edgeColorizer.SetBoundaryPoints(_outline, BuildOutlinePath());
                 }
-                _edgeColorizer.SetPosition(_vertexMarkers[index], location);
+                _edgeColorizer.SetMarkerPosition(_vertexMarkers[index], location);
                 SetValidity(IsValidShape(_vertices));
                 // A single point is written back even when validation marks it invalid.
                 if (_isValid || _vertices.Count == 1)
@@ -1226,11 +1226,11 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
                 Vector32 vertex = _vertices[index];
                 Vector32 moved = new Vector32(vertex.X, vertex.Y, location.Z);
                 _vertices[index] = moved;
-                _edgeColorizer.SetPosition(_vertexMarkers[index], moved);
+                _edgeColorizer.SetMarkerPosition(_vertexMarkers[index], moved);
             }
             if (_outline != null)
             {
-                _edgeColorizer.SetOutlinePath(_outline, BuildOutlinePath());
+                _edgeColorizer.SetBoundaryPoints(_outline, BuildOutlinePath());
             }
             using (_updateFlag.CloseScope())
             {

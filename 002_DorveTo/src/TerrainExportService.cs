@@ -87,7 +87,7 @@ internal sealed partial class TerrainExportService : IExportService2, IStatusStr
 
         // Status flags are recomputed on every change of project operations; nothing is emitted
         // before the first change.
-        drawingStateSource.ObserveOperations().Subscribe(OnOperationsChanged);
+        drawingStateSource.GetProjectItemOperations().Subscribe(OnOperationsChanged);
         // Repeated values are suppressed so subscribers only see real changes.
         _hasAnyNodesObservable = _anyNodesSubject.DistinctUntilChanged();
         _hasAnyFilteredNodesObservable = _anyFilteredNodesSubject.DistinctUntilChanged();
@@ -283,7 +283,7 @@ internal sealed partial class TerrainExportService : IExportService2, IStatusStr
             var remaining = 1d - preProgress;
             var validationRange = remaining * 0.1;
             var progressOffset = remaining - validationRange;
-            using (var progress = await _progressDialogService.ShowAsync(caption, cancelCaption))
+            using (var progress = await _progressDialogService.LoadAdditionalContent(caption, cancelCaption))
             {
                 var itemCount = items.Count;
                 // Each boundary gets an equal share of the tile phase; with 4 items, item 2 at

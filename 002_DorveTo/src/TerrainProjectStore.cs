@@ -75,13 +75,13 @@ internal sealed class TerrainProjectStore : IProjectOperationsService
 		}
 
 		SurveyProject project = _settingsStore.CreateEntry(projectName, profile);
-		response = _cache.SaveProject(storageInfo, project);
+		response = _cache.SaveProjectWithValidation(storageInfo, project);
 		return response;
 	}
 
 	async Task<OpenResponse> IProjectOperationsService.OpenTerrainAsync(string terrainFile, string terrainName, string elevationFile, string imageFile)
 	{
-		OpenResponse response = await _cache.OpenAsync(terrainFile);
+		OpenResponse response = await _cache.OpenProjectAsync(terrainFile);
 		// Warnings from opening also stop the add, not only errors.
 		if (response.HasErrors() || response.HasWarnings())
 		{

@@ -57,7 +57,7 @@ internal sealed class TextSizeVisitor : ItemVisitorBase2
         {
             item.SetAnnotationSize(_textSize);
             if (item.GetScope() != null && _textSize.HasValue)
-                _colorizer.ApplyTextSize(item.GetScope(), _textSize.Value);
+                _colorizer.SetLabelSize(item.GetScope(), _textSize.Value);
 
             SetChanged(true);
         }
@@ -76,11 +76,11 @@ internal sealed class TextSizeVisitor : ItemVisitorBase2
             {
                 // The dictionary is looked up again for each key. Null secondary values are
                 // skipped.
-                foreach (Vector32 key in border.GetValuePairs().Keys)
+                foreach (Vector32 key in border.GetMultipoints().Keys)
                 {
-                    ValuePair pair = border.GetValuePairs()[key];
+                    ValuePair pair = border.GetMultipoints()[key];
                     if (pair.GetSecondaryValue() != null)
-                        _colorizer.ApplyTextSize(pair.GetSecondaryValue(), _textSize.Value);
+                        _colorizer.SetLabelSize(pair.GetSecondaryValue(), _textSize.Value);
                 }
             }
 
@@ -98,7 +98,7 @@ internal sealed class TextSizeVisitor : ItemVisitorBase2
         {
             style.AnnotationSize = _textSize;
             if (style.GetTinSurface() != null && _textSize.HasValue)
-                _colorizer.ApplyTextSize(style.GetTinSurface(), _textSize.Value);
+                _colorizer.SetLabelSize(style.GetTinSurface(), _textSize.Value);
 
             SetChanged(true);
         }
@@ -114,7 +114,7 @@ internal sealed class TextSizeVisitor : ItemVisitorBase2
         {
             properties.SetAnnotationSize(_textSize);
             if (properties.GetParent() != null && _textSize.HasValue)
-                _colorizer.ApplyTextSize(properties.GetParent(), _textSize.Value);
+                _colorizer.SetLabelSize(properties.GetParent(), _textSize.Value);
 
             SetChanged(true);
         }
@@ -130,7 +130,7 @@ internal sealed class TextSizeVisitor : ItemVisitorBase2
         {
             item.SetAnnotationSize(_textSize);
             if (item.GetStyle() != null && _textSize.HasValue)
-                _colorizer.ApplyTextSize(item.GetStyle(), _textSize.Value);
+                _colorizer.SetLabelSize(item.GetStyle(), _textSize.Value);
 
             SetChanged(true);
         }
@@ -148,7 +148,7 @@ internal sealed class TextSizeVisitor : ItemVisitorBase2
             if (_textSize.HasValue)
             {
                 if (fill.GetAnnotation() != null)
-                    _colorizer.ApplyTextSize(fill.GetAnnotation(), _textSize.Value);
+                    _colorizer.SetLabelSize(fill.GetAnnotation(), _textSize.Value);
 
                 if (fill.GetChildren() != null)
                 {
@@ -156,7 +156,7 @@ internal sealed class TextSizeVisitor : ItemVisitorBase2
                     foreach (ChildItem child in fill.GetChildren().Values)
                     {
                         if (child != null)
-                            _colorizer.ApplyTextSize(child, _textSize.Value);
+                            _colorizer.SetLabelSize(child, _textSize.Value);
                     }
                 }
             }
@@ -175,7 +175,7 @@ internal sealed class TextSizeVisitor : ItemVisitorBase2
         {
             node.SetAnnotationSize(_textSize);
             if (node.GetAnnotation() != null && _textSize.HasValue)
-                _colorizer.ApplyTextSize(node.GetAnnotation(), _textSize.Value);
+                _colorizer.SetLabelSize(node.GetAnnotation(), _textSize.Value);
 
             SetChanged(true);
         }
@@ -191,7 +191,7 @@ internal sealed class TextSizeVisitor : ItemVisitorBase2
         {
             callout.SetAnnotationSize(_textSize);
             if (callout.GetStyleSet() != null && _textSize.HasValue)
-                _colorizer.ApplyTextSize(callout.GetStyleSet(), _textSize.Value);
+                _colorizer.SetLabelSize(callout.GetStyleSet(), _textSize.Value);
 
             SetChanged(true);
         }

@@ -63,10 +63,10 @@ internal sealed class TinEditingController : SurveyMapViewModelBase
         _modeService.EditTinNodeModeChanged.Subscribe(mode => ConfigureServices());
         // Only filter changes that touch this surface trigger a refresh; the payload is replaced
         // by a fixed value because only the fact of the change matters.
-        subscriptions.Add(new ObservableSubscription<ObservableBoolean>(serviceLocator.GetFilter().OnChanged
+        subscriptions.Add(new ObservableSubscription<ObservableBoolean>(serviceLocator.GetFilter().GetProjectItemOperations()
                 .Where(ContainsSurface)
                 .Select(items => ObservableBoolean.Default), OnSurfaceItemsChanged));
-        subscriptions.Add(new ObservableSubscription<System.Collections.Generic.IReadOnlyList<ISelectableItem>>(serviceLocator.GetReader().OnChanged, OnSelectedObjectsChanged));
+        subscriptions.Add(new ObservableSubscription<System.Collections.Generic.IReadOnlyList<ISelectableItem>>(serviceLocator.GetReader().SelectedListStream(), OnSelectedObjectsChanged));
         subscriptions.Add(new ObservableSubscription<System.Collections.Generic.IEnumerable<ITreeNode>>(serviceLocator.GetMapper().OnChanged, OnTreeClearanceRequested));
 
         _surface = surface;
@@ -149,7 +149,7 @@ internal sealed class TinEditingController : SurveyMapViewModelBase
     {
         foreach (var model in _edgesByObject.Keys)
         {
-            _graphicsLayer.RemoveMapObjectForModel(model);
+            _graphicsLayer.Visit(model);
         }
 
         if (_surface.IsVisible)
@@ -381,7 +381,7 @@ internal sealed class TinEditingController : SurveyMapViewModelBase
             var edgeObject = _edgeObjects[edge];
             _edgesByObject.Remove(edgeObject);
             _edgeObjects.Remove(edge);
-            _graphicsLayer.RemoveMapObjectForModel(edgeObject);
+            _graphicsLayer.Visit(edgeObject);
         }
 
         foreach (var edge in desiredEdges.Where(desired => !_edgeObjects.ContainsKey(desired)))
@@ -447,7 +447,7 @@ internal sealed class TinEditingController : SurveyMapViewModelBase
         {
             foreach (var model in _edgesByObject.Keys)
             {
-                _graphicsLayer.RemoveMapObjectForModel(model);
+                _graphicsLayer.Visit(model);
             }
         }
 
@@ -495,7 +495,7 @@ internal sealed class TinEditingController : SurveyMapViewModelBase
         if (_selectedEdgeObject != null)
         {
             _drawingLayer.SetZoomOnModelOption(_selectedEdgeObject, false);
-            _edgeColorizer.SetColorForMapObject(_selectedEdgeObject, DefaultEdgeColor);
+            _edgeColorizer.SetBoundaryColor(_selectedEdgeObject, DefaultEdgeColor);
         }
 
         // A new selection is only taken and highlighted while the tool is not active; otherwise
@@ -507,7 +507,7 @@ internal sealed class TinEditingController : SurveyMapViewModelBase
             if (_selectedEdgeObject != null)
             {
                 _drawingLayer.SetZoomOnModelOption(_selectedEdgeObject, true);
-                _edgeColorizer.SetColorForMapObject(_selectedEdgeObject, SelectedEdgeColor);
+                _edgeColorizer.SetBoundaryColor(_selectedEdgeObject, SelectedEdgeColor);
             }
         }
     }

@@ -16,19 +16,19 @@ internal sealed class VisibilityForwarder : IItemVisibility
     void IItemVisibility.ApplyVisibility(IStrokeStyleProvider item, bool visible)
     {
         StyledProjectItem projectItem = (StyledProjectItem)item;
-        colorizer.ApplySelectionVisibility(projectItem.GetOwner(), visible);
+        colorizer.SetBoundaryVisible(projectItem.GetOwner(), visible);
     }
 
     void IItemVisibility.ApplyVisibility(IStyledItem item, bool visible)
     {
         PolylineProperties polyline = (PolylineProperties)item;
-        colorizer.ApplySelectionVisibility(polyline.GetOwner(), visible);
+        colorizer.SetBoundaryVisible(polyline.GetOwner(), visible);
     }
 
     void IItemVisibility.ApplyVisibility(PointElement item, bool visible)
     {
         PointSymbolItem symbolItem = (PointSymbolItem)item;
-        colorizer.ApplyPlotVisibility(symbolItem.GetContext(), visible);
+        colorizer.SetMarkerVisible(symbolItem.GetContext(), visible);
     }
 
     void IItemVisibility.ApplyVisibility(IPointSymbol symbol, IFlagProvider2 provider, bool visible)
@@ -41,7 +41,7 @@ internal sealed class VisibilityForwarder : IItemVisibility
             throw new InvalidOperationException(StringResolver.ResolveString(-1973093446));
         }
 
-        colorizer.ApplyPlotVisibility(plotted, visible);
+        colorizer.SetMarkerVisible(plotted, visible);
     }
 
     void IItemVisibility.ApplyVisibility(IMarkerStyle item, bool visible)
@@ -52,12 +52,12 @@ internal sealed class VisibilityForwarder : IItemVisibility
         surfaceStyle.SetVisible(!visible);
         foreach (IActiveSelectionView contour in surfaceStyle.GetContourFeatures())
         {
-            colorizer.ApplySelectionVisibility(contour, visible);
+            colorizer.SetBoundaryVisible(contour, visible);
         }
 
         foreach (IActiveSelectionView tin in surfaceStyle.GetTinFeatures())
         {
-            colorizer.ApplySelectionVisibility(tin, visible);
+            colorizer.SetBoundaryVisible(tin, visible);
         }
     }
 
@@ -73,13 +73,13 @@ internal sealed class VisibilityForwarder : IItemVisibility
 
         foreach (IVisibleElement element in node.GetElements())
         {
-            colorizer.ApplyElementVisibility(element, visible);
+            colorizer.SetFramesVisible(element, visible);
         }
     }
 
     void IItemVisibility.ApplyVisibility(IStyledLayer item, bool visible)
     {
         Callout callout = (Callout)item;
-        colorizer.ApplyElementVisibility(callout.GetElement(), visible);
+        colorizer.SetFramesVisible(callout.GetElement(), visible);
     }
 }

@@ -131,7 +131,7 @@ internal sealed class WaterDrawingTool : SurveyMapViewModelBase
     /// </summary>
     private void DrawSurfaceFilter()
     {
-        var position = _selectionState.GetCurrentMouseWorldPosition();
+        var position = _selectionState.GetSelectedKfl();
 
         if (!position.HasValue)
         {

@@ -140,55 +140,55 @@ namespace DorveTo.Core.Engine.Logic.Impl.UserSetting
         /// </summary>
         void DrawingStyle.SetPointSymbolColor(Color newPointSymbolColor)
         {
-            this._identitySettingService.ChangeSettingProperty(DrawingSettingKey.PointSymbolColor,
+            this._identitySettingService.SetCache(DrawingSettingKey.PointSymbolColor,
                                                                newPointSymbolColor);
         }
 
         void DrawingStyle.SetPointSymbolShape(PointSymbolShape newPointSymbolShape)
         {
-            this._identitySettingService.ChangeSettingProperty(DrawingSettingKey.PointSymbolShape,
+            this._identitySettingService.SetCache(DrawingSettingKey.PointSymbolShape,
                                                                newPointSymbolShape);
         }
 
         void DrawingStyle.SetPointSymbolSize(PointSymbolSize newPointSymbolSize)
         {
-            this._identitySettingService.ChangeSettingProperty(DrawingSettingKey.PointSymbolSize,
+            this._identitySettingService.SetCache(DrawingSettingKey.PointSymbolSize,
                                                                newPointSymbolSize);
         }
 
         void DrawingStyle.SetPolylineColor(Color newPolylineColor)
         {
-            this._identitySettingService.ChangeSettingProperty(DrawingSettingKey.PolylineColor,
+            this._identitySettingService.SetCache(DrawingSettingKey.PolylineColor,
                                                                newPolylineColor);
         }
 
         void DrawingStyle.SetPolylineThickness(LineThickness newLineThickness)
         {
-            this._identitySettingService.ChangeSettingProperty(DrawingSettingKey.PolylineThickness,
+            this._identitySettingService.SetCache(DrawingSettingKey.PolylineThickness,
                                                                newLineThickness);
         }
 
         void DrawingStyle.SetTemporaryVertexColor(Color newTemporaryVertexColor)
         {
-            this._identitySettingService.ChangeSettingProperty(DrawingSettingKey.TemporaryVertexColor,
+            this._identitySettingService.SetCache(DrawingSettingKey.TemporaryVertexColor,
                                                                newTemporaryVertexColor);
         }
 
         void DrawingStyle.SetTemporaryLineSegmentColor(Color newTemporaryLineSegmentColor)
         {
-            this._identitySettingService.ChangeSettingProperty(DrawingSettingKey.TemporaryLineSegmentColor,
+            this._identitySettingService.SetCache(DrawingSettingKey.TemporaryLineSegmentColor,
                                                                newTemporaryLineSegmentColor);
         }
         
         void DrawingStyle.SetTinLineColor(Color newTinLineColor)
         {
-            this._identitySettingService.ChangeSettingProperty(DrawingSettingKey.TinLineColor,
+            this._identitySettingService.SetCache(DrawingSettingKey.TinLineColor,
                                                                newTinLineColor);
         }
 
         void DrawingStyle.SetContourLineColor(Color newContourLineColor)
         {
-            this._identitySettingService.ChangeSettingProperty(DrawingSettingKey.ContourLineColor,
+            this._identitySettingService.SetCache(DrawingSettingKey.ContourLineColor,
                                                                newContourLineColor);
         }
 
@@ -205,31 +205,31 @@ namespace DorveTo.Core.Engine.Logic.Impl.UserSetting
         void DrawingStyle.SetTinLineThickness(
                     LineThickness newTinLineThickness)
         {
-            this._identitySettingService.ChangeSettingProperty(DrawingSettingKey.TinLineThickness,
+            this._identitySettingService.SetCache(DrawingSettingKey.TinLineThickness,
                                                                newTinLineThickness);
         }
 
         void DrawingStyle.SetShowSurfaceTin(bool newShowSurfaceTin)
         {
-            this._identitySettingService.ChangeSettingProperty(DrawingSettingKey.ShowSurfaceTin,
+            this._identitySettingService.SetCache(DrawingSettingKey.ShowSurfaceTin,
                                                                newShowSurfaceTin);
         }
 
         void DrawingStyle.SetShowSurfaceContours(bool newShowSurfaceContours)
         {
-            this._identitySettingService.ChangeSettingProperty(DrawingSettingKey.ShowSurfaceContours,
+            this._identitySettingService.SetCache(DrawingSettingKey.ShowSurfaceContours,
                                                                newShowSurfaceContours);
         }
 
         void DrawingStyle.SetTextColor(Color newTextColor)
         {
-            this._identitySettingService.ChangeSettingProperty(DrawingSettingKey.TextColor,
+            this._identitySettingService.SetCache(DrawingSettingKey.TextColor,
                                                                newTextColor);
         }
 
         void DrawingStyle.SetTextSize(TextSize newTextSize)
         {
-            this._identitySettingService.ChangeSettingProperty(DrawingSettingKey.TextSize,
+            this._identitySettingService.SetCache(DrawingSettingKey.TextSize,
                                                                newTextSize);
         }
 
@@ -240,27 +240,27 @@ namespace DorveTo.Core.Engine.Logic.Impl.UserSetting
         void DrawingStyle.SetMeasurementLineColor(
             Color newMeasurementLineColor)
         {
-            this._identitySettingService.ChangeSettingProperty(DrawingSettingKey.MeasurementLineColor,
+            this._identitySettingService.SetCache(DrawingSettingKey.MeasurementLineColor,
                                                                newMeasurementLineColor);
         }
 
         void DrawingStyle.SetMeasurementTextColor(
             Color newMeasurementTextColor)
         {
-            this._identitySettingService.ChangeSettingProperty(DrawingSettingKey.MeasurementTextColor,
+            this._identitySettingService.SetCache(DrawingSettingKey.MeasurementTextColor,
                                                                newMeasurementTextColor);
         }
 
         void DrawingStyle.SetMeasurementTextSize(TextSize newMeasurementTextSize)
         {
-            this._identitySettingService.ChangeSettingProperty(DrawingSettingKey.MeasurementTextSize,
+            this._identitySettingService.SetCache(DrawingSettingKey.MeasurementTextSize,
                                                                newMeasurementTextSize);
         }
 
         void DrawingStyle.SetMeasurementSlopeStyle(
             SlopeMeasurementStyle newMeasurementSlopeStyle)
         {
-            this._identitySettingService.ChangeSettingProperty(DrawingSettingKey.MeasurementSlopeStyle,
+            this._identitySettingService.SetCache(DrawingSettingKey.MeasurementSlopeStyle,
                                                                newMeasurementSlopeStyle);
         }
 

@@ -94,7 +94,7 @@ namespace DorveTo.Shared.Data.Exports.Foundations.Base
 		protected override void ApplyHxa(HighlightFeature feature, string layerName)
 		{
 			// Highlighted features always export in yellow, whatever their own colour is.
-			legendWriter.WriteGeometry(feature.GetName(), feature.__n985fa0db26e2128d25ddd7be(), Colors.Yellow, layerName);
+			legendWriter.WriteGeometry(feature.GetName(), feature.GetOutline(), Colors.Yellow, layerName);
 		}
 		protected override void ApplyImw(IPointSymbol symbol, string layerName)
 		{

@@ -1,0 +1,10 @@
+/// <summary>
+/// The symbol that a point marker is drawn with.
+/// </summary>
+internal enum ColorValue
+{
+    Crosshair,
+    CrossRotated,
+    Circle,
+    MaximumChannel
+}
