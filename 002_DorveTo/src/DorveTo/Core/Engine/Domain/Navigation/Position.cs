@@ -5,9 +5,9 @@ namespace DorveTo.Core.Engine.Domain.Navigation
 	/// <summary>
 	///   <para>
 	///     Represents an immutable position of an object by
-	///     its location <see cref="Vector3Location" />
+	///     its location <see cref="Vector32" />
 	///     and
-	///     its direction <see cref="Orientation" />.
+	///     its direction <see cref="Quaternion" />.
 	///   </para>
 	/// </summary>
 	[Serializable]
