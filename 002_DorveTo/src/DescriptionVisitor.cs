@@ -26,14 +26,14 @@ internal sealed class DescriptionVisitor : MessageHandlerBase2
     public override void Handle(IAcceptor vertex)
     {
         this.SetDescription(string.Format(StringResources.HeightColor_ContourLine_Format,
-            vertex.GetName(),
+            vertex.GetVersion(),
             vertex.GetCode()));
     }
 
-    public override void Handle(DemTilePart vertex)
+    public override void Handle(ILayerRemovePayload vertex)
     {
         this.SetDescription(string.Format(StringResources.HeightColor_DemTilePart_Format,
-            vertex.GetName(),
+            vertex.GetVersion(),
             vertex.GetCode()));
     }
 
@@ -43,15 +43,15 @@ internal sealed class DescriptionVisitor : MessageHandlerBase2
     public override void Handle(IDescribedPayload vertex)
     {
         this.SetDescription(string.Format(StringResources.HeightColor_DemTileVertex_Format,
-            vertex.GetName(),
+            vertex.GetVersion(),
             vertex.GetCode(),
             vertex.GetDescription()));
     }
 
-    public override void Handle(TerrainModelPart vertex)
+    public override void Handle(ILayerRenamePayload vertex)
     {
         this.SetDescription(string.Format(StringResources.HeightColor_TerrainModelPart_Format,
-            vertex.GetName(),
+            vertex.GetVersion(),
             vertex.GetCode()));
     }
 
