@@ -3,7 +3,7 @@ using System;
 /// <summary>
 /// A unit vector in three dimensions: every way of making one scales the components to length 1.
 /// </summary>
-internal readonly struct Direction3D : IPoint3D, IEquatable<Direction3D>
+internal readonly struct Direction3D : IPoint3D, IEquatable<Direction3D>, IFormattable
 {
     private Direction3D(double x, double y, double z)
     {
@@ -58,11 +58,24 @@ internal readonly struct Direction3D : IPoint3D, IEquatable<Direction3D>
 
     public static Direction3D operator -(Direction3D a) => new Direction3D(-a.X, -a.Y, -a.Z);
 
+    /// <summary>
+    /// True when the other direction is this one, each component within the tolerance.
+    /// </summary>
+    public bool bale(Direction3D other, double tolerance)
+    {
+        return Math.Abs(X - other.X) <= tolerance && Math.Abs(Y - other.Y) <= tolerance && Math.Abs(Z - other.Z) <= tolerance;
+    }
+
     public bool Equals(Direction3D other) => X == other.X && Y == other.Y && Z == other.Z;
 
     public override bool Equals(object obj) => obj is Direction3D other && Equals(other);
 
     public override int GetHashCode() => (X, Y, Z).GetHashCode();
 
-    public override string ToString() => $"({X}, {Y}, {Z})";
+    public override string ToString() => ToString(null, null);
+
+    public string ToString(string format, IFormatProvider provider)
+    {
+        return "(" + X.ToString(format, provider) + ", " + Y.ToString(format, provider) + ", " + Z.ToString(format, provider) + ")";
+    }
 }

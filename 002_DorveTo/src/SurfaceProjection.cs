@@ -38,7 +38,7 @@ internal static class SurfaceProjection
         {
             // A hit more than 90 degrees from the bounds vector, as seen from the origin, counts
             // as behind the surface and is dropped.
-            if (VectorExtensions2.AngularDistance(GeometryHelper.Difference(surface.Value.Origin, hit.Value), surface.Value.Bounds).InDegrees() > 90d)
+            if (VectorExtensions2.AngularDistance(GeometryHelper.Difference(surface.Value.Origin, hit.Value), surface.Value.Bounds).ToDegrees() > 90d)
             {
                 return null;
             }

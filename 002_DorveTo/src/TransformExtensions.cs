@@ -21,7 +21,7 @@ internal static class TransformExtensions
 		// W = 1 so the matrix translation applies to the point.
 		var vector = new Vector4(target.X, target.Y, target.Z, 1d);
 		var transformed = MatrixMath.Multiply(action, vector);
-		return new Vector32(transformed.GetX(), transformed.GetY(), transformed.GetZ());
+		return new Vector32(transformed.GetLeft(), transformed.GetTop(), transformed.GetRight());
 	}
 
 	/// <summary>

@@ -1,5 +1,10 @@
 internal sealed class TransformMatrix : MatrixBase
 {
+    public TransformMatrix(double[,] values)
+        : base(values)
+    {
+    }
+
     /// <summary>
     /// Columns 0 to 2 of the upper 3x3 block are read as the X, Y and Z axes.
     /// </summary>

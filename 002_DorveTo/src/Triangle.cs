@@ -42,6 +42,9 @@ internal struct Triangle
     public readonly Vector32 GetVertex1() => second;
     public readonly Vector32 GetVertex2() => third;
     public IReadOnlyCollection<Vector32> GetCorners() => ToList();
+    public readonly Vector32 GetA() => first;
+    public readonly Vector32 GetB() => second;
+    public readonly Vector32 GetC() => third;
 
     /// <summary>
     /// Builds a new list on each call, in first, second, third order.
