@@ -46,7 +46,7 @@ internal sealed class HttpHeaderParser
     {
         try
         {
-            return !NativeRuntime.bcmh();
+            return !NativeRuntime.IsAvailable();
         }
         catch (global::System.DllNotFoundException)
         {

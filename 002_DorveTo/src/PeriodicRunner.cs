@@ -14,7 +14,7 @@ internal abstract class PeriodicRunner : IProgressReporter, IDisposable
 
     public PeriodicRunner(IStatusMonitor statusMonitor, double intervalSeconds)
     {
-        _statusSubscription = statusMonitor != null ? statusMonitor.StartMonitoring() : null;
+        _statusSubscription = statusMonitor != null ? statusMonitor.Start() : null;
         bool tickFired = false;
         // Observable.Interval runs on Scheduler.Default, so this flag is set from a pool thread
         // while callers read and clear it on their own threads.
