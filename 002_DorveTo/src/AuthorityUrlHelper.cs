@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Identity.Client;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 internal static class AuthorityUrlHelper
 {
@@ -10,47 +12,47 @@ internal static class AuthorityUrlHelper
         // Without capabilities the claims string is returned unchanged, even when null or empty.
         if (capabilities != null && capabilities.Any<string>())
         {
-            PropertyBag capabilitiesBag = CreateCapabilitiesBag(capabilities);
+            JObject capabilitiesBag = CreateCapabilitiesBag(capabilities);
             // Capabilities go in first and the claims are merged over them, then serialised back
             // to text.
-            return ParseAuthority(claims, capabilitiesBag).Serialize(TraceOptions.None, Array.Empty<ValueSerializer>());
+            return ParseAuthority(claims, capabilitiesBag).ToString(Formatting.None);
         }
         return claims;
     }
 
-    internal static PropertyBag ParseAuthority(string claims, PropertyBag target)
+    internal static JObject ParseAuthority(string claims, JObject target)
     {
         // Null or empty claims leave the target untouched.
         if (!string.IsNullOrEmpty(claims))
         {
-            PropertyBag parsed;
+            JObject parsed;
             try
             {
-                parsed = PropertyBag.Parse(claims);
+                parsed = JObject.Parse(claims);
             }
-            catch (CodedException ex)
+            catch (JsonReaderException ex)
             {
                 // A parse failure is rethrown as a client exception carrying the claims text and
                 // the original error.
                 throw new MsalClientException(StringResolver.ResolveString(-1973320573), MessageFormatter2.FormatParenthesized(claims), ex);
             }
-            ParseOptions options = new ParseOptions();
+            JsonMergeSettings options = new JsonMergeSettings();
             // Union mode combines both bags so keys from either side survive the merge.
-            options.SetMode(ParamFlag.Union);
+            options.MergeArrayHandling = MergeArrayHandling.Union;
             target.Merge(parsed, options);
         }
         return target;
     }
 
-    private static PropertyBag CreateCapabilitiesBag(IEnumerable<string> capabilities)
+    private static JObject CreateCapabilitiesBag(IEnumerable<string> capabilities)
     {
-        PropertyBag bag = new PropertyBag();
+        JObject bag = new JObject();
         string outerKey = StringResolver.ResolveString(-1973320544);
         string innerKey = StringResolver.ResolveString(-1973320513);
         string valuesKey = StringResolver.ResolveString(-1973320640);
         // Builds a nested bag: outer key, then an unnamed level, then inner key holding the
         // capability list.
-        bag.Add(new ParameterPair(outerKey, new PropertyBag(new PropertyBag(new ParameterPair(innerKey, new PropertyBag(new ParameterPair(valuesKey, new ParameterValue(capabilities))))))));
+        bag.Add(new JProperty(outerKey, new JObject(new JObject(new JProperty(innerKey, new JObject(new JProperty(valuesKey, new JArray(capabilities))))))));
         return bag;
     }
 }
