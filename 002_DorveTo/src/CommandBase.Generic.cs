@@ -88,12 +88,12 @@ public sealed class RelayCommand : ICommand
         _isAutomaticRequeryDisabled = value;
     }
 
-    public ICollection<IPropertyChangedEventHandlerDisposable> GetPropertyHandlers()
+    internal ICollection<IPropertyChangedEventHandlerDisposable> GetPropertyHandlers()
     {
         return _idsForDispose;
     }
 
-    public void SetPropertyHandlers(ICollection<IPropertyChangedEventHandlerDisposable> value)
+    internal void SetPropertyHandlers(ICollection<IPropertyChangedEventHandlerDisposable> value)
     {
         _idsForDispose = value;
     }

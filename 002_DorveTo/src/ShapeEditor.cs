@@ -122,7 +122,7 @@ internal sealed class ShapeEditor : ISurfaceSimplifier
             // there is something to drape.
             if (boundaries.Any() || lines.Any() || points.Any() || symbols.Any())
             {
-                using (_observableList.SuspendNotifications())
+                using (_observableList.DeferChanges())
                 {
                     foreach (var point in points)
                     {
@@ -247,8 +247,8 @@ internal sealed class ShapeEditor : ISurfaceSimplifier
         var sameColor = lines.All(l => l.GetColor() == color);
         var sameThickness = lines.All(l => l.Width == thickness);
         name = sameName ? name : _itemNamer.GetTypeName(ProjectItemType.SurveyLine);
-        color = sameColor ? color : _defaultStyles.GetLineColor();
-        thickness = sameThickness ? thickness : _defaultStyles.GetLineThickness();
+        color = sameColor ? color : _defaultStyles.PolyLineColor;
+        thickness = sameThickness ? thickness : _defaultStyles.PolyLineThickness;
 
         // A null result or a self-intersecting path rejects the merge before anything is created.
         // It uses the same end-point message as a failed join.
@@ -262,7 +262,7 @@ internal sealed class ShapeEditor : ISurfaceSimplifier
         IStyledItem mergedLine;
         // Creation and removal happen inside one notification suspension, so observers see the
         // swap as a single change. The merged line is selected only after notifications resume.
-        using (_observableList.SuspendNotifications())
+        using (_observableList.DeferChanges())
         {
             mergedLine = _itemFactory.CreateLineStyle(name, _itemNamer.GetTypeOrder(ProjectItemType.SurveyLine), _listSelection.GetSelectedCount(), _eventStreamProvider.GetIndex(), true, path, thickness, color, false, null, null);
             if (mergedLine == null)
@@ -307,13 +307,13 @@ internal sealed class ShapeEditor : ISurfaceSimplifier
         }
 
         IStrokeStyleProvider created;
-        using (_observableList.SuspendNotifications())
+        using (_observableList.DeferChanges())
         {
             // The boundary takes the first line's name, order, layer, height and style, even when
             // several lines were chained. The source lines are removed only when creation
             // succeeded.
             var source = lines[0];
-            created = _itemFactory.CreateExtendedLineStyle(source.GetName(), source.GetOrder(), source.GetLayerIndex(), source.GetHeight(), true, boundary, source.Width, source.GetColor(), source.IsActive(), false, source.GetFontColor(), source.GetTextSize());
+            created = _itemFactory.CreateExtendedLineStyle(source.GetName(), source.GetOrder(), source.GetLayerIndex(), source.GetHeight(), true, boundary, source.Width, source.GetColor(), source.IsActive(), false, source.GetFontColor(), source.GetAnnotationSize());
             if (created != null)
             {
                 foreach (var line in lines)
@@ -343,16 +343,16 @@ internal sealed class ShapeEditor : ISurfaceSimplifier
         }
 
         IPointSymbol merged;
-        using (_observableList.SuspendNotifications())
+        using (_observableList.DeferChanges())
         {
             // The set drops duplicate positions, so coincident points collapse into a single
             // vertex of the merged set.
             var positions = new HashSet<Vector32>();
             foreach (var point in points)
             {
-                if (!positions.Contains(point.GetPosition()))
+                if (!positions.Contains(point.GetLocation()))
                 {
-                    positions.Add(point.GetPosition());
+                    positions.Add(point.GetLocation());
                 }
 
                 _entityVisitor.Remove(point);
@@ -422,9 +422,9 @@ internal sealed class ShapeEditor : ISurfaceSimplifier
                 {
                     names.Add(point.GetName());
                     orders.Add(point.GetOrder());
-                    shapes.Add(point.GetShape());
-                    colors.Add(point.GetColor());
-                    sizes.Add(point.GetSize());
+                    shapes.Add(point.GetSymbolShape());
+                    colors.Add(point.GetSymbolColor());
+                    sizes.Add(point.GetSymbolSize());
                 }
 
                 foreach (var symbol in selectedSymbols)
@@ -440,9 +440,9 @@ internal sealed class ShapeEditor : ISurfaceSimplifier
                 // Otherwise the Multipoint type name or the default style is used.
                 name = names.Count == 1 ? names.First() : _itemNamer.GetTypeName(ProjectItemType.Multipoint);
                 order = orders.Count == 1 ? orders.First() : _itemNamer.GetTypeOrder(ProjectItemType.Multipoint);
-                shape = shapes.Count == 1 ? shapes.First() : _defaultStyles.GetPointShape();
-                color = colors.Count == 1 ? colors.First() : _defaultStyles.GetPointColor();
-                size = sizes.Count == 1 ? sizes.First() : _defaultStyles.GetPointSize();
+                shape = shapes.Count == 1 ? shapes.First() : _defaultStyles.PointSymbolShape;
+                color = colors.Count == 1 ? colors.First() : _defaultStyles.PointSymbolColor;
+                size = sizes.Count == 1 ? sizes.First() : _defaultStyles.PointSymbolSize;
                 layerIndex = _listSelection.GetSelectedCount();
             }
 
@@ -501,7 +501,7 @@ internal sealed class ShapeEditor : ISurfaceSimplifier
 
         if (boundaries.Any() || lines.Any())
         {
-            using (_observableList.SuspendNotifications())
+            using (_observableList.DeferChanges())
             {
                 foreach (var line in lines)
                 {
@@ -541,7 +541,7 @@ internal sealed class ShapeEditor : ISurfaceSimplifier
             return;
         }
 
-        using (_observableList.SuspendNotifications())
+        using (_observableList.DeferChanges())
         {
             using (var progress = await _progressDialogService.ShowAsync(StringResources.CalculatingDots, StringResources.CancelingDots))
             {
@@ -578,7 +578,7 @@ internal sealed class ShapeEditor : ISurfaceSimplifier
 
     private void DrapePoint(IMeasurementSource surface, PointElement point)
     {
-        var projected = surface.ProjectPoint(point.GetPosition().X, point.GetPosition().Y);
+        var projected = surface.ProjectPoint(point.GetLocation().X, point.GetLocation().Y);
         _styleWriter.SetGeometry(point, projected);
     }
 
