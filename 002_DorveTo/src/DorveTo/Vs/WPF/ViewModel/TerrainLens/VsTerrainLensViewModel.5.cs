@@ -21,7 +21,7 @@ namespace DorveTo.Vs.WPF.ViewModel.TerrainLens
                 {
                     // The service takes the opposite sense: a custom minimum (true) turns
                     // automatic minimum updating off (false), and false turns it on.
-                    await _userTerrainLensService.SetAutoUpdateMinimumElevationAsync(!enableCustomMinimum);
+                    await _userTerrainLensService.SetInvertLighting(!enableCustomMinimum);
                 }
             }
         }
@@ -38,7 +38,7 @@ namespace DorveTo.Vs.WPF.ViewModel.TerrainLens
             {
                 // The WPF colour is converted by ToColor before sending, because the service call
                 // takes the converted type rather than System.Windows.Media.Color.
-                await _userTerrainLensService.SetGraticuleColorAsync(color.ToColor());
+                await _userTerrainLensService.SetNoDataColor(color.ToColor());
             }
         }
 
@@ -52,80 +52,7 @@ namespace DorveTo.Vs.WPF.ViewModel.TerrainLens
             // negative values reach the service as given.
             if (_mustPropagateGraticuleIntervalToService)
             {
-                await _userTerrainLensService.SetGraticuleIntervalAsync(interval);
-            }
-        }
-
-        /// <summary>
-        /// Sends whether the contour map lens is active to the service.
-        /// </summary>
-        /// <param name="isActive">if set to <c>true</c> the lens is active.</param>
-        private async void SetContourMapLensActive(bool isActive)
-        {
-            // Each lens has its own flag, so suppressing one lens leaves the others still sending.
-            if (_mustPropagateIsContourMapLensActiveToService)
-            {
-                await _userTerrainLensService.SetIsContourMapLensActiveAsync(isActive);
-            }
-        }
-
-        /// <summary>
-        /// Sends whether the graticule lens is active to the service.
-        /// </summary>
-        /// <param name="isActive">if set to <c>true</c> the lens is active.</param>
-        private async void SetGraticuleLensActive(bool isActive)
-        {
-            if (_mustPropagateIsGraticuleLensActiveToService)
-            {
-                await _userTerrainLensService.SetIsGraticuleLensActiveAsync(isActive);
-            }
-        }
-
-        /// <summary>
-        /// Sends whether the height map lens is active to the service.
-        /// </summary>
-        /// <param name="isActive">if set to <c>true</c> the lens is active.</param>
-        private async void SetHeightMapLensActive(bool isActive)
-        {
-            if (_mustPropagateIsHeightMapLensActiveToService)
-            {
-                await _userTerrainLensService.SetIsHeightMapLensActiveAsync(isActive);
-            }
-        }
-
-        /// <summary>
-        /// Sends whether the slope direction lens is active to the service.
-        /// </summary>
-        /// <param name="isActive">if set to <c>true</c> the lens is active.</param>
-        private async void SetSlopeDirectionLensActive(bool isActive)
-        {
-            if (_mustPropagateIsSlopeDirectionLensActiveToService)
-            {
-                await _userTerrainLensService.SetIsSlopeDirectionLensActiveAsync(isActive);
-            }
-        }
-
-        /// <summary>
-        /// Sends whether the slope map lens is active to the service.
-        /// </summary>
-        /// <param name="isActive">if set to <c>true</c> the lens is active.</param>
-        private async void SetSlopeMapLensActive(bool isActive)
-        {
-            if (_mustPropagateIsSlopeMapLensActiveToService)
-            {
-                await _userTerrainLensService.SetIsSlopeMapLensActiveAsync(isActive);
-            }
-        }
-
-        /// <summary>
-        /// Sends whether the transparent lens is active to the service.
-        /// </summary>
-        /// <param name="isActive">if set to <c>true</c> the lens is active.</param>
-        private async void SetTransparentLensActive(bool isActive)
-        {
-            if (_mustPropagateIsTransparentLensActiveToService)
-            {
-                await _userTerrainLensService.SetIsTransparentLensActiveAsync(isActive);
+                await _userTerrainLensService.SetBrightness(interval);
             }
         }
     }

@@ -148,7 +148,7 @@ namespace DorveTo.Vs.WPF.ViewModel.TerrainLens
         public double GraticuleIntervalForDisplay
         {
             get => contourInterval2;
-            set { contourInterval2 = value; if (_mustPropagateGraticuleIntervalToService) SetGraticuleInterval(value); }
+            set { contourInterval2 = value; SetGraticuleInterval(value); }
         }
 
         public bool UseUserContourInterval
@@ -160,7 +160,7 @@ namespace DorveTo.Vs.WPF.ViewModel.TerrainLens
         public bool EnableCustomMinimum
         {
             get => isCustomMinimumEnabled;
-            set { isCustomMinimumEnabled = value; if (_mustPropagateAutoUpdateMinimumElevationToService) SetAutoUpdateHeightMapMinimum(value); }
+            set { isCustomMinimumEnabled = value; SetAutoUpdateMinimumElevation(value); }
         }
 
         public bool EnableCustomMaximum
@@ -190,7 +190,7 @@ namespace DorveTo.Vs.WPF.ViewModel.TerrainLens
         public Color GraticuleColor
         {
             get => flatColor;
-            set { flatColor = value; if (_mustPropagateGraticuleColorToService) SetGraticuleColor(value); }
+            set { flatColor = value; SetGraticuleColor(value); }
         }
 
         /// <summary>The threshold can be set while the slope map lens is on.</summary>
@@ -483,12 +483,6 @@ namespace DorveTo.Vs.WPF.ViewModel.TerrainLens
         }
 
         [Dispatched]
-        private async void SetGraticuleColor(Color color)
-        {
-            await _userTerrainLensService.SetNoDataColor(color.ToColor());
-        }
-
-        [Dispatched]
         private async void SetIsTransparentLensActive(bool isActive)
         {
             await _userTerrainLensService.SetShowOverlay(isActive);
@@ -519,12 +513,6 @@ namespace DorveTo.Vs.WPF.ViewModel.TerrainLens
         private async void SetActiveHeightMapMaximum(double maximum)
         {
             await _userTerrainLensService.SetOpacity(maximum);
-        }
-
-        [Dispatched]
-        private async void SetGraticuleInterval(double interval)
-        {
-            await _userTerrainLensService.SetBrightness(interval);
         }
 
         [Dispatched]
