@@ -1,0 +1,8 @@
+/// <summary>
+/// The outcome of a timed activity.
+/// </summary>
+internal enum AxisKind
+{
+    Success,
+    Failure
+}
