@@ -1,0 +1,6 @@
+/// <summary>
+/// The count of selected items.
+/// </summary>
+internal interface ISelectionCountProvider
+{
+}
