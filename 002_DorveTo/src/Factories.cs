@@ -230,7 +230,7 @@ internal sealed class Factories : IBinding, IDisposable, IHandleResolver
             if (Registry.Count > 0)
             {
                 NativeHandle4 key = CurrentKey();
-                if (key.GetPointer() != IntPtr.Zero)
+                if (key.GetHandle() != IntPtr.Zero)
                 {
                     return Registry[key];
                 }

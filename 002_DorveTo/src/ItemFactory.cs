@@ -545,7 +545,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         deferral.Item = item;
         deferral.IsVisible = isVisible;
         var visibilityApplier = new VisibilityApplier(this.drawingContext, isVisible);
-        item.AcceptVisitor(visibilityApplier);
+        item.Accept(visibilityApplier);
         this.undoManager.RecordChange(item, PropertyType.IsVisible);
         this.flushable.Flush();
         return new Func<Func<object>>(deferral.BuildProfileDelegate);
@@ -610,7 +610,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         command.Owner = this;
         command.Item = item;
         var readOrderVisitor = new ItemVisitor(readOrder);
-        item.AcceptVisitor(readOrderVisitor);
+        item.Accept(readOrderVisitor);
         // The visitor reports the current read order; a change is recorded only when the visitor
         // says something changed, but the flush always runs.
         command.Index = readOrderVisitor.GetCurrentReadOrder();
@@ -625,7 +625,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         deferral.Owner = this;
         deferral.Source = styleOverride;
         var synchronizer = new StateSynchronizer(value);
-        styleOverride.AcceptVisitor(synchronizer);
+        styleOverride.Accept(synchronizer);
         // The observed state is stored for undo, and the change is recorded only when the
         // synchronizer actually applied it.
         deferral.Invert = synchronizer.GetObservedState();
@@ -640,7 +640,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         closure.Owner = this;
         closure.Item = styleOverride;
         var colorVisitor = new ColorStyleVisitor(this.drawingContext, value);
-        styleOverride.AcceptVisitor(colorVisitor);
+        styleOverride.Accept(colorVisitor);
         // The previous color may be null, meaning no override, and is kept so undo can bring that
         // back.
         closure.PreviousColor = colorVisitor.GetCurrentColor();

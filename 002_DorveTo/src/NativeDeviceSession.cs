@@ -25,10 +25,10 @@ internal sealed class NativeDeviceSession : INativeSession
             {
                 Configure(mode, sharedContext, major, minor, flags);
                 SetContextHandle(new NativeHandle4(NativeApi2.ghx.ahbb(GetHandleHolder().GetHandle())));
-                retry = GetContextHandle() == NativeHandle4.bpgn && ReflectionBinder.TryAdvance(ref mode);
+                retry = GetContextHandle() == NativeHandle4.Zero && ReflectionBinder.TryAdvance(ref mode);
             } while (retry);
 
-            if (GetContextHandle() == NativeHandle4.bpgn)
+            if (GetContextHandle() == NativeHandle4.Zero)
             {
                 string errorMessage = NativeApi2.agyw();
                 throw new EglException(errorMessage);
@@ -275,7 +275,7 @@ internal sealed class NativeDeviceSession : INativeSession
             global::System.IntPtr windowPointer = window.GetHandle();
 
             NativeHandle4 lockstate = GetContextHandle();
-            status = NativeApi2.ghx.ahbi(windowPointer, lockstate.bpgo());
+            status = NativeApi2.ghx.ahbi(windowPointer, lockstate.GetHandle());
         }
         else
             status = NativeApi2.ghx.ahbi(global::System.IntPtr.Zero, global::System.IntPtr.Zero);
@@ -312,7 +312,7 @@ internal sealed class NativeDeviceSession : INativeSession
                 {
                     NativeHandle4 lockstate = GetContextHandle();
 
-                    NativeApi2.ghx.ahbc(lockstate.bpgo());
+                    NativeApi2.ghx.ahbc(lockstate.GetHandle());
                 }
             }
 

@@ -16,39 +16,39 @@ internal sealed class ProviderRegistry : IRequestFactory
 
         var first = new OpenResult
         {
-            cjfo = new[]
+            Aliases = new[]
             {
                 StringResolver.ResolveString(-1973316254),
                 StringResolver.ResolveString(-1973316350),
                 StringResolver.ResolveString(-1973316326),
                 StringResolver.ResolveString(-1973316304)
             },
-            cjfm = StringResolver.ResolveString(-1973316254),
-            cjfn = StringResolver.ResolveString(-1973316350)
+            PreferredNetwork = StringResolver.ResolveString(-1973316254),
+            PreferredCache = StringResolver.ResolveString(-1973316350)
         };
         var second = new OpenResult
         {
-            cjfo = new[] { StringResolver.ResolveString(-1973315894), StringResolver.ResolveString(-1973315851) },
-            cjfm = StringResolver.ResolveString(-1973315894),
-            cjfn = StringResolver.ResolveString(-1973315894)
+            Aliases = new[] { StringResolver.ResolveString(-1973315894), StringResolver.ResolveString(-1973315851) },
+            PreferredNetwork = StringResolver.ResolveString(-1973315894),
+            PreferredCache = StringResolver.ResolveString(-1973315894)
         };
         var third = new OpenResult
         {
-            cjfo = new[] { StringResolver.ResolveString(-1973315946) },
-            cjfm = StringResolver.ResolveString(-1973315946),
-            cjfn = StringResolver.ResolveString(-1973315946)
+            Aliases = new[] { StringResolver.ResolveString(-1973315946) },
+            PreferredNetwork = StringResolver.ResolveString(-1973315946),
+            PreferredCache = StringResolver.ResolveString(-1973315946)
         };
         var fourth = new OpenResult
         {
-            cjfo = new[] { StringResolver.ResolveString(-1973315927), StringResolver.ResolveString(-1973316024) },
-            cjfm = StringResolver.ResolveString(-1973315927),
-            cjfn = StringResolver.ResolveString(-1973315927)
+            Aliases = new[] { StringResolver.ResolveString(-1973315927), StringResolver.ResolveString(-1973316024) },
+            PreferredNetwork = StringResolver.ResolveString(-1973315927),
+            PreferredCache = StringResolver.ResolveString(-1973315927)
         };
         var fifth = new OpenResult
         {
-            cjfo = new[] { StringResolver.ResolveString(-1973315990) },
-            cjfm = StringResolver.ResolveString(-1973315990),
-            cjfn = StringResolver.ResolveString(-1973315990)
+            Aliases = new[] { StringResolver.ResolveString(-1973315990) },
+            PreferredNetwork = StringResolver.ResolveString(-1973315990),
+            PreferredCache = StringResolver.ResolveString(-1973315990)
         };
 
         Register(first);
@@ -87,7 +87,7 @@ internal sealed class ProviderRegistry : IRequestFactory
     {
         if (entries.TryGetValue(name, out var result))
         {
-            entry = result.cjfm;
+            entry = result.PreferredNetwork;
             return true;
         }
         entry = null;
@@ -98,7 +98,7 @@ internal sealed class ProviderRegistry : IRequestFactory
 
     internal static void Register(OpenResult result)
     {
-        foreach (var name in result.cjfo)
+        foreach (var name in result.Aliases)
         {
             entries[name] = result;
             knownNames.Add(name);
@@ -107,7 +107,7 @@ internal sealed class ProviderRegistry : IRequestFactory
 
     internal static void RegisterNames(OpenResult result)
     {
-        foreach (var name in result.cjfo)
+        foreach (var name in result.Aliases)
         {
             primaryNames.Add(name);
         }

@@ -95,7 +95,7 @@ abstract class ResolverBase : StartupSequence
     /// </summary>
     public ResolverBase( NativeHandle4 handle, EglSurface glContext, IBinding format, int minGlVersion, int maxGlVersion, CommandOptions surfaceType )
     {
-        if( handle == NativeHandle4.Empty ) throw new ArgumentException( StringResolver.ResolveString( -1973202088 ) );
+        if( handle == NativeHandle4.Zero ) throw new ArgumentException( StringResolver.ResolveString( -1973202088 ) );
         if( glContext == null ) throw new ArgumentNullException( StringResolver.ResolveString( -1973078035 ) );
 
         DeviceConfig = glContext;

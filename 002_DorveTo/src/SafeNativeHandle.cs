@@ -48,7 +48,7 @@ internal sealed partial class SafeNativeHandle : INativeSession
         if (shared is Factories)
         {
             NativeHandle4 sharedHandle = (shared as IHandleResolver).GetSnapshot();
-            shareContext = sharedHandle.ToIntPtr();
+            shareContext = sharedHandle.GetHandle();
         }
         Create(mode, window, shareContext, major, minor, true);
     }

@@ -454,7 +454,7 @@ internal sealed class KeyedResolver : IRequestBuilder {
     public KeyedResolver(DiscoveryDocument document) {
         IEnumerable<OpenResult> results = document?.Metadata;
         foreach (OpenResult result in results ?? Enumerable.Empty<OpenResult>()) {
-            IEnumerable<string> keys = result.cjfo;
+            IEnumerable<string> keys = result.Aliases;
             foreach (string key in keys ?? Enumerable.Empty<string>()) {
                 // Dictionary.Add throws ArgumentException when two entries share an alias, so a
                 // duplicate alias makes the whole document fail to load.
