@@ -7,7 +7,7 @@ using DorveTo.Core.Common.Toolkit.Color;
 /// Contour styling data; Accept dispatches to the operation's overload for this type.
 /// </summary>
 [Serializable]
-internal sealed class ContourStyle : StyleBase
+internal sealed class ContourStyle : TerrainLayerBase
 {
     private double contourInterval;
     private List<VertexHolder> contourLines;
@@ -52,7 +52,7 @@ internal sealed class ContourStyle : StyleBase
         }
     }
 
-    protected override Task Accept(ProjectOperationBase operation)
+    protected override Task ProcessAsync(ProjectOperationBase operation)
     {
         return operation.Visit(this);
     }
