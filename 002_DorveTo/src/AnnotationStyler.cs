@@ -156,7 +156,7 @@ internal sealed class AnnotationStyler : IAnnotationStyler
         // Only highlight features with at least one measurement are restyled.
         var features = m_items.GetBaseItems()
             .OfType<HighlightFeature>()
-            .Where(feature => feature.GetMeasurements().Any())
+            .Where(feature => feature.GetRecords().Any())
             .ToList();
 
         var textColor = m_drawingStyle.TextColor;
@@ -352,7 +352,7 @@ internal sealed class AnnotationStyler : IAnnotationStyler
     /// </summary>
     private void ApplyDefaultTextStyle(IStyleOverride item, TextSize size, Color color)
     {
-        if (!item.GetTextSize().HasValue)
+        if (!item.GetAnnotationSize().HasValue)
         {
             m_styleWriter.SetTextSize(item, size);
         }
@@ -369,7 +369,7 @@ internal sealed class AnnotationStyler : IAnnotationStyler
     /// </summary>
     private void ClearTextStyle(IStyleOverride item)
     {
-        if (item.GetTextSize().HasValue)
+        if (item.GetAnnotationSize().HasValue)
         {
             m_styleWriter.SetTextSize(item, null);
         }

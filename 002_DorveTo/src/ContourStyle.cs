@@ -54,6 +54,6 @@ internal sealed class ContourStyle : TerrainLayerBase
 
     protected override Task ProcessAsync(ProjectOperationBase operation)
     {
-        return operation.Visit(this);
+        return operation.RunFgvOperation(this);
     }
 }

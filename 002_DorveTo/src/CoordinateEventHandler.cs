@@ -33,7 +33,7 @@ internal sealed class CoordinateEventHandler : ItemVisitor2
 
     public override void Visit(PointElement element)
     {
-        Vector32 position = element.GetPosition();
+        Vector32 position = element.GetLocation();
         // With no coordinate system or measurement system, the default length unit is used for the
         // margin.
         LengthUnit lengthUnit = horizontalCoordinateSystem?.MeasurementSystem != null
@@ -94,7 +94,7 @@ internal sealed class CoordinateEventHandler : ItemVisitor2
 
     public override void Visit(AccountEvent accountEvent)
     {
-        flightController.SetOptions(GeometryExtensions.BoundsOf(GeometryExtensions4.ToVertexList(accountEvent.GetStyle())));
+        flightController.SetOptions(GeometryExtensions.BoundsOf(GeometryExtensions4.ToVertexList(accountEvent.Polyline3D)));
     }
 
     public override void Visit(PositionItem item)
@@ -102,14 +102,14 @@ internal sealed class CoordinateEventHandler : ItemVisitor2
         // Switches to 3D unless already in 3D or the camera looks nearly straight down, where the
         // current mode can show the view.
         if (viewportService.GetViewportMode() != ViewportMode.Mode3D
-            && !NavigationHelper.CameraResultIsCloseToNadir(item.GetCamera().Rotation))
+            && !NavigationHelper.CameraResultIsCloseToNadir(item.Position.Rotation))
         {
             viewportService.SetViewportMode(ViewportMode.Mode3D);
         }
 
         // The camera rotation is handed over before its location.
-        flightController.AddItem(item.GetCamera().Rotation);
-        flightController.AddWaypoint(item.GetCamera().Location);
+        flightController.AddItem(item.Position.Rotation);
+        flightController.AddWaypoint(item.Position.Location);
     }
 
     public override void Visit(ICompositeItem item)
@@ -132,11 +132,11 @@ internal sealed class CoordinateEventHandler : ItemVisitor2
 
     public override void Visit(AreaResult result)
     {
-        Rectangle2 bounds = GeometryExtensions5.ToShape(result.GetOutline());
+        Rectangle2 bounds = GeometryExtensions5.ToShape(result.GetClipPolygon());
         // Pads a flat area by 1 unit above and below its elevation, so the envelope is not zero
         // high.
         double margin = 1d;
-        Envelope envelope = new Envelope(bounds.GetMinX(), bounds.GetMinY(), result.GetElevation() - margin, bounds.GetMaxX(), bounds.GetMaxY(), result.GetElevation() + margin);
+        Envelope envelope = new Envelope(bounds.GetMinX(), bounds.GetMinY(), result.GetWaterLevel() - margin, bounds.GetMaxX(), bounds.GetMaxY(), result.GetWaterLevel() + margin);
         flightController.SetOptions(envelope);
     }
 

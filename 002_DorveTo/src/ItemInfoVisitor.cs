@@ -98,11 +98,11 @@ internal sealed class ItemInfoVisitor : ItemVisitor2
             new ItemInfoRecord(StringResources.Descriptor, GetDescriptorString(point), false),
             new ItemInfoRecord(StringResources.Number, GetNumberString(point), false),
             new ItemInfoRecord(StringResolver.ResolveString(-1973331365),
-                GetDistanceString(point.GetCoords().X), false),
+                GetDistanceString(point.GetLocation().X), false),
             new ItemInfoRecord(StringResolver.ResolveString(-1973204360),
-                GetDistanceString(point.GetCoords().Y), false),
+                GetDistanceString(point.GetLocation().Y), false),
             new ItemInfoRecord(StringResolver.ResolveString(-1973092050),
-                GetDistanceString(point.GetCoords().Z), false)
+                GetDistanceString(point.GetLocation().Z), false)
         });
 
         SetShowDirtyWarning(false);
@@ -382,8 +382,8 @@ internal sealed class ItemInfoVisitor : ItemVisitor2
 
         // Indexing [0] assumes the style has at least one point. With a single point both ends
         // coincide, so dz and the distances are 0.
-        var point1 = multiLine.GetStyle()[0];
-        var point2 = multiLine.GetStyle()[multiLine.GetStyle().Count - 1];
+        var point1 = multiLine.Polyline3D[0];
+        var point2 = multiLine.Polyline3D[multiLine.Polyline3D.Count - 1];
 
         // dz is an absolute height difference, so it is the same whichever end is higher.
         var dz = Math.Abs(point1.Z - point2.Z);
@@ -391,12 +391,12 @@ internal sealed class ItemInfoVisitor : ItemVisitor2
 
         // Distances are summed per edge, so they follow the whole polyline. Slope and azimuth use
         // only the two end points.
-        var edges = GeometryExtensions4.GetEdges(multiLine.GetStyle());
+        var edges = GeometryExtensions4.GetEdges(multiLine.Polyline3D);
         var distance2d = edges.Sum(edge => GeometryExtensions3.ProjectTo2D(edge).GetLength());
         var distance3d = edges.Sum(edge => edge.ComputeDistance());
         var horizontalAzimuth = GeometryHelper.GetAzimuth(point1, point2).ToDegrees();
 
-        switch (multiLine.GetMeasurementKind())
+        switch (multiLine.MeasurementType)
         {
             case MeasurementKind.Slope:
                 GetItemInfos().Add(new ItemInfoRecord(StringResources.Slope,
@@ -495,7 +495,7 @@ internal sealed class ItemInfoVisitor : ItemVisitor2
 
         // && binds tighter than ||. The Volume category therefore needs a reference surface before
         // the warning shows, while Stockpile and Inventory always show it.
-        var showDirtyWarning = surface.GetReferenceSurface() != null && _activeCategory == LogCategory2.Volume ||
+        var showDirtyWarning = surface.GetSurface() != null && _activeCategory == LogCategory2.Volume ||
                                _activeCategory == LogCategory2.Stockpile ||
                                _activeCategory == LogCategory2.Inventory;
 
@@ -830,17 +830,17 @@ internal sealed class ItemInfoVisitor : ItemVisitor2
 
     private string GetReferenceString(HighlightFeature volumeOp)
     {
-        var refId = volumeOp.GetReferenceId();
+        var refId = volumeOp.GetReferenceStateId();
         // Without a reference id, the name falls back to the unknown-reference text.
         var referenceName = refId == null
             ? VolumeOperationsResources.UnknownVolumeReferenceName
             : _eventStreamProvider.GetNameAt(refId.Value);
         // A reference surface overrides the name. A flat surface, where min Z equals max Z, is
         // shown as its single elevation; any other surface gets the generic surface label.
-        if (volumeOp.GetReferenceSurface() != null)
+        if (volumeOp.GetSurface() != null)
         {
-            var minZ = MeshExtensions.GetMinZ(volumeOp.GetReferenceSurface());
-            var maxZ = MeshExtensions.GetMaxZ(volumeOp.GetReferenceSurface());
+            var minZ = MeshExtensions.GetMinZ(volumeOp.GetSurface());
+            var maxZ = MeshExtensions.GetMaxZ(volumeOp.GetSurface());
             referenceName = minZ == maxZ
                 ? GetDistanceString(minZ)
                 : StringResources.Surface;

@@ -207,7 +207,7 @@ internal sealed class SurveyCommands : SurfaceFeatureService
                         surface.ContourInterval,
                         surface.IsActive(),
                         surface.GetFontColor(),
-                        surface.GetTextSize());
+                        surface.GetAnnotationSize());
                     newSurfaces.Add(newSurface);
                 }
             }
@@ -243,7 +243,7 @@ internal sealed class SurveyCommands : SurfaceFeatureService
             // Both disposables stay alive for the whole loop. The measurement source is used by
             // the point conversion callback passed to the optimizer.
             using (var measurementSource = this.pagedSource.GetItemAt(null, 100))
-            using (var progress = await this.progressDialogService.ShowAsync(StringResources.CalculatingDots, StringResources.CancelingDots))
+            using (var progress = await this.progressDialogService.LoadAdditionalContent(StringResources.CalculatingDots, StringResources.CancelingDots))
             using (this.observableList.SuspendNotifications())
             {
                 var start = DateTime.UtcNow;
@@ -384,7 +384,7 @@ internal sealed class SurveyCommands : SurfaceFeatureService
                         surface.ContourInterval,
                         surface.IsActive(),
                         surface.GetFontColor(),
-                        surface.GetTextSize());
+                        surface.GetAnnotationSize());
                     newSurfaces.Add(newSurface);
                 }
             }
@@ -410,7 +410,7 @@ internal sealed class SurveyCommands : SurfaceFeatureService
         try
         {
             using (this.pagedSource.GetItemAt(null, 100))
-            using (var progress = await this.progressDialogService.ShowAsync(TriangulationResources.TriangulationProgressViewCaption, StringResources.CancelingDots))
+            using (var progress = await this.progressDialogService.LoadAdditionalContent(TriangulationResources.TriangulationProgressViewCaption, StringResources.CancelingDots))
             {
                 var surface = this.rendererFactory.CreateRenderer(input, null);
                 // A null renderer means the input could not be triangulated. Nothing is added, and
@@ -447,7 +447,7 @@ internal sealed class SurveyCommands : SurfaceFeatureService
             var newItems = new List<IPropertyProvider>();
             using (this.observableList.SuspendNotifications())
             {
-                using (var progress = await this.progressDialogService.ShowAsync(TriangulationResources.TriangulationProgressViewCaption, StringResources.CancelingDots))
+                using (var progress = await this.progressDialogService.LoadAdditionalContent(TriangulationResources.TriangulationProgressViewCaption, StringResources.CancelingDots))
                 {
                     // The index and selected count are read once, before the loop. Every surface
                     // created here shares the same two values.
@@ -475,12 +475,12 @@ internal sealed class SurveyCommands : SurfaceFeatureService
                             index,
                             true,
                             surface,
-                            this.defaultStyles.GetSurfaceColor(),
-                            this.defaultStyles.GetTinLineThickness(),
+                            this.defaultStyles.TinLineColor,
+                            this.defaultStyles.TinLineThickness,
                             true,
                             false,
-                            this.defaultStyles.GetContourLineColor(),
-                            this.defaultStyles.GetContourInterval(),
+                            this.defaultStyles.ContourLineColor,
+                            this.defaultStyles.ContourInterval,
                             false,
                             null,
                             null);

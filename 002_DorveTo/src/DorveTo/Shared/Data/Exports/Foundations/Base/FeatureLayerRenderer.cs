@@ -50,8 +50,8 @@ namespace DorveTo.Shared.Data.Exports.Foundations.Base
 		}
 		protected override void ApplyHwx(PointElement point, string layerName)
 		{
-			var location = point.__n008ad591d41e773c27cebf39();
-			legendWriter.WriteEntry(point.GetName(), location, point.__ncf3484c794567c646344343a(), layerName);
+			var location = point.GetLocation();
+			legendWriter.WriteEntry(point.GetName(), location, point.GetSymbolColor(), layerName);
 		}
 		protected override void ApplyEvu(IStyledItem styledItem, string layerName)
 		{
@@ -94,7 +94,7 @@ namespace DorveTo.Shared.Data.Exports.Foundations.Base
 		protected override void ApplyHxa(HighlightFeature feature, string layerName)
 		{
 			// Highlighted features always export in yellow, whatever their own colour is.
-			legendWriter.WriteGeometry(feature.GetName(), feature.__n985fa0db26e2128d25ddd7be(), Colors.Yellow, layerName);
+			legendWriter.WriteGeometry(feature.GetName(), feature.GetOutline(), Colors.Yellow, layerName);
 		}
 		protected override void ApplyImw(IPointSymbol symbol, string layerName)
 		{
