@@ -55,7 +55,8 @@ internal static class ServiceRegistrations
         registry.RegisterMapping<IMessageBus, MessageBus>();
         registry.RegisterMapping<IProjectBrowser, ProjectBrowser>();
         registry.RegisterMapping<IIdentityProvider, IdentitySettingsStore>();
-        registry.RegisterMapping<IDropboxConnectionService, DropboxConnection>();
+        registry.RegisterMapping<IDropboxConnectionService, DropboxConnectionStore>();
+        registry.RegisterMapping<IDropboxService, DropboxStorageService>();
         registry.RegisterMapping<IProductCatalog, ProductBridge>();
         registry.RegisterMapping<IEditableSlot, ProjectStorageState>();
         registry.RegisterMapping<IIndexed, DisposableTracker>();
