@@ -142,8 +142,8 @@ internal sealed partial class DropboxConnectionService : IDropboxService2 {
             return null;
         }
         AvailableAndConnectedDropboxConnections result = new AvailableAndConnectedDropboxConnections();
-        result.SetError(errorHolder);
-        result.SetConnections(pair);
+        result.SetDropboxSession(errorHolder);
+        result.SetConnectionsPair(pair);
         return result;
     }
 
@@ -157,8 +157,8 @@ internal sealed partial class DropboxConnectionService : IDropboxService2 {
             errorHolder = holder;
         }
         AvailableAndConnectedDropboxConnections result = new AvailableAndConnectedDropboxConnections();
-        result.SetError(errorHolder);
-        result.SetConnections(pair);
+        result.SetDropboxSession(errorHolder);
+        result.SetConnectionsPair(pair);
         return result;
     }
 
