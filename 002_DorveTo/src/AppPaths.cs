@@ -32,7 +32,7 @@ internal static class AppPaths
         // root path is used instead.
         if (dataPath == null)
         {
-            dataPath = PathHelper.qrq(HostingEnvironment.MapPath(StringResolver.ResolveString(-1973036359)) ?? GetRootPath());
+            dataPath = PathHelper.EnsureFolder(HostingEnvironment.MapPath(StringResolver.ResolveString(-1973036359)) ?? GetRootPath());
         }
         return dataPath;
     }
@@ -41,7 +41,7 @@ internal static class AppPaths
     {
         if (commonDataPath == null)
         {
-            commonDataPath = PathHelper.qrq(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), StringResolver.ResolveString(-1973028474)));
+            commonDataPath = PathHelper.EnsureFolder(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), StringResolver.ResolveString(-1973028474)));
         }
         return commonDataPath;
     }
@@ -103,7 +103,7 @@ internal static class AppPaths
     /// </summary>
     internal static IDisposable OverrideFolder(string folder)
     {
-        return new iib<string>(() => dataPath, value => dataPath = value, folder);
+        return new ScopedValue<string>(() => dataPath, value => dataPath = value, folder);
     }
 
     private static Assembly GetEntryAssembly()

@@ -39,4 +39,13 @@ internal static class PathHelper
         }
         return normalizedPath.StartsWith(normalizedRoot + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase);
     }
+
+    /// <summary>
+    /// Creates the folder when it does not exist yet, and gives back its path.
+    /// </summary>
+    public static string EnsureFolder(string path)
+    {
+        Directory.CreateDirectory(path);
+        return path;
+    }
 }
