@@ -354,7 +354,7 @@ internal sealed class ArcDrawingTool : SurveyMapViewModelBase
     {
         if (arcLine != null)
         {
-            graphicsLayer.Remove(arcLine);
+            graphicsLayer.Visit(arcLine);
             arcLine = null;
         }
 
@@ -365,7 +365,7 @@ internal sealed class ArcDrawingTool : SurveyMapViewModelBase
     {
         if (chordLine != null)
         {
-            graphicsLayer.Remove(chordLine);
+            graphicsLayer.Visit(chordLine);
             chordLine = null;
         }
     }
@@ -374,13 +374,13 @@ internal sealed class ArcDrawingTool : SurveyMapViewModelBase
     {
         if (startMarker != null)
         {
-            graphicsLayer.Remove(startMarker);
+            graphicsLayer.Visit(startMarker);
             startMarker = null;
         }
 
         if (endMarker != null)
         {
-            graphicsLayer.Remove(endMarker);
+            graphicsLayer.Visit(endMarker);
             endMarker = null;
         }
     }
@@ -436,8 +436,8 @@ internal sealed class ArcDrawingTool : SurveyMapViewModelBase
                 return;
             }
 
-            edgeColorizer.UpdateLinePath(arcLine, path);
-            edgeColorizer.SetLineColor(arcLine, color);
+            edgeColorizer.SetBoundaryPoints(arcLine, path);
+            edgeColorizer.SetBoundaryColor(arcLine, color);
         }
 
         void UpdateChord()
@@ -450,7 +450,7 @@ internal sealed class ArcDrawingTool : SurveyMapViewModelBase
                 return;
             }
 
-            edgeColorizer.UpdateLinePath(chordLine, path);
+            edgeColorizer.SetBoundaryPoints(chordLine, path);
         }
 
         void UpdateMarkers()
@@ -463,8 +463,8 @@ internal sealed class ArcDrawingTool : SurveyMapViewModelBase
             }
             else
             {
-                edgeColorizer.MovePoint(startMarker, startPoint);
-                edgeColorizer.SetPointColor(startMarker, startColor);
+                edgeColorizer.SetMarkerPosition(startMarker, startPoint);
+                edgeColorizer.SetMarkerColor(startMarker, startColor);
             }
 
             Color endColor = (snappedCandidate?.IsEndSnap() ?? false) ? Colors.Green : vertexColor;
@@ -475,8 +475,8 @@ internal sealed class ArcDrawingTool : SurveyMapViewModelBase
                 return;
             }
 
-            edgeColorizer.MovePoint(endMarker, endPoint);
-            edgeColorizer.SetPointColor(endMarker, endColor);
+            edgeColorizer.SetMarkerPosition(endMarker, endPoint);
+            edgeColorizer.SetMarkerColor(endMarker, endColor);
         }
     }
 
