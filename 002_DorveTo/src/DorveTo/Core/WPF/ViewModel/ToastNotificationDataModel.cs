@@ -1,4 +1,5 @@
 using DorveTo.Core.Common.Domain;
+using DorveTo.Core.Common.Domain.ToastNotification;
 namespace DorveTo.Core.WPF.ViewModel
 {
     /// <summary>
@@ -7,19 +8,19 @@ namespace DorveTo.Core.WPF.ViewModel
     /// </summary>
     public class ToastNotificationDataModel
     {
-        private readonly ToastNotification.ToastNotificationType _notificationType;
+        private readonly ToastNotificationType _notificationType;
         private readonly string _message;
 
         /// <summary>
         /// The message is stored as given, with no check for null or empty text.
         /// </summary>
-        public ToastNotificationDataModel(ToastNotification.ToastNotificationType notificationType, string message)
+        public ToastNotificationDataModel(ToastNotificationType notificationType, string message)
         {
             _notificationType = notificationType;
             _message = message;
         }
 
-        public ToastNotification.ToastNotificationType NotificationType
+        public ToastNotificationType NotificationType
         {
             get { return _notificationType; }
         }
