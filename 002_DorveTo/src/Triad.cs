@@ -28,7 +28,7 @@ internal struct Triad : IEquatable<Triad>
 
     public bool IsUndefined()
     {
-        return double.IsNaN(this.First.Value) || double.IsNaN(this.Second.Value) || double.IsNaN(this.Third.Value);
+        return double.IsNaN(this.First.Ordinate) || double.IsNaN(this.Second.Ordinate) || double.IsNaN(this.Third.Ordinate);
     }
 
     public bool WithinTolerance(Triad other, double tolerance)
