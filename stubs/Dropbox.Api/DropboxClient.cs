@@ -2,7 +2,7 @@
 // sign-in flow. The sign-in is a plain stand-in that lets the code go on: the authorize address
 // is the caller's own redirect address with a code, and the code is turned into a token that
 // carries the account's e-mail (the setting DROPBOX_STANDIN_ACCOUNT, by default the user's name
-// at localhost). The routes work on the local folder of LocalDropbox.
+// at localhost); no app key is needed. The routes work on the local folder of LocalDropbox.
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -30,10 +30,6 @@ namespace Dropbox.Api
         public DropboxClient(string oauth2RefreshToken, string appKey, DropboxClientConfig config)
             : this(oauth2RefreshToken, null)
         {
-            if (string.IsNullOrEmpty(appKey))
-            {
-                throw new ArgumentNullException(nameof(appKey));
-            }
         }
 
         private DropboxClient(string token, PathRoot pathRoot)
@@ -171,10 +167,6 @@ namespace Dropbox.Api
             string state = null, bool forceReapprove = false, bool disableSignup = false, string requireRole = null,
             bool forceReauthentication = false, TokenAccessType tokenAccessType = TokenAccessType.Legacy)
         {
-            if (string.IsNullOrEmpty(clientId))
-            {
-                throw new ArgumentNullException(nameof(clientId));
-            }
             var account = Environment.GetEnvironmentVariable(AccountSetting);
             if (string.IsNullOrEmpty(account))
             {

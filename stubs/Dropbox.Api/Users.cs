@@ -34,11 +34,11 @@ namespace Dropbox.Api.Users
             {
                 team = new Team(LocalDropbox.IdOf("dbtid:", teamName), teamName,
                     new TeamSharingPolicies(SharedFolderMemberPolicy.Anyone.Instance));
-                root = new RootInfo(true, LocalDropbox.IdOf("ns:", teamName), LocalDropbox.IdOf("ns:", email));
+                root = new RootInfo(true, LocalDropbox.IdOf(string.Empty, "ns:" + teamName), LocalDropbox.IdOf(string.Empty, "ns:" + email));
             }
             else
             {
-                root = new RootInfo(false, LocalDropbox.IdOf("ns:", email), LocalDropbox.IdOf("ns:", email));
+                root = new RootInfo(false, LocalDropbox.IdOf(string.Empty, "ns:" + email), LocalDropbox.IdOf(string.Empty, "ns:" + email));
             }
             var accountType = team != null
                 ? (Dropbox.Api.UsersCommon.AccountType)Dropbox.Api.UsersCommon.AccountType.Business.Instance
