@@ -51,6 +51,9 @@ namespace DorveTo.Startup
             ReportExtensions.SubmitReport(registry);
             SurfaceCommands.ApplyCommands(registry);
 
+            // The view models apply the application culture as they are built: give it its source first.
+            CultureHelper.SetContext(registry.Resolve<ICultureProvider>());
+
             // Startup steps that the registries map and nothing else runs.
             registry.Resolve<HeaderView>().PrepareForSequentialProcessing();
             registry.Resolve<IStartable2>().Start();

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Immutable;
 using System.Linq.Expressions;
 using System.Reactive.Disposables;
 using System.Windows;

@@ -24,7 +24,7 @@ namespace DorveTo.Core.WPF.ViewModel
         private bool MustShowUndefinedDisplayUnitsText;
 
         private readonly IUnitSettings _displayMeasurementSystemFeatureService;
-        private readonly PropagationFlag _mustPropagateMeasurementSystemToService;
+        private readonly PropagationFlag _mustPropagateMeasurementSystemToService = true;
 
         private static Dictionary<MeasurementSystem?, string> GetAvailableDisplayMeasurementSystemLookup(CultureInfo appCulture)
         {

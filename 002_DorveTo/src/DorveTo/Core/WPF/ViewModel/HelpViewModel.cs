@@ -5,10 +5,7 @@ using PostSharp.Patterns.Model;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using DorveTo.Core.Common.Domain;
-using DorveTo.Core.Common.Service;
-using DorveTo.Core.Common.ThreadNaming;
 using DorveTo.Core.Common.Toolkit;
-using DorveTo.Core.WPF.ViewModel.ExtensionMethods;
 using DorveTo.Core.WPF.View;
 
 namespace DorveTo.Core.WPF.ViewModel

@@ -1,9 +1,10 @@
+using System;
+using System.Windows.Input;
 using PostSharp.Patterns.Contracts;
 using PostSharp.Patterns.Model;
 using PostSharp.Patterns.Threading;
 using DorveTo.Core.Common.Facade;
-using DorveTo.Core.Common.Service;
-using DorveTo.Core.WPF.Service;
+using DorveTo.Core.WPF.ViewModel.Contract;
 using DorveTo.Core.WPF.ViewModel.Infrastructure;
 
 namespace DorveTo.Core.WPF.ViewModel
@@ -15,7 +16,7 @@ namespace DorveTo.Core.WPF.ViewModel
     internal partial class ProjectViewComponentsViewModel : ViewModelBase
     {
         private readonly IAsyncToggle2 _projectViewComponentsFeatureService;
-        private readonly PropagationFlag _mustPropagateChangesToService;
+        private readonly PropagationFlag _mustPropagateChangesToService = true;
 
         private bool _showMaterialEditor_p;
         private bool _showProfileView_p;
@@ -28,6 +29,48 @@ namespace DorveTo.Core.WPF.ViewModel
         [SafeForDependencyAnalysis] public string MaterialEditorStatusBarImageSourceUri => ShowMaterialEditor ? ResourceFacade.ImageRootUri + @"material_Editor.png" : ResourceFacade.ImageRootUri + @"material_Editor-Off.png";
 
         [SafeForDependencyAnalysis] public string ProfileViewStatusBarImageSourceUri => ShowProfileView ? ResourceFacade.ImageRootUri + @"Profile_View.png" : ResourceFacade.ImageRootUri + @"Profile_View-Off.png";
+
+        /// <summary>
+        /// Follows the feature service: each value it reports is shown without being sent back.
+        /// </summary>
+        public ProjectViewComponentsViewModel(IViewModelObservables viewModelObservables, IAsyncToggle2 projectViewComponentsFeatureService)
+            : base(viewModelObservables, true)
+        {
+            _projectViewComponentsFeatureService = projectViewComponentsFeatureService;
+            projectViewComponentsFeatureService.ObserveAllowShowMaterialEditor().Subscribe(AllowShowMaterialEditorChanged);
+            projectViewComponentsFeatureService.ObserveShowMaterialEditor().Subscribe(UpdateShowMaterialEditorProperty);
+            projectViewComponentsFeatureService.ObserveShowProfileView().Subscribe(UpdateShowProfileViewProperty);
+        }
+
+        public bool ShowProfileView
+        {
+            get => _showProfileView_p;
+            set
+            {
+                _showProfileView_p = value;
+                SetShowProfileView(value);
+            }
+        }
+
+        public bool ShowMaterialEditor
+        {
+            get => _showMaterialEditor_p;
+            set
+            {
+                _showMaterialEditor_p = value;
+                SetShowMaterialEditor(value);
+            }
+        }
+
+        public bool AllowShowMaterialEditor
+        {
+            get => _allowShowMaterialEditor_p;
+            private set => _allowShowMaterialEditor_p = value;
+        }
+
+        public ICommand ToggleShowMaterialEditorCommand => new RelayCommand(ToggleShowMaterialEditor);
+
+        public ICommand ToggleShowProfileViewCommand => new RelayCommand(ToggleShowProfileView);
 
         private async void SetShowProfileView(bool showProfileView)
         {

@@ -33,7 +33,7 @@ namespace DorveTo.Core.WPF.ViewModel
 
                 _searchText = value;
 
-                List<string> searchTextParts = SearchTextMatcher.ToSearchTextParts(value);
+                List<string> searchTextParts = SearchTextMatcher.SplitWords(value);
                 foreach (T item in _items)
                 {
                     item.SearchTextParts = searchTextParts;

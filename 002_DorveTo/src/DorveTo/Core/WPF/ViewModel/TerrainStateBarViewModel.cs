@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using PostSharp.Patterns.Model;
-using DorveTo.Core.WPF.Common.CrudList;
 using DorveTo.Core.WPF.ViewModel.Infrastructure;
 
 namespace DorveTo.Core.WPF.ViewModel
@@ -12,7 +11,7 @@ namespace DorveTo.Core.WPF.ViewModel
     internal class TerrainStateBarViewModel : ViewModelBase
     {
         private readonly IAccessService _terrainStateFeatureService;
-        private readonly PropagationFlag _mustPropagateActiveTerrainStateIdToService;
+        private readonly PropagationFlag _mustPropagateActiveTerrainStateIdToService = true;
         private int _activeTerrainStateId;
         private bool _allowAddAndRemoveTerrainStates;
         private bool _allowRenameTerrainStates;

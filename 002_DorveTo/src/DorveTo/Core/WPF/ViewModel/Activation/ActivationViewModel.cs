@@ -131,6 +131,22 @@ namespace DorveTo.Core.WPF.ViewModel.Activation
         [IgnoreAutoChangeNotification]
         public ICommand UpdateProductCommand => PropertyBindingExtensions.BindProperty(new RelayCommand(CheckForUpdateAsync, () => CanUpdate), this, viewModel => viewModel.CanUpdate);
 
+        public ICommand SignInCommand => new RelayCommand(InitializeAuthenticationAsync);
+
+        public ICommand GoToAccountPortalCommand => new RelayCommand(LoadAuthenticationAsync);
+
+        public ICommand SignOutCommand => new RelayCommand(RefreshAuthenticationAsync);
+
+        public ICommand SyncActivationInfoCommand => new RelayCommand(SyncActivationInfoAsync);
+
+        public ICommand CheckActivationStatusCommand => new RelayCommand(CheckActivationStatusAsync);
+
+        public ICommand ProcessActivationCommand => new RelayCommand(ProcessActivationAsync);
+
+        public ICommand RefreshActivationCommand => new RelayCommand(RefreshActivationAsync);
+
+        public ICommand DisconnectActivationCommand => new RelayCommand(DisconnectActivation);
+
         #region IActivationViewModelService members
         /// <summary>
         /// Copies one activation snapshot into the bound properties, then decides pane visibility.

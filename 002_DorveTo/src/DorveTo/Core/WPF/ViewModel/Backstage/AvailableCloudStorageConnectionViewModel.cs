@@ -1,7 +1,6 @@
 using PostSharp.Patterns.Model;
 using System.Windows.Input;
 using DorveTo.Core.Common.Domain.Storage;
-using DorveTo.Core.WPF.Utilities;
 
 namespace DorveTo.Core.WPF.ViewModel.Backstage
 {

@@ -10,7 +10,6 @@ namespace DorveTo.Core.WPF.ViewModel.Backstage
     using PostSharp.Patterns.Model;
     using DorveTo.Core.Common.Domain.Storage;
     using DorveTo.Core.Common.Facade;
-    using DorveTo.Core.Common.Service.Storage.Dropbox;
     using DorveTo.Core.Common.Toolkit.Observable;
     using DorveTo.Core.Resources.L10N.Common;
 

@@ -5,10 +5,6 @@ using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Windows.Input;
 using DorveTo.Core.Common.Domain.Storage;
-using DorveTo.Core.IoC;
-using DorveTo.Core.Localization;
-using DorveTo.Core.Threading;
-using DorveTo.Core.WPF.UI.Properties;
 
 namespace DorveTo.Core.WPF.ViewModel.Backstage
 {

@@ -11,7 +11,7 @@ internal partial class GraphicsSettingsViewModel : ViewModelBase
 {
     #region Fields
     private readonly IGraphicsSettingsStore _graphicsSettingsFeatureService;
-    private readonly PropagationFlag _mustPropagateChangesToService;
+    private readonly PropagationFlag _mustPropagateChangesToService = true;
 
     private bool _graphicsSettingsAreDirty;
     private bool _graphicsSettingsHaveBeenOpenedAtLeastOnce;

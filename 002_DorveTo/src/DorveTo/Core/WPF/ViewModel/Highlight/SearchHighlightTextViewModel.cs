@@ -28,7 +28,7 @@ namespace DorveTo.Core.WPF.ViewModel.Highlight
 				}
 				else
 				{
-					return SearchTextParts.DoesContainAllTextPart(Text);
+					return SearchTextMatcher.AllContain(SearchTextParts, Text);
 				}
 			}
 		}
@@ -39,7 +39,7 @@ namespace DorveTo.Core.WPF.ViewModel.Highlight
 			{
 				// ToList builds the parts once per get, so a binding gets a fresh list each time
 				// it reads.
-				return SearchTextParts.GenerateHighlightedTextParts(Text).Select(part => new HighlightTextPart(part.Text, part.ShouldBeHighlighted())).ToList();
+				return SearchTextMatcher.Highlight(SearchTextParts, Text).Select(part => new HighlightTextPart(part.Text, part.ShouldBeHighlighted())).ToList();
 			}
 		}
 	}

@@ -6,7 +6,6 @@ using DorveTo.Core.Common.Domain.CoordinateSystem;
 using DorveTo.Core.Common.Domain.MeasurementSystem;
 using DorveTo.Core.Resources.L10N.Common;
 using PostSharp.Patterns.Model;
-using DorveTo.Core.UI_Tool_Window.WPF.ViewModel.DockableToolTab;
 using System.Reactive.Subjects;
 
 namespace DorveTo.Core.WPF.ViewModel.ImportSettings

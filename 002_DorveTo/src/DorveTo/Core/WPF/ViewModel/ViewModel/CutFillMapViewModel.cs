@@ -16,7 +16,7 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel {
     internal partial class CutFillMapViewModel : ViewModelBase {
         private const string DistanceDisplayFormatTemplate = "0.00 {0}";
         private readonly CutFillMapFeatureService _cutFillMapFeatureService;
-        private readonly PropagationFlag _mustPropagateInfoToService;
+        private readonly PropagationFlag _mustPropagateInfoToService = true;
         private IReadOnlyList<KeyValuePair<int, string>> _sortedStates;
         private int _activeStateId;
 

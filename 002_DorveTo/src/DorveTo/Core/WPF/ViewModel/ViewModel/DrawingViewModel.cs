@@ -1,10 +1,8 @@
 using System.Windows.Input;
 using System;
 using PostSharp.Patterns.Model;
-using DorveTo.Core.Common.Adapters.Input;
 using DorveTo.Core.Common.Domain.Input;
 using DorveTo.Core.Resources.L10N.Common;
-using DorveTo.Core.WPF.Common.Adapters.Input;
 using DorveTo.Core.WPF.ViewModel.Infrastructure;
 
 namespace DorveTo.Core.WPF.ViewModel.ViewModel
@@ -13,11 +11,11 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
 	{
 		private readonly IDrawingController _lineDrawingSettingsFeatureService;
 		private readonly ILensSettings      _userTerrainLensService;
-		private readonly PropagationFlag _mustPropagateIsSlopeMapLensActiveToService;
-		private readonly PropagationFlag _mustPropagateIsTransparentLensActiveToService;
-		private readonly PropagationFlag _mustPropagateIsElevationLensActiveToService;
-		private readonly PropagationFlag _mustPropagateIsDistanceSnappingEnabledToService;
-		private readonly PropagationFlag _mustPropagateIsPerpendicularSnappingEnabledToService;
+		private readonly PropagationFlag _mustPropagateIsSlopeMapLensActiveToService = true;
+		private readonly PropagationFlag _mustPropagateIsTransparentLensActiveToService = true;
+		private readonly PropagationFlag _mustPropagateIsElevationLensActiveToService = true;
+		private readonly PropagationFlag _mustPropagateIsDistanceSnappingEnabledToService = true;
+		private readonly PropagationFlag _mustPropagateIsPerpendicularSnappingEnabledToService = true;
 
 		private bool                 _isSlopeMapLensActive;
 		private bool                 _isTransparentLensActive;

@@ -20,7 +20,7 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
     /// This flag is shared with NoPropertyChangedPropagationScope in InitializeViewModelAsync and
     /// read by every SetActive* method.
     /// </summary>
-    private readonly PropagationFlag _mustPropagateChangesToService;
+    private readonly PropagationFlag _mustPropagateChangesToService = true;
     private IEnumerable<EnumValueDescription<SurveyExportFormat>> _surveyExportFormats;
     private IEnumerable<EnumValueDescription<TerrainImageExportFormat>> _terrainImageExportFormats;
     private IEnumerable<EnumValueDescription<StockpileExportFormat>> _stockpilesExportFormats;

@@ -8,9 +8,7 @@ using DorveTo.Core.Common.Facade;
 using DorveTo.Core.Common.Toolkit.Observable;
 using DorveTo.Core.Resources.L10N.Common;
 using DorveTo.Core.WPF.Common.Color;
-using DorveTo.Core.WPF.Model.Package.Infrastructure;
 using DorveTo.Core.WPF.ViewModel.Infrastructure;
-using DorveTo.Core.WPF.ViewModel.Undoable;
 using static System.FormattableString;
 using RESOURCE_UI = DorveTo.Core.Resources.L10N.UI;
 using ToolkitColor = DorveTo.Core.Common.Toolkit.Color.Color;
@@ -21,7 +19,7 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
     {
         private readonly IMaterialStore _materialFeatureService;
 
-        private readonly PropagationFlag _mustPropagateChangesToService;
+        private readonly PropagationFlag _mustPropagateChangesToService = true;
 
         private Color _newMaterialDistinctiveColor;
 

@@ -14,7 +14,7 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
     internal partial class MeasureViewModel : InputModeViewModelBase
     {
         private readonly IMeasurementStyleService _measureFeatureService;
-        private readonly PropagationFlag _mustPropagateChangesToService;
+        private readonly PropagationFlag _mustPropagateChangesToService = true;
 
         // By choice the preset colors shall not change during application runtime.
         [SafeForDependencyAnalysis]

@@ -17,9 +17,9 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
     internal partial class MosaicToolsViewModel : ViewModelBase
     {
         private readonly IDisplaySettingsWriter _mosaicService;
-        private readonly PropagationFlag _mustPropagateNoDataColorToService;
-        private readonly PropagationFlag _mustPropagateNoDataToleranceToService;
-        private readonly PropagationFlag _mustPropagateImageTransparencyToService;
+        private readonly PropagationFlag _mustPropagateNoDataColorToService = true;
+        private readonly PropagationFlag _mustPropagateNoDataToleranceToService = true;
+        private readonly PropagationFlag _mustPropagateImageTransparencyToService = true;
         private readonly int[] _allowedTolerancePercentages;
 
         // Fields

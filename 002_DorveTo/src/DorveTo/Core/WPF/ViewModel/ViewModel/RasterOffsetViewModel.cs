@@ -18,7 +18,7 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
     {
         private const string OffsetDisplayFormatTemplate = "0.00 {0}";
         private readonly RasterOffsetFeatureService _rasterOffsetFeatureService;
-        private readonly PropagationFlag _mustPropagateChangesToService;
+        private readonly PropagationFlag _mustPropagateChangesToService = true;
         private double? offsetZ;
         private double actualOffsetZ;
         private bool verticalRefreshInProgress;

@@ -3,10 +3,6 @@ using PostSharp.Patterns.Model;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DorveTo.Core.Partial.WPF.GeoSpatial.Models.OverlayModels;
-using DorveTo.Core.Partial.WPF.GeoSpatial.Models.TerrainModels;
-using DorveTo.Core.Partial.WPF.GeoSpatial.Procedures.TerrainProcedures.TinAlgorithms;
-using DorveTo.Core.Partial.WPF.GeoSpatial.Structs;
 using DorveTo.Core.WPF.ViewModel.Infrastructure;
 
 #pragma warning disable 169
@@ -17,7 +13,7 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
     partial class StockpileViewModel : ViewModelBase
     {
         private readonly StockpileFeatureService _stockpileFeatureService;
-        private readonly PropagationFlag _mustPropagateChangesToService;
+        private readonly PropagationFlag _mustPropagateChangesToService = true;
         private IReadOnlyList<KeyValuePair<int, string>> _sortedStates;
         private int _activeStateId;
 

@@ -5,19 +5,14 @@ using PostSharp.Patterns.Threading;
 using System;
 using System.Collections.Generic;
 using System.Windows.Media;
-using DorveTo.Core.Common.Contract.LayeredArchitecture;
 using DorveTo.Core.Common.Domain.Drawing;
 using DorveTo.Core.Common.Domain.MeasurementSystem;
-using DorveTo.Core.Common.Domain.Physical;
 using DorveTo.Core.Common.Facade;
-using DorveTo.Core.Common.Resources.Strings;
 using DorveTo.Core.Common.Toolkit;
 using DorveTo.Core.Common.Toolkit.Collection;
 using DorveTo.Core.Common.Toolkit.Enum;
 using DorveTo.Core.WPF.Common.Color;
-using DorveTo.Core.WPF.Common.Notification.MessageBox;
 using DorveTo.Core.WPF.ViewModel.Infrastructure;
-using DorveTo.Engine.Feature.Contract.Feature.ContourLine;
 using DorveTo.Engine.Feature.Contract.Feature.Drawing;
 
 namespace DorveTo.Core.WPF.ViewModel.ViewModel

@@ -3,9 +3,7 @@ using GalaSoft.MvvmLight.CommandWpf;
 using PostSharp.Patterns.Contracts;
 using PostSharp.Patterns.Model;
 using DorveTo.Core.Common.Domain.Drawing;
-using DorveTo.Core.Common.Localization;
 using DorveTo.Core.WPF.Common.Color;
-using DorveTo.Core.WPF.Msg;
 using DorveTo.Core.WPF.ViewModel.Infrastructure;
 
 

@@ -4,24 +4,14 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using PostSharp.Patterns.Model;
-using DorveTo.Core.Common.Constant.Drawing;
 using DorveTo.Core.Common.Domain.Drawing;
 using DorveTo.Core.Common.Domain.MeasurementSystem;
-using DorveTo.Core.Common.Domain.SpatialData;
 using DorveTo.Core.Common.Facade;
 using DorveTo.Core.Common.Toolkit.Color;
 using DorveTo.Core.Common.Toolkit.Enum;
-using DorveTo.Core.Common.Toolkit.ExceptionHandling;
-using DorveTo.Core.Common.Toolkit.Pattern.Update;
 using DorveTo.Core.WPF.Common.Color;
 using DorveTo.Core.WPF.Common.Image;
-using DorveTo.Core.WPF.Common.ValueConverter;
-using DorveTo.Core.WPF.Common.Window;
-using DorveTo.Core.WPF.Navigation;
-using DorveTo.Core.WPF.Service.Interface;
 using DorveTo.Core.WPF.ViewModel.Infrastructure;
-using DorveTo.Core.WPF.ViewModel.Interface;
-using DorveTo.Resource;
 using Color = DorveTo.Core.Common.Toolkit.Color.Color;
 using MediaColor = System.Windows.Media.Color;
 
@@ -46,7 +36,7 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
         #region Dependencies
         private readonly ILengthConverter _contourLineService;
         private readonly IDrawingStyleEditor _drawStylingService;
-        private readonly PropagationFlag _mustPropagateChangesToService;
+        private readonly PropagationFlag _mustPropagateChangesToService = true;
         #endregion Dependencies
 
         #region Constructor

@@ -7,7 +7,6 @@ using PostSharp.Aspects;
 using PostSharp.Patterns.Model;
 using DorveTo.Core.Common.Domain.Storage;
 using DorveTo.Core.Common.Facade;
-using DorveTo.Core.Common.Interface;
 using DorveTo.Core.Resources.L10N.Common;
 using DorveTo.Core.WPF.ViewModel;
 using DorveTo.Core.WPF.ViewModel.Backstage;

@@ -1,5 +1,4 @@
 using DorveTo.Core.WPF.ViewModel.Infrastructure;
-using DorveTo.Vs.WPF.Resources;
 
 namespace DorveTo.Vs.WPF.ViewModel.Layer {
     /// <summary>

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
-using DorveTo.Core.WPF.DataModel.Survey.Layer;
 using DorveTo.Core.WPF.ViewModel.Infrastructure;
 
 namespace DorveTo.Vs.WPF.ViewModel.Layer

@@ -18,8 +18,8 @@ namespace DorveTo.Vs.WPF.ViewModel.Navigation
     private readonly IAsyncToggle _compassService ;
     private readonly IFlightCommands _motorNavigationFeatureService ;
     private readonly IPlaybackController _navigationService ;
-    private readonly PropagationFlag _mustPropagateIsUnderGroundModeEnabledToService ;
-    private readonly PropagationFlag _mustPropagateActiveViewportModeToService ;
+    private readonly PropagationFlag _mustPropagateIsUnderGroundModeEnabledToService = true;
+    private readonly PropagationFlag _mustPropagateActiveViewportModeToService = true;
 
     private ProjectViewComponentsViewModel _projectViewComponentsViewModel ;
     private bool _isUnderGroundModeActive ;

@@ -1,10 +1,7 @@
 using System;
 using Unity;
 using PostSharp.Patterns.Model;
-using DorveTo.Core.Interface;
-using DorveTo.Core.Interface.Factory.Features.Domain;
 using DorveTo.Core.WPF.ViewModel.Infrastructure;
-using DorveTo.Vs.WPF.Service.Feature;
 using DorveTo.Vs.WPF.ViewModel.Layer;
 using DorveTo.Core.Common.Domain.NamingInfo;
 
@@ -18,7 +15,7 @@ namespace DorveTo.Vs.WPF.ViewModel.Structure
     internal class StructureViewModel : ViewModelBase
     {
         private readonly INamingSelectionService _structureFeatureService;
-        private readonly PropagationFlag _mustPropagateNamingInfoToService;
+        private readonly PropagationFlag _mustPropagateNamingInfoToService = true;
 
         #region ViewModel-Properties
 

@@ -11,7 +11,7 @@ namespace DorveTo.Vs.WPF.ViewModel.Water
 	{
 		private const string DistanceDisplayFormatTemplate = "0.00 {0}";
 		private readonly IProgressReporter2 _waterFeatureService;
-		private readonly PropagationFlag _mustPropagateInfoToService;
+		private readonly PropagationFlag _mustPropagateInfoToService = true;
 
 		[SafeForDependencyAnalysis]
 		public bool ShowClipWater => AllowsClipWater || AllowsWaterOperations;

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using DorveTo.Core.WPF.ViewModel.TutorialFramework;
 
 namespace DorveTo.Core.WPF.View.View.CustomControl
 {

@@ -6,7 +6,6 @@ using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using DorveTo.Core.Internationalization;
 using DorveTo.Core.WPF.ViewModel;
 using RecentPath = DorveTo.Core.Common.Domain.RecentPath.RecentPath;
 

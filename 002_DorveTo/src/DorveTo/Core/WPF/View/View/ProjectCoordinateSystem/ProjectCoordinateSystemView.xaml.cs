@@ -11,7 +11,6 @@ using DorveTo.Core.Common.Toolkit;
 using DorveTo.Core.Common.Toolkit.Observable;
 using DorveTo.Core.WPF.ViewModel;
 using DorveTo.Core.WPF.ViewModel.CoordinateSystem;
-using DorveTo.Core.WPF.ViewModel.CoordinateSystem.Event;
 using Application = System.Windows.Application;
 using UserControl = System.Windows.Controls.UserControl;
 

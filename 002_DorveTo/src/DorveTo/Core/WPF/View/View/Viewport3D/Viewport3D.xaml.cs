@@ -1,9 +1,6 @@
 using DorveTo.Core.Common.Toolkit;
 using DorveTo.Core.Common.Toolkit.Observable;
 using DorveTo.Core.Common.Toolkit.Enum;
-using DorveTo.Core.Common.Toolkit.View.Observable;
-using DorveTo.Core.GameCore.Math;
-using DorveTo.Core.GameCore.Math.Renderer;
 using DorveTo.Core.WPF.ViewModel;
 using System;
 using System.Reactive;
@@ -13,7 +10,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using DorveTo.Core.Common.Toolkit.Filesystem;
 using App.Views;
 
 namespace DorveTo.Core.WPF.View.View.Viewport3D

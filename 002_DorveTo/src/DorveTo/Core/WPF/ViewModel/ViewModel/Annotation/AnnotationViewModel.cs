@@ -21,7 +21,7 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Annotation
         private const string SpotHeightSpacingDisplayFormatTemplate = "0 {0}";
 
         private readonly IAnnotationStyler _annotationService;
-        private readonly PropagationFlag _mustPropagateChangesToService;
+        private readonly PropagationFlag _mustPropagateChangesToService = true;
 
         public string Area2DHeader { get; set; }
 

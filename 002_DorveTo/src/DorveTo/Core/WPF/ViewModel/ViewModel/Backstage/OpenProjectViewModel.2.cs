@@ -3,15 +3,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using DorveTo.Core.Api;
-using DorveTo.Core.Api.Message;
-using DorveTo.Core.Common.Domain.Host.Service;
 using DorveTo.Core.Common.Domain.Project;
 using DorveTo.Core.Common.Domain.Storage;
 using DorveTo.Core.Common.Facade;
 using DorveTo.Core.Resources.L10N.Common;
 using DorveTo.Core.WPF.ViewModel.Backstage;
-using DorveTo.Core.WPF.ViewModel.ViewModel.NodeList;
 using PostSharp.Patterns.Model;
 using DorveTo.Core.WPF.ViewModel.Highlight;
 

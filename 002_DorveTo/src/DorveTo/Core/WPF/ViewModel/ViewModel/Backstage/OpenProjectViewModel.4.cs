@@ -5,7 +5,6 @@ using System.Windows.Input;
 using GalaSoft.MvvmLight.CommandWpf;
 using DorveTo.Core.Common.Domain.Project;
 using DorveTo.Core.Common.Domain.Storage;
-using DorveTo.Core.Common.Extension;
 using DorveTo.Core.Common.Toolkit.Observable;
 using DorveTo.Core.WPF.ViewModel.Backstage;
 

@@ -6,8 +6,6 @@ using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Threading.Tasks;
 using System.Windows;
-using DorveTo.Core.Common.Domain.Farm;
-using DorveTo.Core.Sys;
 using DorveTo.Core.WPF.ViewModel.Backstage;
 using DorveTo.Core.WPF.ViewModel.ViewModel.Backstage;
 

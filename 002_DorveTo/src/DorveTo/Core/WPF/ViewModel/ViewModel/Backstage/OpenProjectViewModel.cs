@@ -9,14 +9,10 @@ using PostSharp.Patterns.Model;
 using DorveTo.Core.Common.Domain.Project;
 using DorveTo.Core.Common.Domain.Storage;
 using DorveTo.Core.Common.Facade;
-using DorveTo.Core.Common.Software;
-using DorveTo.Core.Common.Software.Messaging;
-using DorveTo.Core.Common.Software.Operations;
 using DorveTo.Core.Common.Toolkit.Observable;
 using DorveTo.Core.Resources.L10N.Common;
 using DorveTo.Core.WPF.ViewModel.Backstage;
 using DorveTo.Core.WPF.ViewModel.Highlight;
-using DorveTo.Core.WPF.ViewModel.ViewModel.Tool;
 
 namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
 {

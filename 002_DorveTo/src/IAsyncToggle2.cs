@@ -1,0 +1,21 @@
+using System;
+using System.Threading.Tasks;
+
+/// <summary>
+/// The project view's components that the user shows or hides (the profile view and the material
+/// editor) and the drawing of the selection set: each change is asked for, and reported back.
+/// </summary>
+internal interface IAsyncToggle2
+{
+    Task UpdateShowProfileView(bool show);
+
+    Task UpdateShowMaterialEditor(bool show);
+
+    Task RenderSelectionSetAsync(bool render);
+
+    IObservable<bool> ObserveShowProfileView();
+
+    IObservable<bool> ObserveShowMaterialEditor();
+
+    IObservable<bool> ObserveAllowShowMaterialEditor();
+}

@@ -1,0 +1,49 @@
+using System;
+using System.Reactive.Linq;
+using System.Reactive.Subjects;
+using System.Threading.Tasks;
+
+/// <summary>
+/// Keeps the shown/hidden state of the project view's components and reports each change. The
+/// profile view's state is also the toggle that the profile tools read and set.
+/// </summary>
+internal sealed class ObservableToggle : IAsyncToggle2, IToggleState
+{
+    private readonly BehaviorSubject<bool> _showProfileView = new BehaviorSubject<bool>(false);
+    private readonly BehaviorSubject<bool> _showMaterialEditor = new BehaviorSubject<bool>(false);
+    private readonly BehaviorSubject<bool> _allowShowMaterialEditor = new BehaviorSubject<bool>(true);
+    private readonly BehaviorSubject<bool> _renderSelectionSet = new BehaviorSubject<bool>(true);
+
+    public Task UpdateShowProfileView(bool show)
+    {
+        SetToggled(show);
+        return Task.CompletedTask;
+    }
+
+    public Task UpdateShowMaterialEditor(bool show)
+    {
+        if (_showMaterialEditor.Value != show) _showMaterialEditor.OnNext(show);
+        return Task.CompletedTask;
+    }
+
+    public Task RenderSelectionSetAsync(bool render)
+    {
+        if (_renderSelectionSet.Value != render) _renderSelectionSet.OnNext(render);
+        return Task.CompletedTask;
+    }
+
+    public IObservable<bool> ObserveShowProfileView() => _showProfileView.AsObservable();
+
+    public IObservable<bool> ObserveShowMaterialEditor() => _showMaterialEditor.AsObservable();
+
+    public IObservable<bool> ObserveAllowShowMaterialEditor() => _allowShowMaterialEditor.AsObservable();
+
+    public bool IsToggled() => _showProfileView.Value;
+
+    public void SetToggled(bool toggled)
+    {
+        if (_showProfileView.Value != toggled) _showProfileView.OnNext(toggled);
+    }
+
+    public IObservable<bool> ToggleStream() => _showProfileView.AsObservable();
+}
