@@ -1,7 +1,9 @@
 /// <summary>
 /// Emits the application version.
 /// </summary>
-internal partial interface IAppVersionSource
+internal interface IAppVersionSource
 {
+    DorveTo.Core.Common.Domain.ProductVersion.AppVersion GetAppVersion();
+
     System.IObservable<DorveTo.Core.Common.Domain.ProductVersion.AppVersion> ObserveAppVersion();
 }

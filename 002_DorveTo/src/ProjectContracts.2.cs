@@ -106,11 +106,6 @@ internal interface ITaskCommandSet
     Task DiscardChanges();
 }
 
-internal partial interface IAppVersionSource
-{
-    AppVersion GetAppVersion();
-}
-
 internal interface IProjectRepository
 {
     RenderSession GetRepository();
