@@ -40,18 +40,18 @@ internal sealed partial class GamepadDevice : IIndexedLookup, IDisposable
 
         if ( res == ResultCode.Success )
         {
-            result.SetGamepad( true );
-            result.SetThumbstick( 0, rawState.Gamepad.ThumbLeftX );
+            result.SetConnected( true );
+            result.SetAxis( 0, rawState.Gamepad.ThumbLeftX );
             // Negating Y flips the vertical axis. Negating -32768 gives 32768, which does not fit
             // a short, so Min caps it at 32767 before the cast. For example, a raw -32768 becomes
             // 32767 and a raw 100 becomes -100.
-            result.SetThumbstick( 1, (short)Math.Min( short.MaxValue, -rawState.Gamepad.ThumbLeftY ) );
+            result.SetAxis( 1, (short)Math.Min( short.MaxValue, -rawState.Gamepad.ThumbLeftY ) );
             // The trigger's byte range 0..255 is passed to Remap with the full short range as the
             // target, so the trigger can be stored in the same slot type as the sticks.
-            result.SetThumbstick( 2, (short)MathHelper.Remap( rawState.Gamepad.LeftTrigger, 0, 255, short.MinValue, short.MaxValue ) );
-            result.SetThumbstick( 3, rawState.Gamepad.ThumbRightX );
-            result.SetThumbstick( 4, (short)Math.Min( short.MaxValue, -rawState.Gamepad.ThumbRightY ) );
-            result.SetThumbstick( 5, (short)MathHelper.Remap( rawState.Gamepad.RightTrigger, 0, 255, short.MinValue, short.MaxValue ) );
+            result.SetAxis( 2, (short)MathHelper.Remap( rawState.Gamepad.LeftTrigger, 0, 255, short.MinValue, short.MaxValue ) );
+            result.SetAxis( 3, rawState.Gamepad.ThumbRightX );
+            result.SetAxis( 4, (short)Math.Min( short.MaxValue, -rawState.Gamepad.ThumbRightY ) );
+            result.SetAxis( 5, (short)MathHelper.Remap( rawState.Gamepad.RightTrigger, 0, 255, short.MinValue, short.MaxValue ) );
 
             result.SetButton( 0, (rawState.Gamepad.Buttons & GamepadButtons.A) != 0 ); //0
             result.SetButton( 1, (rawState.Gamepad.Buttons & GamepadButtons.B) != 0 );
@@ -68,7 +68,7 @@ internal sealed partial class GamepadDevice : IIndexedLookup, IDisposable
 
             result.SetButton( 10, (rawState.Gamepad.Buttons & GamepadButtons.Guide) != 0 );
 
-            result.SetPointOfView( 0, new AccessMode( MapDpad( rawState.Gamepad.Buttons ) ) );
+            result.SetHat( ControlId.Hat0, new AccessMode( MapDpad( rawState.Gamepad.Buttons ) ) );
         }
 
         return result;
@@ -89,50 +89,50 @@ internal sealed partial class GamepadDevice : IIndexedLookup, IDisposable
         // DPadUp first and return North.
         if ( (buttons & test) == test )
         {
-            return HatDirection.Northwest;
+            return HatDirection.UpLeft;
         }
 
         test = GamepadButtons.DPadUp | GamepadButtons.DPadRight;
         if ( (buttons & test) == test )
         {
-            return HatDirection.Northeast;
+            return HatDirection.UpRight;
         }
 
         test = GamepadButtons.DPadDown | GamepadButtons.DPadLeft;
         if ( (buttons & test) == test )
         {
-            return HatDirection.Southwest;
+            return HatDirection.DownLeft;
         }
 
         test = GamepadButtons.DPadDown | GamepadButtons.DPadRight;
         if ( (buttons & test) == test )
         {
-            return HatDirection.Southeast;
+            return HatDirection.DownRight;
         }
 
         // four-way
         if ( (buttons & GamepadButtons.DPadUp) == GamepadButtons.DPadUp )
         {
-            return HatDirection.North;
+            return HatDirection.Up;
         }
 
         if ( (buttons & GamepadButtons.DPadRight) == GamepadButtons.DPadRight )
         {
-            return HatDirection.East;
+            return HatDirection.Right;
         }
 
         if ( (buttons & GamepadButtons.DPadDown) == GamepadButtons.DPadDown )
         {
-            return HatDirection.South;
+            return HatDirection.Down;
         }
 
         if ( (buttons & GamepadButtons.DPadLeft) == GamepadButtons.DPadLeft )
         {
-            return HatDirection.West;
+            return HatDirection.Left;
         }
 
         // not pressed
-        return HatDirection.Center;
+        return HatDirection.Centered;
     }
 
     /// <summary>

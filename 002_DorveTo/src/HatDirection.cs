@@ -1,9 +1,9 @@
 /// <summary>
-/// The direction in which a joystick hat is pushed.
+/// The position of a controller's hat (direction pad).
 /// </summary>
-internal enum HatDirection
+internal enum HatDirection : byte
 {
-    Centered,
+    Centered = 0,
     Up,
     UpRight,
     Right,
@@ -11,5 +11,5 @@ internal enum HatDirection
     Down,
     DownLeft,
     Left,
-    UpLeft
+    UpLeft,
 }
