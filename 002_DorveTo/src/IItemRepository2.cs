@@ -2,11 +2,11 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 
 /// <summary>
-/// Saves and loads import results in bulk.
+/// Reads files into import results, and puts import results into the project.
 /// </summary>
 interface IItemRepository2
 {
-    Task SaveItemsAsync(List<ImportResult> items);
+    Task InsertItemsAsync(List<ImportResult> items);
 
     Task<List<ImportResult>> LoadItemsAsync(List<string> paths);
 }

@@ -220,7 +220,7 @@ internal sealed class SurveyImporter : IItemRepository2
     /// among the items. For example, with 4 files and 8 items, the third file starts at 0.5,
     /// reaches 0.55 after reprojection, and then advances 0.025 per item.
     /// </summary>
-    async Task IItemRepository2.ProcessImportedAsync(List<ImportResult> results)
+    async Task IItemRepository2.InsertItemsAsync(List<ImportResult> results)
     {
         var context = new ImportContext();
         context.Progress = await progressDialogService.LoadAdditionalContent(ImportExportResources.ImportProgressViewCaption, ImportExportResources.ImportProgressViewCancelCaption);
