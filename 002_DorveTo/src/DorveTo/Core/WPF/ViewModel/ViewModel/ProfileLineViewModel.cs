@@ -1,5 +1,9 @@
+using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Input;
 using PostSharp.Patterns.Model;
+using DorveTo.Core.Common.Domain.MeasurementSystem;
+using DorveTo.Core.Common.Facade;
 using DorveTo.Core.WPF.Common.Color;
 using DorveTo.Core.WPF.ViewModel.Contract;
 using DorveTo.Core.WPF.ViewModel.Infrastructure;
@@ -17,11 +21,49 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
         private readonly IAsyncSession _exportViewportFeatureService;
         private int _selectedProfileId;
 
-        public ProfileLineViewModel(IViewModelObservables viewModelObservables, IDrawingCommands profileLineFeatureService, IAsyncSession exportViewportFeatureService)
+        /// <summary>
+        /// Follows the profile overlay's feed: each state of the profile view it reports becomes the
+        /// profiles to plot, the legend and the terrain states that can be added.
+        /// </summary>
+        public ProfileLineViewModel(IViewModelObservables viewModelObservables, IDrawingCommands profileLineFeatureService, IAsyncSession exportViewportFeatureService,
+            IFeedStreams profileFeed)
             : base(viewModelObservables, true)
         {
             _profileLineFeatureService = profileLineFeatureService;
             _exportViewportFeatureService = exportViewportFeatureService;
+            profileFeed.ItemChanges().Subscribe(ShowProfiles);
+        }
+
+        /// <summary>The profiles to plot; null while no profile line is shown.</summary>
+        public PlotableProfileInfo Profiles { get; private set; }
+
+        public List<ProfileLegendEntryDataModel> ProfileLegend { get; private set; } = new List<ProfileLegendEntryDataModel>();
+
+        public List<KeyValuePair<int, string>> AddableStates { get; private set; } = new List<KeyValuePair<int, string>>();
+
+        public string DistanceUnit { get; private set; } = string.Empty;
+
+        private void ShowProfiles(ItemChange change)
+        {
+            // A null change, or one without a profile line, clears the view.
+            if (change == null || !change.VisualizedProfileItemId.HasValue)
+            {
+                Profiles = null;
+                ProfileLegend = new List<ProfileLegendEntryDataModel>();
+                AddableStates = new List<KeyValuePair<int, string>>();
+                return;
+            }
+
+            var layers = change.GetLayers();
+            Profiles = new PlotableProfileInfo(change.SelectionChanged,
+                layers.Select(layer => new PlotableProfileLineItem(layer.GetLayerId(), layer.Name, layer.Color, layer.GetSource(), layer.GetVisible())).ToList());
+            var presetColors = DrawColors.PresetColors.Select(color => color.ToMediaColor()).ToArray();
+            ProfileLegend = layers
+                .Select(layer => new ProfileLegendEntryDataModel(layer.GetLayerId(), layer.Name, layer.GetVisible(),
+                    new RelayCommand(() => RemoveState(layer.GetLayerId())), layer.Color.ToMediaColor(), presetColors))
+                .ToList();
+            AddableStates = change.AvailableEntries;
+            if (change.LengthUnit.HasValue) DistanceUnit = change.LengthUnit.Value.Abbreviation();
         }
 
         /// <summary>States are added while a project can be edited.</summary>

@@ -54,7 +54,7 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
 
         #region Properties
         [SafeForDependencyAnalysis]
-        public MediaColor[] PresetDrawColors => ColorValues.PresetDrawingColors;
+        public MediaColor[] PresetDrawColors => DrawColors.PresetColors.Select(color => color.ToMediaColor()).ToArray();
 
         [SafeForDependencyAnalysis]
         public string ActivePointSymbolGuiLabelFilename => CreatePointSymbolGuiLabelIfNeeded(ActivePointSymbolShape, WpfColorFacade.ToDomainColor(ActivePointSymbolColor));

@@ -492,6 +492,31 @@ namespace DorveTo.Vs.WPF.View.ProjectContent
             }
         }
 
+        /// <summary>
+        /// A click with Ctrl adds the item to the selection or takes it out; a plain click on an
+        /// unselected item makes it the only selection. A plain click on a selected item leaves the
+        /// selection for the mouse up, so that the whole selection can still be dragged.
+        /// </summary>
+        private void HandleProjectItemSelected(FrameworkElement frameWorkElement)
+        {
+            var itemViewModel = frameWorkElement.DataContext as ProjectItemViewModel;
+            if (itemViewModel != null)
+            {
+                var controlDown = Keyboard.IsKeyDown(Key.LeftCtrl) || Keyboard.IsKeyDown(Key.RightCtrl);
+
+                if (controlDown)
+                {
+                    ProjectContentViewModelService.ToggleSelectedItems(new List<int>() { itemViewModel.Id });
+                }
+                else if (!itemViewModel.IsSelected)
+                {
+                    ProjectContentViewModelService.SetSelectedItems(new List<int>() { itemViewModel.Id });
+                }
+
+                frameWorkElement.Focus();
+            }
+        }
+
         private void HandleProjectItemDoubleClicked(FrameworkElement frameWorkElement)
         {
             var itemViewModel = frameWorkElement.DataContext as ProjectItemViewModel;
@@ -565,7 +590,7 @@ namespace DorveTo.Vs.WPF.View.ProjectContent
                             {
                                 // The failure is logged and the drag is abandoned without
                                 // rethrowing, so the panel stays usable.
-                                ErrorReporter.LogException(ex, false);
+                                ExceptionReporter.LogException(ex, false);
                             }
                         }
                     }
