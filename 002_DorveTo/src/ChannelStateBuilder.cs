@@ -126,7 +126,7 @@ internal sealed class ChannelStateBuilder : ILookupTable
                         source = lastState.Source;
                         int buttonIndex = source.GetNumber();
 
-                        bool pressed = last.GetButton(buttonIndex) == FlagValue.On;
+                        bool pressed = last.GetButton(buttonIndex) == ToggleKind.On;
 
                         state = lastState.GetTarget();
 

@@ -67,20 +67,20 @@ internal struct DrawingSurface : IEquatable<DrawingSurface>
     internal void SetLocationY(int value) =>
         this.location.Y = value;
 
-    public FlagValue TopWallFlag() =>
-        this.IsSet(GamepadButton.Top) ? FlagValue.On : FlagValue.Off;
+    public ToggleKind TopWallFlag() =>
+        this.IsSet(GamepadButton.Top) ? ToggleKind.On : ToggleKind.Off;
 
-    public FlagValue RightWallFlag() =>
-        this.IsSet(GamepadButton.Right) ? FlagValue.On : FlagValue.Off;
+    public ToggleKind RightWallFlag() =>
+        this.IsSet(GamepadButton.Right) ? ToggleKind.On : ToggleKind.Off;
 
-    public FlagValue BottomWallFlag() =>
-        this.IsSet(GamepadButton.Bottom) ? FlagValue.On : FlagValue.Off;
+    public ToggleKind BottomWallFlag() =>
+        this.IsSet(GamepadButton.Bottom) ? ToggleKind.On : ToggleKind.Off;
 
-    public FlagValue LeftWallFlag() =>
-        this.IsSet(GamepadButton.Left) ? FlagValue.On : FlagValue.Off;
+    public ToggleKind LeftWallFlag() =>
+        this.IsSet(GamepadButton.Left) ? ToggleKind.On : ToggleKind.Off;
 
-    public FlagValue CornerFlag() =>
-        this.IsSet(GamepadButton.Corner) ? FlagValue.On : FlagValue.Off;
+    public ToggleKind CornerFlag() =>
+        this.IsSet(GamepadButton.Corner) ? ToggleKind.On : ToggleKind.Off;
 
     public bool HasAnyFlag() =>
         this.flags != 0;

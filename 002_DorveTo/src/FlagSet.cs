@@ -95,9 +95,42 @@ internal unsafe partial struct FlagSet : IEquatable<FlagSet> {
         return this == (FlagSet)value;
     }
 
+    /// <summary>
+    /// Compares the bits alone; the dirty flag is not part of the value.
+    /// </summary>
+    public bool Equals(FlagSet other) {
+        for (int i = 0; i < 5; i++) {
+            if (_bits[i] != other._bits[i])
+                return false;
+        }
+        return true;
+    }
+
+    public override int GetHashCode() {
+        int hash = 0;
+        for (int i = 0; i < 5; i++)
+            hash ^= _bits[i];
+        return hash;
+    }
+
     #endregion // Equality
 
     #region Private methods
+
+    bool IsBitSet(int index) {
+        ValidateIndex(index);
+        return (_bits[index / 32] & (1 << (index % 32))) != 0;
+    }
+
+    void SetFlagBit(int index) {
+        ValidateIndex(index);
+        _bits[index / 32] |= 1 << (index % 32);
+    }
+
+    void ClearFlagBit(int index) {
+        ValidateIndex(index);
+        _bits[index / 32] &= ~(1 << (index % 32));
+    }
 
     static void ValidateIndex(int index) {
         if (index < 0 || index >= 160)

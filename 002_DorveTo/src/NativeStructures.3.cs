@@ -14,8 +14,8 @@ internal unsafe struct StateBlock
 
 internal struct PointPair
 {
-    public bwa First;
-    public bwa Second;
+    public Point22 First;
+    public Point22 Second;
 }
 
 internal struct RecordHeader2
@@ -137,7 +137,7 @@ internal struct NativeEventRecord
 /// </summary>
 internal unsafe struct NativeHandleRef
 {
-    public hib* Pointer;
+    public byte* Pointer;
     public int Length;
 }
 
@@ -154,19 +154,19 @@ internal struct SurfaceRecord2
     public uint Flags;
     public int Size;
     public byte State;
-    public edx Style;
+    public byte Style;
     private byte reserved1;
     private byte reserved2;
 }
 
 internal struct SurfaceStyleRecord
 {
-    public dqx Source;
-    public ava Target;
-    public bjl Fill;
-    public bmn Stroke;
+    public uint Source;
+    public uint Target;
+    public uint Fill;
+    public uint Stroke;
     public byte Opacity;
-    public lfk Pattern;
+    public unsafe fixed byte Pattern[32];
     public int Width;
     public int Height;
 }
@@ -201,7 +201,7 @@ internal unsafe struct NativeThreadInfo
     /// <summary>
     /// Parent is a raw pointer and is not tracked by the garbage collector.
     /// </summary>
-    internal NativeBuffer3* Parent;
+    internal nint Parent;
     internal nint Next;
     internal nint Tail;
 }

@@ -23,7 +23,7 @@ this.style = value;
 
 public bool IsFlagged()
 {
-return GetFlag(GetStyle()) == FlagValue.On;
+return GetFlag(GetStyle()) == ToggleKind.On;
 }
 
 /// <summary>
@@ -31,6 +31,6 @@ return GetFlag(GetStyle()) == FlagValue.On;
 /// </summary>
 internal void SetFlagged(bool value)
 {
-SetFlag(GetStyle(), value ? FlagValue.On : FlagValue.Off);
+SetFlag(GetStyle(), value ? ToggleKind.On : ToggleKind.Off);
 }
 }
