@@ -22,13 +22,13 @@ sealed class ForwardingShapeFactory : FallbackServiceBase
     public ForwardingShapeFactory( IBuilderFactory factory ) => 
         this.factory = factory;
 
-    public override IWindowHost CreateLayer( int x, int y, int width, int height, string name, AssemblyInfo info, CreateFlags flags, ScreenCell cell ) => 
+    public override IWindowHost CreateBuilder( int x, int y, int width, int height, string name, AssemblyInfo info, CreateFlags flags, ScreenCell cell ) => 
         factory.CreateBuilder( x, y, width, height, name, info, flags, cell );
 
     public override ICoordinateConverter GetCoordinateConverter() => 
         factory.GetCoordinateConverter();
 
-    public override IBinding CreateOverlay( AssemblyInfo info, INativeHandleHolder holder, IBinding parent, bool shared, int version, int sampleCount, CommandOptions options )
+    public override IBinding Bind( AssemblyInfo info, INativeHandleHolder holder, IBinding parent, bool shared, int version, int sampleCount, CommandOptions options )
     {
         // The holder must implement IDeviceContext or the cast throws InvalidCastException.
         var context  = ( IDeviceContext ) holder;
@@ -42,7 +42,7 @@ sealed class ForwardingShapeFactory : FallbackServiceBase
         return resource;
     }
 
-    public override IBinding CreateOverlay( NativeHandle4 handle, INativeHandleHolder holder, IBinding parent, bool shared, int version, int sampleCount, CommandOptions options )
+    public override IBinding BindAlt( NativeHandle4 handle, INativeHandleHolder holder, IBinding parent, bool shared, int version, int sampleCount, CommandOptions options )
     {
         var context  = ( IDeviceContext ) holder;
         var surface  = CreateSurface( context, version, options );
@@ -57,16 +57,16 @@ sealed class ForwardingShapeFactory : FallbackServiceBase
     /// Returns a factory that wraps whichever EGL context is current on the calling thread at
     /// invocation time, not at creation.
     /// </summary>
-    public override Factories.ObservationSet GetSharedFactory() => 
+    public override Factories.ObservationSet GetWriter() => 
         () => new NativeHandle4( EglNative.eglGetCurrentContext() );
 
-    public override IReader GetRenderer() => 
+    public override IReader GetReader() => 
         factory.GetReader();
 
     public override IPointSource GetPointSource() => 
         factory.GetPointSource();
 
-    public override IIndexedLookup GetSettings() => 
+    public override IIndexedLookup GetSession() => 
         factory.GetSession();
 
     static bool HasFlag( CommandOptions options, CommandOptions flag ) => 

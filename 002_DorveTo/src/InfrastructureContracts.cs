@@ -129,7 +129,7 @@ internal interface IEventSource : IWindowHost, IDisposable
 internal interface IBuilderFactory : IDisposable
 {
     IWindowHost CreateBuilder(int x, int y, int width, int height, string title, AssemblyInfo assembly, CreateFlags flags, ScreenCell cell);
-    ICoordinateConverter GetConverter();
+    ICoordinateConverter GetCoordinateConverter();
     IBinding Bind(AssemblyInfo assembly, INativeHandleHolder holder, IBinding parent, bool shared, int width, int height, CommandOptions options);
     IBinding BindAlt(NativeHandle4 handle, INativeHandleHolder holder, IBinding parent, bool shared, int width, int height, CommandOptions options);
     Factories.ObservationSet GetWriter();

@@ -5,7 +5,7 @@ internal sealed class MobileFallbackProvider : NativeModuleFactory
     /// <summary>
     /// The holder must be a NativeWindowInfo, or the cast throws.
     /// </summary>
-    public override IBinding CreateStyledShape(AssemblyInfo info, INativeHandleHolder holder, IBinding shared, bool wrap, int count, int depth, CommandOptions options)
+    public override IBinding Bind(AssemblyInfo info, INativeHandleHolder holder, IBinding shared, bool wrap, int count, int depth, CommandOptions options)
     {
         NativeWindowInfo window = (NativeWindowInfo)holder;
         IntPtr display = GetDisplay(window.GetDisplayHandle());
@@ -13,7 +13,7 @@ internal sealed class MobileFallbackProvider : NativeModuleFactory
         return new NativeResourceHolder(info, surface, shared, count, depth, options);
     }
 
-    public override IBinding CreateStyledShape(NativeHandle4 handle, INativeHandleHolder holder, IBinding shared, bool wrap, int count, int depth, CommandOptions options)
+    public override IBinding BindAlt(NativeHandle4 handle, INativeHandleHolder holder, IBinding shared, bool wrap, int count, int depth, CommandOptions options)
     {
         NativeWindowInfo window = (NativeWindowInfo)holder;
         IntPtr display = GetDisplay(window.GetDisplayHandle());
@@ -21,7 +21,7 @@ internal sealed class MobileFallbackProvider : NativeModuleFactory
         return new NativeResourceHolder(handle, surface, shared, count, depth, options);
     }
 
-    public override Factories.ObservationSet GetSharedStore()
+    public override Factories.ObservationSet GetWriter()
     {
         // The delegate reads the context current on the calling thread each time it is invoked,
         // not when this method runs.

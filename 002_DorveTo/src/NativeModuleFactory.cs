@@ -58,48 +58,48 @@ internal class NativeModuleFactory : FallbackServiceBase
         }
     }
 
-    public override IWindowHost CreateLayer(int x, int y, int width, int height, string title, AssemblyInfo assemblyInfo, CreateFlags flags, ScreenCell screenCell)
+    public override IWindowHost CreateBuilder(int x, int y, int width, int height, string title, AssemblyInfo assemblyInfo, CreateFlags flags, ScreenCell screenCell)
     {
         return new NativeWindowHost(x, y, width, height, title, flags, screenCell);
     }
 
-    public override ICoordinateConverter CreateCoordinateConverter()
+    public override ICoordinateConverter GetCoordinateConverter()
     {
         return new DisplayWatcher();
     }
 
-    public override IBinding CreateStyledShape(AssemblyInfo assemblyInfo, INativeHandleHolder handleHolder, IBinding sharedBinding, bool isDirect, int major, int minor, CommandOptions options)
+    public override IBinding Bind(AssemblyInfo assemblyInfo, INativeHandleHolder handleHolder, IBinding sharedBinding, bool isDirect, int major, int minor, CommandOptions options)
     {
         return new NativeStyledShape(assemblyInfo, (NativeHandleHolder)handleHolder, sharedBinding, major, minor, options);
     }
 
-    public override IBinding CreateStyledShape(NativeHandle4 handle, INativeHandleHolder handleHolder, IBinding sharedBinding, bool isDirect, int major, int minor, CommandOptions options)
+    public override IBinding BindAlt(NativeHandle4 handle, INativeHandleHolder handleHolder, IBinding sharedBinding, bool isDirect, int major, int minor, CommandOptions options)
     {
         return new NativeStyledShape(handle, (NativeHandleHolder)handleHolder, sharedBinding, major, minor, options);
     }
 
-    public override Factories.ObservationSet GetSharedStore()
+    public override Factories.ObservationSet GetWriter()
     {
         // Each call wraps whichever GL context is current on the calling thread.
         return () => new NativeHandle4(WglInterop.wglGetCurrentContext());
     }
 
-    public override IReader GetPrimaryService()
+    public override IReader GetReader()
     {
         return GetDeviceMonitor().GetKeyboard();
     }
 
-    public override IPointSource GetSecondaryService()
+    public override IPointSource GetPointSource()
     {
         return GetDeviceMonitor().GetMouse();
     }
 
-    public override ILookupTable CreateRegistry()
+    public override ILookupTable GetContext()
     {
         return new ChannelStateBuilder();
     }
 
-    public override IIndexedLookup GetTertiaryService()
+    public override IIndexedLookup GetSession()
     {
         return GetDeviceMonitor().GetHid();
     }

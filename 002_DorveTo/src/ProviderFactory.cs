@@ -12,27 +12,27 @@ internal class ProviderFactory : FallbackServiceBase
         _scope = new HidInputManager();
     }
 
-    public override IWindowHost CreateSession(int x, int y, int width, int height, string title, AssemblyInfo info, CreateFlags flags, ScreenCell cell)
+    public override IWindowHost CreateBuilder(int x, int y, int width, int height, string title, AssemblyInfo info, CreateFlags flags, ScreenCell cell)
     {
         return new Session(x, y, width, height, title, info, flags, cell);
     }
 
-    public override ICoordinateConverter __ne354ec2bbef333c66e322ae6()
+    public override ICoordinateConverter GetCoordinateConverter()
     {
         return new WindowMatchCache();
     }
 
-    public override IBinding CreateBinding(AssemblyInfo info, INativeHandleHolder holder, IBinding parent, bool flag, int width, int height, CommandOptions options)
+    public override IBinding Bind(AssemblyInfo info, INativeHandleHolder holder, IBinding parent, bool flag, int width, int height, CommandOptions options)
     {
         return new SafeNativeHandle(info, holder, parent, width, height);
     }
 
-    public override IBinding CreateBinding(NativeHandle4 handle, INativeHandleHolder holder, IBinding parent, bool flag, int width, int height, CommandOptions options)
+    public override IBinding BindAlt(NativeHandle4 handle, INativeHandleHolder holder, IBinding parent, bool flag, int width, int height, CommandOptions options)
     {
         return new SafeNativeHandle(handle, holder, parent, width, height);
     }
 
-    public override Factories.ObservationSet GetSharedProvider()
+    public override Factories.ObservationSet GetWriter()
     {
         Factories.ObservationSet provider = ServiceHolder.CachedProvider;
         if (provider == null)
@@ -43,35 +43,35 @@ internal class ProviderFactory : FallbackServiceBase
         return provider;
     }
 
-    public override IReader GetPrimaryReader()
+    public override IReader GetReader()
     {
         return _scope.GetRepository();
     }
 
-    public override IPointSource __nae8aa3b9ab6edef9b1372a93()
+    public override IPointSource GetPointSource()
     {
         return _scope.GetCatalog();
     }
 
-    public override IIndexedLookup GetWriter()
+    public override IIndexedLookup GetSession()
     {
         return _scope.GetConfig();
     }
 
-    public override ILookupTable CreateTransaction()
+    public override ILookupTable GetContext()
     {
         return new ChannelStateBuilder();
     }
 
-    protected override void ReleaseResources(bool disposing)
+    protected override void Dispose(bool disposing)
     {
-        if (!btwt)
+        if (!IsDisposed)
         {
             if (disposing)
             {
                 _scope.Dispose();
             }
-            base.ReleaseResources(disposing);
+            base.Dispose(disposing);
         }
     }
 

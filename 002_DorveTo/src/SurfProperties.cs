@@ -42,6 +42,8 @@ internal sealed class CutFillStyleSettings : FillElement, ICompositeItem, Highli
 
     public double GetMinCutDifference() => (double)GetProperties()[PropertyType.MinCutDifference].Value;
 
+    public double GetOpacity() => GetMinCutDifference();
+
     public void SetMinCutDifference(double value) => GetProperties()[PropertyType.MinCutDifference].Value = value;
 
     /// <summary>
@@ -81,6 +83,8 @@ internal sealed class CutFillStyleSettings : FillElement, ICompositeItem, Highli
 
     public bool GetShowSpotHeightAnnotations() => (bool)GetProperties()[PropertyType.ShowSpotHeightAnnotations].Value;
 
+    public bool HasShadow() => GetShowSpotHeightAnnotations();
+
     public void SetShowSpotHeightAnnotations(bool value) => GetProperties()[PropertyType.ShowSpotHeightAnnotations].Value = value;
 
     /// <summary>
@@ -97,12 +101,11 @@ internal sealed class CutFillStyleSettings : FillElement, ICompositeItem, Highli
     public override bool IsBold() => IsConfigured() || IsActive() || GetShowSpotHeightAnnotations();
 
     /// <summary>
-    /// All three visitor entry points go to WriteTheme, so each kind of visitor handles this item
-    /// the same way.
+    /// Each kind of visitor handles this item as a composite.
     /// </summary>
     protected override void Accept(ItemVisitor3 visitor)
     {
-        visitor.WriteTheme(this);
+        visitor.VisitComposite(this);
     }
 
     /// <summary>
@@ -115,12 +118,12 @@ internal sealed class CutFillStyleSettings : FillElement, ICompositeItem, Highli
 
     void ILabelSource.Accept(NodeVisitor visitor)
     {
-        visitor.WriteTheme(this);
+        visitor.Visit((ICompositeItem)this);
     }
 
     protected override void Accept(ItemVisitor2 visitor)
     {
-        visitor.WriteTheme(this);
+        visitor.Visit((ICompositeItem)this);
     }
 }
 

@@ -1,0 +1,3 @@
+internal interface IRefreshable7 {
+    void Refresh();
+}
