@@ -280,7 +280,7 @@ internal sealed class CameraController: IBatchControl, IFlightController, IViewp
         Envelope bounds = _boundsProvider.GetOptions();
         // The distance lets the larger side of the bounds fill the field of view. A 1000-unit side
         // with a 60-degree view gives 500 / tan 30 degrees, about 866.
-        double distance = Math.Max(bounds.GetWidth(), bounds.GetHeight()) * 0.5 / Math.Tan(fieldOfView.Radians / 2d);
+        double distance = Math.Max(bounds.GetWidth(), bounds.GetHeight()) * 0.5 / Math.Tan(fieldOfView.Ordinate / 2d);
         double x = (bounds.GetMinX() + bounds.GetMaxX()) / 2d;
         double y = (bounds.GetMinY() + bounds.GetMaxY()) / 2d;
         // The camera sits that distance above the highest point of the bounds and looks straight
@@ -307,7 +307,7 @@ internal sealed class CameraController: IBatchControl, IFlightController, IViewp
             Vector32 center = bounds.GetCenter();
             // The distance uses the center-to-corner half diagonal so the whole box fits in the
             // view at that range.
-            double distance = GeometryHelper.Distance(GeometryHelper.ToPoint2D(center), new Point2D(bounds.GetMinX(), bounds.GetMinY())) / Math.Tan(_camera.GetFieldOfView().Radians / 2d);
+            double distance = GeometryHelper.Distance(GeometryHelper.ToPoint2D(center), new Point2D(bounds.GetMinX(), bounds.GetMinY())) / Math.Tan(_camera.GetFieldOfView().Ordinate / 2d);
             Direction3D up = Direction3D.UnitZ();
             // The current view direction is kept when the camera and the center are distinct. If
             // they coincide, the camera looks from straight above.
@@ -324,7 +324,7 @@ internal sealed class CameraController: IBatchControl, IFlightController, IViewp
             // tilt gives ratio 0.61, so the offset becomes the normalized sum of 0.61 of the view
             // direction and 0.39 of up.
             if (tilt > maximumTilt) {
-                double ratio = maximumTilt.Radians / tilt.Radians;
+                double ratio = maximumTilt.Ordinate / tilt.Ordinate;
                 double remainder = 1d - ratio;
                 offset = VectorExtensions2.Scale(VectorExtensions2.ToUnitVector(VectorExtensions2.Scale(viewDirection, ratio) + VectorExtensions2.Scale(up, remainder)), distance);
             }
@@ -341,7 +341,7 @@ internal sealed class CameraController: IBatchControl, IFlightController, IViewp
             Vector2D size = new Vector2D(bounds.GetWidth(), bounds.GetHeight());
             // In top-down mode the full box diagonal is fitted, and heading and roll are kept
             // while pitch is forced to -90 degrees.
-            double distance = size.GetLength() * 0.5 / Math.Tan(_camera.GetFieldOfView().Radians / 2d);
+            double distance = size.GetLength() * 0.5 / Math.Tan(_camera.GetFieldOfView().Ordinate / 2d);
             double x = (bounds.GetMinX() + bounds.GetMaxX()) / 2d;
             double y = (bounds.GetMinY() + bounds.GetMaxY()) / 2d;
             double z = bounds.GetMaxZ() + distance;

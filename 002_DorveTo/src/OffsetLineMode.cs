@@ -353,7 +353,7 @@ internal sealed class OffsetLineMode : SurveyMapViewModelBase
                         // Height change is proportional to horizontal distance regardless of side.
                         // For example, a 45° slope at a distance of 5 gives a 5 rise, and a
                         // negative angle lowers the copy.
-                        zOffset = Math.Tan(slope.Radians) * Math.Abs(distance);
+                        zOffset = Math.Tan(slope.Ordinate) * Math.Abs(distance);
                         break;
                     default:
                         throw new ArgumentOutOfRangeException();

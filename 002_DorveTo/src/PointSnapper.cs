@@ -25,7 +25,7 @@ internal static class PointSnapper
 
         // Rejects points at the origin and points more than 0.1 rad (about 5.7 degrees) away from
         // ray.Bounds.
-        if (distance <= float.Epsilon || VectorExtensions2.AngularDistance(offset, ray.Bounds).Radians > 0.1)
+        if (distance <= float.Epsilon || VectorExtensions2.AngularDistance(offset, ray.Bounds).Ordinate > 0.1)
         {
             return null;
         }
@@ -77,7 +77,7 @@ internal static class PointSnapper
         var offset = GeometryHelper.GetVector(ray.Origin, onRay);
         var distance = offset.Length;
 
-        if (distance <= float.Epsilon || VectorExtensions2.AngularDistance(offset, ray.Bounds).Radians > 0.1)
+        if (distance <= float.Epsilon || VectorExtensions2.AngularDistance(offset, ray.Bounds).Ordinate > 0.1)
         {
             return null;
         }
@@ -120,7 +120,7 @@ internal static class PointSnapper
         var offset = GeometryHelper.GetVector(ray.Origin, projected);
         var distance = offset.Length;
 
-        if (distance <= float.Epsilon || VectorExtensions2.AngularDistance(offset, ray.Bounds).Radians > 0.1)
+        if (distance <= float.Epsilon || VectorExtensions2.AngularDistance(offset, ray.Bounds).Ordinate > 0.1)
         {
             return null;
         }

@@ -185,7 +185,7 @@ internal static class PolygonPathBuilder
 					var forward = GeometryHelper.VectorBetween(currentPoint, candidatePoint);
 					// Choosing the smallest directed turn from the way back keeps the walk inside
 					// a single face.
-					var angle = VectorMath.DirectedAngleTo(back, forward, false).Radians;
+					var angle = VectorMath.DirectedAngleTo(back, forward, false).Ordinate;
 					if (angle < bestAngle)
 					{
 						bestAngle = angle;

@@ -29,7 +29,7 @@ internal static class SurfaceExtensions
 
         Quaternion rotation = position.Rotation;
         Triad angles = rotation.ToEulerAngles();
-        Vector32 orientation = new Vector32(-angles.First.Radians, -angles.Second.Radians, -angles.Third.Radians);
+        Vector32 orientation = new Vector32(-angles.First.Ordinate, -angles.Second.Ordinate, -angles.Third.Ordinate);
         PoseDto pose = new PoseDto();
         pose.Location = position.Location;
         pose.Orientation = orientation;

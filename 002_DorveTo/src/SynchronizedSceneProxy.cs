@@ -42,7 +42,7 @@ internal sealed class SynchronizedSceneProxy : IMapController, ISnapshotSource
         {
             // Near plane 0.1 and far plane 220000 are shared with the overlay so both use the same
             // depth range. The same sync root is handed to the projection.
-            return new PerspectiveProjection(_width, _height, (float)_fieldOfView.Radians, 0.1f, 220000f, _context.GetSyncRoot());
+            return new PerspectiveProjection(_width, _height, (float)_fieldOfView.Ordinate, 0.1f, 220000f, _context.GetSyncRoot());
         }
     }
 
@@ -50,7 +50,7 @@ internal sealed class SynchronizedSceneProxy : IMapController, ISnapshotSource
     {
         lock (_context.GetSyncRoot())
         {
-            return new PositionOverlay(_width, _height, (float)_fieldOfView.Radians, 0.1f, 220000f, _context.GetSyncRoot());
+            return new PositionOverlay(_width, _height, (float)_fieldOfView.Ordinate, 0.1f, 220000f, _context.GetSyncRoot());
         }
     }
 
@@ -115,7 +115,7 @@ internal sealed class SynchronizedSceneProxy : IMapController, ISnapshotSource
     {
         lock (_context.GetSyncRoot())
         {
-            ((CameraBase)camera).UpdateLookAt(VectorExtensions.ToFloatVector(eye), VectorExtensions.ToFloatVector(target), (float)angle.Radians);
+            ((CameraBase)camera).UpdateLookAt(VectorExtensions.ToFloatVector(eye), VectorExtensions.ToFloatVector(target), (float)angle.Ordinate);
             _changeNotifier.NotifyChanged();
         }
     }

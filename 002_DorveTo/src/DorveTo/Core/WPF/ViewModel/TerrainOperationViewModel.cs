@@ -51,7 +51,7 @@ namespace DorveTo.Core.WPF.ViewModel
             // With no new measurement system, the template is filled with an empty string and the
             // level shows without a unit.
             LevelFormat = string.Format(
-                Core.Resources.Properties.Resources. LevelFormatTemplate,
+                LevelFormatTemplate,
                 newMeasurementSystem == null
                 ? string.Empty
                 : MeasurementSystemHelper.Abbreviation(newMeasurementSystem.Value.LengthUnit));

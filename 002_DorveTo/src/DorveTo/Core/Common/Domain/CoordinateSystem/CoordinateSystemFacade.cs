@@ -31,7 +31,7 @@ namespace DorveTo.Core.Common.Domain.CoordinateSystem
 
         public static double Direction(this CoordinateSystemAxisX axis)
         {
-            if (CoordinateSystemAxisX.Eastings == axis)
+            if (CoordinateSystemAxisX.Easting == axis)
             {
                 return +1.0;
             }
@@ -83,9 +83,9 @@ namespace DorveTo.Core.Common.Domain.CoordinateSystem
             // Small-angle form: scale multiplies the axes directly and each rotation enters
             // linearly in radians, with no sine or cosine. For example, rotation Z of 0.001 rad
             // with Y = 1000 shifts x by -1.
-            var x = t.TranslationX + p.X * t.Scale + p.Z * t.RotationY.Radians + -p.Y * t.RotationZ.Radians;
-            var y = t.TranslationY + p.Y * t.Scale + -p.Z * t.RotationX.Radians + p.X * t.RotationZ.Radians;
-            var z = t.TranslationZ + p.Z * t.Scale + p.Y * t.RotationX.Radians + -p.X * t.RotationY.Radians;
+            var x = t.TranslationX + p.X * t.Scale + p.Z * t.RotationY.Ordinate + -p.Y * t.RotationZ.Ordinate;
+            var y = t.TranslationY + p.Y * t.Scale + -p.Z * t.RotationX.Ordinate + p.X * t.RotationZ.Ordinate;
+            var z = t.TranslationZ + p.Z * t.Scale + p.Y * t.RotationX.Ordinate + -p.X * t.RotationY.Ordinate;
             return new Vector32(x, y, z);
         }
 

@@ -250,7 +250,7 @@ namespace DorveTo.Core.Common.Domain.CoordinateSystem
 
             // Cap area is 2π(1 − cos θ) on a unit sphere. At θ = 90° it equals 2π, which is half
             // the sphere's area of 4π.
-            var domedArea = tauRadians * radiusOne * (1.0 - Math.Cos(angleFromNorthPole.Radians));
+            var domedArea = tauRadians * radiusOne * (1.0 - Math.Cos(angleFromNorthPole.Ordinate));
 
             return domedArea;
         }
