@@ -1,9 +1,9 @@
-using System;
 using System.Threading.Tasks;
 
 /// <summary>
 /// The project view's components that the user shows or hides (the profile view and the material
-/// editor) and the drawing of the selection set: each change is asked for, and reported back.
+/// editor) and the drawing of the selection set: each change is asked for, and reported back
+/// through IObservableFlags.
 /// </summary>
 internal interface IAsyncToggle2
 {
@@ -12,10 +12,4 @@ internal interface IAsyncToggle2
     Task UpdateShowMaterialEditor(bool show);
 
     Task RenderSelectionSetAsync(bool render);
-
-    IObservable<bool> ObserveShowProfileView();
-
-    IObservable<bool> ObserveShowMaterialEditor();
-
-    IObservable<bool> ObserveAllowShowMaterialEditor();
 }

@@ -4,10 +4,11 @@ using System.Reactive.Subjects;
 using System.Threading.Tasks;
 
 /// <summary>
-/// Keeps the shown/hidden state of the project view's components and reports each change. The
-/// profile view's state is also the toggle that the profile tools read and set.
+/// Keeps the shown/hidden state of the project view's components and reports each change (as
+/// IObservableFlags). The profile view's state is also the toggle that the profile tools read and
+/// set.
 /// </summary>
-internal sealed class ObservableToggle : IAsyncToggle2, IToggleState
+internal sealed class ObservableToggle : IAsyncToggle2, IToggleState, IObservableFlags
 {
     private readonly BehaviorSubject<bool> _showProfileView = new BehaviorSubject<bool>(false);
     private readonly BehaviorSubject<bool> _showMaterialEditor = new BehaviorSubject<bool>(false);
@@ -32,11 +33,14 @@ internal sealed class ObservableToggle : IAsyncToggle2, IToggleState
         return Task.CompletedTask;
     }
 
-    public IObservable<bool> ObserveShowProfileView() => _showProfileView.AsObservable();
+    /// <summary>Whether the material editor may be shown.</summary>
+    public IObservable<bool> ObserveEnabled() => _allowShowMaterialEditor.AsObservable();
 
-    public IObservable<bool> ObserveShowMaterialEditor() => _showMaterialEditor.AsObservable();
+    /// <summary>Whether the profile view is shown.</summary>
+    public IObservable<bool> ObserveVisible() => _showProfileView.AsObservable();
 
-    public IObservable<bool> ObserveAllowShowMaterialEditor() => _allowShowMaterialEditor.AsObservable();
+    /// <summary>Whether the material editor is shown.</summary>
+    public IObservable<bool> ObserveBusy() => _showMaterialEditor.AsObservable();
 
     public bool IsToggled() => _showProfileView.Value;
 

@@ -66,13 +66,13 @@ internal sealed class TooltipPresenter : IClipboardService
         return _viewModel ?? (_viewModel = _viewModelFactory());
     }
 
-    void IClipboardService.OnTooltipRaised(string text, bool closeOnMouseInput)
+    void IClipboardService.SetText(string text, bool closeOnMouseInput)
     {
         // A single text is wrapped as a 1x1 array so that both overloads share one display path.
         ShowTooltip(new string[,] { { text } }, closeOnMouseInput);
     }
 
-    void IClipboardService.OnTooltipRaised(string[,] texts, bool closeOnMouseInput)
+    void IClipboardService.SetText(string[,] texts, bool closeOnMouseInput)
     {
         ShowTooltip(texts, closeOnMouseInput);
     }

@@ -3,6 +3,7 @@ namespace DorveTo.Core.WPF.ViewModel
    using PostSharp.Patterns.Model;
    using DorveTo.Core.Common.Domain.MeasurementSystem;
    using DorveTo.Core.Common.Facade;
+   using DorveTo.Core.WPF.ViewModel.Contract;
    using DorveTo.Core.WPF.ViewModel.Infrastructure;
 
    internal class CursorCoordinatesViewModel : ViewModelBase
@@ -27,6 +28,11 @@ namespace DorveTo.Core.WPF.ViewModel
       [SafeForDependencyAnalysis]
       public string DisplayMeasurementLinearUnit => this.GetDisplayedLinearUnitName();
 
+      public CursorCoordinatesViewModel(IViewModelObservables viewModelObservables)
+         : base(viewModelObservables, true)
+      {
+      }
+
       public void ShowCursorCoordinates(double x, double y, double z)
       {
          // Falls back to two fixed decimals when no measurement system is chosen, e.g. 12.345
@@ -37,8 +43,14 @@ namespace DorveTo.Core.WPF.ViewModel
          this.YForDisplay = y.ToString(format);
          this.ZForDisplay = z.ToString(format);
          // Set only after all three strings are filled, so the visibility check never shows stale
-         // or empty values. Nothing here sets it back to false.
+         // or empty values. HideCursorCoordinates sets it back to false.
          this.areValidTerrainCoordinates = true;
+      }
+
+      /// <summary>The cursor left the terrain: the coordinates are hidden until it comes back.</summary>
+      public void HideCursorCoordinates()
+      {
+         this.areValidTerrainCoordinates = false;
       }
 
       private string GetDisplayedLinearUnitName()

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using PostSharp.Patterns.Model;
 using DorveTo.Core.Common.Domain.MeasurementSystem;
+using DorveTo.Core.WPF.ViewModel.Contract;
 using DorveTo.Core.WPF.ViewModel.Infrastructure;
 
 namespace DorveTo.Core.WPF.ViewModel
@@ -19,12 +20,34 @@ namespace DorveTo.Core.WPF.ViewModel
 
         private Dictionary<MeasurementSystem?, string> _availableMeasurementSystemsLookup;
 
-        private MeasurementSystem? ActiveDisplayMeasurementSystem;
-        private bool MustShowDisplayUnitsComboBox;
-        private bool MustShowUndefinedDisplayUnitsText;
+        private MeasurementSystem? _activeDisplayMeasurementSystem;
+
+        /// <summary>The display units chosen; a choice made here is sent to the unit settings.</summary>
+        public MeasurementSystem? ActiveDisplayMeasurementSystem
+        {
+            get => _activeDisplayMeasurementSystem;
+            set
+            {
+                _activeDisplayMeasurementSystem = value;
+                SetActiveDisplayMeasurementSystem(value);
+            }
+        }
+
+        public bool MustShowDisplayUnitsComboBox { get; private set; }
+
+        public bool MustShowUndefinedDisplayUnitsText { get; private set; }
 
         private readonly IUnitSettings _displayMeasurementSystemFeatureService;
         private readonly PropagationFlag _mustPropagateMeasurementSystemToService = true;
+
+        /// <summary>Follows the unit settings: the units they report are shown without being sent back.</summary>
+        public DisplayMeasurementSystemViewModel(IViewModelObservables viewModelObservables, IUnitSettings displayMeasurementSystemFeatureService)
+            : base(viewModelObservables, true)
+        {
+            _displayMeasurementSystemFeatureService = displayMeasurementSystemFeatureService;
+            _availableMeasurementSystemsLookup = GetAvailableDisplayMeasurementSystemLookup(CultureHelper.GetApplicationCulture());
+            displayMeasurementSystemFeatureService.ObserveUnitSet().Subscribe(OnActiveDisplayMeasurementSystemChanged);
+        }
 
         private static Dictionary<MeasurementSystem?, string> GetAvailableDisplayMeasurementSystemLookup(CultureInfo appCulture)
         {

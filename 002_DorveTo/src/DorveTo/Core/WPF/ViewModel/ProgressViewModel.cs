@@ -19,7 +19,7 @@ namespace DorveTo.Core.WPF.ViewModel
 
         private readonly string _cancelCaption;
 
-        protected ProgressViewModel(string caption, string cancelCaption)
+        internal ProgressViewModel(string caption, string cancelCaption)
         {
             Title = caption;
             _cancelCaption = cancelCaption;
@@ -30,6 +30,25 @@ namespace DorveTo.Core.WPF.ViewModel
             get { return _title; }
             set { _title = value; }
         }
+
+        public bool IsCancellable
+        {
+            get { return _isCancellable; }
+            private set { _isCancellable = value; }
+        }
+
+        public bool IsCancelled
+        {
+            get { return _isCancelled; }
+            private set { _isCancelled = value; }
+        }
+
+        /// <summary>True once the user cancelled: the work then stops reporting and ends.</summary>
+        bool IStatusReporter.IsActive() => IsCancelled;
+
+        void IStatusReporter.SetLevel(double level) => Value = level;
+
+        void IStatusReporter.SetLabel(string label) => Title = label;
 
         public string ProgressText
         {

@@ -1,3 +1,4 @@
+using System.Windows.Input;
 using PostSharp.Patterns.Model;
 
 namespace DorveTo.Core.WPF.ViewModel
@@ -7,7 +8,7 @@ namespace DorveTo.Core.WPF.ViewModel
     /// calls.
     /// </summary>
     [NotifyPropertyChanged]
-    internal class ProjectLoadingProgressViewModel : ViewModelBase2
+    internal class ProjectLoadingProgressViewModel : ViewModelBase2, IStatusReporter
     {
         private const double MinimumValue = 0;
         private const double MaximumValue = 100;
@@ -41,9 +42,24 @@ namespace DorveTo.Core.WPF.ViewModel
             }
         }
 
+        public bool IsIndeterminate
+        {
+            get { return _isIndeterminate; }
+            set { _isIndeterminate = value; }
+        }
+
+        public ICommand CancelCommand => new RelayCommand(BtnCancel);
+
         private void BtnCancel()
         {
             IsCancelled = true;
         }
+
+        /// <summary>True once the user cancelled: the loading then stops reporting and ends.</summary>
+        bool IStatusReporter.IsActive() => IsCancelled;
+
+        void IStatusReporter.SetLevel(double level) => Value = level;
+
+        void IStatusReporter.SetLabel(string label) => ProgressText = label;
     }
 }

@@ -33,13 +33,14 @@ namespace DorveTo.Core.WPF.ViewModel
         /// <summary>
         /// Follows the feature service: each value it reports is shown without being sent back.
         /// </summary>
-        public ProjectViewComponentsViewModel(IViewModelObservables viewModelObservables, IAsyncToggle2 projectViewComponentsFeatureService)
+        public ProjectViewComponentsViewModel(IViewModelObservables viewModelObservables, IAsyncToggle2 projectViewComponentsFeatureService,
+            IObservableFlags projectViewComponentsObservables)
             : base(viewModelObservables, true)
         {
             _projectViewComponentsFeatureService = projectViewComponentsFeatureService;
-            projectViewComponentsFeatureService.ObserveAllowShowMaterialEditor().Subscribe(AllowShowMaterialEditorChanged);
-            projectViewComponentsFeatureService.ObserveShowMaterialEditor().Subscribe(UpdateShowMaterialEditorProperty);
-            projectViewComponentsFeatureService.ObserveShowProfileView().Subscribe(UpdateShowProfileViewProperty);
+            projectViewComponentsObservables.ObserveEnabled().Subscribe(AllowShowMaterialEditorChanged);
+            projectViewComponentsObservables.ObserveBusy().Subscribe(UpdateShowMaterialEditorProperty);
+            projectViewComponentsObservables.ObserveVisible().Subscribe(UpdateShowProfileViewProperty);
         }
 
         public bool ShowProfileView

@@ -1,5 +1,6 @@
 using PostSharp.Patterns.Model;
 
+using DorveTo.Core.WPF.ViewModel.Contract;
 using DorveTo.Core.WPF.ViewModel.Infrastructure;
 
 namespace DorveTo.Core.WPF.ViewModel
@@ -16,8 +17,13 @@ namespace DorveTo.Core.WPF.ViewModel
         public ToastNotificationDataModel LatestNotification
         {
             get { return _latestNotification; }
-            // Only this class may replace the latest notification.
-            private set { _latestNotification = value; }
+            // The toast presenter replaces it with each toast it shows.
+            set { _latestNotification = value; }
+        }
+
+        public ToastNotificationViewModel(IViewModelObservables viewModelObservables)
+            : base(viewModelObservables, true)
+        {
         }
     }
 }

@@ -40,7 +40,7 @@ namespace DorveTo.Core.WPF.ViewModel
 
         public string DebugText { get; set; }
 
-        public Viewport3DViewModel(IFlightCommands navigationService, ViewportTooltipViewModel viewportTooltipViewModel)
+        internal Viewport3DViewModel(IFlightCommands navigationService, ViewportTooltipViewModel viewportTooltipViewModel)
         {
             ViewportTooltipViewModel = viewportTooltipViewModel;
             _navigationService = navigationService;

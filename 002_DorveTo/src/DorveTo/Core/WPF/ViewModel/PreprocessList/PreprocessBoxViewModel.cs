@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
+using System.Windows.Input;
 using PostSharp.Patterns.Model;
 using DorveTo.Core.Common.Domain.ImportPreprocess;
 
@@ -16,7 +17,7 @@ namespace DorveTo.Core.WPF.ViewModel.PreprocessList
         private readonly IPreprocessBoxEmitterService _preprocessBoxEmitterService;
         private IDictionary<ImportPreprocessState, string> _stateMessageLookup;
 
-        protected PreprocessBoxViewModel(IPreprocessBoxEmitterService preprocessBoxEmitterService, IDictionary<ImportPreprocessState, string> stateMessageLookup , string inputFilesDisplayText, ImportPreprocessState state, int id, string settingsButtonHeader)
+        internal PreprocessBoxViewModel(IPreprocessBoxEmitterService preprocessBoxEmitterService, IDictionary<ImportPreprocessState, string> stateMessageLookup , string inputFilesDisplayText, ImportPreprocessState state, int id, string settingsButtonHeader)
 
         {
             _preprocessBoxEmitterService = preprocessBoxEmitterService;
@@ -43,7 +44,7 @@ namespace DorveTo.Core.WPF.ViewModel.PreprocessList
         /// </summary>
         [SafeForDependencyAnalysis]
         public string StatusText => CalcStatusText();
-        private double PercentComplete { get; set; }
+        public double PercentComplete { get; set; }
         public string InputFilesDisplayText { get; }
         public string OutputFilesDisplayText { get; set; }
 
@@ -53,13 +54,23 @@ namespace DorveTo.Core.WPF.ViewModel.PreprocessList
         /// </summary>
         private int Id { get; set; }
 
-        private ImportPreprocessState State { get; set; }
+        public ImportPreprocessState State { get; set; }
         public string ErrorMessage { get; set; }
 
         [SafeForDependencyAnalysis]
         public string ErrorInvitationMessage { get; set; }
 
         public string SettingsButtonHeader { get; }
+
+        public ICommand AcceptErrorCommand => new RelayCommand(AcceptError);
+
+        public ICommand InsertPreprocessedFileCommand => new RelayCommand(InsertPreprocessedFile);
+
+        public ICommand CancelPreprocessCommand => new RelayCommand(CancelPreprocess);
+
+        public ICommand RunPreprocessCommand => new RelayCommand(UserClickedRunButton);
+
+        public ICommand SettingsCommand => new RelayCommand(UserClickedSettingsButton);
 
         /// <summary>
         ///  Informs MainViewModel that the user has accepted the displayed error.

@@ -25,6 +25,8 @@ namespace DorveTo.Core.WPF.ViewModel.Progress
 
         public string Message { get; private set; }
 
+        public double Progress { get; set; }
+
         public ImageSource ImageSource { get; }
 
     }

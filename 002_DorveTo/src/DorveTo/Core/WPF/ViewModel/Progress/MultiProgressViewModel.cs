@@ -17,6 +17,24 @@ namespace DorveTo.Core.WPF.ViewModel.Progress
 
         public IDictionary<int, MultiProgressItemViewModel> ItemViewModels { get; }
 
+        /// <summary>True once every item has finished: OK then closes the dialog.</summary>
+        public bool Finished
+        {
+            get => _isFinished;
+            set => _isFinished = value;
+        }
+
+        /// <summary>The result the dialog closes with: true for OK (or a finish that closes it), false for cancel.</summary>
+        public bool? DialogResult
+        {
+            get => _dialogResult;
+            private set => _dialogResult = value;
+        }
+
+        public RelayCommand CancelCommand => _cancelCommand;
+
+        public RelayCommand OkCommand => _okCommand;
+
         protected MultiProgressViewModel(string caption, IDictionary<int, MultiProgressItemViewModel> itemViewModels, bool closeOnFinish)
         {
             _closeOnFinish = closeOnFinish;

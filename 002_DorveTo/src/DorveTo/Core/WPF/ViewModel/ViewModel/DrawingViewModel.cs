@@ -4,6 +4,7 @@ using PostSharp.Patterns.Model;
 using DorveTo.Core.Common.Domain.Input;
 using DorveTo.Core.Resources.L10N.Common;
 using DorveTo.Core.WPF.ViewModel.Infrastructure;
+using InputMode = DorveTo.Core.Common.Domain.Input.InputMode;
 
 namespace DorveTo.Core.WPF.ViewModel.ViewModel
 {

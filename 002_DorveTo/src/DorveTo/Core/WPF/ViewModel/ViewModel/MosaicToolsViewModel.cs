@@ -6,7 +6,6 @@ using PostSharp.Patterns.Model;
 using DorveTo.Core.Common.Facade;
 using DorveTo.Core.Resources.L10N.Common;
 using DorveTo.Core.WPF.ViewModel.Infrastructure;
-using static DorveTo.Core.WPF.ViewModel.Common.ViewConstants;
 
 namespace DorveTo.Core.WPF.ViewModel.ViewModel
 {

@@ -67,8 +67,6 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
                                                               );
 
         [SafeForDependencyAnalysis]
-
-        [SafeForDependencyAnalysis]
         public string ShowTinIconPath => IsTinDrawn ? ImageRes.hide_min : ImageRes.show_mini;
 
         [SafeForDependencyAnalysis]

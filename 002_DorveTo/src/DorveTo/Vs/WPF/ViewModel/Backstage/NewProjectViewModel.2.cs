@@ -104,6 +104,18 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage
             IsConnectionsSubViewVisible = false;
         }
 
+        /// <summary>The menu as it is with no Dropbox account connected.</summary>
+        protected override void ComposeTabMenuWithoutConnections()
+        {
+            DoComposeTabMenu(new ConnectedDropboxConnectionsPair());
+        }
+
+        /// <summary>With no connection error the page opens on a new project on this PC.</summary>
+        protected override void SetSelectedMenuItemAtTabMenuInitialComposeWhenNoConnectionError()
+        {
+            _thisPcTabMenuItem.IsSelected = true;
+        }
+
         /// <summary>
         /// Input is valid when the name passes IsValidProjectName and the location is not blank;
         /// characters are checked separately.

@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
+using System.Windows.Input;
 using PostSharp.Patterns.Model;
 using PostSharp.Patterns.Threading;
 using DorveTo.Core.WPF.ViewModel;
+using DorveTo.Core.WPF.ViewModel.Contract;
 using DorveTo.Core.WPF.ViewModel.Infrastructure;
 using DorveTo.Core.WPF.ViewModel.PreprocessList;
 using DorveTo.Core.WPF.ViewModel.ViewModel;
@@ -120,6 +122,65 @@ namespace DorveTo.Vs.WPF.ViewModel.Main
         readonly ImportService _importService;
 
         readonly IAsyncToggle2 _projectViewComponentsFeatureService;
+
+        /// <summary>
+        /// Shows the profile view and the material editor as the project view's components report
+        /// them, and stops drawing the selection set when a project starts closing.
+        /// </summary>
+        public VsMainViewModel(
+            IViewModelObservables viewModelObservables,
+            RibbonViewModel ribbonViewModel,
+            ItemInfoDisplayViewModel itemInfoDisplayViewModel,
+            TerrainStateBarViewModel terrainStateBarViewModel,
+            WindowTitleViewModel windowTitleViewModel,
+            VsBackstageViewModel backstageViewModel,
+            VsStatusBarViewModel footerBarViewModel,
+            PreprocessBoxListViewModel preprocessListViewModel,
+            ProfileLineViewModel profileLineViewModel,
+            ProjectContentViewModel projectContentViewModel,
+            MaterialViewModel materialViewModel,
+            ToastNotificationViewModel toastNotificationViewModel,
+            ImportService importService,
+            IAsyncToggle2 projectViewComponentsFeatureService,
+            IObservableFlags projectViewComponentsObservables)
+            : base(viewModelObservables, true)
+        {
+            _RibbonViewModel = ribbonViewModel;
+            _ItemInfoDisplayViewModel = itemInfoDisplayViewModel;
+            _TerrainStateBarViewModel = terrainStateBarViewModel;
+            _WindowTitleViewModel = windowTitleViewModel;
+            _BackstageViewModel = backstageViewModel;
+            _FooterBarViewModel = footerBarViewModel;
+            _PreprocessListViewModel = preprocessListViewModel;
+            _ProfileLineViewModel = profileLineViewModel;
+            _ProjectContentViewModel = projectContentViewModel;
+            _MaterialViewModel = materialViewModel;
+            _ToastNotificationViewModel = toastNotificationViewModel;
+            _importService = importService;
+            _projectViewComponentsFeatureService = projectViewComponentsFeatureService;
+
+            projectViewComponentsObservables.ObserveVisible().Subscribe(ShowProfileLineViewModel);
+            projectViewComponentsObservables.ObserveBusy().Subscribe(ShowMaterialEditor);
+        }
+
+        public bool IsBusyImporting
+        {
+            get => _IsBusyImporting;
+            private set => _IsBusyImporting = value;
+        }
+
+        public bool IsProfileLineViewVisible { get; private set; }
+
+        public bool IsMaterialEditorVisible { get; private set; }
+
+        /// <summary>Picks files in the file browser and imports them into the open project.</summary>
+        public ICommand ImportCommand => new RelayCommand(ProjectContentViewModelProjectLifetimeOpen);
+
+        /// <summary>Imports the files dropped on the middle view.</summary>
+        public async void OnDragAndDrop(string[] files) => await _importService.ImportAsync(files);
+
+        /// <summary>A closing project no longer draws its selection set.</summary>
+        protected override void ResetToDefaultForIdleMode() => ProjectContentViewModelProjectLifetimeBeginClose();
 
         void ShowProfileLineViewModel(bool show) => IsProfileLineViewVisible = show;
 

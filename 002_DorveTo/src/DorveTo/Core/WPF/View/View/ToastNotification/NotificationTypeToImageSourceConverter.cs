@@ -37,5 +37,11 @@ namespace DorveTo.Core.WPF.View.View.ToastNotification
                     return "Resource/ToastNotification/ToastError.png";
             }
         }
+
+        /// <summary>One-way only; binding back throws.</summary>
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
     }
 }

@@ -10,7 +10,7 @@ namespace DorveTo.Core.WPF.View.View.ViewportTooltip
     /// <summary>
     /// ViewportTooltip.xaml 的互動邏輯
     /// </summary>
-    public partial class ViewportTooltip : Popup
+    public partial class ViewportTooltip : System.Windows.Controls.Primitives.Popup
     {
         public ViewportTooltip()
         {

@@ -291,6 +291,18 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
             IsConnectionsSubViewVisible = false;
         }
 
+        /// <summary>The menu as it is with no Dropbox account connected.</summary>
+        protected override void ComposeTabMenuWithoutConnections()
+        {
+            DoComposeTabMenu(new ConnectedDropboxConnectionsPair());
+        }
+
+        /// <summary>With no connection error the page opens on the recent projects.</summary>
+        protected override void SetSelectedMenuItemAtTabMenuInitialComposeWhenNoConnectionError()
+        {
+            _recentProjectsTabMenuItem.IsSelected = true;
+        }
+
         /// <summary>
         /// A storage type not matched by the switch leaves ProjectFullName and both images unset.
         /// Short name, date, info and command are still filled in.
