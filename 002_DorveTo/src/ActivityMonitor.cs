@@ -24,7 +24,7 @@ internal sealed class ActivityMonitor : IDirtyCheck
     private static bool HasActiveChanges(LogCategory2 value)
     {
         ActivatableBase activatable = new ActivatableBase();
-        activatable.Load(value);
+        activatable.Dispatch(value);
         return activatable.GetActive();
     }
 

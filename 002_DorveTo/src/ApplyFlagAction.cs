@@ -7,6 +7,11 @@ internal sealed class ApplyFlagAction : IInitializable
         this.settings = settings;
     }
 
+    /// <summary>
+    /// The action needs nothing but the settings store, so it can always run.
+    /// </summary>
+    bool IInitializable.IsAvailable() => true;
+
     void IInitializable.Initialize()
     {
         // Runs once at startup and always stores true, whatever value was saved before.

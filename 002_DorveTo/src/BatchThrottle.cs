@@ -20,6 +20,8 @@ internal sealed class BatchThrottle
 
     private int batchDepth;
 
+    private int suspensions;
+
     /// <summary>
     /// When the last change outside a batch was recorded, or null if the next one starts a step.
     /// </summary>
@@ -44,8 +46,22 @@ internal sealed class BatchThrottle
         return DisposableAction.Create(this.EndBatch);
     }
 
+    /// <summary>
+    /// Until the handle is disposed, recorded changes are dropped; suspensions nest.
+    /// </summary>
+    public IDisposable Suspend()
+    {
+        this.suspensions++;
+        return DisposableAction.Create(() => this.suspensions--);
+    }
+
     public void Record(Func<Func<object>> undo)
     {
+        if (this.suspensions > 0)
+        {
+            return;
+        }
+
         this.redoSteps.Clear();
         if (this.batchDepth > 0)
         {

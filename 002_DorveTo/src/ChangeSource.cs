@@ -14,9 +14,9 @@ internal sealed class ChangeSource : IStateSource, IFlushable
         this.stateChanges = this.stateSubject;
     }
 
-    public IObservable<Boolean> GetStateChanges
+    public IObservable<Boolean> GetStateChanges()
     {
-        get { return this.stateChanges; }
+        return this.stateChanges;
     }
 
     void IFlushable.Flush()

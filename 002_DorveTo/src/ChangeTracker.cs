@@ -221,6 +221,12 @@ internal sealed class ChangeTracker : IObservableList, IUndoManager
     }
 
 
+    IDisposable IUndoManager.SuspendUndoRedo()
+    {
+        return this._throttle.Suspend();
+    }
+
+
     // buffers commands during a larger action
     private IDisposable DeferDocumentChanges(bool deferCommands)
     {

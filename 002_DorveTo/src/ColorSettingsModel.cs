@@ -164,6 +164,8 @@ internal sealed class ColorSettingsModel : IRenderable
         return _isSelected;
     }
 
+    bool IRenderable.IsSelected() => GetSelected();
+
     private void SetSelected(bool value)
     {
         _isSelected = value;

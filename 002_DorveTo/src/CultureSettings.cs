@@ -92,6 +92,20 @@ internal sealed class CultureSettings : ICultureProvider, ICultureSetter
         defaultCulture = value;
     }
 
+    // Read as a culture provider: the cultures the thread had are the operating system's, the
+    // defaults that ApplyCultures sets are the application's, and numbers follow the current culture.
+    CultureInfo ICultureProvider.OperatingSystemUICulture => GetCurrentUiCulture();
+
+    CultureInfo ICultureProvider.OperatingSystemCulture => GetCurrentCulture();
+
+    CultureInfo ICultureProvider.ApplicationUICulture => GetDefaultUiCulture();
+
+    CultureInfo ICultureProvider.ApplicationCulture => GetDefaultCulture();
+
+    CultureInfo ICultureProvider.NumberFormatUiCulture => GetCurrentCulture();
+
+    IReadOnlyList<CultureInfo> ICultureProvider.AvailableAppCultures => GetSupportedCultures();
+
     void ICultureSetter.ApplyCultures(CultureInfo newUICulture, CultureInfo newCulture,
         CultureInfo uiCulture, CultureInfo culture, CultureInfo[] cultures)
     {

@@ -37,4 +37,9 @@ internal interface IUndoManager
     /// returns the function that redoes it.
     /// </summary>
     void Record(Func<Func<object>> action);
+
+    /// <summary>
+    /// Changes recorded until the handle is disposed are not kept in the history.
+    /// </summary>
+    IDisposable SuspendUndoRedo();
 }

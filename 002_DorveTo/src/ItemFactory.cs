@@ -74,7 +74,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         if (visibilityItem.IsVisible == isVisible)
             return;
         // The batch groups the published region and the visibility change into one undo step.
-        using (this.undoManager.BeginBatch())
+        using (this.undoManager.BeginChange())
         {
             // The affected region is published before the change is applied, so the bounds are
             // those of the old state and the area the item used to cover is redrawn.
@@ -85,32 +85,32 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
                 this.itemChangesSubject.OnNext(new Tuple<Rectangle2, int>(changeRecord.GetChangedBounds(), item.GetHeight()));
             }
             var update = this.BuildVisibilityUpdate(item, isVisible);
-            this.undoManager.Execute(update);
+            this.undoManager.Record(update);
         }
     }
     void IStyleWriter.SetItemLabel(IPropertyProvider item, string label)
     {
         var update = this.BuildDescriptorUpdate(item, label);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetItemIndex(IPropertyProvider item, int? index)
     {
         var update = this.BuildNumberUpdate(item, index);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetItemWidth(IPropertyProvider item, int layerId)
     {
         var update = this.BuildLayerIdUpdate(item, layerId);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetItemHeight(IPropertyProvider item, int terrainState)
     {
         var update = this.BuildTerrainStateUpdate(item, terrainState);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetItemDepth(IPropertyProvider item, int readOrder)
     {
-        using (this.undoManager.BeginBatch())
+        using (this.undoManager.BeginChange())
         {
             // As with visibility, the old footprint is published before the read order changes,
             // and both happen within one batch.
@@ -121,23 +121,23 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
                 this.itemChangesSubject.OnNext(new Tuple<Rectangle2, int>(changeRecord.GetChangedBounds(), item.GetHeight()));
             }
             var update = this.BuildReadOrderUpdate(item, readOrder);
-            this.undoManager.Execute(update);
+            this.undoManager.Record(update);
         }
     }
     void IStyleWriter.SetTextVisible(IStyleOverride styleOverride, bool value)
     {
         var update = this.BuildShowNameUpdate(styleOverride, value);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetTextColor(IStyleOverride styleOverride, Color? value)
     {
         var update = this.BuildAnnotationColorUpdate(styleOverride, value);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetTextSize(IStyleOverride styleOverride, TextSize? value)
     {
         var update = this.ApplyTextSize(styleOverride, value);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetGeometry(PointElement point, Vector32 location)
     {
@@ -145,38 +145,38 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         if (this.ItemValidator.CanImportLayers(new[] { location }))
         {
             var update = this.ApplyLocation((PointSymbolItem)point, location);
-            this.undoManager.Execute(update);
+            this.undoManager.Record(update);
         }
     }
     void IStyleWriter.SetPointColor(PointElement point, Color value)
     {
         var update = this.ApplySymbolColor((PointSymbolItem)point, value);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetPointShape(PointElement point, PointSymbolShape value)
     {
         var update = this.ApplySymbolShape((PointSymbolItem)point, value);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetPointSize(PointElement point, PointSymbolSize value)
     {
         var update = this.ApplySymbolSize((PointSymbolItem)point, value);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetPointElevationVisible(PointElement point, bool value)
     {
         var update = this.SetElevationAnnotationVisible((PointSymbolItem)point, value);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetPointLabelVisible(PointElement point, bool value)
     {
         var update = this.SetXyAnnotationVisible((PointSymbolItem)point, value);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetPolylinePoints(IPointSymbol symbol, IEnumerable<Vector32> points)
     {
         var update = this.SetMultipoints((BorderElement)symbol, points);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetPolylineItems(IPointSymbol symbol, IReadOnlyList<IPlottedItem> items, IReadOnlyList<Vector32> points)
     {
@@ -206,7 +206,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
             }
         }
         var update = this.ReplaceMultipoints((BorderElement)symbol, previousPoints, newPoints);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetPolylineSegments(IPointSymbol symbol, IEnumerable<IPlottedItem> items)
     {
@@ -218,82 +218,82 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         if (element.GetLayers().Count == distinctItems.Count)
         {
             var order = this.orderResolver.ResolveOrder(symbol);
-            this.undoManager.Execute(this.BuildGridChange(element, order));
+            this.undoManager.Record(this.BuildGridChange(element, order));
             return;
         }
         var update = this.AddMultipoints(element, items.Select(item => item.GetGeometry()));
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetPolylineColor(IPointSymbol symbol, Color value)
     {
         var update = this.SetMultipointSymbolColor((BorderElement)symbol, value);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetPolylineMarkerShape(IPointSymbol symbol, PointSymbolShape value)
     {
         var update = this.SetMultipointSymbolShape((BorderElement)symbol, value);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetPolylineMarkerSize(IPointSymbol symbol, PointSymbolSize value)
     {
         var update = this.SetMultipointSymbolSize((BorderElement)symbol, value);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetPolylineClosed(IPointSymbol symbol, bool value)
     {
         var update = this.SetMultipointElevationAnnotation((BorderElement)symbol, value);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetPolylineVisible(IPointSymbol symbol, bool value)
     {
         var update = this.SetMultipointXyAnnotation((BorderElement)symbol, value);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetLineGeometry(IStyledItem line, ItemList value)
     {
         var update = this.SetPolyline3D((PolylineProperties)line, value);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetLineColor(IStyledItem line, Color value)
     {
         var update = this.SetLineColor((PolylineProperties)line, value);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetLineThickness(IStyledItem line, LineThickness value)
     {
         var update = this.SetLineThickness((PolylineProperties)line, value);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetAreaFrames(IStyledLayer layer, ReadOnlyFrameList value)
     {
         var update = this.SetProfileLine((Callout)layer, value);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetAreaColor(IStyledLayer layer, Color value)
     {
         var update = this.SetProfileLineColor((Callout)layer, value);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetCircleGeometry(IStrokeStyleProvider provider, ItemSequence value)
     {
         var projectItem = (StyledProjectItem)provider;
         var update = this.SetPolygon3D(projectItem, value);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetCircleColor(IStrokeStyleProvider provider, Color value)
     {
         var update = this.SetPolygonColor((StyledProjectItem)provider, value);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetCircleThickness(IStrokeStyleProvider provider, LineThickness value)
     {
         var update = this.SetPolygonThickness((StyledProjectItem)provider, value);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetCircleFilled(IStrokeStyleProvider provider, bool value)
     {
         var update = this.SetAreaAnnotationVisible((StyledProjectItem)provider, value);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetArrowColor(IMarkerStyle style, Color value)
     {
@@ -302,13 +302,13 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         if (style.ContourLineColor.Alpha != 0 || value.Alpha != 0)
         {
             var update = this.SetTinLineColor((TinSurfaceStyle)style, value);
-            this.undoManager.Execute(update);
+            this.undoManager.Record(update);
         }
     }
     void IStyleWriter.SetArrowThickness(IMarkerStyle style, LineThickness value)
     {
         var update = this.SetTinLineThickness((TinSurfaceStyle)style, value);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetArrowHeadColor(IMarkerStyle style, Color value)
     {
@@ -317,48 +317,48 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         if (style.GetHeadColor().Alpha != 0 || value.Alpha != 0)
         {
             var update = this.SetContourLineColor((TinSurfaceStyle)style, value);
-            this.undoManager.Execute(update);
+            this.undoManager.Record(update);
         }
     }
     void IStyleWriter.SetArrowInterval(IMarkerStyle style, double value)
     {
         var update = this.SetContourInterval((TinSurfaceStyle)style, value);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetArrowVisible(IMarkerStyle style, bool value)
     {
         var update = this.SetSurfaceTinVisible((TinSurfaceStyle)style, value);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetArrowFilled(IMarkerStyle style, bool value)
     {
         var update = this.SetSurfaceContoursVisible((TinSurfaceStyle)style, value);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetArrowGeometry(IMarkerStyle style, Surface2 value)
     {
         var update = this.SetTinSurface((TinSurfaceStyle)style, value);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetSlopeColor(AccountEvent slope, Color value)
     {
         var update = this.SetSlopeLineColor((DrawingPropertySet)slope, value);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetSlopeStyle(AccountEvent slope, SlopeMeasurementStyle value)
     {
         var update = this.SetSlopeMeasurementStyle((DrawingPropertySet)slope, value);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetSlopeTextColor(AccountEvent slope, Color value)
     {
         var update = this.SetSlopeAnnotationColor((DrawingPropertySet)slope, value);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetSlopeTextSize(AccountEvent slope, TextSize value)
     {
         var update = this.SetSlopeAnnotationSize((DrawingPropertySet)slope, value);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     /// <summary>
     /// Only SurveyItem2 and BorderNode are handled; any other status is ignored. This path records
@@ -382,7 +382,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
     }
     void IStyleWriter.SetAnchorPoint(AnchorSource source, ReadOnlyPointList points)
     {
-        using (this.undoManager.BeginBatch())
+        using (this.undoManager.BeginChange())
         {
             // The old footprint is published first, then every volume history entry that is not
             // dirty is re-enabled, then the clip polygon is set, all as one undoable batch.
@@ -399,16 +399,16 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
                 foreach (var entry in fillElement.GetVolumeHistory().Where(entry => !entry.IsDirty))
                 {
                     var entryUpdate = this.SetVolumeHistoryEntryEnabled(fillElement, entry, true);
-                    this.undoManager.Execute(entryUpdate);
+                    this.undoManager.Record(entryUpdate);
                 }
             }
             var update = this.SetClipPolygon(source, points);
-            this.undoManager.Execute(update);
+            this.undoManager.Record(update);
         }
     }
     void IStyleWriter.SetRotation(IScalableItem item, double offsetZ)
     {
-        using (this.undoManager.BeginBatch())
+        using (this.undoManager.BeginChange())
         {
             // The footprint comes from a coordinate system built from the item's current WKT and
             // weight before the offset is changed; the using block disposes it once the bounds
@@ -419,23 +419,23 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
             }
             // A cast failure here happens after the region has already been published.
             var update = this.BuildOffsetZChange((SurveyItem2)item, offsetZ);
-            this.undoManager.Execute(update);
+            this.undoManager.Record(update);
         }
     }
     void IStyleWriter.SetMarkerTransparency(IColorLayer layer, float value)
     {
         var update = this.BuildTransparencyChange((BorderNode)layer, value);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetMarkerColor(IColorLayer layer, Color value)
     {
         var update = this.BuildNoDataColorChange((BorderNode)layer, value);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetMarkerOpacity(IColorLayer layer, byte value)
     {
         var update = this.BuildNoDataToleranceChange((BorderNode)layer, value);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetLayerIndex(HighlightFeature feature, int? value)
     {
@@ -443,13 +443,13 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         if (!feature.IsReadOnly())
         {
             var update = this.BuildReferenceStateChange((FillElement)feature, value);
-            this.undoManager.Execute(update);
+            this.undoManager.Record(update);
         }
     }
     void IStyleWriter.SetStrokeWidth(ICompositeItem item, float value)
     {
         var update = this.BuildSurfaceTransparencyChange((CutFillStyleSettings)item, value);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetBounds(ICompositeItem item, double upperCut, double lowerCut, double lowerFill, double upperFill)
     {
@@ -461,17 +461,17 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         // lowerFill are passed through as given.
         lowerCut = Math.Min(lowerCut, upperCut - 0.01);
         var update = this.BuildCutFillDifferenceChange((CutFillStyleSettings)item, upperCut, lowerCut, lowerFill, upperFill);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetStrokeColors(ICompositeItem item, Color first, Color second, Color third, Color fourth)
     {
         var update = this.BuildCutFillColorChange((CutFillStyleSettings)item, first, second, third, fourth);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetLayerSource(HighlightFeature feature, MeasurementRecord2 entry)
     {
         var update = this.AddVolumeHistoryEntry((FillElement)feature, entry);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetLayerId(HighlightFeature feature, Guid id)
     {
@@ -480,35 +480,35 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         var fillElement = (FillElement)feature;
         // First throws if no volume history entry matches the id, before any batch is opened.
         var entry = fillElement.GetVolumeHistory().First(filter.MatchesIdentifier);
-        using (this.undoManager.BeginBatch())
+        using (this.undoManager.BeginChange())
         {
             var update = this.RemoveVolumeHistoryEntry(fillElement, entry);
-            this.undoManager.Execute(update);
+            this.undoManager.Record(update);
         }
     }
     void IStyleWriter.EnableLayerEntry(HighlightFeature feature, Guid id)
     {
         var closure = new CheckedClosure();
         closure.Id = id;
-        using (this.undoManager.BeginBatch())
+        using (this.undoManager.BeginChange())
         {
             var fillElement = (FillElement)feature;
             // Here the lookup runs inside the batch, so a missing id throws while the batch is
             // open and the using block disposes it.
             var entry = fillElement.GetVolumeHistory().First(closure.Matches);
             var update = this.SetVolumeHistoryEntryEnabled(fillElement, entry, true);
-            this.undoManager.Execute(update);
+            this.undoManager.Record(update);
         }
     }
     void IStyleWriter.SetStrokeAnnotationVisible(ICompositeItem item, bool value)
     {
         var update = this.SetVolumeAnnotationVisible((CutFillStyleSettings)item, value);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetStrokeVisible(ICompositeItem item, bool value)
     {
         var update = this.SetSpotHeightAnnotationsVisible((CutFillStyleSettings)item, value);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetStrokeSpacing(ICompositeItem item, double value)
     {
@@ -516,23 +516,23 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         if (value != item.GetRotation())
         {
             var update = this.SetSpotHeightSpacing((CutFillStyleSettings)item, value);
-            this.undoManager.Execute(update);
+            this.undoManager.Record(update);
         }
     }
     void IStyleWriter.SetDimensionOffset(AreaResult area, double value)
     {
         var update = this.SetWaterLevel((AreaItemData)area, value);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetAnnotationSize(IScopedItem item, int? value)
     {
         var update = this.SetStockpileMaterial((LayerNode)item, value);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     void IStyleWriter.SetAnnotationVisible(IScopedItem item, bool value)
     {
         var update = this.SetStockpileVolumeAnnotationVisible((LayerNode)item, value);
-        this.undoManager.Execute(update);
+        this.undoManager.Record(update);
     }
     /// <summary>
     /// Pattern shared by the Build helpers: apply the new value now, record the property change,

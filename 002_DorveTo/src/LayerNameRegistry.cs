@@ -314,7 +314,7 @@ internal sealed class LayerNameRegistry : IPositionProvider, IListSelection, IHo
         var layerName = GetNonDuplicateLayerName(layerHandle, a_layerName);
 
         Func<Func<object>> doIt = DoAddNewLayer(layerHandle, layerName);
-        m_undoManager.RegisterUndoableAction(doIt);
+        m_undoManager.Record(doIt);
         return layerHandle;
     }
 
@@ -324,7 +324,7 @@ internal sealed class LayerNameRegistry : IPositionProvider, IListSelection, IHo
     {
         var newLayerName = GetNonDuplicateLayerName(a_layerHandle, a_newLayerName);
         Func<Func<object>> doIt = DoRenamingLayer(a_layerHandle, newLayerName);
-        m_undoManager.RegisterUndoableAction(doIt);
+        m_undoManager.Record(doIt);
     }
 
 
@@ -334,7 +334,7 @@ internal sealed class LayerNameRegistry : IPositionProvider, IListSelection, IHo
         // Throws KeyNotFoundException for an unknown handle because the name is read before
         // deletion.
         Func<Func<object>> doIt = DoDeleteLayer(a_layerHandle, m_layerNamesByHandle[a_layerHandle]);
-        m_undoManager.RegisterUndoableAction(doIt);
+        m_undoManager.Record(doIt);
     }
 
 
@@ -349,7 +349,7 @@ internal sealed class LayerNameRegistry : IPositionProvider, IListSelection, IHo
     void IListSelection.SetMultiSelect(bool a_value)
     {
         Func<Func<object>> doIt = DoUseLayers(a_value);
-        m_undoManager.RegisterUndoableAction(doIt);
+        m_undoManager.Record(doIt);
     }
 
 
@@ -448,7 +448,7 @@ internal sealed class LayerNameRegistry : IPositionProvider, IListSelection, IHo
         if (a_value != m_curLayerHandle)
         {
             Func<Func<object>> doIt = DoActuallySetCurrentLayerHandle(a_value);
-            m_undoManager.RegisterUndoableAction(doIt);
+            m_undoManager.Record(doIt);
         }
     }
 
@@ -497,7 +497,7 @@ internal sealed class LayerNameRegistry : IPositionProvider, IListSelection, IHo
     {
         // To be (auto.) undone
         m_layerNamesByHandle.Add(a_layerHandle, a_layerName);
-        m_undoManager.AddLayer(a_layerHandle, a_layerName);
+        m_undoManager.AddVisitable(a_layerHandle, a_layerName);
         m_flushable.Flush();
 
         // To redo the action (if undone):
@@ -520,7 +520,7 @@ internal sealed class LayerNameRegistry : IPositionProvider, IListSelection, IHo
             }
 
             m_layerNamesByHandle.Remove(a_layerHandle);
-            m_undoManager.RemoveLayer(a_layerHandle, a_layerName);
+            m_undoManager.WarningChanged(a_layerHandle, a_layerName);
             m_flushable.Flush();
 
             // To redo the action (if undone):
@@ -543,7 +543,7 @@ internal sealed class LayerNameRegistry : IPositionProvider, IListSelection, IHo
 
         m_curLayerHandle = a_value;
         m_currentLayerHandleChanges.OnNext(a_value);
-        m_undoManager.SetCurrentLayer(a_value, m_layerNamesByHandle[a_value]);
+        m_undoManager.AddVisitorTarget(a_value, m_layerNamesByHandle[a_value]);
         m_flushable.Flush();
 
         // The previous handle is captured before the change, so undo restores the exact prior
@@ -558,7 +558,7 @@ internal sealed class LayerNameRegistry : IPositionProvider, IListSelection, IHo
         var oldValue = m_useLayers;
         m_useLayers = a_value;
 
-        m_undoManager.SetUseLayers(a_value);
+        m_undoManager.VisibilityChanged(a_value);
         m_flushable.Flush();
 
         return () => DoUseLayers(oldValue);
@@ -571,7 +571,7 @@ internal sealed class LayerNameRegistry : IPositionProvider, IListSelection, IHo
         // To be (auto.) undone
         var oldLayerName = m_layerNamesByHandle[a_layerHandle];
         m_layerNamesByHandle[a_layerHandle] = a_newLayerName;
-        m_undoManager.RenameLayer(a_layerHandle, oldLayerName, a_newLayerName);
+        m_undoManager.AddLabeledNode(a_layerHandle, oldLayerName, a_newLayerName);
         m_flushable.Flush();
 
         // To redo the action (if undone):

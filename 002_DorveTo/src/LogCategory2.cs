@@ -25,5 +25,16 @@ internal enum LogCategory2
     DrawTasks,
     TerrainModifiers,
     Abm,
-    Crss
+    Crss,
+    // The licence session's states (ActionKindVisitor) and editions (AppStateViewModel) are read
+    // under this name too.
+    ChoiceOne,
+    ChoiceTwo,
+    ChoiceThree,
+    ChoiceFour,
+    ChoiceFive,
+    Valley,
+    Ridge,
+    Mountain,
+    Peak
 }

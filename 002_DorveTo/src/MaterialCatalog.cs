@@ -145,7 +145,7 @@ internal sealed class MaterialCatalog : IMaterialPalette, IMaterialNotifier
     {
         var mid = NextMaterialId();
         var state = CreateAddMaterialMachine(mid, value);
-        eventService.PushEvent(state);
+        eventService.Record(state);
         return mid;
     }
 
@@ -156,7 +156,7 @@ internal sealed class MaterialCatalog : IMaterialPalette, IMaterialNotifier
             throw new ArgumentException(string.Format("Invalid material id {0}", materialId));
         }
         var state = CreateSetMaterialMachine(materialId, value);
-        eventService.PushEvent(state);
+        eventService.Record(state);
     }
 
     int? IMaterialPalette.FindIndex(string name)
@@ -202,7 +202,7 @@ internal sealed class MaterialCatalog : IMaterialPalette, IMaterialNotifier
         }
         var value = materials[materialId];
         var state = CreateRemoveMaterialMachine(materialId, value);
-        eventService.PushEvent(state);
+        eventService.Record(state);
     }
 
     /// <summary>

@@ -391,8 +391,8 @@ internal sealed class ProjectContentPresenter : IBatchOperations, IProjectConten
                     {
                         Layer = new ProjectContentLayerDto
                         {
-                            AllowRenaming = layerAddOperation.GetLayerId() != -1,
-                            Id = layerAddOperation.GetLayerId(),
+                            AllowRenaming = layerAddOperation.GetVersion() != -1,
+                            Id = layerAddOperation.GetVersion(),
                             IsActive = false,
                             Name = layerAddOperation.GetCode()
                         }
@@ -407,9 +407,9 @@ internal sealed class ProjectContentPresenter : IBatchOperations, IProjectConten
                     {
                         Layer = new ProjectContentLayerDto
                         {
-                            AllowRenaming = layerDescribedOperation.GetLayerId() != -1,
-                            Id = layerDescribedOperation.GetLayerId(),
-                            IsActive = activeLayerId == layerDescribedOperation.GetLayerId(),
+                            AllowRenaming = layerDescribedOperation.GetVersion() != -1,
+                            Id = layerDescribedOperation.GetVersion(),
+                            IsActive = activeLayerId == layerDescribedOperation.GetVersion(),
                             Name = layerDescribedOperation.GetDescription()
                         }
                     };
@@ -423,9 +423,9 @@ internal sealed class ProjectContentPresenter : IBatchOperations, IProjectConten
                     {
                         Layer = new ProjectContentLayerDto
                         {
-                            AllowRenaming = layerRenameOperation.GetLayerId() != -1,
-                            Id = layerRenameOperation.GetLayerId(),
-                            IsActive = activeLayerId == layerRenameOperation.GetLayerId(),
+                            AllowRenaming = layerRenameOperation.GetVersion() != -1,
+                            Id = layerRenameOperation.GetVersion(),
+                            IsActive = activeLayerId == layerRenameOperation.GetVersion(),
                             Name = layerRenameOperation.GetCode()
                         }
                     };
@@ -437,7 +437,7 @@ internal sealed class ProjectContentPresenter : IBatchOperations, IProjectConten
                 {
                     var operationDto = new ProjectContentLayerRemoveOperationDto
                     {
-                        LayerId = layersRemoveOperation.GetLayerId()
+                        LayerId = layersRemoveOperation.GetVersion()
                     };
                     operationDtos.Add(operationDto);
 
