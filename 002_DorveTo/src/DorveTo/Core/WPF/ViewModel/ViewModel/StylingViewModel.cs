@@ -54,7 +54,7 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
 
         #region Properties
         [SafeForDependencyAnalysis]
-        public MediaColor[] PresetDrawColors => ColorValues.PresetDrawingColors;
+        public MediaColor[] PresetDrawColors => DrawColors.PresetColors.Select(color => color.ToMediaColor()).ToArray();
 
         [SafeForDependencyAnalysis]
         public string ActivePointSymbolGuiLabelFilename => CreatePointSymbolGuiLabelIfNeeded(ActivePointSymbolShape, WpfColorFacade.ToDomainColor(ActivePointSymbolColor));
@@ -65,8 +65,6 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
                                                                   SelectionPointSymbolShape.GetValueOrDefault(),
                                                                   WpfColorFacade.ToDomainColor(SelectionPointSymbolColor.GetValueOrDefault())
                                                               );
-
-        [SafeForDependencyAnalysis]
 
         [SafeForDependencyAnalysis]
         public string ShowTinIconPath => IsTinDrawn ? ImageRes.hide_min : ImageRes.show_mini;
