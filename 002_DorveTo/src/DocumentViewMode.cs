@@ -41,9 +41,9 @@ internal sealed class SurveyItem2 : VisibilityItem, IScalableItem, IAttachable2,
 
     void AnchorSource.Accept(ItemVisitor3 visitor) => visitor.VisitPolyline(this);
 
-    void IAttachable2.Accept(RenderBase renderer) => renderer.ApplyInput(this);
+    void IAttachable2.Attach(RenderBase renderer) => renderer.ApplyInput(this);
 
-    protected override void AcceptVisitor(ItemVisitor2 visitor) =>
+    protected override void Accept(ItemVisitor2 visitor) =>
         visitor.Visit(this);
 }
 
@@ -102,7 +102,7 @@ internal abstract class PolylineEditor : SurveyMapViewModelBase
         GetItemIdChanges().Subscribe(new Action<Vector32?>(OnCursorMoved));
     }
 
-    protected override bool CanSelectItems() => false;
+    protected override bool CanPublishSelection() => false;
 
     protected override bool CanUpdateSelectionGroup() => false;
 
@@ -112,7 +112,7 @@ internal abstract class PolylineEditor : SurveyMapViewModelBase
 
     protected override bool GetInitialSelection() => false;
 
-    protected override bool CapturesInput() => true;
+    protected override bool CanCopyLabels() => true;
 
     protected override bool GetDefaultInputState() => true;
 

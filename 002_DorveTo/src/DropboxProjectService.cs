@@ -66,6 +66,8 @@ internal sealed class DropboxProjectService : IDropboxService3
 		return currentProjectFolderName;
 	}
 
+	string IDropboxService3.GetAccountId() => GetCurrentProjectFolderName();
+
 	private void SetCurrentProjectFolderName(string value)
 	{
 		currentProjectFolderName = value;
@@ -77,7 +79,7 @@ internal sealed class DropboxProjectService : IDropboxService3
 		return teamFolderName;
 	}
 
-	private void SetTeamFolderName(string value)
+	public void SetTeamFolderName(string value)
 	{
 		teamFolderName = value;
 	}
@@ -88,7 +90,7 @@ internal sealed class DropboxProjectService : IDropboxService3
 		return personalFolderName;
 	}
 
-	private void SetPersonalFolderName(string value)
+	public void SetPersonalFolderName(string value)
 	{
 		personalFolderName = value;
 	}
@@ -121,7 +123,7 @@ internal sealed class DropboxProjectService : IDropboxService3
 		return lastLocalPath;
 	}
 
-	private void SetLastLocalPath(string value)
+	public void SetLastLocalPath(string value)
 	{
 		lastLocalPath = value;
 	}
@@ -132,7 +134,7 @@ internal sealed class DropboxProjectService : IDropboxService3
 		return lastRemotePath;
 	}
 
-	private void SetLastRemotePath(string value)
+	public void SetLastRemotePath(string value)
 	{
 		lastRemotePath = value;
 	}
@@ -144,44 +146,44 @@ internal sealed class DropboxProjectService : IDropboxService3
 	}
 
 	//==============================================================================================================
-	string IDropboxService3.GetDefaultLocalSharedFolderPath()
+	string IDropboxService3.GetAccountName()
 	{
 		// ReSharper disable once AssignNullToNotNullAttribute
 		return defaultLocalSharedFolderPath;
 	}
 
 	//==============================================================================================================
-	IObservable<string> IDropboxService3.TeamDropboxRootDirectoryFullNameChanged()
+	IObservable<string> IDropboxService3.ObserveAccountName()
 	{
 		return GetTeamRootDirectoryFullNameChanged();
 	}
 
 	//==============================================================================================================
-	IObservable<DropboxDirectoryInfo> IDropboxService3.TeamRootOrProjectDirectoryDropboxDirectoryInfoChanged()
+	IObservable<DropboxDirectoryInfo> IDropboxService3.ObserveTeamDirectory()
 	{
 		return GetTeamRootOrProjectDirectoryChanged();
 	}
 
 	//==============================================================================================================
-	IObservable<DropboxDirectoryInfo> IDropboxService3.CurrentUsersPersonalRootOrProjectDirectoryDropboxDirectoryInfoChanged()
+	IObservable<DropboxDirectoryInfo> IDropboxService3.ObservePersonalDirectory()
 	{
 		return GetCurrentUsersPersonalRootOrProjectDirectoryChanged();
 	}
 
 	//==============================================================================================================
-	IObservable<string> IDropboxService3.PersonalDropboxRootDirectoryFullNameChanged()
+	IObservable<string> IDropboxService3.ObserveStatus()
 	{
 		return GetPersonalRootDirectoryFullNameChanged();
 	}
 
 	//==============================================================================================================
-	IObservable<DropboxDirectoryInfo> IDropboxService3.PersonalRootOrProjectDirectoryDropboxDirectoryInfoChanged()
+	IObservable<DropboxDirectoryInfo> IDropboxService3.ObserveCurrentDirectory()
 	{
 		return GetPersonalRootOrProjectDirectoryChanged();
 	}
 
 	//==============================================================================================================
-	IObservable<DropboxDirectoryInfo> IDropboxService3.TeamRootOrProjectDirectoryDropboxDirectoryInfoForEnterpriseAccountChanged()
+	IObservable<DropboxDirectoryInfo> IDropboxService3.ObserveParentDirectory()
 	{
 		return GetEnterpriseTeamRootOrProjectDirectoryChanged();
 	}
@@ -225,7 +227,7 @@ internal sealed class DropboxProjectService : IDropboxService3
 	//==============================================================================================================
 	// ReSharper disable once FlagArgument
 	// ReSharper disable once AssignNullToNotNullAttribute
-	ValidatedResponse IDropboxService3.SetCurrentProjectDirectoryRelatedToRootFolderOrLocalSharedFolder(string fullDirectory, Product? productVersionOverride)
+	ValidatedResponse IDropboxService3.ValidatePath(string fullDirectory, Product? productVersionOverride)
 	{
 		// An explicit product wins; without one the running product's setting applies.
 		Product? productVersion = productVersionOverride;
@@ -299,7 +301,7 @@ internal sealed class DropboxProjectService : IDropboxService3
 
 	//==============================================================================================================
 	// ReSharper disable once FlagArgument
-	void IDropboxService3.SetCurrentUsersSavedRelativeToRootDirectoryPath(DropboxAccountType accountType, string directory)
+	void IDropboxService3.SetAccount(DropboxAccountType accountType, string directory)
 	{
 		// The path is always saved for the running product, unlike the method above, which accepts
 		// an override.
@@ -318,7 +320,7 @@ internal sealed class DropboxProjectService : IDropboxService3
 	}
 
 	//==============================================================================================================
-	void IDropboxService3.SetLocalSharedFolderPath(string localSharedFolderPath)
+	public void SetLocalSharedFolderPath(string localSharedFolderPath)
 	{
 		// As with the local project folder, MarkSix uses its own key and every other product
 		// shares the secondary one.
@@ -326,20 +328,20 @@ internal sealed class DropboxProjectService : IDropboxService3
 	}
 
 	//==============================================================================================================
-	void IDropboxService3.SetExportFolderPath(string path)
+	public void SetExportFolderPath(string path)
 	{
 		// Export, import and report folders each use one key shared by all products.
 		eventBus.SetCache(DrawingSettingKey.ExportFolderPath, path);
 	}
 
 	//==============================================================================================================
-	void IDropboxService3.SetImportFolderPath(string path)
+	public void SetImportFolderPath(string path)
 	{
 		eventBus.SetCache(DrawingSettingKey.ImportFolderPath, path);
 	}
 
 	//==============================================================================================================
-	void IDropboxService3.SetReportFolderPath(string path)
+	public void SetReportFolderPath(string path)
 	{
 		eventBus.SetCache(DrawingSettingKey.ReportFolderPath, path);
 	}

@@ -30,9 +30,9 @@ internal sealed class PolylineDrawingMode : LineDrawingTool
         subNormalImportService = serviceLocator.GetMapper();
     }
 
-    protected override InputMode GetInputMode() => InputMode.PolylineDrawing;
+    protected override InputMode ReadInputMode() => InputMode.PolylineDrawing;
 
-    protected override ProjectItemType? GetProjectItemType() => ProjectItemType.SurveyLine;
+    protected override ProjectItemType? ReadProjectItemType() => ProjectItemType.SurveyLine;
 
     protected override Color GetPreviewColor() => settings.PolylineColor;
 
@@ -42,7 +42,7 @@ internal sealed class PolylineDrawingMode : LineDrawingTool
     /// Returns true only when the points form a valid ring and a line could be created from it;
     /// otherwise nothing is imported.
     /// </summary>
-    protected override bool Handle(IReadOnlyList<Vector32> points)
+    protected override bool Validate(IReadOnlyList<Vector32> points)
     {
         bool handled = false;
 

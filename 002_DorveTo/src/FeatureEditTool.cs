@@ -81,7 +81,7 @@ internal sealed class FeatureEditTool : SurveyMapViewModelBase
 
     protected override bool ShouldClearSelection() => false;
 
-    protected override bool KeepsTargetHighlight() => true;
+    protected override bool CanPublishSelection() => true;
 
     protected override bool GetInitialSelection() => false;
 
@@ -93,7 +93,7 @@ internal sealed class FeatureEditTool : SurveyMapViewModelBase
 
     protected override bool GetCurrentInputState() => false;
 
-    protected override bool RequiresVisibleTarget() => true;
+    protected override bool CanCopyLabels() => true;
 
     protected override void OnDeactivated()
     {

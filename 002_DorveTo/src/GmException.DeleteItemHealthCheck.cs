@@ -52,7 +52,7 @@ internal sealed class SelectionSyncBehavior
         return true;
     }
 
-    protected override bool __n11d52833bcfed8c582086cbc()
+    protected override bool CanPublishSelection()
     {
         return false;
     }
@@ -82,7 +82,7 @@ internal sealed class SelectionSyncBehavior
         return true;
     }
 
-    protected override bool __nccbcf3bef38f4b76fedea7c0()
+    protected override bool CanCopyLabels()
     {
         return true;
     }

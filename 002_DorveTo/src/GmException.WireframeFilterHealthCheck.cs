@@ -96,19 +96,19 @@ internal sealed class SelectionStore
         return GetItemChangesObservable();
     }
 
-    void IItemCollection3.__n76092912c064d34537e5dfde(
+    void IItemCollection3.AddRange(
         IEnumerable< ITreeNode > items )
     {
         ReplaceEntries( items.ToList() );
     }
 
-    void IItemCollection3.__n76092912c064d34537e5dfde(
+    void IItemCollection3.AddRange(
         IPropertyProvider[] items )
     {
         ReplaceEntries( items.Select( c => new ItemSelection( c, null ) ).ToList() );
     }
 
-    void IItemCollection3.__n76092912c064d34537e5dfde(
+    void IItemCollection3.AddRange(
         IEnumerable< IPropertyProvider > items )
     {
         ReplaceEntries( items.Select( c => new ItemSelection( c, null ) ).ToList() );
@@ -140,7 +140,7 @@ internal sealed class SelectionStore
         return selectedItems.Values.Where( c => c.GetItems() == null ).Select( c => c.SelectedItem ).ToList();
     }
 
-    bool IItemCollection3.__n3567dca1371230ffcac45cbb(
+    bool IItemCollection3.ContainsItem(
         ITreeNode item )
     {
         return ContainsEntry( item );

@@ -137,7 +137,7 @@ internal sealed class GroupLayerRegistry : IEventStreamProvider, IIndexedSource,
         return groupSwitchedChanges;
     }
 
-    int IIndexedSource.GetIndex()
+    int IIndexedSource.GetCurrentIndex()
     {
         return currentGroupId;
     }
@@ -228,7 +228,7 @@ internal sealed class GroupLayerRegistry : IEventStreamProvider, IIndexedSource,
     /// The id is taken before the group is created, and undo never lowers nextGroupId. An id is
     /// therefore never handed out twice within one session, even after the group is undone.
     /// </summary>
-    int IEventStreamProvider.AddGroup(string name)
+    int IEventStreamProvider.Add(string name)
     {
         int groupId = nextGroupId;
         nextGroupId++;
@@ -638,7 +638,7 @@ internal sealed class GroupLayerRegistry : IEventStreamProvider, IIndexedSource,
         return new ShapeVisitor(drawingFactory, edgeColorizer, featureLookup, graphicsLayer, currentGroupId, fromUnits, toUnits, AddOwner, RemoveOwner, terrain);
     }
 
-    void IChangeApplier.ApplyStyleChange(IPropertyProvider shape, IReadOnlyCollection<IFlagProvider2> items, bool selected)
+    void IChangeApplier.ApplyAdd(IPropertyProvider shape, IReadOnlyCollection<IFlagProvider2> items, bool selected)
     {
         var visitor = new StyleUpdateVisitor(drawingLayer, objectSource, items, selected);
         shape.Accept(visitor);
@@ -903,6 +903,27 @@ internal sealed class GroupLayerRegistry : IEventStreamProvider, IIndexedSource,
         }
 
         return new List<IPropertyProvider>();
+    }
+
+    /// <summary>
+    /// The group's shapes of one kind plus the pinned ones of that kind, as GetItemsOrDefault
+    /// gives them for all kinds.
+    /// </summary>
+    public IReadOnlyList<T> GetItemsOrDefault<T>(int? groupId) where T : IPropertyProvider
+    {
+        if (currentGroupId != NoGroup)
+        {
+            int group = groupId ?? currentGroupId;
+            IEnumerable<T> shapes = shapesByGroup[group][typeof(T)].Select(shape => (T)shape);
+            if (group != PinnedGroup)
+            {
+                shapes = shapes.Concat(shapesByGroup[PinnedGroup][typeof(T)].Select(shape => (T)shape));
+            }
+
+            return shapes.ToList();
+        }
+
+        return new List<T>();
     }
 
     IPropertyProvider IItemResolver.ResolveItem(IFlagProvider2 flag)

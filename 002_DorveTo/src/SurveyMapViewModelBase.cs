@@ -72,7 +72,7 @@ internal abstract class SurveyMapViewModelBase : IAsyncWorkflow, IInputControlle
 
 	private static readonly Color PrimaryMarkerColor = Colors.Magenta;
 	/// <summary>
-	/// Highlight and Muted use the same half-opacity magenta, so the two schemes look identical on
+	/// Edge and face snaps use the same half-opacity magenta, so the two look identical on
 	/// the map.
 	/// </summary>
 	private static readonly Color SecondaryMarkerColor = ColorFacade.GetCopyWithOpacity(Colors.Magenta, 0.5);
@@ -499,13 +499,13 @@ internal abstract class SurveyMapViewModelBase : IAsyncWorkflow, IInputControlle
 		Color color;
 		switch (colorScheme)
 		{
-			case ColorScheme.Default:
+			case ColorScheme.Vertex:
 				color = PrimaryMarkerColor;
 				break;
-			case ColorScheme.Highlight:
+			case ColorScheme.Edge:
 				color = SecondaryMarkerColor;
 				break;
-			case ColorScheme.Muted:
+			case ColorScheme.Face:
 				color = TertiaryMarkerColor;
 				break;
 			default:

@@ -1,24 +1,7 @@
 using System;
 using OSGeo.OGR;
-using DorveTo.Core.Common.Logging;
-using DorveTo.Core.Common.ObjectExtensions;
-using DorveTo.Core.Common.Spatial.Styling;
 using DorveTo.Core.Common.Toolkit.Color;
-using DorveTo.Core.Common.Toolkit.Math;
-using DorveTo.Core.Common.ToolkitMvvm.Extensions;
 using DorveTo.Core.Data.Base;
-using DorveTo.Core.Data.Exports;
-using DorveTo.Core.Data.Exports.FileOutput;
-using DorveTo.Core.Data.Exports.More;
-using DorveTo.Core.Data.Features;
-using DorveTo.Core.Data.Features.Base;
-using DorveTo.Core.Data.Features.TiePoints;
-using DorveTo.Core.Data.Projects.Base;
-using DorveTo.Core.Data.Projects.Subsidiaries;
-using DorveTo.Core.Data.Projects.Subsidiaries.Enums;
-using DorveTo.Core.Data.Projects.Subsidiaries.Roots;
-using DorveTo.Core.Services.Spatial.Math;
-using DorveTo.Resources.Resources;
 
 namespace DorveTo.Shared.Data.Exports.Foundations.Base
 {
