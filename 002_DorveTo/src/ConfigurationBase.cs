@@ -1,4 +1,5 @@
 using System;
+using Newtonsoft.Json.Linq;
 
 internal abstract partial class ConfigurationBase
 {
@@ -18,28 +19,40 @@ internal abstract partial class ConfigurationBase
         text = value;
     }
 
-    internal virtual void SetTextFrom(PropertyBag bag)
+    internal virtual void SetTextFrom(JObject bag)
     {
         SetText(bag.ToString());
     }
 
-    internal virtual PropertyBag ToValue()
+    internal virtual JObject ToValue()
     {
         if (string.IsNullOrWhiteSpace(GetText()))
         {
-            return new PropertyBag();
+            return new JObject();
         }
 
-        return PropertyBag.Parse(GetText());
+        return JObject.Parse(GetText());
     }
 
-    internal void ApplyFilter(PropertyBag bag, string name, Item item)
+    internal void ApplyFilter(JObject bag, string name, JToken item)
     {
         ApplyFilterCore(bag, name, item, value => !string.IsNullOrEmpty(value));
     }
 
-    internal void ApplyNamedFilter(PropertyBag bag, string name, Item item, string expectedName)
+    internal void ApplyNamedFilter(JObject bag, string name, JToken item, string expectedName)
     {
         ApplyFilterCore(bag, name, item, value => !string.IsNullOrEmpty(value) && !value.Equals(expectedName, StringComparison.OrdinalIgnoreCase));
+    }
+
+    /// <summary>
+    /// Writes the item under the name only when its text passes the check; otherwise the bag keeps
+    /// what it had.
+    /// </summary>
+    private static void ApplyFilterCore(JObject bag, string name, JToken item, Func<string, bool> accepts)
+    {
+        if (accepts(item == null ? null : (string)item))
+        {
+            bag[name] = item;
+        }
     }
 }

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq.Expressions;
 using System.Globalization;
 using System.Runtime.InteropServices;
+using Newtonsoft.Json.Linq;
 
 sealed class ConfigSnapshot {
   public ConfigSnapshot(bool enabled, string label, bool isHidden, object tag, int priority) {
@@ -50,7 +51,7 @@ static partial class DynamicExtensions {
         // Fails early with a formatted message when the required type cannot be loaded, rather
         // than failing later on a null type.
         if (System.Type.GetType(StringResolver.ResolveString(-1973196393), false) == null)
-          throw new System.InvalidOperationException(MessageFormatter.qzp(StringResolver.ResolveString(-1973196524), CultureInfo.InvariantCulture, StringResolver.ResolveString(-1973196393)));
+          throw new System.InvalidOperationException(MessageFormatter.FormatWith(StringResolver.ResolveString(-1973196524), CultureInfo.InvariantCulture, StringResolver.ResolveString(-1973196393)));
         // Get binders carry one argument-info entry and set binders two, one per element of the
         // given array.
         getArgumentInfo = CreateArgumentInfoArray(new int[1]);
@@ -238,15 +239,15 @@ sealed class LayerRecord : NodeBase {
   /// field.
   /// </summary>
   internal LayerRecord() {
-    ajwq(StringResolver.ResolveString(-1973313501));
+    SetKind(StringResolver.ResolveString(-1973313501));
   }
   internal LayerRecord(string key, string lat, string lon, string altitude, string remoteName, string remoteId) : this() {
-    ajws(lat);
-    ahrf(key);
-    ajwu(lon);
-    ahrh(altitude);
+    SetLatitude(lat);
+    SetKey(key);
+    SetLongitude(lon);
+    SetAltitude(altitude);
     SetTitle(remoteName);
-    ahrd(remoteId);
+    SetRemoteId(remoteId);
   }
 
   public string GetTitle() { return title; }
@@ -259,7 +260,7 @@ sealed class LayerRecord : NodeBase {
   }
   public bool HasTitle() { return !string.IsNullOrEmpty(GetTitle()); }
   internal AuthorityCode ToDescriptor() {
-    return new AuthorityCode(this.ahre(), this.ajwr(), this.ahrc(), this.GetTitle());
+    return new AuthorityCode(this.GetKey(), this.GetLatitude(), this.GetRemoteId(), this.GetTitle());
   }
   /// <summary>
   /// Null, empty or whitespace text yields null instead of throwing.
@@ -268,24 +269,24 @@ sealed class LayerRecord : NodeBase {
     if (string.IsNullOrWhiteSpace(value))
       return null;
 
-    return FromNode(PropertyBag.agkg(value));
+    return FromNode(JObject.Parse(value));
   }
-  internal static LayerRecord FromNode(PropertyBag json) {
+  internal static LayerRecord FromNode(JObject json) {
     LayerRecord gotStation = new LayerRecord();
     // Title and source are read under the same keys BuildNode writes, so a round trip keeps both.
-    gotStation.SetTitle(DictionaryHelpers.adak(json, StringResolver.ResolveString(-1973312867)));
-    gotStation.SetSource(DictionaryHelpers.adak(json, StringResolver.ResolveString(-1973313178)));
-    gotStation.__ne3fa0249aa415a83f921cff6(json);
+    gotStation.SetTitle(DictionaryHelpers.GetString(json, StringResolver.ResolveString(-1973312867)));
+    gotStation.SetSource(DictionaryHelpers.GetString(json, StringResolver.ResolveString(-1973313178)));
+    gotStation.ReadNode(json);
 
     return gotStation;
   }
   /// <summary>
   /// Base fields come first, then title and source are added to the same bag.
   /// </summary>
-  internal override PropertyBag BuildNode() {
+  internal override JObject BuildNode() {
     var json = base.BuildNode();
-    axwi(json, StringResolver.ResolveString(-1973312867), (Item)this.GetTitle());
-    axwi(json, StringResolver.ResolveString(-1973313178), (Item)this.GetSource());
+    ApplyFilter(json, StringResolver.ResolveString(-1973312867), (JToken)this.GetTitle());
+    ApplyFilter(json, StringResolver.ResolveString(-1973313178), (JToken)this.GetSource());
     return json;
   }
   internal string ToXmlString() {
