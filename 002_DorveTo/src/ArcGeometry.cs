@@ -73,8 +73,8 @@ internal static class ArcGeometry
     //
     public static ReadOnlyFrameList SampleArcByAngle(this FrameSample arc, Angle startAngle, Angle endAngle, bool clockwise, int segmentsPerTurn)
     {
-        Vector2D startDirection = new Vector2D(Math.Cos(startAngle.buev), Math.Sin(startAngle.buev));
-        Vector2D endDirection = new Vector2D(Math.Cos(endAngle.buev), Math.Sin(endAngle.buev));
+        Vector2D startDirection = new Vector2D(Math.Cos(startAngle.Ordinate), Math.Sin(startAngle.Ordinate));
+        Vector2D endDirection = new Vector2D(Math.Cos(endAngle.Ordinate), Math.Sin(endAngle.Ordinate));
         return GeometryExtensions4.MakeValidPath(SampleArcPoints(arc, startDirection, endDirection, clockwise, segmentsPerTurn, 2));
     }
 
@@ -193,9 +193,9 @@ internal static class ArcGeometry
 
     public static double ArcLength(this FrameSample arc, Angle angle)
     {
-        // The angle's buev value is multiplied straight by the radius, so it has to be in radians
+        // The angle's Ordinate is multiplied straight by the radius, so it has to be in radians
         // for this to be a length.
-        return angle.buev * arc.GetElevation();
+        return angle.Ordinate * arc.GetElevation();
     }
 
     public static double Circumference(this FrameSample arc)

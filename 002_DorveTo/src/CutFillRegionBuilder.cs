@@ -96,7 +96,7 @@ internal static class CutFillRegionBuilder
         // Grid cell size is a sixteenth of the combined height and width; for bounds 80 by 80 that
         // is 160 / 16 = 10.
         SegmentIndex2 index = new SegmentIndex2((bounds.GetHeight() + bounds.GetWidth()) / 16.0, 50);
-        index.buol(readOnlyPolygons.SelectMany((ReadOnlyPointList p) => GeometryExtensions5.GetEdges(p)));
+        index.AddSites(readOnlyPolygons.SelectMany((ReadOnlyPointList p) => GeometryExtensions5.GetEdges(p)));
 
         IDictionary<PointPair2, List<Point2D>> dictionary = new Dictionary<PointPair2, List<Point2D>>();
         // Starts at 1 and stops before the last vertex because each step needs both neighbours;
@@ -136,7 +136,7 @@ internal static class CutFillRegionBuilder
         UnitVector2 o2 = GeometryHelper.abwz(v1, v2);
         Vector2D offset = VectorMath.abqh(VectorMath.abqf(o.Right + o2.Right), hb * 1.1);
         PointPair2 ray = new PointPair2(v1, v1 + offset);
-        List<Tuple<PointPair2, Point2D>> list = grid.buoo(ray, tryVertexEdgePairs: true);
+        List<Tuple<PointPair2, Point2D>> list = grid.FindCandidates(ray, true);
         double num = double.MaxValue;
         Tuple<PointPair2, Point2D> result = null;
         foreach (Tuple<PointPair2, Point2D> item in list)

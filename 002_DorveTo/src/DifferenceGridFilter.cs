@@ -60,12 +60,12 @@ internal sealed class DifferenceGridFilter : IEventSubscriber, IDisposable
 				{
 					continue;
 				}
-				float baseValue = baseGrid.akpx()[i, j];
+				float baseValue = baseGrid.Matrix()[i, j];
 				// Points where either surface holds its no-data value keep their existing sample.
-				if (baseValue != baseGrid.akpy())
+				if (baseValue != baseGrid.NodataValue())
 				{
-					float otherValue = otherGrid.akpx()[i, j];
-					if (otherValue != otherGrid.akpy())
+					float otherValue = otherGrid.Matrix()[i, j];
+					if (otherValue != otherGrid.NodataValue())
 					{
 						// Positive results mean the other surface lies above the base.
 						double value = otherValue - baseValue;

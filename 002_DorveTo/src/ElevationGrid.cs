@@ -65,4 +65,22 @@ internal sealed class ElevationGrid
     {
         return this.CoordinateSystemAxisY;
     }
+
+    // The readers of a grid call its parts by what they hold: the constructor's second value is
+    // the surface height that stands in for unassigned cells, the third the no-data value, the
+    // fourth the extent.
+
+    public float[,] Matrix() { return this.Heights; }
+
+    public Rectangle2 Bounds() { return this.AnchorGeoPoint; }
+
+    public Rectangle2 GetBounds() { return this.AnchorGeoPoint; }
+
+    public float NodataValue() { return this.VerticalPixelsPerMeter; }
+
+    public float GetNoDataValue() { return this.VerticalPixelsPerMeter; }
+
+    public float NotAssignedValue() { return this.VerticalPixelsPerMeter; }
+
+    public float NotAssignedSurface() { return this.HorizontalPixelsPerMeter; }
 }

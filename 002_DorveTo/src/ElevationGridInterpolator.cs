@@ -57,7 +57,7 @@ internal sealed class ElevationGridInterpolator : IEventSubscriber, IDisposable
 					if (z != specialHeight)
 					{
 						double longitude = minLng + (double)j * y;
-						if (pointIndex == null || pointIndex.blik(new Point2D(longitude, latitude)))
+						if (pointIndex == null || pointIndex.Contains(new Point2D(longitude, latitude)))
 						{
 							Func<float, float> func = region.Functions()[i, j];
 							// The count of cells still to fill drops for each cell filled. Once

@@ -485,7 +485,7 @@ internal static class GeometryExtensions4
         part.Add(vertices[1]);
 
         index.Add2(firstSegment);
-        grid.Add(firstSegment);
+        grid.AddSite(firstSegment);
 
         for (int i = 2; i < vertices.Count; ++i)
         {
@@ -497,13 +497,13 @@ internal static class GeometryExtensions4
 
             // A step is accepted only if its end is new to this part and it crosses neither the
             // grid nor the index of segments already in the part.
-            if (!visited.Contains(point) && !grid.Intersects(segment, false) && !index.HasIntersection(segment))
+            if (!visited.Contains(point) && !grid.HasNearestSite(segment, false) && !index.HasIntersection(segment))
                 accepted = true;
 
             if (accepted)
             {
                 visited.Add(point);
-                grid.Add(segment);
+                grid.AddSite(segment);
                 index.Add2(segment);
                 part.Add(vertex);
 
@@ -540,7 +540,7 @@ internal static class GeometryExtensions4
 
                 visited.Add(restart.Start);
                 visited.Add(restart.End);
-                grid.Add(restart);
+                grid.AddSite(restart);
                 index.Add2(restart);
                 part.Add(vertices[i - 1]);
                 part.Add(vertices[i]);
@@ -600,7 +600,7 @@ internal static class GeometryExtensions4
 
         foreach (PointPair2 segment in segments)
         {
-            if (index.Intersects(segment, false))
+            if (index.HasNearestSite(segment, false))
                 return true;
         }
 

@@ -215,9 +215,9 @@ internal sealed class GeometryFactory
 			Triangle triangle = MeshExtensions.ResolveTriangle(surface, line);
 			ReadOnlyPointList outline = GeometryExtensions5.BuildPolygon(new System.Collections.Generic.List<Point2D>
 			{
-				new Point2D(triangle.aasf().X, triangle.aasf().Y),
-				new Point2D(triangle.aasg().X, triangle.aasg().Y),
-				new Point2D(triangle.aash().X, triangle.aash().Y)
+				new Point2D(triangle.First().X, triangle.First().Y),
+				new Point2D(triangle.Second().X, triangle.Second().Y),
+				new Point2D(triangle.Third().X, triangle.Third().Y)
 			});
 
 			// A null outline counts as not convex, so that triangle takes the reversed winding.

@@ -61,7 +61,7 @@ internal static class GridExtensions
 		// Nodata is replaced here, whereas Interpolate returns it unchanged.
 		if (value == data.NodataValue())
 		{
-			value = data.ReplacementValue();
+			value = data.NotAssignedSurface();
 		}
 
 		return value;

@@ -241,7 +241,7 @@ internal static class MeshExtensions
                 for (var j = 0; j < remaining.Count; )
                 {
                     var candidate = remaining[j];
-                    if (tester.bhpk(candidate))
+                    if (tester.TryAddTriangle(candidate))
                     {
                         group.Add(candidate);
                         remaining.RemoveAt(j);
@@ -297,7 +297,7 @@ internal static class MeshExtensions
 
     public static Surface2 CreateMeshFromTriangle(Triangle triangle)
     {
-        var mesh = CreateMesh(triangle.aasi(), new List<LineRecord> { new LineRecord(0, 1, 2), }); return TriangulationMesh.Create(mesh);
+        var mesh = CreateMesh(triangle.GetCorners(), new List<LineRecord> { new LineRecord(0, 1, 2), }); return TriangulationMesh.Create(mesh);
     }
 
     /// <summary>
@@ -434,7 +434,7 @@ internal static class MeshExtensions
         //check for boundary edges
         IList<int> boundary = new List<int>();
         for (int i = 0; i < surface.GetArcs().Count; i++)
-            if (surface.GetSurfaces()[i].agik().Count() == 1) // ==1 => only one triangle has it
+            if (surface.GetSurfaces()[i].Values().Count() == 1) // ==1 => only one triangle has it
                 boundary.Add(i);
 
         if (boundary.Count == 0)
@@ -449,7 +449,7 @@ internal static class MeshExtensions
             //find touching edges
             var vertexEdges = surface.GetContours()[current];
             // Only boundary edges not yet used can carry the chain on from the current endpoint.
-            var touching = boundary.Intersect(vertexEdges.xrh()).ToList();
+            var touching = boundary.Intersect(vertexEdges.GetValues()).ToList();
             // A dead end closes the current chain and starts a new one from the next unused
             // boundary edge.
             if (touching.Count == 0)
@@ -498,7 +498,7 @@ internal static class MeshExtensions
         for (var i = 0; i < loops.Count; i++)
             if (i != largest)
                 holes.Add(loops[i]);
-        return SurveyItemFactory.bvul(leader, holes);
+        return SurveyItemFactory.CreateElementGroup(leader, holes);
     }
 
     public static IndexedMesh BuildMeshFromTopology(ListPair topology, IDictionary<Point2D, Vector32> lookup)
@@ -519,7 +519,7 @@ internal static class MeshExtensions
         var outline = TraceOutline(surface);
         if (outline == null)
             return null;
-        var regions = PathMerger.ExpandAllSegments(SurveyItemFactory.bvun(outline), polygons);
+        var regions = PathMerger.ExpandAllSegments(SurveyItemFactory.ToItemGroup(outline), polygons);
         var result = new List<Surface2>();
         foreach (var region in regions)
         {
@@ -577,17 +577,17 @@ internal static class MeshExtensions
         //build an accelerating structure for point in polygon and splitting edges
         var index = new SegmentIndex2((bounds.GetWidth() + bounds.GetHeight()) / 8d, 25);
         foreach (var polygonEdge in GeometryExtensions5.GetEdges(polygon))
-            index.buol(polygonEdge); //add all
+            index.AddSites(polygonEdge); //add all
         var cutPoints = new List<Vector32>();
         var segments = new List<LineSegment>();
         for (var i = 0; i < surface.GetArcs().Count; i++)
         {
             // Boundary edges are skipped, so only interior edges are cut or kept here.
-            if (surface.GetSurfaces()[i].agik().Count() == 1) //this edge doesnt have two triangles around it - its a boundary edge
+            if (surface.GetSurfaces()[i].Values().Count() == 1) //this edge doesnt have two triangles around it - its a boundary edge
                 continue;
             var edge3D = surface.GetEdgeSegment(i);
             var edge2D = GeometryExtensions3.ProjectTo2D(edge3D);
-            var hits = index.buoo(edge2D, true);
+            var hits = index.FindCandidates(edge2D, true);
             var startInside = GeometryExtensions5.ContainsPointWithTolerance(polygon, edge2D.Start);
             if (hits.Any())
             {
@@ -658,7 +658,7 @@ internal static class MeshExtensions
         var outline = TraceOutline(surface);
         if (outline == null)
             return null;
-        var regions = PathMerger.ResolveAgainstPaths(SurveyItemFactory.bvun(outline), polygons);
+        var regions = PathMerger.ResolveAgainstPaths(SurveyItemFactory.ToItemGroup(outline), polygons);
         var result = new List<Surface2>();
         foreach (var region in regions)
         {
@@ -758,8 +758,8 @@ internal static class MeshExtensions
         //Create the edges per vertex
         for (var i = 0; i < edges.Count; i++)
         {
-            vertexEdges[edges[i].cjgj].xrg(i);
-            vertexEdges[edges[i].cjgk].xrg(i);
+            vertexEdges[edges[i].cjgj].AddValue(i);
+            vertexEdges[edges[i].cjgk].AddValue(i);
         }
 
         //Find the edges of each triangle and the triangles around each edge
@@ -772,9 +772,9 @@ internal static class MeshExtensions
             vertexTriangles[vertexA].Add(i); vertexTriangles[vertexB].Add(i); vertexTriangles[vertexC].Add(i);
 
             //Here we find the edges of each vertex
-            var edgesA = vertexEdges[vertexA].xrh();
-            var edgesB = vertexEdges[vertexB].xrh();
-            var edgesC = vertexEdges[vertexC].xrh();
+            var edgesA = vertexEdges[vertexA].GetValues();
+            var edgesB = vertexEdges[vertexB].GetValues();
+            var edgesC = vertexEdges[vertexC].GetValues();
 
             //the edge shared by two vertices of the triangle
             var sharedAB = edgesA.Intersect(edgesB).Single();
@@ -885,7 +885,7 @@ internal static class MeshExtensions
 
         var first = InterpolateAtLevel(start, end, level);
         points.Add(first); added.Add(first);
-        var startTriangles = surface.GetSurfaces()[startEdge].agik().ToList(); //triangles adjacent to the starting edge
+        var startTriangles = surface.GetSurfaces()[startEdge].Values().ToList(); //triangles adjacent to the starting edge
 
         // The first adjacent triangle is used for the forward walk. When the edge has two
         // triangles, the second one is kept for the backward walk below.
@@ -983,7 +983,7 @@ internal static class MeshExtensions
         //find the other triangle around the edge
         int candidate;
         var next = -1;
-        foreach (var item in edgeTriangles.agik())
+        foreach (var item in edgeTriangles.Values())
         {
             candidate = item;
             if (candidate != triangle)
@@ -1104,7 +1104,7 @@ internal static class MeshExtensions
     {
         var polygon = GeometryExtensions5.ToPolygon(loop); var bounds = GeometryExtensions5.ToShape(polygon);
         var index = new SegmentIndex2((bounds.GetWidth() + bounds.GetHeight()) / 8d, 25);
-        index.buol(GeometryExtensions5.GetEdges(polygon)); //add all
+        index.AddSites(GeometryExtensions5.GetEdges(polygon)); //add all
         var cutPoints = new List<Vector32>();
         var result = new List<LineSegment>();
         for (var i = 0; i < segments.Count; i++)
@@ -1112,7 +1112,7 @@ internal static class MeshExtensions
             var segment3D = segments[i]; var segment2D = GeometryExtensions3.ProjectTo2D(segment3D);
 
             //perform a search for a line to line intersect
-            var hits = index.buoo(segment2D, true); var startInside = GeometryExtensions5.ContainsPointWithTolerance(polygon, segment2D.Start);
+            var hits = index.FindCandidates(segment2D, true); var startInside = GeometryExtensions5.ContainsPointWithTolerance(polygon, segment2D.Start);
             if (hits.Any())
             {
                 var points = new List<Vector32>();

@@ -81,7 +81,7 @@ internal sealed class NeighborSearch : IPointGenerator
 				}
 				// Skips a minimum already reported for its cell, and any that falls outside the
 				// input polygon.
-				if (!lowest.HasValue || found.ContainsKey(lowestCell) || !bucketIndex.blik(GeometryHelper.abxh(lowest.Value)))
+				if (!lowest.HasValue || found.ContainsKey(lowestCell) || !bucketIndex.Contains(GeometryHelper.abxh(lowest.Value)))
 				{
 					continue;
 				}
@@ -159,7 +159,7 @@ internal sealed class NeighborSearch : IPointGenerator
 		}
 		// The final point comes from the source at the refined XY, so Z is the source's value
 		// there.
-		return new System.Nullable<Vector32>(source.__nb9a27214a8c64093afac722e(GeometryHelper.abxh(fine.Value)));
+		return new System.Nullable<Vector32>(source.GetCoordinateWithValue(GeometryHelper.abxh(fine.Value)));
 	}
 
 	private static System.Nullable<Vector32> FindLowestSample(ElevationGrid grid)
@@ -172,10 +172,10 @@ internal sealed class NeighborSearch : IPointGenerator
 		{
 			for (int row = 0; row < rowLength; row++)
 			{
-				float value = grid.akpx()[row, column];
+				float value = grid.Matrix()[row, column];
 				// Cells equal to the grid's no-data value are ignored; an all-empty grid returns
 				// null.
-				if (value != grid.akpy())
+				if (value != grid.NodataValue())
 				{
 					double lowestZ = lowest.HasValue ? lowest.GetValueOrDefault().Z : double.MaxValue;
 					if (value < lowestZ)

@@ -53,8 +53,8 @@ internal sealed class OrientedBoundingBoxSolver {
 		return Angle.FromRadians(-Math.Atan(delta.GetScaleY() / delta.GetScaleX()));
 	}
 	private static Point2D Rotate(Point2D point, Angle angle) {
-		double x = point.X * Math.Cos(angle.buev) - point.Y * Math.Sin(angle.buev);
-		double y = point.X * Math.Sin(angle.buev) + point.Y * Math.Cos(angle.buev);
+		double x = point.X * Math.Cos(angle.Ordinate) - point.Y * Math.Sin(angle.Ordinate);
+		double y = point.X * Math.Sin(angle.Ordinate) + point.Y * Math.Cos(angle.Ordinate);
 		return new Point2D(x, y);
 	}
 }

@@ -68,10 +68,10 @@ static class PathMerger
             // Holes that overlap are merged. A cluster's outer outline becomes a hole, and the
             // cluster's own holes come back as separate groups, because they are solid again.
             var clusters = ClusterPaths(holes);
-            result.Add(SurveyItemFactory.CreateGroup(primary, clusters.Select(c => c.GetPrimary())));
+            result.Add(SurveyItemFactory.CreateItemGroup(primary, clusters.Select(c => c.GetPrimary())));
             foreach (var extra in clusters.SelectMany(c => c.GetItems()).ToList())
             {
-                result.Add(SurveyItemFactory.CreateGroup(extra, null));
+                result.Add(SurveyItemFactory.CreateItemGroup(extra, null));
             }
         }
 
@@ -86,11 +86,11 @@ static class PathMerger
         // With fewer than two paths there is nothing to merge.
         if (paths.Count < 2)
         {
-            return paths.Select(c => SurveyItemFactory.CreateSingle(c)).ToList();
+            return paths.Select(c => SurveyItemFactory.ToItemGroup(c)).ToList();
         }
 
         var temlist = paths.ToList();
-        var shapes = new List<ItemGroup>() { SurveyItemFactory.CreateSingle(temlist[0]) };
+        var shapes = new List<ItemGroup>() { SurveyItemFactory.ToItemGroup(temlist[0]) };
         temlist.RemoveAt(0);
         while (temlist.Count > 0)
         {
@@ -118,7 +118,7 @@ static class PathMerger
 
             if (!hasMergedSplittedPolygon)
             {
-                tem1.Add(SurveyItemFactory.CreateSingle(firstShape));
+                tem1.Add(SurveyItemFactory.ToItemGroup(firstShape));
             }
             shapes = tem1;
         }
@@ -137,7 +137,7 @@ static class PathMerger
         if (union.Count == 2)
         {
             result.Add(group);
-            result.Add(SurveyItemFactory.CreateSingle(path));
+            result.Add(SurveyItemFactory.ToItemGroup(path));
         }
         else if (union.Count == 1)
         {
@@ -153,12 +153,12 @@ static class PathMerger
                     holes.Add(part.GetPrimary());
                     foreach (var inner in part.GetItems())
                     {
-                        result.Add(SurveyItemFactory.CreateGroup(inner, null));
+                        result.Add(SurveyItemFactory.CreateItemGroup(inner, null));
                     }
                 }
             }
 
-            var created = SurveyItemFactory.CreateGroup(merged.GetPrimary(), holes);
+            var created = SurveyItemFactory.CreateItemGroup(merged.GetPrimary(), holes);
             if (created == null)
             {
                 throw new InvalidOperationException(StringResolver.ResolveString(-1973026975));
@@ -179,7 +179,7 @@ static class PathMerger
         var crossings = FindCrossings(first, second);
         if (crossings == null)
         {
-            return new List<ItemGroup>() { SurveyItemFactory.CreateSingle(first) };
+            return new List<ItemGroup>() { SurveyItemFactory.ToItemGroup(first) };
         }
 
         if (crossings.Count == 0)
@@ -188,12 +188,12 @@ static class PathMerger
             // vertex is tested, and it is allowed to lie within half the second polygon's height
             // of its edges.
             var nearIndex = new SegmentIndex2(GeometryExtensions5.ToShape(second).GetHeight() * 0.5, 30);
-            nearIndex.AddSegments(GeometryExtensions5.GetEdges(second));
-            if (GeometryExtensions5.ContainsPoint(second, first[0]) || nearIndex.IsNear(first[0]))
+            nearIndex.AddSites(GeometryExtensions5.GetEdges(second));
+            if (GeometryExtensions5.ContainsPoint(second, first[0]) || nearIndex.IsWithinTolerance(first[0]))
             {
-                return new List<ItemGroup>() { SurveyItemFactory.CreateSingle(second) };
+                return new List<ItemGroup>() { SurveyItemFactory.ToItemGroup(second) };
             }
-            return new List<ItemGroup>() { SurveyItemFactory.CreateSingle(first), SurveyItemFactory.CreateSingle(second) };
+            return new List<ItemGroup>() { SurveyItemFactory.ToItemGroup(first), SurveyItemFactory.ToItemGroup(second) };
         }
 
         var endPoints = new List<Point2D>();
@@ -252,7 +252,7 @@ static class PathMerger
             }
         }
 
-        var group = SurveyItemFactory.CreateGroup(outer, holes);
+        var group = SurveyItemFactory.CreateItemGroup(outer, holes);
         if (group == null)
         {
             throw new InvalidOperationException(StringResolver.ResolveString(-1973026975));
@@ -270,20 +270,20 @@ static class PathMerger
         // as a hole.
         if (crossings == null)
         {
-            return new List<ItemGroup>() { SurveyItemFactory.CreateGroup(region, new List<ReadOnlyPointList>() { cutter }) };
+            return new List<ItemGroup>() { SurveyItemFactory.CreateItemGroup(region, new List<ReadOnlyPointList>() { cutter }) };
         }
 
         if (crossings.Count == 0)
         {
             var nearIndex = new SegmentIndex2(GeometryExtensions5.ToShape(cutter).GetHeight() * 0.5, 30);
-            nearIndex.AddSegments(GeometryExtensions5.GetEdges(cutter));
+            nearIndex.AddSites(GeometryExtensions5.GetEdges(cutter));
             // A region whose every vertex lies inside or near the cutter is removed completely.
             // Otherwise, with no crossings, it is returned whole.
-            if (region.All(p => GeometryExtensions5.ContainsPoint(cutter, p) || nearIndex.IsNear(p)))
+            if (region.All(p => GeometryExtensions5.ContainsPoint(cutter, p) || nearIndex.IsWithinTolerance(p)))
             {
                 return new List<ItemGroup>();
             }
-            return new List<ItemGroup>() { SurveyItemFactory.CreateGroup(region, null) };
+            return new List<ItemGroup>() { SurveyItemFactory.CreateItemGroup(region, null) };
         }
 
         var endPoints = new List<Point2D>();
@@ -319,7 +319,7 @@ static class PathMerger
             }
         }
 
-        return kept.Select(c => SurveyItemFactory.CreateSingle(c)).ToList();
+        return kept.Select(c => SurveyItemFactory.ToItemGroup(c)).ToList();
     }
 
     /// <summary>
@@ -333,7 +333,7 @@ static class PathMerger
         {
             var allPaths = paths.ToList();
             allPaths.AddRange(group.GetItems());
-            return ResolveAgainstPaths(SurveyItemFactory.CreateSingle(group.GetPrimary()), allPaths);
+            return ResolveAgainstPaths(SurveyItemFactory.ToItemGroup(group.GetPrimary()), allPaths);
         }
 
         var remaining = paths.ToList();
@@ -376,7 +376,7 @@ static class PathMerger
         var result = new List<ItemGroup>();
         foreach (var part in clipped)
         {
-            result.AddRange(ResolveAgainstPaths(SurveyItemFactory.CreateSingle(part), group.GetItems()));
+            result.AddRange(ResolveAgainstPaths(SurveyItemFactory.ToItemGroup(part), group.GetItems()));
         }
         return result;
     }
@@ -444,8 +444,8 @@ static class PathMerger
         if (crossings.Count == 0)
         {
             var nearIndex = new SegmentIndex2(GeometryExtensions5.ToShape(cutter).GetHeight() * 0.5, 30);
-            nearIndex.AddSegments(GeometryExtensions5.GetEdges(cutter));
-            if (GeometryExtensions5.ContainsPoint(cutter, region[0]) || nearIndex.IsNear(region[0]))
+            nearIndex.AddSites(GeometryExtensions5.GetEdges(cutter));
+            if (GeometryExtensions5.ContainsPoint(cutter, region[0]) || nearIndex.IsWithinTolerance(region[0]))
             {
                 return new List<ReadOnlyPointList>() { region };
             }
@@ -608,7 +608,7 @@ static class PathMerger
         var insideIndex = new SpatialBucketIndex(region);
         var edgeIndex = new SegmentIndex();
         var edges = GeometryExtensions5.GetEdges(region);
-        nearIndex.AddSegments(edges);
+        nearIndex.AddSites(edges);
         edgeIndex.Add3(edges);
 
         // The result stays null while every path and outline lies wholly inside the region.
@@ -684,11 +684,11 @@ static class PathMerger
         // or run along the boundary keep their end points.
         bool IsInside(Point2D point)
         {
-            if (insideIndex.IsInside(point))
+            if (insideIndex.Contains(point))
             {
                 return true;
             }
-            return nearIndex.IsNear(point);
+            return nearIndex.IsWithinTolerance(point);
         }
 
         // The path is normalised first. The rest of the method indexes it directly and assumes it
@@ -704,7 +704,7 @@ static class PathMerger
         if (IsInside(firstPoint))
         {
             current.Add(firstPoint);
-            if (!nearIndex.IsNear(firstPoint))
+            if (!nearIndex.IsWithinTolerance(firstPoint))
             {
                 startsInside = true;
             }
@@ -716,13 +716,13 @@ static class PathMerger
             var start = path[i - 1];
             // Each segment is subdivided by the near index, so entering and leaving the tolerance
             // band falls on a vertex that can be tested.
-            var pieces = nearIndex.SplitSegment(new PointPair2(start, end), false);
+            var pieces = nearIndex.NearestPoints(new PointPair2(start, end), false);
             for (int j = 1; j < pieces.Count; j++)
             {
                 var point = pieces[j];
                 var previous = pieces[j - 1];
-                var isInside = insideIndex.IsInside(point);
-                var isNear = nearIndex.IsNear(point);
+                var isInside = insideIndex.Contains(point);
+                var isNear = nearIndex.IsWithinTolerance(point);
                 var keep = false;
                 var restart = false;
                 if (isInside || isNear)
@@ -794,7 +794,7 @@ static class PathMerger
         {
             // The trailing run is kept only with keepAll or when the path started on the boundary.
             // This matches the rule applied to runs closed inside the loop.
-            if (keepAll || nearIndex.IsNear(firstPoint))
+            if (keepAll || nearIndex.IsWithinTolerance(firstPoint))
             {
                 var part = GeometryExtensions4.MakeValidPath(current);
                 if (part != null)

@@ -43,7 +43,7 @@ internal sealed class PathTracer : IPathPlanner
         ResourceLoader.CreateReader().Log(ResourceLoader.GetResourceStream(), ",9e:Z-RQAN",
             new object[] { LogCategory2.Geometry, LogCategory2.Tracing, StringResolver.ResolveString(-1973153716) });
 
-        Func<double, double, Vector32> sampler = sampleFactory().Sample;
+        Func<double, double, Vector32> sampler = sampleFactory().GetCoordinateWithValue;
 
         // The first profile gives the reference slope pattern; the window of 11 around sample 25
         // sits near the middle of the 52 samples.

@@ -32,7 +32,7 @@ internal sealed class PolygonContainment
 		NodeIndex<System.Collections.Generic.HashSet<PointPair2>> b = index.GetIndex();
 		// A set keeps an edge held by several nodes from being counted twice.
 		System.Collections.Generic.HashSet<PointPair2> c = new System.Collections.Generic.HashSet<PointPair2>();
-		foreach (VersionTriple e in b.awzn())
+		foreach (VersionTriple e in b.GetRegistered())
 		{
 			foreach (PointPair2 g in CollectCrossings(b, e, a))
 			{
@@ -53,16 +53,16 @@ internal sealed class PolygonContainment
 	private static System.Collections.Generic.HashSet<PointPair2> CollectCrossings(NodeIndex<System.Collections.Generic.HashSet<PointPair2>> a, VersionTriple b, Point2D c)
 	{
 		System.Collections.Generic.HashSet<PointPair2> d = new System.Collections.Generic.HashSet<PointPair2>();
-		Rectangle2 e = a.awzv(b);
+		Rectangle2 e = a.GetRelation(b);
 		// Only nodes that reach the ray's right side and span the point's Y can hold crossing
 		// edges.
 		if (e.GetMaxX() >= c.X)
 		{
 			if (e.GetMinY() <= c.Y && e.GetMaxY() >= c.Y)
 			{
-				if (a.awzu(b))
+				if (a.ContainsInstance(b))
 				{
-					foreach (PointPair2 g in a.awzp(b))
+					foreach (PointPair2 g in a.GetInstance(b))
 					{
 						if (Crosses(c, g))
 						{

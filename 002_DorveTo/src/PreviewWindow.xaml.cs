@@ -399,7 +399,7 @@ internal static class GeometryExtensions3
 
         foreach (PointPair2 segment in segments)
         {
-            results.Add(segment);
+            results.AddSite(segment);
         }
         return results;
     }

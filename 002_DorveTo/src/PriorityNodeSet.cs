@@ -55,7 +55,7 @@ internal sealed class PriorityNodeSet<T> where T : struct
 			p.SetPrevious(nextIndex == null ? default : nodeList[nextIndex.Value]);
 			var q = p.DistanceToNext();
 			if (q != null)
-				swapper.Add(q.Value);
+				swapper.AddSite(q.Value);
 
 			members.Add(p);
 		}
@@ -111,13 +111,13 @@ internal sealed class PriorityNodeSet<T> where T : struct
 
 		var r = current.DistanceToNext();
 		if (r != null)
-			swapper.Remove(r.Value);
+			swapper.RemoveSite(r.Value);
 
 		var t = current.DistanceToPrevious();
 		if (t != null)
-			swapper.Remove(t.Value);
+			swapper.RemoveSite(t.Value);
 
-		swapper.Add(finder.GetSegment(nextNode.GetValue(), previousNode.GetValue()));
+		swapper.AddSite(finder.GetSegment(nextNode.GetValue(), previousNode.GetValue()));
 
 		nextNode.SetPrevious(previousNode);
 
@@ -172,7 +172,7 @@ internal sealed class PriorityNodeSet<T> where T : struct
 
 	public bool ContainsWeight(PointPair2 pair)
 	{
-		return swapper.Contains(pair, false);
+		return swapper.HasNearestSite(pair, false);
 	}
 
 	private double? CalcZ(T? p, T cc, T? n)

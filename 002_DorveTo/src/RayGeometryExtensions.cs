@@ -115,8 +115,8 @@ internal static class RayGeometryExtensions {
 	/// as it fails.
 	/// </summary>
 	public static Vector32? IntersectTriangle(this Measurement2 ray, Triangle triangle) {
-		Vector33 edge1 = GeometryHelper.abwy(triangle.aasf(), triangle.aasg());
-		Vector33 edge2 = GeometryHelper.abwy(triangle.aasf(), triangle.aash());
+		Vector33 edge1 = GeometryHelper.abwy(triangle.First(), triangle.Second());
+		Vector33 edge2 = GeometryHelper.abwy(triangle.First(), triangle.Third());
 		Vector33 p = VectorExtensions2.Cross(ray.Bounds, edge2);
 		double determinant = VectorExtensions2.Dot(edge1, p);
 		// A determinant near zero means the ray is parallel to the triangle's plane, and dividing
@@ -125,7 +125,7 @@ internal static class RayGeometryExtensions {
 			return null;
 		}
 		double inverse = 1d / determinant;
-		Vector33 toOrigin = ray.Origin - triangle.aasf();
+		Vector33 toOrigin = ray.Origin - triangle.First();
 		double u = inverse * VectorExtensions2.Dot(toOrigin, p);
 		if (u < 0d || u > 1d) {
 			return null;

@@ -40,7 +40,7 @@ internal sealed class SegmentIndex2
     }
 
     /// <summary>
-    /// Returns Start, then the hits, then End, sorted by the fui.abxb value from Start. A hit whose
+    /// Returns Start, then the hits, then End, sorted by the GeometryHelper.abxb value from Start. A hit whose
     /// value is not below length is dropped, and ties go after earlier entries. For length 10 with
     /// hits at 4, 2 and 12, the result is Start, 2, 4, End.
     /// </summary>
@@ -60,7 +60,7 @@ internal sealed class SegmentIndex2
             while (enumerator.MoveNext())
             {
                 var current = enumerator.Current;
-                double num = fui.abxb(segment.Start, current);
+                double num = GeometryHelper.abxb(segment.Start, current);
                 for (int i = 1; i < points.Count; i++)
                 {
                     if (num < distances[i])
@@ -95,7 +95,7 @@ internal sealed class SegmentIndex2
         foreach (PointPair2 current in hashSet)
         {
             Point2D projected = GeometryExtensions3.ProjectPoint(current, point, true);
-            double num2 = fui.abxb(projected, point);
+            double num2 = GeometryHelper.abxb(projected, point);
             if (num2 < num)
             {
                 num = num2;
@@ -144,23 +144,23 @@ internal sealed class SegmentIndex2
 
     /// <summary>
     /// Pruning uses IntersectsRay2D only; the exact bounded or unbounded test happens later in
-    /// FindIntersections. Leaves (awzu) give their items, and other cells recurse into their
+    /// FindIntersections. Leaves (cells holding state) give their items, and other cells recurse into their
     /// children.
     /// </summary>
     private void CollectIntersecting(PointPair2 segment, VersionTriple cell, HashSet<PointPair2> found)
     {
-        if (cell.GetPatch() == 0 && !_index.GetIndex().awzq(cell))
+        if (cell.GetPatch() == 0 && !_index.GetIndex().IsRegistered(cell))
         {
             return;
         }
-        Rectangle2 bounds = _index.GetIndex().awzv(cell);
+        Rectangle2 bounds = _index.GetIndex().GetRelation(cell);
         if (!GeometryExtensions.IntersectsRay2D(bounds, segment))
         {
             return;
         }
-        if (_index.GetIndex().awzu(cell))
+        if (_index.GetIndex().ContainsInstance(cell))
         {
-            foreach (PointPair2 item in _index.GetIndex().awzp(cell))
+            foreach (PointPair2 item in _index.GetIndex().GetInstance(cell))
             {
                 found.Add(item);
             }
@@ -174,18 +174,18 @@ internal sealed class SegmentIndex2
 
     private void CollectOverlapping(Rectangle2 area, VersionTriple cell, HashSet<PointPair2> found)
     {
-        if (cell.GetPatch() == 0 && !_index.GetIndex().awzq(cell))
+        if (cell.GetPatch() == 0 && !_index.GetIndex().IsRegistered(cell))
         {
             return;
         }
-        Rectangle2 bounds = _index.GetIndex().awzv(cell);
+        Rectangle2 bounds = _index.GetIndex().GetRelation(cell);
         if (!GeometryExtensions.Overlaps(bounds, area))
         {
             return;
         }
-        if (_index.GetIndex().awzu(cell))
+        if (_index.GetIndex().ContainsInstance(cell))
         {
-            foreach (PointPair2 item in _index.GetIndex().awzp(cell))
+            foreach (PointPair2 item in _index.GetIndex().GetInstance(cell))
             {
                 found.Add(item);
             }

@@ -56,7 +56,7 @@ internal sealed class SnapTool : SurveyPointEditor
     protected override Vector32 CreateVertex(Vector32 vertex)
     {
         // New vertices take their height from the measurement source at their X and Y.
-        return _measurementSource.__nb9a27214a8c64093afac722e(vertex.X, vertex.Y);
+        return _measurementSource.GetCoordinateWithValue(vertex.X, vertex.Y);
     }
 
     protected override IDictionary<int, Vector32> ComputeVertexUpdates(Measurement2? measurement, IReadOnlyList<Vector32> vertices, IReadOnlyList<int> selectedIndices, int anchorIndex)
@@ -98,7 +98,7 @@ internal sealed class SnapTool : SurveyPointEditor
         {
             // With no pipeline from the previous location, the vertex is re-placed on terrain at
             // its X and Y; otherwise it is kept as is.
-            return _measurementSource.__nb9a27214a8c64093afac722e(vertex.X, vertex.Y);
+            return _measurementSource.GetCoordinateWithValue(vertex.X, vertex.Y);
         }
         return vertex;
     }

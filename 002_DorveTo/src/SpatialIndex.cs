@@ -72,9 +72,9 @@ internal sealed class SpatialIndex
         // A segment can cover several top-level cells, and it is stored in each one it reaches.
         foreach (VersionTriple node in this.GetNodesFor(point))
         {
-            if (!this.GetIndex().HasCell(node))
+            if (!this.GetIndex().IsRegistered(node))
             {
-                this.GetIndex().AddCell(node);
+                this.GetIndex().Register(node);
             }
             this.InsertPoint(point, node);
         }
@@ -107,17 +107,17 @@ internal sealed class SpatialIndex
     {
         // A top-level cell that was never created is skipped. A node with a nonzero patch is taken
         // to exist because it was produced by subdivision.
-        if (node.GetPatch() != 0 || this.GetIndex().HasCell(node))
+        if (node.GetPatch() != 0 || this.GetIndex().IsRegistered(node))
         {
             // Only leaves whose bounds the segment crosses can hold it, so the rest of that
             // subtree is pruned.
-            if (!GeometryExtensions.IntersectsRay2D(this.GetIndex().GetBounds(node), point))
+            if (!GeometryExtensions.IntersectsRay2D(this.GetIndex().GetRelation(node), point))
             {
                 return;
             }
-            if (this.GetIndex().IsBuried(node))
+            if (this.GetIndex().ContainsInstance(node))
             {
-                this.GetIndex().GetCell(node).Remove(point);
+                this.GetIndex().GetInstance(node).Remove(point);
                 return;
             }
             foreach (VersionTriple child in TileGrid.Children2D(node))
@@ -133,11 +133,11 @@ internal sealed class SpatialIndex
     /// </summary>
     private bool InsertPoint(PointPair2 point, VersionTriple node)
     {
-        if (GeometryExtensions.IntersectsRay2D(this.GetIndex().GetBounds(node), point))
+        if (GeometryExtensions.IntersectsRay2D(this.GetIndex().GetRelation(node), point))
         {
-            if (this.GetIndex().IsBuried(node))
+            if (this.GetIndex().ContainsInstance(node))
             {
-                HashSet<PointPair2> h = this.GetIndex().GetCell(node);
+                HashSet<PointPair2> h = this.GetIndex().GetInstance(node);
                 h.Add(point);
                 // The point is added before the capacity check, so a leaf splits once it holds
                 // capacity + 1 items.
@@ -161,10 +161,10 @@ internal sealed class SpatialIndex
     /// </summary>
     private void ExpandPreferred(VersionTriple node, HashSet<PointPair2> points)
     {
-        foreach (VersionTriple child in this.GetIndex().Subdivide(node))
+        foreach (VersionTriple child in this.GetIndex().ReplaceWithChildren(node))
         {
-            Rectangle2 bounds = this.GetIndex().GetBounds(child);
-            HashSet<PointPair2> buckets = this.GetIndex().GetCell(child);
+            Rectangle2 bounds = this.GetIndex().GetRelation(child);
+            HashSet<PointPair2> buckets = this.GetIndex().GetInstance(child);
             foreach (PointPair2 p in points)
             {
                 if (GeometryExtensions.IntersectsRay2D(bounds, p))

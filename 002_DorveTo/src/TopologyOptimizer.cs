@@ -61,7 +61,7 @@ internal static class TopologyOptimizer {
         var convertedSegment = GeometryExtensions3.NormalizeSegment3D(lineSegment);
         // Single throws unless exactly one mesh edge matches the segment after normalising.
         var edgeIndex = Enumerable.Range(0, triangles.GetArcs().Count).Single(i => GeometryExtensions3.NormalizeSegment3D(MeshExtensions.GetEdgeSegment(triangles, i)) == convertedSegment);
-        var faces = triangles.GetSurfaces()[edgeIndex].agik().ToList();
+        var faces = triangles.GetSurfaces()[edgeIndex].Values().ToList();
 
         // Fewer than two faces means the edge is on the outline and has no second triangle to flip
         // with.
@@ -75,9 +75,9 @@ internal static class TopologyOptimizer {
         var secondTriangle = MeshExtensions.ResolveTriangleByIndex(triangles, faces[1]);
 
         var start = convertedSegment.start;
-        var firstApex = firstTriangle.aasi().Single(v => v != convertedSegment.start && v != convertedSegment.end);
+        var firstApex = firstTriangle.GetCorners().Single(v => v != convertedSegment.start && v != convertedSegment.end);
         var end = convertedSegment.end;
-        var secondApex = secondTriangle.aasi().Single(v => v != convertedSegment.start && v != convertedSegment.end);
+        var secondApex = secondTriangle.GetCorners().Single(v => v != convertedSegment.start && v != convertedSegment.end);
 
         //the edge can only be flipped if its end points lie on both sides of the other diagonal
         var diagonal = new PointPair2(GeometryHelper.abxh(firstApex), GeometryHelper.abxh(secondApex));
@@ -284,7 +284,7 @@ internal static class TopologyOptimizer {
             var v1 = triangles.GetPoints()[edge.cjgj];
             var v2 = triangles.GetPoints()[edge.cjgk];
 
-            var facesOfEdge = triangles.GetSurfaces()[j].agik().ToList();
+            var facesOfEdge = triangles.GetSurfaces()[j].Values().ToList();
 
             // Outline edges still get null entries, so both lists stay indexed by edge number.
             if (facesOfEdge.Count < 2) {
