@@ -45,7 +45,7 @@ internal sealed class AcquireTokenService : ICancellableLoader
     /// </summary>
     public async Task<AuthResult2> LoadAsync(CancellationToken cancellationToken)
     {
-        if (GetBroker().HasAccount())
+        if (GetBroker().IsConnected())
         {
             _logger.Info(StringResolver.ResolveString(-1973321543));
         }
@@ -63,7 +63,7 @@ internal sealed class AcquireTokenService : ICancellableLoader
 
         // The result is validated before it is returned, so a null return happens only in the
         // no-hint case above.
-        var result = await GetBroker().AcquireTokenAsync(_context, _reportWriter).ConfigureAwait(false);
+        var result = await GetBroker().SendReportAsync(_context, _reportWriter).ConfigureAwait(false);
 
         ValidateResult(result);
 

@@ -2,6 +2,6 @@
 /// The result of a completed request to the sign-in service. Callers pass it on; none reads into
 /// it.
 /// </summary>
-internal sealed class ApiResponse
+public sealed class ApiResponse
 {
 }

@@ -214,7 +214,7 @@ internal sealed partial class IpcMessageHandler : IIpcHandler
         {
             // The callee takes the arguments in the order location, unit, zone, hemisphere, which
             // differs from the order they are validated and read in.
-            await this._projectOperations.OpenProjectAsync(location, unit, zone, hemisphere);
+            await this._projectOperations.OpenTerrainAsync(location, unit, zone, hemisphere);
         }
 
         SchedulerBridge.ScheduleTaskFunc(OpenProjectWithLocationsFromIpc);
@@ -274,8 +274,8 @@ internal sealed partial class IpcMessageHandler : IIpcHandler
     {
         // Guid.Parse throws on text that is not a GUID; the exception is raised inside the
         // scheduled task, after the caller has already received success.
-        var deviceId = Guid.Parse(await this._textStream.ReadAsync());
-        await this._sessionService.SelectAsync(deviceId);
+        var deviceId = Guid.Parse(await this._textStream.ReadTextAsync());
+        await this._sessionService.Close(deviceId);
     }
 
     private Task<IpcResult> GetServiceIdentifiers()

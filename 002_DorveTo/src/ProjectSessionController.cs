@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using DorveTo.Core.Common.Domain.ApplicationMode;
 using DorveTo.Core.Common.Domain.MessageBox;
 using DorveTo.Core.Resources.L10N.Biz;
-using DorveTo.Framework.Biz;
 
 internal sealed class ProjectSessionController : IAsyncLifecycle
 {
@@ -48,7 +47,7 @@ internal sealed class ProjectSessionController : IAsyncLifecycle
 
         this.stateFlags.IsLoaded();
 
-        await this.sessionService.LoadAsync(Guid.Parse(projectId));
+        await this.sessionService.Close(Guid.Parse(projectId));
     }
 
     [UIThread]
@@ -60,7 +59,7 @@ internal sealed class ProjectSessionController : IAsyncLifecycle
     }
 
     [UIThread]
-    async Task IAsyncLifecycle.Close()
+    async Task IAsyncLifecycle.Restart()
     {
         // The sign-out confirmation is asked only in NoCanvas and Normal modes. Other modes go
         // straight to the unsaved-changes check.
@@ -126,7 +125,7 @@ internal sealed class ProjectSessionController : IAsyncLifecycle
         // When this is false, the stored id stays, so the next Start can reopen that project.
         if (this.stateFlags.ShouldClear())
         {
-            await this.textStream.ClearAsync();
+            await this.textStream.CloseAsync();
         }
     }
 }

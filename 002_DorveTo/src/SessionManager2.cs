@@ -36,7 +36,7 @@ internal sealed class SessionManager2 : ILocalizationService
     // Started before awaiting the cached token so both loads overlap.
     _userTask = _userProvider.GetAsync();
 
-    var token = await _textStream.ReadCachedAsync();
+    var token = await _textStream.ReadToEndAsync();
     if (string.IsNullOrEmpty(token))
       {
         // An empty or null cached token marks the token as missing and falls back to reading a

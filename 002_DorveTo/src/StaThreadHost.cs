@@ -232,7 +232,7 @@ internal sealed class StaThreadHost : IUnhandledExceptionRelay, IUnhandledExcept
         return dispatcher.Schedule(action);
     }
 
-    private static TaskJob ScheduleJob(Func<Task> action)
+    private static AsyncDelegateStep ScheduleJob(Func<Task> action)
     {
         QueuedWorkDispatcher dispatcher = SessionManager.GetSession();
         return dispatcher.Schedule(action);

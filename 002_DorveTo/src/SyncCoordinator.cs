@@ -57,7 +57,7 @@ using System.Threading.Tasks;
             
         }
 
-        async Task ISessionService.Save(bool flag, Guid? accountId, HeldValue value) {
+        async Task ISessionService.Open(bool flag, Guid? accountId, HeldValue value) {
             // The flag is saved only when an account id is given; the document session opens
             // either way.
             if (accountId.HasValue) {
@@ -66,12 +66,12 @@ using System.Threading.Tasks;
             this.documentSession.Open(value.GetValue());
         }
 
-        async Task ISessionService.Remove(Guid accountId) {
+        async Task ISessionService.Close(Guid accountId) {
             // An empty id is rejected before anything is removed or closed.
             if (accountId == Guid.Empty) {
                 throw new Exception(StringResolver.ResolveString(-1973054422));
             }
-            await this.accountProfile.Remove(accountId);
+            await this.accountProfile.SelectAccountAsync(accountId);
             this.documentSession.Close();
         }
 

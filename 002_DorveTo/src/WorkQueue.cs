@@ -84,10 +84,10 @@ internal abstract class WorkQueue : System.IDisposable
         return handle;
     }
 
-    public TaskJob Schedule(Func<System.Threading.Tasks.Task> action)
+    public AsyncDelegateStep Schedule(Func<System.Threading.Tasks.Task> action)
     {
         EnsureStarted();
-        TaskJob handle = new TaskJob(action);
+        AsyncDelegateStep handle = new AsyncDelegateStep(action);
         Enqueue(handle);
         return handle;
     }

@@ -2,6 +2,7 @@ namespace DorveTo.Core.WPF.ViewModel.Activation
 {
     using System;
     using DorveTo.Core.Common.Domain.Activation;
+    using DorveTo.Core.Data.Base.Disposables.Disposable;
     using DorveTo.Core.Common.Domain.ProductVersion;
     using DorveTo.Core.Common.Facade;
     using DorveTo.Core.WPF.ViewModel.Contract;
@@ -192,12 +193,12 @@ namespace DorveTo.Core.WPF.ViewModel.Activation
 
         private async void LoadAuthenticationAsync()
         {
-            await _authenticationFeatureService.GoToAccountPortalAsync();
+            await _authenticationFeatureService.Stop();
         }
 
         private async void RefreshAuthenticationAsync()
         {
-            await _authenticationFeatureService.Stop();
+            await _authenticationFeatureService.Restart();
         }
 
         private void DisconnectActivation()
