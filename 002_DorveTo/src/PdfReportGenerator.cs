@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using MigraDocCore.DocumentObjectModel;
 using MigraDocCore.DocumentObjectModel.Shapes;
+using MigraDocCore.DocumentObjectModel.MigraDoc.DocumentObjectModel.Shapes;
 using MigraDocCore.DocumentObjectModel.Tables;
 using MigraDocCore.Rendering;
 using DorveTo.Core.Common.Facade;
@@ -21,6 +22,8 @@ internal sealed class PdfReportGenerator : IReportBuilder
         IImageLoader imageLoader)
     {
         _imageLoader = imageLoader;
+        // MigraDocCore reads the report's image files through this source.
+        ImageSource.ImageSourceImpl = new PdfSharpCore.Utils.ImageSharpImageSource<SixLabors.ImageSharp.PixelFormats.Rgba32>();
     }
 
     string IReportBuilder.BuildReport(
@@ -48,7 +51,7 @@ internal sealed class PdfReportGenerator : IReportBuilder
         var generatedFilePaths = new List<string>();
         // The embedded logo is written to a uniquely named file so that the renderer can load it
         // by path. It is recorded for deletion.
-        var logo = GetLogoPath(Path.Combine(directory, "Images"), "DorveTo.Core.Resources.Document.Logo.png");
+        var logo = GetLogoPath(Path.Combine(directory, "Images"), "Document.Logo.png");
         generatedFilePaths.Add(logo);
 
         // create a color to path dictionary for late material image look-up
@@ -224,7 +227,7 @@ internal sealed class PdfReportGenerator : IReportBuilder
         logoCell.Format.RightIndent = rightIndent;
         if (!string.IsNullOrWhiteSpace(companyLogoPath))
         {
-            var logoImage = logoCell.AddParagraph().AddImage(companyLogoPath);
+            var logoImage = logoCell.AddParagraph().AddImage(ImageSource.FromFile(companyLogoPath));
             logoImage.LockAspectRatio = true;
             logoImage.WrapFormat.Style = WrapStyle.TopBottom;
             using (var logoBitmap = _imageLoader.Load(companyLogoPath))
@@ -288,7 +291,7 @@ internal sealed class PdfReportGenerator : IReportBuilder
         var overviewParagraph = section.AddParagraph();
         overviewParagraph.Format.Alignment = ParagraphAlignment.Center;
 
-        var overviewImage = overviewParagraph.AddImage(overviewImagePath);
+        var overviewImage = overviewParagraph.AddImage(ImageSource.FromFile(overviewImagePath));
         overviewImage.LockAspectRatio = true;
         overviewImage.Width = showWidth;
 
@@ -318,7 +321,7 @@ internal sealed class PdfReportGenerator : IReportBuilder
         logoCell.MergeDown = 2;
         var logoParagraph = logoCell.AddParagraph();
         logoParagraph.Format.Alignment = ParagraphAlignment.Right;
-        var logoImage = logoParagraph.AddImage(logoPath);
+        var logoImage = logoParagraph.AddImage(ImageSource.FromFile(logoPath));
         logoImage.LockAspectRatio = true;
         logoImage.Height = logoHeight;
 
@@ -476,7 +479,7 @@ internal sealed class PdfReportGenerator : IReportBuilder
             
             // The swatch is looked up by the colour of the last pile in the group. Every pile
             // colour has an entry, because the table is built from the same list.
-            var indicatorImage = indicatorParagraph.AddImage(colorToPathTable[nameValuePair.Value.Item1]);
+            var indicatorImage = indicatorParagraph.AddImage(ImageSource.FromFile(colorToPathTable[nameValuePair.Value.Item1]));
             indicatorImage.Height = Unit.FromMillimeter(3);
             indicatorImage.LockAspectRatio = true;
             row.Cells[1].AddParagraph().AddText(nameValuePair.Key);
@@ -569,7 +572,7 @@ internal sealed class PdfReportGenerator : IReportBuilder
             var indicatorParagraph = colorCell.AddParagraph();
             indicatorParagraph.Format.SpaceAfter = 0;
             indicatorParagraph.Format.SpaceBefore = Unit.FromMillimeter(1);
-            var indicatorImage = indicatorParagraph.AddImage(colorToPathTable[itemBill.Color]);
+            var indicatorImage = indicatorParagraph.AddImage(ImageSource.FromFile(colorToPathTable[itemBill.Color]));
             indicatorImage.Height = Unit.FromMillimeter(3);
             indicatorImage.LockAspectRatio = true;
             row.Cells[2].AddParagraph(itemBill.GetSubtitle());
@@ -660,7 +663,7 @@ internal sealed class PdfReportGenerator : IReportBuilder
             // rows.
             imageCell.MergeDown = imageRowSpan;
             imageCell.MergeRight = 2;
-            var objectImage = imageCell.AddParagraph().AddImage(itemBill.GetHint());
+            var objectImage = imageCell.AddParagraph().AddImage(ImageSource.FromFile(itemBill.GetHint()));
             objectImage.LockAspectRatio = true;
             objectImage.Width = objectImageWidth;
 
@@ -874,7 +877,7 @@ internal sealed class PdfReportGenerator : IReportBuilder
     {
         // The template image supplies only its alpha. Every pixel gets the given colour with that
         // pixel's transparency, so the swatch keeps the template's shape.
-        using (var imageStream = ResourceFacade.ReadEmbeddedResourceAsStream("DorveTo.Core.Resources.Document.Resources.png"))
+        using (var imageStream = ResourceFacade.ReadEmbeddedResourceAsStream("Document.Resources.png"))
         {
             var indicatorImage = _imageLoader.Load(imageStream);
             // GetPixel takes (x, y), while the matrix is indexed [row, column], hence the swapped

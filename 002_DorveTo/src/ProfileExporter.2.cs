@@ -60,7 +60,7 @@ internal sealed partial class ProfileExporter
 
         try
         {
-            using (var progress = await _progressDialogService.ShowProgressAsync(ImportExportResources.ExportProgressViewCaption, StringResources.CancelingDots))
+            using (var progress = await _progressDialogService.LoadAdditionalContent(ImportExportResources.ExportProgressViewCaption, StringResources.CancelingDots))
             {
                 if (format == ProfileExportFormat.Csv)
                 {

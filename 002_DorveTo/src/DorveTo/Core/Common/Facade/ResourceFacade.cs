@@ -20,8 +20,8 @@ namespace DorveTo.Core.Common.Facade
 
         public static string ReadEmbeddedResourceAsString(string resourceNameRelativeToRoot)
         {
-            // The resources assembly is loaded by a name equal to its root namespace.
-            var assembly = Assembly.Load(ResourceAssemblyRootNamespace);
+            // The program carries the embedded resources itself, under the root namespace's names.
+            var assembly = typeof(ResourceFacade).Assembly;
             using (var stream = ReadResourceAsStreamCore(resourceNameRelativeToRoot, ResourceAssemblyRootNamespace, assembly))
             using (var reader = new StreamReader(stream, Encoding.UTF8))
             {
@@ -48,7 +48,7 @@ namespace DorveTo.Core.Common.Facade
         /// </summary>
         public static Stream ReadEmbeddedResourceAsStream(string resourceNameRelativeToRoot)
         {
-            var assembly = Assembly.Load(ResourceAssemblyRootNamespace);
+            var assembly = typeof(ResourceFacade).Assembly;
             return ReadResourceAsStreamCore(resourceNameRelativeToRoot, ResourceAssemblyRootNamespace, assembly);
         }
 
