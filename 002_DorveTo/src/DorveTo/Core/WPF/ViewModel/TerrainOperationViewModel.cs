@@ -7,6 +7,7 @@ using PostSharp.Patterns.Model;
 using DorveTo.Core.Common.Domain.MeasurementSystem;
 using DorveTo.Core.Common.Facade;
 using DorveTo.Core.WPF.ViewModel.Helper;
+using DorveTo.Core.WPF.ViewModel.Contract;
 using DorveTo.Core.WPF.ViewModel.Infrastructure;
 
 namespace DorveTo.Core.WPF.ViewModel
@@ -22,6 +23,28 @@ namespace DorveTo.Core.WPF.ViewModel
         double  _offsetLevel;
         bool    _allowsTinTerrainModifications;
         string  _levelFormat;
+
+        public TerrainOperationViewModel(IViewModelObservables viewModelObservables, IAsyncStarter tinTerrainModifierService, IScaleAnimator offsetTerrainModifierService)
+            : base(viewModelObservables, true)
+        {
+            _tinTerrainModifierService = tinTerrainModifierService;
+            _offsetTerrainModifierService = offsetTerrainModifierService;
+        }
+
+        /// <summary>The level by which the terrain is offset, in the display unit.</summary>
+        public double Level
+        {
+            get => _offsetLevel;
+            set => _offsetLevel = value;
+        }
+
+        public bool AllowsTinTerrainModifications
+        {
+            get => _allowsTinTerrainModifications;
+            private set => _allowsTinTerrainModifications = value;
+        }
+
+        public ICommand StartTinTerrainModificationsCommand => new RelayCommand(StartTinTerrainModifications);
 
         /// <summary>
         /// The attribute excludes this property from PostSharp dependency analysis; each read
@@ -51,7 +74,7 @@ namespace DorveTo.Core.WPF.ViewModel
             // With no new measurement system, the template is filled with an empty string and the
             // level shows without a unit.
             LevelFormat = string.Format(
-                Core.Resources.Properties.Resources. LevelFormatTemplate,
+                LevelFormatTemplate,
                 newMeasurementSystem == null
                 ? string.Empty
                 : MeasurementSystemHelper.Abbreviation(newMeasurementSystem.Value.LengthUnit));

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Windows.Input;
 using DorveTo.Core.Common.Domain.MeasurementSystem;
 using L10N = DorveTo.Core.Resources.L10N;
+using DorveTo.Core.WPF.ViewModel.Contract;
 using DorveTo.Core.WPF.ViewModel.Infrastructure;
 
 namespace DorveTo.Core.WPF.ViewModel
@@ -21,6 +22,26 @@ namespace DorveTo.Core.WPF.ViewModel
         bool _allowsBoundaryOperation;
         IEnumerable<string> _triangulateButtonHeaders;
         #endregion
+
+        /// <summary>
+        /// The contour intervals are converted to the default units before the view model follows
+        /// the application state; the survey commands tell when triangulation and contours are
+        /// possible.
+        /// </summary>
+        public ToposurfaceViewModel(IViewModelObservables viewModelObservables, ILengthConverter contourLineService, SurfaceFeatureService surfaceService)
+            : base(viewModelObservables, false)
+        {
+            _contourLineService = contourLineService;
+            _surfaceService = surfaceService;
+            _triangulateButtonHeaders = new[] { L10N.GUI.RibbonStrings.ToposurfaceTriangulateWithin_ButtonHeader, L10N.GUI.RibbonStrings.ToposurfaceTriangulateAll_ButtonHeader };
+            surfaceService.ObserveTileStatus().Subscribe(OnAllowsTriangulation);
+            surfaceService.ObserveGroupStatus().Subscribe(OnAllowsCreatingContours);
+            InitializeViewModel();
+        }
+
+        public bool AllowsTriangulation { get; private set; }
+
+        public bool AllowsCreatingContours { get; private set; }
 
         /// <summary>
         /// The header text follows the boundary flag: the within-boundary label when it is set, the

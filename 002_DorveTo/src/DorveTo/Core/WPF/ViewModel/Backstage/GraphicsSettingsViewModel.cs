@@ -2,6 +2,7 @@ using System;
 using System.Windows.Input;
 using PostSharp.Patterns.Model;
 using DorveTo.Core.Common.Domain.Graphics;
+using DorveTo.Core.WPF.ViewModel.Contract;
 using DorveTo.Core.WPF.ViewModel.Infrastructure;
 
 namespace DorveTo.Core.WPF.ViewModel.Backstage;
@@ -17,7 +18,32 @@ internal partial class GraphicsSettingsViewModel : ViewModelBase
     private bool _graphicsSettingsHaveBeenOpenedAtLeastOnce;
     #endregion
 
+    /// <summary>Follows the graphics settings store: the card's name and the active setting.</summary>
+    public GraphicsSettingsViewModel(IViewModelObservables viewModelObservables, IGraphicsSettingsStore graphicsSettingsFeatureService)
+        : base(viewModelObservables, true)
+    {
+        _graphicsSettingsFeatureService = graphicsSettingsFeatureService;
+        CopyGraphicsCardNameCommand = CreateCopyGraphicsCardNameCommand();
+        OpenGraphicsCardSupportPageCommand = CreateOpenGraphicsCardSupportPageCommand();
+        graphicsSettingsFeatureService.NameChanges().Subscribe(OnActiveGraphicsCardNameChanged);
+        graphicsSettingsFeatureService.SettingChanges().Subscribe(OnActiveGraphicsSettingChanged);
+    }
+
     #region View Model Properties
+    /// <summary>
+    /// The slider position (0 to 2). A position the user picks marks the settings dirty; they are
+    /// saved when the settings close.
+    /// </summary>
+    public int SelectedGraphicsSettingSliderValue
+    {
+        get => _selectedGraphicsSettingSliderValue;
+        set
+        {
+            _selectedGraphicsSettingSliderValue = value;
+            if (_mustPropagateChangesToService) _graphicsSettingsAreDirty = true;
+        }
+    }
+
     public string ActiveGraphicsCardName { get; private set; }
 
     [SafeForDependencyAnalysis]
@@ -84,7 +110,7 @@ internal partial class GraphicsSettingsViewModel : ViewModelBase
     {
         // Reads the current slider value at save time, so the last position chosen before closing
         // is what gets stored.
-        await _graphicsSettingsFeatureService.SetGraphicsSetting(GetGraphicsSettingForSliderValue(SelectedGraphicsSettingSliderValue));
+        await _graphicsSettingsFeatureService.SaveSetting(GetGraphicsSettingForSliderValue(SelectedGraphicsSettingSliderValue));
     }
 
     #endregion
@@ -106,6 +132,12 @@ internal partial class GraphicsSettingsViewModel : ViewModelBase
         {
             SelectedGraphicsSettingSliderValue = GetSliderValueForGraphicsSetting(setting);
         }
+    }
+
+    /// <summary>An update of the settings saves the pending change, as closing them does.</summary>
+    private void HandleGraphicsSettingsUpdated()
+    {
+        HandleGraphicsSettingsClosed();
     }
 
     /// <summary>

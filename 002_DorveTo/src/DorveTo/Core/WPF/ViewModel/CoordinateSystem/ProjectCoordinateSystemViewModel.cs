@@ -18,6 +18,23 @@ namespace DorveTo.Core.WPF.ViewModel.CoordinateSystem
     {
         public override bool IsEnabled => IsInProjectRunNonBusy && !IsInProjectRunWithoutCanvas && !IsInViewOnlyProject;
 
+        /// <summary>Follows the project's coordinate system.</summary>
+        public ProjectCoordinateSystemViewModel(Contract.IViewModelObservables viewModelObservables, ICoordinateSource userProjectCoordinateSystemService)
+            : base(viewModelObservables, true)
+        {
+            _userProjectCoordinateSystemService = userProjectCoordinateSystemService;
+            userProjectCoordinateSystemService.ObserveCompound().Subscribe(UpdateActiveProjectCs);
+        }
+
+        public bool IsProjectCsPopupOpen
+        {
+            get => _isProjectCsPopupOpen;
+            set => _isProjectCsPopupOpen = value;
+        }
+
+        /// <summary>Opens the list of the systems that the project can take.</summary>
+        public ICommand ChangeProjectCsCommand => new RelayCommand(UpdateAssignableCoordinateSystems);
+
         public string ActiveProjectCsWktDescription
         {
             get => _assignedProjectCoordinateSystemName;

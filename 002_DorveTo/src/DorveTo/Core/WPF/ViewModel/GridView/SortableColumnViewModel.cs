@@ -42,6 +42,22 @@ namespace DorveTo.Core.WPF.ViewModel.GridView
             private set => _header = value;
         }
 
+        public bool SortedBy
+        {
+            get => _sortedBy;
+            private set => _sortedBy = value;
+        }
+
+        public bool SortedDescending
+        {
+            get => _descending;
+            private set => _descending = value;
+        }
+
+        public bool SortedAscending => !_descending;
+
+        public IComparer<TToCompare> Comparer => _comparer;
+
         #endregion
 
         #region Public Methods

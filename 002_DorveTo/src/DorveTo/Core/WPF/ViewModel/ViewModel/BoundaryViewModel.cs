@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Windows.Input;
 using PostSharp.Patterns.Contracts;
 using PostSharp.Patterns.Model;
 using DorveTo.Core.Common.Domain.Hull;
+using DorveTo.Core.Common.Facade;
 using DorveTo.Core.Common.Toolkit.Enum;
+using DorveTo.Core.WPF.ViewModel.Contract;
 using DorveTo.Core.WPF.ViewModel.Infrastructure;
 using DorveTo.Core.Resources.L10N.GUI;
 using PostSharp.Patterns.Threading;
@@ -34,6 +37,49 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
         private bool _hullAll;
 
         private IEnumerable<string> _hullButtonHeaders;
+
+        /// <summary>The hull is worked out by the hull service.</summary>
+        public BoundaryViewModel(IViewModelObservables viewModelObservables, IViewModelInputModeKeeper viewModelInputModeKeeper, ITimedOperation hullService)
+            : base(viewModelObservables, viewModelInputModeKeeper, true)
+        {
+            _hullService = hullService;
+            HullCreationMethods = EnumL10NDescriptionFacade.GetAllValuesAndL10NDescriptions<HullCreationMethod>(CultureHelper.GetApplicationCulture());
+            _hullButtonHeaders = new[] { DorveTo.Core.Resources.L10N.GUI.RibbonStrings.HullAll_ButtonHeader, DorveTo.Core.Resources.L10N.GUI.RibbonStrings.HullSelection_ButtonHeader };
+        }
+
+        public int ConcaveThreshold
+        {
+            get => _concaveThreshold;
+            set => _concaveThreshold = value;
+        }
+
+        public HullCreationMethod SelectedHullCreationMethod
+        {
+            get => _selectedHullCreationMethod;
+            set => _selectedHullCreationMethod = value;
+        }
+
+        public bool VisibleItemsAllowHulling
+        {
+            get => _visibleItemsAllowHulling;
+            private set => _visibleItemsAllowHulling = value;
+        }
+
+        public bool SelectedItemsAllowHulling
+        {
+            get => _selectedItemsAllowHulling;
+            private set => _selectedItemsAllowHulling = value;
+        }
+
+        /// <summary>True to hull all visible items, false to hull the selection.</summary>
+        public bool HullAll
+        {
+            get => _hullAll;
+            set => _hullAll = value;
+        }
+
+        /// <summary>Makes the hull of the items that HullAll names, by the selected method.</summary>
+        public ICommand CreateHullCommand => new RelayCommand(OnSelectionChanged);
 
         /// <summary>
         /// Possible creation Methods

@@ -3,6 +3,7 @@ using System;
 using PostSharp.Patterns.Model;
 using DorveTo.Core.Common.Domain.Input;
 using DorveTo.Core.Resources.L10N.Common;
+using DorveTo.Core.WPF.ViewModel.Contract;
 using DorveTo.Core.WPF.ViewModel.Infrastructure;
 using InputMode = DorveTo.Core.Common.Domain.Input.InputMode;
 
@@ -23,6 +24,58 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
 		private bool                 _isElevationLensActive;
 		private bool                 _isDistanceSnappingEnabled;
 		private bool                 _isPerpendicularSnappingEnabled;
+
+		/// <summary>
+		/// Follows the drawing settings (snapping) and the terrain lenses, as the terrain lens view
+		/// model does; the drawing modes start on boundary and polyline drawing.
+		/// </summary>
+		public DrawingViewModel(IViewModelObservables viewModelObservables, IViewModelInputModeKeeper viewModelInputModeKeeper,
+			IDrawingController lineDrawingSettingsFeatureService, ILensSettings userTerrainLensService, ITerrainLensChanges terrainLensChanges)
+			: base(viewModelObservables, viewModelInputModeKeeper, true)
+		{
+			_lineDrawingSettingsFeatureService = lineDrawingSettingsFeatureService;
+			_userTerrainLensService = userTerrainLensService;
+			BoundaryButtonHeaders = new[] { StringResources.Boundary, StringResources.Circle, StringResources.Rectangle };
+			PolylineButtonHeaders = new[] { StringResources.Polyline, StringResources.Arc };
+			SetSelectedBoundaryDrawingMode(InputMode.BoundaryDrawing);
+			SetSelectedPolylineDrawingMode(InputMode.PolylineDrawing);
+
+			lineDrawingSettingsFeatureService.SnapChanges().Subscribe(__ReceiveNotificationFrom_DistanceSnapping_IsEnabled_Of_LogicalState);
+			lineDrawingSettingsFeatureService.GridChanges().Subscribe(__ReceiveNotificationFrom_PerpendicularSnapping_IsEnabled_Of_LogicalState);
+			terrainLensChanges.IsLockedChanges().Subscribe(__ReceiveNotificationFrom_SlopeMapLens_IsActive_Of_LogicalState);
+			terrainLensChanges.IsVisibleChanges().Subscribe(__ReceiveNotificationFrom_TransparentLens_IsActive_Of_LogicalState);
+			terrainLensChanges.IsSelectedChanges().Subscribe(__ReceiveNotificationFrom_ElevationLens_IsActive_Of_LogicalState);
+		}
+
+		public bool IsSlopeMapLensActive
+		{
+			get => _isSlopeMapLensActive;
+			set { _isSlopeMapLensActive = value; SetIsSlopeMapLensActive(value); }
+		}
+
+		public bool IsTransparentLensActive
+		{
+			get => _isTransparentLensActive;
+			set { _isTransparentLensActive = value; SetIsTransparentLensActive(value); }
+		}
+
+		public bool IsElevationLensActive
+		{
+			get => _isElevationLensActive;
+			set { _isElevationLensActive = value; SetIsElevationLensActive(value); }
+		}
+
+		public bool IsDistanceSnappingEnabled
+		{
+			get => _isDistanceSnappingEnabled;
+			set { _isDistanceSnappingEnabled = value; SetIsDistanceSnappingEnabled(value); }
+		}
+
+		public bool IsPerpendicularSnappingEnabled
+		{
+			get => _isPerpendicularSnappingEnabled;
+			set { _isPerpendicularSnappingEnabled = value; SetIsPerpendicularSnappingEnabled(value); }
+		}
 
 		/// <summary>
 		/// True for PolylineDrawing, BoundaryDrawing and SurfaceDrawing only. Arc, circle and
@@ -135,7 +188,7 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
 		{
 			if (_mustPropagateIsDistanceSnappingEnabledToService)
 			{
-				await _lineDrawingSettingsFeatureService.SetIsDistanceSnappingEnabled(isEnabled);
+				await _lineDrawingSettingsFeatureService.ToggleSnap(isEnabled);
 			}
 		}
 
@@ -159,7 +212,7 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
 		{
 			if (_mustPropagateIsSlopeMapLensActiveToService)
 			{
-				await _userTerrainLensService.SetIsSlopeMapLensActive(isActive);
+				await _userTerrainLensService.SetShowSlope(isActive);
 			}
 		}
 

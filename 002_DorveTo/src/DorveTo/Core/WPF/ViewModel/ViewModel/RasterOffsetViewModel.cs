@@ -3,6 +3,7 @@
 using System;
 using DorveTo.Core.Common.Domain.MeasurementSystem;
 using DorveTo.Core.Common.Facade;
+using DorveTo.Core.WPF.ViewModel.Contract;
 using DorveTo.Core.WPF.ViewModel.Infrastructure;
 using PostSharp.Patterns.Model;
 
@@ -24,7 +25,33 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
         private bool verticalRefreshInProgress;
         private string verticalOffsetValue;
 
+        public RasterOffsetViewModel(IViewModelObservables viewModelObservables, RasterOffsetFeatureService rasterOffsetFeatureService)
+            : base(viewModelObservables, true)
+        {
+            _rasterOffsetFeatureService = rasterOffsetFeatureService;
+        }
+
         public string OffsetDisplayFormat { get; set; }
+
+        /// <summary>The offset shown for the selected rasters; a value entered here is applied to them.</summary>
+        public double? SelectionOffsetZ
+        {
+            get { return offsetZ; }
+            set
+            {
+                offsetZ = value;
+                SetSelectedOffsetZ(value);
+            }
+        }
+
+        /// <summary>The offset last applied.</summary>
+        public double ActiveSelectionOffsetZ
+        {
+            get { return actualOffsetZ; }
+            private set { actualOffsetZ = value; }
+        }
+
+        public bool OffsetZSpinnerIsVisible { get; private set; }
 
         private string OffsetFormatText
         {
@@ -78,7 +105,7 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
                 // Set before awaiting the service, so the active value changes even if
                 // SetOffsetFor later fails.
                 ActiveSelectionOffsetZ = offsetZ.Value;
-                await _rasterOffsetFeatureService.SetOffsetFor(offsetZ.Value);
+                await _rasterOffsetFeatureService.ApplyOffsetAsync(offsetZ.Value);
             }
         }
 

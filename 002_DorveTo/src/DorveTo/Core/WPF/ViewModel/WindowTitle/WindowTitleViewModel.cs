@@ -1,3 +1,4 @@
+using System;
 using PostSharp.Patterns.Model;
 using PostSharp.Patterns.Threading;
 using DorveTo.Core.WPF.ViewModel.Infrastructure;
@@ -14,6 +15,37 @@ namespace DorveTo.Core.WPF.ViewModel.WindowTitle
         private bool isProjectDirty;
         private bool isProjectRecovered;
         private string lockHolder;
+
+        private readonly IProjectStorageState _projectStorageState;
+
+        /// <summary>Follows the open project's title and unsaved changes.</summary>
+        public WindowTitleViewModel(Contract.IViewModelObservables viewModelObservables, IProjectStorageState projectStorageState)
+            : base(viewModelObservables, true)
+        {
+            _projectStorageState = projectStorageState;
+            projectStorageState.ObserveTitle().Subscribe(ProjectTitleChanged);
+            projectStorageState.ObserveIsDirty().Subscribe(DirtyFlagChanged);
+        }
+
+        /// <summary>The main window's title: the project's caption, its state and the product.</summary>
+        [SafeForDependencyAnalysis]
+        public string WindowTitle => CreateWindowTitle();
+
+        /// <summary>A project is open.</summary>
+        [SafeForDependencyAnalysis]
+        public bool IsCurrentProject => _projectStorageState.IsOpen();
+
+        public bool IsProjectDirty
+        {
+            get => isProjectDirty;
+            private set => isProjectDirty = value;
+        }
+
+        public bool IsProjectRecovered
+        {
+            get => isProjectRecovered;
+            private set => isProjectRecovered = value;
+        }
 
         /// <summary>
         /// This tells PostSharp's change tracking not to analyse this getter's dependencies

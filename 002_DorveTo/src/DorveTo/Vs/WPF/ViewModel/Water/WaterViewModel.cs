@@ -1,7 +1,9 @@
 using PostSharp.Patterns.Model;
 using System;
+using System.Windows.Input;
 using DorveTo.Core.Common.Domain.MeasurementSystem;
 using DorveTo.Core.Common.Facade;
+using DorveTo.Core.WPF.ViewModel.Contract;
 using DorveTo.Core.WPF.ViewModel.Infrastructure;
 
 namespace DorveTo.Vs.WPF.ViewModel.Water
@@ -12,6 +14,40 @@ namespace DorveTo.Vs.WPF.ViewModel.Water
 		private const string DistanceDisplayFormatTemplate = "0.00 {0}";
 		private readonly IProgressReporter2 _waterFeatureService;
 		private readonly PropagationFlag _mustPropagateInfoToService = true;
+
+		/// <summary>
+		/// Follows the water service: the level it reports for the selected water is shown without
+		/// being sent back.
+		/// </summary>
+		public WaterViewModel(IViewModelObservables viewModelObservables, IProgressReporter2 waterFeatureService)
+			: base(viewModelObservables, true)
+		{
+			_waterFeatureService = waterFeatureService;
+			waterFeatureService.ObserveProgress().Subscribe(OnSelectedLevelChanged);
+		}
+
+		/// <summary>The level of the selected water, in the display unit; a value set here goes to the water.</summary>
+		public double SelectedLevel
+		{
+			get => _selectedLevel;
+			set
+			{
+				_selectedLevel = value;
+				SetSelectedLevel(value);
+			}
+		}
+
+		public bool AllowsClipWater { get; private set; }
+
+		public bool AllowsWaterOperations { get; private set; }
+
+		public ICommand CreateWaterCommand => new RelayCommand(CreateWater);
+
+		public ICommand ClipWaterCommand => new RelayCommand(ClipWater);
+
+		public ICommand OperateOnWaterCommand => new RelayCommand(OperateOnWater);
+
+		private double _selectedLevel;
 
 		[SafeForDependencyAnalysis]
 		public bool ShowClipWater => AllowsClipWater || AllowsWaterOperations;
@@ -74,6 +110,12 @@ namespace DorveTo.Vs.WPF.ViewModel.Water
 		private void OnAllowsWaterOperationsChange(bool allows)
 		{
 			AllowsWaterOperations = allows;
+		}
+
+		/// <summary>Creates a water area within each drawn boundary, at the boundary's highest point.</summary>
+		private async void CreateWater()
+		{
+			await _waterFeatureService.Begin();
 		}
 
 		private async void ClipWater()

@@ -3,6 +3,7 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Dropbox {
 
 	using PostSharp.Patterns.Model;
 
+	using DorveTo.Core.WPF.ViewModel.Contract;
 	using DorveTo.Core.WPF.ViewModel.Infrastructure;
 	using DorveTo.Vs.WPF.ViewModel.Backstage;
 
@@ -10,6 +11,16 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Dropbox {
 	class ConnectYourDropboxButtonViewModel : ViewModelBase {
 		private bool _isConnectYourDropboxButtonVisible;
 		private readonly VsBackstageViewModel _backstageViewModel;
+
+		public ConnectYourDropboxButtonViewModel(IViewModelObservables viewModelObservables, VsBackstageViewModel backstageViewModel)
+			: base(viewModelObservables, true) {
+			_backstageViewModel = backstageViewModel;
+		}
+
+		public bool IsConnectYourDropboxButtonVisible {
+			get => _isConnectYourDropboxButtonVisible;
+			private set => _isConnectYourDropboxButtonVisible = value;
+		}
 
 		/// <summary>
 		/// Excluded from change notification because the getter yields a fresh command, not

@@ -1,7 +1,9 @@
+using System;
 using System.Windows.Input;
 using Dropbox.Api;
 using PostSharp.Patterns.Model;
 using PostSharp.Patterns.Threading;
+using DorveTo.Core.WPF.ViewModel.Contract;
 using DorveTo.Core.WPF.ViewModel.Infrastructure;
 
 namespace DorveTo.Core.WPF.ViewModel.ViewModel.Dropbox
@@ -24,6 +26,17 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Dropbox
 		/// <see cref="MoveToPersonalDropboxButtonHeader"/>.
 		/// </summary>
 		private string? _moveToPersonalDropboxButtonHeader;
+
+		/// <summary>
+		/// Follows the Dropbox folders that the open project can move to.
+		/// </summary>
+		public MoveToDropboxButtonsViewModel(IViewModelObservables viewModelObservables, DropboxProjectFeatureService dropboxProjectFeatureService,
+			IChangeStream moveToDropboxFolders)
+			: base(viewModelObservables, true)
+		{
+			_dropboxProjectFeatureService = dropboxProjectFeatureService;
+			moveToDropboxFolders.ObserveChanges().Subscribe(folders => DeterminePresentingDropboxfolderOptions(folders));
+		}
 
 		/// <summary>
 		/// Whether the "move to team dropbox" menu item is shown.
@@ -66,7 +79,7 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Dropbox
 					// The command can run only while IsInProjectRunNonBusy is true. BindProperty
 					// ties it to that property so the menu item re-enables when the flag changes.
 					// Each read of the property builds a new command.
-					await _dropboxProjectFeatureService.MoveToTeamDropboxAsync();
+					await _dropboxProjectFeatureService.SyncAsync();
 				},
 				() => IsInProjectRunNonBusy),
 			this,
