@@ -56,8 +56,6 @@ namespace DorveTo.Core.WPF.ViewModel.GridView
 
         public bool SortedAscending => !_descending;
 
-        public IComparer<TToCompare> Comparer => _comparer;
-
         #endregion
 
         #region Public Methods

@@ -1,3 +1,4 @@
+using System.Windows.Input;
 using GalaSoft.MvvmLight.Command;
 using PostSharp.Patterns.Model;
 using PostSharp.Patterns.Threading;
@@ -9,6 +10,7 @@ using System.Reactive.Concurrency;
 using DorveTo.Core.Common.Domain.CutFillMap;
 using DorveTo.Core.Common.Domain.MeasurementSystem;
 using DorveTo.Core.Common.Facade;
+using DorveTo.Core.WPF.ViewModel.Contract;
 using DorveTo.Core.WPF.ViewModel.Infrastructure;
 
 namespace DorveTo.Core.WPF.ViewModel.ViewModel {
@@ -25,8 +27,60 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel {
         [SafeForDependencyAnalysis]
         public IEnumerable<Tuple<int, string>> ReferenceStates { get; private set; }
 
+        /// <summary>
+        /// Follows the cut/fill legend of the selected items and the terrain states that they can
+        /// be compared with.
+        /// </summary>
+        public CutFillMapViewModel(IViewModelObservables viewModelObservables, CutFillMapFeatureService cutFillMapFeatureService,
+            IStatusNotifier selectedCutFillMapItemsInfo, ITerrainStateQueries terrainStates)
+            : base(viewModelObservables, true)
+        {
+            _cutFillMapFeatureService = cutFillMapFeatureService;
+            _sortedStates = new List<KeyValuePair<int, string>>();
+            ReferenceStates = new List<Tuple<int, string>>();
+            terrainStates.StateItems.Subscribe(HandleSortedStatesChanged);
+            terrainStates.CurrentStateId.Subscribe(HandleActiveTerrainStateChanged);
+            selectedCutFillMapItemsInfo.StatusChanges().Subscribe(HandleSelectedCutFillMapItemsInfoChanged);
+        }
+
+        private string _selectedColor;
+        private double _minDifferenceForDisplay;
+        private double _stretchToForDisplay;
+        private int _selectedReferenceState;
+
+        /// <summary>"Gradient" or "Discrete"; a choice made here goes to the selected items.</summary>
         [SafeForDependencyAnalysis]
-        public string SelectedColor { get; set; }
+        public string SelectedColor
+        {
+            get => _selectedColor;
+            set { _selectedColor = value; SetColorForSelectedCutFillMapItems(value); }
+        }
+
+        public double MinDifferenceForDisplay
+        {
+            get => _minDifferenceForDisplay;
+            set { _minDifferenceForDisplay = value; SetMinForSelectedCutFillMapItems(value); }
+        }
+
+        public double StretchToForDisplay
+        {
+            get => _stretchToForDisplay;
+            set { _stretchToForDisplay = value; SetMaxForSelectedCutFillMapItems(value); }
+        }
+
+        public int SelectedReferenceState
+        {
+            get => _selectedReferenceState;
+            set { _selectedReferenceState = value; SetReferenceStateForSelectedCutFillMapItems(value); }
+        }
+
+        public double MaxValueForMinDifferenceForDisplay => _maxValueForMinDifferenceForDisplay;
+
+        public bool HasTinReference { get; private set; }
+
+        public bool AreOnlyVolumeItemsSelected { get; private set; }
+
+        public ICommand RefreshCutFillMapItemsCommand => new RelayCommand(RefreshCutFillMapItems);
 
         [SafeForDependencyAnalysis]
         public bool ShowTooltipOnReference {

@@ -2,15 +2,17 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Media;
 using System.Reactive.Subjects;
+using System.Windows.Input;
+using System;
 using DorveTo.Core.Common.Domain.MeasurementSystem;
 using DorveTo.Core.Common.Domain.Material;
 using DorveTo.Core.Common.Facade;
 using DorveTo.Core.Common.Toolkit.Observable;
 using DorveTo.Core.Resources.L10N.Common;
 using DorveTo.Core.WPF.Common.Color;
+using DorveTo.Core.WPF.ViewModel.Contract;
 using DorveTo.Core.WPF.ViewModel.Infrastructure;
 using static System.FormattableString;
-using RESOURCE_UI = DorveTo.Core.Resources.L10N.UI;
 using ToolkitColor = DorveTo.Core.Common.Toolkit.Color.Color;
 
 namespace DorveTo.Core.WPF.ViewModel.ViewModel
@@ -25,11 +27,76 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
 
         public Color[] PresetDrawColors { get; }
 
-        public string CurrencySymbol { get; set; }
+        /// <summary>
+        /// Follows the material palette: the materials, the currency, the colour of undefined
+        /// material and whether the fill shows; the values it reports are not sent back.
+        /// </summary>
+        public MaterialViewModel(IViewModelObservables viewModelObservables, IMaterialStore materialFeatureService, IMaterialPalette materialPalette)
+            : base(viewModelObservables, true)
+        {
+            _materialFeatureService = materialFeatureService;
+            PresetDrawColors = DrawColors.PresetColors.Select(color => color.ToMediaColor()).ToArray();
+            RefreshNumberFormats();
+
+            materialPalette.ObserveMaterials2().Subscribe(materials => updateMaterials(materials.Select(m => new KeyValuePair<int, Material>(m.Item1, m.Item2)).ToList()));
+            materialPalette.ObserveName().Subscribe(updateCurrencySymbol);
+            materialPalette.ObserveColor().Subscribe(updateUndefinedMaterialColor);
+            materialPalette.ObserveSelected().Subscribe(updateShowFill);
+        }
+
+        private string _currencySymbol;
+        private Color _undefinedMaterialColor;
+        private bool _showFill;
+        private string _newMaterialName;
+        private bool _newMaterialEnablesDensity;
+
+        public string CurrencySymbol
+        {
+            get => _currencySymbol;
+            set { _currencySymbol = value; SetCurrencySymbol(value); }
+        }
+
+        public Color UndefinedMaterialColor
+        {
+            get => _undefinedMaterialColor;
+            set { _undefinedMaterialColor = value; SetUndefinedMaterialColor(value); }
+        }
+
+        public bool ShowFill
+        {
+            get => _showFill;
+            set { _showFill = value; SetShowFill(value); }
+        }
+
+        public bool ShowAddMaterialControls { get; private set; }
 
         public List<MaterialDataModel> Materials { get; private set; }
 
-        public string NewMaterialName { get; set; }
+        public string NewMaterialName
+        {
+            get => _newMaterialName;
+            set { _newMaterialName = value; HandleNewMaterialNameChanged(); }
+        }
+
+        public Color NewMaterialColor { get; set; }
+
+        public bool NewMaterialEnablesDensity
+        {
+            get => _newMaterialEnablesDensity;
+            set { _newMaterialEnablesDensity = value; OnNewMaterialEnablesDensityChanged(); }
+        }
+
+        public bool NewMaterialEnablesPrice { get; set; }
+
+        public double NewMaterialDensity { get; set; }
+
+        public double NewMaterialPrice { get; set; }
+
+        public ICommand AddMaterialCommand => new RelayCommand(HandleAddMaterialChanged);
+
+        public ICommand CancelAddMaterialCommand => new RelayCommand(HandleCancelAddMaterial);
+
+        public ICommand AcceptAddMaterialCommand => new RelayCommand(HandleAcceptAddMaterial);
 
         public string NewMaterialValidationMessage { get; set; }
 
@@ -210,6 +277,24 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
         {
             // Closes every row edit and the add controls.
             CancelAllActiveUpdates();
+        }
+
+        /// <summary>The material that the add controls describe.</summary>
+        private Material GetNewMaterial()
+        {
+            return new Material(NewMaterialName, NewMaterialEnablesDensity, NewMaterialDensity, NewMaterialEnablesPrice, NewMaterialPrice,
+                WpfColorFacade.ToColor(NewMaterialColor));
+        }
+
+        private void ValidateNewMaterial()
+        {
+            NewMaterialValidationMessage = ValidateMaterial(null, GetNewMaterial());
+        }
+
+        /// <summary>The density changes the material being added, so it is validated again.</summary>
+        private void HandleNewMaterialEnablesDensityChanged()
+        {
+            ValidateNewMaterial();
         }
 
         private void HandleNewMaterialNameChanged()

@@ -3,6 +3,7 @@ using System.Linq;
 using DorveTo.Core.Common.Domain.Drawing;
 using DorveTo.Core.Common.Toolkit.Color;
 using DorveTo.Core.WPF.Common.Color;
+using DorveTo.Core.WPF.ViewModel.Contract;
 using DorveTo.Core.WPF.ViewModel.Infrastructure;
 using PostSharp.Patterns.Model;
 using Color = System.Windows.Media.Color;
@@ -22,6 +23,59 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
 
         public override bool IsEnabled =>
             IsInNormalProjectRun && !IsAppBusy;
+
+        /// <summary>
+        /// The saved measurement style is loaded first; the view model follows the application
+        /// state once it is shown.
+        /// </summary>
+        public MeasureViewModel(IViewModelObservables viewModelObservables, IViewModelInputModeKeeper viewModelInputModeKeeper, IMeasurementStyleService measureFeatureService)
+            : base(viewModelObservables, viewModelInputModeKeeper, false)
+        {
+            _measureFeatureService = measureFeatureService;
+            InitializeViewModel();
+        }
+
+        public Color ActiveMeasurementLineColor { get; private set; }
+
+        public Color ActiveMeasurementTextColor { get; private set; }
+
+        public TextSize ActiveMeasurementTextSize { get; private set; }
+
+        public SlopeMeasurementStyle ActiveMeasurementSlopeStyle { get; private set; }
+
+        private Color? _selectionMeasurementLineColor;
+        private Color? _selectionMeasurementTextColor;
+        private TextSize? _selectionMeasurementTextSize;
+        private SlopeMeasurementStyle? _selectionMeasurementSlopeStyle;
+
+        /// <summary>The line color of the selected measurements (null when they differ); a color picked here is saved.</summary>
+        public Color? SelectionMeasurementLineColor
+        {
+            get => _selectionMeasurementLineColor;
+            set { _selectionMeasurementLineColor = value; SetSelectedMeasurementLineColor(); }
+        }
+
+        public Color? SelectionMeasurementTextColor
+        {
+            get => _selectionMeasurementTextColor;
+            set { _selectionMeasurementTextColor = value; SetSelectedMeasurementTextColor(); }
+        }
+
+        public TextSize? SelectionMeasurementTextSize
+        {
+            get => _selectionMeasurementTextSize;
+            set { _selectionMeasurementTextSize = value; SetSelectedMeasurementTextSize(); }
+        }
+
+        public SlopeMeasurementStyle? SelectionMeasurementSlopeStyle
+        {
+            get => _selectionMeasurementSlopeStyle;
+            set { _selectionMeasurementSlopeStyle = value; SetSelectedMeasurementSlopeStyle(); }
+        }
+
+        public bool ContextualMeasurementStylingIsVisible { get; private set; }
+
+        public bool ContextualMeasurementSlopeStylingIsVisible { get; private set; }
 
         /// <summary>
         /// Runs as async void, so an exception from GetMeasurementStyle is not observed by any

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reactive.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows.Media;
@@ -28,6 +29,113 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Annotation
         [SafeForDependencyAnalysis] public Color[] PresetDrawColors { get; }
 
         public string SpotHeightSpacingDisplayFormat { get; set; }
+
+        /// <summary>
+        /// The saved annotation style is loaded first; the view model follows the application
+        /// state once it is shown.
+        /// </summary>
+        public AnnotationViewModel(Contract.IViewModelObservables viewModelObservables, IAnnotationStyler annotationService)
+            : base(viewModelObservables, false)
+        {
+            _annotationService = annotationService;
+            PresetDrawColors = DrawColors.PresetColors.Select(color => color.ToMediaColor()).ToArray();
+            InitializeViewModel();
+        }
+
+        public Color ActiveTextColor { get; private set; }
+
+        public TextSize ActiveTextSize { get; private set; }
+
+        public double ActiveSelectionSpotHeightSpacing { get; private set; }
+
+        public double SpotHeightSpacingMinimum { get; private set; }
+
+        private Color? _selectionTextColor;
+        private TextSize? _selectionTextSize;
+        private double? _selectionSpotHeightSpacing;
+
+        /// <summary>The text colour of the selected annotations; a colour picked here becomes the preferred one.</summary>
+        public Color? SelectionTextColor
+        {
+            get => _selectionTextColor;
+            set { _selectionTextColor = value; SetSelectedTextColor(value); }
+        }
+
+        public TextSize? SelectionTextSize
+        {
+            get => _selectionTextSize;
+            set { _selectionTextSize = value; SetSelectedTextSize(value); }
+        }
+
+        public double? SelectionSpotHeightSpacing
+        {
+            get => _selectionSpotHeightSpacing;
+            set { _selectionSpotHeightSpacing = value; SetSelectedSpotHeightSpacing(value); }
+        }
+
+        public bool ContextualAnnotateRibbonGroupIsVisible { get; private set; }
+
+        public bool IsAnnotationStylingEnabled { get; private set; }
+
+        private bool _isNameAnnotationChecked;
+
+        public bool IsNameAnnotationChecked
+        {
+            get => _isNameAnnotationChecked;
+            set { _isNameAnnotationChecked = value; SetNameAnnotationsChecked(value); }
+        }
+
+        public bool IsNameAnnotationEnabled { get; private set; }
+
+        private bool _isElevationAnnotationChecked;
+
+        public bool IsElevationAnnotationChecked
+        {
+            get => _isElevationAnnotationChecked;
+            set { _isElevationAnnotationChecked = value; SetElevationAnnotationsChecked(value); }
+        }
+
+        public bool IsElevationAnnotationEnabled { get; private set; }
+
+        private bool _isXyAnnotationChecked;
+
+        public bool IsXyAnnotationChecked
+        {
+            get => _isXyAnnotationChecked;
+            set { _isXyAnnotationChecked = value; SetXyAnnotationsChecked(value); }
+        }
+
+        public bool IsXyAnnotationEnabled { get; private set; }
+
+        private bool _isVolumeAnnotationChecked;
+
+        public bool IsVolumeAnnotationChecked
+        {
+            get => _isVolumeAnnotationChecked;
+            set { _isVolumeAnnotationChecked = value; SetVolumeAnnotationsChecked(value); }
+        }
+
+        public bool IsVolumeAnnotationEnabled { get; private set; }
+
+        private bool _isSpotHeightAnnotationChecked;
+
+        public bool IsSpotHeightAnnotationChecked
+        {
+            get => _isSpotHeightAnnotationChecked;
+            set { _isSpotHeightAnnotationChecked = value; SetDifferenceAnnotationsChecked(value); }
+        }
+
+        public bool IsSpotHeightAnnotationEnabled { get; private set; }
+
+        private bool _isAreaAnnotationChecked;
+
+        public bool IsAreaAnnotationChecked
+        {
+            get => _isAreaAnnotationChecked;
+            set { _isAreaAnnotationChecked = value; SetAreaAnnotationsChecked(value); }
+        }
+
+        public bool IsAreaAnnotationEnabled { get; private set; }
 
         protected override void OnDisplayMeasurementSystemChanged(
             Nullable<UnitSet> oldMeasurementSystem, Nullable<UnitSet> newMeasurementSystem)
@@ -87,7 +195,7 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Annotation
         {
             using (NoPropertyChangedPropagationScope.Activate(_mustPropagateChangesToService, this))
             {
-                var annotationStylingSettings = await _annotationService.GetAnnotationStylingSettings();
+                var annotationStylingSettings = await _annotationService.BuildStylingSettingsAsync();
 
                 ActiveTextColor = annotationStylingSettings.TextColor.ToMediaColor();
                 // Selection starts equal to Active so the ribbon shows the stored setting.
@@ -114,32 +222,32 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Annotation
         /// </summary>
         private async void SetNameAnnotationsChecked(bool isChecked)
         {
-            if (_mustPropagateChangesToService) await _annotationService.SetAreNameAnnotationsShown(isChecked);
+            if (_mustPropagateChangesToService) await _annotationService.ApplySelectedItemStylesAsync(isChecked);
         }
 
         private async void SetElevationAnnotationsChecked(bool isChecked)
         {
-            if (_mustPropagateChangesToService) await _annotationService.SetAreElevationAnnotationsShown(isChecked);
+            if (_mustPropagateChangesToService) await _annotationService.ApplyAllStylesAsync(isChecked);
         }
 
         private async void SetXyAnnotationsChecked(bool isChecked)
         {
-            if (_mustPropagateChangesToService) await _annotationService.SetAreXyAnnotationsShown(isChecked);
+            if (_mustPropagateChangesToService) await _annotationService.ApplyPendingStylesAsync(isChecked);
         }
 
         private async void SetVolumeAnnotationsChecked(bool isChecked)
         {
-            if (_mustPropagateChangesToService) await _annotationService.SetAreVolumeAnnotationsShown(isChecked);
+            if (_mustPropagateChangesToService) await _annotationService.ApplyNestedStylesAsync(isChecked);
         }
 
         private async void SetDifferenceAnnotationsChecked(bool isChecked)
         {
-            if (_mustPropagateChangesToService) await _annotationService.SetAreDifferenceAnnotationsShown(isChecked);
+            if (_mustPropagateChangesToService) await _annotationService.ApplyAnnotationStylesAsync(isChecked);
         }
 
         private async void SetAreaAnnotationsChecked(bool isChecked)
         {
-            if (_mustPropagateChangesToService) await _annotationService.SetAreAreaAnnotationsShown(isChecked);
+            if (_mustPropagateChangesToService) await _annotationService.ApplyBatchStylesAsync(isChecked);
         }
 
         /// <summary>
@@ -151,7 +259,7 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Annotation
             if (_mustPropagateChangesToService && null != mediaColor)
             {
                 ActiveTextColor = (Color) mediaColor;
-                await _annotationService.SetPreferredTextColor(((Color) mediaColor).ToColor());
+                await _annotationService.ApplyTextColorAsync(((Color) mediaColor).ToColor());
             }
         }
 
@@ -164,7 +272,7 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Annotation
             if (_mustPropagateChangesToService && null != textSize)
             {
                 ActiveTextSize = (TextSize) textSize;
-                await _annotationService.SetPreferredTextSize((TextSize) textSize);
+                await _annotationService.ApplyTextSizeAsync((TextSize) textSize);
             }
         }
 
@@ -176,7 +284,7 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Annotation
             if (_mustPropagateChangesToService && null != spotHeightSpacing)
             {
                 ActiveSelectionSpotHeightSpacing = (double) spotHeightSpacing;
-                await _annotationService.SetPreferredSpotHeightSpacing((double) spotHeightSpacing);
+                await _annotationService.ScaleAnnotationSizesAsync((double) spotHeightSpacing);
             }
         }
 
