@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using PostSharp.Patterns.Model;
+using System.Windows.Input;
+using DorveTo.Core.WPF.Common.CrudList;
+using DorveTo.Core.WPF.ViewModel.Contract;
 using DorveTo.Core.WPF.ViewModel.Infrastructure;
 
 namespace DorveTo.Core.WPF.ViewModel
@@ -19,9 +22,46 @@ namespace DorveTo.Core.WPF.ViewModel
         [SafeForDependencyAnalysis]
         public CrudListCreatePlacement CreateControlPlacement => _allowAddAndRemoveTerrainStates ? CrudListCreatePlacement.Default : CrudListCreatePlacement.Hidden;
 
+        /// <summary>
+        /// Follows the terrain states, the active one and whether they can be added, removed and
+        /// renamed.
+        /// </summary>
+        public TerrainStateBarViewModel(IViewModelObservables viewModelObservables, IAccessService terrainStateFeatureService, ITerrainStateQueries terrainStates)
+            : base(viewModelObservables, true)
+        {
+            _terrainStateFeatureService = terrainStateFeatureService;
+            TerrainStates = new List<TerrainStateDataModel>();
+            terrainStates.StateItems.Subscribe(RefreshTerrainStates);
+            terrainStates.CurrentStateId.Subscribe(SetActiveTerrainStateId);
+            terrainStates.IsEditing.Subscribe(SetIsTerrainStateCreationEnabled);
+            terrainStates.IsReadOnly.Subscribe(SetIsTerrainStateRenamingEnabled);
+        }
+
         public List<TerrainStateDataModel> TerrainStates { get; set; }
 
-        public TerrainStateDataModel ActiveTerrainState { get; set; }
+        private TerrainStateDataModel _activeTerrainState;
+
+        /// <summary>The state shown; a state picked here becomes the project's active one.</summary>
+        public TerrainStateDataModel ActiveTerrainState
+        {
+            get => _activeTerrainState;
+            set
+            {
+                _activeTerrainState = value;
+                SetActiveTerrainState(value);
+            }
+        }
+
+        /// <summary>Adds a state with the header given as the parameter.</summary>
+        public ICommand AddCommand => new RelayCommand2<string>(AddTerrainState);
+
+        /// <summary>Deletes the state given as the parameter.</summary>
+        public ICommand DeleteCommand => new RelayCommand2<TerrainStateDataModel>(DeleteTerrainState, state => state != null && state.CanDelete);
+
+        /// <summary>Renames the active state to the header given as the parameter.</summary>
+        public ICommand RenameCommand => new RelayCommand2<string>(
+            header => RenameTerrainState(Tuple.Create(ActiveTerrainState, header)),
+            header => ActiveTerrainState != null && ActiveTerrainState.CanRename && CanExecuteSetterCommand(ActiveTerrainState));
 
         public bool IsTerrainStatesDropDownEnabled => TerrainStates != null && TerrainStates.Count > 0;
 

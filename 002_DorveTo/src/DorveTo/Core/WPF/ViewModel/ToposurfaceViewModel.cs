@@ -28,7 +28,8 @@ namespace DorveTo.Core.WPF.ViewModel
         /// the application state; the survey commands tell when triangulation and contours are
         /// possible.
         /// </summary>
-        public ToposurfaceViewModel(IViewModelObservables viewModelObservables, ILengthConverter contourLineService, SurfaceFeatureService surfaceService)
+        public ToposurfaceViewModel(IViewModelObservables viewModelObservables, ILengthConverter contourLineService, SurfaceFeatureService surfaceService,
+            IToolPermissions toolPermissions)
             : base(viewModelObservables, false)
         {
             _contourLineService = contourLineService;
@@ -36,6 +37,7 @@ namespace DorveTo.Core.WPF.ViewModel
             _triangulateButtonHeaders = new[] { L10N.GUI.RibbonStrings.ToposurfaceTriangulateWithin_ButtonHeader, L10N.GUI.RibbonStrings.ToposurfaceTriangulateAll_ButtonHeader };
             surfaceService.ObserveTileStatus().Subscribe(OnAllowsTriangulation);
             surfaceService.ObserveGroupStatus().Subscribe(OnAllowsCreatingContours);
+            toolPermissions.AllowsTriangulateWithin.Subscribe(OnSetPlaceOnlyWithinBoundaryAllowed);
             InitializeViewModel();
         }
 

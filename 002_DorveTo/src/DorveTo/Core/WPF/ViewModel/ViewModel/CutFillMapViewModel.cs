@@ -277,13 +277,15 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel {
         private void HandleSelectedCutFillMapItemsInfoChanged(CutFillLegend info) {
             using (NoPropertyChangedPropagationScope.Activate(_mustPropagateInfoToService, this)) {
                 if (info != null) {
-                    StretchToForDisplay = info.DefaultStretchIntervalForDisplay;
+                    // The legend carries the stretch interval as Opacity, the reference state as
+                    // ExcludedValue (-1 for none) and the TIN reference as ExcludeNull.
+                    StretchToForDisplay = info.Opacity;
                     _maxValueForMinDifferenceForDisplay = info.MaxValueForMinDifferenceForDisplay;
                     MinDifferenceForDisplay = info.MinDifferenceForDisplay;
-                    SelectedReferenceState = info.SelectedReferenceState;
+                    SelectedReferenceState = (int)info.ExcludedValue;
                     // Throws for any colour other than Gradient or Discrete.
-                    SelectedColor = CutFillColorEnumToString(info.SelectedColor);
-                    HasTinReference = info.HasTinReference;
+                    SelectedColor = CutFillColorEnumToString(info.CutFillColors);
+                    HasTinReference = info.ExcludeNull;
                     AreOnlyVolumeItemsSelected = true;
                 } else {
                     AreOnlyVolumeItemsSelected = false;

@@ -21,14 +21,30 @@ namespace DorveTo.Vs.WPF.ViewModel.Structure
 
         public LayerViewModel LayerViewModel { get; }
 
+        /// <summary>Follows the naming of the active structure kind.</summary>
+        public StructureViewModel(Core.WPF.ViewModel.Contract.IViewModelObservables viewModelObservables, INamingSelectionService structureFeatureService,
+            LayerViewModel layerViewModel)
+            : base(viewModelObservables, true)
+        {
+            _structureFeatureService = structureFeatureService;
+            LayerViewModel = layerViewModel;
+            structureFeatureService.NamingInfoChanged.Subscribe(SetNamingInfo);
+        }
+
+        /// <summary>Names the selected items after the active naming.</summary>
+        public System.Windows.Input.ICommand ApplyNamesCommand => new RelayCommand(UpdateStructureFeatures);
+
+        /// <summary>Shows or hides the names of the selected items' kinds.</summary>
+        public System.Windows.Input.ICommand ApplyNameVisibilityCommand => new RelayCommand(UpdateJalvalorStructureTypeAssignability);
+
         private string _descriptor;
         public string ActiveDescriptor
         {
             get => _descriptor;
-            private set
+            set
             {
                 _descriptor = value;
-
+                SetActiveDescriptor(value);
             }
         }
 
@@ -42,16 +58,17 @@ namespace DorveTo.Vs.WPF.ViewModel.Structure
             // never reach the service.
             if (_mustPropagateNamingInfoToService)
                 await _structureFeatureService
-                    .AssignUserDefinedDescriptorToActiveNamingInfo(activeDescriptor);
+                    .Rename(activeDescriptor);
         }
 
         private int _activeNumber;
         public int ActiveNumber
         {
             get => _activeNumber;
-            private set
+            set
             {
                 _activeNumber = value;
+                SetActiveNumber(value);
             }
         }
 
@@ -59,16 +76,17 @@ namespace DorveTo.Vs.WPF.ViewModel.Structure
         {
             if (_mustPropagateNamingInfoToService)
                 await _structureFeatureService
-                    .AssignUserDefinedNumberToActiveNamingInfo(activeNumber);
+                    .SetItemIndex(activeNumber);
         }
 
         private bool _isUseActiveLineNumberEnabled;
         public bool UseActiveNumber
         {
             get => _isUseActiveLineNumberEnabled;
-            private set
+            set
             {
                 _isUseActiveLineNumberEnabled = value;
+                SetUseActiveNumber(value);
             }
         }
 
@@ -76,7 +94,7 @@ namespace DorveTo.Vs.WPF.ViewModel.Structure
         {
             if (_mustPropagateNamingInfoToService)
                 await _structureFeatureService
-                    .AssignUseOfUserDefinedNumberToActiveNamingInfo(useActiveNumber);
+                    .SetItemEnabled(useActiveNumber);
         }
 
         private void SetNamingInfo(NamingInfo activeInfo)
@@ -109,13 +127,13 @@ namespace DorveTo.Vs.WPF.ViewModel.Structure
         private async void UpdateStructureFeatures()
         {
             {
-                await _structureFeatureService.NotifyServiceForDataObjectSelectionUpdate();
+                await _structureFeatureService.ApplyDescriptors();
             }
         }
 
         private async void UpdateJalvalorStructureTypeAssignability()
         {
-            await _structureFeatureService.RefreshStructureObjectFilterCollection();
+            await _structureFeatureService.ApplyTypes();
         }
         #endregion
 

@@ -1,5 +1,7 @@
 using System;
+using System.Windows.Input;
 using PostSharp.Patterns.Model;
+using DorveTo.Core.WPF.ViewModel.Contract;
 using DorveTo.Core.WPF.ViewModel.Infrastructure;
 
 namespace DorveTo.Vs.WPF.ViewModel.Tools
@@ -13,6 +15,25 @@ namespace DorveTo.Vs.WPF.ViewModel.Tools
   {
     private readonly IAsyncControl _cutCopyPasteService;
     private readonly IFlushable3 _selectionToolsService;
+
+    /// <summary>Pasting is allowed while the clipboard holds items; selecting within follows the selection.</summary>
+    public ToolsViewModel(IViewModelObservables viewModelObservables, IViewModelInputModeKeeper viewModelInputModeKeeper,
+      IAsyncControl cutCopyPasteService, IPageState clipboardState, IFlushable3 selectionToolsService, ISelectionPolicy selectionPolicy)
+      : base(viewModelObservables, viewModelInputModeKeeper, true)
+    {
+      _cutCopyPasteService = cutCopyPasteService;
+      _selectionToolsService = selectionToolsService;
+      clipboardState.HasPages().Subscribe(OnPasteAllowedChanged);
+      selectionPolicy.AllowsSelectWithin.Subscribe(OnSelectWithinAllowedChanged);
+    }
+
+    public ICommand FlushSelectionToolsCommand => new RelayCommand(FlushSelectionTools);
+
+    public ICommand CutCommand => new RelayCommand(StartCutCopyPaste);
+
+    public ICommand CopyCommand => new RelayCommand(StopCutCopyPaste);
+
+    public ICommand PasteCommand => new RelayCommand(PauseCutCopyPaste);
 
     public bool AllowsSelectWithin { get; set; }
     public bool AllowsCopying { get; set; }

@@ -9,6 +9,7 @@ using DorveTo.Core.Common.Facade;
 using DorveTo.Core.Common.Toolkit.Enum;
 using DorveTo.Core.Common.Toolkit.Observable;
 using DorveTo.Core.WPF.ViewModel.Helper;
+using DorveTo.Core.WPF.ViewModel.Contract;
 using DorveTo.Core.WPF.ViewModel.Infrastructure;
 using DorveTo.Engine.Feature.Contract.Feature.Transform;
 using DorveTo.Vs.Engine.Feature.Contract.Transform;
@@ -44,49 +45,70 @@ namespace DorveTo.Vs.WPF.ViewModel.Transform {
         /// </summary>
         public bool IsDensifySamplingIntervalVisible => SelectedDensifyType == DensifyType.Regular || SelectedDensifyType == DensifyType.LowPass;
 
-        private bool AllowsDensify { get; set; }
+        public bool AllowsDensify { get; private set; }
 
-        private bool AllowsSimplify { get; set; }
+        public bool AllowsSimplify { get; private set; }
 
-        private bool AllowsMovingToTerrain { get; set; }
+        public bool AllowsMovingToTerrain { get; private set; }
 
-        private bool AllowsMergePolylines { get; set; }
+        public bool AllowsMergePolylines { get; private set; }
 
-        private bool AllowsConvertToBoundary { get; set; }
+        public bool AllowsConvertToBoundary { get; private set; }
 
-        private bool AllowsCrossSections { get; set; }
+        public bool AllowsCrossSections { get; private set; }
 
-        private bool SelectionAllowsForSplitting { get; set; }
+        public bool SelectionAllowsForSplitting { get; private set; }
 
-        private bool AllowsMergePoints { get; set; }
+        public bool AllowsMergePoints { get; private set; }
 
-        private DensifyType SelectedDensifyType { get; set; }
+        public DensifyType SelectedDensifyType { get; set; }
 
-        private SimplifyType SelectedSimplifyType { get; set; }
+        public SimplifyType SelectedSimplifyType { get; set; }
 
-        private double DensifyElasticityMinimumForDisplay { get; set; }
+        public double DensifyElasticityMinimumForDisplay { get; private set; }
 
-        private double DensifyElasticityMaximumForDisplay { get; set; }
+        public double DensifyElasticityMaximumForDisplay { get; private set; }
 
-        private double SimplifyAreaMinimumForDisplay { get; set; }
+        public double SimplifyAreaMinimumForDisplay { get; private set; }
 
-        private double SimplifyAreaMaximumForDisplay { get; set; }
+        public double SimplifyAreaMaximumForDisplay { get; private set; }
 
-        private double RegularSamplingIntervalMinimumForDisplay { get; set; }
+        public double RegularSamplingIntervalMinimumForDisplay { get; private set; }
 
-        private double RegularSamplingIntervalMaximumForDisplay { get; set; }
+        public double RegularSamplingIntervalMaximumForDisplay { get; private set; }
 
-        private double DensifyElasticityForDisplay { get; set; }
+        public double DensifyElasticityForDisplay { get; set; }
 
-        private double SimplifyAreaForDisplay { get; set; }
+        public double SimplifyAreaForDisplay { get; set; }
 
-        private double RegularSamplingIntervalForDisplay { get; set; }
+        public double RegularSamplingIntervalForDisplay { get; set; }
 
-        private double AlongDistanceForDisplay { get; set; }
+        public double AlongDistanceForDisplay { get; set; }
 
-        private double AcrossDistanceForDisplay { get; set; }
+        public double AcrossDistanceForDisplay { get; set; }
 
         [SafeForDependencyAnalysis]
+        /// <summary>Follows what the selection allows; the inputs start at the project defaults.</summary>
+        public TransformViewModel(IViewModelObservables viewModelObservables, IViewModelInputModeKeeper viewModelInputModeKeeper,
+            ISurfaceSimplifier userTransformService, IToolPermissions toolPermissions)
+            : base(viewModelObservables, viewModelInputModeKeeper, true) {
+            _userTransformService = userTransformService;
+            AvailableDensifyTypes = EnumL10NDescriptionFacade.GetAllValuesAndL10NDescriptions<DensifyType>(CultureHelper.GetApplicationCulture());
+            AvailableSimplifyTypes = EnumL10NDescriptionFacade.GetAllValuesAndL10NDescriptions<SimplifyType>(CultureHelper.GetApplicationCulture());
+            SetDefaultsToInput();
+
+            toolPermissions.AllowsMergePolylines.Subscribe(OnSelectionChangedForPolyline);
+            toolPermissions.AllowsConvertToBoundary.Subscribe(OnSelectionChangedForPolygon);
+            toolPermissions.AllowsCrossSections.Subscribe(OnSelectionChangedForRoad);
+            toolPermissions.ObserveAllowsSplit().Subscribe(OnSelectionChangedForRoadWithPoint);
+            toolPermissions.ObserveAllowsMerge().Subscribe(OnSelectionChangedForPoint);
+        }
+
+        /// <summary>A project that starts gets the default inputs.</summary>
+        protected override void ResetToDefaultForProject() {
+            SetDefaultsToInput();
+        }
+
         public IEnumerable<EnumValueDescription<DensifyType>> AvailableDensifyTypes { get; }
 
         public IEnumerable<EnumValueDescription<SimplifyType>> AvailableSimplifyTypes { get; }
@@ -270,7 +292,7 @@ namespace DorveTo.Vs.WPF.ViewModel.Transform {
         /// rather than returned to the command.
         /// </summary>
         private async void OnApplySimplifyCommand() {
-            await _userTransformService.SimplifyArea(SelectedSimplifyType, SimplifyAreaForDisplay);
+            await _userTransformService.SimplifyAsync(SelectedSimplifyType, SimplifyAreaForDisplay);
         }
 
         private async void OnRunSimplificationCommand() {
@@ -282,7 +304,7 @@ namespace DorveTo.Vs.WPF.ViewModel.Transform {
         }
 
         private async void OnExecuteCommand() {
-            await _userTransformService.ExecuteAsync();
+            await _userTransformService.ConvertToBoundaryAsync();
         }
 
         private async void OnApplyCommand() {
