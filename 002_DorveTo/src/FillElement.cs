@@ -1,16 +1,20 @@
 using System.Collections.Generic;
+using System.Linq;
 using DorveTo.Core.Common.Domain.Drawing;
 using DorveTo.Core.Common.Domain.Property;
-using Color = DorveTo.Core.Common.Toolkit.Color.Color;
+using DorveTo.Core.Common.Toolkit.Color;
 
 /// <summary>
-/// Base of the volume items (cut/fill display, stockpile): a volume measured inside a clip polygon
-/// against a reference surface or terrain state, with name and volume annotations. Every value sits
-/// in the property table; the volume history may be left out, and then reads as empty.
+/// A volume measured over a clip polygon against a reference (a surface or a terrain state): the
+/// cut/fill map and the stockpile. Its values sit in the property table; the label, the grid labels
+/// and the drawn features are held beside them and not stored.
 /// </summary>
-internal abstract class FillElement : VisibilityItem, HighlightFeature, IStyleOverride, AnchorSource
+internal abstract class FillElement : VisibilityItem, HighlightFeature, AnchorSource
 {
-    private static readonly IReadOnlyList<MeasurementRecord2> NoRecords = new List<MeasurementRecord2>();
+    private ChildItem label;
+    private Dictionary<Point2D, ChildItem> gridLabels;
+    private List<IActiveSelectionView> features;
+    private bool isSelected;
 
     protected FillElement(params ItemProperty[] properties) : base(properties)
     {
@@ -22,43 +26,50 @@ internal abstract class FillElement : VisibilityItem, HighlightFeature, IStyleOv
 
     public ReadOnlyPointList GetOutline() => GetClipPolygon();
 
-    public Surface2 GetSurface() => (Surface2)GetProperties()[PropertyType.ReferenceTin].Value;
-
     public bool HasSurface() => GetSurface() != null;
+
+    public Surface2 GetSurface() => (Surface2)GetProperties()[PropertyType.ReferenceTin].Value;
 
     public int? GetReferenceStateId() => (int?)GetProperties()[PropertyType.ReferenceStateId].Value;
 
     public void SetReferenceStateId(int? value) => GetProperties()[PropertyType.ReferenceStateId].Value = value;
 
     /// <summary>
-    /// The terrain state compared against: the reference state.
+    /// The terrain state the volume is measured against.
     /// </summary>
     public int? GetLayerIndex() => GetReferenceStateId();
 
     /// <summary>
-    /// The terrain state that the item belongs to.
+    /// The measured volumes. An item made without any gets an empty history on first use, kept in
+    /// its property table.
+    /// </summary>
+    public IList<MeasurementRecord2> GetVolumeHistory()
+    {
+        if (!GetProperties().TryGetValue(PropertyType.VolumeHistory, out ItemProperty property))
+        {
+            property = new ItemProperty<IList<MeasurementRecord2>>(PropertyType.VolumeHistory, new List<MeasurementRecord2>());
+            GetProperties().Add(PropertyType.VolumeHistory, property);
+        }
+        return (IList<MeasurementRecord2>)property.Value;
+    }
+
+    public IReadOnlyList<MeasurementRecord2> GetRecords() => GetVolumeHistory().ToList();
+
+    /// <summary>
+    /// The terrain state the item belongs to.
     /// </summary>
     public int GetSelectionKey() => GetHeight();
 
-    public IReadOnlyList<MeasurementRecord2> GetRecords()
-    {
-        if (GetProperties().TryGetValue(PropertyType.VolumeHistory, out ItemProperty history) && history.Value != null)
-        {
-            return new List<MeasurementRecord2>((IList<MeasurementRecord2>)history.Value);
-        }
-
-        return NoRecords;
-    }
-
+    /// <summary>
+    /// Whether the name annotation is shown.
+    /// </summary>
     public bool IsActive() => (bool)GetProperties()[PropertyType.ShowNameAnnotation].Value;
 
     public void SetShowNameAnnotation(bool value) => GetProperties()[PropertyType.ShowNameAnnotation].Value = value;
 
-    public bool IsConfigured() => (bool)GetProperties()[PropertyType.ShowVolumeAnnotation].Value;
+    public bool ShowsVolume() => (bool)GetProperties()[PropertyType.ShowVolumeAnnotation].Value;
 
     public void SetShowVolumeAnnotation(bool value) => GetProperties()[PropertyType.ShowVolumeAnnotation].Value = value;
-
-    public bool ShowsVolume() => IsConfigured();
 
     public Color? GetFontColor() => (Color?)GetProperties()[PropertyType.AnnotationColor].Value;
 
@@ -69,13 +80,37 @@ internal abstract class FillElement : VisibilityItem, HighlightFeature, IStyleOv
     public void SetAnnotationSize(TextSize? value) => GetProperties()[PropertyType.AnnotationSize].Value = value;
 
     /// <summary>
-    /// Bold while the name or the volume is annotated.
+    /// Bold while any annotation is shown.
     /// </summary>
-    public virtual bool IsBold() => IsConfigured() || IsActive();
+    public virtual bool IsBold() => ShowsVolume() || IsActive();
+
+    /// <summary>
+    /// The volume label; null while none is drawn.
+    /// </summary>
+    public ChildItem GetLabel() => label;
+
+    public void SetLabel(ChildItem value) => label = value;
+
+    /// <summary>
+    /// The spot height labels by position; null until they are made.
+    /// </summary>
+    public Dictionary<Point2D, ChildItem> GetGridLabels() => gridLabels;
+
+    public void SetGridLabels(Dictionary<Point2D, ChildItem> value) => gridLabels = value;
+
+    public List<IActiveSelectionView> GetFeatures() => features;
+
+    public void SetFeatures(List<IActiveSelectionView> value) => features = value;
+
+    public bool HasFeatures() => features != null;
+
+    public bool GetIsSelected() => isSelected;
+
+    public void SetIsSelected(bool value) => isSelected = value;
 
     public virtual void Accept(ItemVisitorBase2 visitor) => visitor.Visit((HighlightFeature)this);
 
-    void AnchorSource.Accept(ItemVisitor3 visitor) => Accept(visitor);
-
     protected abstract void Accept(ItemVisitor3 visitor);
+
+    void AnchorSource.Accept(ItemVisitor3 visitor) => Accept(visitor);
 }

@@ -26,6 +26,11 @@ internal sealed class CutFillStyleSettings : FillElement, ICompositeItem, Highli
     public void SetImageTransparency(float value) => GetProperties()[PropertyType.ImageTransparency].Value = value;
 
     /// <summary>
+    /// Reads the value stored under ImageTransparency.
+    /// </summary>
+    public double GetOpacity() => GetImageTransparency();
+
+    /// <summary>
     /// The value returned here is the one stored under MinCutColor, the same key SetMinCutColor
     /// writes.
     /// </summary>
@@ -41,8 +46,6 @@ internal sealed class CutFillStyleSettings : FillElement, ICompositeItem, Highli
     public void SetMaxCutColor(Color value) => GetProperties()[PropertyType.MaxCutColor].Value = value;
 
     public double GetMinCutDifference() => (double)GetProperties()[PropertyType.MinCutDifference].Value;
-
-    public double GetOpacity() => GetMinCutDifference();
 
     public void SetMinCutDifference(double value) => GetProperties()[PropertyType.MinCutDifference].Value = value;
 
@@ -83,9 +86,12 @@ internal sealed class CutFillStyleSettings : FillElement, ICompositeItem, Highli
 
     public bool GetShowSpotHeightAnnotations() => (bool)GetProperties()[PropertyType.ShowSpotHeightAnnotations].Value;
 
-    public bool HasShadow() => GetShowSpotHeightAnnotations();
-
     public void SetShowSpotHeightAnnotations(bool value) => GetProperties()[PropertyType.ShowSpotHeightAnnotations].Value = value;
+
+    /// <summary>
+    /// Reads the value stored under ShowSpotHeightAnnotations.
+    /// </summary>
+    public bool HasShadow() => GetShowSpotHeightAnnotations();
 
     /// <summary>
     /// Reads the value stored under SpotHeightSpacing, the key SetSpotHeightSpacing writes.
@@ -98,10 +104,10 @@ internal sealed class CutFillStyleSettings : FillElement, ICompositeItem, Highli
     /// Bold when any one of the three holds, so turning on spot height annotations alone is enough
     /// to make this item bold.
     /// </summary>
-    public override bool IsBold() => IsConfigured() || IsActive() || GetShowSpotHeightAnnotations();
+    public override bool IsBold() => ShowsVolume() || IsActive() || GetShowSpotHeightAnnotations();
 
     /// <summary>
-    /// Each kind of visitor handles this item as a composite.
+    /// All three visitor entry points take this item as a cut/fill map.
     /// </summary>
     protected override void Accept(ItemVisitor3 visitor)
     {
