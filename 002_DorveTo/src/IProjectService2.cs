@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 /// Project storage; it also acts as both binary stores, so state bytes written here and through
 /// IBinaryStore are the same.
 /// </summary>
-internal interface IProjectService2 : IBinaryStateStore, IBinaryStore
+internal interface IProjectService2 : ISessionEventSource, IBinaryStore
 {
     ProjectSettings GetProjectSettings();
     IByteStore GetSessionState();

@@ -23,6 +23,8 @@ internal abstract class NodeBase : ConfigurationBase
 
     internal void SetLatitude(string value) => latitude = value;
 
+    internal string GetLongitude() => longitude;
+
     internal void SetLongitude(string value) => longitude = value;
 
     internal void SetAltitude(string value) => altitude = value;

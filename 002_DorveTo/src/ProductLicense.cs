@@ -1,4 +1,5 @@
 using System;
+using Newtonsoft.Json.Linq;
 
 /// <summary>
 /// Licence record stored as a property bag; the key is kept here, while the other values go through
@@ -11,7 +12,7 @@ internal sealed class ProductLicense : NodeBase
 
     internal ProductLicense()
     {
-        ajwq(StringResolver.ResolveString(-1973313474));
+        SetKind(StringResolver.ResolveString(-1973313474));
         // Details are built on first use by LoadDetails and cached, so later GetDetails calls
         // return the same instance.
         details = new Lazy<LicenseDetails>(new Func<LicenseDetails>(LoadDetails));
@@ -19,12 +20,12 @@ internal sealed class ProductLicense : NodeBase
 
     internal ProductLicense(string value1, string value2, string value3, string value4, string value5, string licenseKey) : this()
     {
-        ahrf(value1);
+        SetKey(value1);
         SetLicenseKey(licenseKey);
-        ajws(value2);
-        ajwu(value3);
-        ahrh(value4);
-        ahrd(value5);
+        SetLatitude(value2);
+        SetLongitude(value3);
+        SetAltitude(value4);
+        SetRemoteId(value5);
     }
 
     internal string GetLicenseKey()
@@ -44,9 +45,9 @@ internal sealed class ProductLicense : NodeBase
 
     internal ResourceLocator CreateSummary()
     {
-        string first = ahre();
+        string first = GetKey();
         string key = GetLicenseKey();
-        return new ResourceLocator(first, key, ahrc(), ajwr());
+        return new ResourceLocator(first, key, GetRemoteId(), GetLatitude());
     }
 
     internal static ProductLicense Parse(string text)
@@ -55,35 +56,35 @@ internal sealed class ProductLicense : NodeBase
         {
             return null;
         }
-        return FromElement(PropertyBag.agkg(text));
+        return FromElement(JObject.Parse(text));
     }
 
-    internal static ProductLicense FromElement(PropertyBag element)
+    internal static ProductLicense FromElement(JObject element)
     {
         ProductLicense license = new ProductLicense();
         // The key is read under the same element name that ToElement writes, which keeps Parse and
         // ToXmlString round-trippable.
-        license.SetLicenseKey(DictionaryHelpers.adak(element, StringResolver.ResolveString(-1973313211)));
-        license.__ne3fa0249aa415a83f921cff6(element);
+        license.SetLicenseKey(DictionaryHelpers.GetString(element, StringResolver.ResolveString(-1973313211)));
+        license.ReadNode(element);
         return license;
     }
 
-    internal override PropertyBag ToElement()
+    internal override JObject BuildNode()
     {
-        PropertyBag element = base.ToElement();
-        axwi(element, StringResolver.ResolveString(-1973313211), (Item)GetLicenseKey());
+        JObject element = base.BuildNode();
+        ApplyFilter(element, StringResolver.ResolveString(-1973313211), (JToken)GetLicenseKey());
         return element;
     }
 
     internal string ToXmlString()
     {
-        return ToElement().ToString();
+        return BuildNode().ToString();
     }
 
     internal string GetDisplayName()
     {
         LicenseDetails first = GetDetails();
-        string name = first != null ? first.bcyk() : null;
+        string name = first != null ? first.GetName() : null;
         if (name == null)
         {
             LicenseDetails second = GetDetails();
@@ -91,13 +92,13 @@ internal sealed class ProductLicense : NodeBase
             {
                 return null;
             }
-            name = second.bcym();
+            name = second.GetAlternateName();
         }
         return name;
     }
 
     private LicenseDetails LoadDetails()
     {
-        return LicenseDetails.bcyv(ajwt());
+        return LicenseDetails.Parse(GetLongitude());
     }
 }

@@ -167,7 +167,7 @@ internal sealed class SettingsBundle {
 
 		var tertiary = new PropertyBag();
 		foreach (KeyValuePair<string, ProductLicense> entry in GetTertiaryEntries()) {
-			tertiary[entry.Key] = entry.Value.ToElement();
+			tertiary[entry.Key] = entry.Value.BuildNode();
 		}
 		root[StringResolver.ResolveString(-1973313474)] = tertiary;
 
