@@ -28,7 +28,7 @@ internal static class CoordinateHelper
             throw new ArgumentException();
         }
 
-        return GetZoneName(bag.GetValue(string.Empty).ToPoint2D());
+        return GetZoneName(bag.GetValue(string.Empty).GetCenter());
     }
 
     public static string GetZoneName(Point2D point) => BuildUtmWkt(getZone(point.X), getUseNorthing(point.Y));
@@ -50,8 +50,8 @@ internal static class CoordinateHelper
         };
         // The child process gets its data and driver paths through the environment, independent of
         // the host's own settings.
-        processStartInfo.EnvironmentVariables["GDAL_DATA"] = PathConfig.GetGdalDataPath();
-        processStartInfo.EnvironmentVariables["GDAL_DRIVER_PATH"] = PathConfig.GetGdalDriverPath();
+        processStartInfo.EnvironmentVariables["GDAL_DATA"] = PathConfig.GdalDataDirectory;
+        processStartInfo.EnvironmentVariables["GDAL_DRIVER_PATH"] = PathConfig.GdalDriverDirectory;
         var process = new Process
         {
             StartInfo = processStartInfo,
@@ -236,13 +236,13 @@ internal static class CoordinateHelper
 
     public static string GetLocationLabel(IPropertyBag bag)
     {
-        // The bag must hold a value, otherwise ArgumentException.
-        if (!bag.HasValue())
+        // The bag must be in Web Mercator, otherwise ArgumentException.
+        if (!bag.IsWebMercator())
         {
             throw new ArgumentException();
         }
 
-        return GetLocationLabel(bag.GetValue(string.Empty).ToPoint2D());
+        return GetLocationLabel(bag.GetValue(string.Empty).GetCenter());
     }
 
     public static string GetLocationLabel(Point2D point)

@@ -432,7 +432,7 @@ internal sealed partial class CoordinateSystemCatalog2 : ICoordinateSystemServic
         {
             wkt = CoordinateHelper.GetZoneName(spatialReference);
         }
-        else if (spatialReference.IsPseudoMercator())
+        else if (spatialReference.IsWebMercator())
         {
             wkt = CoordinateHelper.GetLocationLabel(spatialReference);
         }

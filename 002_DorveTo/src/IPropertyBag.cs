@@ -14,6 +14,8 @@ internal interface IPropertyBag : IDisposable
     bool IsLocked();
     bool IsReadOnly();
     bool IsHidden();
+    bool IsWebMercator();
+    int GetEpsgCode();
     int GetDepth();
     int GetWidth();
     int GetHeight();
