@@ -76,18 +76,24 @@ internal sealed class AsyncDelegateStep : BackgroundJob
         await stepDelegate(this);
     }
 
-    public override async Task<TResult> ExecuteAsync3<TResult>()
+    public override async Task<TResult> RequestAsync<TResult>()
     {
-        bndi = bndi - 1;
+        WaitCount = WaitCount - 1;
         await ProcessAsync();
         return default(TResult);
+    }
+
+    public override TResult WaitFor<TResult>(float timeout)
+    {
+        WaitCount--;
+        return WaitForValue<TResult>(timeout, default(TResult));
     }
 
     /// <summary>
     /// Waits only if not yet finished. Returns the default while still pending, otherwise the given
     /// value.
     /// </summary>
-    public override TResult WaitAndGetResult<TResult>(float timeout, TResult value)
+    public override TResult WaitForValue<TResult>(float timeout, TResult value)
     {
         if (!IsFinished())
         {

@@ -41,12 +41,12 @@ internal sealed class BlockLayerTarget : BlockSource, IItemSelectionState
         return this.hoveredItem;
     }
 
-    Vector32 IItemSelectionState.GetAnchorPoint()
+    Vector32 IItemSelectionState.GetCurrentItem()
     {
         return this.anchorPoint;
     }
 
-    Vector32? IItemSelectionState.GetCenterPoint()
+    Vector32? IItemSelectionState.GetPreviousItem()
     {
         return this.centerPoint;
     }

@@ -2,38 +2,40 @@ using System.Globalization;
 
 /// <summary>
 /// Static access point for culture settings; every getter returns null until SetProvider is called.
+/// The getters follow the order in which ICultureSetter.ApplyCultures hands the cultures to
+/// CultureSettings (culture, UI, number, date).
 /// </summary>
 internal static class CultureService
 {
-	private static hvd provider;
+	private static CultureSettings provider;
 
-	private static hvd GetProvider()
+	private static CultureSettings GetProvider()
 	{
 		return provider;
 	}
 
-	public static void SetProvider(hvd a)
+	public static void SetProvider(CultureSettings a)
 	{
 		provider = a;
 	}
 
 	public static CultureInfo GetCulture()
 	{
-		return GetProvider()?.__n3f5d2977291e6d382141874f();
+		return GetProvider()?.GetCurrentUiCulture();
 	}
 
 	public static CultureInfo GetUiCulture()
 	{
-		return GetProvider()?.__nc425e9ed2f2582d336e3cc21();
+		return GetProvider()?.GetCurrentCulture();
 	}
 
 	public static CultureInfo GetNumberCulture()
 	{
-		return GetProvider()?.__n1c58cb703b2e6156ef8ff7ef();
+		return GetProvider()?.GetDefaultUiCulture();
 	}
 
 	public static CultureInfo GetDateCulture()
 	{
-		return GetProvider()?.__n8703195626eaa2a16233db68();
+		return GetProvider()?.GetDefaultCulture();
 	}
 }

@@ -25,6 +25,9 @@ internal sealed class CultureSettings : ICultureProvider, ICultureSetter
 
         SetCurrentUiCulture(uiCulture);
         SetCurrentCulture(cultureInfo);
+
+        // The static culture access point reads this instance.
+        CultureService.SetProvider(this);
     }
 
     /// <summary>

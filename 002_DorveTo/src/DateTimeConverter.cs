@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using Newtonsoft.Json;
 
 /// <summary>
 /// Reads and writes DateTime and DateTimeOffset as JSON, using an optional format, culture and
@@ -73,7 +74,7 @@ internal sealed class DateTimeConverter : DateAwareConverter
         }
         else
         {
-            throw new ApiException(MessageFormatter.Format(StringResolver.ResolveString(-1973362835), CultureInfo.InvariantCulture, JsonTypeHelper.GetObjectType(value)));
+            throw new ApiException(MessageFormatter.FormatWith(StringResolver.ResolveString(-1973362835), CultureInfo.InvariantCulture, JsonTypeHelper.GetObjectType(value)));
         }
 
         writer.WriteValue(text);
@@ -84,11 +85,11 @@ internal sealed class DateTimeConverter : DateAwareConverter
         var isNullable = JsonTypeHelper.IsNullableType(objectType);
 
         // JSON null is accepted only when the target type is nullable.
-        if (reader.GetTokenType() == Microsoft.Identity.Json.JsonToken.Null)
+        if (reader.TokenType == JsonToken.Null)
         {
             if (!isNullable)
             {
-                throw ApiException.Create(reader, MessageFormatter.Format(StringResolver.ResolveString(-1973363776), CultureInfo.InvariantCulture, objectType));
+                throw ApiException.Create(reader, MessageFormatter.FormatWith(StringResolver.ResolveString(-1973363776), CultureInfo.InvariantCulture, objectType));
             }
 
             return null;
@@ -99,7 +100,7 @@ internal sealed class DateTimeConverter : DateAwareConverter
 
         // A value the reader already parsed is converted, not parsed again. Converting a
         // DateTimeOffset to a DateTime drops its offset.
-        if (reader.GetTokenType() == Microsoft.Identity.Json.JsonToken.Date)
+        if (reader.TokenType == JsonToken.Date)
         {
             if (targetType == typeof(DateTimeOffset))
             {
@@ -120,9 +121,9 @@ internal sealed class DateTimeConverter : DateAwareConverter
             return reader.Value;
         }
 
-        if (reader.GetTokenType() != Microsoft.Identity.Json.JsonToken.String)
+        if (reader.TokenType != JsonToken.String)
         {
-            throw ApiException.Create(reader, MessageFormatter.Format(StringResolver.ResolveString(-1973366592), CultureInfo.InvariantCulture, reader.GetTokenType()));
+            throw ApiException.Create(reader, MessageFormatter.FormatWith(StringResolver.ResolveString(-1973366592), CultureInfo.InvariantCulture, reader.TokenType));
         }
 
         var text = reader.Value.ToString();

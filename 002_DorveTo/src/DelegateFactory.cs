@@ -60,19 +60,19 @@ internal sealed class DelegateFactory : MemberAccessorFactory
         return () => (T)constructor.Invoke(null);
     }
 
-    public override Func<T, object> CreatePropertyGetter<T>(PropertyInfo property)
+    public override Func<T, object> CreateGetter<T>(PropertyInfo property)
     {
         ArgumentGuard.NotNull(property, StringResolver.ResolveString(-1973195332));
         return target => property.GetValue(target, null);
     }
 
-    public override Func<T, object> CreateFieldGetter<T>(FieldInfo field)
+    public override Func<T, object> CreateGetter<T>(FieldInfo field)
     {
         ArgumentGuard.NotNull(field, StringResolver.ResolveString(-1973195430));
         return target => field.GetValue(target);
     }
 
-    public override Action<T, object> CreateFieldSetter<T>(FieldInfo field)
+    public override Action<T, object> CreateSetter<T>(FieldInfo field)
     {
         ArgumentGuard.NotNull(field, StringResolver.ResolveString(-1973195430));
         // When T is a value type, the target is boxed as a copy, so the caller's struct keeps its
@@ -80,7 +80,7 @@ internal sealed class DelegateFactory : MemberAccessorFactory
         return (target, value) => field.SetValue(target, value);
     }
 
-    public override Action<T, object> CreatePropertySetter<T>(PropertyInfo property)
+    public override Action<T, object> CreateSetter<T>(PropertyInfo property)
     {
         ArgumentGuard.NotNull(property, StringResolver.ResolveString(-1973195332));
         // The index argument is null, so only non-indexed properties can be set.

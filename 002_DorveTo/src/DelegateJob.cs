@@ -81,19 +81,19 @@ internal sealed class DelegateJob<T> : BackgroundJob
         result = await body(this);
     }
 
-    public override Task<TResult> ToTask<TResult>()
+    public override Task<TResult> RequestAsync<TResult>()
     {
-        UseCount--;
+        WaitCount--;
         return (Task<TResult>)(object)ExecuteAsync2();
     }
 
-    public override TResult GetResult<TResult>(float timeout)
+    public override TResult WaitFor<TResult>(float timeout)
     {
-        UseCount--;
-        return GetResult<TResult>(timeout, default(TResult));
+        WaitCount--;
+        return WaitForValue<TResult>(timeout, default(TResult));
     }
 
-    public override TResult GetResult<TResult>(float timeout, TResult defaultValue)
+    public override TResult WaitForValue<TResult>(float timeout, TResult defaultValue)
     {
         if (!IsFinished())
         {

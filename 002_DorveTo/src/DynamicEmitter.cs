@@ -250,7 +250,7 @@ internal sealed class DynamicEmitter : MemberAccessorFactory
         ILGeneratorExtensions.EmitReturn(generator);
     }
 
-    public override Func<T, object> CreatePropertyGetter<T>(PropertyInfo property)
+    public override Func<T, object> CreateGetter<T>(PropertyInfo property)
     {
         DynamicMethod dynamicMethod = CreateDynamicMethod(StringResolver.ResolveString(-1973196330) + property.Name, typeof(object), new Type[] { typeof(T) }, property.DeclaringType);
         ILGenerator generator = dynamicMethod.GetILGenerator();
@@ -277,7 +277,7 @@ internal sealed class DynamicEmitter : MemberAccessorFactory
         ILGeneratorExtensions.EmitReturn(generator);
     }
 
-    public override Func<T, object> CreateFieldGetter<T>(FieldInfo field)
+    public override Func<T, object> CreateGetter<T>(FieldInfo field)
     {
         // A const field has no storage to load. Its value is read once by reflection and captured.
         if (field.IsLiteral)
@@ -308,7 +308,7 @@ internal sealed class DynamicEmitter : MemberAccessorFactory
         ILGeneratorExtensions.EmitReturn(generator);
     }
 
-    public override Action<T, object> CreateFieldSetter<T>(FieldInfo field)
+    public override Action<T, object> CreateSetter<T>(FieldInfo field)
     {
         DynamicMethod dynamicMethod = CreateDynamicMethod(StringResolver.ResolveString(-1973196415) + field.Name, null, new Type[] { typeof(T), typeof(object) }, field.DeclaringType);
         ILGenerator generator = dynamicMethod.GetILGenerator();
@@ -341,7 +341,7 @@ internal sealed class DynamicEmitter : MemberAccessorFactory
         ILGeneratorExtensions.EmitReturn(generator);
     }
 
-    public override Action<T, object> CreatePropertySetter<T>(PropertyInfo property)
+    public override Action<T, object> CreateSetter<T>(PropertyInfo property)
     {
         DynamicMethod dynamicMethod = CreateDynamicMethod(StringResolver.ResolveString(-1973196415) + property.Name, null, new Type[] { typeof(T), typeof(object) }, property.DeclaringType);
         ILGenerator generator = dynamicMethod.GetILGenerator();

@@ -32,7 +32,7 @@ internal sealed class SelectionSyncBehavior
 
         subscriptions.Add(
             new ObservableSubscription< ObservableBoolean >(
-                serviceLocator.GetConverter().__nae5e1d14f47ea157a25df9e2(),
+                serviceLocator.GetConverter().FailedStream(),
                 e =>
                 {
                     ApplySelectionGroup();
@@ -131,7 +131,7 @@ internal sealed class SelectionSyncBehavior
         // update is made.
         if( selectionGroup.GetItems() is null )
         {
-            entityVisitor.__n53edc3dcd009715725768c3f( new IPropertyProvider[] { selectionGroup.SelectedItem } );
+            entityVisitor.Visit( new IPropertyProvider[] { selectionGroup.SelectedItem } );
 
             return;
         }

@@ -39,7 +39,7 @@ internal sealed class SelectionStore
 
         // Items removed from the observable list are dropped from the selection whole. One
         // snapshot is published, and only if at least one was dropped.
-        observableList.__n0b65c2d13f482362b36fef82().Subscribe(
+        observableList.ObserveChanges().Subscribe(
             h =>
             {
                 bool atLeastOneItemWasRemoved = false;

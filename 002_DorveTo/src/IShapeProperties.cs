@@ -12,7 +12,7 @@ internal interface IShapeProperties
 
     Vector34 GetMaterial();
 
-    void SetVertices(List<ShapeVertex> vertices);
+    void SetContent(List<HslTextParseResult> items);
 
     void SetMaterial(Vector34 material);
 

@@ -25,6 +25,14 @@ internal static class JsonTypeHelper
     }
 
     /// <summary>
+    /// The runtime type of a value, or null for null.
+    /// </summary>
+    public static Type GetObjectType(object value)
+    {
+        return value?.GetType();
+    }
+
+    /// <summary>
     /// True for Nullable&lt;T&gt;.
     /// </summary>
     public static bool IsNullableType(Type type)
