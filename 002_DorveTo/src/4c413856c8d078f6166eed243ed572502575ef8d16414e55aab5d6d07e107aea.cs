@@ -1,2 +1,2 @@
 public delegate void SessionEventHandler(
-    SessionEvent sessionEvent);
+    Microsoft.Identity.Client.TokenCacheNotificationArgs sessionEvent);

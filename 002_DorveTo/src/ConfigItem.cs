@@ -4,7 +4,7 @@ using App.Views;
 /// Base for configuration entries: plain get/set pairs over private fields with no validation, so
 /// any value, including null, is stored as given.
 /// </summary>
-public abstract class ConfigItem
+internal abstract class ConfigItem
 {
     private string name;
     private string label;

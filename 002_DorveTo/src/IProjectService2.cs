@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 /// Project storage; it also acts as both binary stores, so state bytes written here and through
 /// IBinaryStore are the same.
 /// </summary>
-internal interface IProjectService2 : IBinaryStateStore, IBinaryStore
+internal interface IProjectService2 : ISessionEventSource, IBinaryStore
 {
     ProjectSettings GetProjectSettings();
     IByteStore GetSessionState();
@@ -27,9 +27,9 @@ internal interface IProjectService2 : IBinaryStateStore, IBinaryStore
     /// </summary>
     Task<bool?> CheckStatus(CacheContext context, string name);
     void SetActive(string name);
-    Task ExportSnapshot(SessionEvent sessionEvent);
-    Task ExportReport(SessionEvent sessionEvent);
-    Task ExportArchive(SessionEvent sessionEvent);
+    Task ExportSnapshot(Microsoft.Identity.Client.TokenCacheNotificationArgs sessionEvent);
+    Task ExportReport(Microsoft.Identity.Client.TokenCacheNotificationArgs sessionEvent);
+    Task ExportArchive(Microsoft.Identity.Client.TokenCacheNotificationArgs sessionEvent);
     bool IsOnline();
     bool IsLoaded();
     bool IsDirty();

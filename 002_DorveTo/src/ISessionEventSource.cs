@@ -10,9 +10,9 @@ public interface ISessionEventSource
     /// interface.
     /// </summary>
     void AddEndHandler(SessionEventHandler handler);
-    void AddAsyncHandler(System.Func<SessionEvent, System.Threading.Tasks.Task> handler);
-    void RemoveAsyncHandler(System.Func<SessionEvent, System.Threading.Tasks.Task> handler);
-    void NotifyAsyncHandler(System.Func<SessionEvent, System.Threading.Tasks.Task> handler);
+    void AddAsyncHandler(System.Func<Microsoft.Identity.Client.TokenCacheNotificationArgs, System.Threading.Tasks.Task> handler);
+    void RemoveAsyncHandler(System.Func<Microsoft.Identity.Client.TokenCacheNotificationArgs, System.Threading.Tasks.Task> handler);
+    void NotifyAsyncHandler(System.Func<Microsoft.Identity.Client.TokenCacheNotificationArgs, System.Threading.Tasks.Task> handler);
     [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
     byte[] GetStateBytes();
     [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]

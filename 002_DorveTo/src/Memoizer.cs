@@ -14,7 +14,7 @@ Memoizer<TKey, TValue>
   Memoizer(
     Func<TKey, TValue> factory)
   {
-    ArgumentGuard.aama(
+    ArgumentGuard.NotNull(
       factory,
       StringResolver.ResolveString(-1973192206));
 

@@ -1,0 +1,6 @@
+/// <summary>
+/// The handler that a ConfigItem keeps.
+/// </summary>
+internal sealed class ActionHandler
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// The selection that an IHandlerFacade handles.
+/// </summary>
+internal sealed class Selection3
+{
+}
