@@ -147,13 +147,13 @@ internal sealed class ColorStyleVisitor : ItemVisitorBase2
             fill.SetAnnotationColor(_color);
             if (_color.HasValue)
             {
-                if (fill.GetOwner() != null)
+                if (fill.GetLabel() != null)
                 {
-                    _edgeColorizer.SetLabelColor(fill.GetOwner(), _color.Value);
+                    _edgeColorizer.SetLabelColor(fill.GetLabel(), _color.Value);
                 }
-                if (fill.GetChildren() != null)
+                if (fill.GetGridLabels() != null)
                 {
-                    foreach (ChildItem child in fill.GetChildren().Values)
+                    foreach (ChildItem child in fill.GetGridLabels().Values)
                     {
                         if (child != null)
                         {
@@ -174,9 +174,9 @@ internal sealed class ColorStyleVisitor : ItemVisitorBase2
         if (_color != GetCurrentColor())
         {
             layer.SetAnnotationColor(_color);
-            if (layer.GetOwner() != null && _color.HasValue)
+            if (layer.GetLabel() != null && _color.HasValue)
             {
-                _edgeColorizer.SetLabelColor(layer.GetOwner(), _color.Value);
+                _edgeColorizer.SetLabelColor(layer.GetLabel(), _color.Value);
             }
             SetColorChanged(true);
         }

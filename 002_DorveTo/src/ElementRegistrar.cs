@@ -110,7 +110,7 @@ internal sealed class ElementRegistrar : ItemVisitor2
 		if (!terrain.IsReadOnly())
 		{
 			BranchItemModel branch = (BranchItemModel)terrain;
-			ElementGroup outline = MeshExtensions.TraceOutline(branch.GetGeometry());
+			ElementGroup outline = MeshExtensions.TraceOutline(branch.GetTerrainSource());
 			ItemGroup group = outline == null ? null : SurveyItemFactory.ToItemGroup(outline);
 			// A mesh with no traceable outline still gets an empty area list and a null dimension,
 			// so later readers see a defined state.
@@ -206,7 +206,7 @@ internal sealed class ElementRegistrar : ItemVisitor2
 		if (!composite.IsReadOnly())
 		{
 			FillElement fill = (FillElement)composite;
-			fill.SetParentLayer(_featureLookup.FindParentLayer(fill));
+			fill.SetFeatures(_featureLookup.CreateHighlight(fill));
 			fill.SetRegistered(true);
 			TrackElement(fill);
 		}
@@ -217,10 +217,10 @@ internal sealed class ElementRegistrar : ItemVisitor2
 		if (!scoped.IsReadOnly())
 		{
 			LayerNode node = (LayerNode)scoped;
-			node.SetParentLayer(_featureLookup.FindParentLayer(node));
-			Tuple<List<IVisibleElement>, IVisibleColorItem> children = _featureLookup.FindChildren(node);
-			node.SetChildren(children.Item1);
-			node.SetOutline(children.Item2);
+			node.SetFeatures(_featureLookup.CreateHighlight(node));
+			Tuple<List<IVisibleElement>, IVisibleColorItem> children = _featureLookup.CreateLayerShapes(node);
+			node.SetParts(children.Item1);
+			node.SetHighlight(children.Item2);
 			node.SetRegistered(true);
 			TrackElement(node);
 		}

@@ -430,7 +430,7 @@ internal sealed class GroupLayerRegistry : IEventStreamProvider, IIndexedSource,
 
             IEnumerable<CutFillStyleSettings> settingsList = shapesByGroup[groupId][typeof(ICompositeItem)]
                 .Select(shape => (CutFillStyleSettings)shape)
-                .Where(settings => settings.ShowLabels());
+                .Where(settings => settings.ShowsVolume());
             foreach (CutFillStyleSettings settings in settingsList)
             {
                 settings.Accept(visitor);
@@ -438,7 +438,7 @@ internal sealed class GroupLayerRegistry : IEventStreamProvider, IIndexedSource,
 
             IEnumerable<LayerNode> nodes = shapesByGroup[groupId][typeof(IScopedItem)]
                 .Select(shape => (LayerNode)shape)
-                .Where(node => node.ShowLabels() || node.IsActive());
+                .Where(node => node.ShowsVolume() || node.IsActive());
             foreach (LayerNode node in nodes)
             {
                 node.Accept(visitor);
@@ -819,7 +819,7 @@ internal sealed class GroupLayerRegistry : IEventStreamProvider, IIndexedSource,
                 graphicsLayer.Visit(part);
             }
 
-            Tuple<List<IVisibleElement>, IVisibleColorItem> parts = featureLookup.CreateFilterParts(node);
+            Tuple<List<IVisibleElement>, IVisibleColorItem> parts = featureLookup.CreateLayerShapes(node);
             node.SetParts(parts.Item1);
             node.SetHighlight(parts.Item2);
             if (node.GetHighlight() != null)

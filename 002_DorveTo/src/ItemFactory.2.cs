@@ -461,7 +461,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
 
     private Func<Func<object>> SetStockpileMaterial(LayerNode node, int? material)
     {
-        var state = new ContourDeferral { Owner = this, Source = node, Material = node.GetStockpileMaterial() };
+        var state = new ContourDeferral { Owner = this, Source = node, Material = node.GetOptionalIndex() };
         node.SetStockpileMaterial(material);
         ankg.ApplyFilter(node);
         ankk.RegisterChange(node, PropertyType.StockpileMaterial);

@@ -122,7 +122,7 @@ internal sealed class LabelMoveVisitor : ItemVisitor2
             }
 
             // Child elements are selected even when the node is hidden or has no features.
-            foreach (IVisibleElement element in node.GetChildElements())
+            foreach (IVisibleElement element in node.GetParts())
             {
                 _layer.SetSelected(element, _isSelected);
             }
@@ -175,14 +175,14 @@ internal sealed class LabelMoveVisitor : ItemVisitor2
             // visible ones, and a null source is skipped.
             if (branch.IsVisible)
             {
-                foreach (IVisibleElement element in branch.GetElements())
+                foreach (IVisibleElement element in branch.GetAreas())
                 {
                     _colorizer.SetFramesVisible(element, _isSelected);
                 }
 
-                if (branch.GetSource() != null)
+                if (branch.GetDimension() != null)
                 {
-                    _colorizer.SetItemVisible(branch.GetSource(), _isSelected);
+                    _colorizer.SetItemVisible(branch.GetDimension(), _isSelected);
                 }
             }
         }

@@ -238,8 +238,8 @@ internal sealed class ShapeBuilder : FeatureLookup, ILabelBuilder
             // Without a surface, the node's single point list serves both as the area boundary and
             // as the dimension path.
             endPoints =
-                new List<ReadOnlyPointList>() { node.GetPointList(), };
-            fieldPath = SurveyItemFactory.CreateGroup(node.GetPointList());
+                new List<ReadOnlyPointList>() { node.GetOutline(), };
+            fieldPath = SurveyItemFactory.CreateGroup(node.GetOutline());
         }
 
         // 点位到画面对象的转换

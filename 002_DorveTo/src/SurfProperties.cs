@@ -26,6 +26,11 @@ internal sealed class CutFillStyleSettings : FillElement, ICompositeItem, Highli
     public void SetImageTransparency(float value) => GetProperties()[PropertyType.ImageTransparency].Value = value;
 
     /// <summary>
+    /// Reads the value stored under ImageTransparency.
+    /// </summary>
+    public double GetOpacity() => GetImageTransparency();
+
+    /// <summary>
     /// The value returned here is the one stored under MinCutColor, the same key SetMinCutColor
     /// writes.
     /// </summary>
@@ -84,6 +89,11 @@ internal sealed class CutFillStyleSettings : FillElement, ICompositeItem, Highli
     public void SetShowSpotHeightAnnotations(bool value) => GetProperties()[PropertyType.ShowSpotHeightAnnotations].Value = value;
 
     /// <summary>
+    /// Reads the value stored under ShowSpotHeightAnnotations.
+    /// </summary>
+    public bool HasShadow() => GetShowSpotHeightAnnotations();
+
+    /// <summary>
     /// Reads the value stored under SpotHeightSpacing, the key SetSpotHeightSpacing writes.
     /// </summary>
     public double GetRotation() => (double)GetProperties()[PropertyType.SpotHeightSpacing].Value;
@@ -94,15 +104,14 @@ internal sealed class CutFillStyleSettings : FillElement, ICompositeItem, Highli
     /// Bold when any one of the three holds, so turning on spot height annotations alone is enough
     /// to make this item bold.
     /// </summary>
-    public override bool IsBold() => IsConfigured() || IsActive() || GetShowSpotHeightAnnotations();
+    public override bool IsBold() => ShowsVolume() || IsActive() || GetShowSpotHeightAnnotations();
 
     /// <summary>
-    /// All three visitor entry points go to WriteTheme, so each kind of visitor handles this item
-    /// the same way.
+    /// All three visitor entry points take this item as a cut/fill map.
     /// </summary>
     protected override void Accept(ItemVisitor3 visitor)
     {
-        visitor.WriteTheme(this);
+        visitor.VisitComposite(this);
     }
 
     /// <summary>
@@ -115,12 +124,12 @@ internal sealed class CutFillStyleSettings : FillElement, ICompositeItem, Highli
 
     void ILabelSource.Accept(NodeVisitor visitor)
     {
-        visitor.WriteTheme(this);
+        visitor.Visit((ICompositeItem)this);
     }
 
     protected override void Accept(ItemVisitor2 visitor)
     {
-        visitor.WriteTheme(this);
+        visitor.Visit((ICompositeItem)this);
     }
 }
 

@@ -147,13 +147,13 @@ internal sealed class TextSizeVisitor : ItemVisitorBase2
             fill.SetAnnotationSize(_textSize);
             if (_textSize.HasValue)
             {
-                if (fill.GetAnnotation() != null)
-                    _colorizer.SetLabelSize(fill.GetAnnotation(), _textSize.Value);
+                if (fill.GetLabel() != null)
+                    _colorizer.SetLabelSize(fill.GetLabel(), _textSize.Value);
 
-                if (fill.GetChildren() != null)
+                if (fill.GetGridLabels() != null)
                 {
                     // Null children are skipped rather than passed to the colorizer.
-                    foreach (ChildItem child in fill.GetChildren().Values)
+                    foreach (ChildItem child in fill.GetGridLabels().Values)
                     {
                         if (child != null)
                             _colorizer.SetLabelSize(child, _textSize.Value);
@@ -174,8 +174,8 @@ internal sealed class TextSizeVisitor : ItemVisitorBase2
         if (_textSize != GetCurrentTextSize())
         {
             node.SetAnnotationSize(_textSize);
-            if (node.GetAnnotation() != null && _textSize.HasValue)
-                _colorizer.SetLabelSize(node.GetAnnotation(), _textSize.Value);
+            if (node.GetLabel() != null && _textSize.HasValue)
+                _colorizer.SetLabelSize(node.GetLabel(), _textSize.Value);
 
             SetChanged(true);
         }

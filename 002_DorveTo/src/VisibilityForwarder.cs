@@ -66,12 +66,12 @@ internal sealed class VisibilityForwarder : IItemVisibility
         LayerNode node = (LayerNode)item;
         // Layer visibility is applied only when the node has a group; its elements are always
         // updated.
-        if (node.GetGroup() != null)
+        if (node.GetHighlight() != null)
         {
-            colorizer.ApplyLayerVisibility(node.GetGroup(), visible);
+            colorizer.ApplyLayerVisibility(node.GetHighlight(), visible);
         }
 
-        foreach (IVisibleElement element in node.GetElements())
+        foreach (IVisibleElement element in node.GetParts())
         {
             colorizer.SetFramesVisible(element, visible);
         }
