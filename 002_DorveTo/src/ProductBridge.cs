@@ -26,6 +26,22 @@ internal sealed class ProductBridge
     private readonly IObservable<List<DropboxEntry>> m_TerrainCreatorAntennaVertexListChangedSubject;
     private readonly string m_ProductApplicationDataFilePath;
 
+    /// <summary>
+    /// The catalog keeps its lists as settings: the Dropbox project lists of each product, and the
+    /// recently opened paths, read back as they were stored.
+    /// </summary>
+    public ProductBridge(EventBus eventBus)
+    {
+        m_EventBus = eventBus;
+        m_StringDataStore = new SecureStringBridge(GetInitialPassword);
+        m_RecentlyOpenedProjectPathList = new List<string>();
+        m_DorveToReferenceVertexListChangedSubject = eventBus.Cache(SecondarySetting.DorveToReferenceVertexList, new List<DropboxEntry>());
+        m_TerrainCreatorReferenceVertexListChangedSubject = eventBus.Cache(SecondarySetting.TerrainCreatorReferenceVertexList, new List<DropboxEntry>());
+        m_DorveToAntennaVertexListChangedSubject = eventBus.Cache(SecondarySetting.DorveToAntennaVertexList, new List<DropboxEntry>());
+        m_TerrainCreatorAntennaVertexListChangedSubject = eventBus.Cache(SecondarySetting.TerrainCreatorAntennaVertexList, new List<DropboxEntry>());
+        eventBus.Cache(SecondarySetting.RecentlyOpenedProjectPathList, new string[0]).Subscribe(SetM_RecentlyOpenedProjectPathListBySerialization);
+    }
+
     private IObservable<string> ProjectSelectedSubject => m_ProjectSelectedSubject;
     private IObservable<string> ProjectCreatedSubject => m_ProjectCreatedSubject;
     private IObservable<string> ProjectSavedSubject => m_ProjectSavedSubject;

@@ -9,7 +9,7 @@ internal sealed class ShutdownService : IAsyncCheck
 
     async global::System.Threading.Tasks.Task<bool> IAsyncCheck.CheckAsync()
     {
-        return await taskRunner.__n61a9a8500e096b42cdc097d8();
+        return await taskRunner.ExecuteWithResultAsync();
     }
 
     void IAsyncCheck.Begin()
