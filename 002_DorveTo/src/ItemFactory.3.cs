@@ -168,28 +168,28 @@ internal sealed partial class ItemFactory
     /// PerformUndoableAction. The cast assumes the runtime type matches; a different type throws
     /// InvalidCastException before any action is recorded.
     /// </summary>
-    void IEntityVisitor.Visit(PointElement item)
+    void IEntityVisitor.Remove(PointElement item)
     {
         var index = ankd.GetItemIndex(item);
         var updater = BuildPointChange((PointSymbolItem)item, index);
         ankk.PerformUndoableAction(updater);
     }
 
-    void IEntityVisitor.Visit(IStyledItem item)
+    void IEntityVisitor.Remove(IStyledItem item)
     {
         var index = ankd.GetItemIndex(item);
         var updater = BuildLineChange((PolylineProperties)item, index);
         ankk.PerformUndoableAction(updater);
     }
 
-    void IEntityVisitor.Visit(IStrokeStyleProvider item)
+    void IEntityVisitor.Remove(IStrokeStyleProvider item)
     {
         var index = ankd.GetItemIndex(item);
         var updater = BuildPolygonChange((StyledProjectItem)item, index);
         ankk.PerformUndoableAction(updater);
     }
 
-    void IEntityVisitor.Visit(IMarkerStyle item)
+    void IEntityVisitor.Remove(IMarkerStyle item)
     {
         // The compound scope groups everything recorded inside it into one undo step; disposing it
         // closes the group even if the builder throws.
@@ -201,7 +201,7 @@ internal sealed partial class ItemFactory
         }
     }
 
-    void IEntityVisitor.Visit(IScalableItem item)
+    void IEntityVisitor.Remove(IScalableItem item)
     {
         using (ankk.BeginCompoundAction())
         {
@@ -218,7 +218,7 @@ internal sealed partial class ItemFactory
         }
     }
 
-    void IEntityVisitor.Visit(IColorLayer item)
+    void IEntityVisitor.Remove(IColorLayer item)
     {
         using (ankk.BeginCompoundAction())
         {
@@ -228,7 +228,7 @@ internal sealed partial class ItemFactory
         }
     }
 
-    void IEntityVisitor.Visit(ITerrainSource item)
+    void IEntityVisitor.Remove(ITerrainSource item)
     {
         using (ankk.BeginCompoundAction())
         {
@@ -240,7 +240,7 @@ internal sealed partial class ItemFactory
         }
     }
 
-    void IEntityVisitor.Visit(IDocumentModel2 item)
+    void IEntityVisitor.Remove(IDocumentModel2 item)
     {
         using (ankk.BeginCompoundAction())
         {
@@ -251,21 +251,21 @@ internal sealed partial class ItemFactory
         }
     }
 
-    void IEntityVisitor.Visit(AccountEvent item)
+    void IEntityVisitor.Remove(AccountEvent item)
     {
         var index = ankd.GetItemIndex(item);
         var updater = BuildItemChange((DrawingPropertySet)item, index);
         ankk.PerformUndoableAction(updater);
     }
 
-    void IEntityVisitor.Visit(PositionItem item)
+    void IEntityVisitor.Remove(PositionItem item)
     {
         var index = ankd.GetItemIndex(item);
         var updater = BuildItemChange((PositionedItem)item, index);
         ankk.PerformUndoableAction(updater);
     }
 
-    void IEntityVisitor.Visit(ICompositeItem item)
+    void IEntityVisitor.Remove(ICompositeItem item)
     {
         using (ankk.BeginCompoundAction())
         {
@@ -275,35 +275,35 @@ internal sealed partial class ItemFactory
         }
     }
 
-    void IEntityVisitor.Visit(IScopedItem item)
+    void IEntityVisitor.Remove(IScopedItem item)
     {
         var index = ankd.GetItemIndex(item);
         var updater = BuildContourChange((LayerNode)item, index);
         ankk.PerformUndoableAction(updater);
     }
 
-    void IEntityVisitor.Visit(IPointSymbol item)
+    void IEntityVisitor.Remove(IPointSymbol item)
     {
         var index = ankd.GetItemIndex(item);
         var updater = BuildGridChange((BorderElement)item, index);
         ankk.PerformUndoableAction(updater);
     }
 
-    void IEntityVisitor.Visit(IStyledLayer item)
+    void IEntityVisitor.Remove(IStyledLayer item)
     {
         var index = ankd.GetItemIndex(item);
         var updater = BuildElevationChange((Callout)item, index);
         ankk.PerformUndoableAction(updater);
     }
 
-    void IEntityVisitor.Visit(AreaResult item)
+    void IEntityVisitor.Remove(AreaResult item)
     {
         var index = ankd.GetItemIndex(item);
         var updater = BuildSpotChange((AreaItemData)item, index);
         ankk.PerformUndoableAction(updater);
     }
 
-    void IEntityVisitor.VisitItem(IPropertyProvider item)
+    void IEntityVisitor.Remove(IPropertyProvider item)
     {
         ApplyItem(item);
     }
@@ -312,7 +312,7 @@ internal sealed partial class ItemFactory
     /// Works on a copy, so changes to the caller's sequence during the loop do not affect it. Items
     /// are applied in their original order; an empty sequence does nothing.
     /// </summary>
-    void IEntityVisitor.Visit(IEnumerable<IPropertyProvider> items)
+    void IEntityVisitor.Remove(IEnumerable<IPropertyProvider> items)
     {
         var remaining = items.ToList();
         while (remaining.Any())

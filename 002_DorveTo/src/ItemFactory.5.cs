@@ -15,7 +15,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
     /// Creates a surface from a 2D polygon and offset. Returns null, with nothing reported or
     /// queued, if the geometry cannot be imported.
     /// </summary>
-    IDocumentModel2 IItemFactory.CreateSurface(string name, int? number, int layerId,
+    IDocumentModel2 IItemFactory.CreateDocumentModel(string name, int? number, int layerId,
         int terrainStateId, bool isVisible, ReadOnlyPointList polygon2D, int readOrder, double offset)
     {
         // Validation, extent reporting, id allocation and queuing all run under the model's read

@@ -163,7 +163,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         var update = this.ApplySymbolSize((PointSymbolItem)point, value);
         this.undoManager.Record(update);
     }
-    void IStyleWriter.SetPointElevationVisible(PointElement point, bool value)
+    void IStyleWriter.SetPointVisible(PointElement point, bool value)
     {
         var update = this.SetElevationAnnotationVisible((PointSymbolItem)point, value);
         this.undoManager.Record(update);
@@ -264,7 +264,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         var update = this.SetLineThickness((PolylineProperties)line, value);
         this.undoManager.Record(update);
     }
-    void IStyleWriter.SetAreaFrames(IStyledLayer layer, ReadOnlyFrameList value)
+    void IStyleWriter.SetAreaGeometry(IStyledLayer layer, ReadOnlyFrameList value)
     {
         var update = this.SetProfileLine((Callout)layer, value);
         this.undoManager.Record(update);
@@ -320,7 +320,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
             this.undoManager.Record(update);
         }
     }
-    void IStyleWriter.SetArrowInterval(IMarkerStyle style, double value)
+    void IStyleWriter.SetArrowHeadSize(IMarkerStyle style, double value)
     {
         var update = this.SetContourInterval((TinSurfaceStyle)style, value);
         this.undoManager.Record(update);
@@ -422,7 +422,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
             this.undoManager.Record(update);
         }
     }
-    void IStyleWriter.SetMarkerTransparency(IColorLayer layer, float value)
+    void IStyleWriter.SetMarkerSize(IColorLayer layer, float value)
     {
         var update = this.BuildTransparencyChange((BorderNode)layer, value);
         this.undoManager.Record(update);
@@ -463,7 +463,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         var update = this.BuildCutFillDifferenceChange((CutFillStyleSettings)item, upperCut, lowerCut, lowerFill, upperFill);
         this.undoManager.Record(update);
     }
-    void IStyleWriter.SetStrokeColors(ICompositeItem item, Color first, Color second, Color third, Color fourth)
+    void IStyleWriter.SetColors(ICompositeItem item, Color first, Color second, Color third, Color fourth)
     {
         var update = this.BuildCutFillColorChange((CutFillStyleSettings)item, first, second, third, fourth);
         this.undoManager.Record(update);
@@ -486,7 +486,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
             this.undoManager.Record(update);
         }
     }
-    void IStyleWriter.EnableLayerEntry(HighlightFeature feature, Guid id)
+    void IStyleWriter.SetParentLayerId(HighlightFeature feature, Guid id)
     {
         var closure = new CheckedClosure();
         closure.Id = id;
@@ -500,7 +500,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
             this.undoManager.Record(update);
         }
     }
-    void IStyleWriter.SetStrokeAnnotationVisible(ICompositeItem item, bool value)
+    void IStyleWriter.SetFillVisible(ICompositeItem item, bool value)
     {
         var update = this.SetVolumeAnnotationVisible((CutFillStyleSettings)item, value);
         this.undoManager.Record(update);
@@ -510,7 +510,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         var update = this.SetSpotHeightAnnotationsVisible((CutFillStyleSettings)item, value);
         this.undoManager.Record(update);
     }
-    void IStyleWriter.SetStrokeSpacing(ICompositeItem item, double value)
+    void IStyleWriter.SetOpacity(ICompositeItem item, double value)
     {
         // Equal spacing records no undo step. This is an exact double comparison.
         if (value != item.GetRotation())

@@ -281,7 +281,7 @@ internal sealed class LayerItemManager : IOptionCatalog
 						mdai);
 				if (pullingLayerUntilAllDeletedFinish)
 				{
-					identityToNameMap.RemoveAll(layers);
+					identityToNameMap.Remove(layers);
 				}
 				else
 				{

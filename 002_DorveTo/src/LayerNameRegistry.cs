@@ -172,7 +172,7 @@ internal sealed class LayerNameRegistry : IPositionProvider, IListSelection, IHo
     // *********************************************************************
     // Implementing interface IProjectNamingSettings
     // *********************************************************************
-    void IProjectNamingSettings.SetItemDescriptor(ProjectItemType a_itemType, string a_value)
+    void IProjectNamingSettings.SetItemPrefix(ProjectItemType a_itemType, string a_value)
     {
         // Throws KeyNotFoundException if no rules are set for the item type.
         var projectItemNamingInfo = m_projectItemNamingInfos[a_itemType];
@@ -232,7 +232,7 @@ internal sealed class LayerNameRegistry : IPositionProvider, IListSelection, IHo
 
 
 
-    Dictionary<ProjectItemType, NamingInfo> IProjectNamingSettings.GetNamingInfos()
+    Dictionary<ProjectItemType, NamingInfo> IProjectNamingSettings.GetAllNamingInfo()
     {
         return GetProjectItemNamingInfosCopy(m_projectItemNamingInfos);
     }

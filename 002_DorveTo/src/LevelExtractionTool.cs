@@ -41,7 +41,7 @@ internal sealed class LevelExtractionTool : SurveyMapViewModelBase
         return false;
     }
 
-    protected override bool __n11d52833bcfed8c582086cbc()
+    protected override bool CanPublishSelection()
     {
         return false;
     }
@@ -71,7 +71,7 @@ internal sealed class LevelExtractionTool : SurveyMapViewModelBase
         return false;
     }
 
-    protected override bool __nccbcf3bef38f4b76fedea7c0()
+    protected override bool CanCopyLabels()
     {
         return false;
     }

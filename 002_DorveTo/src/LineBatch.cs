@@ -182,7 +182,7 @@ internal sealed class LineBatch : IIndexedCollection2, IDisposable
         return _vertexFlags;
     }
 
-    int IIndexedCollection2.GetLength()
+    int IIndexedCollection2.GetCapacity()
     {
         SubmitToGPU();
         return _vertexIndices;

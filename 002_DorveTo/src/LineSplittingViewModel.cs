@@ -99,7 +99,7 @@ internal sealed class LineSplittingViewModel : SurveyMapViewModelBase
             selected => OnItemsChanged(selected)));
     }
 
-    protected override bool __n11d52833bcfed8c582086cbc()
+    protected override bool CanPublishSelection()
     {
         return true;
     }
@@ -134,7 +134,7 @@ internal sealed class LineSplittingViewModel : SurveyMapViewModelBase
         return false;
     }
 
-    protected override bool __nccbcf3bef38f4b76fedea7c0()
+    protected override bool CanCopyLabels()
     {
         return true;
     }
@@ -514,7 +514,7 @@ internal sealed class LineSplittingViewModel : SurveyMapViewModelBase
 
                     lineToSplit = line;
                     itemCollection.__n76092912c064d34537e5dfde(new IPropertyProvider[] { lineToSplit });
-                    entityVisitor.__n53edc3dcd009715725768c3f(original);
+                    entityVisitor.Remove(original);
                 }
             }
         }
@@ -550,7 +550,7 @@ internal sealed class LineSplittingViewModel : SurveyMapViewModelBase
 
                     lineToSplit = first;
                     itemCollection.__n76092912c064d34537e5dfde(new IPropertyProvider[] { lineToSplit });
-                    entityVisitor.__n53edc3dcd009715725768c3f(original);
+                    entityVisitor.Remove(original);
                 }
             }
         }

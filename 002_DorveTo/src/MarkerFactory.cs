@@ -39,7 +39,7 @@
             this.buildIndicatorFactory = buildIndicatorFactory;
         }
 
-        public override void __nf01fa6eeff8863e324850f37(
+        public override void Visit(
             IColorLayer contourInterval)
         {
             // The index is built once at visit time, not each time the builder runs.
@@ -68,7 +68,7 @@
             });
         }
 
-        public override void __ndfe63eec8b06e3883e12e95f(
+        public override void Visit(
             ICompositeItem elevationColorRangeTable)
         {
             // Visiting without either source leaves the previous builder in place.

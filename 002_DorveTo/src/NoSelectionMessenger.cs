@@ -32,7 +32,7 @@ internal sealed class NoSelectionMessenger : IAsyncNameChecker
     // ==========================================================================================================================================
 
     /// <inheritdoc/>
-    Task IAsyncNameChecker.CheckAsync(string name)
+    Task IAsyncNameChecker.CreateAsync(string name)
     {
         return ShowNoBoundarySelectedAsync(name);
     }

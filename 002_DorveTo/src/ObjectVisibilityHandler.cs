@@ -25,13 +25,13 @@ sealed class ObjectVisibilityHandler : DrawingLayer
     void DrawingLayer.SetVisible( IVisibleColorItem item, bool value ) => 
         styleWriter.SetVisible( ( ( ItemWrapper ) item ).GetItem(), value );
 
-    void DrawingLayer.SetHighlighted( IPlottedItem item, bool value ) => 
+    void DrawingLayer.SetLocked( IPlottedItem item, bool value ) => 
         styleWriter.SetHighlighted( ( ( SourceWrapper ) item ).GetSource(), value );
 
-    void DrawingLayer.SetHighlighted( IActiveSelectionView view, bool value ) => 
+    void DrawingLayer.SetLocked( IActiveSelectionView view, bool value ) => 
         styleWriter.SetHighlighted( ( ( BoundaryData ) view ).GetBoundary(), value );
 
-    void DrawingLayer.SetHighlighted( IVisibleElement element, bool value ) => 
+    void DrawingLayer.SetSelected( IVisibleElement element, bool value ) => 
         styleWriter.SetHighlighted( ( ( VisibilityAdapter ) element ).GetContext(), value );
 
     void DrawingLayer.SetSelected( IPlottedItem item, bool value ) => 
@@ -43,9 +43,9 @@ sealed class ObjectVisibilityHandler : DrawingLayer
     /// <summary>
     /// Selection is the only state offered for child items and layer styles.
     /// </summary>
-    void DrawingLayer.SetSelected( ChildItem item, bool value ) => 
+    void DrawingLayer.SetLocked( ChildItem item, bool value ) => 
         styleWriter.SetSelected( ( ( TextBoxWrapper ) item ).GetTextSource(), value );
 
-    void DrawingLayer.SetSelected( ILayerStyle style, bool value ) => 
+    void DrawingLayer.SetLocked( ILayerStyle style, bool value ) => 
         styleWriter.SetSelected( ( ( AreaDrawable ) style ).GetDrawable(), value );
 }

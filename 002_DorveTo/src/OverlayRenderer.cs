@@ -263,7 +263,7 @@ internal sealed class OverlayRenderer : IGraticuleStyle, ExtentSource
 	/// Label visibility is left unchanged here; every other flag is cleared before the single
 	/// redisplay.
 	/// </summary>
-	void ExtentSource.ReconfigureToMatchProject()
+	void ExtentSource.Invalidate()
 	{
 		m_IsGridVisible = false;
 		m_IsAxisVisible = false;

@@ -76,7 +76,7 @@ internal sealed class PriceFeedCache : IAnimationPlayer, IDisposable
         _disposed = true;
     }
 
-    Task IAnimationPlayer.ScrollTo(DescriptionHolder button, double newPressure)
+    Task IAnimationPlayer.AnimateToAsync(DescriptionHolder button, double newPressure)
     {
         RecordPressure(button, newPressure);
         return Task.CompletedTask;

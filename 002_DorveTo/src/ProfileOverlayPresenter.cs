@@ -179,7 +179,7 @@ internal sealed partial class ProfileOverlayPresenter : IDrawingCommands, IFeedS
         }
     }
 
-    ReadOnlyFrameList IItemProvider.GetProfile(IStyledLayer item, int index)
+    ReadOnlyFrameList IItemProvider.GetFrames(IStyledLayer item, int index)
     {
         var id = m_IdConverter.ToId(item);
         var cached = m_ProfileCache.Lookup(id, index);

@@ -569,7 +569,7 @@ internal sealed class ProjectContentPresenter : IBatchOperations, IProjectConten
                 }
             }
 
-            _entityVisitor.DeleteEntities(entities);
+            _entityVisitor.Remove(entities);
 
             foreach (var group in groups)
             {

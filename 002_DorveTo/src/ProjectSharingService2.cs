@@ -62,9 +62,9 @@ internal sealed class ProjectSharingService2 : IProjectOperations, ISharingStatu
 
     private IObservable<(string, string)> MoveToLabelChanges { get; set; }
 
-    IObservable<bool> IChangeStream.CanShare => CanShareChanges;
+    IObservable<bool> IChangeStream.ObserveBusy() => CanShareChanges;
 
-    IObservable<(string, string)> IChangeStream.MoveToLabels => MoveToLabelChanges;
+    IObservable<(string, string)> IChangeStream.ObserveChanges() => MoveToLabelChanges;
 
     IObservable<bool> ISharingStatusProvider.SharingStatus => _sharingStatus;
 
@@ -206,7 +206,7 @@ internal sealed class ProjectSharingService2 : IProjectOperations, ISharingStatu
         return holder;
     }
 
-    async Task DropboxProjectFeatureService.MoveToPrimaryDropboxAsync()
+    async Task DropboxProjectFeatureService.SyncAsync()
     {
         string targetFolder = LocalDropboxPathHelper.GetLocalPathForDropboxRelativeToRootPath(
             _connectionService.GetPrimaryConnection().DropboxRootDirectoryFullName,

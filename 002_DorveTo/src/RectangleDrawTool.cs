@@ -128,7 +128,7 @@ internal sealed class RectangleDrawTool : SurveyMapViewModelBase
         return false;
     }
 
-    protected override bool IsContextMenuEnabled()
+    protected override bool CanPublishSelection()
     {
         return false;
     }
@@ -158,7 +158,7 @@ internal sealed class RectangleDrawTool : SurveyMapViewModelBase
         return false;
     }
 
-    protected override bool ShowsCursorPreview()
+    protected override bool CanCopyLabels()
     {
         return true;
     }

@@ -213,7 +213,7 @@ internal sealed partial class SafeNativeHandle : INativeSession
         NativeInvoker.Send(Handle.ToIntPtr(), destroySelector);
     }
 
-    protected override void ReleaseHandle(bool disposing)
+    protected override void Dispose2(bool disposing)
     {
         // Repeated calls, a zero handle, or an unsupported platform make release a no-op, leaving
         // the released flag unset in the last case.
@@ -241,7 +241,7 @@ internal sealed partial class SafeNativeHandle : INativeSession
         MarkReleased(true);
     }
 
-    public override unsafe IntPtr ResolveSymbol(IntPtr name)
+    public override unsafe IntPtr Resolve(IntPtr name)
     {
         // Builds "_" plus the name in a 128-byte stack buffer; the name is truncated to fit, and
         // the buffer is not explicitly zero-terminated after the copy.

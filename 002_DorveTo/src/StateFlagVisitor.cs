@@ -55,7 +55,7 @@ internal sealed class StateFlagVisitor : ItemVisitor2
 		this.SetEnabled(false);
 	}
 
-	public override void __nf01fa6eeff8863e324850f37(IColorLayer action)
+	public override void Visit(IColorLayer action)
 	{
 		this.SetEnabled(false);
 	}
@@ -70,7 +70,7 @@ internal sealed class StateFlagVisitor : ItemVisitor2
 		this.SetEnabled(false);
 	}
 
-	public override void __ndfe63eec8b06e3883e12e95f(ICompositeItem action)
+	public override void Visit(ICompositeItem action)
 	{
 		this.SetEnabled(false);
 	}
@@ -90,7 +90,7 @@ internal sealed class StateFlagVisitor : ItemVisitor2
 		this.SetEnabled(false);
 	}
 
-	public override void __n21bba5aa694aedec209043df(AreaResult action)
+	public override void Visit(AreaResult action)
 	{
 		this.SetEnabled(false);
 	}

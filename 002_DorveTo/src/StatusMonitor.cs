@@ -52,7 +52,7 @@ internal sealed class StatusMonitor : ITimedEventSource, IRefreshable6
 	/// <summary>
 	/// Each check is separate, so one update can raise several streams at once.
 	/// </summary>
-	void IRefreshable6.Update()
+	void IRefreshable6.Refresh()
 	{
 		// 开始指标
 		if (cameraState.IsDown(InputAction.RotateCamera))

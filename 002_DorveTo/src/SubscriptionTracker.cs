@@ -37,7 +37,7 @@ internal sealed class SubscriptionTracker : IStatusMonitor
         return _topIsXAxis;
     }
 
-    IDisposable IStatusMonitor.Subscribe()
+    IDisposable IStatusMonitor.Start()
     {
         var disposable = new Subscription(this);
         lock (_disposableLock)

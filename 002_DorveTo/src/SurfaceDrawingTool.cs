@@ -47,7 +47,7 @@ internal sealed class SurfaceDrawingTool : LineDrawingTool
     /// shape, and the shape converts to a marker. Any null result along the way leaves the
     /// collection unchanged and returns false.
     /// </summary>
-    protected override bool TryAddItem(IReadOnlyList<Vector32> a)
+    protected override bool Validate(IReadOnlyList<Vector32> a)
     {
         bool flag = false;
         ItemSequence sequence = GeometryExtensions5.BuildRing(a);

@@ -93,7 +93,7 @@ internal sealed class SurfaceStyleViewModel : IDisplaySettingsWriter, IPaletteOb
                        } );
     }
 
-    IObservable<Color?> IPaletteObservables.NoDataColorChanges() => GetNoDataColor();
+    IObservable<Color?> IPaletteObservables.ColorChanges() => GetNoDataColor();
 
     /// <summary>
     /// OpacityChanges is fed by the value ratio stream, and IndexChanges below is fed by the
@@ -174,7 +174,7 @@ internal sealed class SurfaceStyleViewModel : IDisplaySettingsWriter, IPaletteOb
     }
 
     [AsyncMethodInterceptor( typeof( MiverenAsyncMethodActionInterceptor<IDisplaySettingsWriter> ) )]
-    Task IDisplaySettingsWriter.ClearOverlays()
+    Task IDisplaySettingsWriter.Reload()
     {
         IReadOnlyList<AnchorSource> anchorSources = _itemCollection.GetBaseItems()
                                                                    .OfType<AnchorSource>()

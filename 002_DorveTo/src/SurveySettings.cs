@@ -75,7 +75,7 @@ internal sealed class SurveySettings : IFlagProvider {
     /// <summary>
     /// The flag reported to IFlagProvider callers is the dirty flag.
     /// </summary>
-    bool IFlagProvider.IsFlagged() {
+    bool IFlagProvider.IsFlagSet() {
         return GetDirty();
     }
     public bool GetDirty() {

@@ -32,7 +32,7 @@ internal sealed class SurveyorViewModel : IGraphicsSettingsStore
     IObservable<GraphicsSetting> IGraphicsSettingsStore.SettingChanges() => _graphicsSetting;
 
     [AutoPerfCallback]
-    Task IGraphicsSettingsStore.SetSetting(GraphicsSetting value)
+    Task IGraphicsSettingsStore.SaveSetting(GraphicsSetting value)
     {
         // This only publishes the setting on the bus and completes at once; any work by
         // subscribers is not awaited.

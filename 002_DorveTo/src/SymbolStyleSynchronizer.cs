@@ -120,7 +120,7 @@ internal sealed class SymbolStyleSynchronizer : IDrawingStyleEditor
     /// </summary>
     /// <param name="shape">The shape to be set.</param>
     /// <returns>A completed task.</returns>
-    Task IDrawingStyleEditor.SetPointSymbolShape(PointSymbolShape shape)
+    Task IDrawingStyleEditor.SetPointShape(PointSymbolShape shape)
     {
         settings.SetPointSymbolShape(shape);
         ForEachSelectedItem(item =>
@@ -142,7 +142,7 @@ internal sealed class SymbolStyleSynchronizer : IDrawingStyleEditor
     /// </summary>
     /// <param name="color">The color to be set.</param>
     /// <returns>A completed task.</returns>
-    Task IDrawingStyleEditor.SetPolylineColor(Color color)
+    Task IDrawingStyleEditor.UpdateBaseFillColorAsync(Color color)
     {
         settings.SetPolylineColor(color);
         ForEachSelectedItem(item =>

@@ -38,7 +38,7 @@ internal sealed class TempFolderCleaner : IBrowserInfo, IAsyncRefreshable
         return tempFolder;
     }
 
-    string IBrowserInfo.GetCacheFolder()
+    string IBrowserInfo.GetDescription()
     {
         return GetTempFolder();
     }

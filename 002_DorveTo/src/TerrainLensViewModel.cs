@@ -82,7 +82,7 @@ internal sealed partial class TerrainLensViewModel : ITerrainLensSettings
 
     #region change notifications
 
-    IObservable<bool> ITerrainLensSettings.GridVisibleChanges()
+    IObservable<bool> ITerrainLensSettings.IsLoadedChanges()
     {
         // Subscribers get a starting value at once, and DistinctUntilChanged drops repeats, so
         // setting the same value twice notifies only once.
@@ -119,7 +119,7 @@ internal sealed partial class TerrainLensViewModel : ITerrainLensSettings
         return _smoothingChanged.StartWith(false).DistinctUntilChanged();
     }
 
-    IObservable<bool> ITerrainLensSettings.IsClippedChanges()
+    IObservable<bool> ITerrainLensSettings.IsExpandedChanges()
     {
         return _clippedChanged.StartWith(false).DistinctUntilChanged();
     }
@@ -149,7 +149,7 @@ internal sealed partial class TerrainLensViewModel : ITerrainLensSettings
         return _autoMinimumChanged.DistinctUntilChanged();
     }
 
-    IObservable<bool> ITerrainLensSettings.IsAutoMaximumChanges()
+    IObservable<bool> ITerrainLensSettings.IsCappedChanges()
     {
         return _autoMaximumChanged.DistinctUntilChanged();
     }
@@ -211,7 +211,7 @@ internal sealed partial class TerrainLensViewModel : ITerrainLensSettings
         return _graticuleStyle.IsAxisVisible();
     }
 
-    bool ITerrainLensSettings.IsLocked()
+    bool ITerrainLensSettings.IsVisible()
     {
         return _graticuleStyle.IsGridVisible();
     }
@@ -397,7 +397,7 @@ internal sealed partial class TerrainLensViewModel : ITerrainLensSettings
     /// _hasOutline is assigned before GetEffectiveOpacity is called, so the style gets the opacity
     /// that matches the new flag.
     /// </summary>
-    void ITerrainLensSettings.SetHasOutline(bool value)
+    void ITerrainLensSettings.SetEnabled(bool value)
     {
         _hasOutline = value;
         _graticuleStyle.SetOpacity(GetEffectiveOpacity());
@@ -463,7 +463,7 @@ internal sealed partial class TerrainLensViewModel : ITerrainLensSettings
         _flushable.Flush();
     }
 
-    void ITerrainLensSettings.SetAutoMaximum(bool value)
+    void ITerrainLensSettings.SetRangeLocked(bool value)
     {
         _isAutoMaximum = value;
         UpdateElevationRange();

@@ -111,7 +111,7 @@ internal sealed partial class TerrainLensViewModel2 : ILensSettings, ITerrainLen
     }
 
     [Safe]
-    IObservable<bool> ITerrainLensChanges.ShowLegendChanges()
+    IObservable<bool> ITerrainLensChanges.IsCappedChanges()
     {
         return _TerrainLensSettings.ShowLegendChanges();
     }
@@ -203,7 +203,7 @@ internal sealed partial class TerrainLensViewModel2 : ILensSettings, ITerrainLen
     }
 
     [Writable, Safe]
-    Task ILensSettings.SetShowFill( bool value )
+    Task ILensSettings.SetShowOverlay( bool value )
     {
         string name = StringResolver.ResolveString( -1973156751 );
         ILogger logger = ResourceLoader.CreateReader();
@@ -270,7 +270,7 @@ internal sealed partial class TerrainLensViewModel2 : ILensSettings, ITerrainLen
     }
 
     [Writable, Safe]
-    Task ILensSettings.SetMinimumValue( double value )
+    Task ILensSettings.SetScale( double value )
     {
         double metric = _UnitSettings.ToMeters( value );
         // Wrapped in a nullable because the settings accept an absent value. This path always

@@ -63,45 +63,45 @@ internal interface IListenerRegistry
 internal interface IEntityVisitor
 {
     /// <summary>
-    /// There is one method per visited type. Adding a visited type means adding a method to every
+    /// There is one Remove overload per visited type. Adding a visited type means adding an overload to every
     /// implementer.
     /// </summary>
-    void VisitHwx(PointElement item);
+    void Remove(PointElement item);
 
-    void VisitEvu(IStyledItem item);
+    void Remove(IStyledItem item);
 
-    void VisitFjp(IStrokeStyleProvider item);
+    void Remove(IStrokeStyleProvider item);
 
-    void VisitJra(IMarkerStyle item);
+    void Remove(IMarkerStyle item);
 
-    void VisitIcp(IScalableItem item);
+    void Remove(IScalableItem item);
 
-    void VisitGry(IColorLayer item);
+    void Remove(IColorLayer item);
 
-    void VisitTerrainModifier(ITerrainSource item);
+    void Remove(ITerrainSource item);
 
-    void VisitKje(IDocumentModel2 item);
+    void Remove(IDocumentModel2 item);
 
-    void VisitLra(AccountEvent item);
+    void Remove(AccountEvent item);
 
-    void VisitLem(PositionItem item);
+    void Remove(PositionItem item);
 
-    void VisitEyr(ICompositeItem item);
+    void Remove(ICompositeItem item);
 
-    void VisitEqj(IScopedItem item);
+    void Remove(IScopedItem item);
 
-    void VisitImw(IPointSymbol item);
+    void Remove(IPointSymbol item);
 
-    void VisitLdm(IStyledLayer item);
+    void Remove(IStyledLayer item);
 
-    void VisitHtd(AreaResult item);
+    void Remove(AreaResult item);
 
-    void VisitItem(IPropertyProvider item);
+    void Remove(IPropertyProvider item);
 
     /// <summary>
     /// This takes any enumerable, which may be lazy or empty.
     /// </summary>
-    void VisitItems(IEnumerable<IPropertyProvider> items);
+    void Remove(IEnumerable<IPropertyProvider> items);
 }
 
 internal interface IScalarSettings

@@ -53,23 +53,23 @@ internal sealed class WaterDrawingTool : SurveyMapViewModelBase
         subscriptions.Add(filteringSubscription);
     }
 
-    protected override bool IsGroupingEnabled => false;
+    protected override bool IsGroupingEnabled() => false;
 
-    protected override bool ShouldClearSelection => false;
+    protected override bool ShouldClearSelection() => false;
 
-    protected override bool IsSurfacePreviewEnabled => false;
+    protected override bool CanPublishSelection() => false;
 
-    protected override bool GetInitialSelection => false;
+    protected override bool GetInitialSelection() => false;
 
-    protected override bool CanUpdateSelectionGroup => false;
+    protected override bool CanUpdateSelectionGroup() => false;
 
-    protected override bool IsSelectionEnabled => false;
+    protected override bool IsSelectionEnabled() => false;
 
-    protected override bool GetDefaultInputState => true;
+    protected override bool GetDefaultInputState() => true;
 
-    protected override bool GetCurrentInputState => false;
+    protected override bool GetCurrentInputState() => false;
 
-    protected override bool IsRoverPositionHidden => false;
+    protected override bool CanCopyLabels() => false;
 
     protected override void OnDeactivated()
     {

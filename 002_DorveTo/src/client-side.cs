@@ -20,7 +20,7 @@ internal sealed class LockedSurveyAdapter : IStyleWriter2 {
         _gridCellInfo = gridCellInfo;
     }
 
-    void IStyleWriter2.SetShape(IVisibleItem3 item, Vector32 shape) {
+    void IStyleWriter2.SetPosition(IVisibleItem3 item, Vector32 shape) {
         lock (_executionContext.GetSyncRoot()) {
             ((MarkerViewModel)item).UpdateShape(VectorExtensions.ToFloatVector(shape));
             // The notification is raised while the lock is still held. Handlers therefore run
@@ -29,7 +29,7 @@ internal sealed class LockedSurveyAdapter : IStyleWriter2 {
         }
     }
 
-    void IStyleWriter2.SetFillColor(IVisibleItem3 item, DorveTo.Core.Common.Toolkit.Color.Color color) {
+    void IStyleWriter2.SetColor(IVisibleItem3 item, DorveTo.Core.Common.Toolkit.Color.Color color) {
         lock (_executionContext.GetSyncRoot()) {
             ((MarkerViewModel)item).UpdateFillColor(color);
             _changeNotifier.NotifyChanged();
@@ -43,7 +43,7 @@ internal sealed class LockedSurveyAdapter : IStyleWriter2 {
         }
     }
 
-    void IStyleWriter2.SetOpacity(IVisibleItem3 item, ColorValue value) {
+    void IStyleWriter2.SetColorValue(IVisibleItem3 item, ColorValue value) {
         lock (_executionContext.GetSyncRoot()) {
             ((MarkerViewModel)item).UpdateOpacity(_gridCellInfo.GetCellStyle(value));
             _changeNotifier.NotifyChanged();
@@ -64,21 +64,21 @@ internal sealed class LockedSurveyAdapter : IStyleWriter2 {
         }
     }
 
-    void IStyleWriter2.SetHighlighted(IVisibleItem3 item, bool highlighted) {
+    void IStyleWriter2.SetSymbolVisible(IVisibleItem3 item, bool highlighted) {
         lock (_executionContext.GetSyncRoot()) {
             ((MarkerViewModel)item).UpdateIsHighlighted(highlighted);
             _changeNotifier.NotifyChanged();
         }
     }
 
-    void IStyleWriter2.SetActive(IVisibleItem3 item, bool active) {
+    void IStyleWriter2.SetLocked(IVisibleItem3 item, bool active) {
         lock (_executionContext.GetSyncRoot()) {
             ((MarkerViewModel)item).UpdateIsActive(active);
             _changeNotifier.NotifyChanged();
         }
     }
 
-    void IStyleWriter2.SetVertices(IPolygonShape shape, ItemList vertices) {
+    void IStyleWriter2.SetPoints(IPolygonShape shape, ItemList vertices) {
         lock (_executionContext.GetSyncRoot()) {
             var polygon = (GwmArgs)shape;
             // ToList runs the projection now, while the lock is held, so SetVertices gets a
@@ -88,7 +88,7 @@ internal sealed class LockedSurveyAdapter : IStyleWriter2 {
         }
     }
 
-    void IStyleWriter2.SetVertex(IPolygonShape shape, int index, Vector32 vertex) {
+    void IStyleWriter2.SetPoint(IPolygonShape shape, int index, Vector32 vertex) {
         lock (_executionContext.GetSyncRoot()) {
             var polygon = (GwmArgs)shape;
             // Copies the vertices, replaces one entry and writes the whole list back. An index
@@ -101,7 +101,7 @@ internal sealed class LockedSurveyAdapter : IStyleWriter2 {
         }
     }
 
-    void IStyleWriter2.AddVertex(IPolygonShape shape, Vector32 vertex) {
+    void IStyleWriter2.AddPoint(IPolygonShape shape, Vector32 vertex) {
         lock (_executionContext.GetSyncRoot()) {
             var polygon = (GwmArgs)shape;
             // Same copy-and-replace pattern as SetVertex. The new vertex always goes last. For a
@@ -142,56 +142,56 @@ internal sealed class LockedSurveyAdapter : IStyleWriter2 {
         }
     }
 
-    void IStyleWriter2.SetSelected(IRenderable renderable, bool selected) {
+    void IStyleWriter2.SetVisible(IRenderable renderable, bool selected) {
         lock (_executionContext.GetSyncRoot()) {
             ((ColorSettingsModel)renderable).ChangeEnabled(selected);
             _changeNotifier.NotifyChanged();
         }
     }
 
-    void IStyleWriter2.SetSelected(IColorItem item, bool selected) {
+    void IStyleWriter2.SetVisible(IColorItem item, bool selected) {
         lock (_executionContext.GetSyncRoot()) {
             ((MarkerStyle)item).SetHighlight(selected);
             _changeNotifier.NotifyChanged();
         }
     }
 
-    void IStyleWriter2.SetHighlighted(IPolygonShape shape, bool highlighted) {
+    void IStyleWriter2.SetVisible(IPolygonShape shape, bool highlighted) {
         lock (_executionContext.GetSyncRoot()) {
             ((GwmArgs)shape).SetHighlighted(highlighted);
             _changeNotifier.NotifyChanged();
         }
     }
 
-    void IStyleWriter2.SetHighlighted(IRenderable renderable, bool highlighted) {
+    void IStyleWriter2.SetLocked(IRenderable renderable, bool highlighted) {
         lock (_executionContext.GetSyncRoot()) {
             ((ColorSettingsModel)renderable).ChangeSelected(highlighted);
             _changeNotifier.NotifyChanged();
         }
     }
 
-    void IStyleWriter2.SetActive(IPolygonShape shape, bool active) {
+    void IStyleWriter2.SetLocked(IPolygonShape shape, bool active) {
         lock (_executionContext.GetSyncRoot()) {
             ((GwmArgs)shape).SetActive(active);
             _changeNotifier.NotifyChanged();
         }
     }
 
-    void IStyleWriter2.SetActive(ITextShape shape, bool active) {
+    void IStyleWriter2.SetSelected(ITextShape shape, bool active) {
         lock (_executionContext.GetSyncRoot()) {
             ((EtdArgs)shape).SetActive(active);
             _changeNotifier.NotifyChanged();
         }
     }
 
-    void IStyleWriter2.SetActive(IColoredItem item, bool active) {
+    void IStyleWriter2.SetSelected(IColoredItem item, bool active) {
         lock (_executionContext.GetSyncRoot()) {
             ((ColorStateNotifier)item).MarkDirty(active);
             _changeNotifier.NotifyChanged();
         }
     }
 
-    void IStyleWriter2.SetPoints(IRenderable renderable, ReadOnlyFrameList points) {
+    void IStyleWriter2.SetFrames(IRenderable renderable, ReadOnlyFrameList points) {
         lock (_executionContext.GetSyncRoot()) {
             var model = (ColorSettingsModel)renderable;
             // Projects the points to float points and materialises the list inside the lock, in
@@ -201,28 +201,28 @@ internal sealed class LockedSurveyAdapter : IStyleWriter2 {
         }
     }
 
-    void IStyleWriter2.SetDisplayed(IRenderable renderable, bool displayed) {
+    void IStyleWriter2.SetFilled(IRenderable renderable, bool displayed) {
         lock (_executionContext.GetSyncRoot()) {
             ((ColorSettingsModel)renderable).ChangeVisibility(displayed);
             _changeNotifier.NotifyChanged();
         }
     }
 
-    void IStyleWriter2.SetItemColor(IRenderable renderable, DorveTo.Core.Common.Toolkit.Color.Color color) {
+    void IStyleWriter2.SetFillColor(IRenderable renderable, DorveTo.Core.Common.Toolkit.Color.Color color) {
         lock (_executionContext.GetSyncRoot()) {
             ((ColorSettingsModel)renderable).ChangeColor(color);
             _changeNotifier.NotifyChanged();
         }
     }
 
-    void IStyleWriter2.SetMarkerVisible(IColorItem item, bool visible) {
+    void IStyleWriter2.SetHighlighted(IColorItem item, bool visible) {
         lock (_executionContext.GetSyncRoot()) {
             ((MarkerStyle)item).SetVisible(visible);
             _changeNotifier.NotifyChanged();
         }
     }
 
-    void IStyleWriter2.SetColorVisible(IColoredItem item, bool visible) {
+    void IStyleWriter2.SetColored(IColoredItem item, bool visible) {
         lock (_executionContext.GetSyncRoot()) {
             ((ColorStateNotifier)item).SetVisible(visible);
             _changeNotifier.NotifyChanged();
@@ -246,7 +246,7 @@ internal sealed class LockedSurveyAdapter : IStyleWriter2 {
         }
     }
 
-    void IStyleWriter2.SetTextVisible(ITextShape shape, bool visible) {
+    void IStyleWriter2.SetBold(ITextShape shape, bool visible) {
         lock (_executionContext.GetSyncRoot()) {
             ((IShapeProperties)(EtdArgs)shape).SetVisible(visible);
             _changeNotifier.NotifyChanged();
@@ -270,7 +270,7 @@ internal sealed class LockedSurveyAdapter : IStyleWriter2 {
         }
     }
 
-    void IStyleWriter2.SetEndPoints(Dimension dimension, Point2D start, Point2D end) {
+    void IStyleWriter2.SetDimension(Dimension dimension, Point2D start, Point2D end) {
         lock (_executionContext.GetSyncRoot()) {
             ((FomArgs)dimension).SetEndPoints(VectorExtensions.ToFloatPoint2D(start), VectorExtensions.ToFloatPoint2D(end));
             _changeNotifier.NotifyChanged();
@@ -420,7 +420,7 @@ internal sealed class ProjectIdentity : IUserIdentity {
         SetIdentity(identity);
     }
 
-    void IUserIdentity.SetName(string name) {
+    void IUserIdentity.SetUserName(string name) {
         SetName(name);
     }
 }

@@ -46,7 +46,7 @@ internal sealed class DocumentLoader:
         document = ObjFileLoader.LoadModel(path, false);
         return document;
     }
-    Document2 IItemLookup.__ne90a7fd46d7f0f0f679cefe7(string path)
+    Document2 IItemLookup.FindItemOrDefault(string path)
     {
         Document2 document;
         document = ObjFileLoader.LoadModel(path, true);
@@ -95,7 +95,7 @@ internal sealed class ThresholdColorizer:
     /// Colours the visible part of the grid by cut or fill. Cells are either blended through
     /// per-cell transforms or written straight into the colour array.
     /// </summary>
-    void IDisposableSubscription.__n014e8defb4a20bda1461d649(SurveyGrid grid)
+    void IDisposableSubscription.Attach(SurveyGrid grid)
     {
         global::DorveTo.Core.Common.Toolkit.Color.Color[,] colors = grid.GetColors();
         int rows = colors.GetLength(0);
