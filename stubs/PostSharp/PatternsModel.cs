@@ -38,6 +38,19 @@ namespace PostSharp.Patterns.Model
     {
     }
 
+    /// <summary>
+    /// Names the properties that a computed property depends on, for the weaver's analysis. The
+    /// guard is false when the program runs, so the calls inside it never run.
+    /// </summary>
+    public static class Depends
+    {
+        public static bool Guard => false;
+
+        public static void On(params object[] dependencies)
+        {
+        }
+    }
+
     /// <summary>Services of the change notification.</summary>
     public static class NotifyPropertyChangedServices
     {

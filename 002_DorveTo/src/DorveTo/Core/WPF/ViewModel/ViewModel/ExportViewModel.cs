@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using PostSharp.Patterns.Model;
 using DorveTo.Core.Common.Domain.Export;
+using DorveTo.Core.Common.Facade;
 using DorveTo.Core.Common.Toolkit.Enum;
 using DorveTo.Core.WPF.ViewModel.Infrastructure;
 
@@ -39,6 +40,129 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
     private bool _isMaterialTableChecked;
     private bool _isPileTableChecked;
     private bool _isPileDetailsChecked;
+
+    /// <summary>
+    /// The export formats offered are the formats' own lists; the ones last chosen are loaded
+    /// from the export settings.
+    /// </summary>
+    public ExportViewModel(Contract.IViewModelObservables viewModelObservables, IExportService exportProfilesFeatureService, IExportService3 exportService,
+      IExportService2 exportTerrainService, IExportService5 exportSettingFeatureService, IAsyncSession exportViewportFeatureService,
+      IExportService4 exportVolumeFeatureService)
+      : base(viewModelObservables, true)
+    {
+      this._exportProfilesFeatureService = exportProfilesFeatureService;
+      this._exportService = exportService;
+      this._exportTerrainService = exportTerrainService;
+      this._exportSettingFeatureService = exportSettingFeatureService;
+      this._exportViewportFeatureService = exportViewportFeatureService;
+      this._exportVolumeFeatureService = exportVolumeFeatureService;
+      var culture = CultureHelper.GetApplicationCulture();
+      this._surveyExportFormats = EnumL10NDescriptionFacade.GetAllValuesAndL10NDescriptions<SurveyExportFormat>(culture);
+      this._terrainImageExportFormats = EnumL10NDescriptionFacade.GetAllValuesAndL10NDescriptions<TerrainImageExportFormat>(culture);
+      this._stockpilesExportFormats = EnumL10NDescriptionFacade.GetAllValuesAndL10NDescriptions<StockpileExportFormat>(culture);
+      this._profilesExportFormats = EnumL10NDescriptionFacade.GetAllValuesAndL10NDescriptions<ProfileExportFormat>(culture);
+      this.InitializeViewModelAsync();
+    }
+
+    public SurveyExportFormat ActiveSurveyExportFormat
+    {
+      get => this._activeSurveyExportFormat;
+      set
+      {
+        this._activeSurveyExportFormat = value;
+        this.SetActiveSurveyExportFormat(value);
+      }
+    }
+
+    public TerrainImageExportFormat ActiveTerrainImageExportFormat
+    {
+      get => this._activeTerrainImageExportFormat;
+      set
+      {
+        this._activeTerrainImageExportFormat = value;
+        this.SetActiveTerrainImageExportFormat(value);
+      }
+    }
+
+    public StockpileExportFormat ActiveStockpileExportFormat
+    {
+      get => this._activeStockpilesExportFormat;
+      set
+      {
+        this._activeStockpilesExportFormat = value;
+        this.SetActiveStockpileExportFormat(value);
+      }
+    }
+
+    public ProfileExportFormat ActiveProfileExportFormat
+    {
+      get => this._activeProfilesExportFormat;
+      set
+      {
+        this._activeProfilesExportFormat = value;
+        this.SetActiveProfileExportFormat(value);
+      }
+    }
+
+    public bool AllowsExportSurvey
+    {
+      get => this._allowsExportSurvey;
+      private set => this._allowsExportSurvey = value;
+    }
+
+    public bool AllowsExportImage
+    {
+      get => this._allowsExportTerrainImage;
+      private set => this._allowsExportTerrainImage = value;
+    }
+
+    public bool AllowsExportElevation
+    {
+      get => this._allowsExportTerrainElevation;
+      private set => this._allowsExportTerrainElevation = value;
+    }
+
+    public bool AllowsExportStockpile
+    {
+      get => this._allowsExportStockpiles;
+      private set => this._allowsExportStockpiles = value;
+    }
+
+    public bool AllowsExportCheckPoints
+    {
+      get => this._allowsExportCheckPoints;
+      private set => this._allowsExportCheckPoints = value;
+    }
+
+    public bool AllowsExportCutFillMap
+    {
+      get => this._allowsExportCutFillMap;
+      private set => this._allowsExportCutFillMap = value;
+    }
+
+    public bool AllowsExportProfiles
+    {
+      get => this._allowsExportProfiles;
+      private set => this._allowsExportProfiles = value;
+    }
+
+    public bool IsMaterialTableChecked
+    {
+      get => this._isMaterialTableChecked;
+      set => this._isMaterialTableChecked = value;
+    }
+
+    public bool IsPileTableChecked
+    {
+      get => this._isPileTableChecked;
+      set => this._isPileTableChecked = value;
+    }
+
+    public bool IsPileDetailsChecked
+    {
+      get => this._isPileDetailsChecked;
+      set => this._isPileDetailsChecked = value;
+    }
 
     /// <summary>
     /// The PostSharp attribute excludes this getter from NotifyPropertyChanged dependency analysis.
@@ -191,7 +315,7 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
     private async void ExportSurveyAsync()
     {
       ExportViewModel exportViewModel = this;
-      await exportViewModel._exportService.ExportSurveyAsync(exportViewModel.ActiveSurveyExportFormat);
+      await exportViewModel._exportService.ExportAsync(exportViewModel.ActiveSurveyExportFormat);
     }
 
     private async void ExportStockpilesAsync()

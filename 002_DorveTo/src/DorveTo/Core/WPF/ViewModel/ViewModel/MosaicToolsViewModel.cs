@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
+using System.Windows.Input;
 using System.Windows.Media;
 using PostSharp.Patterns.Model;
 using DorveTo.Core.Common.Facade;
 using DorveTo.Core.Resources.L10N.Common;
+using DorveTo.Core.WPF.ViewModel.Contract;
 using DorveTo.Core.WPF.ViewModel.Infrastructure;
+using static DorveTo.Core.WPF.ViewModel.Common.ViewConstants;
 
 namespace DorveTo.Core.WPF.ViewModel.ViewModel
 {
@@ -34,6 +37,76 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
         private IReadOnlyList<string> _toleranceOptions;
 
         private int _selectedToleranceIndex;
+
+        /// <summary>The no-data tolerances offered, in percent of the full colour range.</summary>
+        private static readonly int[] TolerancePercentages = { 0, 5, 10, 20, 30, 40, 50 };
+
+        /// <summary>Follows the no-data colour, tolerance and transparency of the selected images.</summary>
+        public MosaicToolsViewModel(IViewModelObservables viewModelObservables, IDisplaySettingsWriter mosaicService, IPaletteObservables selectedImageSettings)
+            : base(viewModelObservables, true)
+        {
+            _mosaicService = mosaicService;
+            _allowedTolerancePercentages = TolerancePercentages;
+            ToleranceOptions = Array.ConvertAll(TolerancePercentages, percentage => percentage + " %");
+            _selectedToleranceIndex = -1;
+            selectedImageSettings.ColorChanges().Subscribe(NoDataColorChanged);
+            selectedImageSettings.IndexChanges().Subscribe(NoDataToleranceChanged);
+            selectedImageSettings.OpacityChanges().Subscribe(ImageTransparencyChanged);
+        }
+
+        public bool ClipButtonIsVisible
+        {
+            get => _clipButtonIsVisible;
+            private set => _clipButtonIsVisible = value;
+        }
+
+        public bool EnableTransparency
+        {
+            get => _enableTransparency;
+            private set => _enableTransparency = value;
+        }
+
+        public bool EnableNoData
+        {
+            get => _enableNoData;
+            private set => _enableNoData = value;
+        }
+
+        public bool EnableOrderButtons
+        {
+            get => _enableOrderButtons;
+            private set => _enableOrderButtons = value;
+        }
+
+        /// <summary>The no-data colour of the selected images; a colour set here goes to them.</summary>
+        public Color? NoDataColor
+        {
+            get => _noDataColor;
+            set { _noDataColor = value; SetNoDataColorForSelectedImageItems(value); }
+        }
+
+        public int SelectedToleranceIndex
+        {
+            get => _selectedToleranceIndex;
+            set { _selectedToleranceIndex = value; SetNoDataToleranceForSelectedImageItems(value); }
+        }
+
+        /// <summary>The transparency of the selected images, 0 to 100.</summary>
+        public float? ImageTransparency
+        {
+            get => _imageTransparency;
+            set { _imageTransparency = value; SetTransparencyForSelectedImageItems(value); }
+        }
+
+        public ICommand ClearSelectionCommand => new RelayCommand(ClearSelection);
+
+        public ICommand ApplyDefaultsCommand => new RelayCommand(ApplyDefaults);
+
+        public ICommand ClipImageCommand => new RelayCommand(ClipImage);
+
+        public ICommand SetNoDataToBlackCommand => new RelayCommand(SetNoDataToBlack);
+
+        public ICommand SetNoDataToWhiteCommand => new RelayCommand(SetNoDataToWhite);
 
         #region ClipButtonIconSource (get)
 
@@ -221,7 +294,7 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
             // With unclip available the button unclips. In every other state it calls Refresh.
             if (_canUnclip)
             {
-                await _mosaicService.StartUnClipTaskAsync();
+                await _mosaicService.Reload();
             }
             else
             {

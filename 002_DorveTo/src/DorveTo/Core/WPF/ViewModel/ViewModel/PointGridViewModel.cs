@@ -1,10 +1,12 @@
 using System;
+using System.Windows.Input;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using DorveTo.Core.Common.Domain.MeasurementSystem;
 using DorveTo.Core.Common.Facade;
 using DorveTo.Core.Common.Toolkit.Enum;
+using DorveTo.Core.WPF.ViewModel.Contract;
 using DorveTo.Core.WPF.ViewModel.Infrastructure;
 using PostSharp.Patterns.Model;
 
@@ -39,6 +41,31 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
         #endregion
 
         #region Properties
+
+        /// <summary>
+        /// The labels start in the default units and the inputs at their defaults; the grid kinds
+        /// come from the point grid service.
+        /// </summary>
+        public PointGridViewModel(IViewModelObservables viewModelObservables, IEnumValueProvider pointGridService)
+            : base(viewModelObservables, false)
+        {
+            _pointGridService = pointGridService;
+            SetDefaultsToInput();
+            InitializeViewModel();
+            UpdateAvailablePointGridTypes();
+        }
+
+        public PointGridKind SelectedPointGridType { get; set; }
+
+        public double RegularGridAxisSpacingSizeForDisplay { get; set; }
+
+        public double RegularGridAzimuth { get; set; }
+
+        public double LowPassGridAxisSpacingSizeForDisplay { get; set; }
+
+        public double QPointElasticityForDisplay { get; set; }
+
+        public ICommand PlotSurfaceCommand => new RelayCommand(PlotSurface);
 
         public string QPointElasticityDisplayFormat { get; private set; }
 

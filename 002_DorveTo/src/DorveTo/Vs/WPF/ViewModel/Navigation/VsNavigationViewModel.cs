@@ -40,6 +40,72 @@ namespace DorveTo.Vs.WPF.ViewModel.Navigation
     /// </summary>
     public ProjectViewComponentsViewModel ProjectViewComponentsViewModel => _projectViewComponentsViewModel ;
 
+    /// <summary>
+    /// Follows the viewport's mode and underground state; the fly-through plays through the
+    /// playback controller, and the project view's components ride along for the status bar.
+    /// </summary>
+    public VsNavigationViewModel( Core.WPF.ViewModel.Contract.IViewModelObservables viewModelObservables , IAsyncToggle compassService ,
+                                  IFlightCommands motorNavigationFeatureService , IPlaybackController navigationService ,
+                                  ProjectViewComponentsViewModel projectViewComponentsViewModel )
+      : base( viewModelObservables , true )
+    {
+      _compassService = compassService ;
+      _motorNavigationFeatureService = motorNavigationFeatureService ;
+      _navigationService = navigationService ;
+      _projectViewComponentsViewModel = projectViewComponentsViewModel ;
+      motorNavigationFeatureService.ObserveViewportMode().Subscribe( OnViewportModeChanged ) ;
+      motorNavigationFeatureService.ObserveActive().Subscribe( OnUnderGroundModeChanged ) ;
+    }
+
+    /// <summary>The viewport's mode; a mode set here goes to the viewport.</summary>
+    public ViewportMode ActiveViewportMode
+    {
+      get => _activeViewportMode ;
+      set
+      {
+        _activeViewportMode = value ;
+        SetActiveViewportMode( value ) ;
+      }
+    }
+
+    public bool IsUnderGroundModeActive
+    {
+      get => _isUnderGroundModeActive ;
+      set
+      {
+        _isUnderGroundModeActive = value ;
+        SetUnderGroundMode( value ) ;
+      }
+    }
+
+    public bool LoopFlyThrough
+    {
+      get => _isLoopFlyThroughActive ;
+      set
+      {
+        _isLoopFlyThroughActive = value ;
+        SetFlyThroughLoop( value ) ;
+      }
+    }
+
+    /// <summary>The fly-through's speed, in the display unit.</summary>
+    public double SpeedForDisplay
+    {
+      get => _speedForDisplay ;
+      set
+      {
+        _speedForDisplay = value ;
+        SetFlyThroughSpeed( value ) ;
+      }
+    }
+
+    /// <summary>The 2D/3D switch can be used in a normal project run while the app is idle.</summary>
+    public bool ActiveModeCommandTogglable => IsEnabled ;
+
+    public ICommand ShowCompassCommand => new RelayCommand( () => SetCompassVisible( true ) ) ;
+
+    public ICommand HideCompassCommand => new RelayCommand( () => SetCompassVisible( false ) ) ;
+
     /// <summary>See <see cref="ViewModelBase.IsEnabled"/>.</summary>
     public override bool IsEnabled => IsInNormalProjectRun
       ? ! IsAppBusy
@@ -200,6 +266,9 @@ namespace DorveTo.Vs.WPF.ViewModel.Navigation
     private void OnStopFlyThroughCommandExecuted() => _navigationService.StopAsync() ;
     private void OnResumeFlyThroughCommandExecuted() => _navigationService.ResumeAsync() ;
     private void OnActivateFlightCommandExecuted() => _motorNavigationFeatureService.Activate() ;
+
+    /// <summary>A mode switch ends a fly-through that is under way.</summary>
+    private void OnSetViewportModeCommandExecuted() => _motorNavigationFeatureService.Stop() ;
 
     private void OnSetViewportMode2DCommandExecuted()
     {

@@ -1,0 +1,13 @@
+namespace DorveTo.Core.Common.Domain.Navigation
+{
+    /// <summary>
+    /// The paths that a fly-through can follow around the focus point.
+    /// </summary>
+    internal enum FlyPattern
+    {
+        Line,
+        Arc,
+        Circle,
+        Oval,
+    }
+}
