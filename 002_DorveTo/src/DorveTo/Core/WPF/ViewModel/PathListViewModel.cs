@@ -55,5 +55,9 @@ namespace DorveTo.Core.WPF.ViewModel
     [NotifyPropertyChanged]
     public class PathListViewModel : SearchableListViewModel<PathListViewItem>
     {
+        public PathListViewModel(IEnumerable<PathListViewItem> items)
+            : base(items)
+        {
+        }
     }
 }

@@ -34,7 +34,7 @@ namespace DorveTo.Core.WPF.ViewModel.ImportSettings
 
     #region CONSTRUCTOR
 
-    protected
+    internal
     ImportCoordinateSettingsViewModel
     (
       HorizontalCoordinateSystem selectedCoordinateSystem,
@@ -114,6 +114,50 @@ namespace DorveTo.Core.WPF.ViewModel.ImportSettings
         _isDontKnowCsChecked = value;
       }
     }
+
+    /// <summary>The measurement system picked by hand, used while the coordinate system is unknown.</summary>
+    public
+    MeasurementSystem?
+    ManuallySelectedMeasurementSystem
+    {
+      get
+      {
+        return _manuallySelectedMeasurementSystem;
+      }
+      set
+      {
+        _manuallySelectedMeasurementSystem = value;
+      }
+    }
+
+    /// <summary>True when the user runs the import, false when they cancel; null while the dialog is open.</summary>
+    public
+    bool?
+    DialogResult
+    {
+      get
+      {
+        return _dialogResult;
+      }
+      private set
+      {
+        _dialogResult = value;
+      }
+    }
+
+    [SafeForDependencyAnalysis]
+    public
+    bool
+    IsRunButtonEnabled => GetIsRunButtonEnabled();
+
+    public
+    System.Windows.Input.ICommand
+    CancelCommand => new RelayCommand( Cancel );
+
+    /// <summary>Picks the coordinate system of the list item given as the parameter.</summary>
+    public
+    System.Windows.Input.ICommand
+    SelectCoordinateSystemCommand => new RelayCommand2<HorizontalCoordinateSystemListItem>( OnCoordinateSystemChanged );
 
     [SafeForDependencyAnalysis]
     public

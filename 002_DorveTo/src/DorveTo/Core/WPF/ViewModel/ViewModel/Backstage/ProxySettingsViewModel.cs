@@ -24,13 +24,17 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
         string            _proxyUsername;
         string            _proxyPassword;
 
+        public ProxyServerOption SelectedProxyServerOption { get { return _selectedProxyServerOption; } set { _selectedProxyServerOption = value; } }
+
         public string ProxyHost { get { return _proxyHost; } set { _proxyHost = value; } }
+
+        public int ProxyPort { get { return _proxyPort; } set { _proxyPort = value; } }
 
         public string ProxyUsername { get { return _proxyUsername; } set { _proxyUsername = value; } }
 
         public string ProxyPassword { get { return _proxyPassword; } set { _proxyPassword = value; } }
 
-        protected ProxySettingsViewModel(IProxySettingsService userProxySettingService)
+        public ProxySettingsViewModel(IProxySettingsService userProxySettingService)
         {
             _proxySettingFeatureService = userProxySettingService;
 
