@@ -3,7 +3,7 @@ namespace DorveTo.Core.Common.Domain.Navigation
     /// <summary>
     /// The paths that a fly-through can follow around the focus point.
     /// </summary>
-    internal enum FlyPattern
+    public enum FlyPattern
     {
         Line,
         Arc,

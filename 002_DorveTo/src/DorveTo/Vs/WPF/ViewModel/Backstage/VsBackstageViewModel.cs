@@ -170,7 +170,6 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage
             IAsyncCheck applicationService,
             IStartStop layoutService,
             IProjectService5 projectFeatureService,
-            IVsProjectMenuFeatureService menuFeatureService,
             IViewModelFactory viewModelFactory,
             IAsyncInitializer3 vsProjectTemplateFeatureService,
             IProjectOperations vsProjectFeatureService,
