@@ -233,7 +233,7 @@ internal sealed class ImportCoordinator : IStringBatchProcessor
             IDictionary<string, string> masterFilesPath = new ConcurrentDictionary<string, string>();
             foreach (var filePath in files)
             {
-                var downloadedFile = dropboxService.GetMasterFilesPath(filePath);
+                var downloadedFile = dropboxService.GetRootPathForLocalPath(filePath);
                 if (downloadedFile != null && !masterFilesPath.ContainsKey(filePath))
                 {
                     masterFilesPath.Add(filePath, downloadedFile);

@@ -93,7 +93,7 @@ internal sealed class MissingFileResolver :
                 
                 if (!found)
                 {
-                    string dropboxFolder = dropboxService.GetDropboxFolder(projectFolder);
+                    string dropboxFolder = dropboxService.GetRootPathForLocalPath(projectFolder);
                     
                     if (dropboxFolder != null)
                     {

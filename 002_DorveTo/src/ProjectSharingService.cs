@@ -152,7 +152,7 @@ internal sealed class ProjectSharingService : IAccessPermissionValidator
     ProjectStorageInfo projectStorageInfo = localShareFolderManager._projectStorageObject.GetStorageInfo();
     try
     {
-      await localShareFolderManager._dropBoxWebRequestService.ShareFolderAsPublicLinkAsync(ProjectStorageTypeConverter.ConvertToDropboxAccountType(projectStorageInfo.ProjectStorageType), Path.GetDirectoryName(projectStorageInfo.StorageFileRelativeToRootName), shareFolderLocalPath);
+      await localShareFolderManager._dropBoxWebRequestService.UnshareFolderAsync(ProjectStorageTypeConverter.ConvertToDropboxAccountType(projectStorageInfo.ProjectStorageType), Path.GetDirectoryName(projectStorageInfo.StorageFileRelativeToRootName), shareFolderLocalPath);
       // A null message means the share succeeded.
       return (ValidationMessage) null;
     }

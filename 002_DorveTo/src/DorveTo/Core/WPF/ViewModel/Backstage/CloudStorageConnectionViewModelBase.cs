@@ -216,7 +216,7 @@ namespace DorveTo.Core.WPF.ViewModel.Backstage
             AvailableAndConnectedDropboxConnections availableAndConnectedDropboxConnections,
             IObservable<bool> hasOpenConnectionWizardObservable)
         {
-            var connectedDropboxAccountsPair = availableAndConnectedDropboxConnections.GetConnectedAccountsPair();
+            var connectedDropboxAccountsPair = availableAndConnectedDropboxConnections.GetConnectionsPair();
 
             ComposeTabMenu(connectedDropboxAccountsPair);
 
@@ -237,9 +237,9 @@ namespace DorveTo.Core.WPF.ViewModel.Backstage
                                    .Where(conn => conn is not null)!;
 
             var availablePairedConnections = new List<AvailableCloudStorageConnectionViewModel>();
-            if (availableAndConnectedDropboxConnections.GetAvailableSingleConnection() != null)
+            if (availableAndConnectedDropboxConnections.GetDropboxSession() != null)
             {
-                availablePairedConnections.Add(ConvertToAvailableConnection(StorageType.Dropbox, availableAndConnectedDropboxConnections.GetAvailableSingleConnection().ConnectionError));
+                availablePairedConnections.Add(ConvertToAvailableConnection(StorageType.Dropbox, availableAndConnectedDropboxConnections.GetDropboxSession().GetConnectionError()));
             }
 
             // Subscriptions from the previous setup are disposed before new view models are built,
