@@ -1,0 +1,13 @@
+namespace DorveTo.Core.WPF.Common.Win32
+{
+    /// <summary>
+    /// How a simple MAPI recipient receives the message.
+    /// </summary>
+    public enum RecipientClass
+    {
+        MAPI_ORIG = 0,
+        MAPI_TO = 1,
+        MAPI_CC = 2,
+        MAPI_BCC = 3,
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// The status a GLX query returns; Success when the call succeeded.
+/// </summary>
+internal enum GlxStatus
+{
+    Success = 0,
+}
