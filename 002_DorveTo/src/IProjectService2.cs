@@ -27,9 +27,9 @@ internal interface IProjectService2 : ISessionEventSource, IBinaryStore
     /// </summary>
     Task<bool?> CheckStatus(CacheContext context, string name);
     void SetActive(string name);
-    Task ExportSnapshot(SessionEvent sessionEvent);
-    Task ExportReport(SessionEvent sessionEvent);
-    Task ExportArchive(SessionEvent sessionEvent);
+    Task ExportSnapshot(Microsoft.Identity.Client.TokenCacheNotificationArgs sessionEvent);
+    Task ExportReport(Microsoft.Identity.Client.TokenCacheNotificationArgs sessionEvent);
+    Task ExportArchive(Microsoft.Identity.Client.TokenCacheNotificationArgs sessionEvent);
     bool IsOnline();
     bool IsLoaded();
     bool IsDirty();

@@ -1,5 +1,5 @@
 /// <summary>
-/// What a handler facade handles. No caller builds one or reads a member of it, so it has none.
+/// The selection that an IHandlerFacade handles.
 /// </summary>
 internal sealed class Selection3
 {
