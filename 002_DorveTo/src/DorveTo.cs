@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using App.Views;
 using DorveTo.Core.Resources;
+using L10N = DorveTo.Core.Resources.L10N;
 
 /// <summary>
 /// Immutable holder. All values are fixed at construction and only read through the getters.
@@ -140,7 +141,7 @@ sealed class JsonSettingsStore : ISettingsStore2
 
     static string GetSettingsDirectory()
     {
-        return PathHelper.EnsureDirectory(Path.Combine(AppPaths.GetCommonDataPath(), StringResolver.ResolveString(-1973039175)));
+        return PathHelper.EnsureFolder(Path.Combine(AppPaths.GetCommonDataPath(), StringResolver.ResolveString(-1973039175)));
     }
 
     static string ResolveSettingsFilePath()
