@@ -633,7 +633,7 @@ internal sealed class ProjectInputController : IProjectModeProvider, IInputModeG
 
     private Task ExportProjectCore()
     {
-        return _activeHandler?.PublishAsync() ?? Task.CompletedTask;
+        return _activeHandler?.RefreshAsync() ?? Task.CompletedTask;
     }
 
     private Task SetAutoSaveCore(bool enabled)
@@ -653,12 +653,12 @@ internal sealed class ProjectInputController : IProjectModeProvider, IInputModeG
 
     private Task EndSurveyCore()
     {
-        return _activeHandler?.FinishAsync() ?? Task.CompletedTask;
+        return _activeHandler?.StopAsync() ?? Task.CompletedTask;
     }
 
     private Task RefreshProjectCore()
     {
-        return _activeHandler?.ReloadAsync() ?? Task.CompletedTask;
+        return _activeHandler?.PauseAsync() ?? Task.CompletedTask;
     }
 
     private Task ResetProjectCore()
@@ -703,12 +703,12 @@ internal sealed class ProjectInputController : IProjectModeProvider, IInputModeG
 
     private Task ArchiveProjectCore()
     {
-        return _activeHandler?.ArchiveAsync() ?? Task.CompletedTask;
+        return _activeHandler?.RollbackAsync() ?? Task.CompletedTask;
     }
 
     private Task DiscardChangesCore()
     {
-        return _activeHandler?.DiscardAsync() ?? Task.CompletedTask;
+        return _activeHandler?.CancelAsync() ?? Task.CompletedTask;
     }
 
 	[DebuggerAspectGeneratedCode]

@@ -220,7 +220,7 @@ internal sealed class ScreenCell
     {
         if (GetPendingCell() != null)
         {
-            if (converter.CanRestore(this))
+            if (converter.IsValid(this))
             {
                 primary = GetPendingCell();
                 SetPendingCell(null);

@@ -170,7 +170,9 @@ internal abstract class SurveyMapViewModelBase : IAsyncWorkflow, IInputControlle
 
 	ProjectItemType? IInputController.GetItemType() => ReadProjectItemType();
 
-	void IInputController.TraceExecution() =>
+	BreaklineStatus IInputController.GetBreaklineStatus() => DrawingMode;
+
+	void IInputController.Activate() =>
 		ResourceLoader.CreateReader().Trace(ResourceLoader.GetResourceStream(), "Executed by: ", new object[] { this });
 
 	Task<bool> IInputController.ConfirmAsync() => LeaveDrawingModeAsync();
@@ -181,15 +183,15 @@ internal abstract class SurveyMapViewModelBase : IAsyncWorkflow, IInputControlle
 
 	#region IAsyncWorkflow
 
-	Task IAsyncWorkflow.ActivateAsync() => ActivateCoreAsync();
+	Task IAsyncWorkflow.OpenAsync() => ActivateCoreAsync();
 
-	Task IAsyncWorkflow.InitializeAsync() => InitializeCoreAsync();
+	Task IAsyncWorkflow.CloseAsync() => InitializeCoreAsync();
 
 	Task IAsyncWorkflow.ExportAsync() => LoadCoreAsync();
 
 	Task IAsyncWorkflow.ImportAsync() => ShowCoreAsync();
 
-	Task IAsyncWorkflow.HideAsync() => HideCoreAsync();
+	Task IAsyncWorkflow.RefreshAsync() => HideCoreAsync();
 
 	/// <summary>
 	/// The enabled flag is stored in the visible field, and the visible flag below in the active
@@ -209,9 +211,9 @@ internal abstract class SurveyMapViewModelBase : IAsyncWorkflow, IInputControlle
 
 	Task IAsyncWorkflow.StartAsync() => SaveCoreAsync();
 
-	Task IAsyncWorkflow.CloseAsync() => CloseCoreAsync();
+	Task IAsyncWorkflow.StopAsync() => CloseCoreAsync();
 
-	Task IAsyncWorkflow.RefreshAsync() => RefreshCoreAsync();
+	Task IAsyncWorkflow.PauseAsync() => RefreshCoreAsync();
 
 	Task IAsyncWorkflow.ResumeAsync() => ValidateCoreAsync();
 
@@ -229,9 +231,9 @@ internal abstract class SurveyMapViewModelBase : IAsyncWorkflow, IInputControlle
 
 	Task IAsyncWorkflow.CommitAsync() => OpenHelpLinkCoreAsync();
 
-	Task IAsyncWorkflow.SuspendAsync() => SuspendCoreAsync();
+	Task IAsyncWorkflow.RollbackAsync() => SuspendCoreAsync();
 
-	Task IAsyncWorkflow.ApplyAsync() => CommitCoreAsync();
+	Task IAsyncWorkflow.CancelAsync() => CommitCoreAsync();
 
 	#endregion
 

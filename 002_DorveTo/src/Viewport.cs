@@ -8,6 +8,9 @@ internal sealed class Viewport {
     private System.Drawing.Rectangle area;
     private int previewSampleSize;
     private float previewSampleFraction;
+    internal Viewport() {
+    }
+
     /// <summary>
     /// The first two arguments become the rectangle's X and Y and are not range-checked; width,
     /// height and the scale must be positive and the tolerance non-negative.

@@ -1,5 +1,11 @@
 namespace DorveTo.Core.Common.Domain.ProductVersion {
     internal partial class AppVersion : VersionBase {
+        public AppVersion(int major, int minor, int fix) : base(major, minor, fix) {
+        }
+
+        public AppVersion(string versionText) : base(versionText) {
+        }
+
         /// <summary>
         /// Returns a new 0.0.0 instance on each call, so compare it with ==, not ReferenceEquals.
         /// </summary>

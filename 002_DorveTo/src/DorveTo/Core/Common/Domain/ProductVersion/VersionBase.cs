@@ -14,6 +14,9 @@ namespace DorveTo.Core.Common.Domain.ProductVersion {
             _version = new Version(major, minor, fix, default);
         }
 
+        protected VersionBase(string versionText) : this(ConvertTextToVersion(versionText)) {
+        }
+
         [JsonConstructor]
         public VersionBase(Version version) {
             // Negative parts are clamped to 0, e.g. a parsed "2.1" has Build -1 and becomes 2.1.0.
