@@ -12,7 +12,7 @@ internal sealed class GridSurfaceBuilder : IGeometryFactory
     /// scaled default height. The grid is read as square, with its side taken from the first
     /// dimension. When zMax equals zMin the scaled values are not finite.
     /// </summary>
-    ElevationResult IGeometryFactory.ToBitmap(ElevationGrid elevationGrid, float zMin, float zMax)
+    ElevationResult IGeometryFactory.CreateElevation(ElevationGrid elevationGrid, float zMin, float zMax)
     {
         var dimension = elevationGrid.Heights.GetLength(0);
 
@@ -73,7 +73,7 @@ internal sealed class GridSurfaceBuilder : IGeometryFactory
         return new TerrainSamples(heights, normals, barycentricNormals, minimum, maximum);
     }
 
-    BlobContentBase IGeometryFactory.ToColorMapBitmapFromColors(SurveyGrid2 surveyGrid)
+    BlobContentBase IGeometryFactory.CreateContent(SurveyGrid2 surveyGrid)
     {
         var dimensions = surveyGrid.GetColors().GetLength(0);
 

@@ -47,7 +47,7 @@ public sealed partial class QualifiedTypeName
         int dotIndex = key.LastIndexOf('.');
         if (dotIndex == -1)
         {
-            return new QualifiedTypeName(key);
+            return new QualifiedTypeName(key, null, key);
         }
         return new QualifiedTypeName(key, key.Substring(0, dotIndex), key.Substring(dotIndex + 1));
     }
