@@ -1,6 +1,6 @@
 /// <summary>
-/// The colour content that a surface factory makes from a survey grid for drawing; the kinds of
-/// content derive from it.
+/// The common type of the binary content that the geometry factories hand on (a tile's colour map
+/// as CachedBlobContent); the receiver casts it back to the concrete content.
 /// </summary>
 internal abstract class BlobContentBase
 {

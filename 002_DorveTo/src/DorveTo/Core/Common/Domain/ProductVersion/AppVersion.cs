@@ -3,6 +3,9 @@ namespace DorveTo.Core.Common.Domain.ProductVersion {
         public AppVersion(int major, int minor, int fix) : base(major, minor, fix) {
         }
 
+        /// <summary>
+        /// An empty text gives 0.0.0.
+        /// </summary>
         public AppVersion(string versionText) : base(versionText) {
         }
 
