@@ -175,6 +175,22 @@ internal static partial class ConverterFactory
         return _homogenousFullTrust.GetValueOrDefault();
     }
 
+    /// <summary>
+    /// The creator of a type: with arguments it picks the constructor by their types, without
+    /// them it uses the parameterless constructor, which a value type always has.
+    /// </summary>
+    private static Func<object[], object> GetCreator(Type type)
+    {
+        Func<object> factory = null;
+        if (ReflectionExtensions.IsValueTypeKind(type) || JsonTypeHelper.GetDefaultConstructor(type, false) != null)
+        {
+            factory = CreatePlatformAdapter().CreateFactory<object>(type);
+        }
+
+        ConstructorInvoker invoker = new ConstructorInvoker { targetType = type, factory = factory };
+        return invoker.InvokeWith;
+    }
+
     public static MemberAccessorFactory CreatePlatformAdapter()
     {
         if (IsSecurityCritical())
@@ -215,13 +231,13 @@ internal static partial class ConverterFactory
                         return CreatePlatformAdapter().CreateDelegateInvoker(constructor).Invoke(args);
                     }
 
-                    throw new ProcessingException2(MessageFormatter.Format(StringResolver.ResolveString(-1973194627), CultureInfo.InvariantCulture, targetType));
+                    throw new ProcessingException2(MessageFormatter.FormatWith(StringResolver.ResolveString(-1973194627), CultureInfo.InvariantCulture, targetType));
                 }
 
                 // A null args array means the parameterless factory is used.
                 if (factory == null)
                 {
-                    throw new ProcessingException2(MessageFormatter.Format(StringResolver.ResolveString(-1973194690), CultureInfo.InvariantCulture, targetType));
+                    throw new ProcessingException2(MessageFormatter.FormatWith(StringResolver.ResolveString(-1973194690), CultureInfo.InvariantCulture, targetType));
                 }
 
                 return factory();
@@ -230,7 +246,7 @@ internal static partial class ConverterFactory
             {
                 // Every failure, including the ProcessingException2 thrown above, is wrapped once
                 // more here with the target type in the message.
-                throw new ProcessingException2(MessageFormatter.Format(StringResolver.ResolveString(-1973194264), CultureInfo.InvariantCulture, targetType), e);
+                throw new ProcessingException2(MessageFormatter.FormatWith(StringResolver.ResolveString(-1973194264), CultureInfo.InvariantCulture, targetType), e);
             }
         }
     }

@@ -213,9 +213,7 @@ internal static class ConverterRegistry
                                                                                            }
                                                                                           );
                         
-                        handler = ConverterFactory.GetDefault(
-                                                             )
-                .CreateHandler(
+                        handler = ConverterFactory.CreatePlatformAdapter().CreateDelegateInvoker(
                                method
                               );
                         
@@ -296,9 +294,7 @@ internal static class ConverterRegistry
                                                                                            }
                                                                                           );
                         
-                        handler = ConverterFactory.GetDefault(
-                                                             )
-                .CreateHandler(
+                        handler = ConverterFactory.CreatePlatformAdapter().CreateDelegateInvoker(
                                method
                               );
                         

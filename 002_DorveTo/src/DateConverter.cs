@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.Xml;
+using Newtonsoft.Json;
 
 /// <summary>
 /// Date helpers for ISO 8601 and "/Date(ms)/"-style text. UnixEpochTicks and the DaysToMonth tables
@@ -30,7 +31,7 @@ internal static class DateConverter
 		case DateTimeKind.Unspecified:
 			return XmlDateTimeSerializationMode.Unspecified;
 		default:
-			throw RegexOptionParser.bdkw(StringResolver.ResolveString(-1973192723), kind, StringResolver.ResolveString(-1973192720));
+			throw new ArgumentOutOfRangeException(StringResolver.ResolveString(-1973192723), kind, StringResolver.ResolveString(-1973192720));
 		}
 	}
 
@@ -38,20 +39,20 @@ internal static class DateConverter
 	/// RoundtripKind keeps the value untouched. Unspecified only relabels the kind and never shifts
 	/// the clock time.
 	/// </summary>
-	internal static DateTime AdjustToMode(DateTime dt, dxx serializationMode)
+	internal static DateTime AdjustToMode(DateTime dt, DateTimeZoneHandling serializationMode)
 	{
 		switch (serializationMode)
 		{
-		case dxx.Local:
+		case DateTimeZoneHandling.Local:
 			dt = SwitchToLocalTime(dt);
 			break;
-		case dxx.Utc:
+		case DateTimeZoneHandling.Utc:
 			dt = SwitchToUtcTime(dt);
 			break;
-		case dxx.Unspecified:
+		case DateTimeZoneHandling.Unspecified:
 			dt = new DateTime(dt.Ticks, DateTimeKind.Unspecified);
 			break;
-		case dxx.RoundtripKind:
+		case DateTimeZoneHandling.RoundtripKind:
 			break;
 		default:
 			throw new ArgumentException(StringResolver.ResolveString(-1973192803));
@@ -155,11 +156,11 @@ internal static class DateConverter
 		return new DateTime(jsonDateTime * 10000 + UnixEpochTicks, DateTimeKind.Utc);
 	}
 
-	internal static bool TryReadDateTime(CharSegment text, dxx serializationMode, out DateTime result)
+	internal static bool TryReadDateTime(CharSegment text, DateTimeZoneHandling serializationMode, out DateTime result)
 	{
 		DateTime dateTime = default(DateTime);
 		IsoDateTimeParser parser = default(IsoDateTimeParser);
-		if (!parser.TryParse(text.akhr(), text.akhs(), text.akht()))
+		if (!parser.TryParse(text.GetBuffer(), text.GetOffset(), text.GetLength()))
 		{
 			result = default(DateTime);
 			return false;
@@ -167,12 +168,12 @@ internal static class DateConverter
 		DateTime result2 = CreateDateTime(parser);
 		switch (parser.Kind)
 		{
-		case q.Utc:
+		case TimeZoneKind.Utc:
 			result2 = new DateTime(result2.Ticks, DateTimeKind.Utc);
 			break;
 		// A time written with a minus offset is later in UTC, so the offset is added. For example,
 		// 10:00-05:00 becomes 15:00 UTC before it is converted to local.
-		case q.Minus:
+		case TimeZoneKind.WestOfUtc:
 		{
 			TimeSpan timeSpan = new TimeSpan(parser.OffsetHours, parser.OffsetMinutes, 0);
 			long num2 = result2.Ticks + timeSpan.Ticks;
@@ -196,7 +197,7 @@ internal static class DateConverter
 			}
 			break;
 		}
-		case q.Plus:
+		case TimeZoneKind.EastOfUtc:
 		{
 			TimeSpan timeSpan = new TimeSpan(parser.OffsetHours, parser.OffsetMinutes, 0);
 			// A plus offset is earlier in UTC, so it is subtracted. If that goes below the
@@ -226,7 +227,7 @@ internal static class DateConverter
 	internal static bool TryReadDateTimeOffset(CharSegment text, out DateTimeOffset result)
 	{
 		IsoDateTimeParser parser = default(IsoDateTimeParser);
-		if (!parser.TryParse(text.akhr(), text.akhs(), text.akht()))
+		if (!parser.TryParse(text.GetBuffer(), text.GetOffset(), text.GetLength()))
 		{
 			result = default(DateTimeOffset);
 			return false;
@@ -234,15 +235,15 @@ internal static class DateConverter
 		TimeSpan offset;
 		switch (parser.Kind)
 		{
-		case q.Utc:
+		case TimeZoneKind.Utc:
 			offset = new TimeSpan(0L);
 			break;
-		case q.Minus:
+		case TimeZoneKind.WestOfUtc:
 			// Offset hours and minutes come unsigned from the parser, so the sign is applied here
 			// from the kind.
 			offset = new TimeSpan(-parser.OffsetHours, -parser.OffsetMinutes, 0);
 			break;
-		case q.Plus:
+		case TimeZoneKind.EastOfUtc:
 			offset = new TimeSpan(parser.OffsetHours, parser.OffsetMinutes, 0);
 			break;
 		default:
@@ -281,19 +282,19 @@ internal static class DateConverter
 		return dateTime;
 	}
 
-	internal static bool TryParseDateTime(CharSegment text, dxx serializationMode, string dateTimeFormatHint, CultureInfo culture, out DateTime result)
+	internal static bool TryParseDateTime(CharSegment text, DateTimeZoneHandling serializationMode, string dateTimeFormatHint, CultureInfo culture, out DateTime result)
 	{
-		if (text.akht() > 0)
+		if (text.GetLength() > 0)
 		{
-			int index = text.akhs();
+			int index = text.GetOffset();
 			if (text[index] == '/')
 			{
-				if (text.akht() >= 9 && text.StartsWithAt(StringResolver.ResolveString(-1973192891)) && text.EndsWithAt(StringResolver.ResolveString(-1973192874)) && TryParseDateTimeMicrosoft(text, serializationMode, out result))
+				if (text.GetLength() >= 9 && text.StartsWithAt(StringResolver.ResolveString(-1973192891)) && text.EndsWithAt(StringResolver.ResolveString(-1973192874)) && TryParseDateTimeMicrosoft(text, serializationMode, out result))
 				{
 					return true;
 				}
 			}
-			else if (text.akht() >= 19 && text.akht() <= 40 && char.IsDigit(text[index]) && text[index + 10] == 'T' && TryReadDateTime(text, serializationMode, out result))
+			else if (text.GetLength() >= 19 && text.GetLength() <= 40 && char.IsDigit(text[index]) && text[index + 10] == 'T' && TryReadDateTime(text, serializationMode, out result))
 			{
 				return true;
 			}
@@ -308,7 +309,7 @@ internal static class DateConverter
 		return false;
 	}
 
-	internal static bool TryParseDateTime(string text, dxx serializationMode, string dateTimeFormatHint, CultureInfo culture, out DateTime result)
+	internal static bool TryParseDateTime(string text, DateTimeZoneHandling serializationMode, string dateTimeFormatHint, CultureInfo culture, out DateTime result)
 	{
 		if (text.Length > 0)
 		{
@@ -335,17 +336,17 @@ internal static class DateConverter
 
 	internal static bool TryParseDateTimeOffset(CharSegment text, string dateTimeFormatHint, CultureInfo culture, out DateTimeOffset result)
 	{
-		if (text.akht() > 0)
+		if (text.GetLength() > 0)
 		{
-			int index = text.akhs();
+			int index = text.GetOffset();
 			if (text[index] == '/')
 			{
-				if (text.akht() >= 9 && text.StartsWithAt(StringResolver.ResolveString(-1973192891)) && text.EndsWithAt(StringResolver.ResolveString(-1973192874)) && TryParseDateTimeOffsetMicrosoft(text, out result))
+				if (text.GetLength() >= 9 && text.StartsWithAt(StringResolver.ResolveString(-1973192891)) && text.EndsWithAt(StringResolver.ResolveString(-1973192874)) && TryParseDateTimeOffsetMicrosoft(text, out result))
 				{
 					return true;
 				}
 			}
-			else if (text.akht() >= 19 && text.akht() <= 40 && char.IsDigit(text[index]) && text[index + 10] == 'T' && TryReadDateTimeOffset(text, out result))
+			else if (text.GetLength() >= 19 && text.GetLength() <= 40 && char.IsDigit(text[index]) && text[index + 10] == 'T' && TryReadDateTimeOffset(text, out result))
 			{
 				return true;
 			}
@@ -387,17 +388,17 @@ internal static class DateConverter
 		kind = DateTimeKind.Utc;
 		// The sign search starts one place after the first digit. A '-' that opens a negative
 		// millisecond count is therefore read as part of the number, not as an offset.
-		int num = text.IndexOfChar('+', 7, text.akht() - 8);
+		int num = text.IndexOfChar('+', 7, text.GetLength() - 8);
 		if (num == -1)
 		{
-			num = text.IndexOfChar('-', 7, text.akht() - 8);
+			num = text.IndexOfChar('-', 7, text.GetLength() - 8);
 		}
 		if (num != -1)
 		{
 			// Any offset marks the value as Local. Without one, the digits run up to two
 			// characters before the end.
 			kind = DateTimeKind.Local;
-			if (!TryReadOffset(text, num + text.akhs(), out offsetValue))
+			if (!TryReadOffset(text, num + text.GetOffset(), out offsetValue))
 			{
 				ticks = 0L;
 				return false;
@@ -406,12 +407,12 @@ internal static class DateConverter
 		else
 		{
 			offsetValue = TimeSpan.Zero;
-			num = text.akht() - 2;
+			num = text.GetLength() - 2;
 		}
-		return TypeClassifier.rvo(text.akhr(), 6 + text.akhs(), num - 6, out ticks) == edy.Success;
+		return CharNumberParser.TryParseInt64(text.GetBuffer(), 6 + text.GetOffset(), num - 6, out ticks);
 	}
 
-	private static bool TryParseDateTimeMicrosoft(CharSegment text, dxx serializationMode, out DateTime result)
+	private static bool TryParseDateTimeMicrosoft(CharSegment text, DateTimeZoneHandling serializationMode, out DateTime result)
 	{
 		long ticks;
 		TimeSpan offsetValue;
@@ -429,7 +430,7 @@ internal static class DateConverter
 		return true;
 	}
 
-	private static bool TryParseDateTimeExact(string text, dxx serializationMode, string dateTimeFormatHint, CultureInfo culture, out DateTime result)
+	private static bool TryParseDateTimeExact(string text, DateTimeZoneHandling serializationMode, string dateTimeFormatHint, CultureInfo culture, out DateTime result)
 	{
 		if (DateTime.TryParseExact(text, dateTimeFormatHint, culture, DateTimeStyles.RoundtripKind, out result))
 		{
@@ -474,14 +475,14 @@ internal static class DateConverter
 	private static bool TryReadOffset(CharSegment text, int pos, out TimeSpan result)
 	{
 		bool num = text[pos] == '-';
-		if (TypeClassifier.rvn(text.akhr(), pos + 1, 2, out var result2) != edy.Success)
+		if (!CharNumberParser.TryParseInt32(text.GetBuffer(), pos + 1, 2, out var result2))
 		{
 			result = default(TimeSpan);
 			return false;
 		}
 		int result3 = 0;
 		// Minutes are read only when enough characters follow the sign; otherwise they are 0.
-		if (text.akht() - pos > 5 && TypeClassifier.rvn(text.akhr(), pos + 3, 2, out result3) != edy.Success)
+		if (text.GetLength() - pos > 5 && !CharNumberParser.TryParseInt32(text.GetBuffer(), pos + 3, 2, out result3))
 		{
 			result = default(TimeSpan);
 			return false;
@@ -495,7 +496,7 @@ internal static class DateConverter
 		return true;
 	}
 
-	internal static void WriteDateTime(System.IO.TextWriter writer, DateTime dateTime, brj serializationMode, string dateTimeFormatHint, CultureInfo culture)
+	internal static void WriteDateTime(System.IO.TextWriter writer, DateTime dateTime, DateFormatHandling serializationMode, string dateTimeFormatHint, CultureInfo culture)
 	{
 		if (string.IsNullOrEmpty(dateTimeFormatHint))
 		{
@@ -511,10 +512,10 @@ internal static class DateConverter
 		}
 	}
 
-	internal static int FormatDateTime(char[] buffer, int index, DateTime dateTime, TimeSpan? offset, DateTimeKind kind, brj serializationMode)
+	internal static int FormatDateTime(char[] buffer, int index, DateTime dateTime, TimeSpan? offset, DateTimeKind kind, DateFormatHandling serializationMode)
 	{
 		int num = index;
-		if (serializationMode == brj.MicrosoftDateFormat)
+		if (serializationMode == DateFormatHandling.MicrosoftDateFormat)
 		{
 			TimeSpan localUtcOffset = offset ?? dateTime.GetLocalOffset();
 			long value = GetUnixMilliseconds(dateTime, localUtcOffset);
@@ -597,7 +598,7 @@ internal static class DateConverter
 		}
 	}
 
-	internal static int WriteOffset(char[] chars, int index, TimeSpan offset, brj serializationMode)
+	internal static int WriteOffset(char[] chars, int index, TimeSpan offset, DateFormatHandling serializationMode)
 	{
 		// The sign comes from the total ticks, so -00:30 still gets '-' even though Hours is 0.
 		chars[index++] = ((offset.Ticks < 0) ? '-' : '+');
@@ -605,7 +606,7 @@ internal static class DateConverter
 		WriteDigits(chars, index, value, 2);
 		index += 2;
 		// Only the ISO form puts a colon between hours and minutes. The other form writes "+0530".
-		if (serializationMode == brj.IsoDateFormat)
+		if (serializationMode == DateFormatHandling.IsoDateFormat)
 		{
 			chars[index++] = ':';
 		}
@@ -614,7 +615,7 @@ internal static class DateConverter
 		return index + 2;
 	}
 
-	internal static void WriteDateTimeOffset(System.IO.TextWriter writer, DateTimeOffset dateTimeOffset, brj serializationMode, string dateTimeFormatHint, CultureInfo culture)
+	internal static void WriteDateTimeOffset(System.IO.TextWriter writer, DateTimeOffset dateTimeOffset, DateFormatHandling serializationMode, string dateTimeFormatHint, CultureInfo culture)
 	{
 		if (string.IsNullOrEmpty(dateTimeFormatHint))
 		{
@@ -622,7 +623,7 @@ internal static class DateConverter
 			// The ISO form writes the offset's clock time. The other form passes UtcDateTime,
 			// whose Utc kind makes the millisecond count ignore the offset, while Local kind
 			// forces the offset to be written.
-			int count = FormatDateTime(buffer, 0, (serializationMode == brj.IsoDateFormat) ? dateTimeOffset.DateTime : dateTimeOffset.UtcDateTime, dateTimeOffset.Offset, DateTimeKind.Local, serializationMode);
+			int count = FormatDateTime(buffer, 0, (serializationMode == DateFormatHandling.IsoDateFormat) ? dateTimeOffset.DateTime : dateTimeOffset.UtcDateTime, dateTimeOffset.Offset, DateTimeKind.Local, serializationMode);
 			writer.Write(buffer, 0, count);
 		}
 		else

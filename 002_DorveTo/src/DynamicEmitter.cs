@@ -67,7 +67,7 @@ internal sealed class DynamicEmitter : MemberAccessorFactory
         generator.Emit(OpCodes.Ldlen);
         generator.Emit(OpCodes.Ldc_I4, parameters.Length);
         generator.Emit(OpCodes.Beq, argsOk);
-        generator.Emit(OpCodes.Newobj, typeof(TargetParameterCountException).GetConstructor(JsonTypeHelper.bdld));
+        generator.Emit(OpCodes.Newobj, typeof(TargetParameterCountException).GetConstructor(Type.EmptyTypes));
         generator.Emit(OpCodes.Throw);
         generator.MarkLabel(argsOk);
 
@@ -213,7 +213,7 @@ internal sealed class DynamicEmitter : MemberAccessorFactory
     /// </summary>
     public override Func<T> CreateFactory<T>(Type type)
     {
-        DynamicMethod dynamicMethod = CreateDynamicMethod(StringResolver.ResolveString(-1973196772) + type.FullName, typeof(T), JsonTypeHelper.bdld, type);
+        DynamicMethod dynamicMethod = CreateDynamicMethod(StringResolver.ResolveString(-1973196772) + type.FullName, typeof(T), Type.EmptyTypes, type);
         dynamicMethod.InitLocals = true;
         ILGenerator generator = dynamicMethod.GetILGenerator();
         GenerateCreateDefaultConstructorIL(type, generator, typeof(T));
@@ -237,12 +237,12 @@ internal sealed class DynamicEmitter : MemberAccessorFactory
         }
         else
         {
-            ConstructorInfo constructor = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, JsonTypeHelper.bdld, null);
+            ConstructorInfo constructor = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
             // A missing matching instance constructor fails when the factory is built, not when it
             // is called.
             if (constructor == null)
             {
-                throw new ArgumentException(MessageFormatter.qzp(StringResolver.ResolveString(-1973196767), CultureInfo.InvariantCulture, type));
+                throw new ArgumentException(MessageFormatter.FormatWith(StringResolver.ResolveString(-1973196767), CultureInfo.InvariantCulture, type));
             }
             generator.Emit(OpCodes.Newobj, constructor);
         }
@@ -264,7 +264,7 @@ internal sealed class DynamicEmitter : MemberAccessorFactory
         MethodInfo getMethod = property.GetGetMethod(true);
         if (getMethod == null)
         {
-            throw new ArgumentException(MessageFormatter.qzp(StringResolver.ResolveString(-1973196324), CultureInfo.InvariantCulture, property.Name));
+            throw new ArgumentException(MessageFormatter.FormatWith(StringResolver.ResolveString(-1973196324), CultureInfo.InvariantCulture, property.Name));
         }
 
         if (!getMethod.IsStatic)

@@ -11,4 +11,12 @@ internal sealed class GetMemberSiteBinder : GetMemberBinder
     {
         this.innerBinder = binder;
     }
+
+    /// <summary>
+    /// The member is looked up as the wrapped binder looks it up.
+    /// </summary>
+    public override DynamicMetaObject FallbackGetMember(DynamicMetaObject target, DynamicMetaObject errorSuggestion)
+    {
+        return innerBinder.FallbackGetMember(target, errorSuggestion);
+    }
 }

@@ -67,4 +67,49 @@ internal static class JsonTypeHelper
         }
         return found.ToList();
     }
+
+    /// <summary>
+    /// The parameterless instance constructor (public only unless nonPublic), or null.
+    /// </summary>
+    public static ConstructorInfo GetDefaultConstructor(Type type, bool nonPublic)
+    {
+        BindingFlags flags = BindingFlags.Instance | BindingFlags.Public;
+        if (nonPublic)
+        {
+            flags |= BindingFlags.NonPublic;
+        }
+
+        return type.GetConstructors(flags).SingleOrDefault(constructor => constructor.GetParameters().Length == 0);
+    }
+
+    /// <summary>
+    /// True when the property's getter or setter is virtual.
+    /// </summary>
+    public static bool IsVirtual(PropertyInfo property)
+    {
+        MethodInfo getter = property.GetGetMethod(true);
+        if (getter != null && getter.IsVirtual)
+        {
+            return true;
+        }
+
+        MethodInfo setter = property.GetSetMethod(true);
+        return setter != null && setter.IsVirtual;
+    }
+
+    /// <summary>
+    /// The member of the given type that matches a member by name and kind (a property also by
+    /// its type and index parameters), or null.
+    /// </summary>
+    public static MemberInfo GetMemberInfoFromType(Type targetType, MemberInfo member)
+    {
+        const BindingFlags flags = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+        if (member is PropertyInfo property)
+        {
+            Type[] indexTypes = property.GetIndexParameters().Select(parameter => parameter.ParameterType).ToArray();
+            return targetType.GetProperty(property.Name, flags, null, property.PropertyType, indexTypes, null);
+        }
+
+        return targetType.GetMember(member.Name, member.MemberType, flags).SingleOrDefault();
+    }
 }

@@ -55,4 +55,33 @@ internal static class ReflectionExtensions
         }
         return false;
     }
+
+    public static Type GetBaseType(Type type)
+    {
+        return type.BaseType;
+    }
+
+    public static System.Reflection.MemberTypes GetMemberKind(System.Reflection.MemberInfo member)
+    {
+        return member.MemberType;
+    }
+
+    /// <summary>
+    /// True for a generic type with its type arguments given (List&lt;int&gt;), false for its
+    /// definition (List&lt;&gt;) and for a non-generic type.
+    /// </summary>
+    public static bool IsConstructedGeneric(Type type)
+    {
+        return type.IsConstructedGenericType;
+    }
+
+    public static System.Reflection.Assembly GetAssembly(Type type)
+    {
+        return type.Assembly;
+    }
+
+    public static bool IsPrimitiveType(Type type)
+    {
+        return type.IsPrimitive;
+    }
 }
