@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reactive.Linq;
 using System.Threading.Tasks;
 using DorveTo.Core.Common.Facade;
 using DorveTo.Core.Resources;
@@ -13,16 +14,24 @@ using DorveTo.Core.Resources;
 /// </summary>
 internal sealed class LanguageService : ILocalization, ICultureSource
 {
-    private readonly CultureCatalog _cultureCatalog;
+    private readonly ICultureProvider _cultureCatalog;
     private readonly EventBus _eventBus;
     private IObservable<CultureInfo> _languageChanged;
 
-    IObservable<CultureInfo> ICultureSource.OnLanguageChanged
+    /// <summary>
+    /// The stored language code becomes a supported culture, and each one is written to the
+    /// language override file as it comes.
+    /// </summary>
+    public LanguageService(ICultureProvider cultureCatalog, EventBus eventBus)
     {
-        get
-        {
-            return _languageChanged;
-        }
+        _cultureCatalog = cultureCatalog;
+        _eventBus = eventBus;
+        _languageChanged = eventBus.Cache(SecondarySetting.Language, (string)null).Select(WithLanguageId).Do(RecordTo);
+    }
+
+    IObservable<CultureInfo> ICultureSource.ObserveCulture()
+    {
+        return _languageChanged;
     }
 
     /// <summary>
@@ -45,7 +54,7 @@ internal sealed class LanguageService : ILocalization, ICultureSource
         try
         {
             var cultureInfo = new CultureInfo(value);
-            if (_cultureCatalog.GetCultures().Contains(cultureInfo))
+            if (_cultureCatalog.AvailableAppCultures.Contains(cultureInfo))
             {
                 return cultureInfo;
             }

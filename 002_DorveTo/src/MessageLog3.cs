@@ -7,7 +7,7 @@ using System.Text;
 /// <summary>
 /// Keeps only the most recent 1000 formatted lines; the oldest line is dropped first.
 /// </summary>
-internal sealed class MessageLog3 : ILogWriter
+internal sealed class MessageLog3 : ITraceWriter
 {
     private readonly Queue<string> _messages;
     private readonly object _sync;

@@ -44,7 +44,7 @@ internal static class ServiceRegistrations
         registry.RegisterMapping<IRetryPolicy, UpdateChecker>();
         registry.RegisterMapping<IRetryRunner, UpdateChecker>();
         registry.RegisterMapping<IObservableNotifier, UsageReporter>();
-        registry.RegisterMapping<ILogWriter, MessageLog3>();
+        registry.RegisterMapping<ITraceWriter, MessageLog3>();
         registry.RegisterMapping<IProxySettings, ProxyConfigStore>();
         registry.RegisterMapping<IErrorSource, ErrorLog>();
         registry.RegisterMapping<IToggleState, ObservableToggle>();

@@ -28,26 +28,20 @@ internal sealed class StatusMonitor : ITimedEventSource, IRefreshable6
 		cameraState = touchState;
 		mapController = keyboardState;
 
-		StartedStream = startedSubject;
-		StoppedStream = stoppedSubject;
-		PausedStream = pausedSubject;
-		ResumedStream = resumedSubject;
-		CompletedStream = completedSubject;
-		FailedStream = failedSubject;
 	}
 
 
-	public IObservable<ObservableBoolean> StartedStream { get; }
+	public IObservable<ObservableBoolean> StartedStream() => startedSubject;
 
-	public IObservable<ObservableBoolean> StoppedStream { get; }
+	public IObservable<ObservableBoolean> StoppedStream() => stoppedSubject;
 
-	public IObservable<ObservableBoolean> PausedStream { get; }
+	public IObservable<ObservableBoolean> PausedStream() => pausedSubject;
 
-	public IObservable<ObservableBoolean> ResumedStream { get; }
+	public IObservable<ObservableBoolean> ResumedStream() => resumedSubject;
 
-	public IObservable<ObservableBoolean> CompletedStream { get; }
+	public IObservable<ObservableBoolean> CompletedStream() => completedSubject;
 
-	public IObservable<ObservableBoolean> FailedStream { get; }
+	public IObservable<ObservableBoolean> FailedStream() => failedSubject;
 
 	/// <summary>
 	/// Each check is separate, so one update can raise several streams at once.

@@ -44,12 +44,12 @@ internal sealed partial class VisibleItemSource : IDataProvider
         return itemCollection.GetBaseItems().OfType<IStrokeStyleProvider>().Where(item => item.IsVisible);
     }
 
-    IEnumerable<IStyledItem> IDataProvider.GetVisibleStyledItems()
+    IEnumerable<IStyledItem> IDataProvider.GetStyledItems()
     {
         return itemCollection.GetBaseItems().OfType<IStyledItem>().Where(item => item.IsVisible);
     }
 
-    IEnumerable<AreaResult> IDataProvider.GetVisibleAreas()
+    IEnumerable<AreaResult> IDataProvider.GetAreas()
     {
         return itemCollection.GetBaseItems().OfType<AreaResult>().Where(item => item.IsVisible);
     }
