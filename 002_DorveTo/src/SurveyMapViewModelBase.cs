@@ -170,7 +170,7 @@ internal abstract class SurveyMapViewModelBase : IAsyncWorkflow, IInputControlle
 
 	ProjectItemType? IInputController.GetItemType() => ReadProjectItemType();
 
-	BreaklineStatus IInputController.GetBreaklineStatus() => _drawingMode;
+	BreaklineStatus IInputController.GetBreaklineStatus() => DrawingMode;
 
 	void IInputController.Activate() =>
 		ResourceLoader.CreateReader().Trace(ResourceLoader.GetResourceStream(), "Executed by: ", new object[] { this });
