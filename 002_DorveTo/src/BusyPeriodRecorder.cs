@@ -82,7 +82,7 @@ internal sealed class BusyPeriodRecorder : IDateRangeSource
 
 		// Awaited outside the lock, because await is not allowed inside a lock block.
 		if (relevantTimeTuple != null)
-			await this.m_dateRangeRunner.PostUserInteractionAsync(relevantTimeTuple.Item1,
+			await this.m_dateRangeRunner.RunAsync(relevantTimeTuple.Item1,
 				relevantTimeTuple.Item2);
 	}
 

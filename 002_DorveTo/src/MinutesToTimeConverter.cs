@@ -34,6 +34,7 @@ public sealed class MinutesToTimeConverter : IValueConverter
 		int hour = int.Parse(text.Substring(0, 2));
 		int minute = int.Parse(text.Substring(3, 2));
 		clockTime.SetTime(hour, minute);
-		return clockTime.GetSeconds();
+		// Back to minutes, the unit Convert takes.
+		return clockTime.GetSeconds() / 60d;
 	}
 }

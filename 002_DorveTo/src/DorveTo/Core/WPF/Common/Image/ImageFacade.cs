@@ -44,8 +44,8 @@ namespace DorveTo.Core.WPF.Common.Image
 
         public static Bitmap RecolorByDomainColor(this Bitmap image, DorveTo.Core.Common.Toolkit.Color.Color sourceColor, DorveTo.Core.Common.Toolkit.Color.Color targetColor)
         {
-            var sourceDrawingColor = WpfColorFacade.ToDrawingColor(sourceColor);
-            var targetDrawingColor = WpfColorFacade.ToDrawingColor(targetColor);
+            var sourceDrawingColor = WpfColorFacade.ToDrawingColor(sourceColor.ToMediaColor());
+            var targetDrawingColor = WpfColorFacade.ToDrawingColor(targetColor.ToMediaColor());
 
             image.RecolorByDrawingColor(sourceDrawingColor, targetDrawingColor);
 

@@ -25,17 +25,14 @@ public class ProgressBarViewModel
     public string? Title
     {
         get => this._title;
-        private set => this._title = value;
+        set => this._title = value;
     }
 
     public string? ProgressText
     {
         get => this._progressText;
-        private set => this._progressText = value;
+        set => this._progressText = value;
     }
 
-    /// <summary>
-    /// Both texts are fixed at creation because the setters are private.
-    /// </summary>
     public static ProgressBarViewModel Create(string? caption, string? message) => new(caption, message);
 }

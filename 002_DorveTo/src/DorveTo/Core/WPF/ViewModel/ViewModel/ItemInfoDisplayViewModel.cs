@@ -95,6 +95,15 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
 
 
 
+        /// <summary>
+        /// Selects the items of one type, clicked in the selection counts; keepAppend keeps the
+        /// current selection.
+        /// </summary>
+        public async void SelectItemType(DorveTo.Core.Common.Domain.Project.ProjectItemType itemType, bool keepAppend)
+        {
+            await _itemInfoFeatureService.SetTypeSelectedAsync(itemType, keepAppend);
+        }
+
         private async void RefreshInfoAboutPoints( System.Collections.IList selectedItems)
         {
             // Assumes records are present; with a null ItemInfoPairsForDisplay the ToList call

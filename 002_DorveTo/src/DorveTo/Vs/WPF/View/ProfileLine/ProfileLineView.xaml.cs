@@ -60,7 +60,7 @@ public partial class ProfileLineView
     /// Every size below scales with the GDI display ratio; at 1.5, tick labels become 18 and thick
     /// lines 3.
     /// </summary>
-    private static readonly float DisplayScaleRatio = Drawing.GDI.GetScaleRatio();
+    private static readonly float DisplayScaleRatio = (float)DpiScaling.GetDpiScale();
     private static readonly float LabelSpacing = DisplayScaleRatio * 2;
     private static readonly float TickLabelFontSize = DisplayScaleRatio * 12;
     private static readonly float AxisLabelFontSize = DisplayScaleRatio * 16;

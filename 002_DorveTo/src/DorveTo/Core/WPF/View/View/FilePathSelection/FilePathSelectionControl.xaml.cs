@@ -8,6 +8,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using DorveTo.Core.WPF.ViewModel;
 using RecentPath = DorveTo.Core.Common.Domain.RecentPath.RecentPath;
+using DorveTo.Core.Data.Base.Disposables.Disposable;
 
 namespace DorveTo.Core.WPF.View.View.FilePathSelection
 {
@@ -385,7 +386,7 @@ namespace DorveTo.Core.WPF.View.View.FilePathSelection
                 // cast failure into an InvalidOperationException that names the current target.
                 if (clickedListBoxItem.DataContext.GetType().FullName == "System.Data.Entity.DynamicProxies.RecentLocalPath")
                 {
-                    ErrorReporter.LogException(ice, false);
+                    ExceptionReporter.LogException(ice, false);
                 }
                 else
                 {

@@ -35,7 +35,7 @@ namespace DorveTo.Core.WPF.View.View.Progress
         /// </summary>
         private static ProgressBarWindowView Show(Window owner, string caption, string message)
         {
-            var view = new ProgressBarWindowView(new ProgressBarViewModel(caption, message));
+            var view = new ProgressBarWindowView(ProgressBarViewModel.Create(caption, message));
             view.Owner = owner;
             view.Show();
             return view;

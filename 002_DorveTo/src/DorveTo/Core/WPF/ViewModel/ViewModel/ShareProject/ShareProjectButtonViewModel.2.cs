@@ -1,4 +1,6 @@
+using System;
 using System.Windows.Input;
+using DorveTo.Core.WPF.ViewModel.Contract;
 using DorveTo.Core.WPF.ViewModel.Infrastructure;
 
 namespace DorveTo.Core.WPF.ViewModel.ViewModel.ShareProject
@@ -7,6 +9,19 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.ShareProject
     internal partial class ShareProjectButtonViewModel : ViewModelBase
     {
         private readonly IActivatable2 _shareProjectViewService;
+
+        /// <summary>
+        /// Shows the share button while the open project is kept in Dropbox.
+        /// </summary>
+        public ShareProjectButtonViewModel(IViewModelObservables viewModelObservables, IActivatable2 shareProjectViewService,
+            IProjectStorageState projectStorageState)
+            : base(viewModelObservables, true)
+        {
+            _shareProjectViewService = shareProjectViewService;
+            projectStorageState.ObserveStorageInfo()
+                .Subscribe(info => OnIsShareProjectSupportedAndGeoTagAssigned(
+                    info != null && info.ProjectStorageType != DorveTo.Core.Common.Domain.Storage.ProjectStorageType.Local));
+        }
 
         public bool IsShareButtonVisible { get; set; }
 
