@@ -1,17 +1,20 @@
 /// <summary>
-/// One item of a progress window: its key and its title.
+/// One sub-item of a progress window: its key and the caption shown for it.
 /// </summary>
 internal sealed class ItemDescriptor
 {
-    private readonly string _title;
+    private readonly string title;
 
     public ItemDescriptor(int key, string title)
     {
         Key = key;
-        _title = title;
+        this.title = title;
     }
 
     public int Key { get; }
 
-    public string GetTitle() => _title;
+    public string GetTitle()
+    {
+        return title;
+    }
 }
