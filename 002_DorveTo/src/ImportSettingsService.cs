@@ -65,7 +65,7 @@ internal sealed class ImportSettingsService : IRemoteGateway
             progressSubject
         );
         var isOkChecked = this.notificationServiceWindow
-            .ShowView<ImportPointCloudSettingsView>(
+            .ShowDialog<ImportPointCloudSettingsView>(
                 progressSubject,
                 importCoordinateSettingsViewModel);
 
@@ -109,7 +109,7 @@ internal sealed class ImportSettingsService : IRemoteGateway
             setImportCoordinateSettingsRequest.IsManualSelection(),
             setImportCoordinateSettingsRequest.ManuallySelectedMeasurementSystem);
         var isOkChecked = this.notificationServiceWindow
-            .ShowView<ImportCoordinateSettingsView>(
+            .ShowDialog<ImportCoordinateSettingsView>(
                 StringResources.SetDataCoordinateSystem,
                 importCoordinateSettingsViewModel);
         var selectedCoordinateSystem = importCoordinateSettingsViewModel.SelectedCoordinateSystem;

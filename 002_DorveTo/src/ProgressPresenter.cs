@@ -54,7 +54,7 @@ internal sealed class ProgressPresenter : IEntryStore2
         _viewModel = new MultiProgressViewModel(aCaption, theViewModels, aIsCancellable);
 
         // Don't wait for window to be displayed.
-        SynchronizationContext.Current!.Post(_ => _dialogService.ShowWindow<MultiProgressView>(_viewModel.Caption, _viewModel), null);
+        SynchronizationContext.Current!.Post(_ => _dialogService.ShowDialog<MultiProgressView>(_viewModel.Caption, _viewModel), null);
 
         // Completes at once, before the posted call has shown the window.
         return Task.CompletedTask;

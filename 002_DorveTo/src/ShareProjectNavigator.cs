@@ -22,7 +22,7 @@ sealed class ShareProjectNavigator : IActivatable2
     /// The view model gets the feature service and validator in that order; the dialog title comes
     /// from localized resources.
     /// </summary>
-    void IActivatable2.Activate() => _dialogService.Show<ShareProjectView>(
+    void IActivatable2.Activate() => _dialogService.ShowDialog<ShareProjectView>(
                 MessageResources.ShareProject_ShareProject,
                 new ShareProjectViewModel(_projectFeatureService, _accessPermissionValidator));
 }

@@ -5,6 +5,7 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using PostSharp.Patterns.Model;
+using DorveTo.Core.Common.Domain;
 using DorveTo.Core.Common.Domain.Storage;
 using DorveTo.Core.Common.Facade;
 using DorveTo.Core.Common.Toolkit.Enum;
@@ -43,6 +44,34 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.ShareProject
         {
             get; set;
         }
+
+        public AccessPermission SelectedProjectSharePermission
+        {
+            get; set;
+        }
+
+        public bool IsShareWithEmailTextBoxFocused
+        {
+            get; set;
+        }
+
+        public bool CanShare
+        {
+            get; private set;
+        }
+
+        public bool IsBusy
+        {
+            get; private set;
+        }
+
+        [IgnoreAutoChangeNotification]
+        public ICommand EditShareMemberPermissionCommand
+            => new RelayCommand2<ProjectShareMemberViewModel>(UpdateMemberPermission);
+
+        [IgnoreAutoChangeNotification]
+        public ICommand RemoveShareMemberCommand
+            => new RelayCommand2<ProjectShareMemberViewModel>(RemoveMember, shareMember => shareMember != null && shareMember.CanBeRemoved);
 
         /// <summary>
         /// Lets the NotifyPropertyChanged aspect accept this computed property and raise its change
@@ -101,7 +130,7 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.ShareProject
                 () => IsShareButtonEnabled)
                 .BindProperty(this, viewModel => viewModel.IsShareButtonEnabled);
 
-        protected ShareProjectViewModel(
+        public ShareProjectViewModel(
             DropboxProjectFeatureService dropboxProjectFeatureService, 
             IAccessPermissionValidator storageFeatureService)
         {
@@ -109,12 +138,12 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.ShareProject
             _storageFeatureService = storageFeatureService;
 
             // The message starts with an empty line, followed by the preset text formatted with
-            // the license handle.
+            // the product's web address.
             ShareMessage
                 = Environment.NewLine
                   + string.Format(
                         MessageResources.ShareMessage_NewToDorveTo,
-                        ApplicationInfo.LicenseFeaturePolicyHandle);
+                        Constants.WwwRootUrl);
 
             // Not awaited, so permissions and members arrive after construction and reach the view
             // through change notification.
@@ -146,7 +175,7 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.ShareProject
 
         private async void InitializeViewModelAsync()
         {
-            AllAccessPermissions = await _storageFeatureService.GetAccessPermissionValueDescriptionsAsync();
+            AllAccessPermissions = await _storageFeatureService.GetAccessPermissions();
 
             var activeProjectRetrievalResult
                 = await _dropboxProjectFeatureService.LoadUploadAsync();
@@ -286,6 +315,21 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.ShareProject
         private EnumValueDescription<AccessPermission> GetAccessPermissionValueDescription(AccessPermission accessPermission)
             => AllAccessPermissions.Single(enumValueDescription => enumValueDescription.Value == accessPermission);
 
+        /// <summary>
+        /// Adds the permission's description to the list, once: a permission already in the set is
+        /// skipped, so the list keeps the order of first addition.
+        /// </summary>
+        private void AddToAvailablePermissions(
+            AccessPermission accessPermission,
+            ISet<AccessPermission> availablePermissions,
+            ICollection<EnumValueDescription<AccessPermission>> availablePermissionValueDescriptions)
+        {
+            if (availablePermissions.Add(accessPermission))
+            {
+                availablePermissionValueDescriptions.Add(GetAccessPermissionValueDescription(accessPermission));
+            }
+        }
+
         private async void RemoveMember(ProjectShareMemberViewModel shareMember)
         {
             using (CreateBusyScope())
@@ -335,6 +379,12 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.ShareProject
         private void RestoreFromBusyState()
         {
             IsBusy = false;
+        }
+
+        private IDisposable CreateBusyScope()
+        {
+            ResetMesssagesForBusyState();
+            return ActionDisposable.Create(RestoreFromBusyState);
         }
     }
 }
