@@ -14,25 +14,26 @@ internal sealed class NullDataService : IRecordClient
 
 	public NullDataService(ILogger2 log)
 	{
-		// A null logger is replaced, so the log calls below never need a null check.
-		this.log = log ?? new enk();
+		// A null logger is replaced by one that drops its lines, so the log calls below never need a
+		// null check.
+		this.log = log ?? SessionFactory.Create(Guid.Empty, null, false);
 	}
 
-	public bool __n0523a8ffab604f838ac58454()
+	public bool IsConnected()
 	{
-		this.log.__nf5c92945024762ba43401d33(StringResolver.ResolveString(-1973320770));
+		this.log.Info(StringResolver.ResolveString(-1973320770));
 		// Always false.
 		return false;
 	}
 
-	public Task<AuthResult2> __nbb557ac0add37fb18568a151(CacheContext map, DiagnosticReportWriter point)
+	public Task<AuthResult2> SendReportAsync(CacheContext map, DiagnosticReportWriter point)
 	{
 		throw new PlatformNotSupportedException();
 	}
 
 	public Task<AuthResult2> WriteRecordAsync(CacheContext db, AccountRecord identifier)
 	{
-		this.log.__nf5c92945024762ba43401d33(StringResolver.ResolveString(-1973320862));
+		this.log.Info(StringResolver.ResolveString(-1973320862));
 		// Callers receive null as the result, not an auth object.
 		return Task<AuthResult2>.FromResult((AuthResult2)null);
 	}
@@ -44,20 +45,20 @@ internal sealed class NullDataService : IRecordClient
 
 	public Task SaveItemAsync(ConnectionSettings drawings, IEntityInfo layer)
 	{
-		this.log.__nf5c92945024762ba43401d33(StringResolver.ResolveString(-1973320929));
+		this.log.Info(StringResolver.ResolveString(-1973320929));
 		// Returns a task that has already completed.
 		return Task.Delay(0);
 	}
 
 	public Task<AuthResult2> UpdateRecordAsync(CacheContext map, AccountRecord identifier)
 	{
-		this.log.__nf5c92945024762ba43401d33(StringResolver.ResolveString(-1973320862));
+		this.log.Info(StringResolver.ResolveString(-1973320862));
 		return Task<AuthResult2>.FromResult((AuthResult2)null);
 	}
 
 	public Task<IReadOnlyList<IEntityInfo>> QueryItemsAsync(string shapefileName, string workpaperName, ActionContext shading, IProjectRepository projection, IProjectService3 datum)
 	{
-		this.log.__nf5c92945024762ba43401d33(StringResolver.ResolveString(-1973320509));
+		this.log.Info(StringResolver.ResolveString(-1973320509));
 		// A fresh empty list each call, so callers can tell that nothing was found.
 		return Task.FromResult((IReadOnlyList<IEntityInfo>)new List<IEntityInfo>());
 	}
