@@ -1,7 +1,6 @@
 /// <summary>
-/// The status a GLX query returns; Success when the call succeeded.
+/// The status a GLX query returns (0 when the call succeeded).
 /// </summary>
 internal enum GlxStatus
 {
-    Success = 0,
 }

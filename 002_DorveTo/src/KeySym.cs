@@ -3,5 +3,4 @@
 /// </summary>
 internal enum KeySym : ulong
 {
-    NoSymbol = 0,
 }

@@ -6,5 +6,4 @@ using System;
 [Flags]
 internal enum MapComponents : uint
 {
-    None = 0,
 }

@@ -34,12 +34,12 @@ public sealed partial class MapiMailSender
 
     public bool AddCcRecipient(string sEmailAddress)
     {
-        return RecipientAdd(sEmailAddress, RecipientClass.MAPI_TO);
+        return RecipientAdd(sEmailAddress, RecipientClass.MAPI_CC);
     }
 
     public bool AddBccRecipient(string sEmailAddress)
     {
-        return RecipientAdd(sEmailAddress, RecipientClass.MAPI_TO);
+        return RecipientAdd(sEmailAddress, RecipientClass.MAPI_BCC);
     }
 
     public void AddAttachment(string sFileName)

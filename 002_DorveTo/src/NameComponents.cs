@@ -6,5 +6,4 @@ using System;
 [Flags]
 internal enum NameComponents : uint
 {
-    None = 0,
 }

@@ -68,7 +68,7 @@ internal sealed class PdfReportGenerator : IReportBuilder
         // PageFormat, PageOrientation
         document.DefaultPageSetup.PageFormat = PageFormat.A4;
         document.DefaultPageSetup.Orientation = Orientation.Portrait;
-        ReportStyles.SetupStyles(document);
+        ReportStyles.ApplyDocumentStyles(document);
 
         // Define a section
         var section = document.AddSection();
@@ -185,7 +185,7 @@ internal sealed class PdfReportGenerator : IReportBuilder
         string company, string companyLogoPath)
     {
         var parentTable = section.AddTable();
-        parentTable.Borders.Color = ReportStyles.GetTableBorderColor();
+        parentTable.Borders.Color = ReportStyles.MutedGray();
         parentTable.Borders.Visible = false;
         parentTable.BottomPadding = Unit.FromMillimeter(2);
         parentTable.Format.Alignment = ParagraphAlignment.Left;
@@ -264,7 +264,7 @@ internal sealed class PdfReportGenerator : IReportBuilder
         companyEmailParagraph.Format.SpaceBefore = Unit.FromMillimeter(0);
         // This boxes column 1 from row 0 through row 4, which covers the logo, author and email
         // cells.
-        parentTable.SetEdge(1, 0, 1, 5, Edge.Box, BorderStyle.Single, ReportStyles.GetTableEdgeWidth());
+        parentTable.SetEdge(1, 0, 1, 5, Edge.Box, BorderStyle.Single, ReportStyles.TableBorderWidth());
     }
 
     private static void setOverview(Section section, string overviewImagePath, string logoPath, double edgeLengthWithUnit, 
@@ -333,15 +333,15 @@ internal sealed class PdfReportGenerator : IReportBuilder
             : graphValueIndicatorValue.ToString();
         var titleParagraph = titleCell.AddParagraph(titleText);
         titleParagraph.Format.Alignment = ParagraphAlignment.Center;
-        titleParagraph.Format.Font.Color = ReportStyles.GetScaleFontColor();
+        titleParagraph.Format.Font.Color = ReportStyles.BlackColor();
        
-        var borderColor = ReportStyles.GetScaleBorderColor();
+        var borderColor = ReportStyles.DarkGrayColor();
         titleCell.Borders.Left.Color = borderColor;
         titleCell.Borders.Right.Color = borderColor;
         titleCell.Borders.Bottom.Color = borderColor;
-        titleCell.Borders.Left.Width = ReportStyles.GetScaleSideBorderWidth();
-        titleCell.Borders.Right.Width = ReportStyles.GetScaleSideBorderWidth();
-        titleCell.Borders.Bottom.Width = ReportStyles.GetScaleBottomBorderWidth();
+        titleCell.Borders.Left.Width = ReportStyles.BorderWidth();
+        titleCell.Borders.Right.Width = ReportStyles.BorderWidth();
+        titleCell.Borders.Bottom.Width = ReportStyles.ThickLineWidth();
         titleCell.Borders.Top.Visible = false;
     }
 
@@ -426,8 +426,8 @@ internal sealed class PdfReportGenerator : IReportBuilder
 
         // Table header
         var headerRow = mergingTable.AddRow();
-        headerRow.Borders.Bottom.Color = ReportStyles.GetHeaderBorderColor();
-        headerRow.Borders.Bottom.Width = ReportStyles.GetHeaderBorderWidth();
+        headerRow.Borders.Bottom.Color = ReportStyles.HeaderGray();
+        headerRow.Borders.Bottom.Width = ReportStyles.ThickRuleWidth();
         headerRow.HeadingFormat = true;
         headerRow.Style = "DataBaseField";
         headerRow.Cells[0].AddParagraph(StringResources.Material);
@@ -465,8 +465,8 @@ internal sealed class PdfReportGenerator : IReportBuilder
         foreach (var nameValuePair in orderedUnique)
         {
             var row = mergingTable.AddRow();
-            row.Borders.Bottom.Color = ReportStyles.GetRowBorderColor();
-            row.Borders.Bottom.Width = ReportStyles.GetRowBorderWidth();
+            row.Borders.Bottom.Color = ReportStyles.FooterGray();
+            row.Borders.Bottom.Width = ReportStyles.ThinLineWidth();
 
             // Material
             var colorCell = row.Cells[0];
@@ -534,8 +534,8 @@ internal sealed class PdfReportGenerator : IReportBuilder
 
         // Table header: Name | Material | Volume
         var headerRow = pileTable.AddRow();
-        headerRow.Borders.Bottom.Color = ReportStyles.GetHeaderBorderColor();
-        headerRow.Borders.Bottom.Width = ReportStyles.GetHeaderBorderWidth();
+        headerRow.Borders.Bottom.Color = ReportStyles.HeaderGray();
+        headerRow.Borders.Bottom.Width = ReportStyles.ThickRuleWidth();
         headerRow.HeadingFormat = true;
         headerRow.Style = "DataBaseField";
         headerRow.Cells[0].AddParagraph(StringResources.Name);
@@ -563,8 +563,8 @@ internal sealed class PdfReportGenerator : IReportBuilder
         foreach (var itemBill in itemBillArray)
         {
             var row = pileTable.AddRow();
-            row.Borders.Bottom.Color = ReportStyles.GetRowBorderColor();
-            row.Borders.Bottom.Width = ReportStyles.GetRowBorderWidth();
+            row.Borders.Bottom.Color = ReportStyles.FooterGray();
+            row.Borders.Bottom.Width = ReportStyles.ThinLineWidth();
             row.Cells[0].AddParagraph(itemBill.GetTitle());
             var colorCell = row.Cells[1];
             colorCell.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
@@ -615,7 +615,7 @@ internal sealed class PdfReportGenerator : IReportBuilder
                 PickNiceNumber(itemBill.GetRotation().Value, objectImageWidth, Unit.FromMillimeter(25));
 
             var parentTable = section.AddTable();
-            parentTable.Borders.Color = ReportStyles.GetTableBorderColor();
+            parentTable.Borders.Color = ReportStyles.MutedGray();
             parentTable.Borders.Visible = false;
 
             // Image block: padding, scale width and the rest of the image width
@@ -672,8 +672,8 @@ internal sealed class PdfReportGenerator : IReportBuilder
             pileNameCell.Format.Alignment = ParagraphAlignment.Center;
             pileNameCell.VerticalAlignment = VerticalAlignment.Center;
             pileNameCell.AddParagraph(itemBill.GetTitle());
-            pileNameCell.Borders.Bottom.Color = ReportStyles.GetHeaderBorderColor();
-            pileNameCell.Borders.Bottom.Width = ReportStyles.GetHeaderBorderWidth();
+            pileNameCell.Borders.Bottom.Color = ReportStyles.HeaderGray();
+            pileNameCell.Borders.Bottom.Width = ReportStyles.ThickRuleWidth();
 
             AddDetailRow(parentTable, labelIndex, valueIndex, StringResources.Reference, itemBill.GetTooltip());
             AddDetailRow(parentTable, labelIndex, valueIndex, StringResources.Material, itemBill.GetSubtitle());
@@ -734,22 +734,22 @@ internal sealed class PdfReportGenerator : IReportBuilder
                 : graphValueIndicatorValue.ToString();
             var graphValueIndicatorParagraph = referenceValueCell.AddParagraph(graphValueIndicatorText);
             graphValueIndicatorParagraph.Format.Alignment = ParagraphAlignment.Center;
-            graphValueIndicatorParagraph.Format.Font.Color = ReportStyles.GetScaleFontColor();
+            graphValueIndicatorParagraph.Format.Font.Color = ReportStyles.BlackColor();
 
             // The graph value indicator is consist of 2 vertical lines and one horizontal line, by convention,
             // we will use left and right borders as the two vertical lines, and the bottom as the horizontal lines
-            var colors = ReportStyles.GetScaleBorderColor();
+            var colors = ReportStyles.DarkGrayColor();
             referenceValueCell.Borders.Left.Color = colors;
             referenceValueCell.Borders.Right.Color = colors;
             referenceValueCell.Borders.Bottom.Color = colors;
-            referenceValueCell.Borders.Left.Width = ReportStyles.GetScaleSideBorderWidth();
-            referenceValueCell.Borders.Right.Width = ReportStyles.GetScaleSideBorderWidth();
-            referenceValueCell.Borders.Bottom.Width = ReportStyles.GetScaleBottomBorderWidth();
+            referenceValueCell.Borders.Left.Width = ReportStyles.BorderWidth();
+            referenceValueCell.Borders.Right.Width = ReportStyles.BorderWidth();
+            referenceValueCell.Borders.Bottom.Width = ReportStyles.ThickLineWidth();
             referenceValueCell.Borders.Top.Visible = false;
 
             // This boxes columns 3–4 from the title row through the last row the image spans. The
             // padding and scale rows below stay unboxed.
-            parentTable.SetEdge(3, 0, 4, imageRowSpan + 1, Edge.Box, BorderStyle.Single, ReportStyles.GetTableEdgeWidth());
+            parentTable.SetEdge(3, 0, 4, imageRowSpan + 1, Edge.Box, BorderStyle.Single, ReportStyles.TableBorderWidth());
 
             // We create a new paragraph to prettify the spaces between these different detail dialogs
             // However, we don't need this on the very last pile object
@@ -774,8 +774,8 @@ internal sealed class PdfReportGenerator : IReportBuilder
         var row = table.AddRow();
         var labelCell = row.Cells[labelIndex];
         labelCell.AddParagraph(label);
-        labelCell.Borders.Right.Color = ReportStyles.GetRowBorderColor();
-        labelCell.Borders.Right.Width = ReportStyles.GetRowBorderWidth();
+        labelCell.Borders.Right.Color = ReportStyles.FooterGray();
+        labelCell.Borders.Right.Width = ReportStyles.ThinLineWidth();
         row.Cells[valueIndex].AddParagraph(value);
     }
 

@@ -90,9 +90,9 @@ internal static class ReportStyles
     /// </summary>
     public static Color ToMigraDocColor(this DorveTo.Core.Common.Toolkit.Color.Color color)
     {
-        return MigraDocCore.DocumentObjectModel.Color.FromArgb(alpha: color.Alpha,
-            red: color.Red,
-            green: color.Green,
-            blue: color.Blue);
+        return new MigraDocCore.DocumentObjectModel.Color(a: color.Alpha,
+            r: color.Red,
+            g: color.Green,
+            b: color.Blue);
     }
 }

@@ -5,7 +5,6 @@ namespace DorveTo.Core.WPF.Common.Win32
     /// </summary>
     public enum RecipientClass
     {
-        MAPI_ORIG = 0,
         MAPI_TO = 1,
         MAPI_CC = 2,
         MAPI_BCC = 3,
