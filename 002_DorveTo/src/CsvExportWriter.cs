@@ -9,7 +9,7 @@ internal sealed class CsvExportWriter : ToolBase
     private readonly INumberFormatter numberFormatter;
     private CsvBuilder csvBuilder;
 
-    public CsvExportWriter(ExportContext context, INumberFormatter numberFormatter, IUnitSettings2 unitSettings, IToastPresenter toastPresenter)
+    public CsvExportWriter(CsvSurveyExport context, INumberFormatter numberFormatter, IUnitSettings2 unitSettings, IToastPresenter toastPresenter)
         : base(context, unitSettings, toastPresenter)
     {
         this.numberFormatter = numberFormatter;

@@ -541,7 +541,7 @@ internal sealed class SurveyReportRenderer : ToolBase
     private void CreateWriters()
     {
         // Without a projection, each writer gets an empty WKT string.
-        var wkt = GetDocument().GetProjection()?.Wkt ?? string.Empty;
+        var wkt = GetDocument().GetCoordinateSystem()?.Wkt ?? string.Empty;
         // Every output file sits beside the project file and shares its base name plus a per-layer
         // suffix, so a project at a/b.ext writes a/b_Points and similar files.
         var nominal = Path.Combine(Path.GetDirectoryName(GetDocument().GetFilePath()),

@@ -272,7 +272,7 @@ internal sealed class NamedColor
 
 internal static class SettingsMigrator
 {
-  private static string GetSettingsFileName()
+  internal static string GetSettingsFileName()
   {
     string str = StringResolver.ResolveString(-1973039221);
     // Outside the release environment the same suffix is appended to the file name, keeping
@@ -282,7 +282,7 @@ internal static class SettingsMigrator
     return str;
   }
 
-  private static string GetConfigFileName()
+  internal static string GetConfigFileName()
   {
     string str = StringResolver.ResolveString(-1973039195);
     // Config file names get the same non-release suffix as the settings file.
@@ -363,7 +363,7 @@ internal sealed class AppVersionProvider : IAppVersionService
   [DebuggerAspectGeneratedCode]
   private sealed class AppVersionBinding : LocationBinding<IObservable<DorveTo.Core.Common.Domain.ProductVersion.AppVersion>>
   {
-    public static AppVersionProvider.AppVersionBinding Binding;
+    public static AppVersionProvider.AppVersionBinding Binding = new AppVersionProvider.AppVersionBinding();
     private static LocationInfo locationInfo;
 
     public override DeclarationIdentifier DeclarationIdentifier

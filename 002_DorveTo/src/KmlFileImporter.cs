@@ -124,8 +124,8 @@ internal sealed class KmlFileImporter : IDrawingImporter, ICoordinateSystemResol
 		if (styles.ContainsKey(key))
 		{
 			Style style = styles[key];
-			color2 = lvs.brwd(style.Line?.Color);
-			color = lvs.brwd(style.Label?.Color);
+			color2 = KmlColorConverter.FromColor32(style.Line?.Color);
+			color = KmlColorConverter.FromColor32(style.Label?.Color);
 		}
 		else if (placemark.Styles != null && placemark.Styles.Any())
 		{
@@ -142,11 +142,11 @@ internal sealed class KmlFileImporter : IDrawingImporter, ICoordinateSystemResol
 					// stops once both are found.
 					if (!color.HasValue)
 					{
-						color = lvs.brwd(style2.Label?.Color);
+						color = KmlColorConverter.FromColor32(style2.Label?.Color);
 					}
 					if (!color2.HasValue)
 					{
-						color2 = lvs.brwd(style2.Line?.Color);
+						color2 = KmlColorConverter.FromColor32(style2.Line?.Color);
 					}
 					if (color.HasValue && color2.HasValue)
 					{

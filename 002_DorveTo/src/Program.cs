@@ -196,7 +196,7 @@ internal sealed class MeasurementLabelWriter : ToolBase
     private readonly IEventStreamProvider eventStream;
     private readonly IDrawingSurface surface;
 
-    public MeasurementLabelWriter(SurveyProject project, IUnitSettings2 units, IUnitConverter2 converter, IEventStreamProvider eventStream, IToastPresenter toasts)
+    public MeasurementLabelWriter(DxfSurveyExport project, IUnitSettings2 units, IUnitConverter2 converter, IEventStreamProvider eventStream, IToastPresenter toasts)
         : base(project, units, toasts)
     {
         this.eventStream = eventStream;
@@ -207,14 +207,14 @@ internal sealed class MeasurementLabelWriter : ToolBase
         surface = converter.GetLengthSetter(unitSet.LengthUnit);
     }
 
-    private SurveyProject GetProject()
+    private DxfSurveyExport GetProject()
     {
-        return (SurveyProject)GetContext();
+        return (DxfSurveyExport)GetContext();
     }
 
     protected override void OnExecute()
     {
-        surface.DrawLabel(GetProject().GetTitle());
+        surface.DrawLabel(GetProject().GetFilePath());
     }
 
     protected override void ApplyHwx(PointElement point, string layer)

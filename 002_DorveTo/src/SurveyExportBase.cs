@@ -36,7 +36,7 @@ internal abstract class SurveyExportBase
         return _coordinateSystem;
     }
 
-    public string GetName()
+    public string GetFilePath()
     {
         return _outputFileName;
     }

@@ -249,14 +249,14 @@ internal sealed class SurveyExportHandler : IExportService3
     IDictionary<string, ICollection<IPropertyProvider>> func(out int lexportSurveyCount)
     {
         IDictionary<string, ICollection<IPropertyProvider>> selectedSurveyList = new Dictionary<string, ICollection<IPropertyProvider>>();
-        var groundversion = new SurveyUsage();
-        // A single SurveyUsage instance is reused across the whole filter. Each block marks it,
-        // and HasValidSurvey is read straight afterwards, so the result reflects the block just
-        // marked.
+        var groundversion = new StateFlagVisitor();
+        // A single visitor instance is reused across the whole filter. Each block is visited,
+        // and GetEnabled is read straight afterwards, so the result reflects the block just
+        // visited.
         var groundSurveyList = dataProvider.GetBlocks(null).Where(a =>
         {
-            a.MarkUsed(groundversion);
-            return groundversion.HasValidSurvey();
+            a.Accept(groundversion);
+            return groundversion.GetEnabled();
         }).ToList();
         // This count is taken after filtering and later drives the progress fraction. It is zero
         // when no block has a valid survey.

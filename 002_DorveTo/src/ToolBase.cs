@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using DorveTo.Core.Common.Domain.CoordinateSystem;
 using DorveTo.Core.Common.Domain.ToastNotification;
 using DorveTo.Core.Resources.L10N.Common;
+using DorveTo.Shared.Data.Exports.Foundations.Base;
 
 internal abstract class ToolBase
 {
@@ -49,19 +50,19 @@ internal abstract class ToolBase
         IListSelection listSelection,
         IToastPresenter toastPresenter)
     {
-        // Exact type comparison, not "is": a subclass of gtw, ProjectDocument, gun or
+        // Exact type comparison, not "is": a subclass of DxfSurveyExport, ProjectDocument, CsvSurveyExport or
         // XmlSurveyExport falls through to the ViewState check.
-        if (export.GetType() == typeof(gtw))
+        if (export.GetType() == typeof(DxfSurveyExport))
         {
-            return new MeasurementLabelWriter((gtw)export, unitSettings, unitConverter, eventStreamProvider, toastPresenter);
+            return new MeasurementLabelWriter((DxfSurveyExport)export, unitSettings, unitConverter, eventStreamProvider, toastPresenter);
         }
         if (export.GetType() == typeof(ProjectDocument))
         {
             return new SurveyReportRenderer((ProjectDocument)export, unitSettings, fileTask, toastPresenter);
         }
-        if (export.GetType() == typeof(gun))
+        if (export.GetType() == typeof(CsvSurveyExport))
         {
-            return new CsvExportWriter((gun)export, numberFormatter, unitSettings, toastPresenter);
+            return new CsvExportWriter((CsvSurveyExport)export, numberFormatter, unitSettings, toastPresenter);
         }
         if (export.GetType() == typeof(XmlSurveyExport))
         {

@@ -29,7 +29,7 @@ namespace DorveTo.Shared.Data.Exports.Foundations.Base
 		}
 		protected override void OnExecute()
 		{
-			legendWriter.WriteTitle(GetViewState().GetName());
+			legendWriter.WriteTitle(GetViewState().GetFilePath());
 		}
 		protected override void ApplyHwx(PointElement point, string layerName)
 		{
