@@ -1,3 +1,4 @@
+using DorveTo.Core.Resources;
 using MigraDocCore.DocumentObjectModel;
 
 /// <summary>

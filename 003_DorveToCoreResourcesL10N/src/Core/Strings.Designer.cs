@@ -49,5 +49,77 @@ namespace DorveTo.Core.Resources {
                 return ResourceManager.GetString("User_terminated", resourceCulture);
             }
         }
+
+        /// <summary>
+        ///   Looks up a localized string like "Normal" (the report's main paragraph style).
+        /// </summary>
+        public static string DocumentMainStyleName {
+            get {
+                return ResourceManager.GetString("DocumentMainStyleName", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string like "Heading1" (the report's heading style).
+        /// </summary>
+        public static string DocumentHeadingStyleName {
+            get {
+                return ResourceManager.GetString("DocumentHeadingStyleName", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string like "Heading2" (the report's chapter style).
+        /// </summary>
+        public static string DocumentChapterStyleName {
+            get {
+                return ResourceManager.GetString("DocumentChapterStyleName", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string like "Heading3" (the report's small heading style).
+        /// </summary>
+        public static string DocumentSmallHeadingStyleName {
+            get {
+                return ResourceManager.GetString("DocumentSmallHeadingStyleName", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string like "Header" (the report's result style).
+        /// </summary>
+        public static string DocumentResultStyleName {
+            get {
+                return ResourceManager.GetString("DocumentResultStyleName", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string like "Footer" (the report's missing-result style).
+        /// </summary>
+        public static string DocumentResultMissingStyleName {
+            get {
+                return ResourceManager.GetString("DocumentResultMissingStyleName", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string like "CertificationGlossReference" (the report's gloss reference style).
+        /// </summary>
+        public static string CertificationGlossReferenceStyleName {
+            get {
+                return ResourceManager.GetString("CertificationGlossReferenceStyleName", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string like "CertificationGlossTOC" (the report's gloss contents style).
+        /// </summary>
+        public static string CertificationGlossTOCStyleName {
+            get {
+                return ResourceManager.GetString("CertificationGlossTOCStyleName", resourceCulture);
+            }
+        }
     }
 }
