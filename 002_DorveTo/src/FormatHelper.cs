@@ -9,6 +9,12 @@ internal static class FormatHelper
 {
     private const string Separator = "-";
 
+    /// <summary>
+    /// The priority that a key of each kind reports (UnitKey.GetPriority), by the kind's name. No
+    /// file names a kind for it, so it holds none: a lookup throws KeyNotFoundException.
+    /// </summary>
+    public static readonly IReadOnlyDictionary<string, int> Priorities = new Dictionary<string, int>();
+
     public static string FormatFull(string owner, string name, string prefix, string key, string version, string qualifier, IEnumerable<string> sources)
     {
         return Join(FormatAuthor(owner, name), FormatDescription(prefix, key, version, qualifier, sources));
