@@ -54,13 +54,13 @@ internal sealed class AccountRecord : ReportBase
   public void WriteTo(ILogger2 log)
   {
     // Only whether a label exists is logged, not the label text itself.
-    log.__nf5c92945024762ba43401d33(StringResolver.ResolveString(-1973308448));
+    log.Info(StringResolver.ResolveString(-1973308448));
     var hasLabel = !string.IsNullOrEmpty(GetLabel());
-    log.__nf5c92945024762ba43401d33(StringResolver.ResolveString(-1973308758) + hasLabel);
+    log.Info(StringResolver.ResolveString(-1973308758) + hasLabel);
 
     // The account is written in full on one channel and only whether it is present on the other.
-    log.__n22697392e8f08b6d9b8dc5e9(StringResolver.ResolveString(-1973308524) + (Account == null ? StringResolver.ResolveString(-1973309150) : Account.ToString()), StringResolver.ResolveString(-1973308524) + (Account != null));
+    log.InfoDetail(StringResolver.ResolveString(-1973308524) + (Account == null ? StringResolver.ResolveString(-1973309150) : Account.ToString()), StringResolver.ResolveString(-1973308524) + (Account != null));
 
-    log.__nf5c92945024762ba43401d33(StringResolver.ResolveString(-1973308696) + IsEnabled());
+    log.Info(StringResolver.ResolveString(-1973308696) + IsEnabled());
   }
 }

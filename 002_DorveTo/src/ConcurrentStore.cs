@@ -44,7 +44,7 @@ internal sealed class ConcurrentStore : CacheStoreBase
         // Reports through ErrorHelper when the namespace or the entry is absent; nothing is thrown
         // here.
         if (dictionary == null || !dictionary.TryRemove(id.ToString(), out symbol))
-            ErrorHelper.__n22697392e8f08b6d9b8dc5e9(string.Format(StringResolver.ResolveString(-1973410014), (object)id), StringResolver.ResolveString(-1973413642));
+            ErrorHelper.InfoDetail(string.Format(StringResolver.ResolveString(-1973410014), (object)id), StringResolver.ResolveString(-1973413642));
     }
 
     public override IReadOnlyList<CacheEntry2> ListEntries(string nameSpace = null)

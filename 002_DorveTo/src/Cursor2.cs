@@ -50,18 +50,18 @@ internal struct Cursor2
     {
         // h must not be this same cursor, because the line below reads Mesh again after h.Mesh may
         // have changed it.
-        h.Mesh = Mesh.Twins[Index].Mesh;
-        h.Index = Mesh.Twins[Index].Index;
+        h.Mesh = Mesh.Neighbors[Index].Mesh;
+        h.Index = Mesh.Neighbors[Index].Index;
     }
 
     // 设为对面半边
     public void MoveToOpposite()
     {
         // Index is saved first because it is overwritten before Mesh, and Mesh must still be the
-        // old face when its Twins entry is read.
+        // old face when its Neighbors entry is read.
         int tempIndex = Index;
-        Index = Mesh.Twins[tempIndex].Index;
-        Mesh = Mesh.Twins[tempIndex].Mesh;
+        Index = Mesh.Neighbors[tempIndex].Index;
+        Mesh = Mesh.Neighbors[tempIndex].Mesh;
     }
 
     public void ReadNext(ref Cursor2 h)
@@ -91,47 +91,47 @@ internal struct Cursor2
         h.Mesh = Mesh;
         h.Index = PREV[Index];
         int tempIndex = h.Index;
-        h.Index = h.Mesh.Twins[tempIndex].Index;
-        h.Mesh = h.Mesh.Twins[tempIndex].Mesh;
+        h.Index = h.Mesh.Neighbors[tempIndex].Index;
+        h.Mesh = h.Mesh.Neighbors[tempIndex].Mesh;
     }
 
     public void MovePrevOpposite()
     {
         Index = PREV[Index];
         int tempIndex = Index;
-        Index = Mesh.Twins[tempIndex].Index;
-        Mesh = Mesh.Twins[tempIndex].Mesh;
+        Index = Mesh.Neighbors[tempIndex].Index;
+        Mesh = Mesh.Neighbors[tempIndex].Mesh;
     }
 
     public void ReadOppositeNext(ref Cursor2 h)
     {
         // As in ReadOpposite, h must not alias this cursor, here and in the other Read methods
         // that start from the twin.
-        h.Mesh = Mesh.Twins[Index].Mesh;
-        h.Index = Mesh.Twins[Index].Index;
+        h.Mesh = Mesh.Neighbors[Index].Mesh;
+        h.Index = Mesh.Neighbors[Index].Index;
         h.Index = NEXT[h.Index];
     }
 
     public void MoveOppositeNext()
     {
         int tempIndex = Index;
-        Index = Mesh.Twins[tempIndex].Index;
-        Mesh = Mesh.Twins[tempIndex].Mesh;
+        Index = Mesh.Neighbors[tempIndex].Index;
+        Mesh = Mesh.Neighbors[tempIndex].Mesh;
         Index = NEXT[Index];
     }
 
     public void ReadOppositePrev(ref Cursor2 h)
     {
-        h.Mesh = Mesh.Twins[Index].Mesh;
-        h.Index = Mesh.Twins[Index].Index;
+        h.Mesh = Mesh.Neighbors[Index].Mesh;
+        h.Index = Mesh.Neighbors[Index].Index;
         h.Index = PREV[h.Index];
     }
 
     public void MoveOppositePrev()
     {
         int tempIndex = Index;
-        Index = Mesh.Twins[tempIndex].Index;
-        Mesh = Mesh.Twins[tempIndex].Mesh;
+        Index = Mesh.Neighbors[tempIndex].Index;
+        Mesh = Mesh.Neighbors[tempIndex].Mesh;
         Index = PREV[Index];
     }
 
@@ -140,58 +140,58 @@ internal struct Cursor2
         h.Mesh = Mesh;
         h.Index = NEXT[Index];
         int tempIndex = h.Index;
-        h.Index = h.Mesh.Twins[tempIndex].Index;
-        h.Mesh = h.Mesh.Twins[tempIndex].Mesh;
+        h.Index = h.Mesh.Neighbors[tempIndex].Index;
+        h.Mesh = h.Mesh.Neighbors[tempIndex].Mesh;
     }
 
     public void MoveNextOpposite()
     {
         Index = NEXT[Index];
         int tempIndex = Index;
-        Index = Mesh.Twins[tempIndex].Index;
-        Mesh = Mesh.Twins[tempIndex].Mesh;
+        Index = Mesh.Neighbors[tempIndex].Index;
+        Mesh = Mesh.Neighbors[tempIndex].Mesh;
     }
 
     public void ReadOppositeNextOpposite(ref Cursor2 h)
     {
-        h.Mesh = Mesh.Twins[Index].Mesh;
-        h.Index = Mesh.Twins[Index].Index;
+        h.Mesh = Mesh.Neighbors[Index].Mesh;
+        h.Index = Mesh.Neighbors[Index].Index;
         h.Index = NEXT[h.Index];
         int tempIndex = h.Index;
-        h.Index = h.Mesh.Twins[tempIndex].Index;
-        h.Mesh = h.Mesh.Twins[tempIndex].Mesh;
+        h.Index = h.Mesh.Neighbors[tempIndex].Index;
+        h.Mesh = h.Mesh.Neighbors[tempIndex].Mesh;
     }
 
     public void MoveOppositeNextOpposite()
     {
         int tempIndex = Index;
-        Index = Mesh.Twins[tempIndex].Index;
-        Mesh = Mesh.Twins[tempIndex].Mesh;
+        Index = Mesh.Neighbors[tempIndex].Index;
+        Mesh = Mesh.Neighbors[tempIndex].Mesh;
         Index = NEXT[Index];
         tempIndex = Index;
-        Index = Mesh.Twins[tempIndex].Index;
-        Mesh = Mesh.Twins[tempIndex].Mesh;
+        Index = Mesh.Neighbors[tempIndex].Index;
+        Mesh = Mesh.Neighbors[tempIndex].Mesh;
     }
 
     public void ReadOppositePrevOpposite(ref Cursor2 h)
     {
-        h.Mesh = Mesh.Twins[Index].Mesh;
-        h.Index = Mesh.Twins[Index].Index;
+        h.Mesh = Mesh.Neighbors[Index].Mesh;
+        h.Index = Mesh.Neighbors[Index].Index;
         h.Index = PREV[h.Index];
         int tempIndex = h.Index;
-        h.Index = h.Mesh.Twins[tempIndex].Index;
-        h.Mesh = h.Mesh.Twins[tempIndex].Mesh;
+        h.Index = h.Mesh.Neighbors[tempIndex].Index;
+        h.Mesh = h.Mesh.Neighbors[tempIndex].Mesh;
     }
 
     public void MoveOppositePrevOpposite()
     {
         int tempIndex = Index;
-        Index = Mesh.Twins[tempIndex].Index;
-        Mesh = Mesh.Twins[tempIndex].Mesh;
+        Index = Mesh.Neighbors[tempIndex].Index;
+        Mesh = Mesh.Neighbors[tempIndex].Mesh;
         Index = PREV[Index];
         tempIndex = Index;
-        Index = Mesh.Twins[tempIndex].Index;
-        Mesh = Mesh.Twins[tempIndex].Mesh;
+        Index = Mesh.Neighbors[tempIndex].Index;
+        Mesh = Mesh.Neighbors[tempIndex].Mesh;
     }
 
     public ScaledPoint GetNextVertex()
@@ -246,19 +246,19 @@ internal struct Cursor2
     {
         // Both directions are written so each half-edge finds the other, and an Opposite move and
         // back returns to the start.
-        Mesh.Twins[Index].Mesh = other.Mesh;
-        Mesh.Twins[Index].Index = other.Index;
+        Mesh.Neighbors[Index].Mesh = other.Mesh;
+        Mesh.Neighbors[Index].Index = other.Index;
 
-        other.Mesh.Twins[other.Index].Mesh = Mesh;
-        other.Mesh.Twins[other.Index].Index = Index;
+        other.Mesh.Neighbors[other.Index].Mesh = Mesh;
+        other.Mesh.Neighbors[other.Index].Index = Index;
     }
 
     internal void LinkToNewEdge(DataInfo mesh)
     {
-        // Only this side is set and the twin index is always 0. The new face's own Twins entry is
+        // Only this side is set and the twin index is always 0. The new face's own Neighbors entry is
         // not touched.
-        Mesh.Twins[Index].Mesh = mesh;
-        Mesh.Twins[Index].Index = 0;
+        Mesh.Neighbors[Index].Mesh = mesh;
+        Mesh.Neighbors[Index].Index = 0;
     }
 
     internal void MarkVisited()
@@ -279,12 +279,12 @@ internal struct Cursor2
 
     internal void ReadFaceRecord(ref NodeSlot slot)
     {
-        slot = Mesh.Slots[Index];
+        slot = Mesh.Edges[Index];
     }
 
     internal void WriteFaceRecord(ref NodeSlot slot)
     {
-        Mesh.Slots[Index] = slot;
+        Mesh.Edges[Index] = slot;
         // This makes a two-way link: the face slot stores the record, and the record's node gets a
         // copy of this cursor at slot.Side.
         slot.Node.Cursors[slot.Side] = this;
@@ -292,18 +292,18 @@ internal struct Cursor2
 
     internal void SetFaceOwner(NodeStorage owner)
     {
-        Mesh.Slots[Index].Node = owner;
+        Mesh.Edges[Index].Node = owner;
     }
 
     internal static bool HasNoRoots(DataInfo mesh)
     {
-        // Only Twins[0] is tested.
-        return mesh.Twins[0].Mesh == null;
+        // Only Neighbors[0] is tested.
+        return mesh.Neighbors[0].Mesh == null;
     }
 
     internal static void ClearRoots(DataInfo mesh)
     {
-        mesh.Twins[0].Mesh = null;
-        mesh.Twins[2].Mesh = null;
+        mesh.Neighbors[0].Mesh = null;
+        mesh.Neighbors[2].Mesh = null;
     }
 }

@@ -18,7 +18,7 @@ internal sealed class DataInfo : IScalarSettings
 
     internal double Score;
 
-    internal bool IsValid;
+    internal bool Visited;
 
     public DataInfo()
     {

@@ -5,6 +5,10 @@ using System;
 /// </summary>
 internal class EglException : Exception
 {
+    public EglException()
+    {
+    }
+
     public EglException(string message) : base(message)
     {
     }

@@ -20,6 +20,13 @@ internal interface ILogger2 {
     void WarnException(System.Exception exception, string message);
     void Error(string message);
     void Error(string format, string argument);
+    /// <summary>
+    /// Two channels: the full message goes to one sink; the other gets only the message without
+    /// its details (whether they were given).
+    /// </summary>
+    void InfoDetail(string message, string messageWithoutDetail);
+    void WarnDetail(string message, string messageWithoutDetail);
+    void Write(string message);
     void Log(App.Views.LogLevel level, string format, string argument);
     bool IsEnabled(App.Views.LogLevel level);
     /// <summary>

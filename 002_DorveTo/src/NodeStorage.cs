@@ -16,12 +16,12 @@ internal sealed class NodeStorage : IFeatureSource, IValueSource
 
     public int GetCount()
     {
-        return this.Segments[0].Value;
+        return this.Segments[0].Index;
     }
 
     public int GetCapacity()
     {
-        return this.Segments[1].Value;
+        return this.Segments[1].Index;
     }
 
     public int GetLimit()
@@ -36,7 +36,7 @@ internal sealed class NodeStorage : IFeatureSource, IValueSource
 
     public IScalarSettings GetLayer(int index)
     {
-        if (this.Cursors[index].Mesh.Index == -1)
+        if (this.Cursors[index].Mesh.Id == -1)
         {
             return null;
         }

@@ -71,11 +71,11 @@ internal sealed class ProviderRegistry : IRequestFactory
         if (names.All(n => SetHelper.ajlr(knownNames, n)))
         {
             entries.TryGetValue(name, out var result);
-            logger.__n609dc66b2b66f55a21e888c5(string.Format(StringResolver.ResolveString(-1973316087), name, result != null));
+            logger.Debug(string.Format(StringResolver.ResolveString(-1973316087), name, result != null));
             return result;
         }
 
-        logger.__nfea0cac1ed01584920fb8c73(
+        logger.WarnDetail(
             StringResolver.ResolveString(-1973315615) + string.Join(StringResolver.ResolveString(-1973307195), names) + StringResolver.ResolveString(-1973307195),
             StringResolver.ResolveString(-1973315718));
         return null;

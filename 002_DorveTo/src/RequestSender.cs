@@ -6,7 +6,7 @@ static internal class RequestSender
 {
     static internal async Task<AuthResult2> SendAsync(LayerRecord layer, CacheLoaderBase loader, CacheContext context, CancellationToken cancellationToken)
     {
-        context.blkp().btbp().__n609dc66b2b66f55a21e888c5(StringResolver.ResolveString(-1973394083));
+        context.blkp().btbp().Debug(StringResolver.ResolveString(-1973394083));
         await context.blkq().aipm().ConfigureAwait(false);
         var result = await loader.ajpv(getOptions(layer.ajwt()), cancellationToken).ConfigureAwait(false);
 
@@ -15,7 +15,7 @@ static internal class RequestSender
         if (result.cjht == null)
         {
             result.cjht = layer.ajwt();
-            context.blkp().btbp().__nf5c92945024762ba43401d33(StringResolver.ResolveString(-1973394054));
+            context.blkp().btbp().Info(StringResolver.ResolveString(-1973394054));
         }
 
         return result;

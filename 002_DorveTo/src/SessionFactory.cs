@@ -70,6 +70,22 @@ internal sealed class SessionFactory : ILogger2
 
     public void Error(string format, string argument) => Log(LogLevel.Error, format, argument);
 
+    public void InfoDetail(string message, string messageWithoutDetail) => LogDetail(LogLevel.Info, message, messageWithoutDetail);
+
+    public void WarnDetail(string message, string messageWithoutDetail) => LogDetail(LogLevel.Warning, message, messageWithoutDetail);
+
+    public void Write(string message) => Log(LogLevel.Info, null, message);
+
+    /// <summary>
+    /// The full message goes to the trace listeners (when the session logs to the platform); the
+    /// debug output gets only the message without its details.
+    /// </summary>
+    private void LogDetail(LogLevel level, string message, string messageWithoutDetail)
+    {
+        Log(level, null, message);
+        System.Diagnostics.Debug.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0} [{1}] {2}", _sessionId, level, messageWithoutDetail));
+    }
+
     public ScopedTimer StartTimer(string name, LogLevel level) => new ScopedTimer(this, name, level);
 
     public ScopedTimer BeginScope(LogLevel level, string format, string argument)

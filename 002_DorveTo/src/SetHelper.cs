@@ -36,14 +36,14 @@ internal static class SetHelper
     {
         if (logger.IsEnabled(LogLevel.Verbose))
         {
-            logger.LogVerbose($"[{source2}][filtering-in] Count {source.Count}");
+            logger.Debug($"[{source2}][filtering-in] Count {source.Count}");
         }
 
         source = source.Where(filter).ToList();
 
         if (logger.IsEnabled(LogLevel.Verbose))
         {
-            logger.LogVerbose($"[{source2}][filtered-in] Passed-on {source.Count}");
+            logger.Debug($"[{source2}][filtered-in] Passed-on {source.Count}");
         }
 
         return source;

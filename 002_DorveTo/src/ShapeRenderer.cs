@@ -13,8 +13,7 @@ internal sealed class ShapeRenderer : IMarkerShape
     private readonly Color? color;
     private readonly Vector34 scale;
     /// <summary>
-    /// This field is a quaternion although it is named translation. It is passed to
-    /// CreateTranslation as is.
+    /// This field is a quaternion although it is named translation: it is the rotation.
     /// </summary>
     private readonly Quaternion2 translation;
     private readonly Vector34 rotation;
@@ -77,8 +76,9 @@ internal sealed class ShapeRenderer : IMarkerShape
     {
         // The factors are multiplied in the order rotation, translation, scale. Matrix products
         // don't commute, so reordering the factors changes the resulting placement.
-        var matrix = BrushValue.CreateRotation(GetRotation()) *
-                     BrushValue.CreateTranslation(GetTranslation()) *
+        // The quaternion is held under the name translation and the offset under rotation.
+        var matrix = BrushValue.CreateRotation(GetTranslation()) *
+                     BrushValue.CreateTranslation(GetRotation()) *
                      BrushValue.CreateScale(GetScale());
 
         SetMatrixValues(Matrix4Extensions.ToFloatArray(matrix));

@@ -470,7 +470,7 @@ internal sealed class KeyedResolver : IRequestBuilder {
         entries.TryGetValue(key ?? string.Empty, out result);
         // The lookup and whether it succeeded are logged before any failure is raised, so misses
         // show up in the log.
-        logger.__n609dc66b2b66f55a21e888c5(string.Format(StringResolver.ResolveString(-1973318916), key, result != null));
+        logger.Debug(string.Format(StringResolver.ResolveString(-1973318916), key, result != null));
         if (result == null) {
             // An unknown alias is an MSAL client error, with the key in brackets in the message,
             // rather than a null result.
