@@ -62,7 +62,7 @@ internal sealed class GeometryPools : IGeometryBuilder
     this._cornersref.Reset();
   }
 
-  public SegmentNode CreatePoint(double xpos, double ypos)
+  public SegmentNode CreateNode(double xpos, double ypos)
   {
     if (this._pointsref.TryTake(out var s_point))
     {

@@ -14,23 +14,23 @@ internal sealed class GridSurfaceBuilder : IGeometryFactory
     /// </summary>
     ElevationResult IGeometryFactory.CreateElevation(ElevationGrid elevationGrid, float zMin, float zMax)
     {
-        var dimension = elevationGrid.Heights.GetLength(0);
+        var dimension = elevationGrid.GetHeights().GetLength(0);
 
         var heights = new float[dimension * dimension];
 
         var heightRange = zMax - zMin;
-        var defaultHeight = (elevationGrid.DefaultHeight - zMin) / heightRange;
+        var defaultHeight = (elevationGrid.NotAssignedSurface() - zMin) / heightRange;
 
         // Minimum and maximum are the scaled values actually written, including default heights.
         var maximum = float.MinValue;
         var minimum = float.MaxValue;
 
-        var startX = StartX(elevationGrid.AxisX, dimension);
-        var startY = StartY(elevationGrid.AxisY, dimension);
-        var incrementX = IncrementX(elevationGrid.AxisX);
-        var incrementY = IncrementY(elevationGrid.AxisY);
-        var enableX = EnableX(elevationGrid.AxisX, dimension);
-        var enableY = EnableY(elevationGrid.AxisY, dimension);
+        var startX = StartX(elevationGrid.GetCoordinateSystemAxisX(), dimension);
+        var startY = StartY(elevationGrid.GetCoordinateSystemAxisY(), dimension);
+        var incrementX = IncrementX(elevationGrid.GetCoordinateSystemAxisX());
+        var incrementY = IncrementY(elevationGrid.GetCoordinateSystemAxisY());
+        var enableX = EnableX(elevationGrid.GetCoordinateSystemAxisX(), dimension);
+        var enableY = EnableY(elevationGrid.GetCoordinateSystemAxisY(), dimension);
 
         var arrayIndex = 0;
 
@@ -40,9 +40,9 @@ internal sealed class GridSurfaceBuilder : IGeometryFactory
             {
                 var height = defaultHeight;
 
-                var gridHeight = elevationGrid.Heights[y, x];
+                var gridHeight = elevationGrid.GetHeights()[y, x];
 
-                if (gridHeight != elevationGrid.NoDataValue)
+                if (gridHeight != elevationGrid.GetNoDataValue())
                 {
                     height = (gridHeight - zMin) / heightRange;
                 }
@@ -63,7 +63,7 @@ internal sealed class GridSurfaceBuilder : IGeometryFactory
             }
         }
 
-        var size = (float)elevationGrid.Extent.Value;
+        var size = (float)elevationGrid.GetBounds().GetWidth();
         // Spacing between samples, e.g. an extent of 100 over 101 samples gives 1.
         var elements = size / (dimension - 1);
 
