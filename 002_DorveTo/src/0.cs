@@ -115,6 +115,14 @@ internal sealed class ProjectionParameters : IScopeTarget
     }
 
     /// <summary>
+    /// The source's identifiers are reported hashed, never as they are; a missing one stays empty.
+    /// </summary>
+    private static string GetKeyForSource(IHashProvider2 hashProvider, string source)
+    {
+        return string.IsNullOrEmpty(source) ? source : hashProvider.ComputeHash(source);
+    }
+
+    /// <summary>
     /// A missing engine gives a fixed string instead of a KeyNotFoundException.
     /// </summary>
     private string GetEngine(string name, IDictionary<string, int> engines)

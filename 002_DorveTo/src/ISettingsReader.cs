@@ -28,6 +28,10 @@ internal interface ISettingsReader
 
 	string GetKey();
 
+	string GetSourceKey();
+
+	string GetSourceSecret();
+
 	IByteStore GetSection();
 
 	ISurveyRepository GetRepository();

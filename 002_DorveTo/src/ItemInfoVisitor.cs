@@ -446,7 +446,7 @@ internal sealed class ItemInfoVisitor : ItemVisitor2
         var referenceName = GetReferenceString(surface);
         var area = GridFilterFactory.GetArea(surface);
         var index = _eventStreamProvider.GetIndex();
-        var record = GridFilterFactory.GetRecord(surface, index);
+        var record = GridFilterFactory.FindRecord(surface, index);
         string cutString;
         string fillString;
         string netLabel;
@@ -523,7 +523,7 @@ internal sealed class ItemInfoVisitor : ItemVisitor2
         var unitabstract = _materialsRepo.GetName();
         var area = GridFilterFactory.GetArea(materialBoundary);
         var material = _materialsRepo.GetMaterial(materialBoundary.GetOptionalIndex());
-        var record = GridFilterFactory.GetRecord(materialBoundary, _eventStreamProvider.GetIndex());
+        var record = GridFilterFactory.FindRecord(materialBoundary, _eventStreamProvider.GetIndex());
         var tonnageString = StringResolver.ResolveString(-1973157820);
         var densityString = StringResolver.ResolveString(-1973157820);
         var pricedisplay = StringResolver.ResolveString(-1973157820);
