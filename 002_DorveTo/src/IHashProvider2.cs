@@ -1,8 +1,7 @@
 /// <summary>
-/// Turns a text into its hashed form: the settings reader hands one out as its options, and a
-/// labelled key stores its primary key through it.
+/// Hashes a key's text; a labelled key keeps the hash of its primary key.
 /// </summary>
 internal interface IHashProvider2
 {
-    string ComputeHash(string text);
+    string ComputeHash(string value);
 }
