@@ -83,6 +83,25 @@ internal struct BrushValue
     }
 
     /// <summary>
+    /// The rotation that a unit quaternion describes, in the same sense as the axis rotation.
+    /// </summary>
+    public static BrushValue CreateRotation(Quaternion2 rotation)
+    {
+        float x = rotation.GetX(), y = rotation.GetY(), z = rotation.GetZ(), w = rotation.Scalar;
+        BrushValue result = Identity;
+        result.M11 = 1f - 2f * (y * y + z * z);
+        result.M12 = 2f * (x * y + z * w);
+        result.M13 = 2f * (x * z - y * w);
+        result.M21 = 2f * (x * y - z * w);
+        result.M22 = 1f - 2f * (x * x + z * z);
+        result.M23 = 2f * (y * z + x * w);
+        result.M31 = 2f * (x * z + y * w);
+        result.M32 = 2f * (y * z - x * w);
+        result.M33 = 1f - 2f * (x * x + y * y);
+        return result;
+    }
+
+    /// <summary>
     /// The view from an eye towards a target, with the given up direction: the eye goes to the
     /// origin, looking down minus Z.
     /// </summary>

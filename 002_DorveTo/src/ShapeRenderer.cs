@@ -13,8 +13,8 @@ internal sealed class ShapeRenderer : IMarkerShape
     private readonly Color? color;
     private readonly Vector34 scale;
     /// <summary>
-    /// This field is a quaternion although it is named translation. It is passed to
-    /// CreateTranslation as is.
+    /// This field is the orientation (a quaternion) although it is named translation, and
+    /// rotation below is the offset; the matrix reads each as what it is.
     /// </summary>
     private readonly Quaternion2 translation;
     private readonly Vector34 rotation;
@@ -77,8 +77,8 @@ internal sealed class ShapeRenderer : IMarkerShape
     {
         // The factors are multiplied in the order rotation, translation, scale. Matrix products
         // don't commute, so reordering the factors changes the resulting placement.
-        var matrix = BrushValue.CreateRotation(GetRotation()) *
-                     BrushValue.CreateTranslation(GetTranslation()) *
+        var matrix = BrushValue.CreateRotation(GetTranslation()) *
+                     BrushValue.CreateTranslation(GetRotation()) *
                      BrushValue.CreateScale(GetScale());
 
         SetMatrixValues(Matrix4Extensions.ToFloatArray(matrix));
