@@ -20,7 +20,7 @@ internal sealed class InterceptedSurveyService : ITaskRunner
     {
         // Runs synchronously on the calling thread; the returned task is already complete, and
         // exceptions propagate directly rather than through the task.
-        this.actionable.Execute();
+        this.actionable.Initialize();
         Task completedTask = Task.CompletedTask;
         return completedTask;
     }
