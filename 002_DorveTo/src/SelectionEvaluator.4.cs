@@ -202,12 +202,12 @@ internal sealed partial class SelectionEvaluator :
 
 	public IObservable<System.Tuple<System.Nullable<bool>, bool>> ObserveNullableFlag()
 	{
-		return afgr;
+		return stockpileHasTinReferenceStream;
 	}
 
 	public IObservable<System.Tuple<System.Nullable<int>, bool>> ObserveSecondaryIndex()
 	{
-		return afgs;
+		return stockpileReferenceStream;
 	}
 
 	public IObservable<bool> GetAllowsLabel()

@@ -24,6 +24,22 @@ namespace DorveTo.Core.WPF.ViewModel
         /// </summary>
         public string[,] TooltipTexts { get => tooltipTexts; set => tooltipTexts = value; }
 
-        
+        public bool IsVisible { get => tooltipEnabled; set => tooltipEnabled = value; }
+
+        /// <summary>
+        /// A tooltip that does not close on mouse input stays pinned until it is cleared.
+        /// </summary>
+        public bool CloseOnMouseInput { get => !tooltipPinned; set => tooltipPinned = !value; }
+
+        /// <summary>
+        /// A mouse press or wheel in the viewport hides the tooltip unless it is pinned.
+        /// </summary>
+        public void HandleMouseInput()
+        {
+            if (CloseOnMouseInput)
+            {
+                IsVisible = false;
+            }
+        }
     }
 }

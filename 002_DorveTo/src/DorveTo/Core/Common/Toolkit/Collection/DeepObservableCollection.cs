@@ -7,6 +7,15 @@ namespace DorveTo.Core.Common.Toolkit.Collection
     internal sealed partial class DeepObservableCollection<T> : ObservableCollection<T>
     {
         /// <summary>
+        /// Follows the property changes of every item that comes in, and stops following those
+        /// that leave.
+        /// </summary>
+        public DeepObservableCollection()
+        {
+            CollectionChanged += HandleDeepObservableCollectionCollectionChanged;
+        }
+
+        /// <summary>
         /// Items are added one at a time after this() has run, so each addition raises its own
         /// collection change.
         /// </summary>

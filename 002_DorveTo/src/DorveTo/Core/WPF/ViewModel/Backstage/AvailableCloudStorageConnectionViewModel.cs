@@ -26,10 +26,13 @@ namespace DorveTo.Core.WPF.ViewModel.Backstage
             get { return _header; }
             set { _header = value; }
         }
-        /// <summary>
-        /// No property exposes this field, so bindings cannot read the storage kind directly.
-        /// </summary>
         private StorageType _cloudStorageType;
+
+        public StorageType StorageType
+        {
+            get { return _cloudStorageType; }
+            set { _cloudStorageType = value; }
+        }
 
 
         private string _connectButtonHeader;
@@ -47,9 +50,16 @@ namespace DorveTo.Core.WPF.ViewModel.Backstage
             set { _connectCommand = value; }
         }
         /// <summary>
-        /// Starts true and has no property, so nothing shown changes or reads it.
+        /// Starts true; the connect button is disabled while a connection error or an open
+        /// connection wizard stands.
         /// </summary>
         private bool _isAvailable = true;
+
+        public bool IsConnectButtonEnabled
+        {
+            get { return _isAvailable; }
+            set { _isAvailable = value; }
+        }
 
         /// <summary>
         /// Replacing the message object notifies bindings; changes inside the existing object

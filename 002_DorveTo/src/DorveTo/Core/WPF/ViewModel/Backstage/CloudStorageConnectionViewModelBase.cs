@@ -267,7 +267,7 @@ namespace DorveTo.Core.WPF.ViewModel.Backstage
             // while a wizard is open the button reads "Connecting" and is disabled.
             foreach (var availableConnection in availablePairedConnections.Concat(availablePairConnections))
             {
-                var availableConnectionEnabledSubscription = new ObservableSubscription<bool>(
+                IObservableSubscription availableConnectionEnabledSubscription = new ObservableSubscription<bool>(
                     hasOpenConnectionWizardObservable,
                     isWizardOpen =>
                     {
@@ -417,6 +417,18 @@ namespace DorveTo.Core.WPF.ViewModel.Backstage
             };
 
             _allCreatedTabMenuListItems.Add(_connectionsTabMenuItem);
+        }
+
+        /// <summary>
+        /// The connections item offers to add an account while one of the pair is not connected;
+        /// with both connected it only shows the connections, under the Dropbox header.
+        /// </summary>
+        private void SetHeaderOfConnectionsTabMenuItem(ConnectedDropboxConnectionsPair connectedDropboxConnectionsPair)
+        {
+            bool areBothAccountsConnected = connectedDropboxConnectionsPair.TeamAccount != null &&
+                                            connectedDropboxConnectionsPair.PersonalAccount != null;
+
+            _connectionsTabMenuItem!.Header = areBothAccountsConnected ? DropboxHeader : StringResources.AddDropbox;
         }
 
         private void ResetTabMenuItems()

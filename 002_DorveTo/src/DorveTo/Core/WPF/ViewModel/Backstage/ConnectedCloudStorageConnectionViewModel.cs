@@ -25,6 +25,12 @@ namespace DorveTo.Core.WPF.ViewModel.Backstage
 
         private StorageType storageType;
 
+        public StorageType StorageType
+        {
+            get => storageType;
+            set => storageType = value;
+        }
+
         /// <summary>
         /// Marked so the PostSharp NotifyPropertyChanged aspect skips its dependency analysis for
         /// this property, which it would otherwise run on every member of the class.

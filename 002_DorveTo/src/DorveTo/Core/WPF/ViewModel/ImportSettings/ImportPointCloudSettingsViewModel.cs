@@ -58,6 +58,63 @@ namespace DorveTo.Core.WPF.ViewModel.ImportSettings
         /// </summary>
         public IReadOnlyCollection<PointCloudClassificationViewModel> PointCloudClassificationCollection { get; }
 
+        public MeasurementSystem? ManuallySelectedMeasurementSystem
+        {
+            get => _manuallySelectedMeasurementSystem;
+            set => _manuallySelectedMeasurementSystem = value;
+        }
+
+        public bool IsWgs84 { get; }
+
+        public bool IsExportImageVisible { get; }
+
+        public bool IsExportImageChecked { get; set; }
+
+        public bool IsExportElevationHighPointsChecked { get; set; }
+
+        public bool IsExportElevationLowPointsChecked { get; set; }
+
+        public bool IsExportElevationClassesChecked { get; set; }
+
+        public bool IsSelectAllLinkVisible { get; private set; }
+
+        public bool IsSelectNoneLinkVisible { get; private set; }
+
+        public bool IsCustomClassesVisible { get; }
+
+        /// <summary>The index of the page shown: the coordinate-system page, then the terrain page.</summary>
+        public int CurrentPage { get; private set; }
+
+        /// <summary>True when the user runs the import, false when they cancel; null while the dialog is open.</summary>
+        public bool? DialogResult { get; private set; }
+
+        [SafeForDependencyAnalysis]
+        public bool IsNextButtonEnabled => GetIsNextButtonEnabled();
+
+        [SafeForDependencyAnalysis]
+        public bool IsPreviousButtonEnabled => CurrentPage > 0;
+
+        [SafeForDependencyAnalysis]
+        public bool IsLastPage => CurrentPage == _totalPages - 1;
+
+        [IgnoreAutoChangeNotification]
+        public ICommand SelectAllClassificationsCommand => new RelayCommand(SelectAllClassifications);
+
+        [IgnoreAutoChangeNotification]
+        public ICommand SelectNoneClassificationsCommand => new RelayCommand(SelectNoneClassifications);
+
+        [IgnoreAutoChangeNotification]
+        public ICommand PreviousCommand => new RelayCommand(Previous, () => IsPreviousButtonEnabled);
+
+        [IgnoreAutoChangeNotification]
+        public ICommand NextCommand => new RelayCommand(Next, () => IsNextButtonEnabled && !IsLastPage);
+
+        [IgnoreAutoChangeNotification]
+        public ICommand CancelCommand => new RelayCommand(Cancel);
+
+        [IgnoreAutoChangeNotification]
+        public ICommand SetCoordinateSystemCommand => new RelayCommand2<HorizontalCoordinateSystemListItem>(SetCoordinateSystem);
+
         [IgnoreAutoChangeNotification]
         public ICommand RunCommand => PropertyBindingExtensions.BindProperty(new RelayCommand(() => { DialogResult = true; }, () => IsNextButtonEnabled), this, vm => vm.IsNextButtonEnabled);
 
@@ -106,7 +163,7 @@ namespace DorveTo.Core.WPF.ViewModel.ImportSettings
         }
 
 
-        protected ImportPointCloudSettingsViewModel(bool isExportImageVisible, bool isExportImageChecked, bool isExportElevationHighPointsChecked, bool isExportElevationLowPointsChecked, bool isExportElevationClassesChecked, HorizontalCoordinateSystem selectedCoordinateSystem, IReadOnlyList<HorizontalCoordinateSystem> sortedAvailableCoordinateSystems, bool dontKnowCs, MeasurementSystem? manuallySelectedMeasurementSystem, bool isWgs84, IEnumerable<PointCloudClassificationViewModel> pointCloudClassificationViewModels, ISubject<string> windowCaptionEmitter)
+        public ImportPointCloudSettingsViewModel(bool isExportImageVisible, bool isExportImageChecked, bool isExportElevationHighPointsChecked, bool isExportElevationLowPointsChecked, bool isExportElevationClassesChecked, HorizontalCoordinateSystem selectedCoordinateSystem, IReadOnlyList<HorizontalCoordinateSystem> sortedAvailableCoordinateSystems, bool dontKnowCs, MeasurementSystem? manuallySelectedMeasurementSystem, bool isWgs84, IEnumerable<PointCloudClassificationViewModel> pointCloudClassificationViewModels, ISubject<string> windowCaptionEmitter)
         {
             _windowCaptionEmitter = windowCaptionEmitter;
             IsDontKnowCsChecked = dontKnowCs;
@@ -172,6 +229,10 @@ namespace DorveTo.Core.WPF.ViewModel.ImportSettings
         }
 
         private void EmitWindowCaption(int signal) => EmitWindowCaption();
+
+        /// <summary>The dialog's title names the page shown, e.g. "Import point cloud (1/2)".</summary>
+        private void EmitWindowCaption() =>
+            _windowCaptionEmitter.OnNext($"{StringResources.ImportPointCloud} ({CurrentPage + 1}/{_totalPages})");
 
         private void SelectAllClassifications()
         {

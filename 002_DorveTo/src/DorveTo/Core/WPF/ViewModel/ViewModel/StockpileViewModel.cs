@@ -3,6 +3,7 @@ using PostSharp.Patterns.Model;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using DorveTo.Core.WPF.ViewModel.Contract;
 using DorveTo.Core.WPF.ViewModel.Infrastructure;
 
 #pragma warning disable 169
@@ -16,6 +17,51 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
         private readonly PropagationFlag _mustPropagateChangesToService = true;
         private IReadOnlyList<KeyValuePair<int, string>> _sortedStates;
         private int _activeStateId;
+        private int? _selectionMaterialId;
+        private int _selectedReferenceState;
+
+        /// <summary>
+        /// Follows the materials, the terrain states and what the selected stockpiles hold; a
+        /// material or reference state chosen here goes to the selected stockpiles.
+        /// </summary>
+        public StockpileViewModel(IViewModelObservables viewModelObservables, StockpileFeatureService stockpileFeatureService,
+            IFlagObservables selectedStockpilesInfo, ITerrainStateQueries terrainStates, IStyleStreams materials,
+            ProjectViewComponentsViewModel projectViewComponentsViewModel)
+            : base(viewModelObservables, true)
+        {
+            _stockpileFeatureService = stockpileFeatureService;
+            _projectViewComponentsViewModel = projectViewComponentsViewModel;
+            _sortedStates = new List<KeyValuePair<int, string>>();
+            _sortedMaterials = new List<KeyValuePair<int, string>>();
+            ReferenceStates = new List<Tuple<int, string>>();
+            terrainStates.StateItems.Subscribe(HandleSortedStatesChanged);
+            terrainStates.CurrentStateId.Subscribe(HandleActiveTerrainStateChanged);
+            materials.LabelsStream().Subscribe(sortedMaterials => SortedMaterials = sortedMaterials);
+            materials.CountStream().Subscribe(activeMaterialId => ActiveMaterialId = activeMaterialId);
+            selectedStockpilesInfo.ObserveFlag().Subscribe(onlyStockpiles => AreOnlyStockpileItemsSelected = onlyStockpiles);
+            selectedStockpilesInfo.ObserveNullableIndex().Subscribe(HandleSelectionMaterialChanged);
+            selectedStockpilesInfo.ObserveNullableFlag().Subscribe(info => HasTinReference = info.Item1 == true);
+            selectedStockpilesInfo.ObserveSecondaryIndex().Subscribe(HandleSelectionReferenceStateChanged);
+        }
+
+        /// <summary>The material of the selected stockpiles; null when they differ.</summary>
+        public int? SelectionMaterialId
+        {
+            get => _selectionMaterialId;
+            set { _selectionMaterialId = value; SetSelectedMaterial(); }
+        }
+
+        public int ActiveMaterialId { get; private set; }
+
+        public int SelectedReferenceState
+        {
+            get => _selectedReferenceState;
+            set { _selectedReferenceState = value; SetReferenceStateForSelectedStockpileItems(value); }
+        }
+
+        public bool HasTinReference { get; private set; }
+
+        public bool AreOnlyStockpileItemsSelected { get; private set; }
 
         #region Project Components View Model
 
@@ -114,6 +160,26 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
         }
 
         #region Event Handler
+
+        /// <summary>
+        /// The selection's values are shown without being sent back to the stockpiles. A mixed
+        /// selection (Item2) shows no material.
+        /// </summary>
+        private void HandleSelectionMaterialChanged(Tuple<int?, bool> info)
+        {
+            using (NoPropertyChangedPropagationScope.Activate(_mustPropagateChangesToService, this))
+            {
+                SelectionMaterialId = info.Item2 ? null : info.Item1;
+            }
+        }
+
+        private void HandleSelectionReferenceStateChanged(Tuple<int?, bool> info)
+        {
+            using (NoPropertyChangedPropagationScope.Activate(_mustPropagateChangesToService, this))
+            {
+                SelectedReferenceState = info.Item2 ? -1 : info.Item1 ?? -1;
+            }
+        }
 
         private async void SetSelectedMaterial()
         {

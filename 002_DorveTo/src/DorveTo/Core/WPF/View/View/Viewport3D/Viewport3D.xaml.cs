@@ -205,7 +205,7 @@ namespace DorveTo.Core.WPF.View.View.Viewport3D
 			// flood the error log every 10 ms.
 			screenCoordinates.Where(value => !value.HasValue).Take(1).Subscribe(value =>
 			{
-				ErrorReporter.LogException(new Exception("Unable to convert possibly invalid value to a valid 2D vector."), false);
+				ExceptionReporter.LogException(new Exception("Unable to convert possibly invalid value to a valid 2D vector."), false);
 			});
 
 			_screenCoordinatesObservable = screenCoordinates
