@@ -179,7 +179,7 @@ internal sealed partial class ExportViewModel2
 
         // The labels need current records, so stale ones are recalculated first.
         await this.ProcessItemsAsync(items);
-        var directory = this.browserInfo.GetCacheFolder();
+        var directory = this.browserInfo.GetDescription();
         Directory.CreateDirectory(directory);
         var viewportMode = this.viewportService.GetViewportMode();
         this.viewportService.SetViewportMode(ViewportMode.Mode2D);

@@ -89,7 +89,7 @@ internal sealed partial class ExportViewModel2 : IExportService4, IStatusStreams
 
         // Only changes that touch groups, handles or property descriptors affect whether export is
         // possible, so other list changes are ignored.
-        observableList.ItemsChanges()
+        observableList.ObserveChanges()
             .Where(items => items.Any(p => p is IGroupItem || p is IItemHandle || p is IPropertyDescriptor))
             .Subscribe(x => { this.UpdateAvailability(); });
     }
@@ -362,7 +362,7 @@ internal sealed partial class ExportViewModel2 : IExportService4, IStatusStreams
             var holes = new List<ReadOnlyPointList>();
             // Holes are traced from the surface mesh only when the item reports them. Otherwise an
             // empty list is written.
-            if (item.HasHoles())
+            if (item.HasSurface())
             {
                 holes = MeshExtensions.TraceOutline(item.GetSurface())
                     .GetRings()
@@ -445,7 +445,7 @@ internal sealed partial class ExportViewModel2 : IExportService4, IStatusStreams
             var feature = items[i];
             var outline = feature.GetOutline();
             var holes = new List<ReadOnlyPointList>();
-            if (feature.HasHoles())
+            if (feature.HasSurface())
             {
                 holes = MeshExtensions.TraceOutline(feature.GetSurface())
                     .GetRings()
@@ -506,10 +506,10 @@ internal sealed partial class ExportViewModel2 : IExportService4, IStatusStreams
     {
         var surface = item.GetSurface();
         var label = LabelHelper.GetDisplayName(item);
-        var selectionName = this.listSelection.GetLabel(item.GetSelectionKey());
+        var selectionName = this.listSelection.GetNameAt(item.GetSelectionKey());
         var elevation = this.unitSettings.ToCentimeters(GridFilterFactory.GetElevation(item));
         var material = this.materialPalette.GetMaterial(item.GetOptionalIndex());
-        var baseUnits = this.unitSettings.GetBaseUnitSet();
+        var baseUnits = this.unitSettings.GetUnitSetOrDefault();
         var unitSet = this.unitSettings.GetUnitSet();
         var record = GridFilterFactory.FindRecord(item, this.eventStreamProvider.GetIndex());
         if (record == null)
@@ -604,7 +604,7 @@ internal sealed partial class ExportViewModel2 : IExportService4, IStatusStreams
         var name = feature.GetName();
         var order = feature.GetOrder();
         var units = this.GetUnitsLabel();
-        var selectionName = this.listSelection.GetLabel(feature.GetSelectionKey());
+        var selectionName = this.listSelection.GetNameAt(feature.GetSelectionKey());
         var elevation = this.unitSettings.ToCentimeters(GridFilterFactory.GetElevation(feature));
         var area = this.unitSettings.ToMillimeters(GeometryExtensions5.GetArea(feature.GetOutline()));
         var zRange = this.GetZRange(surface);

@@ -114,7 +114,7 @@ internal sealed class ImportCoordinator : IStringBatchProcessor
             return;
         }
 
-        var skipFinish = documentModel.HasContent();
+        var skipFinish = documentModel.HasExtent();
         var itemFiles = new List<string>();
         var groupFiles = new List<string>();
         var cloudFiles = new List<string>();
@@ -149,11 +149,11 @@ internal sealed class ImportCoordinator : IStringBatchProcessor
             }
             else if (MatchesExtension(extension, -1973052221, -1973052007, -1973152089, -1973090473, -1973051912, -1973152086, -1973152079))
             {
-                if (stringFilter.IsCloudFile(file))
+                if (stringFilter.Matches(file))
                 {
                     cloudFiles.Add(file);
                 }
-                else if (stringFilter.NeedsPreprocessing(file))
+                else if (stringFilter.Excludes(file))
                 {
                     filesToPreprocess.Add(file);
                 }
@@ -173,14 +173,14 @@ internal sealed class ImportCoordinator : IStringBatchProcessor
             await itemRepository.InsertItemsAsync(imported);
             foreach (var cloudFile in cloudFiles)
             {
-                await stringFilter.ImportCloudFileAsync(cloudFile);
+                await stringFilter.ApplyAsync(cloudFile);
             }
 
             await ShowNotImportedMessage(noPhotogrammetryFiles, genericXmlFiles, unsupportedFiles, tooLargeFiles);
             ShowDocumentIfFilled(skipFinish);
         }
 
-        stringFilter.PreprocessFiles(f => Import(f, true), filesToPreprocess, ref tooLargeFiles);
+        stringFilter.Filter(f => Import(f, true), filesToPreprocess, ref tooLargeFiles);
         groupProcessor.ProcessGroups(groupFiles, f => Import(f, true));
         imported = await itemRepository.LoadItemsAsync(itemFiles);
 
@@ -278,7 +278,7 @@ internal sealed class ImportCoordinator : IStringBatchProcessor
 
     private void ShowDocumentIfFilled(bool skipFinish)
     {
-        if (!skipFinish && documentModel.HasContent())
+        if (!skipFinish && documentModel.HasExtent())
         {
             visibility.Show();
         }

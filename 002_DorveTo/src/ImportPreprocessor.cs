@@ -317,7 +317,7 @@ internal sealed class ImportPreprocessor : IStepController
                 else
                 {
                     caption = noSpace ? MessageResources.ImportErrorStatusMessage_NoDiskSpace : ImportExportResources.ErrorImportPreprocessBoxStatusText;
-                    string root = Path.GetPathRoot(_undetectableNotifier.GetImportSourcePath());
+                    string root = Path.GetPathRoot(_undetectableNotifier.GetDescription());
                     msg = noSpace ?
                         string.Format(MessageResources.ImportErrorInvitationMessage_NoDiskSpace, root) : ImportExportResources.ImportUnexpectedErrorInvitationMessage;
                 }

@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using DorveTo.Vs.WPF.ViewModel.InputMode;
 
 /// <summary>
 /// Wraps a native libinput pointer event handle; the struct holds only the pointer, so copies share

@@ -280,7 +280,7 @@ internal sealed partial class ProfileExporter : IExportService
             }
             else
             {
-                var unitSet = _unitSettings.GetCurrentUnitSet();
+                var unitSet = _unitSettings.GetUnitSetOrDefault();
                 // The drawing uses the current unit set's length unit, which can differ from the
                 // unit the CSV values were converted into.
                 var drawingSurface = _unitConverter.GetLengthSetter(unitSet.LengthUnit);

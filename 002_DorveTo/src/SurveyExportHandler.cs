@@ -264,10 +264,10 @@ internal sealed class SurveyExportHandler : IExportService3
 
         foreach (var groundSurvey in groundSurveyList)
         {
-            var lgroupId = groundSurvey.GetDataSetId();
+            var lgroupId = groundSurvey.GetLayerId();
             // Blocks whose data sets resolve to the same group name are merged under one key, so
             // the output is grouped by name, not by id.
-            var lgroupCode = listSelection.GetGroupName(lgroupId);
+            var lgroupCode = listSelection.GetNameAt(lgroupId);
             if (!selectedSurveyList.ContainsKey(lgroupCode))
             {
                 selectedSurveyList.Add(lgroupCode, new List<IPropertyProvider>());

@@ -92,7 +92,7 @@ internal sealed class SurveyImporter : IItemRepository2
     async Task<List<ImportResult>> IItemRepository2.LoadItemsAsync(List<string> paths)
     {
         var results = new List<ImportResult>();
-        using (observableList.SuspendNotifications())
+        using (observableList.DeferChanges())
         {
             for (int index = 0; index < paths.Count; index++)
             {
@@ -192,16 +192,16 @@ internal sealed class SurveyImporter : IItemRepository2
             }
             else
             {
-                List<HorizontalCoordinateSystem> candidates = coordinateSystemService.GetAvailableHorizontalSystems().ToList();
+                List<HorizontalCoordinateSystem> candidates = coordinateSystemService.GetAllHorizontalSystems().ToList();
                 var settings = new CoordinateSettings(null, candidates, false, null);
-                CoordinateImportResult selection = await remoteGateway.SelectCoordinateSystemAsync(settings);
-                if (selection.GetSelectedSystem() != null)
+                CoordinateImportResult selection = await remoteGateway.ConfigureImportCoordinateSettingsForm(settings);
+                if (selection.GetSelectedCoordinateSystem() != null)
                 {
-                    coordinateSystemSink.SetCoordinateSystem2(selection.GetSelectedSystem());
+                    coordinateSystemSink.SetCoordinateSystem2(selection.GetSelectedCoordinateSystem());
                 }
                 else if (selection.ManuallySelectedMeasurementSystem.HasValue)
                 {
-                    HorizontalCoordinateSystem manualSystem = coordinateSystemService.FromMeasurementSystem(selection.ManuallySelectedMeasurementSystem.Value);
+                    HorizontalCoordinateSystem manualSystem = coordinateSystemService.GetDefaultHorizontalSystemFor(selection.ManuallySelectedMeasurementSystem.Value);
                     coordinateSystemSink.SetCoordinateSystem2(manualSystem);
                 }
                 else
@@ -258,7 +258,7 @@ internal sealed class SurveyImporter : IItemRepository2
                         double reprojectionShare = 0.2;
                         await reprojection.ReportProgressAsync(reprojectionShare);
                         double perItemShare = (1d - reprojectionShare) / items.Count;
-                        using (observableList.SuspendNotifications())
+                        using (observableList.DeferChanges())
                         {
                             // The layer map is built from the items after splitting and meshing,
                             // so layers of generated features are included.
@@ -562,7 +562,7 @@ internal sealed class SurveyImporter : IItemRepository2
             layers.Add(StringResolver.ResolveString(-1973328239), -1);
         }
 
-        foreach (CultureInfo culture in cultureProvider.GetCultures())
+        foreach (CultureInfo culture in cultureProvider.AvailableAppCultures)
         {
             string noLayer = StringResources.ResourceManager.GetString(StringResolver.ResolveString(-1973153159), culture);
             if (!layers.ContainsKey(noLayer))
