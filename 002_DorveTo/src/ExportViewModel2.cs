@@ -365,7 +365,7 @@ internal sealed partial class ExportViewModel2 : IExportService4, IStatusStreams
             if (item.HasSurface())
             {
                 holes = MeshExtensions.TraceOutline(item.GetSurface())
-                    .GetRings()
+                    .GetMembers()
                     .Select(x => GeometryExtensions5.ToPolygon(x))
                     .ToList();
             }
@@ -448,7 +448,7 @@ internal sealed partial class ExportViewModel2 : IExportService4, IStatusStreams
             if (feature.HasSurface())
             {
                 holes = MeshExtensions.TraceOutline(feature.GetSurface())
-                    .GetRings()
+                    .GetMembers()
                     .Select(x => GeometryExtensions5.ToPolygon(x))
                     .ToList();
             }

@@ -20,7 +20,7 @@ internal sealed class ExportVisitor : ToolBase
 
 	protected override void OnExecute()
 	{
-		writer.__n8b45d9db5f3e74fd2ec3f6bf(GetExport().GetName());
+		writer.__n8b45d9db5f3e74fd2ec3f6bf(GetExport().GetFilePath());
 	}
 
 	protected override void ApplyHwx(PointElement element, string layer)

@@ -311,8 +311,8 @@ internal sealed class ImportPreprocessor : IStepController
                     caption = string.Empty;
                     msg = string.Format(
                         MessageResources.ReprojectionNotSuccessful_WarningMessage,
-                        CoordinateSystemFacade.GetName(reproError.GetDetails().GetSourceCS()),
-                        CoordinateSystemFacade.GetName(reproError.GetDetails().GetDestCS()));
+                        CoordinateSystemFacade.GetName(reproError.GetDetails().GetCoordinateSystem()),
+                        CoordinateSystemFacade.GetName(reproError.GetDetails().GetDefaultCoordinateSystem()));
                 }
                 else
                 {

@@ -472,7 +472,7 @@ internal sealed partial class LandXmlImporter : IStringValidator, ICoordinateSys
                 if (indexes.Length == 4)
                 {
                     // LandXML use quad to do the cutout. 
-                    var xyzCorders = indexes.Select(index => points[index].ToModel())
+                    var xyzCorders = indexes.Select(index => GeometryHelper.ToPoint2D(points[index]))
                                             .ToArray();
                     if (!ValidateRectangle(xyzCorders))
                     {

@@ -331,8 +331,8 @@ internal sealed class SurveyExportHandler : IExportService3
                     };
 
                     //注册进度处理器并等待导出执行器完成
-                    await lprogress.RunAsync(lreportDo);
-                    // The lock check runs again after RunAsync because the files may have been
+                    await lprogress.ProcessAllAsync(lreportDo);
+                    // The lock check runs again after ProcessAllAsync because the files may have been
                     // locked while the export was running. It uses the stored format from
                     // exportFormatSelector, not the argument. For a fresh format that store is
                     // only updated after doExport2 returns, so the check may use the previous

@@ -132,8 +132,8 @@ internal abstract class ToolBase
                     ToastNotificationType.Failure,
                     string.Format(
                         MessageResources.ReprojectionNotSuccessful_WarningMessage,
-                        CoordinateSystemFacade.GetName(exception.GetDetails().__na1d77313f40fcbb2cf299ab4()),
-                        CoordinateSystemFacade.GetName(exception.GetDetails().__na72ce1bc150eca9fddb9cf1b())));
+                        CoordinateSystemFacade.GetName(exception.GetDetails().GetCoordinateSystem()),
+                        CoordinateSystemFacade.GetName(exception.GetDetails().GetDefaultCoordinateSystem())));
                 // Returning stops every remaining group, not just this one; items already applied
                 // are left as they are.
                 return;
