@@ -311,13 +311,13 @@ internal sealed class ImportPreprocessor : IStepController
                     caption = string.Empty;
                     msg = string.Format(
                         MessageResources.ReprojectionNotSuccessful_WarningMessage,
-                        CoordinateSystemFacade.GetName(reproError.GetDetails().GetSourceCS()),
-                        CoordinateSystemFacade.GetName(reproError.GetDetails().GetDestCS()));
+                        CoordinateSystemFacade.GetName(reproError.GetDetails().GetCoordinateSystem()),
+                        CoordinateSystemFacade.GetName(reproError.GetDetails().GetDefaultCoordinateSystem()));
                 }
                 else
                 {
                     caption = noSpace ? MessageResources.ImportErrorStatusMessage_NoDiskSpace : ImportExportResources.ErrorImportPreprocessBoxStatusText;
-                    string root = Path.GetPathRoot(_undetectableNotifier.GetImportSourcePath());
+                    string root = Path.GetPathRoot(_undetectableNotifier.GetDescription());
                     msg = noSpace ?
                         string.Format(MessageResources.ImportErrorInvitationMessage_NoDiskSpace, root) : ImportExportResources.ImportUnexpectedErrorInvitationMessage;
                 }
