@@ -100,7 +100,7 @@ internal sealed class AlertViewModel : IHistoryBuffer, IFlushable2
 
         _depthBuffer = GlApi.GenRenderbuffer();
         GlApi.BindRenderbuffer(RenderbufferTarget.Renderbuffer, _depthBuffer);
-        GlApi.RenderbufferStorage(RenderbufferTarget.Renderbuffer, RenderbufferStorage.DepthComponent, 500, 300);
+        GlApi.RenderbufferStorage(RenderbufferTarget.Renderbuffer, RenderbufferFormat.DepthComponent, 500, 300);
         GlApi.FramebufferRenderbuffer(FramebufferTarget.Framebuffer, FramebufferAttachment.DepthAttachment, RenderbufferTarget.Renderbuffer, _depthBuffer);
         GlApi.FramebufferTexture(FramebufferTarget.Framebuffer, FramebufferAttachment.ColorAttachment0, _targetTexture, 0);
         DrawBufferMode[] drawBuffers = new DrawBufferMode[] { DrawBufferMode.ColorAttachment0 };
@@ -203,7 +203,7 @@ internal sealed class AlertViewModel : IHistoryBuffer, IFlushable2
         GlApi.BindTexture(TextureTarget.Texture2D, _targetTexture);
         GlApi.TexImage2D(TextureTarget.Texture2D, 0, InternalFormat.Rgba32f, width, height, 0, PixelFormat2.Rgba, PixelType.Float, IntPtr.Zero);
         GlApi.BindRenderbuffer(RenderbufferTarget.Renderbuffer, _depthBuffer);
-        GlApi.RenderbufferStorage(RenderbufferTarget.Renderbuffer, RenderbufferStorage.DepthComponent, width, height);
+        GlApi.RenderbufferStorage(RenderbufferTarget.Renderbuffer, RenderbufferFormat.DepthComponent, width, height);
     }
 
     private void EnsureGridBuffers(int sampleCount)

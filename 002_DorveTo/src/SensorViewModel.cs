@@ -89,7 +89,7 @@ internal sealed class SensorViewModel : JbcHandlerType, INotifiable
 				GlApi.VertexAttribPointer(2, 1, GlDataType.Float, false, 0, 0);
 				int indexVbo = batch.GetIndexBuffer();
 				GlApi.BindBuffer(BufferTarget.ElementArrayBuffer, indexVbo);
-				GlApi.DrawElements(GlPrimitiveMode.Triangles, indexCount, GlIndexType.UnsignedInt, IntPtr.Zero);
+				GlApi.DrawElements(GlPrimitiveMode.Triangles, indexCount, DrawElementsType.UnsignedInt, IntPtr.Zero);
 			}
 		}
 		GlApi.DisableVertexAttribArray(0);
