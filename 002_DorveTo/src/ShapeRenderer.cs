@@ -13,7 +13,8 @@ internal sealed class ShapeRenderer : IMarkerShape
     private readonly Color? color;
     private readonly Vector34 scale;
     /// <summary>
-    /// This field is a quaternion although it is named translation: it is the rotation.
+    /// This field is the orientation (a quaternion) although it is named translation, and
+    /// rotation below is the offset; the matrix reads each as what it is.
     /// </summary>
     private readonly Quaternion2 translation;
     private readonly Vector34 rotation;
@@ -76,7 +77,6 @@ internal sealed class ShapeRenderer : IMarkerShape
     {
         // The factors are multiplied in the order rotation, translation, scale. Matrix products
         // don't commute, so reordering the factors changes the resulting placement.
-        // The quaternion is held under the name translation and the offset under rotation.
         var matrix = BrushValue.CreateRotation(GetTranslation()) *
                      BrushValue.CreateTranslation(GetRotation()) *
                      BrushValue.CreateScale(GetScale());
