@@ -62,6 +62,17 @@ static partial class DynamicExtensions {
       }
     }
     /// <summary>
+    /// The runtime binder's GetMember and SetMember factories as invokers of a static method; the
+    /// binder calls pass their arguments in the binder's own order.
+    /// </summary>
+    static void LoadFactoryMethods() {
+      var binderType = typeof(Microsoft.CSharp.RuntimeBinder.Binder);
+      var factory = ConverterFactory.CreatePlatformAdapter();
+      getMemberFactory = factory.CreateMethodInvoker<object>(binderType.GetMethod(nameof(Microsoft.CSharp.RuntimeBinder.Binder.GetMember)));
+      setMemberFactory = factory.CreateMethodInvoker<object>(binderType.GetMethod(nameof(Microsoft.CSharp.RuntimeBinder.Binder.SetMember)));
+    }
+
+    /// <summary>
     /// Builds a typed array holding one info item per element of v.
     /// </summary>
     static object CreateArgumentInfoArray(int[] v) {
