@@ -17,5 +17,12 @@ namespace DorveTo.Core.Common.Domain
         /// 99999.
         /// </summary>
         public const float  DefaultNoDataValue = -99999f;
+        /// <summary>
+        /// The styling panel's point symbol labels: embedded images named after the shape and the
+        /// suffix ("Crosshair-point.png"), drawn in black and recoloured per symbol colour.
+        /// </summary>
+        public const string RESOURCE_DRAWING_IMAGE_LABEL_PREFIX = "Drawing.Image.Label.";
+        public const string RESOURCE_DRAWING_IMAGE_LABEL_POINT_SYMBOL = "point";
+        public const string RESOURCE_DRAWING_IMAGE_LABEL_POINT_SYMBOL_SUFFIX_TEMPLATE = "{0}-{1}.png";
     }
 }

@@ -82,11 +82,11 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel {
         private void ToggleSurfaceTin() {
             SelectionShowSurfaceTin = !SelectionShowSurfaceTin;
 
-            SetSelectedShowSurfaceTin();
+            OnShowSurfaceTinChanged();
             // Do not bind to the menu item state, because it will then automatically toggle its value when it is clicked wether we want it or not.
             if (!SelectionShowSurfaceTin && !SelectionShowSurfaceContours) {
                 SelectionShowSurfaceContours = true;
-                SetSelectedShowSurfaceContours();
+                OnShowSurfaceContoursChanged();
             }
         }
 
@@ -97,17 +97,17 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel {
         private void ToggleSurfaceContours() {
             SelectionShowSurfaceContours = !SelectionShowSurfaceContours;
 
-            SetSelectedShowSurfaceContours();
+            OnShowSurfaceContoursChanged();
             // Do not bind to the menu item state, because it will then automatically toggle its value when it is clicked wether we want it or not.
             if (!SelectionShowSurfaceTin && !SelectionShowSurfaceContours) {
                 SelectionShowSurfaceTin = true;
-                SetSelectedShowSurfaceTin();
+                OnShowSurfaceTinChanged();
             }
         }
 
 
         private System.Windows.Media.Color[] GetColorPalette() {
-            return colorPalette;
+            return PresetDrawColors;
         }
 
         private string GetActivePointSymbolLabel() {
@@ -123,11 +123,11 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel {
         }
 
         private Dictionary<double, string> GetContourLabels() {
-            return contourLabels;
+            return ContourIntervalDistancesForDisplay;
         }
 
         private void SetContourLabels(Dictionary<double, string> value) {
-            contourLabels = value;
+            ContourIntervalDistancesForDisplay = value;
         }
 
         private string GetSurfaceTinToggleText() {

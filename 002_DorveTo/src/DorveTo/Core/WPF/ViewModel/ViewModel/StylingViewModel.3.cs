@@ -10,6 +10,15 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
 {
     internal partial class StylingViewModel : ViewModelBase
     {
+        // The fields under the Active*/Selection* and contextual-visibility properties
+        // (StylingViewModel.5.cs), which the properties below read under their other names.
+        private LineThickness primaryLineThickness, secondaryLineThickness;
+        private LineThickness? optionalPrimaryLineThickness;
+        private bool isOutlineVisible, isLabelVisible, isGridVisible, isDashed, isRounded, isShadowed, isSmoothed, isInteractive;
+        private IEnumerable<string> fontFamilies, lineStyleNames;
+        private double scale;
+        private double? optionalScale;
+
         /// <summary>
         /// Each setter stores its value directly, with no range checks, and does not touch any
         /// other setting. Any change notification for the bound screen has to come from outside

@@ -11,6 +11,7 @@ using DorveTo.Core.Common.Facade;
 using DorveTo.Core.Common.Toolkit;
 using DorveTo.Core.Common.Toolkit.Collection;
 using DorveTo.Core.Common.Toolkit.Enum;
+using DorveTo.Core.Resources.L10N.Common;
 using DorveTo.Core.WPF.Common.Color;
 using DorveTo.Core.WPF.ViewModel.Infrastructure;
 using DorveTo.Engine.Feature.Contract.Feature.Drawing;
@@ -47,7 +48,7 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
             {
                 // Loading happens inside this scope so that the assignments below are not treated
                 // as user edits and sent back to the drawing styling service.
-                DrawStylingSettings settings = await _drawStylingService.GetDrawingStylingSettingsAsync();
+                DrawStylingSettings settings = await _drawStylingService.GetDrawingStyle();
                 // Draw point settings:
                 this.ActivePointSymbolColor = WpfColorFacade.ToMediaColor(settings.PointSymbolColor);
                 // Each selection value starts equal to the stored active value, so the editor
@@ -86,7 +87,7 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
         /// Updates the measurement-system.
         /// </summary>
         [Reentrant]
-        internal async void UpdateMeasurementSystem(UnitSet? oldMeasurementSystem, UnitSet? newMeasurementSystem)
+        protected override async void OnDisplayMeasurementSystemChanged(UnitSet? oldMeasurementSystem, UnitSet? newMeasurementSystem)
         {
             // Fill the collections.
             IReadOnlyList<double> contourIntervalDistances = await _contourLineService

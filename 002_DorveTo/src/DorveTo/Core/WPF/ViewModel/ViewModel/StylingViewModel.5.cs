@@ -4,6 +4,7 @@ using PostSharp.Patterns.Model;
 using PostSharp.Patterns.Threading;
 using DorveTo.Core.Common.Domain.Drawing;
 using DorveTo.Core.WPF.Common.Color;
+using DorveTo.Core.WPF.ViewModel.Contract;
 using DorveTo.Core.WPF.ViewModel.Infrastructure;
 
 namespace DorveTo.Core.WPF.ViewModel.ViewModel;
@@ -17,8 +18,8 @@ internal partial class StylingViewModel : ViewModelBase
     Color? _selectionLineColor;
     LineThickness? optionalSecondaryLineThickness;
     Color? _selectionPointSymbolColor;
-    double? _selectionContourInterval;
     Color? _selectionContourLineColor;
+    Color? _selectionTinLineColor;
     PointSymbolSize? _selectionPointSymbolSize;
     PointSymbolShape? _selectionPointSymbolShape;
 
@@ -26,11 +27,11 @@ internal partial class StylingViewModel : ViewModelBase
 
     public double? SelectionContourInterval
     {
-        get => _selectionContourInterval;
+        get => optionalScale;
         // Every assignment propagates, including an assignment of the same value as before.
         set
         {
-            _selectionContourInterval = value;
+            optionalScale = value;
             PropagateContourInterval();
         }
     }
@@ -70,6 +71,39 @@ internal partial class StylingViewModel : ViewModelBase
             PropagatePointSymbolColor();
         }
     }
+
+    public LineThickness? SelectionTinLineThickness
+    {
+        get => optionalPrimaryLineThickness;
+        set
+        {
+            optionalPrimaryLineThickness = value;
+            OnSelectionTinLineThicknessChanged();
+        }
+    }
+
+    public Color? SelectionTinLineColor
+    {
+        get => _selectionTinLineColor;
+        set
+        {
+            _selectionTinLineColor = value;
+            OnSelectionTinLineColorChanged();
+        }
+    }
+
+    // The toggles (StylingViewModel.2.cs) pass these on themselves.
+    public bool SelectionShowSurfaceTin { get => isGridVisible; set => isGridVisible = value; }
+
+    public bool SelectionShowSurfaceContours { get => isDashed; set => isDashed = value; }
+
+    public bool ContextualPointStylingIsVisible { get => isRounded; set => isRounded = value; }
+
+    public bool ContextualLineStylingIsVisible { get => isShadowed; set => isShadowed = value; }
+
+    public bool ContextualLineColorIsVisible { get => isSmoothed; set => isSmoothed = value; }
+
+    public bool ContextualSurfaceStylingIsVisible { get => isInteractive; set => isInteractive = value; }
 
     public PointSymbolSize? SelectionPointSymbolSize
     {
@@ -144,7 +178,7 @@ internal partial class StylingViewModel : ViewModelBase
         if (_mustPropagateChangesToService && SelectionPointSymbolColor != null)
         {
             ActivePointSymbolColor = SelectionPointSymbolColor.Value;
-            await _drawStylingService.SetPointSymbolColor(SelectionPointSymbolColor.Value.ToColor());
+            await _drawStylingService.UpdateBaseFillColorAsync(SelectionPointSymbolColor.Value.ToColor());
         }
     }
 
@@ -162,13 +196,13 @@ internal partial class StylingViewModel : ViewModelBase
         if (_mustPropagateChangesToService && SelectionPointSymbolShape != null)
         {
             ActivePointSymbolShape = SelectionPointSymbolShape.Value;
-            await _drawStylingService.SetPointSymbolShape(SelectionPointSymbolShape.Value);
+            await _drawStylingService.SetPointShape(SelectionPointSymbolShape.Value);
         }
     }
 
     #region Active Drawing Style
     [Reference]
-    public double ActiveContourInterval { get; set; }
+    public double ActiveContourInterval { get => scale; set => scale = value; }
 
     [Reference]
     public Color ActiveContourLineColor { get; set; }
@@ -177,7 +211,19 @@ internal partial class StylingViewModel : ViewModelBase
     public Color ActiveLineColor { get; set; }
 
     [Reference]
-    public LineThickness ActiveLineThickness { get; set; }
+    public LineThickness ActiveLineThickness { get => secondaryLineThickness; set => secondaryLineThickness = value; }
+
+    [Reference]
+    public LineThickness ActiveTinLineThickness { get => primaryLineThickness; set => primaryLineThickness = value; }
+
+    [Reference]
+    public Color ActiveTinLineColor { get; set; }
+
+    [Reference]
+    public bool ActiveShowSurfaceTin { get => isOutlineVisible; set => isOutlineVisible = value; }
+
+    [Reference]
+    public bool ActiveShowSurfaceContours { get => isLabelVisible; set => isLabelVisible = value; }
 
     [Reference]
     public Color ActivePointSymbolColor { get; set; }
@@ -192,9 +238,12 @@ internal partial class StylingViewModel : ViewModelBase
     /// The editor is stored without a null check. A null editor fails only on the first non-null
     /// selection.
     /// </summary>
-    public StylingViewModel(IDrawingStyleEditor drawingStylingService)
+    public StylingViewModel(IViewModelObservables viewModelObservables, ILengthConverter contourLineService, IDrawingStyleEditor drawingStylingService)
+        : base(viewModelObservables, false)
     {
+        _contourLineService = contourLineService;
         _drawStylingService = drawingStylingService;
+        Initialize();
     }
     #endregion
 }

@@ -4,12 +4,14 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using PostSharp.Patterns.Model;
+using DorveTo.Core.Common.Domain;
 using DorveTo.Core.Common.Domain.Drawing;
 using DorveTo.Core.Common.Domain.MeasurementSystem;
 using DorveTo.Core.Common.Facade;
 using DorveTo.Core.Common.Toolkit.Color;
 using DorveTo.Core.Common.Toolkit.Enum;
 using DorveTo.Core.WPF.Common.Color;
+using DorveTo.Core.Resources.L10N.GUI;
 using DorveTo.Core.WPF.Common.Image;
 using DorveTo.Core.WPF.ViewModel.Infrastructure;
 using Color = DorveTo.Core.Common.Toolkit.Color.Color;
@@ -37,14 +39,12 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
         private readonly ILengthConverter _contourLineService;
         private readonly IDrawingStyleEditor _drawStylingService;
         private readonly PropagationFlag _mustPropagateChangesToService = true;
+        private readonly HashSet<Tuple<PointSymbolShape, Color>> _pointSymbolSelectionLabelExistingFileLookup = new HashSet<Tuple<PointSymbolShape, Color>>();
         #endregion Dependencies
 
         #region Constructor
         static StylingViewModel()
         {
-            // Touch runs before the other static fields are assigned, so whatever it sets up is in
-            // place before the label directory is resolved and created.
-            StylingViewModelInitializer.Touch();
             BaseLabelColor = DorveTo.Core.Common.Toolkit.Color.Colors.Black;
             // The label folder is resolved and created once, when the type is first used. Every
             // label file path is built under it.
@@ -57,183 +57,36 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
         public MediaColor[] PresetDrawColors => DrawColors.PresetColors.Select(color => color.ToMediaColor()).ToArray();
 
         [SafeForDependencyAnalysis]
-        public string ActivePointSymbolGuiLabelFilename => CreatePointSymbolGuiLabelIfNeeded(ActivePointSymbolShape, WpfColorFacade.ToDomainColor(ActivePointSymbolColor));
+        public string ActivePointSymbolGuiLabelFilename => CreatePointSymbolGuiLabelIfNeeded(ActivePointSymbolShape, WpfColorFacade.ToColor(ActivePointSymbolColor));
 
         [SafeForDependencyAnalysis]
         public string SelectionPointSymbolGuiLabelFilename => CreatePointSymbolGuiLabelIfNeeded
                                                               (
                                                                   SelectionPointSymbolShape.GetValueOrDefault(),
-                                                                  WpfColorFacade.ToDomainColor(SelectionPointSymbolColor.GetValueOrDefault())
+                                                                  WpfColorFacade.ToColor(SelectionPointSymbolColor.GetValueOrDefault())
                                                               );
 
         [SafeForDependencyAnalysis]
-        public string ShowTinIconPath => IsTinDrawn ? ImageRes.hide_min : ImageRes.show_mini;
+        public string ShowTinIconPath => ActiveShowSurfaceTin ? ImageRes.hide_min : ImageRes.show_mini;
 
         [SafeForDependencyAnalysis]
-        public string ShowTinHeader => IsTinDrawn ? LocalizedString.HIDE_TIN : LocalizedString.SHOW_TIN;
+        public string ShowTinHeader => ActiveShowSurfaceTin ? RibbonStrings.StylingHideTin_MenuItemHeader : RibbonStrings.StylingShowTin_MenuItemHeader;
 
-        public IEnumerable<string> ShowHideTinButtonHeaders => new[] { LocalizedString.HIDE_TIN, LocalizedString.SHOW_TIN };
-
-        [SafeForDependencyAnalysis]
-        public string ShowContoursIconPath => AreContourLinesDrawn ? ImageRes.hide_min : ImageRes.show_mini;
+        public IEnumerable<string> ShowHideTinButtonHeaders => new[] { RibbonStrings.StylingHideTin_MenuItemHeader, RibbonStrings.StylingShowTin_MenuItemHeader };
 
         [SafeForDependencyAnalysis]
-        public string ShowContoursHeader => AreContourLinesDrawn ? LocalizedString.HIDE_CONTOURS : LocalizedString.SHOW_CONTOURS;
-
-        public IEnumerable<string> ShowHideContoursButtonHeaders => new[] { LocalizedString.HIDE_CONTOURS, LocalizedString.SHOW_CONTOURS };
+        public string ShowContoursIconPath => ActiveShowSurfaceContours ? ImageRes.hide_min : ImageRes.show_mini;
 
         [SafeForDependencyAnalysis]
-        public IEnumerable<EnumValueDescription<LineThickness>> LineThicknesses => ThicknessValueConverter.CreateLineThicknessesForDisplay();
+        public string ShowContoursHeader => ActiveShowSurfaceContours ? RibbonStrings.StylingHideContours_MenuItemHeader : RibbonStrings.StylingShowContours_MenuItemHeader;
+
+        public IEnumerable<string> ShowHideContoursButtonHeaders => new[] { RibbonStrings.StylingHideContours_MenuItemHeader, RibbonStrings.StylingShowContours_MenuItemHeader };
+
+        [SafeForDependencyAnalysis]
+        public IEnumerable<EnumValueDescription<LineThickness>> LineThicknesses => GetLineThicknessOptions();
         #endregion Properties
 
         #region Methods
-        #region Overrides
-        /// <summary>
-        /// This is async void: it waits until the UI has loaded, and any exception escapes to the
-        /// synchronization context.
-        /// </summary>
-        protected override async void OnDisplayMeasurementSystemChanged(UnitSet? oldMeasurementSystem,
-            UnitSet? newMeasurementSystem)
-        {
-            await UiLoaded;
-
-            var distanceToDescription = ContourIntervalDistancesForDisplay;
-            var contourIntervalDistances = new SetList<double>(distanceToDescription.Keys);
-
-            IReadOnlyList<double> newIntervalsChoicesToPickFrom;
-            // An interval that is already selected narrows the choices to a single entry: the
-            // lookup distance nearest to it after scaling by FullFactor, or the highest distance
-            // if none is nearer. SelectedContourInterval itself is left unchanged here.
-            if(SelectedContourInterval is { } preExistingSelectedInterval)
-            {
-                var nearestDistanceOrHighest = CollectionFacade.GetNearestOrHightestIfNoneNearerToValue(contourIntervalDistances,
-                    UnitValueConverter.FullFactor * preExistingSelectedInterval);
-                newIntervalsChoicesToPickFrom = new[] { nearestDistanceOrHighest };
-            } 
-            else
-            {
-                newIntervalsChoicesToPickFrom = contourIntervalDistances;
-                // With no interval selected, all distances are offered and the first is picked. If
-                // the lookup is empty, FirstOrDefault gives 0.
-                SelectedContourInterval = contourIntervalDistances.FirstOrDefault();
-            }
-
-            ContourIntervalChoices = newIntervalsChoicesToPickFrom;
-        }
-        #endregion Overrides
-
-        #region Data Bound Value Initialization
-        private async void InitializeViewModel()
-        {
-            // The lookup is created before the await, so label getters read during loading find it
-            // ready.
-            _pointSymbolSelectionLabelExistingFileLookup = new HashSet<Tuple<PointSymbolShape, Color>>();
-
-            await UiLoaded;
-
-            var distanceToDescription = ContourIntervalDistancesForDisplay;
-
-            var contourIntervalDistances = new SetList<double>(distanceToDescription.Keys);
-            ContourIntervalChoices = contourIntervalDistances;
-            ActivePointSymbolChoices = new[] { PointSymbolShape.Dot, PointSymbolShape.Star, PointSymbolShape.Cross, PointSymbolShape.X, PointSymbolShape.Diamond };
-            ActivePointSymbolSizeChoices = new[] { PointSymbolSize.Tiny, PointSymbolSize.Small, PointSymbolSize.Medium, PointSymbolSize.Large };
-            ContextualPointStylingIsVisible = true;
-            ContextualLineStylingIsVisible = false;
-            ContextualLineColorIsVisible = false;
-            ContextualSurfaceStylingIsVisible = false;
-
-            // The selection starts equal to the active style, so the panel opens showing the
-            // current point settings. Null line colours leave those pickers without a value.
-            SelectionPointSymbolColor = ActivePointSymbolColor;
-            SelectionPointSymbolShape = ShapeValues.ActivePointSymbolShape;
-            SelectionPointSymbolSize = SizeValues.DEFAULT_POINT_SIZE;
-            SelectionLineColor = null;
-            SelectionContourLineColor = null;
-            SelectionTinLineColor = null;
-        }
-
-        private async void SetSelectedPointColor()
-        {
-            // The copy into the active value is gated on _mustPropagateChangesToService being
-            // clear. The handlers below set selection values while that flag is activated. A null
-            // selection becomes the type's default value.
-            await ListFacade.WhenAnyAsync(() => !_mustPropagateChangesToService,
-                () =>
-                {
-                    var selectedColor = SelectionPointSymbolColor.GetValueOrDefault();
-                    ActivePointSymbolColor = selectedColor;
-                });
-        }
-
-
-        private async void SetSelectedPointSize()
-        {
-            await ListFacade.WhenAnyAsync(() => !_mustPropagateChangesToService,
-                () => ActivePointSymbolSize = SelectionPointSymbolSize.GetValueOrDefault());
-        }
-
-        private async void SetSelectedPointSymbol()
-        {
-            await ListFacade.WhenAnyAsync(() => !_mustPropagateChangesToService,
-                () => ActivePointSymbolShape = SelectionPointSymbolShape.GetValueOrDefault());
-        }
-        private async void SetSelectedLineColor()
-        {
-            await ListFacade.WhenAnyAsync(() => !_mustPropagateChangesToService,
-                () => ActiveLineColor =
-                    SelectionLineColor.GetValueOrDefault());
-        }
-
-        private async void SetSelectedContourLineColor()
-        {
-            await ListFacade.WhenAnyAsync(() => !_mustPropagateChangesToService,
-                () => ActiveContourLineColor =
-                    SelectionContourLineColor.GetValueOrDefault());
-        }
-
-        private async void SetSelectedTinLineColor()
-        {
-            await ListFacade.WhenAnyAsync(() => !_mustPropagateChangesToService,
-                () => ActiveTinLineColor =
-                    SelectionTinLineColor.GetValueOrDefault());
-        }
-
-        private async void SetSelectedLineThickness()
-        {
-            await ListFacade.WhenAnyAsync(() => !_mustPropagateChangesToService,
-                () => ActiveLineThickness = SelectionLineThickness.GetValueOrDefault());
-        }
-
-        private async void SetSelectedSurfaceLineThickness()
-        {
-            await ListFacade.WhenAnyAsync(() => !_mustPropagateChangesToService,
-                () => ActiveSurfaceLineThickness =
-                    SelectionSurfaceLineThickness.GetValueOrDefault());
-        }
-
-        private async void SetSelectedShowSurfaceTin()
-        {
-            await ListFacade.WhenAnyAsync(() => !_mustPropagateChangesToService,
-                () => IsTinDrawn = SelectionShowSurfaceTin);
-        }
-
-        private async void SetSelectedShowSurfaceContours()
-        {
-            await ListFacade.WhenAnyAsync(() => !_mustPropagateChangesToService,
-                () => AreContourLinesDrawn =
-                    SelectionShowSurfaceContours);
-        }
-
-        /// <summary>
-        /// The domain update is gated on the same flag as the other setters.
-        /// </summary>
-        private async void SetSelectedContourInterval()
-        {
-            await ListFacade.WhenAnyAsync(() => !_mustPropagateChangesToService,
-                SelectContourIntervalInDomain);
-        }
-        #endregion Data Bound Value Initialization
-
         #region Label Files
         private static string GetLabelFullFileName(string labelShortFileName)
         {
@@ -292,7 +145,7 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
         {
             var directory = Path.Combine(AppPaths.GetCommonDataPath(),
                 LabelsFolderName);
-            return PathHelper.EnsureDirectoryExists(directory);
+            return PathHelper.EnsureFolder(directory);
         }
 
         #region Point Symbol
