@@ -492,6 +492,14 @@ namespace DorveTo.Core.WPF.ViewModel.Backstage
             }
         }
 
+        /// <summary>
+        /// Selects the connections item of the tab menu, as the backstage's connections pane asks.
+        /// </summary>
+        public void SelectConnectionsTab()
+        {
+            _connectionsTabMenuItem!.IsSelected = true;
+        }
+
         protected abstract void CreateNonCloudMenuItems();
         protected abstract void DoComposeTabMenu(ConnectedDropboxConnectionsPair connectedDropboxAccountsPair);
         protected abstract void SetSubviewsInvisible();
