@@ -45,7 +45,7 @@ internal sealed class BoundaryDrawingTool : LineDrawingTool
     /// Returns false when the points do not form a ring or the converter produces no item; nothing
     /// is added in either case.
     /// </summary>
-    protected override bool TryCreateItem(IReadOnlyList<Vector32> points)
+    protected override bool Validate(IReadOnlyList<Vector32> points)
     {
         bool created = false;
         ItemSequence ring = GeometryExtensions5.BuildRing(points);

@@ -15,80 +15,76 @@ internal sealed class EventForwarder : ItemVisitor2
 
     public override void Visit(PointElement element)
     {
-        this.visitor.Visit(element);
+        this.visitor.Remove(element);
     }
 
     public override void Visit(IStyledItem element)
     {
-        this.visitor.Visit(element);
+        this.visitor.Remove(element);
     }
 
     public override void Visit(IStrokeStyleProvider element)
     {
-        this.visitor.Visit(element);
+        this.visitor.Remove(element);
     }
 
     public override void Visit(IMarkerStyle element)
     {
-        this.visitor.Visit(element);
+        this.visitor.Remove(element);
     }
 
     public override void Visit(IScalableItem element)
     {
-        this.visitor.Visit(element);
+        this.visitor.Remove(element);
     }
 
-    /// <summary>
-    /// Named differently from the Visit overloads but forwards the same way; keep it when adding or
-    /// renaming overrides, or layer elements stop reaching the handler.
-    /// </summary>
     public override void Visit(IColorLayer element)
     {
-        this.visitor.Visit(element);
+        this.visitor.Remove(element);
     }
 
     public override void Visit(AccountEvent element)
     {
-        this.visitor.Visit(element);
+        this.visitor.Remove(element);
     }
 
     public override void Visit(PositionItem element)
     {
-        this.visitor.Visit(element);
+        this.visitor.Remove(element);
     }
 
     public override void Visit(ICompositeItem element)
     {
-        this.visitor.Visit(element);
+        this.visitor.Remove(element);
     }
 
     public override void Visit(IScopedItem element)
     {
-        this.visitor.Visit(element);
+        this.visitor.Remove(element);
     }
 
     public override void Visit(IPointSymbol element)
     {
-        this.visitor.Visit(element);
+        this.visitor.Remove(element);
     }
 
     public override void Visit(IStyledLayer element)
     {
-        this.visitor.Visit(element);
+        this.visitor.Remove(element);
     }
 
     public override void Visit(AreaResult element)
     {
-        this.visitor.Visit(element);
+        this.visitor.Remove(element);
     }
 
     public override void Visit(ITerrainSource element)
     {
-        this.visitor.Visit(element);
+        this.visitor.Remove(element);
     }
 
     public override void Visit(IDocumentModel2 element)
     {
-        this.visitor.Visit(element);
+        this.visitor.Remove(element);
     }
 }

@@ -131,7 +131,7 @@ internal sealed class SelectionSyncBehavior
         // update is made.
         if( selectionGroup.GetItems() is null )
         {
-            entityVisitor.Visit( new IPropertyProvider[] { selectionGroup.SelectedItem } );
+            entityVisitor.Remove( new IPropertyProvider[] { selectionGroup.SelectedItem } );
 
             return;
         }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 /// <summary>
@@ -8,4 +9,5 @@ internal interface ICollectionStore
     void AddItems(IEnumerable<TerrainLayerBase> newItems);
     void Clear();
     IReadOnlyCollection<TerrainLayerBase> GetItems();
+    IObservable<IReadOnlyCollection<TerrainLayerBase>> ItemsStream();
 }

@@ -143,7 +143,7 @@ internal sealed class LevelExtractionTool : SurveyMapViewModelBase
             return;
         }
         double level = _unitSettings.ToMillimeters(location.Value.Z);
-        double step = _tolerancePolicy.__ne25135b07e972eaede0b9219();
+        double step = _tolerancePolicy.GetTolerance();
         // Rounds half up to the nearest step: level 1234 mm with step 5 gives (1234+2.5)/5 =
         // 247.3, cast to 247, so 1235. The int cast truncates toward zero, so a negative level
         // rounds toward zero instead, and a step of zero divides by zero.
@@ -157,7 +157,7 @@ internal sealed class LevelExtractionTool : SurveyMapViewModelBase
             unit = string.Empty;
         }
         string text = string.Format(_snappedLevel.Value.ToString(StringResolver.ResolveString(-1973149692)) + StringResolver.ResolveString(-1973307195) + unit, Array.Empty<object>());
-        _clipboard.__n5d20c418c7111638fccf6b67(text, false);
+        _clipboard.SetText(text, false);
     }
 
     private void CaptureLevel()

@@ -30,7 +30,7 @@ internal sealed class PointDrawingTool : SurveyMapViewModelBase
         _measurementSource = pagedSource.GetItemAt(default(int?), 100);
         _styleWriter = styleWriter;
     }
-    protected override bool IsClearSelectionTool()
+    protected override bool CanPublishSelection()
     {
         return false;
     }
@@ -50,7 +50,7 @@ internal sealed class PointDrawingTool : SurveyMapViewModelBase
     {
         return false;
     }
-    protected override bool IsWaitForCursorChange()
+    protected override bool CanCopyLabels()
     {
         return true;
     }

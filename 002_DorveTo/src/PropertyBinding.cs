@@ -36,7 +36,7 @@ internal sealed class PropertyBinding
 
     private IBindingHandler _converter;
 
-    private IValueFormatter _formatter;
+    private Newtonsoft.Json.Serialization.IValueProvider _formatter;
 
     private ValueSerializer _source;
 
@@ -138,12 +138,12 @@ internal sealed class PropertyBinding
         _converter = value;
     }
 
-    public IValueFormatter GetFormatter()
+    public Newtonsoft.Json.Serialization.IValueProvider GetFormatter()
     {
         return _formatter;
     }
 
-    public void SetFormatter(IValueFormatter value)
+    public void SetFormatter(Newtonsoft.Json.Serialization.IValueProvider value)
     {
         _formatter = value;
     }

@@ -68,6 +68,6 @@ internal sealed class SessionManager2 : ILocalizationService
     _userTask = null;
     _tokenTask = null;
 
-    await SchedulerBridge.ScheduleTaskFunc(async () => await GetNotifier().NotifyAsync(user, token, tokenMissing));
+    await SchedulerBridge.ScheduleTaskFunc(async () => await GetNotifier().Notify(user, token, tokenMissing));
   }
 }

@@ -562,7 +562,7 @@ internal sealed class SurveyImporter : IItemRepository2
             layers.Add(StringResolver.ResolveString(-1973328239), -1);
         }
 
-        foreach (CultureInfo culture in cultureProvider.GetCultures())
+        foreach (CultureInfo culture in cultureProvider.AvailableAppCultures)
         {
             string noLayer = StringResources.ResourceManager.GetString(StringResolver.ResolveString(-1973153159), culture);
             if (!layers.ContainsKey(noLayer))

@@ -107,7 +107,7 @@ internal sealed class WaterDrawingTool : SurveyMapViewModelBase
         }
 
         var heightWorld = _unitSettings.ToMillimeters(positionWorld.Value.Z);
-        var stepSize = _tolerancePolicy.GetMapLengthUnit();
+        var stepSize = _tolerancePolicy.GetTolerance();
 
         // Make sure _filterThreshold is always an increment of stepSize
         var cursorStepSize = (int)((heightWorld + (stepSize * 0.5)) / stepSize);

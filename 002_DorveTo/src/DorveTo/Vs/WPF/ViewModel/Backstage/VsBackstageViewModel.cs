@@ -382,9 +382,9 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage
             ShowActivatePane();
         }
 
-        private async void CheckApplication()
+        public async Task<bool> ExitApplication()
         {
-            await _applicationService.CheckAsync();
+            return await _applicationService.CheckAsync();
         }
 
         private void CloseBackstage()
