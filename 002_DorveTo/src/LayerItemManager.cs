@@ -146,7 +146,7 @@ internal sealed class LayerItemManager : IOptionCatalog
 	private Task _Pdn_Refresh()
 	{
 		IList<int> layerGroupIdentities = branch.GetSelectedIndices();
-		using (messenger.BeginUpdate())
+		using (messenger.DeferChanges())
 		{
 			foreach (int layerGroup in layerGroupIdentities)
 			{
@@ -272,9 +272,9 @@ internal sealed class LayerItemManager : IOptionCatalog
 
 		if (deleteFromDisk)
 		{
-			// The item changes and the final SelectAt run inside one BeginUpdate scope, so
+			// The item changes and the final SelectAt run inside one DeferChanges scope, so
 			// listeners see a single batched update instead of one per item.
-			using (messenger.BeginUpdate())
+			using (messenger.DeferChanges())
 			{
 				IReadOnlyList<IPropertyProvider> layers =
 					pullTask.GetEntityAt(
@@ -314,7 +314,7 @@ internal sealed class LayerItemManager : IOptionCatalog
 		IEnumerable<IPropertyProvider> selectedLayers = ignoredPositionRule.GetItems()
 																.Select(i => i.SelectedItem);
 
-		using (messenger.BeginUpdate())
+		using (messenger.DeferChanges())
 		{
 			foreach (IPropertyProvider layer in selectedLayers)
 			{

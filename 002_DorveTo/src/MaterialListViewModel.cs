@@ -92,7 +92,7 @@ internal sealed class MaterialListViewModel : IMaterialStore, IStyleStreams
             // The default material is always placed first, after sorting, under the IndicatorId
             // sentinel. It does not come from the observed list, so it never takes part in the
             // name sort.
-            items2.Insert(0, new KeyValuePair<int, string>(Sentinels.IndicatorId, defaultMaterial.Name));
+            items2.Insert(0, new KeyValuePair<int, string>(Sentinels.NullSentinel, defaultMaterial.Name));
             return items2;
         });
         _comboBoxItemsSubject = new Subject<IReadOnlyList<KeyValuePair<int, Material>>>();
@@ -210,7 +210,7 @@ internal sealed class MaterialListViewModel : IMaterialStore, IStyleStreams
     {
         // A null id, meaning the default material, maps to the IndicatorId sentinel used as the
         // first combo entry.
-        return id ?? Sentinels.IndicatorId;
+        return id ?? Sentinels.NullSentinel;
     }
 
     /// <summary>
@@ -222,7 +222,7 @@ internal sealed class MaterialListViewModel : IMaterialStore, IStyleStreams
     {
         // This is the inverse of ParseId: the sentinel maps back to null, and every other id is
         // returned unchanged.
-        return id != Sentinels.IndicatorId ? (int?)id : null;
+        return id != Sentinels.NullSentinel ? (int?)id : null;
     }
 
     /// <summary>

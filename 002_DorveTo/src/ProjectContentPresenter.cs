@@ -59,7 +59,7 @@ internal sealed class ProjectContentPresenter : IBatchOperations, IProjectConten
         _collectionQuery = collectionQuery;
         _eventStreamProvider = eventStreamProvider;
 
-        observableList.OperationBatches().Subscribe(OnOperationsReceived);
+        observableList.ObserveChanges().Subscribe(OnOperationsReceived);
 
         _statusObservable = eventSourceHub.GetStatusChanges();
 
@@ -123,7 +123,7 @@ internal sealed class ProjectContentPresenter : IBatchOperations, IProjectConten
     {
         var selections = _idConverter.FromIds(ids).Select(x => new ItemSelection(x, null));
 
-        using (_observableList.BeginBatch())
+        using (_observableList.DeferChanges())
         {
             foreach (var selection in selections)
             {
@@ -145,7 +145,7 @@ internal sealed class ProjectContentPresenter : IBatchOperations, IProjectConten
         // against. Unlocking sets it to GetIndex().
         var height = isLocked ? _eventStreamProvider.GetCount() : _eventStreamProvider.GetIndex();
 
-        using (_observableList.BeginBatch())
+        using (_observableList.DeferChanges())
         {
             foreach (var selection in selections)
             {
@@ -162,7 +162,7 @@ internal sealed class ProjectContentPresenter : IBatchOperations, IProjectConten
         var item = _idConverter.FromId(id);
         if (item != null)
         {
-            using (_observableList.BeginBatch())
+            using (_observableList.DeferChanges())
             {
                 _styleWriter.SetItemLabel(item, label);
                 _styleWriter.SetItemIndex(item, index);
@@ -203,7 +203,7 @@ internal sealed class ProjectContentPresenter : IBatchOperations, IProjectConten
         _itemCollection.Clear();
         var items = _idConverter.FromIds(ids).ToList();
 
-        using (_observableList.BeginBatch())
+        using (_observableList.DeferChanges())
         {
             foreach (var item in items)
             {
@@ -236,7 +236,7 @@ internal sealed class ProjectContentPresenter : IBatchOperations, IProjectConten
             ? _collectionQuery.GetItemsOrDefault(null)
             : _itemCollection.GetBaseItems();
 
-        using (_observableList.BeginBatch())
+        using (_observableList.DeferChanges())
         {
             foreach (var item in items)
             {
@@ -252,7 +252,7 @@ internal sealed class ProjectContentPresenter : IBatchOperations, IProjectConten
     {
         var height = isRecording ? _eventStreamProvider.GetCount() : _eventStreamProvider.GetIndex();
 
-        using (_observableList.BeginBatch())
+        using (_observableList.DeferChanges())
         {
             foreach (var item in _itemCollection.GetBaseItems())
             {
@@ -268,7 +268,7 @@ internal sealed class ProjectContentPresenter : IBatchOperations, IProjectConten
     {
         int index;
 
-        using (_observableList.BeginBatch())
+        using (_observableList.DeferChanges())
         {
             // The lookup and focus change happen inside a batch. The index is published only after
             // the batch has been disposed and after a 100 ms pause on the calling thread.
@@ -358,7 +358,7 @@ internal sealed class ProjectContentPresenter : IBatchOperations, IProjectConten
             // While a batch is open these updates are queued in _pendingOperations. They go out
             // with the next batch received in OnOperationsReceived, instead of being sent in the
             // middle of the batch.
-            if (_observableList.IsBatchOpen())
+            if (_observableList.IsDeferring())
             {
                 _pendingOperations.AddRange(operations);
             }
@@ -550,7 +550,7 @@ internal sealed class ProjectContentPresenter : IBatchOperations, IProjectConten
         // then happen while the items are no longer in the collection.
         _itemCollection.ReplaceItems(Array.Empty<IPropertyProvider>());
 
-        using (_observableList.BeginBatch())
+        using (_observableList.DeferChanges())
         {
             var entities = new List<IPropertyProvider>();
             var groups = new List<ITreeNode>();

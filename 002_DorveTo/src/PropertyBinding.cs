@@ -1,3 +1,5 @@
+using Newtonsoft.Json;
+using App.Views;
 using System;
 
 internal sealed class PropertyBinding

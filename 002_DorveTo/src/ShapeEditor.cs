@@ -273,7 +273,7 @@ internal sealed class ShapeEditor : ISurfaceSimplifier
             _entityVisitor.Remove(nodes.Select(n => n.SelectedItem));
         }
 
-        _itemCollection.Select(new IPropertyProvider[] { mergedLine });
+        _itemCollection.AddRange(new IPropertyProvider[] { mergedLine });
     }
 
     public async Task ConvertToBoundaryAsync()
@@ -325,7 +325,7 @@ internal sealed class ShapeEditor : ISurfaceSimplifier
 
         if (created != null)
         {
-            _itemCollection.Select(new IPropertyProvider[] { created });
+            _itemCollection.AddRange(new IPropertyProvider[] { created });
         }
     }
 
@@ -449,7 +449,7 @@ internal sealed class ShapeEditor : ISurfaceSimplifier
             merged = _itemFactory.CreatePointSet(name, order, layerIndex, _eventStreamProvider.GetIndex(), true, shape, size, color, false, false, false, positions, null, null);
         }
 
-        _itemCollection.Select(new IPropertyProvider[] { merged });
+        _itemCollection.AddRange(new IPropertyProvider[] { merged });
         return Task.CompletedTask;
     }
 

@@ -92,7 +92,7 @@ internal sealed class SurveyImporter : IItemRepository2
     async Task<List<ImportResult>> IItemRepository2.LoadItemsAsync(List<string> paths)
     {
         var results = new List<ImportResult>();
-        using (observableList.SuspendNotifications())
+        using (observableList.DeferChanges())
         {
             for (int index = 0; index < paths.Count; index++)
             {
@@ -258,7 +258,7 @@ internal sealed class SurveyImporter : IItemRepository2
                         double reprojectionShare = 0.2;
                         await reprojection.ReportProgressAsync(reprojectionShare);
                         double perItemShare = (1d - reprojectionShare) / items.Count;
-                        using (observableList.SuspendNotifications())
+                        using (observableList.DeferChanges())
                         {
                             // The layer map is built from the items after splitting and meshing,
                             // so layers of generated features are included.
