@@ -264,10 +264,10 @@ internal sealed class SurveyExportHandler : IExportService3
 
         foreach (var groundSurvey in groundSurveyList)
         {
-            var lgroupId = groundSurvey.GetDataSetId();
+            var lgroupId = groundSurvey.GetLayerId();
             // Blocks whose data sets resolve to the same group name are merged under one key, so
             // the output is grouped by name, not by id.
-            var lgroupCode = listSelection.GetGroupName(lgroupId);
+            var lgroupCode = listSelection.GetNameAt(lgroupId);
             if (!selectedSurveyList.ContainsKey(lgroupCode))
             {
                 selectedSurveyList.Add(lgroupCode, new List<IPropertyProvider>());
@@ -331,8 +331,8 @@ internal sealed class SurveyExportHandler : IExportService3
                     };
 
                     //注册进度处理器并等待导出执行器完成
-                    await lprogress.RunAsync(lreportDo);
-                    // The lock check runs again after RunAsync because the files may have been
+                    await lprogress.ProcessAllAsync(lreportDo);
+                    // The lock check runs again after ProcessAllAsync because the files may have been
                     // locked while the export was running. It uses the stored format from
                     // exportFormatSelector, not the argument. For a fresh format that store is
                     // only updated after doExport2 returns, so the check may use the previous

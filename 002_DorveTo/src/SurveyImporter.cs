@@ -192,16 +192,16 @@ internal sealed class SurveyImporter : IItemRepository2
             }
             else
             {
-                List<HorizontalCoordinateSystem> candidates = coordinateSystemService.GetAvailableHorizontalSystems().ToList();
+                List<HorizontalCoordinateSystem> candidates = coordinateSystemService.GetAllHorizontalSystems().ToList();
                 var settings = new CoordinateSettings(null, candidates, false, null);
-                CoordinateImportResult selection = await remoteGateway.SelectCoordinateSystemAsync(settings);
-                if (selection.GetSelectedSystem() != null)
+                CoordinateImportResult selection = await remoteGateway.ConfigureImportCoordinateSettingsForm(settings);
+                if (selection.GetSelectedCoordinateSystem() != null)
                 {
-                    coordinateSystemSink.SetCoordinateSystem2(selection.GetSelectedSystem());
+                    coordinateSystemSink.SetCoordinateSystem2(selection.GetSelectedCoordinateSystem());
                 }
                 else if (selection.ManuallySelectedMeasurementSystem.HasValue)
                 {
-                    HorizontalCoordinateSystem manualSystem = coordinateSystemService.FromMeasurementSystem(selection.ManuallySelectedMeasurementSystem.Value);
+                    HorizontalCoordinateSystem manualSystem = coordinateSystemService.GetDefaultHorizontalSystemFor(selection.ManuallySelectedMeasurementSystem.Value);
                     coordinateSystemSink.SetCoordinateSystem2(manualSystem);
                 }
                 else
