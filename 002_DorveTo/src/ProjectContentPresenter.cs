@@ -96,7 +96,7 @@ internal sealed class ProjectContentPresenter : IBatchOperations, IProjectConten
     Task IBatchOperations.DeleteItems(IReadOnlyCollection<int> ids)
     {
         var items = _idConverter.FromIds(ids);
-        _itemCollection.ReplaceItems(items);
+        _itemCollection.AddRange(items);
         return Task.CompletedTask;
     }
 
@@ -216,7 +216,7 @@ internal sealed class ProjectContentPresenter : IBatchOperations, IProjectConten
             }
         }
 
-        _itemCollection.ReplaceItems(items);
+        _itemCollection.AddRange(items);
         return Task.CompletedTask;
     }
 
@@ -548,7 +548,7 @@ internal sealed class ProjectContentPresenter : IBatchOperations, IProjectConten
 
         // The collection is emptied before the batch opens. The entity and group changes below
         // then happen while the items are no longer in the collection.
-        _itemCollection.ReplaceItems(Array.Empty<IPropertyProvider>());
+        _itemCollection.AddRange(Array.Empty<IPropertyProvider>());
 
         using (_observableList.DeferChanges())
         {

@@ -41,14 +41,14 @@ internal sealed partial class ProjectService : IProjectService5, Cache2, IRecove
         {
             case Product.DorveTo:
                 {
-                    productDirectoryName = PathProvider.GetPrimaryResourceName();
+                    productDirectoryName = AppPaths.GetRootPath();
 
                     break;
                 }
 
             case Product.TerrainCreator:
                 {
-                    productDirectoryName = PathProvider.GetSecondaryResourceName();
+                    productDirectoryName = AppPaths.GetSecondaryPath();
 
                     break;
                 }

@@ -163,13 +163,13 @@ internal sealed class ProtectedSettingsStore : ICurrentItemHolder
             {
                 case DorveTo.Core.Common.Domain.ProductVersion.Product.DorveTo:
                     {
-                        folder = PathProvider.GetPrimaryResourceName();
+                        folder = AppPaths.GetRootPath();
                         break;
                     }
 
                 case DorveTo.Core.Common.Domain.ProductVersion.Product.TerrainCreator:
                     {
-                        folder = PathProvider.GetSecondaryResourceName();
+                        folder = AppPaths.GetSecondaryPath();
                         break;
                     }
 

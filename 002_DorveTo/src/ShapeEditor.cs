@@ -313,7 +313,7 @@ internal sealed class ShapeEditor : ISurfaceSimplifier
             // several lines were chained. The source lines are removed only when creation
             // succeeded.
             var source = lines[0];
-            created = _itemFactory.CreateExtendedLineStyle(source.GetName(), source.GetOrder(), source.GetLayerIndex(), source.GetHeight(), true, boundary, source.Width, source.GetColor(), source.IsActive(), false, source.GetFontColor(), source.GetAnnotationSize());
+            created = _itemFactory.CreateExtendedLineStyle(source.GetName(), source.GetOrder(), source.GetLayerId(), source.GetHeight(), true, boundary, source.Width, source.GetColor(), source.IsActive(), false, source.GetFontColor(), source.GetAnnotationSize());
             if (created != null)
             {
                 foreach (var line in lines)
@@ -407,7 +407,7 @@ internal sealed class ShapeEditor : ISurfaceSimplifier
                 shape = source.GetShape();
                 color = source.GetColor();
                 size = source.GetSize();
-                layerIndex = source.GetLayerIndex();
+                layerIndex = source.GetLayerId();
             }
             else
             {

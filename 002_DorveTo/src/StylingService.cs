@@ -42,7 +42,7 @@ internal sealed class StylingService : IMeasurementStyleService
 
     Task IMeasurementStyleService.SetLineColor(Color color)
     {
-        _drawingStyle.MeasurementLineColor = color;
+        _drawingStyle.SetMeasurementLineColor(color);
 
         // The item list is copied before any style is written, so the loop never iterates a live
         // collection that the writes might change. Items whose SelectedItem is not an
@@ -69,7 +69,7 @@ internal sealed class StylingService : IMeasurementStyleService
 
     Task IMeasurementStyleService.SetValueColor(Color color)
     {
-        _drawingStyle.MeasurementTextColor = color;
+        _drawingStyle.SetMeasurementTextColor(color);
 
         var allMarkups = _itemCollection.GetItems()
             .Select(x => x.SelectedItem)
@@ -90,7 +90,7 @@ internal sealed class StylingService : IMeasurementStyleService
 
     Task IMeasurementStyleService.SetTextSize(TextSize size)
     {
-        _drawingStyle.MeasurementTextSize = size;
+        _drawingStyle.SetMeasurementTextSize(size);
 
         var allMarkups = _itemCollection.GetItems()
             .Select(x => x.SelectedItem)
@@ -111,7 +111,7 @@ internal sealed class StylingService : IMeasurementStyleService
 
     Task IMeasurementStyleService.SetSlopeStyle(SlopeMeasurementStyle style)
     {
-        _drawingStyle.MeasurementSlopeStyle = style;
+        _drawingStyle.SetMeasurementSlopeStyle(style);
 
         // With no items, the stored style still changes and nothing is restyled.
         var allMarkups = _itemCollection.GetItems()

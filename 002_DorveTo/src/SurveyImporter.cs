@@ -248,8 +248,8 @@ internal sealed class SurveyImporter : IItemRepository2
                                 ToastNotificationType.Failure,
                                 string.Format(
                                     MessageResources.ReprojectionNotSuccessful_WarningMessage,
-                                    CoordinateSystemFacade.GetName(exception.GetDetails().GetSource()),
-                                    CoordinateSystemFacade.GetName(exception.GetDetails().GetTarget())));
+                                    CoordinateSystemFacade.GetName(exception.GetDetails().GetCoordinateSystem()),
+                                    CoordinateSystemFacade.GetName(exception.GetDetails().GetDefaultCoordinateSystem())));
                             // A failed reprojection ends the whole run, so files after this one
                             // are not imported.
                             return;

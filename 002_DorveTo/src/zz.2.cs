@@ -62,6 +62,17 @@ static partial class DynamicExtensions {
       }
     }
     /// <summary>
+    /// Fills the two invokers from the get-member and set-member factory methods of the binder
+    /// type that EnsureInitialized checked for.
+    /// </summary>
+    static void LoadFactoryMethods() {
+      var binderType = System.Type.GetType(StringResolver.ResolveString(-1973196393), true);
+      MemberAccessorFactory accessorFactory = ConverterFactory.CreatePlatformAdapter();
+      getMemberFactory = accessorFactory.CreateMethodInvoker<object>(binderType.GetMethod("GetMember"));
+      setMemberFactory = accessorFactory.CreateMethodInvoker<object>(binderType.GetMethod("SetMember"));
+    }
+
+    /// <summary>
     /// Builds a typed array holding one info item per element of v.
     /// </summary>
     static object CreateArgumentInfoArray(int[] v) {

@@ -1,6 +1,8 @@
 namespace DorveTo.Core.Common.Toolkit.Collection
 {
+    using System;
     using System.Collections.Generic;
+    using System.Linq;
 
     internal static class ListExtensions
     {
@@ -13,6 +15,16 @@ namespace DorveTo.Core.Common.Toolkit.Collection
             {
                 list.RemoveRange(count, list.Count - count);
             }
+        }
+
+        /// <summary>
+        /// Entries without a key come first, in their given order; the others follow from the
+        /// largest key down.
+        /// </summary>
+        public static IOrderedEnumerable<T> OrderByDescendingNullFirst<T, TKey>(this IEnumerable<T> source, Func<T, TKey?> key)
+            where TKey : struct
+        {
+            return source.OrderBy(x => key(x).HasValue).ThenByDescending(key);
         }
     }
 }
