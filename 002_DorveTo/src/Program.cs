@@ -201,9 +201,9 @@ internal sealed class MeasurementLabelWriter : ToolBase
     {
         this.eventStream = eventStream;
         // The length unit is read once here, so the surface keeps the unit that was current at
-        // construction. Labels placed later use host.GetCurrentUnitSet() and can follow a newer
+        // construction. Labels placed later use host.GetUnitSetOrDefault() and can follow a newer
         // unit.
-        UnitSet unitSet = units.GetCurrentUnitSet();
+        UnitSet unitSet = units.GetUnitSetOrDefault();
         surface = converter.GetLengthSetter(unitSet.LengthUnit);
     }
 
@@ -224,7 +224,7 @@ internal sealed class MeasurementLabelWriter : ToolBase
         string text = PositionHelper.FormatReading(point, host.GetUnitSet2(), host.GetUnitSet());
         if (!string.IsNullOrEmpty(text))
         {
-            Vector32 labelPosition = PositionHelper.RaisePosition(point.GetLocation(), host.GetCurrentUnitSet().LengthUnit);
+            Vector32 labelPosition = PositionHelper.RaisePosition(point.GetLocation(), host.GetUnitSetOrDefault().LengthUnit);
             surface.DrawKflLabel(text, labelPosition, layer);
         }
     }
@@ -236,7 +236,7 @@ internal sealed class MeasurementLabelWriter : ToolBase
         string text = PositionHelper.FormatRouteLength(item);
         if (!string.IsNullOrEmpty(text))
         {
-            Vector32 labelPosition = PositionHelper.GetElevatedPosition(item, host.GetCurrentUnitSet().LengthUnit);
+            Vector32 labelPosition = PositionHelper.GetElevatedPosition(item, host.GetUnitSetOrDefault().LengthUnit);
             surface.DrawKflLabel(text, labelPosition, layer);
         }
     }
@@ -253,7 +253,7 @@ internal sealed class MeasurementLabelWriter : ToolBase
         if (!string.IsNullOrEmpty(text))
         {
             Envelope bounds = GeometryExtensions.BoundsOf((IReadOnlyList<Vector32>)area.GetStrokeStyle());
-            Vector32 labelPosition = PositionHelper.ComputeMidpoint(bounds, null, host.GetCurrentUnitSet().LengthUnit);
+            Vector32 labelPosition = PositionHelper.ComputeMidpoint(bounds, null, host.GetUnitSetOrDefault().LengthUnit);
             surface.DrawKflLabel(text, labelPosition, layer);
         }
     }
@@ -285,7 +285,7 @@ internal sealed class MeasurementLabelWriter : ToolBase
 
             // The unit set is re-read for every position, so each label is raised by whatever
             // length unit is current at that moment.
-            UnitSet unitSet = host.GetCurrentUnitSet();
+            UnitSet unitSet = host.GetUnitSetOrDefault();
             Vector32 labelPosition = PositionHelper.RaisePosition(position, unitSet.LengthUnit);
             surface.DrawKflLabel(text, labelPosition, layer);
         }
