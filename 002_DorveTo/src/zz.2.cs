@@ -62,14 +62,14 @@ static partial class DynamicExtensions {
       }
     }
     /// <summary>
-    /// The runtime binder's GetMember and SetMember factories as invokers of a static method; the
-    /// binder calls pass their arguments in the binder's own order.
+    /// Fills the two invokers from the get-member and set-member factory methods of the binder
+    /// type that EnsureInitialized checked for.
     /// </summary>
     static void LoadFactoryMethods() {
-      var binderType = typeof(Microsoft.CSharp.RuntimeBinder.Binder);
-      var factory = ConverterFactory.CreatePlatformAdapter();
-      getMemberFactory = factory.CreateMethodInvoker<object>(binderType.GetMethod(nameof(Microsoft.CSharp.RuntimeBinder.Binder.GetMember)));
-      setMemberFactory = factory.CreateMethodInvoker<object>(binderType.GetMethod(nameof(Microsoft.CSharp.RuntimeBinder.Binder.SetMember)));
+      var binderType = System.Type.GetType(StringResolver.ResolveString(-1973196393), true);
+      MemberAccessorFactory accessorFactory = ConverterFactory.CreatePlatformAdapter();
+      getMemberFactory = accessorFactory.CreateMethodInvoker<object>(binderType.GetMethod("GetMember"));
+      setMemberFactory = accessorFactory.CreateMethodInvoker<object>(binderType.GetMethod("SetMember"));
     }
 
     /// <summary>
