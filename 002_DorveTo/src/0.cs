@@ -240,14 +240,14 @@ internal sealed class Triangulator
             var v1 = vertices[cy];
             var v2 = vertices[cy + 1];
             edges.Add(new Edge(v1, v2, 1));
-            v2.SetBoundaryState(1);
-            v1.SetBoundaryState(1);
+            v2.Label = 1;
+            v1.Label = 1;
 
             v1 = vertices[cols * (rows + 1) + cy];
             v2 = vertices[cols * (rows + 1) + (cy + 1)];
             edges.Add(new Edge(v1, v2, 1));
-            v2.SetBoundaryState(1);
-            v1.SetBoundaryState(1);
+            v2.Label = 1;
+            v1.Label = 1;
         }
 
         // Bottom row (cy = 0) and top row (cy = rows), one edge per column.
@@ -256,14 +256,14 @@ internal sealed class Triangulator
             var v1 = vertices[(rows + 1) * cx];
             var v2 = vertices[(rows + 1) * (cx + 1)];
             edges.Add(new Edge(v1, v2, 1));
-            v2.SetBoundaryState(1);
-            v1.SetBoundaryState(1);
+            v2.Label = 1;
+            v1.Label = 1;
 
             v1 = vertices[rows + (rows + 1) * cx];
             v2 = vertices[rows + (rows + 1) * (cx + 1)];
             edges.Add(new Edge(v1, v2, 1));
-            v2.SetBoundaryState(1);
-            v1.SetBoundaryState(1);
+            v2.Label = 1;
+            v1.Label = 1;
         }
 
         // Each cell becomes two triangles, so 2 * cols * rows entries are filled.

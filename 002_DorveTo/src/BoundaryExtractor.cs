@@ -337,7 +337,7 @@ internal sealed class BoundaryExtractor : IGeometryTransformer
 
     private static Mat GetBitmap(ElevationGrid grids, float min, float max)
     {
-        float[,] values = grids.GetValues();
+        float[,] values = grids.GetHeights();
         var colorValues = new byte[values.Length];
 
         float marginHeight = max - min;
@@ -353,9 +353,9 @@ internal sealed class BoundaryExtractor : IGeometryTransformer
                 var gridValue = values[y, x];
                 // No-data cells are read as the grid minimum, so they show as the lowest ground
                 // instead of a stray value.
-                if (gridValue == grids.GetDefaultValue())
+                if (gridValue == grids.GetNoDataValue())
                 {
-                    gridValue = grids.GetMinValue();
+                    gridValue = grids.NotAssignedSurface();
                 }
                 
                 // Clamping to [min, max] before scaling keeps the result within 0..255. Heights
@@ -367,12 +367,12 @@ internal sealed class BoundaryExtractor : IGeometryTransformer
             }
         }
 
-        return new Mat(values.GetLength(0), values.GetLength(1), MatType.CV_8UC1, colorValues);
+        return Mat.FromPixelData(values.GetLength(0), values.GetLength(1), MatType.CV_8UC1, colorValues);
     }
 
     private static (float, float) GetMinMax(ElevationGrid grids, float minimumHeightRange, float coverage)
     {
-        float[,] values = grids.GetValues();
+        float[,] values = grids.GetHeights();
         float[] flattenedValues = new float[values.Length];
         float min = float.MaxValue;
         float max = float.MinValue;
@@ -382,9 +382,9 @@ internal sealed class BoundaryExtractor : IGeometryTransformer
             for (var x = 0; x < values.GetLength(1); x++)
             {
                 var value = values[y, x];
-                if (value == grids.GetDefaultValue())
+                if (value == grids.GetNoDataValue())
                 {
-                    value = grids.GetMinValue();
+                    value = grids.NotAssignedSurface();
                 }
 
                 flattenedValues[nextIndex] = value;
@@ -411,7 +411,7 @@ internal sealed class BoundaryExtractor : IGeometryTransformer
 
         // 히스토그램 계산 (Bitmap으로 변환)
         const int histRange = 2000;
-        Mat heightBitmap = new Mat(values.GetLength(0), values.GetLength(1), MatType.CV_32F, flattenedValues);
+        Mat heightBitmap = Mat.FromPixelData(values.GetLength(0), values.GetLength(1), MatType.CV_32F, flattenedValues);
         Mat histogram = new Mat();
         int[] histSize = new[] { histRange };
         var histRange1 = new Rangef(min, max);
@@ -519,7 +519,7 @@ internal sealed class BoundaryExtractor : IGeometryTransformer
 
         Point[][] pis = new Point[1][];
         pis[0] = boundary;
-        Mat boundaryIn = new Mat(grids.GetValues().GetLength(0), grids.GetValues().GetLength(1), MatType.CV_8UC1, new Scalar(0));
+        Mat boundaryIn = new Mat(grids.GetHeights().GetLength(0), grids.GetHeights().GetLength(1), MatType.CV_8UC1, new Scalar(0));
         Cv2.FillPoly(boundaryIn, pis, new Scalar(255));
         if (debug)
         {
@@ -591,7 +591,7 @@ internal sealed class BoundaryExtractor : IGeometryTransformer
                     if (!isCorner(next))
                     {
                         var segment = new PointPair2(new Point2D(current.X, current.Y), new Point2D(next.X, next.Y));
-                        segmentIndex.Add(segment);
+                        segmentIndex.AddSite(segment);
                     }
                 }
             }
@@ -610,10 +610,10 @@ internal sealed class BoundaryExtractor : IGeometryTransformer
                 var shortcut = new PointPair2(new Point2D(previous.X, previous.Y), new Point2D(next.X, next.Y));
                 // A frame corner is cut only if the shortcut crosses no indexed segment. Adding
                 // the shortcut lets later shortcuts be tested against it.
-                if (!segmentIndex.Intersects(shortcut, false))
+                if (!segmentIndex.HasNearestSite(shortcut, false))
                 {
                     removedIndices.Add(cornerIndex);
-                    segmentIndex.Add(shortcut);
+                    segmentIndex.AddSite(shortcut);
                 }
             }
 

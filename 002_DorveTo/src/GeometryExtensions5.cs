@@ -24,12 +24,12 @@ internal static class GeometryExtensions5
 
         // Materialised once so the sequence is enumerated only once and can be indexed.
         var cleanPoints = points.ToList();
-        // Uniqueness is judged on the Web Mercator projection, so two inputs that project to the
-        // same point count as one.
+        // Uniqueness is judged on the plan position, so two inputs that differ only in height
+        // count as one.
         var set = new HashSet<Point2D>(cleanPoints.Count);
         foreach (var d in cleanPoints)
         {
-            set.Add(d.ToWebMercator());
+            set.Add(GeometryHelper.ToPoint2D(d));
         }
 
         // validate that we have at least 3 unique points
@@ -47,7 +47,7 @@ internal static class GeometryExtensions5
             {
                 var i1 = cleanPoints[i];
                 var i2 = cleanPoints[i + 1];
-                if (i1.ToWebMercator() != i2.ToWebMercator())
+                if (GeometryHelper.ToPoint2D(i1) != GeometryHelper.ToPoint2D(i2))
                 {
                     actualPointsList.Add(i1);
                 }
@@ -61,7 +61,7 @@ internal static class GeometryExtensions5
                     actualPointsList.Add(cleanPoints.Last());
 
                     // check duplicates with start and end
-                    if (actualPointsList.Last().ToWebMercator() == actualPointsList.First().ToWebMercator())
+                    if (GeometryHelper.ToPoint2D(actualPointsList.Last()) == GeometryHelper.ToPoint2D(actualPointsList.First()))
                     {
                         actualPointsList.RemoveAt(actualPointsList.Count - 1);
                     }
@@ -229,7 +229,7 @@ internal static class GeometryExtensions5
 
     public static ReadOnlyPointList ToPolygon(this ItemSequence a)
     {
-        var polygon = new ReadOnlyPointList( a.Select(d=>d.ToWebMercator()).ToList());
+        var polygon = new ReadOnlyPointList( a.Select(d=>GeometryHelper.ToPoint2D(d)).ToList());
         return polygon;
     }
 
@@ -289,8 +289,8 @@ internal static class GeometryExtensions5
         }
 
         var corner = points[lowest];
-        var toPrevious = GeometryHelper.GetVector(corner, points[previous]);
-        var toNext = GeometryHelper.GetVector(corner, points[next]);
+        var toPrevious = GeometryHelper.VectorBetween(corner, points[previous]);
+        var toNext = GeometryHelper.VectorBetween(corner, points[next]);
         // A positive cross product of the vectors to the previous and next vertices decides the
         // result.
         return VectorMath.CrossProduct(toPrevious, toNext) > 0;
@@ -349,7 +349,7 @@ internal static class GeometryExtensions5
 
     public static Point2D GetCentroid(this ReadOnlyPointList a)
     {
-        return CentroidCalculator.GetCenter(a);
+        return CentroidCalculator.ComputeLabelPoint(a);
     }
 
     public static bool IsSimple(this ReadOnlyPointList a)

@@ -29,7 +29,7 @@ internal static class GeometryHelper
 
     public static Vector32 ToVector(Point2D point, double z) => new Vector32(point.X, point.Y, z);
 
-    public static Vector32 ToVector(Vector32 point) => point;
+    public static Vector33 ToVector(Vector32 point) => new Vector33(point.X, point.Y, point.Z);
 
     public static Vector32 abxg(Point2D point, double z) => ToVector(point, z);
 

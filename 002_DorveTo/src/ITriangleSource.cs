@@ -79,6 +79,38 @@ internal sealed class ITriangleSource : IEntityCatalog
     }
 
     /// <summary>
+    /// Numbers the vertices and takes the given triangles over them by their corner numbers, as
+    /// they are; one given clockwise is turned counter-clockwise, and one without area is left out.
+    /// </summary>
+    internal void Load(IList<ScaledPoint> points, IEnumerable<IScalarSettings> given)
+    {
+        Clear();
+        for (int i = 0; i < points.Count; i++)
+        {
+            ScaledPoint point = points[i];
+            point.Index = i;
+            vertices.Add(point);
+            if (!vertexAt.ContainsKey((point.X, point.Y)))
+            {
+                vertexAt.Add((point.X, point.Y), i);
+            }
+        }
+        foreach (IScalarSettings triangle in given)
+        {
+            int a = triangle.MapIndex(0), b = triangle.MapIndex(1), c = triangle.MapIndex(2);
+            double orientation = Orient(a, b, c);
+            if (orientation > 0d)
+            {
+                AddTriangle(a, b, c);
+            }
+            else if (orientation < 0d)
+            {
+                AddTriangle(a, c, b);
+            }
+        }
+    }
+
+    /// <summary>
     /// The mesh vertex at a point's place, or -1.
     /// </summary>
     internal int FindVertex(Point2D4 point)

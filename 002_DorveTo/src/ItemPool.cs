@@ -31,7 +31,7 @@ sealed class ItemPool : ICollection<DataInfo>
         {
             item = _freeItems.Pop();
             // Restores the non-negative index that Return encoded.
-            item.Index = -item.Index - 1;
+            item.Priority = -item.Priority - 1;
             ResetItem(item);
         }
         else if (_issuedCount < _createdCount)
@@ -39,15 +39,15 @@ sealed class ItemPool : ICollection<DataInfo>
             // After Reset4, items already created are reissued in creation order before any new
             // item is allocated.
             item = _blocks[_issuedCount / BlockSize][_issuedCount % BlockSize];
-            item.OriginalIndex = item.Index;
+            item.Id = item.Priority;
             ResetItem(item);
             _issuedCount++;
         }
         else
         {
             item = new DataInfo();
-            item.Index = _createdCount;
-            item.OriginalIndex = item.Index;
+            item.Priority = _createdCount;
+            item.Id = item.Priority;
             int block = _createdCount / BlockSize;
             if (_blocks[block] == null)
             {
@@ -70,7 +70,7 @@ sealed class ItemPool : ICollection<DataInfo>
         _freeItems.Push(item);
         // Encodes the index as -Index-1, e.g. 5 becomes -6, so Contains and enumeration skip the
         // item.
-        item.Index = -item.Index - 1;
+        item.Priority = -item.Priority - 1;
     }
 
     /// <summary>
@@ -80,7 +80,7 @@ sealed class ItemPool : ICollection<DataInfo>
     public ItemPool Reset4()
     {
         foreach (DataInfo item in _freeItems)
-            item.Index = -item.Index - 1;
+            item.Priority = -item.Priority - 1;
         _freeItems.Clear();
         _issuedCount = 0;
         return this;
@@ -98,7 +98,7 @@ sealed class ItemPool : ICollection<DataInfo>
         {
             int index = random.Next(0, _issuedCount);
             DataInfo item = _blocks[index / BlockSize][index % BlockSize];
-            if (item.Index < 0)
+            if (item.Priority < 0)
                 continue;
             remaining--;
             yield return item;
@@ -107,14 +107,14 @@ sealed class ItemPool : ICollection<DataInfo>
 
     private void ResetItem(DataInfo item)
     {
-        item.Depth = 0;
-        item.Weight = 0d;
-        item.IsVisited = false;
+        item.Rank = 0;
+        item.Score = 0d;
+        item.Visited = false;
         for (int i = 0; i < 3; i++)
         {
-            item.Links[i] = null;
-            item.Slots[i] = default;
-            item.Cursors[i] = default;
+            item.Vertices[i] = null;
+            item.Edges[i] = default;
+            item.Neighbors[i] = default;
         }
     }
 
@@ -138,10 +138,10 @@ sealed class ItemPool : ICollection<DataInfo>
 
     public bool Contains(DataInfo item)
     {
-        int index = item.Index;
+        int index = item.Priority;
         if (index < 0 || index >= _createdCount)
             return false;
-        return _blocks[index / BlockSize][index % BlockSize].Index >= 0;
+        return _blocks[index / BlockSize][index % BlockSize].Priority >= 0;
     }
 
     public void CopyTo(DataInfo[] array, int arrayIndex)
@@ -197,7 +197,7 @@ sealed class ItemPool : ICollection<DataInfo>
             {
                 _current = _blocks[_position / BlockSize][_position % BlockSize];
                 _position++;
-                if (_current.Index >= 0)
+                if (_current.Priority >= 0)
                 {
                     _yielded++;
                     return true;

@@ -577,7 +577,7 @@ internal static class MeshExtensions
         //build an accelerating structure for point in polygon and splitting edges
         var index = new SegmentIndex2((bounds.GetWidth() + bounds.GetHeight()) / 8d, 25);
         foreach (var polygonEdge in GeometryExtensions5.GetEdges(polygon))
-            index.AddSites(polygonEdge); //add all
+            index.AddSite(polygonEdge); //add all
         var cutPoints = new List<Vector32>();
         var segments = new List<LineSegment>();
         for (var i = 0; i < surface.GetArcs().Count; i++)
@@ -783,7 +783,7 @@ internal static class MeshExtensions
             triangleEdges[i] = new Contour3(sharedAB, sharedBC, sharedCA);
 
             //Create a ring around each edge, this is so we can traverse a mesh face
-            edgeTriangles[sharedAB].agij(i); edgeTriangles[sharedBC].agij(i); edgeTriangles[sharedCA].agij(i);
+            edgeTriangles[sharedAB].Add(i); edgeTriangles[sharedBC].Add(i); edgeTriangles[sharedCA].Add(i);
         }
 
         return (edges, triangleEdges, edgeTriangles, vertexEdges, vertexTriangles);

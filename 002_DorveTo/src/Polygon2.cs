@@ -11,7 +11,7 @@ internal sealed class Polygon2
     private bool _is_curvature_in_constant_z_plane;
     private List<ScaledPoint> _polyline;
 
-    public Polygon2(IEnumerable<ScaledPoint> vertices, int maxCurvatureAngle, bool isCurvatureInConstantZPlane)
+    public Polygon2(IEnumerable<ScaledPoint> vertices, int maxCurvatureAngle = 0, bool isCurvatureInConstantZPlane = false)
     {
         InitializePolyline2d(vertices);
         _max_curvature_angle = maxCurvatureAngle;

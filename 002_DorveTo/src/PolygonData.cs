@@ -16,7 +16,7 @@ internal sealed class PolygonData
 	/// <summary>
 	/// Capacity only presizes the vertex list. The same flag sets both the empty and sorted states.
 	/// </summary>
-	public PolygonData(int capacity, bool recomputeNormals)
+	public PolygonData(int capacity = 0, bool recomputeNormals = false)
 	{
 		vertices = new System.Collections.Generic.List<ScaledPoint>(capacity);
 		points = new System.Collections.Generic.List<Point2D4>();

@@ -29,8 +29,8 @@ internal static class PolygonPathBuilder
 		var current = polygon[polygon.Count - 1];
 		foreach (var next in polygon)
 		{
-			var incoming = GeometryHelper.DirectionBetween(previous, current);
-			var outgoing = GeometryHelper.DirectionBetween(current, next);
+			var incoming = GeometryHelper.Direction(previous, current);
+			var outgoing = GeometryHelper.Direction(current, next);
 			// Turns whose cross product is at most 0.01, including straight or nearly straight
 			// corners, count as convex.
 			var isConvex = VectorMath.CrossProduct(incoming, outgoing) <= 0.01;
@@ -47,7 +47,7 @@ internal static class PolygonPathBuilder
 		{
 			// An edge with a single adjacent face lies on the outline. Every other edge is a
 			// diagonal, marked false until it is proven needed.
-			if (triangulation.GetSections()[i].GetAdjacentFaces().Count() != 1)
+			if (triangulation.GetSections()[i].Values().Count() != 1)
 			{
 				diagonals.Add(i, false);
 			}
@@ -72,7 +72,7 @@ internal static class PolygonPathBuilder
 			var vertexIndex = vertexIndexByPoint[point];
 			var convex = isConvexCorner[point];
 
-			foreach (var edgeIndex in triangulation.GetTexts()[vertexIndex].GetEdges())
+			foreach (var edgeIndex in triangulation.GetTexts()[vertexIndex].GetValues())
 			{
 				// Skip outline edges and diagonals already marked as needed.
 				if (!diagonals.ContainsKey(edgeIndex) || diagonals[edgeIndex])
@@ -263,7 +263,7 @@ internal static class PolygonPathBuilder
 
 		var incomingCandidates = new HashSet<int>();
 		var outgoingCandidates = new HashSet<int>();
-		foreach (var candidate in triangulation.GetTexts()[vertexIndex].GetEdges())
+		foreach (var candidate in triangulation.GetTexts()[vertexIndex].GetValues())
 		{
 			if (!diagonals.ContainsKey(candidate))
 			{

@@ -273,7 +273,7 @@ internal static class ContourBuilder
             HashSet<PointPair2> nearby = new HashSet<PointPair2>();
             foreach (VersionTriple cell in cells)
             {
-                foreach (PointPair2 other in index.Get(cell))
+                foreach (PointPair2 other in index.GetInstance(cell))
                 {
                     if (!nearby.Contains(other))
                     {
@@ -326,7 +326,7 @@ internal static class ContourBuilder
                 IReadOnlyList<VersionTriple> otherCells = FindCells(other, index, dist);
                 foreach (VersionTriple cell in otherCells)
                 {
-                    HashSet<PointPair2> content = index.Get(cell);
+                    HashSet<PointPair2> content = index.GetInstance(cell);
                     if (content.Contains(other))
                     {
                         content.Remove(other);
@@ -335,12 +335,12 @@ internal static class ContourBuilder
             }
             foreach (VersionTriple cell in cells)
             {
-                index.Get(cell).Add(edge);
+                index.GetInstance(cell).Add(edge);
             }
         }
         // The result is rebuilt from the grid. Distinct is needed because an edge stored in
         // several cells would otherwise appear several times.
-        return index.GetCells().SelectMany(cell => index.Get(cell)).Distinct().
+        return index.GetKeys().SelectMany(cell => index.GetInstance(cell)).Distinct().
             ToDictionary(e => e, e => edges[e]);
     }
 
@@ -354,16 +354,16 @@ internal static class ContourBuilder
         List<VersionTriple> cells = new List<VersionTriple>();
         foreach (VersionTriple candidate in candidates)
         {
-            if (!index.ContainsCell(candidate))
+            if (!index.IsRegistered(candidate))
             {
-                index.AddCell(candidate);
+                index.Register(candidate);
             }
-            if (index.IsLeaf(candidate))
+            if (index.ContainsInstance(candidate))
             {
                 cells.Add(candidate);
                 continue;
             }
-            cells.AddRange(index.GetCells().Where(cell => TileGrid.IsAncestorOf2D(cell, candidate) && GeometryExtensions.IntersectsRay2D(index.GetBounds(cell), edge)));
+            cells.AddRange(index.GetKeys().Where(cell => TileGrid.IsAncestorOf2D(cell, candidate) && GeometryExtensions.IntersectsRay2D(index.GetRelation(cell), edge)));
         }
         return cells;
     }

@@ -1,5 +1,7 @@
 internal sealed class TripleMetricCalculator : GeometryPointAdapter
 {
+    public TripleMetricCalculator(ItemList layer) : base(layer) { }
+
     /// <summary>
     /// The area is computed on the 2D projections of the three vectors.
     /// </summary>
