@@ -90,17 +90,6 @@ static partial class DynamicExtensions {
     }
 
     /// <summary>
-    /// Makes the invokers of the binder's get-member and set-member factories, the binder type being
-    /// the one that EnsureInitialized checked for.
-    /// </summary>
-    static void LoadFactoryMethods() {
-      var binderType = System.Type.GetType(StringResolver.ResolveString(-1973196393), true);
-      var accessorFactory = ConverterFactory.CreatePlatformAdapter();
-      getMemberFactory = accessorFactory.CreateMethodInvoker<object>(binderType.GetMethod("GetMember"));
-      setMemberFactory = accessorFactory.CreateMethodInvoker<object>(binderType.GetMethod("SetMember"));
-    }
-
-    /// <summary>
     /// Both factories need EnsureInitialized first, because the argument-info arrays and invokers
     /// are filled there.
     /// </summary>
