@@ -24,6 +24,7 @@ namespace DorveTo.Core.WPF.ViewModel.Backstage
         protected static readonly string OtherLocationsHeader = StringResources.OtherLocations;
 
         protected readonly List<TabMenuListItem> _allCreatedTabMenuListItems = new List<TabMenuListItem>();
+        private readonly Dictionary<TabMenuListItem, Action<bool>> _tabMenuItemHandlers = new Dictionary<TabMenuListItem, Action<bool>>();
 
         protected TabMenuListItem? _teamDropboxTabMenuItem;
         protected TabMenuListItem? _personalDropboxTabMenuItem;
@@ -46,10 +47,13 @@ namespace DorveTo.Core.WPF.ViewModel.Backstage
         {
             _cloudStorageConnectionFeatureService = cloudStorageConnectionFeatureService;
             TabMenuItems = new ObservableCollection<TabMenuListItem>();
+            CreateCloudMenuItems();
+            CreateNonCloudMenuItems();
             cloudStorageConnectionFeatureService.ObserveConnections().Subscribe(connections =>
                 SetupTabPageAtConnectionChange(connections, cloudStorageConnectionFeatureService.ObserveAuthorized()));
         }
         public IEnumerable<ConnectedCloudStorageConnectionViewModel> ConnectedConnections { get; private set; }
+        public bool IsConnectionsSubViewVisible { get; set; }
         public IEnumerable<AvailableCloudStorageConnectionViewModel> AvailableConnections { get; private set; }
         [SafeForDependencyAnalysis]
         public bool IsConnectedConnectionsVisible => this.ConnectedConnections?.Any() == true;
@@ -192,6 +196,21 @@ namespace DorveTo.Core.WPF.ViewModel.Backstage
         /// Each call adds a new handler to the item's PropertyChanged, so linking the same item
         /// twice calls the handler twice per change.
         /// </summary>
+        /// <summary>
+        /// Lists the item in the menu and has the handler of the latest compose follow its
+        /// selection; the item is linked once, as the menu is composed again at each change.
+        /// </summary>
+        protected void AddTabToMenu(TabMenuListItem tabMenuItem, Action<bool> onItemSelectionChanged)
+        {
+            TabMenuItems.Add(tabMenuItem);
+            if (!_tabMenuItemHandlers.ContainsKey(tabMenuItem))
+            {
+                LinkTabMenuItemSelectionToHandler(tabMenuItem, isSelected => _tabMenuItemHandlers[tabMenuItem](isSelected));
+            }
+
+            _tabMenuItemHandlers[tabMenuItem] = onItemSelectionChanged;
+        }
+
         private void LinkTabMenuItemSelectionToHandler(TabMenuListItem tabMenuItem, Action<bool> onItemSelectionChanged)
         {
             tabMenuItem.PropertyChanged += (sender, args) =>

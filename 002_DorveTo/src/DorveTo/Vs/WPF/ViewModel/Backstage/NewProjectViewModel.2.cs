@@ -327,7 +327,7 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage
             var parentDirectory = directoryInfo.Parent?.FullName ?? string.Empty;
             // Move up only while still inside the breadcrumb root, such as the sync root; with no
             // root set, any parent is allowed.
-            if (string.IsNullOrEmpty(SelectedBreadcrumbRootPath) || PathHelper.StartsWithPath(parentDirectory, SelectedBreadcrumbRootPath, true))
+            if (string.IsNullOrEmpty(SelectedBreadcrumbRootPath) || PathHelper.IsSubPathOf(parentDirectory, SelectedBreadcrumbRootPath, true))
             {
                 PickBreadcrumbCommand.Execute(parentDirectory);
             }

@@ -10,6 +10,13 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage
     /// </summary>
     internal partial class NewProjectViewModel : CloudStorageConnectionViewModelBase
     {
+        private string? cgus;
+        private string? cgut;
+        private string? cguu;
+        private string? cguy;
+        private DropboxDirectoryInfo cguz;
+        private DropboxDirectoryInfo cgva;
+
         private string? PathTemplate
         {
             get { return cgus; }

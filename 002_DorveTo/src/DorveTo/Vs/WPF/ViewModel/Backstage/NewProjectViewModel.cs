@@ -42,6 +42,7 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage
         private PathStorageInfo projectLocationStorageInfo;
         private PathStorageInfo localProjectLocationStorageInfo;
         private PathStorageInfo teamDropboxProjectLocationStorageInfo;
+        private PathStorageInfo personalDropboxProjectLocationStorageInfo;
         private string relativeProjectLocationForNewTeamDropboxProject;
         private string storageRootImageSourceUri;
         private string _invalidProjectLocationWarning;
@@ -307,17 +308,42 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage
         public PathStorageInfo LocalProjectLocationStorageInfo
         {
             get { return localProjectLocationStorageInfo; }
+            set { localProjectLocationStorageInfo = value; }
         }
 
         public PathStorageInfo TeamDropboxProjectLocationStorageInfo
         {
             get { return teamDropboxProjectLocationStorageInfo; }
+            set { teamDropboxProjectLocationStorageInfo = value; }
         }
 
         public PathStorageInfo PersonalDropboxProjectLocationStorageInfo
         {
-            get { return projectLocationStorageInfo; }
+            get { return personalDropboxProjectLocationStorageInfo; }
+            set { personalDropboxProjectLocationStorageInfo = value; }
         }
+
+        /// <summary>The storage (this PC, team or personal Dropbox) of the tab that is selected.</summary>
+        public ProjectStorageType ActiveProjectLocationStorageType
+        {
+            get { return activeProjectLocationStorageType; }
+            set { activeProjectLocationStorageType = value; }
+        }
+
+        /// <summary>The template that the new project is made from.</summary>
+        public Guid ActiveProjectTemplateId
+        {
+            get { return selectedTemplateId; }
+            set { selectedTemplateId = value; }
+        }
+
+        public bool IsNewProjectValidationWarningVisible
+        {
+            get { return isNewProjectValidationWarningVisible; }
+            set { isNewProjectValidationWarningVisible = value; }
+        }
+
+        public bool IsNewProjectSubViewVisible { get; set; }
 
         public string RelativeProjectLocationForNewPersonalDropboxProject
         {

@@ -37,6 +37,13 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
             ShowBackstageTab(false);
         }
 
+        /// <summary>The backstage closes before the action runs.</summary>
+        protected void CloseBackstageAndDo(Action action)
+        {
+            GoBackStageHome();
+            action();
+        }
+
         private void RaisePropertyChangedImmediately()
         {
             // Raises pending change notifications now instead of deferring them.
