@@ -61,7 +61,7 @@ internal sealed partial class ProjectService : IProjectService5, Cache2, IRecove
 
         // Product resolution happens on first use. Any other product throws here, and since the
         // info file path below is built from this value, the type initializer fails.
-        return PathHelper.Combine(new[] { productDirectoryName, RecoveryDirectoryName });
+        return Path.Combine(productDirectoryName, RecoveryDirectoryName);
     });
 
     /// <summary>

@@ -578,27 +578,27 @@ internal sealed class ShapeEditor : ISurfaceSimplifier
 
     private void DrapePoint(IMeasurementSource surface, PointElement point)
     {
-        var projected = surface.ProjectPoint(point.GetLocation().X, point.GetLocation().Y);
+        var projected = surface.GetCoordinateWithValue(point.GetLocation().X, point.GetLocation().Y);
         _styleWriter.SetGeometry(point, projected);
     }
 
     private void DrapeLine(IMeasurementSource surface, IStyledItem line)
     {
         // Each vertex keeps its X and Y, and its elevation is taken from the surface.
-        var points = line.GetStyle().Select(p => surface.ProjectPoint(p.X, p.Y));
+        var points = line.GetStyle().Select(p => surface.GetCoordinateWithValue(p.X, p.Y));
         _styleWriter.SetLineGeometry(line, GeometryExtensions4.MakeValidRing(points));
     }
 
     private void DrapeBoundary(IMeasurementSource surface, IStrokeStyleProvider boundary)
     {
-        var points = boundary.GetStrokeStyle().Select(p => surface.ProjectPoint(p.X, p.Y));
+        var points = boundary.GetStrokeStyle().Select(p => surface.GetCoordinateWithValue(p.X, p.Y));
         _styleWriter.SetCircleGeometry(boundary, GeometryExtensions5.WrapRing(points));
     }
 
     private void DrapeSymbol(IMeasurementSource surface, IPointSymbol symbol, IReadOnlyCollection<IPlottedItem> features)
     {
         var items = (features ?? symbol.GetFeatures()).ToList();
-        var positions = items.Select(f => surface.ProjectPoint(f.GetGeometry().X, f.GetGeometry().Y)).ToList();
+        var positions = items.Select(f => surface.GetCoordinateWithValue(f.GetGeometry().X, f.GetGeometry().Y)).ToList();
         _styleWriter.SetPolylineItems(symbol, items, positions);
     }
 

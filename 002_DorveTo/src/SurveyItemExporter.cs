@@ -46,12 +46,12 @@ internal sealed class SurveyItemExporter : IAsyncInitializer3
         foreach (int id in idArray)
         {
             // An index of -1 stands for no selection in this list, so it is skipped rather than
-            // passed to GetItemName.
+            // passed to GetNameAt.
             if (id == -1)
             {
                 continue;
             }
-            items.Add(this._listSelection.GetItemName(id));
+            items.Add(this._listSelection.GetNameAt(id));
         }
         var color = this._materialPalette.GetColor();
         var name = this._materialPalette.GetName();

@@ -83,7 +83,7 @@ internal sealed class SymbolStyleSynchronizer : IDrawingStyleEditor
     {
         // The default is stored first so it holds even when nothing is selected; the selected
         // items are then restyled under one notification suspension.
-        settings.SetStrokeColor(color);
+        settings.SetPointSymbolColor(color);
         ForEachSelectedStyledItem(
             p => styleWriter.SetLineColor(p, color),
             l => styleWriter.SetCircleColor(l, color),
@@ -185,7 +185,7 @@ internal sealed class SymbolStyleSynchronizer : IDrawingStyleEditor
         // have zero alpha; a transparent colour still reaches the selected markers.
         if (settings.TinLineColor.Alpha != 0 || color.Alpha != 0)
         {
-            settings.SetHaloColor(color);
+            settings.SetTinLineColor(color);
         }
 
         ForEachSelectedMarker(m => styleWriter.SetArrowHeadColor(m, color));
@@ -200,7 +200,7 @@ internal sealed class SymbolStyleSynchronizer : IDrawingStyleEditor
     /// <returns>A completed task.</returns>
     Task IDrawingStyleEditor.SetOutlineThickness(LineThickness thickness)
     {
-        settings.SetOutlineThickness(thickness);
+        settings.SetTinLineThickness(thickness);
         ForEachSelectedMarker(m => styleWriter.SetArrowThickness(m, thickness));
         return Task.CompletedTask;
     }
@@ -218,7 +218,7 @@ internal sealed class SymbolStyleSynchronizer : IDrawingStyleEditor
         // way.
         if (settings.ContourLineColor.Alpha != 0 || color.Alpha != 0)
         {
-        settings.SetLabelColor(color);
+        settings.SetContourLineColor(color);
         }
         ForEachSelectedMarker(m => styleWriter.SetArrowColor(m, color));
         return Task.CompletedTask;
@@ -231,7 +231,7 @@ internal sealed class SymbolStyleSynchronizer : IDrawingStyleEditor
     /// <returns>A completed task.</returns>
     Task IDrawingStyleEditor.SetVisible(bool show)
     {
-        settings.SetVisible(show);
+        settings.SetShowSurfaceTin(show);
         ForEachSelectedMarker(m => styleWriter.SetArrowVisible(m, show));
         return Task.CompletedTask;
     }
@@ -244,7 +244,7 @@ internal sealed class SymbolStyleSynchronizer : IDrawingStyleEditor
     /// <returns>A completed task.</returns>
     Task IDrawingStyleEditor.SetLocked(bool show)
     {
-        settings.SetLocked(show);
+        settings.SetShowSurfaceContours(show);
         ForEachSelectedMarker(m => styleWriter.SetArrowFilled(m, show));
         return Task.CompletedTask;
     }
@@ -264,7 +264,7 @@ internal sealed class SymbolStyleSynchronizer : IDrawingStyleEditor
 
         // The default is written after the selection is updated; if a marker update throws, the
         // stored default keeps its old value.
-        settings.SetOpacity(intervalInMeters);
+        settings.SetContourInterval(intervalInMeters);
         return Task.CompletedTask;
     }
 
@@ -281,7 +281,7 @@ internal sealed class SymbolStyleSynchronizer : IDrawingStyleEditor
         IReadOnlyCollection<ITreeNode> nodes = items.GetItems();
         // Notifications stay held back until the using block ends, so a batch of changes raises no
         // per-item events, and the suspension ends even when an action throws.
-        using (observableList.SuspendNotifications())
+        using (observableList.DeferChanges())
         {
             // A null action still takes and releases the suspension but visits no node.
             if (action != null)
@@ -301,7 +301,7 @@ internal sealed class SymbolStyleSynchronizer : IDrawingStyleEditor
     private void ForEachSelectedStyledItem(Action<IStyledItem> pointAction, Action<IStrokeStyleProvider> lineAction, Action<IStyledLayer> areaAction)
     {
         IReadOnlyCollection<ITreeNode> nodes = items.GetItems();
-        using (observableList.SuspendNotifications())
+        using (observableList.DeferChanges())
         {
             if (pointAction != null)
             {
@@ -346,7 +346,7 @@ internal sealed class SymbolStyleSynchronizer : IDrawingStyleEditor
     private void ForEachSelectedMarker(Action<IMarkerStyle> action)
     {
         IReadOnlyCollection<ITreeNode> nodes = items.GetItems();
-        using (observableList.SuspendNotifications())
+        using (observableList.DeferChanges())
         {
             // Only selections implementing IMarkerStyle are visited; with an empty selection
             // nothing is called, but the caller's stored default still changes.
