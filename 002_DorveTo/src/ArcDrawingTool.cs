@@ -302,7 +302,7 @@ internal sealed class ArcDrawingTool : SurveyMapViewModelBase
 
             // Notifications are held until all inserts and the new item are built, so listeners
             // see one change.
-            using (observableList.SuspendNotifications())
+            using (observableList.DeferChanges())
             {
                 // 60 samples per arc; endpoints keep the picked positions with their own Z when
                 // anchored, inner points take Z from the measurement source.

@@ -74,7 +74,7 @@ internal sealed class ContourFinder : IMovementRunner
         int elementCount = 0;
         ItemSequence outline = MeshExtensions.TraceOutline(NavigableContoured).ToItemSequence();
 
-        UnitSet selectedUnitSet = this.measurementSystemProvider.GetCurrentUnitSet();
+        UnitSet selectedUnitSet = this.measurementSystemProvider.GetUnitSetOrDefault();
 
         // The fixed 0.03 m processing tolerance is converted into the currently selected length
         // unit, the same unit as MaximumDigitizationError.
@@ -298,13 +298,13 @@ internal sealed class ContourFinder : IMovementRunner
 
         // Metrics are recorded in SI units whatever unit set is selected.
         double convertedMaximumDigitizationError = MeasurementSystemHelper.ConvertTo(
-            this.measurementSystemProvider.GetCurrentUnitSet().LengthUnit,
+            this.measurementSystemProvider.GetUnitSetOrDefault().LengthUnit,
             LengthUnit.Meter,
             MaximumDigitizationError);
 
         // The area is taken from the mesh rebuilt from the outline, not from the refined faces.
         double convertedTotalArea = MeasurementSystemHelper.ConvertTo(
-            this.measurementSystemProvider.GetCurrentUnitSet().AreaUnit,
+            this.measurementSystemProvider.GetUnitSetOrDefault().AreaUnit,
             AreaUnit.SquareMeter,
             MeshExtensions.ComputeSurfaceArea(NavigableContoured));
 

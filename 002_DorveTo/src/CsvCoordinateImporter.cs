@@ -58,7 +58,7 @@ internal sealed class CsvCoordinateImporter : IMessageFactory
                 CompoundCoordinateSystem coordinateSystem = null;
                 if (epsgCode.HasValue)
                 {
-                    coordinateSystem = CoordinateSystemFacade.GetCompound(coordinateSystemService.GetCoordinateSystem(epsgCode.Value), null);
+                    coordinateSystem = CoordinateSystemFacade.GetCompound(coordinateSystemService.LookupHorizontalSystem(epsgCode.Value), null);
                 }
 
                 string sourceName = Path.GetFileNameWithoutExtension(path);

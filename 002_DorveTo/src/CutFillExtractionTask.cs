@@ -355,7 +355,7 @@ internal sealed class CutFillExtractionTask : SurveyMapViewModelBase
     IMeasurementSource surfaceSource;
     if (this.compositeItem.HasSurface())
     {
-      UnitSet currentUnitSet = this.unitSettings.GetCurrentUnitSet();
+      UnitSet currentUnitSet = this.unitSettings.GetUnitSetOrDefault();
       double verticalOffset = MeasurementSystemHelper.ConvertTo(LengthUnit.Meter, currentUnitSet.LengthUnit, 0.2);
       // The reference surface is expanded by six intervals horizontally; with a 0.25 m interval
       // that is 1.5 m.

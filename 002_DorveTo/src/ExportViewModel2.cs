@@ -330,7 +330,7 @@ internal sealed partial class ExportViewModel2 : IExportService4, IStatusStreams
     {
         // A missing coordinate system is passed on as an empty projection string instead of null.
         var prjWkt = this.horizontalSystemProvider
-            .GetCoordinateSystem()?
+            .GetHorizontalSystem()?
             .Wkt;
         if (prjWkt == null)
         {
@@ -420,7 +420,7 @@ internal sealed partial class ExportViewModel2 : IExportService4, IStatusStreams
     private async Task ExportCutFillReportAsync(IList<ICompositeItem> items, IProgressReporter progress, string filePath)
     {
         var prjWkt = this.horizontalSystemProvider
-            .GetCoordinateSystem()?
+            .GetHorizontalSystem()?
             .Wkt;
         if (prjWkt == null)
         {
@@ -507,7 +507,7 @@ internal sealed partial class ExportViewModel2 : IExportService4, IStatusStreams
         var surface = item.GetSurface();
         var label = LabelHelper.GetDisplayName(item);
         var selectionName = this.listSelection.GetNameAt(item.GetSelectionKey());
-        var elevation = this.unitSettings.ToCentimeters(GridFilterFactory.GetElevation(item));
+        var elevation = this.unitSettings.ToCentimeters(GridFilterFactory.GetArea(item));
         var material = this.materialPalette.GetMaterial(item.GetOptionalIndex());
         var baseUnits = this.unitSettings.GetUnitSetOrDefault();
         var unitSet = this.unitSettings.GetUnitSet();
@@ -605,7 +605,7 @@ internal sealed partial class ExportViewModel2 : IExportService4, IStatusStreams
         var order = feature.GetOrder();
         var units = this.GetUnitsLabel();
         var selectionName = this.listSelection.GetNameAt(feature.GetSelectionKey());
-        var elevation = this.unitSettings.ToCentimeters(GridFilterFactory.GetElevation(feature));
+        var elevation = this.unitSettings.ToCentimeters(GridFilterFactory.GetArea(feature));
         var area = this.unitSettings.ToMillimeters(GeometryExtensions5.GetArea(feature.GetOutline()));
         var zRange = this.GetZRange(surface);
         var minZ = zRange.Item1;

@@ -20,17 +20,17 @@ internal sealed class ExportVisitor : ToolBase
 
 	protected override void OnExecute()
 	{
-		writer.__n8b45d9db5f3e74fd2ec3f6bf(GetExport().GetFilePath());
+		writer.WriteHeader(GetExport().GetFilePath());
 	}
 
 	protected override void ApplyHwx(PointElement element, string layer)
 	{
-		writer.__n062904413b8bd3b19664ef99(layer, element.GetName(), element.GetLocation());
+		writer.WriteEntry(layer, element.GetName(), element.GetLocation());
 	}
 
 	protected override void ApplyEvu(IStyledItem item, string layer)
 	{
-		writer.__ne7af38bbd56384c17cd017a6(item.GetName(), item.GetStyle());
+		writer.WriteItem(item.GetName(), item.GetStyle());
 	}
 
 	protected override void ApplyJra(IMarkerStyle surface, string layer)
@@ -39,15 +39,15 @@ internal sealed class ExportVisitor : ToolBase
 		// ring, all closed.
 		if (surface.ShowSurfaceTin)
 		{
-			writer.__n89f9c2a59b46ea0bc78f72b9(surface.GetName(), surface.GetOrder(), surface.Tin);
+			writer.WriteSymbol(surface.GetName(), surface.GetOrder(), surface.Tin);
 		}
 		else
 		{
 			ElementGroup outline = MeshExtensions.TraceOutline(surface.Tin);
-			writer.__ne7af38bbd56384c17cd017a6(surface.GetName(), GeometryExtensions5.ToClosedRing(outline.GetLeader()));
+			writer.WriteItem(surface.GetName(), GeometryExtensions5.ToClosedRing(outline.GetLeader()));
 			foreach (ItemSequence member in outline.GetMembers())
 			{
-				writer.__ne7af38bbd56384c17cd017a6(surface.GetName(), GeometryExtensions5.ToClosedRing(member));
+				writer.WriteItem(surface.GetName(), GeometryExtensions5.ToClosedRing(member));
 			}
 		}
 		if (surface.ShowSurfaceContours)
@@ -57,7 +57,7 @@ internal sealed class ExportVisitor : ToolBase
 			{
 				foreach (ItemList h in p)
 				{
-					writer.__ne7af38bbd56384c17cd017a6(surface.GetName(), h);
+					writer.WriteItem(surface.GetName(), h);
 				}
 			}
 		}
@@ -65,12 +65,12 @@ internal sealed class ExportVisitor : ToolBase
 
 	protected override void ApplyFjp(IStrokeStyleProvider item, string layer)
 	{
-		writer.__ne7af38bbd56384c17cd017a6(item.GetName(), GeometryExtensions5.ToClosedRing(item.GetStrokeStyle()));
+		writer.WriteItem(item.GetName(), GeometryExtensions5.ToClosedRing(item.GetStrokeStyle()));
 	}
 
 	protected override void ApplyHxa(HighlightFeature feature, string layer)
 	{
-		writer.__n6525a3caa29121a2989f2496(feature.GetName(), GeometryExtensions5.ToClosedPolygon(feature.GetOutline()));
+		writer.WriteFrames(feature.GetName(), GeometryExtensions5.ToClosedPolygon(feature.GetOutline()));
 	}
 
 	/// <summary>
@@ -80,7 +80,7 @@ internal sealed class ExportVisitor : ToolBase
 	{
 		foreach (Vector32 point in symbol.GetLayers())
 		{
-			writer.__n062904413b8bd3b19664ef99(layer, symbol.GetName(), point);
+			writer.WriteEntry(layer, symbol.GetName(), point);
 		}
 	}
 }

@@ -16,11 +16,6 @@ internal static class GridFilterFactory
     }
 
     /// <summary>
-    /// The record as the volume label reads it.
-    /// </summary>
-    public static MeasurementRecord2 GetVolumeRecord(HighlightFeature feature, int index) => FindRecord(feature, index);
-
-    /// <summary>
     /// The plan (2D) area inside the feature's outline.
     /// </summary>
     public static double GetArea(HighlightFeature feature)
@@ -29,20 +24,10 @@ internal static class GridFilterFactory
     }
 
     /// <summary>
-    /// The plan area, as the export rows read it.
-    /// </summary>
-    public static double GetElevation(HighlightFeature feature) => GetArea(feature);
-
-    /// <summary>
     /// The feature's outline as a group with no holes; null when the outline cannot form a polygon.
     /// </summary>
     public static ItemGroup CreateGroup(HighlightFeature feature)
     {
         return SurveyItemFactory.ToItemGroup(feature.GetOutline());
     }
-
-    /// <summary>
-    /// The group of a cut/fill map's outline, for the grid values it shows.
-    /// </summary>
-    public static ItemGroup Create(HighlightFeature feature) => CreateGroup(feature);
 }

@@ -519,7 +519,7 @@ internal sealed class GroupLayerRegistry : IEventStreamProvider, IIndexedSource,
                         double y = startY + row * spacing;
                         var point = new Point2D(x, y);
                         ChildItem label = null;
-                        ItemGroup group = GridFilterFactory.Create(settings);
+                        ItemGroup group = GridFilterFactory.CreateGroup(settings);
                         if (group != null && SurveyItemFactory.Contains(group, point))
                         {
                             double value = source.ComputeValue(point);

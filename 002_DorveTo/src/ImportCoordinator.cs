@@ -130,7 +130,7 @@ internal sealed class ImportCoordinator : IStringBatchProcessor
             var extension = Path.GetExtension(file)?.ToLower();
             if (MatchesExtension(extension, -1973153169))
             {
-                if (stringValidator.IsValid(file))
+                if (stringValidator.Validate(file))
                 {
                     itemFiles.Add(file);
                 }

@@ -140,7 +140,7 @@ internal sealed class ImportPreprocessor2 : IGroupProcessor
         settings.SetShowGrid(true);
         settings.SetShowLabels(false);
         settings.SetHorizontalSystem(null);
-        settings.SortedAvailableCoordinateSystems = coordinateSystemService.GetSortedCoordinateSystems().ToList();
+        settings.SortedAvailableCoordinateSystems = coordinateSystemService.GetAllHorizontalSystems().ToList();
         settings.SetDirty(false);
         settings.SetAutoSelect(false);
         settings.SetSnapToGrid(analyze.GetCoordinateSystem() == coordinateSystemService.GetDefaultHorizontalSystem());
@@ -255,7 +255,7 @@ internal sealed class ImportPreprocessor2 : IGroupProcessor
         }
         else if (settings.GetHorizontalSystem() != null)
         {
-            coordinateSystem = coordinateSystemService.GetByEpsg(settings.GetHorizontalSystem().Epsg);
+            coordinateSystem = coordinateSystemService.LookupHorizontalSystem(settings.GetHorizontalSystem().Epsg);
         }
         else if (settings.ManuallySelectedMeasurementSystem.HasValue)
         {

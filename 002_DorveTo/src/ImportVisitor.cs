@@ -141,7 +141,7 @@ internal sealed class ImportVisitor : IFeatureVisitor
     }
     private void AddSurface(string name, int? epsgCode, Surface2 surface, Color? surfaceColor, int layer)
     {
-        // Only the color is passed through; line thickness is fixed at Thin for every imported
+        // Only the color is passed through; line thickness is fixed at Fine for every imported
         // surface.
         var color = surfaceColor ?? defaultStyles.TinLineColor;
 
@@ -149,7 +149,7 @@ internal sealed class ImportVisitor : IFeatureVisitor
         {
             name = ImportExportResources.ImportedSurface_Descriptor;
         }
-        if (itemFactory.CreateTextStyle(name, epsgCode, layer, streamIndex, true, surface, color, LineThickness.Thin, true, false, color, 1.0, false, null, null) == null)
+        if (itemFactory.CreateTextStyle(name, epsgCode, layer, streamIndex, true, surface, color, LineThickness.Fine, true, false, color, 1.0, false, null, null) == null)
         {
             var count = GetImportedCount();
             SetImportedCount(count + 1);

@@ -349,7 +349,7 @@ internal sealed class SafeHashHandle : NativeHandleBase
     [DllImport("bcrypt.dll")]
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
     [SuppressUnmanagedCodeSecurity]
-    private static extern AlgorithmStatus BCryptDestroyHash(IntPtr hashHandle);
+    private static extern NativeMethods.NativeStatus BCryptDestroyHash(IntPtr hashHandle);
 
     /// <summary>
     /// A function to executed when a given pointer to a BCrypt object has been released.
@@ -362,7 +362,7 @@ internal sealed class SafeHashHandle : NativeHandleBase
     {
         // The release succeeds only when BCryptDestroyHash returns the zero status; any other
         // status reports a failed release.
-        return BCryptDestroyHash(this.handle) == default(AlgorithmStatus);
+        return BCryptDestroyHash(this.handle) == NativeMethods.NativeStatus.Success;
     }
 }
 

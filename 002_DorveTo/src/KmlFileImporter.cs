@@ -51,7 +51,7 @@ internal sealed class KmlFileImporter : IDrawingImporter, ICoordinateSystemResol
 		}
 		catch (Exception exception)
 		{
-			ExceptionReporter.LogException(exception, reThrow: false);
+			ExceptionReporter.LogException(exception, false);
 			return new ImportResult(new List<DrawableItem>(), new ValidationMessage(StringResolver.ResolveString(-1973044920), ImportExportResources.CannotOpenFileMessage, ImportExportResources.CannotOpenFile, string.Empty));
 		}
 		return new ImportResult(list, null);

@@ -29,7 +29,7 @@ internal sealed class OffsetItemsTask : RasterOffsetFeatureService
         if (!items.Any())
             return Task.CompletedTask;
 
-        using (observableList.SuspendNotifications())
+        using (observableList.DeferChanges())
         {
             foreach (IScalableItem item in items)
                 styleWriter.SetRotation(item, offsetInMeters);

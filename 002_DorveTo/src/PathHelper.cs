@@ -7,7 +7,7 @@ using System.IO;
 /// </summary>
 internal static class PathHelper
 {
-    private static string Normalize(string path)
+    public static string NormalizeFolder(string path)
     {
         return Path.GetFullPath(path).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
     }
@@ -18,7 +18,7 @@ internal static class PathHelper
         {
             return first == second;
         }
-        return string.Equals(Normalize(first), Normalize(second), StringComparison.OrdinalIgnoreCase);
+        return string.Equals(NormalizeFolder(first), NormalizeFolder(second), StringComparison.OrdinalIgnoreCase);
     }
 
     /// <summary>
@@ -31,8 +31,8 @@ internal static class PathHelper
         {
             return false;
         }
-        string normalizedPath = Normalize(path);
-        string normalizedRoot = Normalize(root);
+        string normalizedPath = NormalizeFolder(path);
+        string normalizedRoot = NormalizeFolder(root);
         if (string.Equals(normalizedPath, normalizedRoot, StringComparison.OrdinalIgnoreCase))
         {
             return allowEqual;
@@ -47,5 +47,19 @@ internal static class PathHelper
     {
         Directory.CreateDirectory(path);
         return path;
+    }
+
+    /// <summary>
+    /// The path's root followed by each folder and the file name, e.g. C:\a\b\f.txt gives
+    /// [C:, a, b, f.txt].
+    /// </summary>
+    public static string[] SplitPath(string path)
+    {
+        string root = Path.GetPathRoot(path) ?? string.Empty;
+        string[] rest = path.Substring(root.Length).Split(new[] { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar }, StringSplitOptions.RemoveEmptyEntries);
+        string[] segments = new string[rest.Length + 1];
+        segments[0] = root.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+        rest.CopyTo(segments, 1);
+        return segments;
     }
 }

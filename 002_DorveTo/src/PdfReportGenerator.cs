@@ -177,7 +177,7 @@ internal sealed class PdfReportGenerator : IReportBuilder
 
         var watermarkParagraph = watermarkFrame.AddParagraph(watermarkText);
         // An alpha of 10 out of 255 keeps the repeated text faint behind the content.
-        watermarkParagraph.Format.Font.Color = MigraDocCore.DocumentObjectModel.Color.FromArgb(10, 10, 10, 10);
+        watermarkParagraph.Format.Font.Color = new MigraDocCore.DocumentObjectModel.Color(10, 10, 10, 10);
         watermarkParagraph.Format.Font.Size = Unit.FromMillimeter(15);
     }
 
@@ -264,7 +264,7 @@ internal sealed class PdfReportGenerator : IReportBuilder
         companyEmailParagraph.Format.SpaceBefore = Unit.FromMillimeter(0);
         // This boxes column 1 from row 0 through row 4, which covers the logo, author and email
         // cells.
-        parentTable.SetEdge(1, 0, 1, 5, Edge.Box, BorderStyle.Single, ReportStyles.TableBorderWidth());
+        parentTable.SetEdge(1, 0, 1, 5, MigraDocCore.DocumentObjectModel.Tables.Edge.Box, BorderStyle.Single, ReportStyles.TableBorderWidth());
     }
 
     private static void setOverview(Section section, string overviewImagePath, string logoPath, double edgeLengthWithUnit, 
@@ -749,7 +749,7 @@ internal sealed class PdfReportGenerator : IReportBuilder
 
             // This boxes columns 3–4 from the title row through the last row the image spans. The
             // padding and scale rows below stay unboxed.
-            parentTable.SetEdge(3, 0, 4, imageRowSpan + 1, Edge.Box, BorderStyle.Single, ReportStyles.TableBorderWidth());
+            parentTable.SetEdge(3, 0, 4, imageRowSpan + 1, MigraDocCore.DocumentObjectModel.Tables.Edge.Box, BorderStyle.Single, ReportStyles.TableBorderWidth());
 
             // We create a new paragraph to prettify the spaces between these different detail dialogs
             // However, we don't need this on the very last pile object

@@ -125,7 +125,7 @@ internal sealed class PointDrawingTool : SurveyMapViewModelBase
     {
         // Notifications stay suspended while the point and its copied styles are added, so
         // observers see one combined change.
-        using (_observableList.SuspendNotifications())
+        using (_observableList.DeferChanges())
         {
             PointElement element = _converterFactory.CreatePoint(point);
             if (element == null)

@@ -223,13 +223,13 @@ internal static class PositionHelper
 
     public static string FormatVolume(HighlightFeature feature, DorveTo.Core.Common.Domain.MeasurementSystem.UnitSet? sourceUnits, DorveTo.Core.Common.Domain.MeasurementSystem.UnitSet? targetUnits, bool useVolumeUnit, int gridIndex)
     {
-        MeasurementRecord2 record = GridFilterFactory.GetVolumeRecord(feature, gridIndex);
+        MeasurementRecord2 record = GridFilterFactory.FindRecord(feature, gridIndex);
         return BuildVolumeText(feature.IsActive(), feature.ShowsVolume(), LabelHelper.GetLabel(feature), record, sourceUnits, targetUnits, useVolumeUnit);
     }
 
     public static string FormatVolumeSnapshot(IScopedItem item, DorveTo.Core.Common.Domain.MeasurementSystem.UnitSet? sourceUnits, DorveTo.Core.Common.Domain.MeasurementSystem.UnitSet? targetUnits, bool useVolumeUnit, int gridIndex)
     {
-        MeasurementRecord2 record = GridFilterFactory.GetVolumeRecord(item, gridIndex);
+        MeasurementRecord2 record = GridFilterFactory.FindRecord(item, gridIndex);
         if (record != null)
         {
             record = new MeasurementRecord2(record.GetFirstIndex(), record.GetSecondIndex(), record.GetY(), record.GetX(), record.GetHeight(), record.GetDepth(), record.GetZ(), record.GetWidth(), record.IsDirty, record.GetKey());

@@ -74,7 +74,7 @@ internal sealed partial class ProfileExporter : IExportService
 
         // Only changes that include a group item, an item handle or a property descriptor trigger
         // a re-evaluation of whether export is enabled.
-        observableList.ObserveItems()
+        observableList.ObserveChanges()
                       .Where(x => x.Any(y => y is IGroupItem || y is IItemHandle || y is IPropertyDescriptor))
                       .Subscribe(OnItemsChanged);
     }
@@ -139,7 +139,7 @@ internal sealed partial class ProfileExporter : IExportService
 
             foreach (var index in selectedIndices)
             {
-                var triples = _itemProvider.GetPoints(layer, index);
+                var triples = _itemProvider.GetFrames(layer, index);
                 var triple = triples;
 
                 if (convertLengthBetweenSystemsFunction != null)

@@ -315,7 +315,7 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
             // the payload events during the write.
             using (saveGuard.CloseScope())
             {
-                using (itemList.SuspendNotifications())
+                using (itemList.DeferChanges())
                 {
                     SaveVertices();
                 }
@@ -977,7 +977,7 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
                 var moved = vertices[dragIndex];
                 using (saveGuard.CloseScope())
                 {
-                    using (itemList.SuspendNotifications())
+                    using (itemList.DeferChanges())
                     {
                         SaveVertices();
                     }

@@ -391,7 +391,7 @@ internal sealed class RectangleDrawTool : SurveyMapViewModelBase
         {
             // Notifications are held back until the boundary is created and the corner points are
             // added, so listeners see a single change.
-            using (this.observableList.SuspendNotifications())
+            using (this.observableList.DeferChanges())
             {
                 boundary = this.converterFactory.CreateFromMde(rectangle);
 

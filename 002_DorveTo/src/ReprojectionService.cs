@@ -88,7 +88,7 @@ internal sealed class ReprojectionService : IReprojectionService
 
             // Notifications stay suspended while the step runs so the list is not refreshed for
             // each change. A single Refresh follows once the block ends.
-            using (observableList.SuspendNotifications())
+            using (observableList.DeferChanges())
             {
                 await workflowRunner.TryRunStepAsync(
                     project,

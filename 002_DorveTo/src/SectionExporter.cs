@@ -82,7 +82,7 @@ internal sealed class SectionExporter : IMoveCommands
         // Notifications are held while the loops run so that each created item does not raise its
         // own list update.
         using (IMeasurementSource source = _pagedSource.GetItemAt(null, 100))
-        using (_observableList.SuspendNotifications())
+        using (_observableList.DeferChanges())
             {
             foreach (IStyledItem item in styledItems)
                 {
@@ -135,7 +135,7 @@ internal sealed class SectionExporter : IMoveCommands
         List<HighlightFeature> features = _items.GetBaseItems().OfType<HighlightFeature>().ToList();
         var created = new List<IStrokeStyleProvider>();
 
-        using (_observableList.SuspendNotifications())
+        using (_observableList.DeferChanges())
             {
             // Selection count and event index are read once, so every outline created in this run
             // shares the same values.
@@ -198,7 +198,7 @@ internal sealed class SectionExporter : IMoveCommands
         List<HighlightFeature> features = _items.GetBaseItems().OfType<HighlightFeature>().ToList();
         var created = new List<IMarkerStyle>();
 
-        using (_observableList.SuspendNotifications())
+        using (_observableList.DeferChanges())
             {
             int selectedCount = _listSelection.GetSelectedCount();
             int index = _eventStream.GetIndex();
@@ -235,7 +235,7 @@ internal sealed class SectionExporter : IMoveCommands
         // same values.
         var visitor = new StyleApplyVisitor(_itemFactory, _defaultStyles, _listSelection.GetSelectedCount(), _eventStream.GetIndex());
 
-        using (_observableList.SuspendNotifications())
+        using (_observableList.DeferChanges())
             {
             foreach (IPropertyProvider item in items)
                 {
@@ -293,7 +293,7 @@ internal sealed class SectionExporter : IMoveCommands
         string groupName = profiles ? StringResources.SectionProfiles : StringResources.SectionLines;
         string itemName = profiles ? StringResources.SectionProfile : DrawingResources.CrossSectionItemName;
 
-        using (_observableList.SuspendNotifications())
+        using (_observableList.DeferChanges())
             {
             foreach (ItemList path in paths)
                 {

@@ -56,7 +56,7 @@ internal sealed class StylingService : IMeasurementStyleService
         // Notifications stay suspended until the using block disposes, so listeners see one batch
         // instead of one change per measurement. Disposal also runs if a write throws, but the
         // DrawingStyle value set above is kept.
-        using (_observableList.SuspendNotifications())
+        using (_observableList.DeferChanges())
         {
             foreach (var measurement in allMarkups)
             {
@@ -77,7 +77,7 @@ internal sealed class StylingService : IMeasurementStyleService
             .OfType<AccountEvent>()
             .ToList();
 
-        using (_observableList.SuspendNotifications())
+        using (_observableList.DeferChanges())
         {
             foreach (var measurement in allMarkups)
             {
@@ -98,7 +98,7 @@ internal sealed class StylingService : IMeasurementStyleService
             .OfType<AccountEvent>()
             .ToList();
 
-        using (_observableList.SuspendNotifications())
+        using (_observableList.DeferChanges())
         {
             foreach (var measurement in allMarkups)
             {
@@ -120,7 +120,7 @@ internal sealed class StylingService : IMeasurementStyleService
             .OfType<AccountEvent>()
             .ToList();
 
-        using (_observableList.SuspendNotifications())
+        using (_observableList.DeferChanges())
         {
             foreach (var measurement in allMarkups)
             {

@@ -184,7 +184,7 @@ internal sealed class SurveyCommands : SurfaceFeatureService
         var newSurfaces = new List<IMarkerStyle>();
         // Notifications are suspended while the original is removed. The new surfaces are added
         // after the block, once notifications resume.
-        using (this.observableList.SuspendNotifications())
+        using (this.observableList.DeferChanges())
         {
             foreach (var clippedSurface in clippedSurfaces)
             {
@@ -244,7 +244,7 @@ internal sealed class SurveyCommands : SurfaceFeatureService
             // the point conversion callback passed to the optimizer.
             using (var measurementSource = this.pagedSource.GetItemAt(null, 100))
             using (var progress = await this.progressDialogService.LoadAdditionalContent(StringResources.CalculatingDots, StringResources.CancelingDots))
-            using (this.observableList.SuspendNotifications())
+            using (this.observableList.DeferChanges())
             {
                 var start = DateTime.UtcNow;
                 var results = new List<Tuple<IMarkerStyle, Surface2>>();
@@ -363,7 +363,7 @@ internal sealed class SurveyCommands : SurfaceFeatureService
         }
 
         var newSurfaces = new List<IMarkerStyle>();
-        using (this.observableList.SuspendNotifications())
+        using (this.observableList.DeferChanges())
         {
             foreach (var clippedSurface in clippedSurfaces)
             {
@@ -445,7 +445,7 @@ internal sealed class SurveyCommands : SurfaceFeatureService
         {
             var hasInvalidInput = false;
             var newItems = new List<IPropertyProvider>();
-            using (this.observableList.SuspendNotifications())
+            using (this.observableList.DeferChanges())
             {
                 using (var progress = await this.progressDialogService.LoadAdditionalContent(TriangulationResources.TriangulationProgressViewCaption, StringResources.CancelingDots))
                 {

@@ -248,8 +248,8 @@ internal sealed class SurveyImporter : IItemRepository2
                                 ToastNotificationType.Failure,
                                 string.Format(
                                     MessageResources.ReprojectionNotSuccessful_WarningMessage,
-                                    CoordinateSystemFacade.GetName(exception.GetDetails().GetSource()),
-                                    CoordinateSystemFacade.GetName(exception.GetDetails().GetTarget())));
+                                    CoordinateSystemFacade.GetName(exception.GetDetails().GetCoordinateSystem()),
+                                    CoordinateSystemFacade.GetName(exception.GetDetails().GetDefaultCoordinateSystem())));
                             // A failed reprojection ends the whole run, so files after this one
                             // are not imported.
                             return;
@@ -309,12 +309,12 @@ internal sealed class SurveyImporter : IItemRepository2
 
         if (normalized == StringResolver.ResolveString(-1973044038))
         {
-            ImportResult result = shapeSource.Import(path, coordinateSystemService.ResolveHorizontalSystem);
+            ImportResult result = shapeSource.Import(path, coordinateSystemService.LookupHorizontalSystem);
             // Since && binds tighter than ||, the second reader is tried either when the first
             // reports this specific error code or when it returns no items.
             if (result.ValidationMessage != null && result.ValidationMessage.ErrorCode == StringResolver.ResolveString(-1973044920) || result.GetItems().Count == 0)
             {
-                result = dataSource.Import(path, coordinateSystemService.ResolveHorizontalSystem);
+                result = dataSource.Import(path, coordinateSystemService.LookupHorizontalSystem);
             }
 
             return result;
@@ -322,17 +322,17 @@ internal sealed class SurveyImporter : IItemRepository2
 
         if (normalized == StringResolver.ResolveString(-1973153195) || normalized == StringResolver.ResolveString(-1973153192))
         {
-            return drawingImporter.Import(path, coordinateSystemService.ResolveHorizontalSystem);
+            return drawingImporter.Import(path, coordinateSystemService.LookupHorizontalSystem);
         }
 
         if (normalized == StringResolver.ResolveString(-1973043981))
         {
-            return fileLoader.Import(path, coordinateSystemService.ResolveHorizontalSystem);
+            return fileLoader.Import(path, coordinateSystemService.LookupHorizontalSystem);
         }
 
         if (normalized == StringResolver.ResolveString(-1973153169))
         {
-            return stringValidator.Import(path, coordinateSystemService.ResolveHorizontalSystem);
+            return stringValidator.Import(path, coordinateSystemService.LookupHorizontalSystem);
         }
 
         return unsupported;

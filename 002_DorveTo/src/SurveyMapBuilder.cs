@@ -119,7 +119,7 @@ internal sealed class SurveyMapBuilder
       points,
       hasPrimaryOutput,
       generateTopographicGrid,
-      browserInfo.GenerateTemporarySubdirectory(),
+      browserInfo.GetDescription(),
       heightLat,
       widthLng,
       bounds,

@@ -992,7 +992,7 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
                 {
                     // Notifications are suspended so the geometry write and the follow-up
                     // insertion reach listeners as one change.
-                    using (_observableList.SuspendNotifications())
+                    using (_observableList.DeferChanges())
                     {
                         WriteGeometry();
                         ApplyToPreviousLocation(dragged);
@@ -1168,7 +1168,7 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
             // two lists stay out of step until Insert below.
             using (_updateFlag.CloseScope())
             {
-                using (_observableList.SuspendNotifications())
+                using (_observableList.DeferChanges())
                 {
                     WriteGeometry();
                     ApplyToPreviousLocation(vertex);

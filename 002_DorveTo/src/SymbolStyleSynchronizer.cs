@@ -281,7 +281,7 @@ internal sealed class SymbolStyleSynchronizer : IDrawingStyleEditor
         IReadOnlyCollection<ITreeNode> nodes = items.GetItems();
         // Notifications stay held back until the using block ends, so a batch of changes raises no
         // per-item events, and the suspension ends even when an action throws.
-        using (observableList.SuspendNotifications())
+        using (observableList.DeferChanges())
         {
             // A null action still takes and releases the suspension but visits no node.
             if (action != null)
@@ -301,7 +301,7 @@ internal sealed class SymbolStyleSynchronizer : IDrawingStyleEditor
     private void ForEachSelectedStyledItem(Action<IStyledItem> pointAction, Action<IStrokeStyleProvider> lineAction, Action<IStyledLayer> areaAction)
     {
         IReadOnlyCollection<ITreeNode> nodes = items.GetItems();
-        using (observableList.SuspendNotifications())
+        using (observableList.DeferChanges())
         {
             if (pointAction != null)
             {
@@ -346,7 +346,7 @@ internal sealed class SymbolStyleSynchronizer : IDrawingStyleEditor
     private void ForEachSelectedMarker(Action<IMarkerStyle> action)
     {
         IReadOnlyCollection<ITreeNode> nodes = items.GetItems();
-        using (observableList.SuspendNotifications())
+        using (observableList.DeferChanges())
         {
             // Only selections implementing IMarkerStyle are visited; with an empty selection
             // nothing is called, but the caller's stored default still changes.

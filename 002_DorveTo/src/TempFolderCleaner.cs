@@ -46,7 +46,7 @@ internal sealed class TempFolderCleaner : IBrowserInfo, IAsyncRefreshable
     void IAsyncRefreshable.Refresh()
     {
         // The folder is created before its path is published to the text setting.
-        PathHelper.EnsureDirectory(GetTempFolder());
+        PathHelper.EnsureFolder(GetTempFolder());
         textSetting.SetValue(GetTempFolder());
     }
 

@@ -590,7 +590,7 @@ internal sealed partial class TerrainExportService : IExportService2, IStatusStr
     /// </summary>
     private string CreateUniqueName(string baseFilePath, string extension)
     {
-        string tempFolderPath = _browserInfo.GetTemporaryFolder();
+        string tempFolderPath = _browserInfo.GetDescription();
         int num = 0;
         string filePath;
         do

@@ -46,7 +46,7 @@ internal sealed class TerrainModificationJob : IAsyncStarter
   var index = eventStreamProvider.GetIndex();
   // Notifications stay suspended until the using block ends, so all modifiers are created as one
   // batch.
-  using (observableList.SuspendNotifications())
+  using (observableList.DeferChanges())
   {
    foreach (var line in lines)
    {

@@ -75,7 +75,7 @@ namespace DorveTo.Lib.Rendering.DrawTasks
                 return Task.CompletedTask;
             // Notifications stay suspended until every stroke's item is created, so observers see
             // one batch rather than one change per stroke.
-            using (this.observableList.SuspendNotifications())
+            using (this.observableList.DeferChanges())
             {
                 foreach (IStrokeStyleProvider stroke in list)
                 {
