@@ -273,7 +273,7 @@ internal sealed class ShapeEditor : ISurfaceSimplifier
             _entityVisitor.Remove(nodes.Select(n => n.SelectedItem));
         }
 
-        _itemCollection.Select(new IPropertyProvider[] { mergedLine });
+        _itemCollection.AddRange(new IPropertyProvider[] { mergedLine });
     }
 
     public async Task ConvertToBoundaryAsync()
@@ -313,7 +313,7 @@ internal sealed class ShapeEditor : ISurfaceSimplifier
             // several lines were chained. The source lines are removed only when creation
             // succeeded.
             var source = lines[0];
-            created = _itemFactory.CreateExtendedLineStyle(source.GetName(), source.GetOrder(), source.GetLayerIndex(), source.GetHeight(), true, boundary, source.Width, source.GetColor(), source.IsActive(), false, source.GetFontColor(), source.GetAnnotationSize());
+            created = _itemFactory.CreateExtendedLineStyle(source.GetName(), source.GetOrder(), source.GetLayerId(), source.GetHeight(), true, boundary, source.Width, source.GetColor(), source.IsActive(), false, source.GetFontColor(), source.GetAnnotationSize());
             if (created != null)
             {
                 foreach (var line in lines)
@@ -325,7 +325,7 @@ internal sealed class ShapeEditor : ISurfaceSimplifier
 
         if (created != null)
         {
-            _itemCollection.Select(new IPropertyProvider[] { created });
+            _itemCollection.AddRange(new IPropertyProvider[] { created });
         }
     }
 
@@ -407,7 +407,7 @@ internal sealed class ShapeEditor : ISurfaceSimplifier
                 shape = source.GetShape();
                 color = source.GetColor();
                 size = source.GetSize();
-                layerIndex = source.GetLayerIndex();
+                layerIndex = source.GetLayerId();
             }
             else
             {
@@ -449,7 +449,7 @@ internal sealed class ShapeEditor : ISurfaceSimplifier
             merged = _itemFactory.CreatePointSet(name, order, layerIndex, _eventStreamProvider.GetIndex(), true, shape, size, color, false, false, false, positions, null, null);
         }
 
-        _itemCollection.Select(new IPropertyProvider[] { merged });
+        _itemCollection.AddRange(new IPropertyProvider[] { merged });
         return Task.CompletedTask;
     }
 
