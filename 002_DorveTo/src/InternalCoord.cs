@@ -362,7 +362,7 @@ internal sealed class SafeHashHandle : NativeHandleBase
     {
         // The release succeeds only when BCryptDestroyHash returns the zero status; any other
         // status reports a failed release.
-        return BCryptDestroyHash(this.handle) == default(NativeMethods.NativeStatus);
+        return BCryptDestroyHash(this.handle) == NativeMethods.NativeStatus.Success;
     }
 }
 
