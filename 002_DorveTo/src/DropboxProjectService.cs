@@ -112,7 +112,7 @@ internal sealed class DropboxProjectService : IDropboxService3
 		return personalRootFullName;
 	}
 
-	private void SetPersonalRootFullName(string value)
+	public void SetPersonalRootFullName(string value)
 	{
 		personalRootFullName = value;
 	}

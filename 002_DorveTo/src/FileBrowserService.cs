@@ -48,7 +48,7 @@ internal sealed class FileBrowserService : ITextService
         // location.
         if (!string.IsNullOrEmpty(value))
         {
-            _dropboxService.SaveDropboxTeamPath(value, null);
+            _dropboxService.SetLocalSharedFolderPath(value);
         }
 
         return value;
@@ -81,7 +81,7 @@ internal sealed class FileBrowserService : ITextService
         {
             await _toastPresenter.ShowToastAsync(ToastNotificationType.Failure, string.Format(MessageResources.BrowseFile_FailToast, ex.Message));
             ExceptionReporter.LogError(ex, false);
-            _dropboxService.SaveLastRemotePath(_dropboxService.GetDefaultFolder());
+            _dropboxService.SetLastRemotePath(_dropboxService.GetDocumentsFolder());
             return null;
         }
 
@@ -90,7 +90,7 @@ internal sealed class FileBrowserService : ITextService
             // Only the containing folder is remembered, so the next dialog opens beside the chosen
             // file.
             string directoryName = Path.GetDirectoryName(result);
-            _dropboxService.SaveLastRemotePath(directoryName);
+            _dropboxService.SetLastRemotePath(directoryName);
         }
 
         return result;
@@ -109,14 +109,14 @@ internal sealed class FileBrowserService : ITextService
         {
             await _toastPresenter.ShowToastAsync(ToastNotificationType.Failure, string.Format(MessageResources.BrowseFile_FailToast, ex.Message));
             ExceptionReporter.LogError(ex, false);
-            _dropboxService.SavePersonalRootFullName(_dropboxService.GetDefaultFolder());
+            _dropboxService.SetPersonalRootFullName(_dropboxService.GetDocumentsFolder());
             return null;
         }
 
         if (!string.IsNullOrEmpty(result))
         {
             string directoryName = Path.GetDirectoryName(result);
-            _dropboxService.SavePersonalRootFullName(directoryName);
+            _dropboxService.SetPersonalRootFullName(directoryName);
         }
 
         return result;
@@ -129,7 +129,7 @@ internal sealed class FileBrowserService : ITextService
         Tuple<string, string> tuple;
         try
         {
-            tuple = await _fileResolver.SaveWithFilterAsync(path, filterIndex, text, null);
+            tuple = await _fileResolver.ResolveWithNameAsync(path, filterIndex, text, null);
         }
         catch (Exception ex)
         {
@@ -137,7 +137,7 @@ internal sealed class FileBrowserService : ITextService
             ExceptionReporter.LogError(ex, false);
             // After a dialog failure the remembered folder is reset to the default, so the next
             // attempt does not start from the location that may have caused it.
-            _dropboxService.SaveLastLocalPath(_dropboxService.GetDefaultFolder());
+            _dropboxService.SetLastLocalPath(_dropboxService.GetDocumentsFolder());
             return null;
         }
 
@@ -149,7 +149,7 @@ internal sealed class FileBrowserService : ITextService
         {
             result = tuple.Item1;
             string directoryName = Path.GetDirectoryName(result);
-            _dropboxService.SaveLastLocalPath(directoryName);
+            _dropboxService.SetLastLocalPath(directoryName);
             if (appendExtension)
             {
                 result = AppendExtensionName(result, tuple.Item2);
@@ -168,20 +168,20 @@ internal sealed class FileBrowserService : ITextService
         try
         {
             string filter = StringResolver.ResolveString(-1973052623) + ProductSettings.ProductKeyword();
-            result = await _fileResolver.SaveAsync(folder, option, text, filter);
+            result = await _fileResolver.ResolveAsync(folder, option, text, filter);
         }
         catch (Exception ex)
         {
             await _toastPresenter.ShowToastAsync(ToastNotificationType.Failure, string.Format(MessageResources.BrowseSavePath_FailToast, ex.Message));
             ExceptionReporter.LogError(ex, false);
-            _dropboxService.SaveDropboxTeamPath(_dropboxService.GetDefaultFolder(), null);
+            _dropboxService.SetLocalSharedFolderPath(_dropboxService.GetDocumentsFolder());
             return null;
         }
 
         if (!string.IsNullOrEmpty(result))
         {
             string directoryName = Path.GetDirectoryName(result);
-            _dropboxService.SaveDropboxTeamPath(directoryName, null);
+            _dropboxService.SetLocalSharedFolderPath(directoryName);
         }
 
         return result;
@@ -200,7 +200,7 @@ internal sealed class FileBrowserService : ITextService
         {
             await _toastPresenter.ShowToastAsync(ToastNotificationType.Failure, string.Format(MessageResources.BrowseFile_FailToast, ex.Message));
             ExceptionReporter.LogError(ex, false);
-            _dropboxService.SaveLastRemotePath(_dropboxService.GetDefaultFolder());
+            _dropboxService.SetLastRemotePath(_dropboxService.GetDocumentsFolder());
             // Returns an empty list rather than null, so callers can enumerate the result without
             // a null check.
             return new List<string>();
@@ -211,7 +211,7 @@ internal sealed class FileBrowserService : ITextService
         if (list.Any())
         {
             string directoryName = Path.GetDirectoryName(list[0]);
-            _dropboxService.SaveLastRemotePath(directoryName);
+            _dropboxService.SetLastRemotePath(directoryName);
             return list;
         }
 

@@ -31,4 +31,10 @@ internal interface IDropboxService3 {
     void SetLastRemotePath(string path);
     void SetTeamFolderName(string name);
     void SetPersonalFolderName(string name);
+    void SetPersonalRootFullName(string path);
+    /// <summary>
+    /// Remembers the local shared (team) folder in the settings.
+    /// </summary>
+    void SetLocalSharedFolderPath(string path);
+    string GetDocumentsFolder();
 }
