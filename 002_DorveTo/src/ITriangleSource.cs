@@ -40,6 +40,43 @@ internal sealed class ITriangleSource : IEntityCatalog
     /// </summary>
     internal void Load(IList<ScaledPoint> points)
     {
+        List<Coordinate> sites = NumberVertices(points);
+        if (sites.Count < 3)
+        {
+            return;
+        }
+        DelaunayTriangulationBuilder builder = new DelaunayTriangulationBuilder();
+        builder.SetSites(sites);
+        foreach (Coordinate[] corners in builder.GetSubdivision().GetTriangleCoordinates(false))
+        {
+            if (vertexAt.TryGetValue((corners[0].X, corners[0].Y), out int a)
+                && vertexAt.TryGetValue((corners[1].X, corners[1].Y), out int b)
+                && vertexAt.TryGetValue((corners[2].X, corners[2].Y), out int c))
+            {
+                AddCounterClockwise(a, b, c);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Numbers the vertices and takes the given triangles over them by their corner numbers, as
+    /// they are; one given clockwise is turned counter-clockwise, and one without area is left out.
+    /// </summary>
+    internal void Load(IList<ScaledPoint> points, IEnumerable<IScalarSettings> given)
+    {
+        NumberVertices(points);
+        foreach (IScalarSettings triangle in given)
+        {
+            AddCounterClockwise(triangle.MapIndex(0), triangle.MapIndex(1), triangle.MapIndex(2));
+        }
+    }
+
+    /// <summary>
+    /// Clears the mesh and takes the points in as its vertices, numbered in order; the first
+    /// vertex at each place stands for that place. Gives the places, one each.
+    /// </summary>
+    private List<Coordinate> NumberVertices(IList<ScaledPoint> points)
+    {
         Clear();
         List<Coordinate> sites = new List<Coordinate>();
         for (int i = 0; i < points.Count; i++)
@@ -53,60 +90,22 @@ internal sealed class ITriangleSource : IEntityCatalog
                 sites.Add(new Coordinate(point.X, point.Y));
             }
         }
-        if (sites.Count < 3)
-        {
-            return;
-        }
-        DelaunayTriangulationBuilder builder = new DelaunayTriangulationBuilder();
-        builder.SetSites(sites);
-        foreach (Coordinate[] corners in builder.GetSubdivision().GetTriangleCoordinates(false))
-        {
-            if (vertexAt.TryGetValue((corners[0].X, corners[0].Y), out int a)
-                && vertexAt.TryGetValue((corners[1].X, corners[1].Y), out int b)
-                && vertexAt.TryGetValue((corners[2].X, corners[2].Y), out int c))
-            {
-                double orientation = Predicates.Orientation(vertices[a], vertices[b], vertices[c]);
-                if (orientation > 0d)
-                {
-                    AddTriangle(a, b, c);
-                }
-                else if (orientation < 0d)
-                {
-                    AddTriangle(a, c, b);
-                }
-            }
-        }
+        return sites;
     }
 
     /// <summary>
-    /// Numbers the vertices and takes the given triangles over them by their corner numbers, as
-    /// they are; one given clockwise is turned counter-clockwise, and one without area is left out.
+    /// Adds the triangle turned counter-clockwise; one without area is left out.
     /// </summary>
-    internal void Load(IList<ScaledPoint> points, IEnumerable<IScalarSettings> given)
+    private void AddCounterClockwise(int a, int b, int c)
     {
-        Clear();
-        for (int i = 0; i < points.Count; i++)
+        double orientation = Orient(a, b, c);
+        if (orientation > 0d)
         {
-            ScaledPoint point = points[i];
-            point.Index = i;
-            vertices.Add(point);
-            if (!vertexAt.ContainsKey((point.X, point.Y)))
-            {
-                vertexAt.Add((point.X, point.Y), i);
-            }
+            AddTriangle(a, b, c);
         }
-        foreach (IScalarSettings triangle in given)
+        else if (orientation < 0d)
         {
-            int a = triangle.MapIndex(0), b = triangle.MapIndex(1), c = triangle.MapIndex(2);
-            double orientation = Orient(a, b, c);
-            if (orientation > 0d)
-            {
-                AddTriangle(a, b, c);
-            }
-            else if (orientation < 0d)
-            {
-                AddTriangle(a, c, b);
-            }
+            AddTriangle(a, c, b);
         }
     }
 
