@@ -37,7 +37,7 @@ sealed class ForwardingShapeFactory : FallbackServiceBase
 
         // The resource is attached to the context after the surface, which CreateSurface has
         // already attached.
-        context.AttachResource( resource );
+        context.SetStore( resource );
 
         return resource;
     }
@@ -48,7 +48,7 @@ sealed class ForwardingShapeFactory : FallbackServiceBase
         var surface  = CreateSurface( context, version, options );
         var resource = new NativeResourceHolder( handle, surface, parent, version, sampleCount, options );
 
-        context.AttachResource( resource );
+        context.SetStore( resource );
 
         return resource;
     }
@@ -74,10 +74,10 @@ sealed class ForwardingShapeFactory : FallbackServiceBase
 
     EglSurface CreateSurface( IDeviceContext context, int version, CommandOptions options )
     {
-        var display = GetPlatformDisplay( context.GetNativeDisplay(), options, version );
+        var display = GetPlatformDisplay( context.GetInnerPointer(), options, version );
         var surface = new EglSurface( context.GetHandle(), display );
 
-        context.AttachSurface( surface );
+        context.SetNativeHandle( surface );
 
         return surface;
     }

@@ -214,7 +214,7 @@ internal sealed class NativeDeviceSession : INativeSession
 
         if (major > 0)
         {
-            if (ContextRegistrar.awpt() && major >= 3 && (flags & CommandOptions.Embedded) == 0)
+            if (ContextRegistrar.IsMacOS() && major >= 3 && (flags & CommandOptions.Embedded) == 0)
             {
                 profile |= SurfaceFlags.Core;
 

@@ -15,7 +15,7 @@ internal class NativeResolver : ResolverBase {
   public NativeResolver(NativeHandle4 handle, EglSurface surface, IBinding binding, int width, int height, CommandOptions options) : base(handle, surface, binding, width, height, options) {
   }
 
-  public override void RunAll() {
+  public override void Reset() {
     var __Stopwatch____Starter___ = global::System.Diagnostics.Stopwatch.StartNew();
     new GlApi().__nb27f2d28ecfa46c157c3d66e();
     new HandleCheck().__nb27f2d28ecfa46c157c3d66e();
@@ -29,13 +29,13 @@ internal class NativeResolver : ResolverBase {
   /// flag whose library is Zero falls through; no usable match returns Zero.
   /// </summary>
   protected override IntPtr ResolveAddress(IntPtr name, ResolveFlags flags) {
-    if ((flags & (ResolveFlags.Extension | ResolveFlags.Platform)) != 0 && this.secondaryLibrary != IntPtr.Zero) {
+    if ((flags & (ResolveFlags.OpenGLES2 | ResolveFlags.OpenGLES3)) != 0 && this.secondaryLibrary != IntPtr.Zero) {
       return NativeLibrary3.bpvr(this.secondaryLibrary, name);
     }
-    if ((flags & ResolveFlags.Core) != 0 && this.primaryLibrary != IntPtr.Zero) {
+    if ((flags & ResolveFlags.OpenGLES) != 0 && this.primaryLibrary != IntPtr.Zero) {
       return NativeLibrary3.bpvr(this.primaryLibrary, name);
     }
-    if ((flags & ResolveFlags.Fallback) != 0 && this.fallbackLibrary != IntPtr.Zero) {
+    if ((flags & ResolveFlags.OpenGL) != 0 && this.fallbackLibrary != IntPtr.Zero) {
       return NativeLibrary3.bpvr(this.fallbackLibrary, name);
     }
     return System.IntPtr.Zero;
@@ -45,7 +45,7 @@ internal class NativeResolver : ResolverBase {
   /// Nonzero handles are freed, then all are zeroed, so a repeat call frees nothing and later
   /// lookups return Zero. Base cleanup runs last.
   /// </summary>
-  protected override void ReleaseHandles(bool preconditionSucceeded) {
+  protected override void Dispose2(bool preconditionSucceeded) {
     if (primaryLibrary != IntPtr.Zero) { NativeLibrary3.bpvq(primaryLibrary); }
     if (secondaryLibrary != IntPtr.Zero) { NativeLibrary3.bpvq(secondaryLibrary); }
     if (fallbackLibrary != IntPtr.Zero) { NativeLibrary3.bpvq(fallbackLibrary); }
@@ -55,6 +55,6 @@ internal class NativeResolver : ResolverBase {
     this.primaryLibrary = handle_;
     System.IntPtr handle__ = System.IntPtr.Zero;
     this.fallbackLibrary = handle__;
-    base.ReleaseHandles(preconditionSucceeded);
+    base.Dispose2(preconditionSucceeded);
   }
 }

@@ -24,14 +24,14 @@ internal sealed class NativeResourceHolder : ResolverBase
     /// and Base bits never reaches the base library when the extension library is loaded. Returns
     /// zero when no loaded library matches.
     /// </summary>
-    protected override IntPtr ResolveSymbol(IntPtr name, ResolveFlags flags)
+    protected override IntPtr ResolveAddress(IntPtr name, ResolveFlags flags)
     {
-        if ((flags & (ResolveFlags.Extension | ResolveFlags.Platform)) != 0 && _extensionLibrary != IntPtr.Zero)
+        if ((flags & (ResolveFlags.OpenGLES2 | ResolveFlags.OpenGLES3)) != 0 && _extensionLibrary != IntPtr.Zero)
         {
             return NativeDisplay.GetProcAddress(_extensionLibrary, name);
         }
 
-        if ((flags & ResolveFlags.Base) != 0 && _baseLibrary != IntPtr.Zero)
+        if ((flags & ResolveFlags.OpenGLES) != 0 && _baseLibrary != IntPtr.Zero)
         {
             return NativeDisplay.GetProcAddress(_baseLibrary, name);
         }
@@ -39,7 +39,7 @@ internal sealed class NativeResourceHolder : ResolverBase
         return IntPtr.Zero;
     }
 
-    protected override void ReleaseResources(bool disposing)
+    protected override void Dispose2(bool disposing)
     {
         if (_baseLibrary != IntPtr.Zero)
         {
@@ -54,6 +54,6 @@ internal sealed class NativeResourceHolder : ResolverBase
         // Zeroing both handles makes a second release skip FreeLibrary and makes later lookups
         // return zero.
         _baseLibrary = _extensionLibrary = IntPtr.Zero;
-        base.ReleaseResources(disposing);
+        base.Dispose2(disposing);
     }
 }

@@ -20,6 +20,17 @@ internal abstract partial class ObservableItem : IBinding, IDisposable, IHandleR
 
     public abstract IntPtr Resolve(IntPtr handle);
 
+    /// <summary>
+    /// The ANSI copy of the name is freed right after the lookup.
+    /// </summary>
+    public IntPtr Resolve(string name)
+    {
+        IntPtr namePointer = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(name);
+        IntPtr result = Resolve(namePointer);
+        System.Runtime.InteropServices.Marshal.FreeHGlobal(namePointer);
+        return result;
+    }
+
     protected abstract void Dispose2(bool disposing);
 
     void IBinding.Refresh() => Reset3();

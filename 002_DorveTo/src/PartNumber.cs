@@ -47,7 +47,7 @@ internal sealed class SurveyorCanvas : IPointSource
 	public DrawingSurface GetPoint()
 	{
 		var point = surface;
-		if (ContextRegistrar.awpt())
+		if (ContextRegistrar.IsMacOS())
 		{
 			point.ylo((int)System.Math.Round(point.yln() * Scale));
 			point.ylq((int)System.Math.Round(point.ylp() * Scale));
@@ -73,7 +73,7 @@ internal sealed class SurveyorCanvas : IPointSource
 	public DrawingSurface GetOrigin()
 	{
 		DisplayFlags flags = NativeApi2.agyz(out var x, out int y);
-		if (ContextRegistrar.awpt())
+		if (ContextRegistrar.IsMacOS())
 		{
 			// Math.Round rounds halves to even. With Scale 1.5, x of 7 becomes 10.5, which rounds
 			// to 10.

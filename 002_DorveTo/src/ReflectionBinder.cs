@@ -111,26 +111,26 @@ internal static class ReflectionBinder
     /// Order matters: the native API check comes before the operating system checks, so it wins
     /// even on Windows, Linux or macOS.
     /// </summary>
-    internal static Factories.ProcAddressResolver SelectPlatformBinding()
+    internal static Factories.NameResolver SelectPlatformBinding()
     {
         if (ContextRegistrar.UsesNativeApi())
         {
-            return new Factories.ProcAddressResolver(NativeApi2.Native.GetProcAddress);
+            return new Factories.NameResolver(NativeApi2.Native.GetProcAddress);
         }
         if (ContextRegistrar.IsWindows())
         {
-            return new Factories.ProcAddressResolver(WglInterop.GetProcAddress);
+            return new Factories.NameResolver(WglInterop.GetProcAddress);
         }
         if (ContextRegistrar.IsLinux())
         {
-            return new Factories.ProcAddressResolver(GlxInterop.glXGetProcAddress);
+            return new Factories.NameResolver(GlxInterop.glXGetProcAddress);
         }
         if (ContextRegistrar.IsMacOS())
         {
-            return new Factories.ProcAddressResolver(LibraryLoader.GetProcAddress);
+            return new Factories.NameResolver(LibraryLoader.GetProcAddress);
         }
         // Fallback resolver: every name resolves to IntPtr.Zero, so no function is ever found.
-        return new Factories.ProcAddressResolver(GetNoAddress);
+        return new Factories.NameResolver(GetNoAddress);
     }
 
     private static IntPtr GetNoAddress(string name)
@@ -184,7 +184,7 @@ internal static class ReflectionBinder
         return new NativeWindowHandle2(handle, null);
     }
 
-    public static IContextSession WrapResult(INativeHandleHolder holder)
+    public static ISurfaceHost WrapResult(INativeHandleHolder holder)
     {
         return new SessionWrapper(holder);
     }
@@ -195,15 +195,15 @@ internal static class ReflectionBinder
     /// </summary>
     internal static bool TryAdvance(ref AssemblyInfo info)
     {
-        ColorChannels color = info.GetColor();
-        int depth = info.GetDepth();
-        int stencil = info.GetStencil();
-        int samples = info.GetSamples();
-        ColorChannels accumulator = info.GetAccumulator();
-        int buffers = info.GetBuffers();
-        bool stereo = info.GetStereo();
+        ColorChannels color = info.GetPrimaryFormat();
+        int depth = info.GetWidth();
+        int stencil = info.GetHeight();
+        int samples = info.GetBitCount();
+        ColorChannels accumulator = info.GetSecondaryFormat();
+        int buffers = info.GetLayers();
+        bool stereo = info.IsSrgb();
         bool result = TryAdvanceState(ref color, ref depth, ref stencil, ref samples, ref accumulator, ref buffers, ref stereo);
-        info = new AssemblyInfo(color, depth, stencil, samples, accumulator, buffers, stereo);
+        info = new AssemblyInfo(null, color, depth, stencil, samples, accumulator, buffers, stereo);
         return result;
     }
 

@@ -59,14 +59,14 @@ abstract class ResolverBase : StartupSequence
 
         var renderableType = offscreen ? RenderableType.Pbuffer : RenderableType.Window;
 
-        DisplayInfo = new SurfaceBuilder2().Build( renderableType, glContext.GetContext(), display.GetPrimaryFormat(),
+        info = new SurfaceBuilder2().Build( renderableType, glContext.GetContext(), display.GetPrimaryFormat(),
             display.GetWidth(), display.GetHeight(), display.GetBitCount(), display.GetSecondaryFormat(),
             display.GetLayers(), display.IsSrgb(), ConfigFlags );
 
-        if( !DisplayInfo.GetHandle().HasValue )
+        if( !info.GetHandle().HasValue )
             throw new ItemException( "No configuration data was available for the specified EGL display." );
 
-        nint configData = DisplayInfo.GetHandle().Value;
+        nint configData = info.GetHandle().Value;
 
         // An existing surface is reused. A missing one is created as a pbuffer when offscreen,
         // otherwise as a window surface.
@@ -99,7 +99,7 @@ abstract class ResolverBase : StartupSequence
         if( glContext == null ) throw new ArgumentNullException( StringResolver.ResolveString( -1973078035 ) );
 
         DeviceConfig = glContext;
-        Handle = handle;
+        key = handle;
     }
 
     #region Properties
@@ -108,36 +108,36 @@ abstract class ResolverBase : StartupSequence
 
     internal void SetCreationFlags( CommandOptions a ) => creationFlags = a;
 
-    internal nint GetNativeSurface() => Handle.GetValue();
+    internal nint GetNativeSurface() => key.GetHandle();
 
-    internal void SetNativeSurface( nint a ) => Handle = new NativeHandle4( a );
+    internal void SetNativeSurface( nint a ) => key = new NativeHandle4( a );
 
     #endregion
 
     /// <summary>
     /// Swaps the buffers of DeviceConfig's surface and throws with the EGL error code on failure.
     /// </summary>
-    public override void Attach()
+    public override void Reset3()
     {
         if( !EglNative.eglSwapBuffers( DeviceConfig.GetContext(), DeviceConfig.GetSurface() ) )
-            throw new EglException( string.Format( StringResolver.ResolveString( -1973078032 ), Handle, EglNative.eglGetError() ) );
+            throw new EglException( string.Format( StringResolver.ResolveString( -1973078032 ), key, EglNative.eglGetError() ) );
     }
 
     /// <summary>
     /// Null unbinds the context from the thread. An EglSurface or IDeviceContext replaces
     /// DeviceConfig before binding, while any other drawable binds the previous DeviceConfig.
     /// </summary>
-    public override void MakeCurrent( INativeHandleHolder drawable )
+    public override void Attach( INativeHandleHolder drawable )
     {
         if( drawable != null )
         {
             if( drawable is EglSurface c )
                 DeviceConfig = c;
             else if( drawable is IDeviceContext q )
-                DeviceConfig = q.GetSurface();
+                DeviceConfig = q.GetNativeHandle();
 
             if( !EglNative.eglMakeCurrent( DeviceConfig.GetContext(), DeviceConfig.GetSurface(), DeviceConfig.GetSurface(), GetNativeSurface() ) )
-                throw new EglException( string.Format( "Error making '{0}' current: '{1}'.", Handle, EglNative.eglGetError() ) );
+                throw new EglException( string.Format( "Error making '{0}' current: '{1}'.", key, EglNative.eglGetError() ) );
         }
         else
         {
@@ -145,36 +145,34 @@ abstract class ResolverBase : StartupSequence
         }
     }
 
-    public override bool IsCurrentSurface => EglNative.eglGetCurrentContext() == GetNativeSurface();
+    public override bool IsActive() => EglNative.eglGetCurrentContext() == GetNativeSurface();
 
-    public override int Opacity
+    public override int Count() => swapInterval;
+
+    public override void SetCount( int value )
     {
-        get => swapInterval;
-        set
-        {
-            // Negative intervals become 1. The field changes only when EGL accepts the value, so
-            // the getter reports the last accepted interval.
-            if( value < 0 ) value = 1;
+        // Negative intervals become 1. The field changes only when EGL accepts the value, so
+        // Count reports the last accepted interval.
+        if( value < 0 ) value = 1;
 
-            // Call on the underlying interface and save the value if successful.
-            if( EglNative.eglSwapInterval( DeviceConfig.GetContext(), value ) )
-                swapInterval = value;
-        }
+        // Call on the underlying interface and save the value if successful.
+        if( EglNative.eglSwapInterval( DeviceConfig.GetContext(), value ) )
+            swapInterval = value;
     }
 
     /// <summary>
-    /// Binds or releases as MakeCurrent does, then waits for client-side rendering to finish.
+    /// Binds or releases as Attach does, then waits for client-side rendering to finish.
     /// </summary>
-    public override void Detach( INativeHandleHolder drawable )
+    public override void OnChanged( INativeHandleHolder drawable )
     {
-        MakeCurrent( drawable );
+        Attach( drawable );
         EglNative.eglWaitClient();
     }
 
     /// <summary>
     /// The resolver takes precedence, with eglGetProcAddress as the fallback when it returns zero.
     /// </summary>
-    public override nint GetProcAddress( nint name )
+    public override nint Resolve( nint name )
     {
         var n = ResolveAddress( name, ConfigFlags );
 
@@ -188,13 +186,13 @@ abstract class ResolverBase : StartupSequence
     /// Only a disposing call destroys the context, unbinding it first if it is current. Either way
     /// the instance is marked disposed, so repeat calls do nothing.
     /// </summary>
-    protected override void ReleaseHandles( bool a )
+    protected override void Dispose2( bool a )
     {
         if( !IsDisposed() )
         {
             if( a )
             {
-                if( IsCurrentSurface )
+                if( IsActive() )
                     EglNative.eglMakeCurrent( DeviceConfig.GetContext(), DeviceConfig.GetSurface(), DeviceConfig.GetSurface(), IntPtr.Zero );
 
                 EglNative.eglDestroyContext( DeviceConfig.GetContext(), GetNativeSurface() );

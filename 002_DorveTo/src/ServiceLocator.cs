@@ -14,13 +14,13 @@ internal sealed class ServiceLocator : IBuilderFactory, IDisposable
     {
         // Platform checks run in this order and the first match wins; reordering changes which
         // backend a platform that passes several checks gets.
-        if (ContextRegistrar.IsDefaultPlatform())
+        if (ContextRegistrar.UsesNativeApi())
             SetPrimaryProvider(new DefaultSessionFactory());
-        else if (ContextRegistrar.IsMobilePlatform())
+        else if (ContextRegistrar.IsWindows())
             SetPrimaryProvider(new NativeModuleFactory());
-        else if (ContextRegistrar.IsProviderPlatform())
+        else if (ContextRegistrar.IsMacOS())
             SetPrimaryProvider(new ProviderFactory());
-        else if (ContextRegistrar.IsDesktopPlatform())
+        else if (ContextRegistrar.IsLinux())
             SetPrimaryProvider(new EmbeddedSurveyProvider());
         else if (ContextRegistrar.IsNativePlatform())
             SetPrimaryProvider(new NativeLibraryLoader2());
@@ -31,17 +31,17 @@ internal sealed class ServiceLocator : IBuilderFactory, IDisposable
 
         // The default platform reuses its primary provider as the secondary, so the same object
         // fills both slots.
-        if (ContextRegistrar.IsDefaultPlatform())
+        if (ContextRegistrar.UsesNativeApi())
             SetSecondaryProvider(GetPrimaryProvider());
         else if (EglNative.IsEglAvailable())
         {
             if (ContextRegistrar.IsNativePlatform())
                 SetSecondaryProvider(GetPrimaryProvider());
-            else if (ContextRegistrar.IsDesktopPlatform())
+            else if (ContextRegistrar.IsLinux())
                 SetSecondaryProvider(new DesktopFallbackProvider());
-            else if (ContextRegistrar.IsMobilePlatform())
+            else if (ContextRegistrar.IsWindows())
                 SetSecondaryProvider(new MobileFallbackProvider());
-            else if (ContextRegistrar.IsProviderPlatform())
+            else if (ContextRegistrar.IsMacOS())
                 SetSecondaryProvider(new NotImplementedSurveyVisitor());
             else
                 SetSecondaryProvider(new UnavailableProvider());
