@@ -18,4 +18,12 @@ internal static class PathProvider
         string folder = PathHelper.EnsureFolder(Path.Combine(AppPaths.GetCommonDataPath(), StringResolver.ResolveString(-1973039175)));
         return Path.Combine(folder, SettingsMigrator.GetSettingsFileName());
     }
+
+    /// <summary>
+    /// The folder of the per-user identity settings: the user's data folder, made when missing.
+    /// </summary>
+    public static string GetCacheFilePath()
+    {
+        return AppPaths.GetDataPath();
+    }
 }
