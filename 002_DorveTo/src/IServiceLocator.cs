@@ -13,7 +13,7 @@ internal interface IServiceLocator
     GraphicsLayer GetBuilder();
     DrawingLayer GetRepository();
     IFileDialogService GetAdapter();
-    IChangeApplier GetApplier();
+    IChangeApplier GetChangeApplier();
     IItemCollection3 GetMapper();
     IMeshBuilder GetSerializer();
     ISelectionState GetReader();

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DorveTo.Core.Common.Domain.Drawing;
 using DorveTo.Core.Common.Domain.MeasurementSystem;
+using App.Views;
 
 internal sealed class ErrorEventArgs : EventArgs
 {

@@ -5,6 +5,11 @@ using DorveTo.Core.Common.Domain.Input;
 /// </summary>
 internal sealed class SlopeInputHandler : MeasurementToolBase
 {
+    public SlopeInputHandler(IServiceLocator serviceLocator, IUnitSettings2 unitSettings, DrawingStyle applicationPreferences, IObjectSource userInteractionProcessor, IListSelection listSelection, IProjectItemNamer projectItemNamer, IItemFactory itemFactory, ILabelBuilder labelBuilder, IDirtyState dirtyState, IEventStreamProvider eventStreamProvider)
+        : base(serviceLocator, unitSettings, applicationPreferences, userInteractionProcessor, listSelection, projectItemNamer, itemFactory, labelBuilder, dirtyState, eventStreamProvider)
+    {
+    }
+
     protected override MeasurementKind ResolveTextStyle()
     {
         return MeasurementKind.Slope;

@@ -1,6 +1,8 @@
 /// <summary>
-/// How a null bound value is handled when written.
+/// How a member's default value is handled; Populate fills a member that the input lacks with its
+/// default when read.
 /// </summary>
 internal enum ValueAlignment
 {
+    Populate = 2
 }

@@ -7,11 +7,11 @@ using System.Runtime.Serialization;
 using System.Security;
 
 internal sealed class InstanceFactory : SelectionState {
-    private buj binding;
-    private Nullable<dil> dilValue;
-    private Nullable<qw> qwValue;
+    private Newtonsoft.Json.MemberSerialization binding;
+    private Nullable<BindingLayer> dilValue;
+    private Nullable<BindingPriority> qwValue;
     private readonly MemberBindingTable typeCache;
-    private fnt fntHandle;
+    private Newtonsoft.Json.Serialization.ExtensionDataSetter fntHandle;
     private EntryEnumerator ikgHandle;
     private Func<string, string> nameResolver;
     internal bool isJphType;
@@ -23,31 +23,31 @@ internal sealed class InstanceFactory : SelectionState {
 
     public InstanceFactory(Type type) : base(type) {
         // The phase is set before the type cache is built.
-        bbsz = InitPhase.Object;
-        typeCache = new MemberBindingTable(bbtp());
+        Category = InitPhase.Object;
+        typeCache = new MemberBindingTable(UnderlyingType);
     }
 
-    public buj GetBinding() {
+    public Newtonsoft.Json.MemberSerialization GetBinding() {
         return binding;
     }
 
-    public void SetBinding(buj value) {
+    public void SetBinding(Newtonsoft.Json.MemberSerialization value) {
         binding = value;
     }
 
-    public Nullable<dil> GetDilValue() {
+    public Nullable<BindingLayer> GetDilValue() {
         return dilValue;
     }
 
-    public void SetDilValue(Nullable<dil> value) {
+    public void SetDilValue(Nullable<BindingLayer> value) {
         dilValue = value;
     }
 
-    public Nullable<qw> GetQwValue() {
+    public Nullable<BindingPriority> GetQwValue() {
         return qwValue;
     }
 
-    public void SetQwValue(Nullable<qw> value) {
+    public void SetQwValue(Nullable<BindingPriority> value) {
         qwValue = value;
     }
 
@@ -61,7 +61,7 @@ internal sealed class InstanceFactory : SelectionState {
     /// </summary>
     public MemberBindingTable GetSecondaryCache() {
         if (secondaryCache == null) {
-            secondaryCache = new MemberBindingTable(bbtp());
+            secondaryCache = new MemberBindingTable(UnderlyingType);
         }
         return secondaryCache;
     }
@@ -82,11 +82,11 @@ internal sealed class InstanceFactory : SelectionState {
         internalHandle = value;
     }
 
-    public fnt GetFntHandle() {
+    public Newtonsoft.Json.Serialization.ExtensionDataSetter GetFntHandle() {
         return fntHandle;
     }
 
-    public void SetFntHandle(fnt value) {
+    public void SetFntHandle(Newtonsoft.Json.Serialization.ExtensionDataSetter value) {
         fntHandle = value;
     }
 
@@ -132,8 +132,8 @@ internal sealed class InstanceFactory : SelectionState {
             } else {
                 foreach (PropertyBinding property in GetTypeCache()) {
                     // One member is enough: a non-zero layer, or an alignment that holds every bit
-                    // of ns.Populate, sets the flag and stops the scan.
-                    if (property.GetLayer() != 0 || (property.GetAlignment() & ns.Populate) == ns.Populate) {
+                    // of ValueAlignment.Populate, sets the flag and stops the scan.
+                    if (property.GetLayer() != 0 || (property.GetAlignment() & ValueAlignment.Populate) == ValueAlignment.Populate) {
                         hasFlag = true;
                         break;
                     }
@@ -144,17 +144,17 @@ internal sealed class InstanceFactory : SelectionState {
     }
 
     /// <summary>
-    /// Builds an instance of bbsx without running any constructor, so no field initializers or
+    /// Builds an instance of the active type without running any constructor, so no field initializers or
     /// constructor logic apply. The caller has to populate the object itself.
     /// </summary>
     [SecuritySafeCritical]
     internal object CreateUninitialized() {
-        // Refuses to create the instance when ConverterFactory.bhrh() is false, reporting bbsx in
+        // Refuses to create the instance unless the domain is homogenous and fully trusted, reporting the active type in
         // the message.
-        if (!ConverterFactory.bhrh()) {
-            throw new ProcessingException2(MessageFormatter.qzp(StringResolver.ResolveString(-1973382077), CultureInfo.InvariantCulture, bbsx));
+        if (!ConverterFactory.IsHomogenousFullTrust()) {
+            throw new ProcessingException2(MessageFormatter.FormatWith(StringResolver.ResolveString(-1973382077), CultureInfo.InvariantCulture, GetActiveType()));
         }
-        return FormatterServices.GetUninitializedObject(bbsx);
+        return FormatterServices.GetUninitializedObject(GetActiveType());
     }
 }
 internal sealed class DefaultFlagResolver : DefaultSessionFactory {
@@ -440,7 +440,7 @@ internal sealed class ActiveMarker : IReadyState {
     /// <summary>
     /// Always ready.
     /// </summary>
-    public bool __n1278dfdffe3294b767dc58dc() {
+    public bool IsReady() {
         return true;
     }
 }
@@ -479,7 +479,7 @@ internal sealed class KeyedResolver : IRequestBuilder {
         return result;
     }
 }
-internal sealed class ReentrancyGuard : lue, IReadinessCheck {
+internal sealed class ReentrancyGuard : IGuardState, IReadinessCheck {
     private bool isEntered;
     /// <summary>
     /// Reports true while a holder is inside.
@@ -491,7 +491,7 @@ internal sealed class ReentrancyGuard : lue, IReadinessCheck {
     /// Only one holder at a time. A second entry before the returned object is disposed throws.
     /// Disposing it clears the flag, so every entry must be disposed.
     /// </summary>
-    IDisposable lue.__nba2ca9909246e1851f8d6d62() {
+    IDisposable IGuardState.Enter() {
         if (isEntered) {
             throw new InvalidOperationException(StringResolver.ResolveString(-1973093248));
         }
@@ -535,7 +535,7 @@ internal sealed class MessageLog : ILogSink<LogEntry> {
     /// text with a source is Error.
     /// </summary>
     public void Write(string message) {
-        entries.Add(new LogEntry(MessageSeverity.Info, message));
+        entries.Add(new LogEntry(MessageSeverity.Info, message, null));
     }
     public void WriteWithContext(string message, string context) {
         entries.Add(new LogEntry(MessageSeverity.Warning, message, context));
