@@ -22,7 +22,7 @@ internal sealed class DisplayWatcher : ItemLookupBase
     public sealed override bool MatchItem(ScreenCell mon, Viewport rect)
     {
         // A null structure passed to ChangeDisplaySettingsEx restores the mode stored in the
-        // registry, which ResetItem relies on.
+        // registry, which IsValid relies on.
         NativeHeaderInfo changeDisplaySettingsEx = null;
         if (rect != null)
         {
@@ -44,7 +44,7 @@ internal sealed class DisplayWatcher : ItemLookupBase
 
     }
 
-    public sealed override bool ResetItem(ScreenCell mon)
+    public sealed override bool IsValid(ScreenCell mon)
     {
         return this.MatchItem(mon, null);
     }
@@ -66,7 +66,7 @@ internal sealed class DisplayWatcher : ItemLookupBase
 
             while (NativeDisplay.EnumDisplayDevices(null, deviceIndex++, device, 0))
             {
-                if ((device.StateFlags & DisplayDeviceFlags.AttachedToDesktop) == 0)
+                if ((device.Flags & DisplayDeviceFlags.AttachedToDesktop) == 0)
                     continue;
 
                 NativeHeaderInfo settings = new NativeHeaderInfo();
@@ -77,13 +77,13 @@ internal sealed class DisplayWatcher : ItemLookupBase
                     FixBitsPerPixel(device, settings);
                     float scale = this.GetScaleFactor(ref settings);
                     primaryViewport = new Viewport(
-                        (int)(settings.Position.X / scale),
-                        (int)(settings.Position.Y / scale),
+                        (int)(settings.Header.X / scale),
+                        (int)(settings.Header.Y / scale),
                         (int)(settings.Timestamp / scale),
                         (int)(settings.Capacity / scale),
                         settings.Sequence,
                         (float)settings.Length);
-                    isPrimary = (device.StateFlags & DisplayDeviceFlags.PrimaryDevice) != 0;
+                    isPrimary = (device.Flags & DisplayDeviceFlags.PrimaryDevice) != 0;
                 }
 
                 // Reused list is cleared per device; reusing it is only safe if the cell copies
@@ -95,8 +95,8 @@ internal sealed class DisplayWatcher : ItemLookupBase
                     FixBitsPerPixel(device, settings);
                     float modeScale = this.GetScaleFactor(ref settings);
                     Viewport mode = new Viewport(
-                        (int)(settings.Position.X / modeScale),
-                        (int)(settings.Position.Y / modeScale),
+                        (int)(settings.Header.X / modeScale),
+                        (int)(settings.Header.Y / modeScale),
                         (int)(settings.Timestamp / modeScale),
                         (int)(settings.Capacity / modeScale),
                         settings.Sequence,

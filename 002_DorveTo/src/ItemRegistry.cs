@@ -238,7 +238,7 @@ internal sealed class ItemRegistry : ItemLookupBase
     /// <summary>
     /// Reapplies the mode held in the buffer's Category.
     /// </summary>
-    public override unsafe bool RestoreItem(ScreenCell cell)
+    public override unsafe bool IsValid(ScreenCell cell)
     {
         NativeBuffer2 buffer = (NativeBuffer2)cell.tag;
         FontHeader originalMode = buffer.Category;

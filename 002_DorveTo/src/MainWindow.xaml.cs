@@ -57,7 +57,7 @@ internal sealed class MapLayerLoader : ItemLookupBase
         return true;
     }
 
-    public override bool SelectItem(ScreenCell cell)
+    public override bool IsValid(ScreenCell cell)
     {
         DefaultSessionFactory.SetUsingDefaultContext(true);
         return true;

@@ -3,11 +3,11 @@ using System;
 internal sealed class MobileFallbackProvider : NativeModuleFactory
 {
     /// <summary>
-    /// The holder must be a NativeWindowInfo, or the cast throws.
+    /// The holder must be a NativeHandleHolder, or the cast throws.
     /// </summary>
     public override IBinding Bind(AssemblyInfo info, INativeHandleHolder holder, IBinding shared, bool wrap, int count, int depth, CommandOptions options)
     {
-        NativeWindowInfo window = (NativeWindowInfo)holder;
+        NativeHandleHolder window = (NativeHandleHolder)holder;
         IntPtr display = GetDisplay(window.GetDisplayHandle());
         EglSurface surface = new EglSurface(window.GetHandle(), display);
         return new NativeResourceHolder(info, surface, shared, count, depth, options);
@@ -15,7 +15,7 @@ internal sealed class MobileFallbackProvider : NativeModuleFactory
 
     public override IBinding BindAlt(NativeHandle4 handle, INativeHandleHolder holder, IBinding shared, bool wrap, int count, int depth, CommandOptions options)
     {
-        NativeWindowInfo window = (NativeWindowInfo)holder;
+        NativeHandleHolder window = (NativeHandleHolder)holder;
         IntPtr display = GetDisplay(window.GetDisplayHandle());
         EglSurface surface = new EglSurface(window.GetHandle(), display);
         return new NativeResourceHolder(handle, surface, shared, count, depth, options);

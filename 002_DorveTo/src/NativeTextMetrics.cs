@@ -6,7 +6,7 @@ internal struct NativeTextMetrics
 {
     internal short Width;
     internal short Height;
-    internal FontDescriptor Font;
+    internal PixelFormatFlags Font;
     internal GlyphInfo Glyph;
     internal byte Alpha;
     internal byte Red;

@@ -151,7 +151,7 @@ internal static class ReflectionBinder
 
     public static INativeHandleHolder CreateHandle(IntPtr handle)
     {
-        return new NativeHandle(handle, null);
+        return new NativeHandleHolder(handle, null);
     }
 
     public static INativeHandleHolder CreateWithOptions(IntPtr handle, bool shared, bool direct)

@@ -43,7 +43,7 @@ internal sealed partial class SafeNativeHandle : INativeSession
         object shared = sharedContext;
         if (shared is SafeNativeHandle sharedSession)
         {
-            shareContext = sharedSession.Handle.ToIntPtr();
+            shareContext = sharedSession.key.GetHandle();
         }
         if (shared is Factories)
         {
@@ -67,7 +67,7 @@ internal sealed partial class SafeNativeHandle : INativeSession
         {
             throw new ArgumentNullException(StringResolver.ResolveString(-1973202067));
         }
-        Handle = handle;
+        key = handle;
         window = (IHandleHost)holder;
     }
 
@@ -87,8 +87,8 @@ internal sealed partial class SafeNativeHandle : INativeSession
     }
 
     /// <summary>
-    /// Order matters: the context must exist before it is attached to the host's view, and Handle
-    /// must be set before DescribeMode and DestroyWindow, which read it.
+    /// Order matters: the context must exist before it is attached to the host's view, and the key
+    /// must be set before DescribeMode and OnChanged, which read it.
     /// </summary>
     private void Create(AssemblyInfo mode, IHandleHost host, IntPtr shared, int major, int minor, bool direct)
     {
@@ -107,10 +107,10 @@ internal sealed partial class SafeNativeHandle : INativeSession
         NativeInvoker.Send(pixelFormat, ObjcSelectors.SelectorHandle5);
         NativeInvoker.Send(context, ObjcSelectors.RegisterSelector(StringResolver.ResolveString(-1973201791)), host.GetHandle());
         NativeInvoker.Send(host.GetHandle(), ObjcSelectors.RegisterSelector(StringResolver.ResolveString(-1973201776)), true);
-        Handle = new NativeHandle4(context);
+        key = new NativeHandle4(context);
         // Mode reports what the driver actually granted, which may differ from the requested mode.
-        Mode = DescribeMode(context);
-        DestroyWindow(host);
+        info = DescribeMode(context);
+        OnChanged(host);
     }
 
     private bool SupportsPixelFormatAttribute()
@@ -152,21 +152,21 @@ internal sealed partial class SafeNativeHandle : INativeSession
         return new AssemblyInfo(new IntPtr?(IntPtr.Zero), (ColorChannels)colorSize, depthSize, stencilSize, samples, (ColorChannels)accumSize, doubleBuffer ? 2 : 1, stereo);
     }
 
-    public override void CloseDisplay()
+    public override void Reset3()
     {
-        NativeInvoker.Send(Handle.ToIntPtr(), closeSelector);
+        NativeInvoker.Send(key.GetHandle(), closeSelector);
     }
 
-    public override void Activate(INativeHandleHolder holder)
+    public override void Attach(INativeHandleHolder holder)
     {
-        NativeInvoker.Send(Handle.ToIntPtr(), activateSelector);
+        NativeInvoker.Send(key.GetHandle(), activateSelector);
     }
 
     /// <summary>
     /// True when this context is the one currently bound on the calling thread, as reported by the
     /// context class.
     /// </summary>
-    public override bool IsInvalid => Handle.ToIntPtr() == GetOpenDisplayAddress();
+    public override bool IsActive() => key.GetHandle() == GetOpenDisplayAddress();
 
     public static IntPtr GetOpenDisplayAddress()
     {
@@ -180,44 +180,42 @@ internal sealed partial class SafeNativeHandle : INativeSession
     private unsafe void SetIntValue(int value, PropertyKind kind)
     {
         int* pointer = &value;
-        NativeInvoker.Send(Handle.ToIntPtr(), ObjcSelectors.RegisterSelector(StringResolver.ResolveString(-1973201905)), (IntPtr)pointer, (int)kind);
+        NativeInvoker.Send(key.GetHandle(), ObjcSelectors.RegisterSelector(StringResolver.ResolveString(-1973201905)), (IntPtr)pointer, (int)kind);
     }
 
     private unsafe int GetIntValue(PropertyKind kind)
     {
         int value;
         int* pointer = &value;
-        NativeInvoker.Send(Handle.ToIntPtr(), ObjcSelectors.RegisterSelector(StringResolver.ResolveString(-1973201887)), (IntPtr)pointer, (int)kind);
+        NativeInvoker.Send(key.GetHandle(), ObjcSelectors.RegisterSelector(StringResolver.ResolveString(-1973201887)), (IntPtr)pointer, (int)kind);
         return value;
     }
 
-    public override int IntAttribute
+    public override int Count()
     {
-        get
-        {
-            return GetIntValue(PropertyKind.SwapInterval);
-        }
-        set
-        {
-            // Negative intervals are replaced with 1 rather than passed to the driver.
-            if (value < 0)
-            {
-                value = 1;
-            }
-            SetIntValue(value, PropertyKind.SwapInterval);
-        }
+        return GetIntValue(PropertyKind.SwapInterval);
     }
 
-    public override void DestroyWindow(INativeHandleHolder holder)
+    public override void SetCount(int value)
     {
-        NativeInvoker.Send(Handle.ToIntPtr(), destroySelector);
+        // Negative intervals are replaced with 1 rather than passed to the driver.
+        if (value < 0)
+        {
+            value = 1;
+        }
+        SetIntValue(value, PropertyKind.SwapInterval);
+    }
+
+    public override void OnChanged(INativeHandleHolder holder)
+    {
+        NativeInvoker.Send(key.GetHandle(), destroySelector);
     }
 
     protected override void Dispose2(bool disposing)
     {
         // Repeated calls, a zero handle, or an unsupported platform make release a no-op, leaving
         // the released flag unset in the last case.
-        if (IsDisposed || Handle.ToIntPtr() == IntPtr.Zero)
+        if (IsDisposed() || key.GetHandle() == IntPtr.Zero)
         {
             return;
         }
@@ -229,16 +227,16 @@ internal sealed partial class SafeNativeHandle : INativeSession
         {
             // If this context is current it is unbound first, so the thread is not left holding a
             // released context.
-            if (IsInvalid)
+            if (IsActive())
             {
                 NativeInvoker.Send(contextClass, ObjcSelectors.RegisterSelector(StringResolver.ResolveString(-1973201469)));
             }
-            NativeInvoker.Send(Handle.ToIntPtr(), ObjcSelectors.RegisterSelector(StringResolver.ResolveString(-1973201447)));
-            NativeInvoker.Send(Handle.ToIntPtr(), ObjcSelectors.RegisterSelector(StringResolver.ResolveString(-1973201419)));
+            NativeInvoker.Send(key.GetHandle(), ObjcSelectors.RegisterSelector(StringResolver.ResolveString(-1973201447)));
+            NativeInvoker.Send(key.GetHandle(), ObjcSelectors.RegisterSelector(StringResolver.ResolveString(-1973201419)));
         }
-        // Handle is zeroed before MarkReleased so a second call returns at the first check.
-        Handle = NativeHandle4.Zero;
-        MarkReleased(true);
+        // The key is zeroed before SetDisposed so a second call returns at the first check.
+        key = NativeHandle4.Zero;
+        SetDisposed(true);
     }
 
     public override unsafe IntPtr Resolve(IntPtr name)

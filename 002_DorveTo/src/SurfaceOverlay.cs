@@ -35,9 +35,9 @@ internal sealed class SurfaceOverlay : NativeResolver
         this.pageFlipHandlerPointer = Marshal.GetFunctionPointerForDelegate(this.pageFlipHandler);
     }
 
-    public override void Attach()
+    public override void Reset3()
     {
-        base.Attach();
+        base.Reset3();
 
         // If the earlier flip still has not completed after waiting, this frame is skipped rather
         // than queuing a second flip.
@@ -54,21 +54,19 @@ internal sealed class SurfaceOverlay : NativeResolver
         this.SchedulePageFlip(framebufferId);
     }
 
-    public override void Detach(INativeHandleHolder holder)
+    public override void OnChanged(INativeHandleHolder holder)
     {
         this.WaitForFlip(true);
-        base.Attach();
+        base.Reset3();
 
         this.currentImage = this.LockFrontBuffer();
         var framebufferId = this.GetFramebufferId(this.currentImage);
         this.SetMode(framebufferId);
     }
 
-    public override int Opacity
-    {
-        get => this.opacity;
-        set => this.opacity = CombinatoricsHelper.Clamp(value, 0, 1);
-    }
+    public override int Count() => this.opacity;
+
+    public override void SetCount(int value) => this.opacity = CombinatoricsHelper.Clamp(value, 0, 1);
 
     private void WaitForFlip(bool block)
     {
@@ -185,7 +183,7 @@ internal sealed class SurfaceOverlay : NativeResolver
             DrmNative.RemoveFrameBuffer(DesktopApi.GetDeviceFd(device), framebufferId);
     }
 
-    protected override unsafe void ReleaseHandles(bool disposing)
+    protected override unsafe void Dispose2(bool disposing)
     {
         // On disposal, puts back the CRTC's saved buffer, position and original mode before the
         // base releases its handles.
@@ -197,6 +195,6 @@ internal sealed class SurfaceOverlay : NativeResolver
             DrmNative.SetCrtc(this.cardFd, crtc->CrtcId, crtc->BufferId, crtc->X, crtc->Y, &connectorId, 1, &mode);
         }
 
-        base.ReleaseHandles(disposing);
+        base.Dispose2(disposing);
     }
 }
