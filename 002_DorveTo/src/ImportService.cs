@@ -22,7 +22,7 @@ internal sealed class ImportService
     /// <summary>The files picked in the browser; empty when the user picks none.</summary>
     public Task<IReadOnlyCollection<string>> GetPropertiesToImportBySelection()
     {
-        return _fileBrowser.BrowseFilesAsync(string.Empty, 1, AllFilesFilter);
+        return _fileBrowser.GetSuggestions(string.Empty, 1, AllFilesFilter);
     }
 
     public Task ImportAsync(IReadOnlyCollection<string> files)

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 /// <summary>
 /// Compares file system paths as Windows does: whole and case-insensitive, with no regard to a
@@ -61,5 +63,45 @@ internal static class PathHelper
         segments[0] = root.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
         rest.CopyTo(segments, 1);
         return segments;
+    }
+
+    /// <summary>
+    /// The path without its trailing separator, as a drive is shown: "D:\" gives "D:".
+    /// </summary>
+    public static string GetDisplayPath(string path)
+    {
+        return path?.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+    }
+
+    /// <summary>
+    /// The characters of the path that no path may hold, each once; none for an empty path.
+    /// </summary>
+    public static IReadOnlyCollection<char> FindInvalidPathChars(string path)
+    {
+        if (string.IsNullOrEmpty(path))
+        {
+            return new List<char>();
+        }
+        return path.Intersect(Path.GetInvalidPathChars()).ToList();
+    }
+
+    /// <summary>
+    /// True for a full path (with its drive or share) that the file system accepts.
+    /// </summary>
+    public static bool IsValidPath(string path)
+    {
+        if (string.IsNullOrWhiteSpace(path) || !Path.IsPathRooted(path))
+        {
+            return false;
+        }
+        try
+        {
+            Path.GetFullPath(path);
+            return true;
+        }
+        catch (Exception e) when (e is ArgumentException || e is NotSupportedException || e is PathTooLongException)
+        {
+            return false;
+        }
     }
 }

@@ -12,5 +12,9 @@ namespace DorveTo.Core.WPF.ViewModel
       : base(items)
     {
     }
+
+    /// <summary>The projects of the list's items, in the list's order, whatever the search shows.</summary>
+    public System.Collections.Generic.IReadOnlyList<DorveTo.Core.Common.Domain.Storage.ProjectInfo> ProjectInfos =>
+      System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select(NonFilteredItemsTyped, item => item.ProjectInfo));
   }
 }

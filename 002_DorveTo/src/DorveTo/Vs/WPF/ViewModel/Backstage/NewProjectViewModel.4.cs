@@ -15,7 +15,7 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage {
         /// records a warning for it.
         /// </summary>
         private async void AdjustWindowForInvalidProjectLocation() {
-            var projectLocationStorageResponse = await _projectFeatureService.LocateProject();
+            var projectLocationStorageResponse = await _projectFeatureService.LoadRecentList();
             var location                  = projectLocationStorageResponse.GetMessage();
             var warning                   = projectLocationStorageResponse.WarningMessage;
 
@@ -63,7 +63,7 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage {
         /// </summary>
         async void OpenNewProject( object obj )
         {
-            var response                = await _vsProjectFeatureService.CreateNewVirtualProject( NewProjectName
+            var response                = await _vsProjectFeatureService.OpenStorageProject( NewProjectName
                                                                                                 , GetNewProjectLocationDirectoryFullName()
                                                                                                 , ActiveProjectTemplateId );
             var validationResponse      = response.Item2;
@@ -73,7 +73,7 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage {
                 // Opening runs after the backstage closes, so an open failure must reopen the tab
                 // to show its message.
                 CloseBackstageAndDo( async () => {
-                        var openResponse = await _projectFeatureService.Open( response.Item1 );
+                        var openResponse = await _projectFeatureService.OpenFromStorage( response.Item1 );
                         if ( openResponse.HasWarnings() || openResponse.HasErrors() ) {
                             var mostSevereMessage = openResponse.ValidationResult.MostSevere();
                             NewProjectCreationError = mostSevereMessage.DisplayMessage;

@@ -20,6 +20,7 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage
 
         private readonly IProjectService5 _projectFeatureService;
         private readonly IProjectOperations _vsProjectFeatureService;
+        private readonly ITextService _folderBrowseService;
 
         private TabMenuListItem _thisPcTabMenuItem;
         private TabMenuListItem _browseTabMenuItem;
@@ -57,11 +58,12 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage
         /// </summary>
         public NewProjectViewModel(DorveTo.Core.WPF.ViewModel.Contract.IViewModelObservables viewModelObservables,
             IDropboxService2 cloudStorageConnectionFeatureService, IProjectService5 projectFeatureService,
-            IProjectOperations vsProjectFeatureService, IProjectService projectTemplateFeatureService)
+            IProjectOperations vsProjectFeatureService, IProjectService projectTemplateFeatureService, ITextService folderBrowseService)
             : base(viewModelObservables, cloudStorageConnectionFeatureService)
         {
             _projectFeatureService = projectFeatureService;
             _vsProjectFeatureService = vsProjectFeatureService;
+            _folderBrowseService = folderBrowseService;
 
             projectTemplateFeatureService.ProjectNamesStream().Subscribe(UpdateSortedProjectTemplates);
             projectTemplateFeatureService.ActiveProjectChanges().Subscribe(SetActiveProjectTemplateId);
@@ -281,23 +283,12 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage
             set { _selectedBreadcrumbPath = value; }
         }
 
-        public string TeamDropboxProjectLocationPrefix
-        {
-            // Throws if TeamDropboxNewProjectLocationDirectoryInfo is null. The text is recomputed
-            // on every read.
-            get { return $"Team \"{TeamDropboxNewProjectLocationDirectoryInfo.TeamMemberEmail}\":"; }
-        }
+        /// <summary>Set with the team directory (NewProjectViewModel.2.cs): its root folder's name.</summary>
+        public string TeamDropboxProjectLocationPrefix { get; private set; }
 
-        public string PersonalDropboxProjectLocationPrefix
-        {
-            // Throws if PersonalDropboxNewProjectLocationDirectoryInfo is null.
-            get { return $"Personal \"{PersonalDropboxNewProjectLocationDirectoryInfo.TeamMemberEmail}\":"; }
-        }
+        public string PersonalDropboxProjectLocationPrefix { get; private set; }
 
-        public string RelativeProjectLocationForNewTeamDropboxProject
-        {
-            get { return $"{TeamDropboxProjectLocationPrefix}{TeamDropboxNewProjectLocationDirectoryInfo.DropboxPathRelativeToRootDirectory}"; }
-        }
+        public string RelativeProjectLocationForNewTeamDropboxProject { get; private set; }
 
         public PathStorageInfo ProjectLocationStorageInfo
         {
@@ -345,10 +336,7 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage
 
         public bool IsNewProjectSubViewVisible { get; set; }
 
-        public string RelativeProjectLocationForNewPersonalDropboxProject
-        {
-            get { return $"{PersonalDropboxProjectLocationPrefix}{PersonalDropboxNewProjectLocationDirectoryInfo.DropboxPathRelativeToRootDirectory}"; }
-        }
+        public string RelativeProjectLocationForNewPersonalDropboxProject { get; private set; }
 
         public DropboxDirectoryInfo TeamDropboxNewProjectLocationDirectoryInfo
         {
@@ -380,6 +368,21 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage
                     .BindProperty(this, x => x.IsCreateNewProjectButtonEnabled);
             }
         }
+
+        /// <summary>Lists the folders of the picked breadcrumb path (the drives for none).</summary>
+        [IgnoreAutoChangeNotification]
+        public ICommand PickBreadcrumbCommand => new RelayCommand2<string>(HandlePickedPath);
+
+        /// <summary>The browse tab's command: the folder chosen in the folder dialog becomes the location.</summary>
+        [IgnoreAutoChangeNotification]
+        public ICommand BrowseForNewProjectLocationCommand => new RelayCommand(async () =>
+        {
+            var pickedFolder = await _folderBrowseService.GetDefault();
+            if (!string.IsNullOrEmpty(pickedFolder))
+            {
+                HandlePickedPath(pickedFolder);
+            }
+        });
 
         #endregion Commands
 

@@ -431,7 +431,7 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage
 
         private async void ExecuteSaveProject()
         {
-            var response = await _projectFeatureService.SaveProject();
+            var response = await _projectFeatureService.SaveActiveProjectAsync();
 
             if (response.HasWarnings())
             {

@@ -264,7 +264,7 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
             CanOpenProjectFileFlag.SetState(false);
 
             // The open runs only after the backstage has closed, through the callback.
-            CloseBackstageAndDo(() => { _projectFeatureService.OpenRecentlyOpenedProject(new OpenRecentlyOpenedProjectMessage(this, projectInfo)); });
+            CloseBackstageAndDo(() => { _projectFeatureService.OpenFromStorage(Convert(projectInfo)); });
         }
         private bool CanOpenProject(ProjectInfo projectInfo)
         {
@@ -346,12 +346,7 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
                 return;
             }
 
-            var projectStorageInfo = new ProjectStorageInfo
-            {
-                LocalFileFullName = pathInfo.LocalPathFullName,
-                StorageFileRelativeToRootName = pathInfo.PathRelativeToStorageRootName,
-                ProjectStorageType = pathInfo.ProjectStorageType
-            };
+            var projectStorageInfo = new ProjectStorageInfo(pathInfo.LocalPathFullName, pathInfo.PathRelativeToStorageRootName, pathInfo.ProjectStorageType);
 
             // The storage info is built before this check, but nothing is opened unless the flag
             // is still set; the flag is then cleared to block a repeated open.
@@ -362,7 +357,7 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
 
             CanOpenProjectFileFlag.SetState(false);
 
-            CloseBackstageAndDo(() => { _projectFeatureService.OpenProject(new OpenProjectFromStorageMessage(this, projectStorageInfo)); });
+            CloseBackstageAndDo(() => { _projectFeatureService.OpenFromStorage(projectStorageInfo); });
         }
         private bool CanNavigatePath(PathStorageInfo pathInfo)
         {
@@ -445,15 +440,15 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
             switch (ProjectLocationStorageInfo.ProjectStorageType)
             {
                 case ProjectStorageType.Local:
-                    _projectBrowseDirectoryFeatureService.PickDirectory(ProjectLocationStorageInfo.LocalPathFullName);
+                    _projectBrowseDirectoryFeatureService.NavigateAsync(ProjectLocationStorageInfo.LocalPathFullName);
                     break;
 
                 case ProjectStorageType.DropboxPersonal:
-                    _projectBrowseDirectoryFeatureService.PickDirectory(DropboxAccountType.Personal, ProjectLocationStorageInfo.PathRelativeToStorageRootName);
+                    _projectBrowseDirectoryFeatureService.SetAccount(DropboxAccountType.Personal, ProjectLocationStorageInfo.PathRelativeToStorageRootName);
                     break;
 
                 case ProjectStorageType.DropboxTeam:
-                    _projectBrowseDirectoryFeatureService.PickDirectory(DropboxAccountType.Team, ProjectLocationStorageInfo.PathRelativeToStorageRootName);
+                    _projectBrowseDirectoryFeatureService.SetAccount(DropboxAccountType.Team, ProjectLocationStorageInfo.PathRelativeToStorageRootName);
                     break;
 
                 default:
@@ -463,12 +458,12 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
 
         private ProjectListViewModel CreateRecentProjectListViewModel()
         {
-            return new ProjectListViewModel(ConvertProjectInfosToProjectsListItems(AllRecentProjectInfos)); 
+            return new ProjectListViewModel(AllRecentProjectInfos.Select(ConvertProjectInfoToProjectsListItem)); 
         }
 
         private ProjectListViewModel CreateSharedWithMeProjectListViewModel()
         {
-            return new ProjectListViewModel(ConvertProjectInfosToProjectsListItems(SharedWithMeProjectInfos));
+            return new ProjectListViewModel(SharedWithMeProjectInfos.Select(ConvertProjectInfoToProjectsListItem));
         }
 
         private IReadOnlyList<ProjectInfo> GetAllRecentProjectInfos()

@@ -21,8 +21,8 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
         /// </summary>
         private bool _currentFolderIsDefault
         {
-            get { return cegc; }
-            set { cegc = value; }
+            get { return backingCurrentFolderIsDefault; }
+            set { backingCurrentFolderIsDefault = value; }
         }
 
         /// <summary>
@@ -31,38 +31,38 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
         /// </summary>
         private IReadOnlyList<ProjectInfo> LocalProjects
         {
-            get { return cegd; }
-            set { cegd = value; }
+            get { return _allRecentProjects; }
+            set { _allRecentProjects = value; }
         }
 
         private IReadOnlyList<ProjectInfo> TeamDropboxProjects
         {
-            get { return cege; }
-            set { cege = value; }
+            get { return _allSharedWithMeProjects; }
+            set { _allSharedWithMeProjects = value; }
         }
 
         private IReadOnlyList<ProjectInfo> PersonalDropboxProjects
         {
-            get { return cegf; }
-            set { cegf = value; }
+            get { return backingSharedWithMeProjectInfos; }
+            set { backingSharedWithMeProjectInfos = value; }
         }
 
         private bool IsLoadingProjects
         {
-            get { return cegg; }
-            set { cegg = value; }
+            get { return canOpenProjectFile; }
+            set { canOpenProjectFile = value; }
         }
 
         private bool IsConnecting
         {
-            get { return cegh; }
-            set { cegh = value; }
+            get { return showCloudProjects; }
+            set { showCloudProjects = value; }
         }
 
         private bool IsProjectSelected
         {
-            get { return cegi; }
-            set { cegi = value; }
+            get { return showRecentProjects; }
+            set { showRecentProjects = value; }
         }
 
         private bool IsBrowsing
@@ -77,20 +77,20 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
         /// </summary>
         private IObservable<bool> CanOpenStream
         {
-            get { return cegk; }
-            set { cegk = value; }
+            get { return openableProjectsObservable; }
+            set { openableProjectsObservable = value; }
         }
 
         private IObservable<ObservableBoolean> SelectionStream
         {
-            get { return cegl; }
-            set { cegl = value; }
+            get { return _cloudStorageConnectionInitializedObservable; }
+            set { _cloudStorageConnectionInitializedObservable = value; }
         }
 
         private OneShotLatch ProjectSource
         {
-            get { return cegm; }
-            set { cegm = value; }
+            get { return _canOpenProjectFileFlag; }
+            set { _canOpenProjectFileFlag = value; }
         }
 
         /// <summary>
@@ -99,20 +99,20 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
         /// </summary>
         private PathStorageInfo LocalBrowseStorage
         {
-            get { return cegn; }
-            set { cegn = value; }
+            get { return localProjectBrowseDirectory; }
+            set { localProjectBrowseDirectory = value; }
         }
 
         private PathStorageInfo TeamDropboxBrowseStorage
         {
-            get { return cego; }
-            set { cego = value; }
+            get { return backingTeamDropboxBrowseInfo; }
+            set { backingTeamDropboxBrowseInfo = value; }
         }
 
         private PathStorageInfo PersonalDropboxBrowseStorage
         {
-            get { return cegp; }
-            set { cegp = value; }
+            get { return personalDropboxProjectBrowseDirectory; }
+            set { personalDropboxProjectBrowseDirectory = value; }
         }
 
         private PathListViewModel PathList
@@ -123,20 +123,20 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
 
         private string SelectedProjectName
         {
-            get { return cegr; }
-            set { cegr = value; }
+            get { return _breadcrumbWarningMessage; }
+            set { _breadcrumbWarningMessage = value; }
         }
 
         private ProjectStorageType PathNavigationStorageKind
         {
-            get { return cegs; }
-            set { cegs = value; }
+            get { return _activePathNavigationProjectStorageType; }
+            set { _activePathNavigationProjectStorageType = value; }
         }
 
         private string SelectedFolderName
         {
-            get { return cegt; }
-            set { cegt = value; }
+            get { return backingStorageRootImageSourceUri; }
+            set { backingStorageRootImageSourceUri = value; }
         }
 
         /// <summary>
@@ -145,8 +145,8 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
         /// </summary>
         private string DefaultFolderName
         {
-            get { return cegu; }
-            set { cegu = value; }
+            get { return lastOpenedProjectPath; }
+            set { lastOpenedProjectPath = value; }
         }
 
         private IReadOnlyList<ProjectInfo> GetLocalProjects()

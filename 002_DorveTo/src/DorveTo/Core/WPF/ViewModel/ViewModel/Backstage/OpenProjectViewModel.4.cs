@@ -72,7 +72,7 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
 
                     CloseBackstageAndDo(async () =>
                     {
-                        var response = await _projectFeatureService.OpenProjectFile(selectedProjectFileFullName);
+                        var response = await _projectFeatureService.OpenFromPath(selectedProjectFileFullName);
                         
                         if (response.HasWarnings() || response.HasErrors())
                         {

@@ -54,6 +54,9 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
         private string backingStorageRootImageSourceUri;
         private string lastOpenedProjectPath;
 
+        private readonly Signal<IReadOnlyList<ProjectInfo>> _recentLocalProjectInfos;
+        private readonly Signal<OpenableDropboxProjectsDto> SelectedDropboxConnection;
+
         /// <summary>
         /// Follows the recent and the Dropbox projects; there are openable projects while the recent
         /// list holds one, and the cloud storage is ready at its first list of connections.
@@ -69,6 +72,8 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
 
             recentProjectSource.ObserveProjects().Subscribe(SetRecentLocalProjectInfos);
             recentProjectSource.ObserveOpenableDropboxProjects().Subscribe(SetDropboxProjectInfos);
+            _recentLocalProjectInfos = new Signal<IReadOnlyList<ProjectInfo>>(recentProjectSource.ObserveProjects());
+            SelectedDropboxConnection = new Signal<OpenableDropboxProjectsDto>(recentProjectSource.ObserveOpenableDropboxProjects());
             openableProjectsObservable = recentProjectSource.ObserveProjects().Select(projects => projects.Count > 0);
             _cloudStorageConnectionInitializedObservable = cloudStorageConnectionFeatureService.ObserveConnections()
                 .Select(connections => ObservableBoolean.Changed);
@@ -85,7 +90,32 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
 
         public IReadOnlyList<ProjectInfo> RecentDropboxProjectInfos { get; private set; }
 
-        public IReadOnlyList<ProjectInfo> SharedWithMeProjectInfos => backingSharedWithMeProjectInfos;
+        public IReadOnlyList<ProjectInfo> SharedWithMeProjectInfos
+        {
+            get => backingSharedWithMeProjectInfos;
+            private set => backingSharedWithMeProjectInfos = value;
+        }
+
+        /// <summary>The browse tab's command: opens the project file chosen in the file dialog.</summary>
+        [IgnoreAutoChangeNotification]
+        public ICommand BrowseAndOpenProjectFileCommand => GetBrowseAndOpenProjectFileCommand(_projectFeatureService.ReadProjectDescription);
+
+        /// <summary>Lists the folders and projects of the picked breadcrumb path (the drives for none).</summary>
+        [IgnoreAutoChangeNotification]
+        public ICommand PickBreadcrumbCommand => new RelayCommand2<string>(OnPathPicked);
+
+        public bool IsAllRecentProjectsSubViewVisible { get; private set; }
+
+        public bool IsSharedWithMeProjectsSubViewVisible { get; private set; }
+
+        public bool IsPathNavigationSubViewVisible { get; private set; }
+
+        /// <summary>The storage (this PC, team or personal Dropbox) whose folders the path navigation shows.</summary>
+        public ProjectStorageType ActivePathNavigationProjectStorageType
+        {
+            get => _activePathNavigationProjectStorageType;
+            private set => _activePathNavigationProjectStorageType = value;
+        }
 
         public IObservable<bool> HasOpenableProjectsObservable => openableProjectsObservable;
 
@@ -343,7 +373,7 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
             // project. A failed response is ignored here.
             projectsListItem.OnSelectCommand = new RelayCommand(async () =>
                 {
-                    var openResponse = await _projectFeatureService.OpenProjectFile(projectInfo);
+                    var openResponse = await _projectFeatureService.OpenFromStorage(Convert(projectInfo));
                     if (!openResponse.IsSuccess)
                     {
                         return;
@@ -359,9 +389,9 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
         {
             listItem.ProjectFullName =  projectInfo.DisplayName;
 
-            // Only Admin permission gets the open-folder icon. Every other permission value shows
+            // Only the owner permission gets the open-folder icon. Every other permission value shows
             // the shared-with-me icon.
-            var folderImage = projectInfo.Permission == ProjectPermission.Admin
+            var folderImage = projectInfo.Permission == AccessPermission.Owner
                 ? "tempfolderopen.png"
                 : "tempfoldersharedwithmeblue.png";
                     
@@ -390,10 +420,9 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
         {
             return new RelayCommand(async () =>
             {
-                // The file picker function is handed to the service, so choosing the file happens
-                // inside OpenProjectFile.
+                // The file is chosen first, then opened from its path.
                 var openResponse =
-                    await _projectFeatureService.OpenProjectFile(getSelectedProjectFileToOpenFunc);
+                    await _projectFeatureService.OpenFromPath(await getSelectedProjectFileToOpenFunc());
 
                 if (!openResponse.IsSuccess)
                 {
@@ -407,11 +436,7 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
         /// permission and sync state are not carried over.
         /// </summary>
         private static ProjectStorageInfo Convert(ProjectInfo projectInfo) =>
-            new ProjectStorageInfo
-            {
-                LocalFileFullName = projectInfo.LocalFileFullName, ProjectStorageType = projectInfo.ProjectStorageType,
-                StorageFileRelativeToRootName = projectInfo.StorageFileRelativeToRootName
-            };
+            new ProjectStorageInfo(projectInfo.LocalFileFullName, projectInfo.StorageFileRelativeToRootName, projectInfo.ProjectStorageType);
         
         /// <summary>
         /// ProjectLocationStorageInfo is set even when the directory cannot be listed. The view
@@ -456,20 +481,11 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
             if (!subFoldersAndFiles.HasWarnings() && !subFoldersAndFiles.HasErrors())
             {
                 var selectableFolders = subFoldersAndFiles.GetWarnings().Select(selectableFolder =>
-                        new PathListViewItem(
-                            FolderName: selectableFolder,
-                            IsIncludedInPathUsedAsProjectLocation: false,
-                            ProjectStorageType: projectStorageType,
-                            ObjectType: SelectablePathObjectType.Folder))
+                        ConvertDirectoryToPathListViewItem(selectableFolder, projectStorageType))
                     .ToList();
 
                 var selectablePaths = subFoldersAndFiles.GetErrors().Select(
-                        additionalItem =>
-                            new PathListViewItem(
-                                FolderName: additionalItem,
-                                IsIncludedInPathUsedAsProjectLocation: true,
-                                ProjectStorageType: projectStorageType,
-                                ObjectType: SelectablePathObjectType.File))
+                        additionalItem => ConvertFileToPathListViewItem(additionalItem, projectStorageType))
                     .ToList();
 
                 var selectableProjectsAndOtherOptions = Enumerable.Concat(

@@ -65,6 +65,16 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
         }
 
         /// <summary>
+        ///     An edit marks the settings dirty, to be saved when the settings close; values applied
+        ///     while the flag is closed (before and during the load) are not the user's edits.
+        /// </summary>
+        void HandleProxySettingsUpdated()
+        {
+            if (_mustPropagateChangesToService.IsClosed()) return;
+            _proxySettingsAreDirty = true;
+        }
+
+        /// <summary>
         ///     Populates the view from the stored proxy settings.
         /// </summary>
         async void InitializeViewModelAsync()
