@@ -7,7 +7,7 @@ using System.Linq;
 /// </summary>
 internal static class EnumerableExtensions
 {
-    public static bool Contains(IEnumerable<string> source, string value, StringComparison comparison)
+    public static bool Contains(this IEnumerable<string> source, string value, StringComparison comparison)
     {
         return source.Any(item => string.Equals(item, value, comparison));
     }

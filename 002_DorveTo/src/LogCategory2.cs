@@ -36,5 +36,8 @@ internal enum LogCategory2
     Valley,
     Ridge,
     Mountain,
-    Peak
+    Peak,
+    // The project's load states that ProjectContentPresenter reads from the current value.
+    Loaded,
+    Saved
 }

@@ -115,21 +115,21 @@ internal sealed class MaterialCatalog : IMaterialPalette, IMaterialNotifier
         // passed in.
         partialTPUMaterial = value ?? string.Empty;
         nameChanges.OnNext(value);
-        operationStateMachine.IssueQuery();
+        operationStateMachine.Flush();
     }
 
     void IMaterialPalette.SetColor(Color value)
     {
         noDataColor = value;
         noDataColorChanges.OnNext(value);
-        operationStateMachine.IssueQuery();
+        operationStateMachine.Flush();
     }
 
     void IMaterialPalette.SetSelected(bool value)
     {
         partialTPUEnabled = value;
         partialTPUEnabledChanges.OnNext(value);
-        operationStateMachine.IssueQuery();
+        operationStateMachine.Flush();
     }
 
     void IMaterialPalette.SetIndex(int? value)
@@ -226,7 +226,7 @@ internal sealed class MaterialCatalog : IMaterialPalette, IMaterialNotifier
         }
         pickerMaterial = materialId;
         materialSelectionChanges.OnNext(Tuple.Create(pickerMaterial, GetMaterialById(materialId)));
-        operationStateMachine.IssueQuery();
+        operationStateMachine.Flush();
     }
 
     /// <summary>
@@ -276,7 +276,7 @@ internal sealed class MaterialCatalog : IMaterialPalette, IMaterialNotifier
     {
         materials.Add(materialId, material);
         FireListChanged();
-        operationStateMachine.IssueQuery();
+        operationStateMachine.Flush();
         return () => CreateRemoveMaterialMachine(materialId, material);
     }
 
@@ -289,7 +289,7 @@ internal sealed class MaterialCatalog : IMaterialPalette, IMaterialNotifier
         materials.Remove(materialId);
         materialData.OnNext(Tuple.Create(materialId, (Material) null));
         FireListChanged();
-        operationStateMachine.IssueQuery();
+        operationStateMachine.Flush();
         return () => CreateAddMaterialMachine(materialId, material);
     }
 
@@ -310,7 +310,7 @@ internal sealed class MaterialCatalog : IMaterialPalette, IMaterialNotifier
         }
         materialData.OnNext(Tuple.Create(materialId, material));
         FireListChanged();
-        operationStateMachine.IssueQuery();
+        operationStateMachine.Flush();
         return () => CreateSetMaterialMachine(materialId, oldValue);
     }
 }

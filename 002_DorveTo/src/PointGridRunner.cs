@@ -292,7 +292,7 @@ internal sealed class PointGridRunner : IEnumValueProvider
         var affectedPoints = new List<Vector32>();
         await Task.Run(() =>
         {
-            OperationTracker.ahuf(async () =>
+            OperationTracker.RunOnCurrentThread(async () =>
             {
                 // The timer is restarted at the start, so the first batch goes out about one
                 // second after generation begins rather than at once.
@@ -330,7 +330,7 @@ internal sealed class PointGridRunner : IEnumValueProvider
         {
             await Task.Run(() =>
             {
-                OperationTracker.ahuf(async () =>
+                OperationTracker.RunOnCurrentThread(async () =>
                 {
                     RestartBatchTimer();
                     foreach (var eachItem in boundaryItems)
@@ -433,7 +433,7 @@ internal sealed class PointGridRunner : IEnumValueProvider
 
         await Task.Run(() =>
         {
-            OperationTracker.ahuf(async () =>
+            OperationTracker.RunOnCurrentThread(async () =>
             {
                 RestartBatchTimer();
                 await AddGridPointsAsync(gridPoints, affectedPoints);

@@ -547,7 +547,7 @@ internal sealed partial class ProjectService : IProjectService5, Cache2, IRecove
     {
         var diagnosticInfo = new DiagnosticInfo();
 
-        diagnosticInfo.SetMessage(await _textService.GetVersionTextAsync());
+        diagnosticInfo.SetMessage(await _textService.GetDefault());
 
         return diagnosticInfo;
     }
@@ -578,7 +578,7 @@ internal sealed partial class ProjectService : IProjectService5, Cache2, IRecove
 
         var initialFolderFullName = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
 
-        return _textService.SelectFileAsync(localFileDialogFilter, 1, initialFolderFullName);
+        return _textService.Describe(localFileDialogFilter, 1, initialFolderFullName);
     }
 
     [Async]
@@ -795,7 +795,7 @@ internal sealed partial class ProjectService : IProjectService5, Cache2, IRecove
     {
         var localFileDialogFilter = CreateLocalFileDialogFilter();
 
-        return _textService.SelectFileAsync(localFileDialogFilter, 1, initialFolderFullName);
+        return _textService.Describe(localFileDialogFilter, 1, initialFolderFullName);
     }
 
     /// <summary>
