@@ -138,6 +138,9 @@ internal sealed class RenderBufferSet : IIndexedCollection, System.IDisposable {
 internal sealed partial class IdentitySettingsStore : IdentitySettingsClient, IIdentityProvider {
     private DorveTo.Core.Dto.IdentitySetting.IdentitySettingRootDto currentSettings;
 
+    public IdentitySettingsStore() : base(LoadSecureString) {
+    }
+
     protected override string GetSettingsPath() {
         return PathProvider.GetCacheFilePath();
     }

@@ -76,7 +76,7 @@ internal sealed class LayerNameRegistry : IPositionProvider, IListSelection, IHo
     public IObservable<HorizontalCoordinateSystem> ObserveHorizontalSystem()
     {
         // A null compound system maps to a null horizontal system instead of throwing.
-        return m_documentModel.ObserveCompoundCoordinateSystem()
+        return m_documentModel.ForCoordinateSystemChanged()
                               .Select(a_compoundCs => (a_compoundCs == null) ? null : a_compoundCs.HorizontalCs);
     }
 

@@ -67,7 +67,7 @@ internal sealed class LayerStyleCoordinator
         // These subscriptions are never disposed, so this object lives as long as the source
         // streams do.
         drawingStateSource.GetProjectItemOperations().Subscribe(OnOperations);
-        documentModel.SettingsChanges().Subscribe(_ => RefreshAll());
+        documentModel.ForChanged().Subscribe(_ => RefreshAll());
         eventStreamProvider.ValueChanges().Subscribe(OnValueChanged);
         eventStreamProvider.StatusChanges().Subscribe(OnStatusChanged);
         eventStreamProvider.NameChanges().Subscribe(change => RefreshIndex(change.Item1));

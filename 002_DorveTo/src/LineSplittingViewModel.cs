@@ -91,7 +91,7 @@ internal sealed class LineSplittingViewModel : SurveyMapViewModelBase
 
         subscriptions.Add(new ObservableSubscription<Measurement2?>(selectionState.SelectedJnaStream(), r => OnSelectionChanged()));
 
-        subscriptions.Add(new ObservableSubscription<ObservableBoolean>(changeTracker.__n0b65c2d13f482362b36fef82()
+        subscriptions.Add(new ObservableSubscription<ObservableBoolean>(changeTracker.ObserveChanges()
             .Where(IsAffectingLine)
             .Select(a => ObservableBoolean.Default), s => OnLineChanged()));
 

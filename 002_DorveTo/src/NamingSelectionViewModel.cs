@@ -114,7 +114,7 @@ internal sealed class NamingSelectionViewModel : INamingSelectionService
         {
             // Wraps the whole batch of label writes in one blocked scope so the list's repeat
             // handling sees it as a single operation; the scope ends when the method returns.
-            using var _ = _loadedProjectSynchronizationRepeatLimiter.BlockRepetitiveOperation();
+            using var _ = _loadedProjectSynchronizationRepeatLimiter.DeferChanges();
 
 
             // Every selected item gets the same label, the active kind's descriptor, whatever kind
@@ -131,7 +131,7 @@ internal sealed class NamingSelectionViewModel : INamingSelectionService
     {
         if (_projectItemType != null)
         {
-            using var _ = _loadedProjectSynchronizationRepeatLimiter.BlockRepetitiveOperation();
+            using var _ = _loadedProjectSynchronizationRepeatLimiter.DeferChanges();
             foreach (var selectedItem in GetSelectedItems().Select(item => item.SelectedItem))
             {
                 // The order depends only on the active kind, so each selected item receives the

@@ -18,7 +18,7 @@ internal sealed class ObservableFilterSource : IDrawingStateSource
     private readonly IObservable<IReadOnlyList<IVersionedItem>> versionedItems;
 
     /// <summary>
-    /// Calls GetItems once per kind. Whether those calls share one underlying subscription depends
+    /// Calls ObserveChanges once per kind. Whether those calls share one underlying subscription depends
     /// on what the source returns.
     /// </summary>
     public ObservableFilterSource(IObservableList source)
@@ -26,15 +26,15 @@ internal sealed class ObservableFilterSource : IDrawingStateSource
         // OfType skips nulls and items of other kinds, so an emission with no matching items
         // yields an empty list rather than no emission. ToList takes a snapshot, so later changes
         // to the incoming sequence do not reach an emitted list.
-        propertyDescriptors = source.GetItems().Select(m => m.OfType<IPropertyDescriptor>().ToList());
+        propertyDescriptors = source.ObserveChanges().Select(m => m.OfType<IPropertyDescriptor>().ToList());
 
-        projectItemOperations = source.GetItems().Select(m => m.OfType<IProjectItemOperation>().ToList());
+        projectItemOperations = source.ObserveChanges().Select(m => m.OfType<IProjectItemOperation>().ToList());
 
-        groupItems = source.GetItems().Select(m => m.OfType<IGroupItem>().ToList());
+        groupItems = source.ObserveChanges().Select(m => m.OfType<IGroupItem>().ToList());
 
-        itemHandles = source.GetItems().Select(m => m.OfType<IItemHandle>().ToList());
+        itemHandles = source.ObserveChanges().Select(m => m.OfType<IItemHandle>().ToList());
 
-        versionedItems = source.GetItems().Select(m => m.OfType<IVersionedItem>().ToList());
+        versionedItems = source.ObserveChanges().Select(m => m.OfType<IVersionedItem>().ToList());
     }
 
     /// <summary>

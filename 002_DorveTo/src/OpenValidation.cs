@@ -3,12 +3,12 @@ using DorveTo.Core.Common.Toolkit.Validation;
 internal sealed class OpenValidation
 {
     private readonly ValidationMessage validationMessage;
-    private readonly bool isValid;
+    private readonly bool isCanceled;
 
-    public OpenValidation(ValidationMessage validationMessage, bool isValid)
+    public OpenValidation(ValidationMessage validationMessage, bool isCanceled)
     {
         this.validationMessage = validationMessage;
-        this.isValid = isValid;
+        this.isCanceled = isCanceled;
     }
 
     public static OpenValidation Empty()
@@ -24,8 +24,8 @@ internal sealed class OpenValidation
         }
     }
 
-    public bool IsValid()
+    public bool GetIsCanceled()
     {
-        return this.isValid;
+        return this.isCanceled;
     }
 }

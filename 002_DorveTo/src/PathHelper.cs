@@ -41,6 +41,29 @@ internal static class PathHelper
     }
 
     /// <summary>
+    /// True when a file can be written in the folder: a probe file is made there and deleted on
+    /// close. A missing or read-only folder gives false.
+    /// </summary>
+    public static bool IsAccessGranted(string folder)
+    {
+        try
+        {
+            using (File.Create(Path.Combine(folder, Path.GetRandomFileName()), 1, FileOptions.DeleteOnClose))
+            {
+            }
+            return true;
+        }
+        catch (UnauthorizedAccessException)
+        {
+            return false;
+        }
+        catch (IOException)
+        {
+            return false;
+        }
+    }
+
+    /// <summary>
     /// Creates the folder when it does not exist yet, and gives back its path.
     /// </summary>
     public static string EnsureFolder(string path)

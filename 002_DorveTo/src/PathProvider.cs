@@ -18,4 +18,13 @@ internal static class PathProvider
         string folder = PathHelper.EnsureFolder(Path.Combine(AppPaths.GetCommonDataPath(), StringResolver.ResolveString(-1973039175)));
         return Path.Combine(folder, SettingsMigrator.GetSettingsFileName());
     }
+
+    /// <summary>
+    /// The folder of the per-user files that the identity settings keep: the user's data folder,
+    /// since those settings belong to one user and not to the machine.
+    /// </summary>
+    public static string GetCacheFilePath()
+    {
+        return AppPaths.GetDataPath();
+    }
 }

@@ -421,7 +421,7 @@ internal sealed class PointGridRunner : IEnumValueProvider
             {
                 foreach (var eachPoint in points)
                 {
-                    var point = measurementSource.__nb9a27214a8c64093afac722e(eachPoint.X, eachPoint.Y);
+                    var point = measurementSource.GetCoordinateWithValue(eachPoint.X, eachPoint.Y);
                     await AddPointAsync(point, pendingPoints, setNewPoints);
                     processedPoints++;
                     // Progress here is the fraction of grid points processed. For example, 250 of

@@ -185,7 +185,7 @@ internal sealed class ProjectStateProvider
 
         // Profile, water and stockpile rules are split out into their own fields and removed from
         // the lookup. The indexers throw if any of the three is missing.
-        var namingInfo = _namingSettings.GetNamingInfos();
+        var namingInfo = _namingSettings.GetAllNamingInfo();
         var profileNamingInfo = namingInfo[ ProjectItemType.Profile ];
         namingInfo.Remove( ProjectItemType.Profile );
         var waterNamingInfo = namingInfo[ ProjectItemType.Water ];

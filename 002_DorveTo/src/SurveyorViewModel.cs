@@ -50,7 +50,7 @@ internal sealed class SurveyorViewModel : IGraphicsSettingsStore
     [AutoPerfCallback]
     Task IGraphicsSettingsStore.Reset()
     {
-        _commands.Reset();
+        _commands.ResetAsync();
         return Task.CompletedTask;
     }
 

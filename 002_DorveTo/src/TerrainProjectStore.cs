@@ -96,7 +96,7 @@ internal sealed class TerrainProjectStore : IProjectOperationsService
 
 		// Both files are checked before any copying, so rejected input never lands in the project
 		// folder.
-		if (!_documentModel.IsElevationInBounds(elevationFile) || !_documentModel.IsImageInBounds(imageFile))
+		if (!_documentModel.CanIncludeElevation(elevationFile) || !_documentModel.CanIncludeRaster(imageFile))
 		{
 			await _toastPresenter.ShowToastAsync(ToastNotificationType.Failure, MessageResources.CouldNotAddTerrainsBounds_WarningMessage);
 			return new OpenResponse();
