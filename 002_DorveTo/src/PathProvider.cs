@@ -20,8 +20,7 @@ internal static class PathProvider
     }
 
     /// <summary>
-    /// The folder of the per-user files that the identity settings keep: the user's data folder,
-    /// since those settings belong to one user and not to the machine.
+    /// The folder of the per-user identity settings: the user's data folder, made when missing.
     /// </summary>
     public static string GetCacheFilePath()
     {
