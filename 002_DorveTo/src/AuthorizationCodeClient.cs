@@ -19,11 +19,11 @@ internal sealed class AuthorizationCodeClient : IEndpointClient
     public async Task<AuthResult> ExchangeAsync(Uri redirectUri, Uri expectedUri,
         RenderSession context, CancellationToken cancellationToken)
     {
-        context.GetStateStore().LogInfo(StringResolver.ResolveString(-1973357489));
+        context.GetStateStore().Info(StringResolver.ResolveString(-1973357489));
 
         try
         {
-            context.GetStateStore().LogDetails(ExceptionFormatter.Format(redirectUri, expectedUri),
+            context.GetStateStore().InfoDetail(ExceptionFormatter.Format(redirectUri, expectedUri),
                 StringResolver.ResolveString(-1973357563));
 
             var url = await _uriResolver.ResolveUriAsync(redirectUri, expectedUri, cancellationToken)
@@ -42,7 +42,7 @@ internal sealed class AuthorizationCodeClient : IEndpointClient
             if (url.Authority.Equals(expectedUri.Authority, StringComparison.OrdinalIgnoreCase)
                 && url.AbsolutePath.Equals(expectedUri.AbsolutePath))
             {
-                context.GetStateStore().LogInfo(StringResolver.ResolveString(-1973357137));
+                context.GetStateStore().Info(StringResolver.ResolveString(-1973357137));
 
                 return AuthResult.ParseUri(url.OriginalString);
             }
@@ -54,13 +54,13 @@ internal sealed class AuthorizationCodeClient : IEndpointClient
         {
             // Cancellation becomes a user-cancel result instead of an exception. Any other failure
             // is logged and rethrown unchanged.
-            context.GetStateStore().LogInfo(StringResolver.ResolveString(-1973357281));
+            context.GetStateStore().Info(StringResolver.ResolveString(-1973357281));
 
             return AuthResult.Create(ResultCode2.UserCancel);
         }
         catch (Exception e)
         {
-            context.GetStateStore().LogError(e, StringResolver.ResolveString(-1973356841));
+            context.GetStateStore().Error(StringResolver.ResolveString(-1973356841) + Environment.NewLine + ExceptionFormatter.Format(e));
             throw;
         }
     }

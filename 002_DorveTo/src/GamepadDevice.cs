@@ -48,10 +48,10 @@ internal sealed partial class GamepadDevice : IIndexedLookup, IDisposable
             result.SetAxis( 1, (short)Math.Min( short.MaxValue, -rawState.Gamepad.ThumbLeftY ) );
             // The trigger's byte range 0..255 is passed to Remap with the full short range as the
             // target, so the trigger can be stored in the same slot type as the sticks.
-            result.SetAxis( 2, (short)MathHelper.Remap( rawState.Gamepad.LeftTrigger, 0, 255, short.MinValue, short.MaxValue ) );
+            result.SetAxis( 2, (short)MathHelper.Interpolate( rawState.Gamepad.LeftTrigger, 0, 255, short.MinValue, short.MaxValue ) );
             result.SetAxis( 3, rawState.Gamepad.ThumbRightX );
             result.SetAxis( 4, (short)Math.Min( short.MaxValue, -rawState.Gamepad.ThumbRightY ) );
-            result.SetAxis( 5, (short)MathHelper.Remap( rawState.Gamepad.RightTrigger, 0, 255, short.MinValue, short.MaxValue ) );
+            result.SetAxis( 5, (short)MathHelper.Interpolate( rawState.Gamepad.RightTrigger, 0, 255, short.MinValue, short.MaxValue ) );
 
             result.SetButton( 0, (rawState.Gamepad.Buttons & GamepadButtons.A) != 0 ); //0
             result.SetButton( 1, (rawState.Gamepad.Buttons & GamepadButtons.B) != 0 );

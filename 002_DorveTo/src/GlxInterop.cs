@@ -86,9 +86,9 @@ internal sealed class GlxInterop : NativeLoaderBase
     /// </summary>
     internal GlxInterop()
     {
-        EntryPoints = s_entryPoints;
-        EntryPointNames = s_entryPointNames;
-        EntryPointNameOffsets = s_entryPointNameOffsets;
+        addresses = s_entryPoints;
+        buffer = s_entryPointNames;
+        indices = s_entryPointNameOffsets;
 
         // s_entryPointNames is a run of NUL-terminated names. Each terminator records where the
         // name just ended began. For "ab\0c\0" this gives offsets 0 and 3.
@@ -108,7 +108,7 @@ internal sealed class GlxInterop : NativeLoaderBase
     /// <summary>
     /// All instances lock on one shared object while resolving entry points.
     /// </summary>
-    protected override object GetSyncRoot()
+    protected override object GetNativeObject()
     {
         return s_syncRoot;
     }
@@ -116,9 +116,17 @@ internal sealed class GlxInterop : NativeLoaderBase
     /// <summary>
     /// Entry points are resolved through glXGetProcAddressARB.
     /// </summary>
-    protected override IntPtr ResolveProcAddress(string name)
+    protected override IntPtr ToNativeString(string name)
     {
         return ProcAddressNative.GetProcAddressArb(name);
+    }
+
+    /// <summary>
+    /// The entry point table is static and shared, so an instance has nothing native of its own
+    /// to release.
+    /// </summary>
+    internal override void DisposeNative()
+    {
     }
 
     internal static bool HasExtension(string extension)

@@ -259,7 +259,7 @@ internal sealed class ImportPreprocessor2 : IGroupProcessor
         }
         else if (settings.ManuallySelectedMeasurementSystem.HasValue)
         {
-            coordinateSystem = coordinateSystemService.GetByMeasurementSystem(settings.ManuallySelectedMeasurementSystem.Value);
+            coordinateSystem = coordinateSystemService.GetDefaultHorizontalSystemFor(settings.ManuallySelectedMeasurementSystem.Value);
         }
         if (coordinateSystem == null)
         {

@@ -114,7 +114,7 @@ internal sealed partial class IpcMessageHandler : IIpcHandler
 
         if (methodName == StringResolver.ResolveString(-1973054146))
         {
-            return ReturnServiceIdentifiers(message);
+            return GetServiceIdentifiers().Result;
         }
 
         if (methodName == StringResolver.ResolveString(-1973053877))
@@ -240,6 +240,15 @@ internal sealed partial class IpcMessageHandler : IIpcHandler
         return VoidSuccessIpcResult();
     }
 
+    /// <summary>
+    /// Saves the open project on the scheduler; the request parameters are ignored.
+    /// </summary>
+    private IpcResult SaveProject(Dictionary<string, string> arg)
+    {
+        SchedulerBridge.ScheduleTaskFunc(this.SaveProjectAsync);
+        return VoidSuccessIpcResult();
+    }
+
     private IpcResult Resume(Dictionary<string, string> arg)
     {
         SchedulerBridge.ScheduleTaskFunc(this.ResumeAsync);
@@ -262,6 +271,11 @@ internal sealed partial class IpcMessageHandler : IIpcHandler
             ErrorMessage = null,
             ReturnValues = new Dictionary<string, string>()
         };
+    }
+
+    private async Task SaveProjectAsync()
+    {
+        await this._projectCache.SaveCurrentProjectAsync();
     }
 
     private Task ClearSessionAsync()

@@ -112,4 +112,32 @@ internal static class JsonTypeHelper
 
         return targetType.GetMember(member.Name, member.MemberType, flags).SingleOrDefault();
     }
+    /// <summary>
+    /// Splits an assembly-qualified type name ("Type[[Arg, ArgAssembly]], Assembly") at its first
+    /// comma outside the brackets: the assembly name (null when there is none) and the type name.
+    /// </summary>
+    public static Pair<string, string> SplitTypeNameWithAssembly(string qualifiedTypeName)
+    {
+        int depth = 0;
+        for (int i = 0; i < qualifiedTypeName.Length; i++)
+        {
+            switch (qualifiedTypeName[i])
+            {
+                case '[':
+                    depth++;
+                    break;
+                case ']':
+                    depth--;
+                    break;
+                case ',':
+                    if (depth == 0)
+                    {
+                        return new Pair<string, string>(qualifiedTypeName.Substring(i + 1).Trim(), qualifiedTypeName.Substring(0, i).Trim());
+                    }
+                    break;
+            }
+        }
+
+        return new Pair<string, string>(null, qualifiedTypeName.Trim());
+    }
 }

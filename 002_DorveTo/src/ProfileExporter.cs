@@ -231,7 +231,7 @@ internal sealed partial class ProfileExporter : IExportService
             }
             else
             {
-                var label = LabelHelper.GetLabel(layer).Replace('#', '_');
+                var label = LabelHelper.GetDisplayName(layer).Replace('#', '_');
                 filePath = string.Concat(filePathWithoutExtension, StringResolver.ResolveString(-1973312676), label, extension);
                 filePath = FileUtilities.GetUniqueFilePath(filePath, Array.Empty<string>());
             }

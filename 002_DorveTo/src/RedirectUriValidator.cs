@@ -8,7 +8,7 @@ internal sealed class RedirectUriValidator
   {
     if (url == null)
     {
-      throw new MsalClientException(MsalError.InvalidParameter, "url is null");
+      throw new MsalClientException(MsalError.NoRedirectUri, "url is null");
     }
 
     // Any URL that has a fragment is rejected here, whatever allowFragment is set to.
@@ -25,7 +25,7 @@ internal sealed class RedirectUriValidator
         {
           throw new MsalClientException(
             MsalError.NonHttpsRedirectNotSupported,
-            string.Format(CultureInfo.InvariantCulture, MsalErrorMessage.NonHttpsRedirectNotSupported, Uri.UriSchemeHttp));
+            string.Format(CultureInfo.InvariantCulture, "A redirect URI with the {0} scheme is not supported; use https.", Uri.UriSchemeHttp));
         }
       }
     }
@@ -51,7 +51,7 @@ internal sealed class RedirectUriValidator
     // Any URI that matches neither form throws, and the message lists both forms that are
     // accepted.
     throw new MsalClientException(
-      MsalError.RedirectUriContainsAuthority,
+      MsalError.RedirectUriValidationFailed,
       "Redirect URI was expected to start with '" + baseUriForAndroidBroker + expectedAuthority_APP_ID + "/' or end with '" + expectedAuthority_APP_ID + "'.");
   }
 }

@@ -111,7 +111,7 @@ internal sealed class StaThreadHost : IUnhandledExceptionRelay, IUnhandledExcept
             // exist, so scheduling calls made after the wait see non-null values.
             args.GetWaitHandle().Set();
 
-            pumpMessager.CreatePumpWindow(mainWindowHandle);
+            pumpMessager.Write(mainWindowHandle);
 
             while (!cancellationToken.IsCancellationRequested)
             {
@@ -139,7 +139,7 @@ internal sealed class StaThreadHost : IUnhandledExceptionRelay, IUnhandledExcept
 
             // The pump window is stopped only after the loop ends, on the same thread that created
             // it.
-            await pumpMessager.StopAsync();
+            await pumpMessager.FlushAsync();
         });
     }
 

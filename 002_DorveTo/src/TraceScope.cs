@@ -9,7 +9,7 @@ using System.Text;
 internal struct TraceScope : IDisposable
 {
     private static readonly object SyncRoot = new object();
-    private static readonly Dictionary<Factories, List<TraceEntry>> Traces = new Dictionary<Factories, List<TraceEntry>>();
+    private static readonly Dictionary<Factories, List<ResultCode3>> Traces = new Dictionary<Factories, List<ResultCode3>>();
 
     private readonly Factories m_factories;
 
@@ -26,7 +26,7 @@ internal struct TraceScope : IDisposable
         {
             if (!Traces.ContainsKey(m_factories))
             {
-                Traces.Add(m_factories, new List<TraceEntry>());
+                Traces.Add(m_factories, new List<ResultCode3>());
             }
         }
     }
@@ -39,7 +39,7 @@ internal struct TraceScope : IDisposable
             return;
         }
 
-        while (ExportCheck.PopEntry() != TraceEntry.None)
+        while (GlApi.GetError() != ResultCode3.NoError)
         {
         }
     }
@@ -52,23 +52,23 @@ internal struct TraceScope : IDisposable
             return;
         }
 
-        List<TraceEntry> entries = Traces[m_factories];
+        List<ResultCode3> entries = Traces[m_factories];
         entries.Clear();
 
-        TraceEntry entry;
+        ResultCode3 entry;
         do
         {
-            entry = ExportCheck.PopEntry();
+            entry = GlApi.GetError();
             entries.Add(entry);
         }
-        while (entry != TraceEntry.None);
+        while (entry != ResultCode3.NoError);
 
         if (entries.Count != 1)
         {
             var builder = new StringBuilder();
-            foreach (TraceEntry item in entries)
+            foreach (ResultCode3 item in entries)
             {
-                if (item == TraceEntry.None)
+                if (item == ResultCode3.NoError)
                 {
                     break;
                 }

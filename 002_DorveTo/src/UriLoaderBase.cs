@@ -94,7 +94,7 @@ internal abstract class UriLoaderBase : IEndpointClient
         // The request address is rebuilt with extra query data before any loading starts, so every
         // branch below uses the modified address.
         UriBuilder builder = new UriBuilder(address);
-        lti.brcz(builder, StringResolver.ResolveString(-1973406719), StringResolver.ResolveString(-1973406691));
+        UriBuilderExtensions.SetQueryParameter(builder, StringResolver.ResolveString(-1973406719), StringResolver.ResolveString(-1973406691));
         address = builder.Uri;
 
         Action load = () => result = PrepareAndLoad(address, emitter);
@@ -145,7 +145,7 @@ internal abstract class UriLoaderBase : IEndpointClient
                     // The failure goes to the session's state store before the innermost exception
                     // is unwrapped and rethrown, so callers see the real error rather than the
                     // AggregateException wrapper.
-                    renderSession.GetStateStore().__n8e725b9dcc0932f30b3cdb01(ex.InnerException);
+                    renderSession.GetStateStore().Error(ExceptionFormatter.Format(ex.InnerException));
                     Exception inner = ex.InnerExceptions[0];
                     if (inner is AggregateException)
                     {
