@@ -38,6 +38,13 @@ internal sealed partial class ConcurrentSet<T0> : IReadOnlyCollection<T0>, IEnum
         Init(enumerable);
     }
 
+    /// <summary>
+    /// One lock stripe per processor and 31 buckets; the lock array grows with the table.
+    /// </summary>
+    public ConcurrentSet(IEqualityComparer<T0> comparer) : this(Environment.ProcessorCount, 31, true, comparer)
+    {
+    }
+
     private ConcurrentSet(int numStripes, int capacity, bool isLocking, IEqualityComparer<T0> comparer)
     {
         if (numStripes < 1)

@@ -729,7 +729,7 @@ internal sealed class ContourFinder : IMovementRunner
         }
 
         ElevationGrid grid = source.GetSampleBlock(bounds, columns, rows);
-        float[,] values = grid.GetValues();
+        float[,] values = grid.GetHeights();
 
         for (int column = 0; column < columns; column++)
         {
@@ -749,7 +749,7 @@ internal sealed class ContourFinder : IMovementRunner
                     // measured.
                     if (z == grid.GetNoDataValue())
                     {
-                        z = grid.GetFillValue();
+                        z = grid.NotAssignedSurface();
                     }
 
                     Vector32 sample = new Vector32(x, y, z);
@@ -772,8 +772,8 @@ internal sealed class ContourFinder : IMovementRunner
 
         // The chosen locations are sampled again from the source to get the elevation used for
         // insertion, instead of the block's float value.
-        maxPoint = source.SampleAt(GeometryHelper.ToPoint2D(maxPoint));
-        minPoint = source.SampleAt(GeometryHelper.ToPoint2D(minPoint));
+        maxPoint = source.GetCoordinateWithValue(GeometryHelper.ToPoint2D(maxPoint));
+        minPoint = source.GetCoordinateWithValue(GeometryHelper.ToPoint2D(minPoint));
         return (maxPoint, maxDeviation, minPoint, minDeviation);
     }
 
@@ -807,7 +807,7 @@ internal sealed class ContourFinder : IMovementRunner
             {
                 if (TriangleGeometry.InterpolateZStrict(projection, new Point2D(x, y)).HasValue)
                 {
-                    Vector32 sample = source.SampleAt(x, y);
+                    Vector32 sample = source.GetCoordinateWithValue(x, y);
                     // The deviation is signed along the face normal, so positive and negative
                     // extremes are tracked separately.
                     double deviation = TriangleGeometry.DistanceAlongNormal(projection, sample);

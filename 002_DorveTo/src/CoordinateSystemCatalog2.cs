@@ -379,14 +379,14 @@ internal sealed partial class CoordinateSystemCatalog2 : ICoordinateSystemServic
         {
             // Returning false rather than throwing lets callers treat a missing transformation as
             // simply out of tolerance.
-            if (!transformToDestination.IsValid())
+            if (!transformToDestination.IsAvailable())
             {
                 // no transformation available -- not an error
                 return false;
             }
             using (IMeasurementSession transformToSource = GetCompoundCoordinateSystemTransform(destinationCoordinateSystem, sourceCoordinateSystem))
             {
-                if (!transformToSource.IsValid())
+                if (!transformToSource.IsAvailable())
                 {
                     return false;
                 }
@@ -927,6 +927,28 @@ internal sealed partial class CoordinateSystemCatalog2 : ICoordinateSystemServic
         return ConvertGeographic84ToGeodetic(geocentric, systemTypeEnum, sevenParameterTransformation);
     }
     
+    /// <summary>
+    /// A WGS 84 geographic point (longitude and latitude in degrees, ellipsoidal height in metres)
+    /// as earth-centred X, Y, Z in metres, the frame the seven-parameter transformation works in.
+    /// </summary>
+    private static Vector32 Geographic84ToGeodetic(Vector32 geographic84)
+    {
+        const double semiMajorAxis = 6378137d;
+        const double flattening = 1d / 298.257223563d;
+        double eccentricitySquared = flattening * (2d - flattening);
+
+        double longitude = geographic84.X * Math.PI / 180d;
+        double latitude = geographic84.Y * Math.PI / 180d;
+        double sinLatitude = Math.Sin(latitude);
+        double primeVerticalRadius = semiMajorAxis / Math.Sqrt(1d - eccentricitySquared * sinLatitude * sinLatitude);
+
+        double distanceFromAxis = (primeVerticalRadius + geographic84.Z) * Math.Cos(latitude);
+        return new Vector32(
+            distanceFromAxis * Math.Cos(longitude),
+            distanceFromAxis * Math.Sin(longitude),
+            (primeVerticalRadius * (1d - eccentricitySquared) + geographic84.Z) * sinLatitude);
+    }
+
     #endregion Matrix math
 
     private static Tuple<CoordinateSystemAxisX, CoordinateSystemAxisY> GetAxisPair(ref AxisOrientationPair value)

@@ -28,6 +28,13 @@ internal sealed partial class CubicSpline2
     #endregion
 
     #region constructors
+    /// <summary>
+    /// An unfitted spline: FitAndEvaluate fits it before evaluating.
+    /// </summary>
+    public CubicSpline2()
+    {
+    }
+
     public CubicSpline2(double[] x, double[] y, double leftVal = double.NaN,
         double rightVal = double.NaN, bool verbose = false)
     {

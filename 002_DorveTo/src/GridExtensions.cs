@@ -70,18 +70,18 @@ internal static class GridExtensions
 	public static Point2D ToGridPoint(this ElevationGrid data, double x, double y)
 	{
 		// The row position is derived from y and the column position from x, and both use the
-		// column count minus one.
+		// column count.
 		return new Point2D(data.SampleRow(y), data.SampleColumn(x));
 	}
 
 	public static double SampleRow(this ElevationGrid data, double value)
 	{
-		return TileGridMath.ColumnToLongitude(data.Bounds(), data.GetColumnCount() - 1, value);
+		return TileGridMath.ColumnToLongitude(data.Bounds(), data.GetColumnCount(), value);
 	}
 
 	public static double SampleColumn(this ElevationGrid data, double value)
 	{
-		return TileGridMath.RowToLatitude(data.Bounds(), data.GetColumnCount() - 1, value);
+		return TileGridMath.RowToLatitude(data.Bounds(), data.GetColumnCount(), value);
 	}
 
 	public static int GetRowCount(this ElevationGrid data)

@@ -38,8 +38,8 @@ internal sealed class RouteSurveyor : ITolerancePolicy
     /// </summary>
     private static System.Tuple<Point2D, ContourCell> FindMarchStart(ElevationGrid grid, IMeasurementSource march, double marchInterval)
     {
-        var rowLen = grid.GetValues().GetLength(0);
-        var colLen = grid.GetValues().GetLength(1);
+        var rowLen = grid.GetHeights().GetLength(0);
+        var colLen = grid.GetHeights().GetLength(1);
         var colCount = colLen - 1;
         var rowCount = rowLen - 1;
 

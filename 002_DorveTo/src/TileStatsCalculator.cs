@@ -56,7 +56,7 @@ internal sealed class TileStatsCalculator : IFileDownloader {
                         double pointX = GridExtensions.SampleRow(grid, col);
                         Point2D point = new Point2D(pointX, pointY);
                         if (index.Contains(point)) {
-                            float value = grid.GetValues()[row, col];
+                            float value = grid.GetHeights()[row, col];
                             // This is an exact float comparison, so only the grid's own NoData
                             // value is skipped.
                             if (value != grid.GetNoDataValue()) {
@@ -150,7 +150,7 @@ internal sealed class TileStatsCalculator : IFileDownloader {
                         Point2D point = new Point2D(pointX, pointY);
                         if (index.Contains(point)) {
                             float firstValue = GridExtensions.ValueAt(firstGrid, row, col);
-                            float secondValue = secondGrid.GetValues()[row, col];
+                            float secondValue = secondGrid.GetHeights()[row, col];
                             // A NoData sample in the second surface takes the first grid's
                             // fallback value, so every point inside the polygon contributes.
                             if (secondValue == secondGrid.GetNoDataValue()) {

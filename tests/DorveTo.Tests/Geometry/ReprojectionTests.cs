@@ -56,5 +56,19 @@ namespace DorveTo.Tests.Geometry
                 Assert.Equal(new Vector32(12d, 34d, 5d), session.Convert(new Vector32(12d, 34d, 5d)));
             }
         }
+
+        [Fact]
+        public void AnUnknownSystemGivesNoTransform()
+        {
+            var unknown = new CompoundCoordinateSystem(
+                new HorizontalCoordinateSystem("PROJCS[\"nowhere\"]", MeasurementSystem.Metric, 0, HorizontalCoordinateSystemType.Projected,
+                    "Unknown", null, null, CoordinateSystemAxisX.Easting, CoordinateSystemAxisY.Northing),
+                null);
+            using (var transformer = new CoordinateSystemTransformer(unknown, System(32633, HorizontalCoordinateSystemType.Projected)))
+            {
+                // The failure is logged, not thrown: the session says it cannot convert.
+                Assert.False(((IMeasurementSession)transformer).IsAvailable());
+            }
+        }
     }
 }

@@ -2,6 +2,7 @@
 
 namespace DorveTo.Core.Engine.Logic.Impl.UserSetting
 {
+    using System;
     using DorveTo.Core.Common.Domain.Drawing;
     using DorveTo.Core.Common.Toolkit.Color;
 
@@ -130,6 +131,34 @@ namespace DorveTo.Core.Engine.Logic.Impl.UserSetting
         public TextSize TextSize { get; private set; }
 
         #endregion
+
+        /// <summary>
+        /// Each style value follows its stored setting, and takes its default until one is stored.
+        /// </summary>
+        public DrawingStylingSettingService(EventBus identitySettingService)
+        {
+            this._identitySettingService = identitySettingService;
+            this.ContourInterval = _defaultContourInterval;
+
+            identitySettingService.Cache(DrawingSettingKey.PointSymbolColor, _defaultPointSymbolColor).Subscribe(CreateNewPointSymbolColor);
+            identitySettingService.Cache(DrawingSettingKey.PointSymbolShape, _defaultPointSymbolShape).Subscribe(CreateNewPointSymbolShape);
+            identitySettingService.Cache(DrawingSettingKey.PointSymbolSize, _defaultPointSymbolSize).Subscribe(CreateNewPointSymbolSize);
+            identitySettingService.Cache(DrawingSettingKey.PolylineColor, _defaultPolylineColor).Subscribe(CreateNewPolylineColor);
+            identitySettingService.Cache(DrawingSettingKey.PolylineThickness, _defaultPolylineThickness).Subscribe(CreateNewPolylineThickness);
+            identitySettingService.Cache(DrawingSettingKey.TemporaryVertexColor, _defaultTemporaryVertexColor).Subscribe(CreateNewTemporaryVertexColor);
+            identitySettingService.Cache(DrawingSettingKey.TemporaryLineSegmentColor, _defaultTemporaryLineSegmentColor).Subscribe(CreateNewTemporaryLineSegmentColor);
+            identitySettingService.Cache(DrawingSettingKey.TinLineColor, _defaultTinLineColor).Subscribe(CreateNewTinLineColor);
+            identitySettingService.Cache(DrawingSettingKey.ContourLineColor, _defaultContourLineColor).Subscribe(CreateNewContourLineColor);
+            identitySettingService.Cache(DrawingSettingKey.TinLineThickness, _defaultTinLineThickness).Subscribe(CreateNewTinLineThickness);
+            identitySettingService.Cache(DrawingSettingKey.ShowSurfaceTin, _defaultShowSurfaceTin).Subscribe(CreateNewShowSurfaceTin);
+            identitySettingService.Cache(DrawingSettingKey.ShowSurfaceContours, _defaultShowSurfaceContours).Subscribe(CreateNewShowSurfaceContours);
+            identitySettingService.Cache(DrawingSettingKey.TextColor, _defaultTextColor).Subscribe(CreateNewTextColor);
+            identitySettingService.Cache(DrawingSettingKey.TextSize, _defaultTextSize).Subscribe(CreateNewTextSize);
+            identitySettingService.Cache(DrawingSettingKey.MeasurementLineColor, _defaultMeasurementLineColor).Subscribe(CreateNewMeasurementLineColor);
+            identitySettingService.Cache(DrawingSettingKey.MeasurementTextColor, _defaultMeasurementTextColor).Subscribe(CreateNewMeasurementTextColor);
+            identitySettingService.Cache(DrawingSettingKey.MeasurementTextSize, _defaultMeasurementTextSize).Subscribe(CreateNewMeasurementTextSize);
+            identitySettingService.Cache(DrawingSettingKey.MeasurementSlopeStyle, _defaultMeasurementSlopeStyle).Subscribe(CreateNewMeasurementSlopeStyle);
+        }
 
 
         /// <summary>
