@@ -3,7 +3,7 @@
 /// </summary>
 internal interface IMarkerStyle : IVisibleItem, IPropertyProvider, IStyleOverride {
     Surface2 Tin { get; }
-    DorveTo.Core.Common.Toolkit.Color.Color TinColor { get; }
+    DorveTo.Core.Common.Toolkit.Color.Color TinLineColor { get; }
     DorveTo.Core.Common.Domain.Drawing.LineThickness TinLineThickness { get; }
     bool ShowSurfaceTin { get; }
     bool ShowSurfaceContours { get; }

@@ -79,6 +79,6 @@ internal sealed class PolylineStyle2 : Annotation2
 	/// </summary>
 	protected override System.Threading.Tasks.Task Accept(ItemVisitorBase visitor)
 	{
-		return visitor.__na2575973ecbe420718d53e6c(this);
+		return visitor.VisitAsync(this);
 	}
 }

@@ -88,6 +88,8 @@ internal sealed class TinSurfaceStyle : VisibilityItem, IMarkerStyle, IVisibleIt
 
     public Color? GetFontColor() => AnnotationColor;
 
+    public TextSize? GetAnnotationSize() => AnnotationSize;
+
     /// <summary>
     /// Text is bold exactly when the style is active.
     /// </summary>
