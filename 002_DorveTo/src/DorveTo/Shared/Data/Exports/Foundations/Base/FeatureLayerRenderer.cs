@@ -14,7 +14,7 @@ namespace DorveTo.Shared.Data.Exports.Foundations.Base
 		private ILegendWriter legendWriter;
 		public FeatureLayerRenderer(SurveyExportBase exportBase, IUnitSettings2 unitSettings, ICoordinateTransform coordinateTransform, IToastPresenter toastPresenter) : base(exportBase, unitSettings, toastPresenter)
 		{
-			legendWriter = coordinateTransform.__nfc5938e05db8334d28ed816f(exportBase.GetCoordinateSystem());
+			legendWriter = coordinateTransform.Create(exportBase.GetCoordinateSystem());
 			// A coordinate system the transform cannot serve yields no writer, so construction
 			// fails here rather than on the first write.
 			if (legendWriter == null)
@@ -44,28 +44,28 @@ namespace DorveTo.Shared.Data.Exports.Foundations.Base
 		{
 			// Either the full triangulation is written, or only its traced outline: the leader
 			// shape first, then each member shape, all in the same colour.
-			if (markerStyle.get_ShowSurfaceTin())
+			if (markerStyle.ShowSurfaceTin)
 			{
-				legendWriter.WriteSymbol(markerStyle.GetName(), markerStyle.get_Tin(), markerStyle.__ndec5169dd559a8252d9ce376(), layerName);
+				legendWriter.WriteSymbol(markerStyle.GetName(), markerStyle.Tin, markerStyle.TinLineColor, layerName);
 			}
 			else
 			{
-				var outline = MeshExtensions.TraceOutline(markerStyle.get_Tin());
-				legendWriter.WriteShape(markerStyle.GetName(), outline.GetLeader(), markerStyle.__ndec5169dd559a8252d9ce376(), layerName);
+				var outline = MeshExtensions.TraceOutline(markerStyle.Tin);
+				legendWriter.WriteShape(markerStyle.GetName(), outline.GetLeader(), markerStyle.TinLineColor, layerName);
 				foreach (var member in outline.GetMembers())
 				{
-					legendWriter.WriteShape(markerStyle.GetName(), member, markerStyle.__ndec5169dd559a8252d9ce376(), layerName);
+					legendWriter.WriteShape(markerStyle.GetName(), member, markerStyle.TinLineColor, layerName);
 				}
 			}
 			// Contours are written independently of the surface choice, so a surface can export as
 			// an outline plus contour lines.
-			if (markerStyle.get_ShowSurfaceContours())
+			if (markerStyle.ShowSurfaceContours)
 			{
-				foreach (var group in MeshExtensions.ContourGroups(markerStyle.get_Tin(), markerStyle.get_ContourInterval()))
+				foreach (var group in MeshExtensions.ContourGroups(markerStyle.Tin, markerStyle.ContourInterval))
 				{
 					foreach (var contour in group)
 					{
-						legendWriter.WriteItem(markerStyle.GetName(), contour, markerStyle.get_ContourLineColor(), layerName);
+						legendWriter.WriteItem(markerStyle.GetName(), contour, markerStyle.ContourLineColor, layerName);
 					}
 				}
 			}
