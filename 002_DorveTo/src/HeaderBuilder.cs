@@ -13,7 +13,7 @@ internal static class HeaderBuilder
 
     public static IDictionary<string, string> BuildAuthParameters(ILogger2 logger)
     {
-        ISettingsReader settings = ServiceLocator2.GetSettingsReader(logger);
+        ISettingsReader settings = ServiceLocator2.ResolveSettingsReader(logger);
         // Without a settings reader no parameters are built; an MsalClientException is thrown
         // instead.
         if (settings == null)

@@ -1,5 +1,21 @@
-internal sealed class HttpHeaderParser
+internal sealed class HttpHeaderParser : IHttpHeaderParser
 {
+    /// <summary>
+    /// A device-authentication challenge is answered without a device certificate: the answer
+    /// echoes the challenge's context and version. Any other response gets no answer.
+    /// </summary>
+    public bool TryGetFileName(global::System.Net.Http.Headers.HttpResponseHeaders headers, global::System.Uri uri, out string fileName)
+    {
+        if (!IsChallengeResponse(headers))
+        {
+            fileName = null;
+            return false;
+        }
+
+        fileName = FormatHeaderMessage(headers);
+        return true;
+    }
+
     public static global::System.Collections.Generic.IDictionary<string, string> ParseHeaderParameters(global::System.Net.Http.Headers.HttpResponseHeaders headers)
     {
         global::System.Collections.Generic.IDictionary<string, string> output = new global::System.Collections.Generic.Dictionary<string, string>();

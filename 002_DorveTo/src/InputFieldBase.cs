@@ -67,7 +67,15 @@ internal abstract class InputFieldBase : ISettingsReader {
 
     public abstract int GetCount();
 
-    public abstract string GetHeader();
+    public abstract string GetIdentifier();
+
+    public abstract string GetSourceKey();
+
+    public abstract string GetSourceSecret();
+
+    public abstract IKeyCodec GetRange();
+
+    public abstract Task ApplyAsync( string value );
 
     /// <summary>
     /// The Lazy wrappers hold delegates to abstract or virtual methods, which are not invoked here;
@@ -123,7 +131,7 @@ internal abstract class InputFieldBase : ISettingsReader {
         return this.localizedSourceFileCompatFilter.Value;
     }
 
-    public string GetUnitText() {
+    public string GetVersion() {
         return this.localizedRawSensorFileFilter.Value;
     }
 
@@ -131,7 +139,7 @@ internal abstract class InputFieldBase : ISettingsReader {
         return this.localizedRawSurveyFileFilter.Value;
     }
 
-    public string GetFormat() {
+    public string GetCategory() {
         return this.localizedAllFilesFilter.Value;
     }
 
@@ -190,7 +198,7 @@ internal abstract class InputFieldBase : ISettingsReader {
     [SpecialName]
     public virtual bool IsEnabled() => false;
 
-    public virtual IHttpHeaderParser CreateHeaderParser() => new HttpHeaderParser();
+    public virtual IHttpHeaderParser GetHeaderParser() => new HttpHeaderParser();
 
     public virtual IHttpClientProvider GetPalette() => new HttpClientProvider();
 }

@@ -23,7 +23,7 @@ public sealed class LabelledKey
             throw new ArgumentNullException(StringResolver.ResolveString(-1973356929));
         }
 
-        IHashProvider2 hashProvider = ServiceLocator2.GetInstance(null).GetHashProvider();
+        IHashProvider2 hashProvider = ServiceLocator2.ResolveSettingsReader(null).GetOptions();
         SetDisplayName(displayName);
         SetPrimaryKey(primaryKey);
         // The hash is taken from the stored key, so the key must be set first; it is not

@@ -681,15 +681,15 @@ internal static class AuthProviderFactory {
     /// B2C reaches the throw below.
     /// </summary>
     public static ICommandRunner CreateProvider(ActionContext context, RenderSession session) {
-        switch (context.calk()) {
+        switch (context.GetAuthorityType()) {
         default:
             break;
-        case cse.Adfs:
+        case AuthorityType.Adfs:
             return new HeaderFilter(session);
-        case cse.Aad:
+        case AuthorityType.Aad:
             return new ftg(session);
         // Unlike the other two providers, the B2C one is built without the session.
-        case cse.B2C:
+        case AuthorityType.B2C:
             return new CompletionAction();
         }
         throw new InvalidOperationException(StringResolver.ResolveString(-1973318875));
