@@ -21,4 +21,9 @@ internal struct DeviceInfo2
     {
         isConnected = value;
     }
+
+    public bool IsAttached()
+    {
+        return isConnected;
+    }
 }

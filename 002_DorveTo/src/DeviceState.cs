@@ -53,4 +53,33 @@ internal unsafe struct DeviceState
     {
         timestamp = value;
     }
+
+    public bool IsActive()
+    {
+        return isConnected;
+    }
+
+    public int GetPacket()
+    {
+        return timestamp;
+    }
+
+    /// <summary>
+    /// Axes past the first 64 read as zero.
+    /// </summary>
+    public short GetAxis(int index)
+    {
+        return index >= 0 && index < AxisCount ? axes[index] : (short)0;
+    }
+
+    public ToggleKind GetButton(int index)
+    {
+        return index >= 0 && index < 64 && (buttons & (1L << index)) != 0 ? ToggleKind.On : ToggleKind.Off;
+    }
+
+    public AccessMode GetHat(ControlId hat)
+    {
+        int index = (int)hat;
+        return new AccessMode(index >= 0 && index < HatCount ? (HatDirection)hats[index] : HatDirection.Centered);
+    }
 }

@@ -9,7 +9,7 @@ internal partial class EglSurface : INativeHandleHolder, IDisposable {
 
     private IntPtr _eglDisplay;
 
-    public EglSurface(IntPtr display, IntPtr window, IntPtr renderTargetContext) {
+    public EglSurface(IntPtr display, IntPtr window, IntPtr renderTargetContext = default) {
         SetDisplay(display);
         SetSurface(renderTargetContext);
 
@@ -79,6 +79,18 @@ internal partial class EglSurface : INativeHandleHolder, IDisposable {
 
         SetSurface(EglNative.eglCreatePbufferSurface(GetContext(), config, attribs));
         if (GetSurface() == IntPtr.Zero) {
+            throw new EglException(string.Format(StringResolver.ResolveString(-1973081943), EglNative.eglGetError()));
+        }
+    }
+
+    /// <summary>
+    /// Creates a pbuffer surface of the given size and hands it out; the stored surface is left
+    /// as it is unless the caller passes it.
+    /// </summary>
+    public void CreatePbufferSurface(IntPtr config, int width, int height, out IntPtr surface) {
+        int[] attribs = new int[] { 0x3057, width, 0x3056, height, 12344 };
+        surface = EglNative.eglCreatePbufferSurface(GetContext(), config, attribs);
+        if (surface == IntPtr.Zero) {
             throw new EglException(string.Format(StringResolver.ResolveString(-1973081943), EglNative.eglGetError()));
         }
     }

@@ -33,9 +33,9 @@ internal sealed class ObjectSpec
 		private set { name = value; }
 	}
 
-	public List<EventEntry>.Enumerator GetEntries()
+	public IReadOnlyList<EventEntry> GetEntries()
 	{
-		return entries.GetEnumerator();
+		return entries;
 	}
 
 	private void Parse(string mapping)

@@ -248,9 +248,9 @@ internal static class ReflectionBinder
         }
         // Color is forced to 24 rather than reduced, and only after depth and stencil are already
         // zero.
-        if (color != 24)
+        if (color != (ColorChannels)24)
         {
-            color = 24;
+            color = (ColorChannels)24;
             return true;
         }
         if (buffers != 0)

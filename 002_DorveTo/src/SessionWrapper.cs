@@ -29,13 +29,13 @@ internal sealed class SessionWrapper : IDeviceContext, ISurfaceHost, INativeHand
 
     public IntPtr GetInnerPointer()
     {
-        var source = GetInner() as INativePointerSource;
+        var source = GetInner() as NativeHandleHolder;
         if (source == null)
         {
             return IntPtr.Zero;
         }
 
-        return source.GetPointer();
+        return source.GetDisplayHandle();
     }
 
     public ResolverBase GetStore()
@@ -102,9 +102,9 @@ internal sealed class SessionWrapper : IDeviceContext, ISurfaceHost, INativeHand
     public IntPtr ComputeOffset(int width, int height)
     {
         EglSurface surface = GetNativeHandle();
-        IntPtr? config = GetStore().GetConfiguration().GetConfigPointer();
+        IntPtr? config = GetStore().GetInfo().GetHandle();
         IntPtr result;
-        surface.RecreateSurface(config.Value, width, height, out result);
+        surface.CreatePbufferSurface(config.Value, width, height, out result);
         return result;
     }
 
@@ -115,7 +115,7 @@ internal sealed class SessionWrapper : IDeviceContext, ISurfaceHost, INativeHand
 
     public void MakeCurrent(IntPtr surface)
     {
-        EglNative.eglMakeCurrent(GetBaseAddress(), surface, surface, GetStore().GetContextHandle());
+        EglNative.eglMakeCurrent(GetBaseAddress(), surface, surface, GetStore().GetNativeSurface());
     }
 
     public IntPtr ReadAt(IntPtr surface)
@@ -141,6 +141,6 @@ internal sealed class SessionWrapper : IDeviceContext, ISurfaceHost, INativeHand
 
     private bool SupportsSurfaceSharing()
     {
-        return (GetStore().GetOptions() & (CommandOptions.SharedSurface | CommandOptions.SharedTexture)) != 0;
+        return (GetStore().GetCreationFlags() & (CommandOptions.SharedSurface | CommandOptions.SharedTexture)) != 0;
     }
 }
