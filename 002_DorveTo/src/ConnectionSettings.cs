@@ -1,7 +1,7 @@
 /// <summary>
 /// The sign-in client's configuration that the client's services are handed (the render session
-/// passes it to the session logger). The program's files read none of its values.
+/// passes it to the session logger).
 /// </summary>
-internal sealed class ConnectionSettings
+internal sealed partial class ConnectionSettings
 {
 }
