@@ -141,13 +141,13 @@ internal sealed class UnitPreferences : IReader
     }
 
     /// <summary>
-    /// Only the low byte of KeyState decides pressed versus released. Keys that map to the default
+    /// Only the low byte of Style decides pressed versus released. Keys that map to the default
     /// KeyCode are ignored rather than written into the flag set.
     /// </summary>
     internal void ApplyFlag(NativeSurfaceInfo2 info)
     {
-        bool pressed = (byte)info.KeyState != 0;
-        ItemIdList id = info.Input.KeyId;
+        bool pressed = (byte)info.Style != 0;
+        ItemIdList id = info.Extra.Items;
         KeyCode code = KeyMapper.MapKey(id);
         if (code != default(KeyCode))
         {

@@ -285,10 +285,10 @@ internal abstract class SurveyMapViewModelBase : IAsyncWorkflow, IInputControlle
 	{
 		if (isDrawing)
 		{
-			_messageSender.ActivateToolAsync(ToolKind.None);
+			_messageSender.SendAsync(ToolKind.None);
 			return;
 		}
-		_messageSender.ActivateToolAsync(GetPageKey());
+		_messageSender.SendAsync(GetPageKey());
 	}
 
 	protected virtual async Task ActivateCoreAsync()
@@ -388,7 +388,7 @@ internal abstract class SurveyMapViewModelBase : IAsyncWorkflow, IInputControlle
 	/// </summary>
 	protected void ExitDrawing()
 	{
-		_messageSender.ActivateToolAsync(ToolKind.None);
+		_messageSender.SendAsync(ToolKind.None);
 		Unsubscribe();
 		ClearMarkers();
 		ResetDrawingState();
@@ -456,7 +456,7 @@ internal abstract class SurveyMapViewModelBase : IAsyncWorkflow, IInputControlle
 	protected void ConfigureServices()
 	{
 		var toolKind = GetPageKey();
-		_messageSender.ActivateToolAsync(toolKind);
+		_messageSender.SendAsync(toolKind);
 		_selectionState.SetSelectionEnabled(GetInitialSelection());
 		_flightController.SetPaused(GetDefaultInputState());
 		_flightController.SetInputState(GetCurrentInputState());
@@ -714,7 +714,7 @@ internal abstract class SurveyMapViewModelBase : IAsyncWorkflow, IInputControlle
 			var labels = _meshBuilder.GetLabels();
 			if (labels != null)
 			{
-				_clipboardService.SetTable(labels, true);
+				_clipboardService.SetText(labels, true);
 			}
 		}
 	}
