@@ -3,5 +3,7 @@
 /// </summary>
 internal interface AnchorSource
 {
+    ReadOnlyPointList GetClipPolygon();
+
     void Accept(ItemVisitor3 visitor);
 }

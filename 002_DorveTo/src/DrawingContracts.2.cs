@@ -161,7 +161,7 @@ internal interface IStyleWriter
 
     void SetArrowHeadColor(IMarkerStyle arrow, Color value);
 
-    void SetArrowHeadSize(IMarkerStyle arrow, double value);
+    void SetContourInterval(IMarkerStyle arrow, double value);
 
     void SetArrowVisible(IMarkerStyle arrow, bool value);
 
@@ -196,7 +196,7 @@ internal interface IStyleWriter
     /// </summary>
     void SetBounds(ICompositeItem item, double left, double top, double right, double bottom);
 
-    void SetColors(ICompositeItem item, Color first, Color second, Color third, Color fourth);
+    void RedrawCutFillCellMap(ICompositeItem item, Color first, Color second, Color third, Color fourth);
 
     void SetLayerSource(HighlightFeature feature, MeasurementRecord2 value);
 
@@ -204,7 +204,7 @@ internal interface IStyleWriter
 
     void SetParentLayerId(HighlightFeature feature, Guid value);
 
-    void SetFillVisible(ICompositeItem item, bool value);
+    void SetCompositeVisible(ICompositeItem item, bool value);
 
     void SetStrokeVisible(ICompositeItem item, bool value);
 
@@ -214,7 +214,7 @@ internal interface IStyleWriter
 
     void SetAnnotationSize(IScopedItem annotation, int? value);
 
-    void SetAnnotationVisible(IScopedItem annotation, bool value);
+    void SetScopedVisible(IScopedItem annotation, bool value);
 }
 
 /// <summary>

@@ -39,6 +39,7 @@ internal interface ICompositeItem : HighlightFeature, IVisibleItem, IPropertyPro
     double GetBlur();
     bool HasShadow();
     double GetRotation();
+    double GetMinCutDifference();
 }
 
 internal interface IRenderable

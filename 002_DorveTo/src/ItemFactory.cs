@@ -320,7 +320,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
             this.undoManager.Record(update);
         }
     }
-    void IStyleWriter.SetArrowHeadSize(IMarkerStyle style, double value)
+    void IStyleWriter.SetContourInterval(IMarkerStyle style, double value)
     {
         var update = this.SetContourInterval((TinSurfaceStyle)style, value);
         this.undoManager.Record(update);
@@ -463,7 +463,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         var update = this.BuildCutFillDifferenceChange((CutFillStyleSettings)item, upperCut, lowerCut, lowerFill, upperFill);
         this.undoManager.Record(update);
     }
-    void IStyleWriter.SetColors(ICompositeItem item, Color first, Color second, Color third, Color fourth)
+    void IStyleWriter.RedrawCutFillCellMap(ICompositeItem item, Color first, Color second, Color third, Color fourth)
     {
         var update = this.BuildCutFillColorChange((CutFillStyleSettings)item, first, second, third, fourth);
         this.undoManager.Record(update);
@@ -500,7 +500,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
             this.undoManager.Record(update);
         }
     }
-    void IStyleWriter.SetFillVisible(ICompositeItem item, bool value)
+    void IStyleWriter.SetCompositeVisible(ICompositeItem item, bool value)
     {
         var update = this.SetVolumeAnnotationVisible((CutFillStyleSettings)item, value);
         this.undoManager.Record(update);
@@ -529,7 +529,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         var update = this.SetStockpileMaterial((LayerNode)item, value);
         this.undoManager.Record(update);
     }
-    void IStyleWriter.SetAnnotationVisible(IScopedItem item, bool value)
+    void IStyleWriter.SetScopedVisible(IScopedItem item, bool value)
     {
         var update = this.SetStockpileVolumeAnnotationVisible((LayerNode)item, value);
         this.undoManager.Record(update);
