@@ -133,12 +133,12 @@ internal sealed class DrawingToolsViewModel : IToggleSource, ElevationGrid2, IDr
         return this.lineDrawingMode;
     }
 
-    IObservable<EditTinMode> IEditModeStore.EditModeChanges()
+    IObservable<EditTinMode> IEditModeStore.ObserveEditMode()
     {
         return this.EditTinModeChanged;
     }
 
-    EditTinMode IEditModeStore.CurrentEditMode()
+    EditTinMode IEditModeStore.GetEditMode()
     {
         return this.editTinMode;
     }

@@ -20,7 +20,7 @@ sealed class ViewportWatermarkBinder : IFlagSetter3
     /// </summary>
     Viewport3DViewModel Vp => this.pvp ?? ( this.pvp = this.viewport3DViewModelCreator() );
 
-    void IFlagSetter3.IsWatermarkVisible( bool isWatermarkVisible )
+    void IFlagSetter3.SetFlag( bool isWatermarkVisible )
     {
         this.Vp.IsWatermarkVisible = isWatermarkVisible;
     }

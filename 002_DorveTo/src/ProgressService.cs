@@ -82,7 +82,7 @@ internal sealed class ProgressService : IProgressOperations, IAsyncCommands3
 	}
 
 	[Dispatched]
-	Task<bool> IAsyncCommands3.UpdateProgressAsync(double percentage, string message)
+	Task<bool> IAsyncCommands3.CheckAsync(double percentage, string message)
 	{
 		// RunAsync must have run first, or the view model is null. While IsActive is true, the
 		// call returns true without changing the display.

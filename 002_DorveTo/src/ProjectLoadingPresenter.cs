@@ -51,7 +51,7 @@ internal sealed class ProjectLoadingPresenter : ILocalSource, IAsyncCommands3, I
         HideView();
     }
 
-    Task<bool> IAsyncCommands3.ReportProgressAsync(double progress, string note)
+    Task<bool> IAsyncCommands3.CheckAsync(double progress, string note)
     {
         // When the view model reports active, the update is skipped and true is returned.
         if (viewModel.IsActive())

@@ -39,7 +39,7 @@ internal sealed partial class SurveyViewModel : IRefreshable5, IRefreshable3
         ErrorGuard.ThrowIfFailed(StringResolver.ResolveString(-1973135253));
     }
 
-    void IRefreshable5.Render()
+    void IRefreshable5.Refresh()
     {
         // Depth writes are turned off while the sky is drawn so it never hides scene geometry, and
         // they are turned back on afterwards.

@@ -45,7 +45,7 @@ internal sealed class SynchronizedSceneUpdater : IRefreshTrigger
 		this.etdHandler = etdHandler;
 	}
 
-	void IRefreshTrigger.Synchronize()
+	void IRefreshTrigger.Trigger()
 	{
 		// The sync root is fetched before the try. If this call throws, no lock is held and
 		// nothing needs releasing.

@@ -48,7 +48,7 @@ namespace DorveTo.Core.WPF.ViewModel
 		[SuppressMessage("ReSharper", "UnusedMember.Local", Justification = "For data binding access in XAML")]
 		[SuppressMessage("ReSharper", "UnusedMember.External", Justification = "For data binding access in XAML")]
 		[SuppressMessage("Style", "IDE0051:Remove unused private members", Justification = "Not unused")]
-		private void ExecuteSoftwareLicense() { _ = _helpFeatureService.ShowSoftwareLicenseAsync(); }
+		private void ExecuteSoftwareLicense() { _ = _helpFeatureService.SaveAsync(); }
 
 		[SuppressMessage("ReSharper", "UnusedMember.Local", Justification = "For data binding access in XAML")]
 		[SuppressMessage("ReSharper", "UnusedMember.External", Justification = "For data binding access in XAML")]

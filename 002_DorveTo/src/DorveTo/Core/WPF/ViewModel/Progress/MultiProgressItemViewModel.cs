@@ -11,7 +11,7 @@ namespace DorveTo.Core.WPF.ViewModel.Progress
         /// <summary>
         /// Ctor.
         /// </summary>
-        protected MultiProgressItemViewModel(string description,double progress)
+        public MultiProgressItemViewModel(string description,double progress)
         {
            Description = description;
            Progress = progress; 

@@ -35,7 +35,7 @@ namespace DorveTo.Core.WPF.ViewModel.Progress
 
         public RelayCommand OkCommand => _okCommand;
 
-        protected MultiProgressViewModel(string caption, IDictionary<int, MultiProgressItemViewModel> itemViewModels, bool closeOnFinish)
+        public MultiProgressViewModel(string caption, IDictionary<int, MultiProgressItemViewModel> itemViewModels, bool closeOnFinish)
         {
             _closeOnFinish = closeOnFinish;
             Caption = caption;

@@ -5,6 +5,7 @@ using System.Windows.Input;
 using Fluent;
 using DorveTo.Core.Common.Domain.Input;
 using DorveTo.Vs.WPF.ViewModel.InputMode;
+using InputMode = DorveTo.Core.Common.Domain.Input.InputMode;
 
 namespace DorveTo.Vs.WPF.View.InputSettingsBox
 {

@@ -92,7 +92,16 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage
         public BackstageTab SelectedBackstageTab
         {
             get => _selectedBackstageTab;
-            set => _selectedBackstageTab = value;
+            set
+            {
+                // Leaving the settings page saves the proxy settings edited there.
+                if (_selectedBackstageTab == BackstageTab.Settings && value != BackstageTab.Settings)
+                {
+                    _settingsViewModel?.ProxySettingsViewModel.HandleProxySettingsClosed();
+                }
+
+                _selectedBackstageTab = value;
+            }
         }
 
         public bool IsOpenTabSelected
@@ -328,6 +337,9 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage
 
         private async Task HandleClosedBackstageAsync()
         {
+            // Closing the backstage leaves the settings page too.
+            _settingsViewModel?.ProxySettingsViewModel.HandleProxySettingsClosed();
+
             // This delay makes closing backstage animation much more smooth
             await Task.Delay(100);
 

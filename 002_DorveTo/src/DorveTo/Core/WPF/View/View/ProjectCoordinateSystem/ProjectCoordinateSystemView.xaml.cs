@@ -141,7 +141,7 @@ namespace DorveTo.Core.WPF.View.View.ProjectCoordinateSystem
             {
                 // Wrap keeps the index within the item count, so Down on the last item goes to the
                 // first; from no selection (-1) it lands on 0.
-                ProjectAssignableCoordinateSystems.SelectedIndex = (ProjectAssignableCoordinateSystems.SelectedIndex + 1).Wrap(ProjectAssignableCoordinateSystems.Items.Count);
+                ProjectAssignableCoordinateSystems.SelectedIndex = IndexWrap.Wrap(ProjectAssignableCoordinateSystems.SelectedIndex + 1, ProjectAssignableCoordinateSystems.Items.Count);
             }
 
             if (e.Key == Key.Up)
@@ -153,7 +153,7 @@ namespace DorveTo.Core.WPF.View.View.ProjectCoordinateSystem
                     return;
                 }
 
-                ProjectAssignableCoordinateSystems.SelectedIndex = (ProjectAssignableCoordinateSystems.SelectedIndex - 1).Wrap(ProjectAssignableCoordinateSystems.Items.Count);
+                ProjectAssignableCoordinateSystems.SelectedIndex = IndexWrap.Wrap(ProjectAssignableCoordinateSystems.SelectedIndex - 1, ProjectAssignableCoordinateSystems.Items.Count);
             }
         }
 
