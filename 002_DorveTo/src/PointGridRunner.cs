@@ -292,7 +292,7 @@ internal sealed class PointGridRunner : IEnumValueProvider
         var affectedPoints = new List<Vector32>();
         await Task.Run(() =>
         {
-            OperationTracker.ahuf(async () =>
+            OperationTracker.RunOnCurrentThread(async () =>
             {
                 // The timer is restarted at the start, so the first batch goes out about one
                 // second after generation begins rather than at once.
@@ -330,7 +330,7 @@ internal sealed class PointGridRunner : IEnumValueProvider
         {
             await Task.Run(() =>
             {
-                OperationTracker.ahuf(async () =>
+                OperationTracker.RunOnCurrentThread(async () =>
                 {
                     RestartBatchTimer();
                     foreach (var eachItem in boundaryItems)
@@ -421,7 +421,7 @@ internal sealed class PointGridRunner : IEnumValueProvider
             {
                 foreach (var eachPoint in points)
                 {
-                    var point = measurementSource.__nb9a27214a8c64093afac722e(eachPoint.X, eachPoint.Y);
+                    var point = measurementSource.GetCoordinateWithValue(eachPoint.X, eachPoint.Y);
                     await AddPointAsync(point, pendingPoints, setNewPoints);
                     processedPoints++;
                     // Progress here is the fraction of grid points processed. For example, 250 of
@@ -433,7 +433,7 @@ internal sealed class PointGridRunner : IEnumValueProvider
 
         await Task.Run(() =>
         {
-            OperationTracker.ahuf(async () =>
+            OperationTracker.RunOnCurrentThread(async () =>
             {
                 RestartBatchTimer();
                 await AddGridPointsAsync(gridPoints, affectedPoints);
