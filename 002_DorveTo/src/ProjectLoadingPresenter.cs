@@ -70,7 +70,7 @@ internal sealed class ProjectLoadingPresenter : ILocalSource, IAsyncCommands3, I
         ShowReprojectingView();
     }
 
-    void IRenderLifecycle2.Release()
+    void IRenderLifecycle2.Shutdown()
     {
         HideReprojectingView();
     }

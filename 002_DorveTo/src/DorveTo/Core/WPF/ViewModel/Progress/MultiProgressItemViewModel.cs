@@ -23,7 +23,7 @@ namespace DorveTo.Core.WPF.ViewModel.Progress
         /// </summary>
         public string Description { get; }
 
-        public string Message { get; private set; }
+        public string Message { get; set; }
 
         public double Progress { get; set; }
 
