@@ -112,6 +112,7 @@ internal static class JsonTypeHelper
 
         return targetType.GetMember(member.Name, member.MemberType, flags).SingleOrDefault();
     }
+
     /// <summary>
     /// Splits an assembly-qualified type name ("Type[[Arg, ArgAssembly]], Assembly") at its first
     /// comma outside the brackets: the assembly name (null when there is none) and the type name.
