@@ -24,6 +24,15 @@ internal class IScopeTarget
 
     public IReadOnlyDictionary<string, string> Properties => properties;
 
+    /// <summary>
+    /// The address without its query and fragment (the records keep the query's names apart, and
+    /// never its values).
+    /// </summary>
+    public static string GetRepoUrl(System.Uri uri)
+    {
+        return uri?.GetLeftPart(System.UriPartial.Path);
+    }
+
     public string this[string key]
     {
         get => properties.TryGetValue(key, out string value) ? value : null;

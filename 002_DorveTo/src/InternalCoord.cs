@@ -310,7 +310,7 @@ internal sealed class RaygunErrorReporter : ErrorSink
             defaultTags = null;
         }
         List<string> tags = defaultTags;
-        if (ProductInfoHelper.Product == ProductVersion.Product.TerrainCreator)
+        if (ProductInfoHelper.Product == DorveTo.Core.Common.Domain.ProductVersion.Product.TerrainCreator)
         {
             if (tags == null)
             {

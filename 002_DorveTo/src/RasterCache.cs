@@ -423,6 +423,42 @@ internal sealed partial class RasterCache : ICoordinateSystemFactory2, ILifecycl
         }
     }
 
+    /// <summary>
+    /// Creates an empty GeoTIFF over the bounds, north up: three byte bands for an image, or one
+    /// float band of elevations whose no-data value is given. The system is written as its WKT
+    /// (a local system) or its EPSG code.
+    /// </summary>
+    private Dataset CreateDataset(int sizeX, int sizeY, HorizontalCoordinateSystem targetHorizontalCs, string fileName, Rectangle2 bounds, double noDataValue, bool isImage, bool asObserver)
+    {
+        Driver driver = Gdal.GetDriverByName("GTiff");
+        Dataset dataset = driver.Create(fileName, sizeX, sizeY, isImage ? 3 : 1, isImage ? DataType.GDT_Byte : DataType.GDT_Float32, Array.Empty<string>());
+        double pixelWidth = (bounds.GetMaxX() - bounds.GetMinX()) / sizeX;
+        double pixelHeight = (bounds.GetMaxY() - bounds.GetMinY()) / sizeY;
+        dataset.SetGeoTransform(new[] { bounds.GetMinX(), pixelWidth, 0d, bounds.GetMaxY(), 0d, -pixelHeight });
+
+        if (targetHorizontalCs != null)
+        {
+            if (targetHorizontalCs.Type == HorizontalCoordinateSystemType.Local)
+            {
+                dataset.SetProjection(targetHorizontalCs.Wkt);
+            }
+            else
+            {
+                var reference = new OSGeo.OSR.SpatialReference(string.Empty);
+                reference.ImportFromEPSG(targetHorizontalCs.Epsg);
+                reference.ExportToWkt(out string wkt, null);
+                dataset.SetProjection(wkt);
+            }
+        }
+
+        if (!isImage)
+        {
+            dataset.GetRasterBand(1).SetNoDataValue(noDataValue);
+        }
+
+        return dataset;
+    }
+
     private string GetTempPath(string baseFile)
     {
         var baseDir = this.m_baseDir;

@@ -346,7 +346,7 @@ internal sealed class RasterValidator : IValidationRules
         {
             // An output that fails validation is deleted before the throw, so no invalid file is
             // left behind.
-            if (!grid.IsValid())
+            if (!grid.HasData())
             {
                 FileUtilities.DeleteFileWithRetries(outputFile, 10);
                 throw new Exception(StringResolver.ResolveString(-1973048102));

@@ -28,7 +28,7 @@ internal partial class ScaledRasterBand : RasterDatasetBase, IElevationGrid, IPr
     /// Returns false if either statistic cannot be computed. Any exception from the statistics
     /// calls counts as "no".
     /// </summary>
-    bool IElevationGrid.WillGeneratePyramidTypeProducts()
+    bool IElevationGrid.HasData()
     {
         try
         {

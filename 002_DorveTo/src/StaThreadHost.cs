@@ -5,6 +5,7 @@ using System.Reactive.Subjects;
 using System.Threading;
 using System.Threading.Tasks;
 using DorveTo.Core.Common.Domain.Exception;
+using DorveTo.Core.Data.Base.Disposables.Disposable;
 
 /// <summary>
 /// Owns one dedicated STA thread that runs the frame loop and exposes its scheduler, context and

@@ -15,6 +15,14 @@ internal class TimedServiceCall : ServiceCallBase, IDisposable
         return _isTimed;
     }
 
+    /// <summary>
+    /// Records a figure of the call (an imported raster's width and height) on its usage event.
+    /// </summary>
+    public void AddProperty<T>(string name, T value)
+    {
+        AddMeasurement(name, value);
+    }
+
     public void Dispose()
     {
         if (IsTimed())

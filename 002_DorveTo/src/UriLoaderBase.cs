@@ -132,7 +132,7 @@ internal abstract class UriLoaderBase : IEndpointClient
         {
             // With no context to post to, a dedicated single-thread scheduler runs the load and
             // this call blocks on Wait until it finishes or the token cancels it.
-            using (var scheduler = new SingleThreadScheduler(1))
+            using (var scheduler = new StaTaskScheduler(1))
             {
                 try
                 {
