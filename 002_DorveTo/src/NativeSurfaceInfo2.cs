@@ -11,5 +11,5 @@ internal struct NativeSurfaceInfo2
     public byte Status;
     private byte padding1;
     private byte padding2;
-    public NativeSurfaceExtra Extra;
+    public SnapshotEntry Extra;
 }
