@@ -38,7 +38,7 @@ internal sealed class CoordinateSystemSelector : ICoordinateSource
         // are filtered out), rebuilds the related-system list.
         horizontalSystemSource.ObserveHorizontalSystem().Select(g => ObservableBoolean.Default)
             .Merge(
-                documentModel.ObserveDistanceMeasurementSelected().Where(b => b == true).Select(b => ObservableBoolean.Default))
+                documentModel.ForHasExtent().Where(b => b == true).Select(b => ObservableBoolean.Default))
             .Subscribe(OnHorizontalSystemChanged);
 
         // A GUI mode update empties the list until the next horizontal system change or distance
@@ -58,7 +58,7 @@ internal sealed class CoordinateSystemSelector : ICoordinateSource
 
     async Task ICoordinateSource.SetSystemAsync(int srid, int? zone)
     {
-        var activeCs = documentModel.GetActiveCompoundSystem();
+        var activeCs = documentModel.GetCoordinateSystem();
         // Requesting the EPSG code already active does nothing; the zone argument is not used
         // here.
         if (activeCs?.HorizontalCs.Epsg == srid)
@@ -66,7 +66,7 @@ internal sealed class CoordinateSystemSelector : ICoordinateSource
             return;
         }
 
-        var coordinateSystem = coordinateSystemService.LoadSystem(srid);
+        var coordinateSystem = coordinateSystemService.LookupHorizontalSystem(srid);
         if (ReprojectionPossible(coordinateSystem))
         {
             await reprojectionService.ReprojectAsync(coordinateSystem);
@@ -111,8 +111,8 @@ internal sealed class CoordinateSystemSelector : ICoordinateSource
         // default length unit to meters; otherwise it is used as stored.
         var toleranceValue = source.MeasurementSystem.HasValue
             ? MeasurementSystemHelper.ConvertTo(LengthUnit.Meter,
-                MeasurementSystemFacade.DefaultLengthUnit(source.MeasurementSystem.Value), documentModel.GetTolerance())
-            : documentModel.GetTolerance();
+                MeasurementSystemFacade.DefaultLengthUnit(source.MeasurementSystem.Value), documentModel.ToleranceMeters())
+            : documentModel.ToleranceMeters();
 
         var footprint = GeometryExtensions.Footprint(documentModel.GetOptions());
         // Both systems get ellipsoidal heights before comparison, and the deviation is checked

@@ -334,7 +334,7 @@ internal sealed class CutFillExtractionTask : SurveyMapViewModelBase
       if (this.compositeItem.HasSurface())
         clippedSurface = MeshExtensions.SliceByPolygon(this.compositeItem.GetSurface(), area);
       // Item creation happens within one batched list update.
-      using (this.observableList.BeginUpdate())
+      using (this.observableList.DeferChanges())
       {
         string typeName = this.projectItemNamer.GetTypeName(ProjectItemType.CutFillMap);
         int? typeOrder = this.projectItemNamer.GetTypeOrder(ProjectItemType.CutFillMap);

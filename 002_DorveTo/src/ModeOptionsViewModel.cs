@@ -377,7 +377,7 @@ internal sealed class ModeOptionsViewModel : IJobScheduler,
                 var completedPercentagePerItem = 1.0 / items.Count;
                 var itemsWithVolumeOperations = new List<IPropertyProvider>();
 
-                using (observableList.BeginUpdate())
+                using (observableList.DeferChanges())
                 {
                     for (var i = 0; i < items.Count; i++)
                     {
@@ -657,7 +657,7 @@ internal sealed class ModeOptionsViewModel : IJobScheduler,
 
         try
         {
-            using (observableList.BeginUpdate())
+            using (observableList.DeferChanges())
             {
                 var flightLineNumbering = FindMatchingRecord(feature, eventStreamProvider.GetIndex(), elevation);
                 MeasurementRecord2 flightLineNumberingTry = null;
@@ -746,8 +746,8 @@ internal sealed class ModeOptionsViewModel : IJobScheduler,
             new KeyValuePair<TerrainBuildMode, string>(TerrainBuildMode.FlatMinimum, DorveTo.Core.Resources.L10N.Common.StringResources.FlatMinimum)
         };
 
-        var currentPositionIsAvailable = currentValueSource.GetCurrentValue() == LogCategory2.CurrentPositionMandatory ||
-                                         currentValueSource.GetCurrentValue() == LogCategory2.CurrentPositionOrCenterline;
+        var currentPositionIsAvailable = currentValueSource.GetCurrent() == LogCategory2.CurrentPositionMandatory ||
+                                         currentValueSource.GetCurrent() == LogCategory2.CurrentPositionOrCenterline;
 
         // Count > 2 means at least three items must exist.
         var hasAtLeastOneStateInformation =
@@ -873,8 +873,8 @@ internal sealed class ModeOptionsViewModel : IJobScheduler,
         {
             // In the two current-position states every item qualifies. Otherwise only items that
             // carry a surface qualify.
-            if (currentValueSource.GetCurrentValue() == LogCategory2.CurrentPositionOrCenterline ||
-                currentValueSource.GetCurrentValue() == LogCategory2.CurrentPositionMandatory ||
+            if (currentValueSource.GetCurrent() == LogCategory2.CurrentPositionOrCenterline ||
+                currentValueSource.GetCurrent() == LogCategory2.CurrentPositionMandatory ||
                 drawingItem.HasSurface())
             {
                 var record = GridFilterFactory.FindRecord(drawingItem, eventStreamProvider.GetIndex());
@@ -901,7 +901,7 @@ internal sealed class ModeOptionsViewModel : IJobScheduler,
         // The update scope encloses the dialog, so the dialog is disposed before the batched
         // update ends. Cancellation is caught inside ComputeVolumeAsync, so the loop moves on to
         // the next item.
-        using (observableList.BeginUpdate())
+        using (observableList.DeferChanges())
         {
             using (progressView)
             {
@@ -986,7 +986,7 @@ internal sealed class ModeOptionsViewModel : IJobScheduler,
                 var createdItems = new List<IPropertyProvider>();
                 var completedPercentagePerItem = 1.0 / drawingItems.Count;
 
-                using (observableList.BeginUpdate())
+                using (observableList.DeferChanges())
                 {
                     for (var i = 0; i < drawingItems.Count; i++)
                     {
@@ -1039,7 +1039,7 @@ internal sealed class ModeOptionsViewModel : IJobScheduler,
 
                         // This nests inside the outer update scope, so the points join the same
                         // batch.
-                        using (observableList.BeginUpdate())
+                        using (observableList.DeferChanges())
                         {
                             var pointColor = defaultStyles.PointSymbolColor;
                             var pointShape = defaultStyles.PointSymbolShape;

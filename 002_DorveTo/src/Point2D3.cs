@@ -61,7 +61,7 @@ internal sealed class Point2D3 : IEventSubscriber, IDisposable
         var finishY = FunctionFactory.MakeTimeBinClamp(tin.Bounds(), rows);
         foreach (var line in uniqueLines)
         {
-            var box = GeometryExtensions.Intersection(line.GetEnvelope(), tin.Bounds());
+            var box = GeometryExtensions.Intersection(line.GetBounds(), tin.Bounds());
             // Envelopes with zero width or height cover no cell span and are skipped.
             if (box == null || box.GetWidth() == 0 || box.GetHeight() == 0)
                 continue;

@@ -72,7 +72,7 @@ internal sealed class ReprojectionService : IReprojectionService
 
             // Only a project with content is checked. An empty project skips the tolerance test
             // and is always reprojected.
-            if (documentModel.HasContent() && !IsWithinTolerance(current, target))
+            if (documentModel.HasExtent() && !IsWithinTolerance(current, target))
             {
                 await fileDialogService.CopyFileAsync(
                     GeneralProjectFunctionsResources.ReprojectionNotAllowedMessage,
@@ -96,9 +96,9 @@ internal sealed class ReprojectionService : IReprojectionService
                     (total, processed, finished, step, steps) => Task.CompletedTask);
             }
 
-            observableList.Refresh();
+            observableList.Clear();
             // The view is shown again only when the document still has content after processing.
-            if (documentModel.HasContent())
+            if (documentModel.HasExtent())
             {
                 visibility.Show();
             }
@@ -126,14 +126,14 @@ internal sealed class ReprojectionService : IReprojectionService
         double tolerance;
         if (!documentSystem.MeasurementSystem.HasValue)
         {
-            tolerance = documentModel.GetTolerance();
+            tolerance = documentModel.ToleranceMeters();
         }
         else
         {
             tolerance = MeasurementSystemHelper.ConvertTo(
                 LengthUnit.Meter,
                 MeasurementSystemFacade.DefaultLengthUnit(documentSystem.MeasurementSystem.Value),
-                documentModel.GetTolerance());
+                documentModel.ToleranceMeters());
         }
 
         return coordinateSystemService.IsWithinTolerance(
@@ -152,7 +152,7 @@ internal sealed class ReprojectionService : IReprojectionService
     {
         SurveyProject project = workflowRunner.GetSession();
         project.DataWkt = wkt;
-        if (!transformation.RequiresConversion())
+        if (!transformation.IsAvailable())
         {
             return project;
         }

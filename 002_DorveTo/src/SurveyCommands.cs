@@ -76,7 +76,7 @@ internal sealed class SurveyCommands : SurfaceFeatureService
 
         // Only selections containing a group, handle or descriptor refresh the published flags.
         // Other selection changes leave the last values in place.
-        observableList.ObserveSelection()
+        observableList.ObserveChanges()
             .Where(items => items.Any(item => item is IGroupItem || item is IItemHandle || item is IPropertyDescriptor))
             .Subscribe(this.OnItemsChanged);
         // Each subscriber first receives false. Repeated values pushed by OnItemsChanged are

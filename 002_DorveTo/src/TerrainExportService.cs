@@ -267,7 +267,7 @@ internal sealed partial class TerrainExportService : IExportService2, IStatusStr
         path = basePath + extension;
         if (imageFormat.HasValue)
         {
-            _exportFormatSelector.SelectImageFormat(imageFormat.Value);
+            _exportFormatSelector.SetTerrainImageFormat(imageFormat.Value);
         }
 
         // Holds every file written so far; a cancellation deletes all of them. It must always name
@@ -336,7 +336,7 @@ internal sealed partial class TerrainExportService : IExportService2, IStatusStr
                     }
 
                     var noDataValue = -99999d;
-                    var coordinateSystem = _horizontalSystemProvider.GetHorizontalCoordinateSystem();
+                    var coordinateSystem = _horizontalSystemProvider.GetHorizontalSystem();
                     // The bounds are snapped to a whole number of pixels so the writer's extent
                     // and its column and row counts agree exactly. Example: width 1001.2 with
                     // pixelSize 2 gives 501 columns and a width of 1002.
@@ -476,7 +476,7 @@ internal sealed partial class TerrainExportService : IExportService2, IStatusStr
     {
         using (var elevationGrid = _coordinateSystemFactory.CreateCoordinateSystem(
             item.GetFilePath(),
-            CoordinateSystemFacade.WithEllipsoidalHeight(_horizontalSystemProvider.GetHorizontalCoordinateSystem()),
+            CoordinateSystemFacade.WithEllipsoidalHeight(_horizontalSystemProvider.GetHorizontalSystem()),
             (float)item.GetWeight()))
         {
             return elevationGrid.GetMinimum();
@@ -485,7 +485,7 @@ internal sealed partial class TerrainExportService : IExportService2, IStatusStr
 
     private double GetSamplingDistance(IColorLayer layer)
     {
-        using (var rasterSource = _coordinateSystemFactory.CreateCompoundCoordinateSystem(layer.GetFilePath(), _horizontalSystemProvider.GetHorizontalCoordinateSystem()))
+        using (var rasterSource = _coordinateSystemFactory.CreateCompoundCoordinateSystem(layer.GetFilePath(), _horizontalSystemProvider.GetHorizontalSystem()))
         {
             return rasterSource.GetMinimum();
         }

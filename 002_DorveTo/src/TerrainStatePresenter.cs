@@ -51,12 +51,12 @@ internal sealed class TerrainStatePresenter : IAccessService, ITerrainStateQueri
 
         // The category is read only when the lock state changes. A later category change alone
         // emits nothing.
-        isEditing = storageState.LockedChanges()
+        isEditing = storageState.ObserveIsReadOnly()
             .Select(locked => !locked
-                && (currentValueSource.GetCurrentCategory() == LogCategory2.Terrain
-                    || currentValueSource.GetCurrentCategory() == LogCategory2.TerrainState))
+                && (currentValueSource.GetCurrent() == LogCategory2.Terrain
+                    || currentValueSource.GetCurrent() == LogCategory2.TerrainState))
             .DistinctUntilChanged();
-        isReadOnly = storageState.LockedChanges()
+        isReadOnly = storageState.ObserveIsReadOnly()
             .Select(locked => !locked)
             .DistinctUntilChanged();
     }
@@ -186,9 +186,9 @@ internal sealed class TerrainStatePresenter : IAccessService, ITerrainStateQueri
         {
             // Suspending updates makes the property removal, the index switch and the state
             // removal reach observers as one change, not three.
-            using (stateList.SuspendUpdates())
+            using (stateList.DeferChanges())
             {
-                entityVisitor.RemoveProperties(properties);
+                entityVisitor.Remove(properties);
                 // The active index moves to a surviving state before the removal, so the current
                 // id never names a deleted state.
                 if (stateId == states.GetIndex())

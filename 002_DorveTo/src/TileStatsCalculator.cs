@@ -154,7 +154,7 @@ internal sealed class TileStatsCalculator : IFileDownloader {
                             // A NoData sample in the second surface takes the first grid's
                             // fallback value, so every point inside the polygon contributes.
                             if (secondValue == secondGrid.GetNoDataValue()) {
-                                secondValue = firstGrid.GetFallbackValue();
+                                secondValue = firstGrid.NotAssignedSurface();
                             }
                             double difference = secondValue - firstValue;
                             // Uses the mean height of both surfaces, measured from baseZ.
