@@ -72,7 +72,7 @@ internal sealed class ContourFinder : IMovementRunner
     {
         DateTime digitizationStartTime = DateTime.UtcNow;
         int elementCount = 0;
-        ItemSequence outline = MeshExtensions.TraceOutline(NavigableContoured).ToItemSequence();
+        ItemSequence outline = MeshExtensions.TraceOutline(NavigableContoured).GetLeader();
 
         UnitSet selectedUnitSet = this.measurementSystemProvider.GetUnitSetOrDefault();
 

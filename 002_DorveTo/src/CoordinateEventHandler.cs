@@ -57,12 +57,12 @@ internal sealed class CoordinateEventHandler : ItemVisitor2
 
     public override void Visit(IMarkerStyle marker)
     {
-        flightController.SetOptions(GeometryExtensions.BoundsOf(marker.Tin.GetVertices()));
+        flightController.SetOptions(GeometryExtensions.BoundsOf(marker.Tin.GetPoints()));
     }
 
     public override void Visit(ITerrainSource source)
     {
-        flightController.SetOptions(GeometryExtensions.BoundsOf(source.GetTerrainSource().GetVertices()));
+        flightController.SetOptions(GeometryExtensions.BoundsOf(source.GetTerrainSource().GetPoints()));
     }
 
     public override void Visit(IDocumentModel2 model)

@@ -2,6 +2,9 @@ using DorveTo.Core.Common.Domain.ProjectContent;
 
 /// <summary>创建项目条目的操作</summary>
 internal sealed class CreateItemOperation : OperationHandler, IProjectItemHandler, IProjectItemOperation, IPayloadReceiver {
+    public CreateItemOperation(IPropertyProvider itemContext, int index) : base(itemContext, index) {
+    }
+
     /// <summary>
     /// Always reports the Create operation type.
     /// </summary>

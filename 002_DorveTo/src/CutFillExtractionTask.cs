@@ -206,7 +206,7 @@ internal sealed class CutFillExtractionTask : SurveyMapViewModelBase
   /// </summary>
   private void OnCountsChanged(IReadOnlyList<Tuple<Rectangle2, int>> changes)
   {
-    if (changes.Any(change => GeometryExtensions.Overlaps(change.Item1, GeometryExtensions5.ToShape(this.compositeItem.GetBoundary()))))
+    if (changes.Any(change => GeometryExtensions.Overlaps(change.Item1, GeometryExtensions5.ToShape(this.compositeItem.GetOutline()))))
       this.contoursOutdated = true;
   }
 
@@ -243,7 +243,7 @@ internal sealed class CutFillExtractionTask : SurveyMapViewModelBase
     // The flag stays closed until extraction finishes, including on cancel or early return.
     using (this.criticalSectionFlag.CloseScope())
     {
-      if (this.compositeItem == null || !GeometryExtensions5.ContainsPoint(this.compositeItem.GetBoundary(), point))
+      if (this.compositeItem == null || !GeometryExtensions5.ContainsPoint(this.compositeItem.GetOutline(), point))
         return;
       try
       {
@@ -275,7 +275,7 @@ internal sealed class CutFillExtractionTask : SurveyMapViewModelBase
     if (this.compositeItem.HasSurface())
       surfaceSource = this.itemResolver.Resolve(this.compositeItem.GetSurface());
     else
-      surfaceSource = this.pagedSource.GetItemAt(this.compositeItem.GetSourceIndex().Value, 100);
+      surfaceSource = this.pagedSource.GetItemAt(this.compositeItem.GetReferenceStateId().Value, 100);
     IMeasurementSource baseSource = this.pagedSource.GetItemAt(null, 100);
     // The difference between the base source and the surface source gives the signed cut or fill
     // value at each point.
@@ -323,7 +323,7 @@ internal sealed class CutFillExtractionTask : SurveyMapViewModelBase
       if (GeometryExtensions5.BuildRing(area.Select(areaPoint => baseSource.ToVector(areaPoint))) == null)
         return;
       SampleStatistics statistics = await this.fileDownloader.DownloadFile(area, difference, reporter);
-      MeasurementRecord2 record = new MeasurementRecord2(this.eventStreamProvider.GetIndex(), this.compositeItem.GetSourceIndex(), statistics.GetTolerance(), statistics.GetMinimum(), this.compositeItem.GetLowerThreshold(), statistics.GetAverage(), this.compositeItem.GetShadowOffset(), statistics.GetScale(), false, Guid.NewGuid());
+      MeasurementRecord2 record = new MeasurementRecord2(this.eventStreamProvider.GetIndex(), this.compositeItem.GetReferenceStateId(), statistics.GetTolerance(), statistics.GetMinimum(), this.compositeItem.GetLowerThreshold(), statistics.GetAverage(), this.compositeItem.GetShadowOffset(), statistics.GetScale(), false, Guid.NewGuid());
       // Ranges come from the record's Z, height, width and depth; the label receives them both
       // negated and as they are.
       double lowerRange = Math.Min(Math.Abs(record.GetZ()), record.GetHeight());
@@ -338,7 +338,7 @@ internal sealed class CutFillExtractionTask : SurveyMapViewModelBase
       {
         string typeName = this.projectItemNamer.GetTypeName(ProjectItemType.CutFillMap);
         int? typeOrder = this.projectItemNamer.GetTypeOrder(ProjectItemType.CutFillMap);
-        this.itemFactory.CreateContourLabel(typeName, typeOrder, this.listSelection.GetSelectedCount(), this.eventStreamProvider.GetIndex(), true, this.statisticsProvider.GetDistinctCount(), area, this.compositeItem.GetLineWidth(), this.compositeItem.GetFillColor(), this.compositeItem.GetStrokeColor(), -lowerRange, -upperRange, this.compositeItem.GetHighlightColor(), this.compositeItem.GetShadowColor(), lowerRange, upperRange, new List<MeasurementRecord2> { record }, false, false, false, this.compositeItem.GetSourceIndex(), clippedSurface, null, null, this.compositeItem.GetRotation());
+        this.itemFactory.CreateContourLabel(typeName, typeOrder, this.listSelection.GetSelectedCount(), this.eventStreamProvider.GetIndex(), true, this.statisticsProvider.GetDistinctCount(), area, this.compositeItem.GetStrokeWidth(), this.compositeItem.GetFillColor(), this.compositeItem.GetStrokeColor(), -lowerRange, -upperRange, this.compositeItem.GetHighlightColor(), this.compositeItem.GetShadowColor(), lowerRange, upperRange, new List<MeasurementRecord2> { record }, false, false, false, this.compositeItem.GetReferenceStateId(), clippedSurface, null, null, this.compositeItem.GetRotation());
         this.drawnCount = this.drawnCount + 1;
       }
     }
@@ -365,7 +365,7 @@ internal sealed class CutFillExtractionTask : SurveyMapViewModelBase
     }
     else
     {
-      surfaceSource = this.pagedSource.GetItemAt(this.compositeItem.GetSourceIndex().Value, 100);
+      surfaceSource = this.pagedSource.GetItemAt(this.compositeItem.GetReferenceStateId().Value, 100);
     }
     IMeasurementSource baseSource = this.pagedSource.GetItemAt(null, 100);
     using (IMeasurementSource difference = this.itemResolver.Merge(baseSource, surfaceSource, null))
@@ -378,9 +378,9 @@ internal sealed class CutFillExtractionTask : SurveyMapViewModelBase
         firstReporter = toBeReported => reporter(toBeReported * 0.5);
       // Smoothing is 70% of the interval, 0.175 for the default 0.25.
       double smoothing = interval * 0.7;
-      this.lowerContours = await ContourBuilder2.LoadContoursAsync((float) this.compositeItem.GetLowerThreshold(), interval, smoothing, MaxContourPoints, this.compositeItem.GetBoundary(), difference, firstReporter);
+      this.lowerContours = await ContourBuilder2.LoadContoursAsync((float) this.compositeItem.GetLowerThreshold(), interval, smoothing, MaxContourPoints, this.compositeItem.GetOutline(), difference, firstReporter);
       if (separateThresholds)
-        this.upperContours = await ContourBuilder2.LoadContoursAsync((float) this.compositeItem.GetShadowOffset(), interval, smoothing, MaxContourPoints, this.compositeItem.GetBoundary(), difference, toBeReported => reporter(0.5 + toBeReported * 0.5));
+        this.upperContours = await ContourBuilder2.LoadContoursAsync((float) this.compositeItem.GetShadowOffset(), interval, smoothing, MaxContourPoints, this.compositeItem.GetOutline(), difference, toBeReported => reporter(0.5 + toBeReported * 0.5));
       else
         this.upperContours = this.lowerContours;
     }

@@ -69,11 +69,11 @@ internal sealed class CutFillMapPresenter : CutFillMapFeatureService, IStatusNot
 
     /// <summary>
     /// Tuple order is positive min, positive max, negative max, negative min, matching the
-    /// deconstruction in ColorRastersAsync. Any scheme other than Default or Gradient throws.
+    /// deconstruction in ColorRastersAsync. Any scheme other than Discrete or Gradient throws.
     /// </summary>
     private static (Color, Color, Color, Color) GetColors(CutFillColors cutFillColors)
     {
-        if (cutFillColors == CutFillColors.Default)
+        if (cutFillColors == CutFillColors.Discrete)
         {
             return (
                 NegativeColorMax(),
@@ -201,8 +201,8 @@ internal sealed class CutFillMapPresenter : CutFillMapFeatureService, IStatusNot
         {
             var first = rasterCellMaps[0];
             // Equal stroke and fill colours mean the uniform scheme, because GetColors hands the
-            // same colour to both slots of each pair for Default.
-            var cutFillColors = first.GetStrokeColor() == first.GetFillColor() ? CutFillColors.Default : CutFillColors.Gradient;
+            // same colour to both slots of each pair for Discrete.
+            var cutFillColors = first.GetStrokeColor() == first.GetFillColor() ? CutFillColors.Discrete : CutFillColors.Gradient;
             var minDif = _unitSettings.ToMillimeters(first.GetShadowOffset());
             var opacity = _unitSettings.ToMillimeters(first.GetBlur());
             // A missing excluded value is reported as -1.

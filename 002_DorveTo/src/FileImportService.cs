@@ -71,7 +71,7 @@ internal sealed class FileImportService : IStringFilter
         {
             using (var elevationGrid = i_CoordinateSystemFactory.CreateCoordinateSystem(filePath, null, 0f))
             {
-                if (elevationGrid.CanImportExport())
+                if (elevationGrid.HasData())
                 {
                     return true;
                 }

@@ -156,7 +156,7 @@ internal sealed class SurveyGridController : IBoundsProvider, ICoordinateSystemT
         var coordinateSystem = _coordinateSystem;
         if (coordinateSystem == null) {
 
-            return CoordinateSystemAxisY.North;
+            return CoordinateSystemAxisY.Northing;
         }
 
         return coordinateSystem.HorizontalCs.AxisY;
