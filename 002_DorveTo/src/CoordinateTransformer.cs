@@ -37,7 +37,7 @@ internal sealed class CoordinateTransformer : IFeatureVisitor
         // Only X and Y are converted; the height comes from the measurement surface at the
         // converted location.
         Point2D converted = GetTransformation(item.GetCoordinateSystem(), item.GetLocation()).Convert(item.GetLocation());
-        Vector32 position = source.GetSurfacePoint(converted.X, converted.Y);
+        Vector32 position = source.GetCoordinateWithValue(converted.X, converted.Y);
         SetCurrentGeometry(new PointFeature(item.GetTitle(), item.GetEpsgCode(), item.GetDescription(), target, item.GetColor(), item.GetPointSymbolSize(), position));
     }
 
@@ -137,6 +137,6 @@ internal sealed class CoordinateTransformer : IFeatureVisitor
 
     private Vector32 ToSurfacePoint(Point2D point)
     {
-        return source.GetSurfacePoint(point.X, point.Y);
+        return source.GetCoordinateWithValue(point.X, point.Y);
     }
 }

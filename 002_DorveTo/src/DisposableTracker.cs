@@ -18,7 +18,7 @@ internal sealed class DisposableTracker : IIndexed
     /// </summary>
     int IIndexed.GetIndex()
     {
-        var slot = monitor.BeginScope();
+        var slot = monitor.Start();
         HoldUnseatedThreadSlot[nextIndex] = slot;
         return nextIndex++;
     }

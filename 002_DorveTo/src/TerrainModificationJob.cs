@@ -52,7 +52,7 @@ internal sealed class TerrainModificationJob : IAsyncStarter
    {
     // The missing count is read again for each line, not cached.
     var missingCount = statisticsProvider.GetMissingCount();
-    itemFactory.Create(line.GetName(), line.GetOrder(), listSelection.GetSelectedCount(), index, true, line.Tin, missingCount, TinTerrainModifierType.Replace);
+    itemFactory.CreateTerrainModifier(line.GetName(), line.GetOrder(), listSelection.GetSelectedCount(), index, true, line.Tin, missingCount, TinTerrainModifierType.Replace);
    }
   }
   // Item creation is synchronous, so the task is already complete.

@@ -82,7 +82,7 @@ namespace DorveTo.Lib.Rendering.DrawTasks
                     // The missing count is read again for each stroke, since each created item can
                     // change it.
                     int num2 = this.statisticsProvider.GetMissingCount();
-                    this.itemFactory.CreateItem(stroke.GetName(), stroke.GetOrder(), this.listSelection.GetSelectedCount(), this.eventStreamProvider.GetIndex(), true, GeometryExtensions5.ToPolygon(stroke.GetStrokeStyle()), num2, num);
+                    this.itemFactory.CreateDocumentModel(stroke.GetName(), stroke.GetOrder(), this.listSelection.GetSelectedCount(), this.eventStreamProvider.GetIndex(), true, GeometryExtensions5.ToPolygon(stroke.GetStrokeStyle()), num2, num);
                 }
             }
             return Task.CompletedTask;
@@ -97,7 +97,7 @@ namespace DorveTo.Lib.Rendering.DrawTasks
             string name = this.itemNamer.GetTypeName(ProjectItemType.OffsetTerrainModifier);
             int? defaultClipPathIndex = this.itemNamer.GetTypeOrder(ProjectItemType.OffsetTerrainModifier);
             int minSurveyNumber = this.statisticsProvider.GetMissingCount();
-            this.itemFactory.CreateItem(name, defaultClipPathIndex, this.listSelection.GetSelectedCount(), this.eventStreamProvider.GetIndex(), true, this.BuildExtentPolygon(), minSurveyNumber, num1);
+            this.itemFactory.CreateDocumentModel(name, defaultClipPathIndex, this.listSelection.GetSelectedCount(), this.eventStreamProvider.GetIndex(), true, this.BuildExtentPolygon(), minSurveyNumber, num1);
             return Task.CompletedTask;
         }
     }
