@@ -105,7 +105,7 @@ internal sealed class DrawingEntityBuilder : ItemVisitor2
             Number = tin.GetOrder(),
             LayerId = tin.GetLayerId(),
             TerrainStateId = tin.GetHeight(),
-            TinLineColor = tin.TinColor,
+            TinLineColor = tin.TinLineColor,
             TinLineThickness = tin.TinLineThickness,
             ShowTin = tin.ShowSurfaceTin,
             ShowContours = tin.ShowSurfaceContours,
