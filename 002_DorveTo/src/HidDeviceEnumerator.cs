@@ -42,7 +42,7 @@ internal sealed class HidDeviceEnumerator : IPointSource
             for (Int32 i = 0; i < this._surfaces.Count; i++)
             {
                 var surface = this._surfaces[i];
-                surface.SetConnected(false);
+                surface.SetHighlighted(false);
                 // DrawingSurface is copied out of the list, so the modified copy must be written
                 // back.
                 this._surfaces[i] = surface;
@@ -54,7 +54,7 @@ internal sealed class HidDeviceEnumerator : IPointSource
                 if (this._deviceIndices.ContainsKey(handle))
                 {
                     var known = this._surfaces[this._deviceIndices[handle]];
-                    known.SetConnected(true);
+                    known.SetHighlighted(true);
                     this._surfaces[this._deviceIndices[handle]] = known;
                     continue;
                 }
@@ -65,7 +65,7 @@ internal sealed class HidDeviceEnumerator : IPointSource
                     continue;
                 }
 
-                if (device.Type != NativeBlock.MOUSE && device.Type != NativeBlock.HID)
+                if (device.Block != NativeBlock.MOUSE && device.Block != NativeBlock.HID)
                 {
                     continue;
                 }
@@ -108,7 +108,7 @@ internal sealed class HidDeviceEnumerator : IPointSource
                     RegisterDevice(this._windowHandle, name);
 
                     var surface = default(DrawingSurface);
-                    surface.SetConnected(true);
+                    surface.SetHighlighted(true);
                     this._surfaces.Add(surface);
                     this._deviceNames.Add(name);
                     this._deviceIndices.Add(new NativeHandle4(device.Handle), this._surfaces.Count - 1);
@@ -123,8 +123,8 @@ internal sealed class HidDeviceEnumerator : IPointSource
 
         if (NativeDisplay.GetRawInputData(rawInputHandle, out RawInputData input) > 0)
         {
-            UnionRecord mouse = input.Data.Mouse;
-            var handle = new NativeHandle4(input.Header.Device);
+            UnionRecord mouse = input.Data.firstView;
+            var handle = new NativeHandle4(input.Header.Start);
             // Input from an unknown handle triggers a full re-enumeration in case the device was
             // just plugged in.
             if (!this._deviceIndices.ContainsKey(handle))
@@ -144,61 +144,61 @@ internal sealed class HidDeviceEnumerator : IPointSource
 
             if ((mouse.Payload & MouseButtonFlags.LeftButtonDown) != 0)
             {
-                surface.PressButton(0);
+                surface.SetFlag(0);
                 NativeDisplay.SetCapture(this._windowHandle);
             }
 
             if ((mouse.Payload & MouseButtonFlags.LeftButtonUp) != 0)
             {
-                surface.ReleaseButton(0);
+                surface.ClearFlag(0);
                 NativeDisplay.ReleaseCapture();
             }
 
             if ((mouse.Payload & MouseButtonFlags.RightButtonDown) != 0)
             {
-                surface.PressButton(2);
+                surface.SetFlag(2);
                 NativeDisplay.SetCapture(this._windowHandle);
             }
 
             if ((mouse.Payload & MouseButtonFlags.RightButtonUp) != 0)
             {
-                surface.ReleaseButton(2);
+                surface.ClearFlag(2);
                 NativeDisplay.ReleaseCapture();
             }
 
             if ((mouse.Payload & MouseButtonFlags.MiddleButtonDown) != 0)
             {
-                surface.PressButton(1);
+                surface.SetFlag(1);
                 NativeDisplay.SetCapture(this._windowHandle);
             }
 
             if ((mouse.Payload & MouseButtonFlags.MiddleButtonUp) != 0)
             {
-                surface.ReleaseButton(1);
+                surface.ClearFlag(1);
                 NativeDisplay.ReleaseCapture();
             }
 
             if ((mouse.Payload & MouseButtonFlags.Button4Down) != 0)
             {
-                surface.PressButton(3);
+                surface.SetFlag(3);
                 NativeDisplay.SetCapture(this._windowHandle);
             }
 
             if ((mouse.Payload & MouseButtonFlags.Button4Up) != 0)
             {
-                surface.ReleaseButton(3);
+                surface.ClearFlag(3);
                 NativeDisplay.ReleaseCapture();
             }
 
             if ((mouse.Payload & MouseButtonFlags.Button5Down) != 0)
             {
-                surface.PressButton(4);
+                surface.SetFlag(4);
                 NativeDisplay.SetCapture(this._windowHandle);
             }
 
             if ((mouse.Payload & MouseButtonFlags.Button5Up) != 0)
             {
-                surface.ReleaseButton(4);
+                surface.ClearFlag(4);
                 NativeDisplay.ReleaseCapture();
             }
 
@@ -206,25 +206,25 @@ internal sealed class HidDeviceEnumerator : IPointSource
             {
                 // Wheel delta is signed 16 bits in units of 120 per notch, so 240 gives 2.0 and
                 // -120 gives -1.0.
-                surface.Scroll(0f, (Int16) mouse.Flags / 120f);
+                surface.Grow(0f, (Int16) mouse.Flags / 120f);
             }
 
             if ((mouse.Payload & MouseButtonFlags.HorizontalWheel) != 0)
             {
-                surface.Scroll((Int16) mouse.Flags / 120f, 0f);
+                surface.Grow((Int16) mouse.Flags / 120f, 0f);
             }
 
             // Absolute input replaces the position; otherwise Tag and Code are deltas added to the
             // last position.
             if ((mouse.Header & MouseStateFlags.MoveAbsolute) != 0)
             {
-                surface.SetX(mouse.Tag);
-                surface.SetY(mouse.Code);
+                surface.SetLocationX(mouse.Tag);
+                surface.SetLocationY(mouse.Code);
             }
             else
             {
-                surface.SetX(surface.GetX() + mouse.Tag);
-                surface.SetY(surface.GetY() + mouse.Code);
+                surface.SetLocationX(surface.LocationX() + mouse.Tag);
+                surface.SetLocationY(surface.LocationY() + mouse.Code);
             }
 
             // Only the write-back is locked; reads above run without the lock, so a concurrent
@@ -326,8 +326,8 @@ internal sealed class HidDeviceEnumerator : IPointSource
         var cursor = default(NativeHeader);
         NativeDisplay.GetCursorPos(ref cursor);
         DrawingSurface point = this.GetPoint();
-        point.SetX(cursor.X);
-        point.SetY(cursor.Y);
+        point.SetLocationX(cursor.X);
+        point.SetLocationY(cursor.Y);
         return point;
     }
 }

@@ -44,4 +44,67 @@ internal static class NativeDisplay
     [DllImport("user32.dll", CharSet = CharSet.Auto, EntryPoint = "EnumDisplaySettingsEx")]
     [return: MarshalAs(UnmanagedType.Bool)]
     internal static extern bool EnumDisplaySettings(string deviceName, int modeIndex, [In, Out] NativeHeaderInfo settings, int flags);
+
+    private const uint RawInputHeaderCommand = 0x10000005;
+
+    private const uint RawInputCommand = 0x10000003;
+
+    [DllImport("user32.dll", CharSet = CharSet.Auto, EntryPoint = "RegisterDeviceNotification", SetLastError = true)]
+    internal static extern IntPtr apmm(IntPtr recipient, IntPtr filter, apa flags);
+
+    [DllImport("user32.dll", EntryPoint = "UnregisterDeviceNotification", SetLastError = true)]
+    [return: MarshalAs(UnmanagedType.Bool)]
+    internal static extern bool apmn(IntPtr notification);
+
+    [DllImport("user32.dll", EntryPoint = "GetRawInputDeviceList", SetLastError = true)]
+    internal static extern int apno([In, Out] HandleInfo[] devices, ref int count, int entrySize);
+
+    [DllImport("user32.dll", CharSet = CharSet.Ansi, SetLastError = true)]
+    internal static extern int GetRawInputDeviceInfo(IntPtr device, RawInputDeviceInfoCommand command, [In, Out] NativeHeader2 data, ref int size);
+
+    [DllImport("user32.dll", CharSet = CharSet.Ansi, SetLastError = true)]
+    internal static extern int GetRawInputDeviceInfo(IntPtr device, RawInputDeviceInfoCommand command, IntPtr data, ref int size);
+
+    [DllImport("user32.dll", EntryPoint = "GetRawInputData", SetLastError = true)]
+    private static extern int GetRawInputHeader(IntPtr rawInput, uint command, out MemoryRegion data, ref int size, int headerSize);
+
+    [DllImport("user32.dll", SetLastError = true)]
+    private static extern int GetRawInputData(IntPtr rawInput, uint command, out RawInputData data, ref int size, int headerSize);
+
+    /// <summary>
+    /// Reads only the header of a raw input report; the result is the number of bytes copied.
+    /// </summary>
+    internal static int apnq(IntPtr rawInput, out MemoryRegion header)
+    {
+        int size = MemoryRegion.NativeSize;
+        return GetRawInputHeader(rawInput, RawInputHeaderCommand, out header, ref size, MemoryRegion.NativeSize);
+    }
+
+    /// <summary>
+    /// Reads a whole raw input report; the result is the number of bytes copied, or -1 on failure.
+    /// </summary>
+    internal static int GetRawInputData(IntPtr rawInput, out RawInputData data)
+    {
+        int size = RawInputData.SizeInBytes;
+        return GetRawInputData(rawInput, RawInputCommand, out data, ref size, MemoryRegion.NativeSize);
+    }
+
+    [DllImport("user32.dll", SetLastError = true)]
+    [return: MarshalAs(UnmanagedType.Bool)]
+    internal static extern bool RegisterRawInputDevices(RawInputDevice[] devices, int count, int entrySize);
+
+    [DllImport("user32.dll")]
+    internal static extern IntPtr SetCapture(IntPtr window);
+
+    [DllImport("user32.dll")]
+    [return: MarshalAs(UnmanagedType.Bool)]
+    internal static extern bool ReleaseCapture();
+
+    [DllImport("user32.dll")]
+    [return: MarshalAs(UnmanagedType.Bool)]
+    internal static extern bool SetCursorPos(int x, int y);
+
+    [DllImport("user32.dll")]
+    [return: MarshalAs(UnmanagedType.Bool)]
+    internal static extern bool GetCursorPos(ref NativeHeader point);
 }

@@ -5,9 +5,9 @@
 [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Explicit)]
 struct UnionRecord {
     [System.Runtime.InteropServices.FieldOffset(0)]
-    public RecordHeader Header;
+    public MouseStateFlags Header;
     [System.Runtime.InteropServices.FieldOffset(4)]
-    public RecordPayload Payload;
+    public MouseButtonFlags Payload;
     [System.Runtime.InteropServices.FieldOffset(6)]
     public ushort Flags;
     [System.Runtime.InteropServices.FieldOffset(8)]

@@ -586,8 +586,8 @@ internal sealed class DeviceMonitor : hrb {
                 MemoryRegion header;
                 // Only headers read with the bofy result are dispatched. Any other result falls
                 // through to the base handler.
-                if (NativeDisplay.apnq(lParam, out header) == MemoryRegion.bofy) {
-                    switch (header.bofu) {
+                if (NativeDisplay.apnq(lParam, out header) == MemoryRegion.NativeSize) {
+                    switch (header.Block) {
                     case NativeBlock.KEYBOARD:
                         if (((ice)GetKeyboard()).askh(lParam)) {
                             return IntPtr.Zero;

@@ -1,0 +1,12 @@
+using System.Runtime.InteropServices;
+
+/// <summary>
+/// Native sizes of the structs handed to Win32.
+/// </summary>
+internal static class hwe
+{
+    internal static int aqvw<T>(T value) where T : struct
+    {
+        return Marshal.SizeOf(value);
+    }
+}

@@ -1,0 +1,39 @@
+using System;
+
+/// <summary>
+/// Stand-in for the Windows raw-input keyboard driver: it consumes no raw input, so key messages go
+/// on to the window, and its key state stays as the keyboard state starts.
+/// </summary>
+internal sealed class ice : IReader
+{
+    private readonly UnitPreferences keys = new UnitPreferences();
+
+    internal ice(IntPtr window)
+    {
+    }
+
+    /// <summary>
+    /// Returns true when the raw input was consumed.
+    /// </summary>
+    internal bool askh(IntPtr rawInput)
+    {
+        return false;
+    }
+
+    /// <summary>
+    /// Re-reads the attached keyboards after a device change.
+    /// </summary>
+    internal void askg()
+    {
+    }
+
+    public FlagSet GetPoint()
+    {
+        return keys.GetPoint();
+    }
+
+    public FlagSet GetPoint(int index)
+    {
+        return keys.GetPoint(index);
+    }
+}
