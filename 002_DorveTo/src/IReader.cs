@@ -1,9 +1,10 @@
 /// <summary>
 /// The overload without an argument reads the current point; the other reads the point at the given
-/// index.
+/// index; GetLabel names the device at the given index.
 /// </summary>
 internal interface IReader
 {
     FlagSet GetPoint();
     FlagSet GetPoint(int index);
+    string GetLabel(int index);
 }

@@ -36,4 +36,9 @@ internal sealed class ice : IReader
     {
         return keys.GetPoint(index);
     }
+
+    public string GetLabel(int index)
+    {
+        return keys.GetLabel(index);
+    }
 }
