@@ -1,0 +1,11 @@
+/// <summary>
+/// The stage of a sync that its step label names.
+/// </summary>
+internal enum StepKind
+{
+    Preparing,
+    Uploading,
+    Downloading,
+    Verifying,
+    Finished
+}
