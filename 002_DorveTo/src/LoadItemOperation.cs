@@ -2,6 +2,10 @@ using DorveTo.Core.Common.Domain.ProjectContent;
 
 internal sealed class LoadItemOperation : OperationHandler, IGroupItem, IProjectItemOperation, IPayloadReceiver
 {
+	public LoadItemOperation(IPropertyProvider itemContext, int index) : base(itemContext, index)
+	{
+	}
+
 	[System.Runtime.CompilerServices.SpecialName]
 	public override ProjectItemOperationType GetOperationType()
 	{

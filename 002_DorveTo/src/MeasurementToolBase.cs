@@ -144,7 +144,7 @@ internal abstract class MeasurementToolBase : SurveyMapViewModelBase
             return;
         }
 
-        var position = GetCurrentLocation().ToVector();
+        var position = GetCurrentLocation().GetFirst();
 
         // The first click places two copies of the same point, one anchored and one that follows
         // the cursor.

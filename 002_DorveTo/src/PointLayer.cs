@@ -66,7 +66,7 @@ internal sealed class PointLayer : PolylineEditor
         }
         else
         {
-            itemCollection.AddItems(matchingMembers);
+            itemCollection.AddItems(System.Linq.Enumerable.ToArray(matchingMembers));
         }
 
         // Returning true accepts the path once the collection has been updated.

@@ -364,7 +364,7 @@ internal sealed class RectangleDrawTool : SurveyMapViewModelBase
 
         ContextPair location = this.GetCurrentLocation();
         // Only boundary items get corner points; other items under the cursor are ignored.
-        if (location != null && location.GetSecond()?.GetColorScheme() == ColorScheme.Boundary)
+        if (location != null && location.GetSecond()?.GetOptions() == ColorScheme.Boundary)
         {
             return this.GetCurrentLocation()?.GetSecond()?.GetItem();
         }

@@ -2,6 +2,10 @@ using DorveTo.Core.Common.Domain.ProjectContent;
 
 internal sealed class RemoveItemOperation : OperationHandler, ActiveItem, IProjectItemOperation, IPayloadReceiver
 {
+    public RemoveItemOperation(IPropertyProvider itemContext, int index) : base(itemContext, index)
+    {
+    }
+
     public override ProjectItemOperationType GetOperationType() => ProjectItemOperationType.Remove;
 
     /// <summary>

@@ -1261,11 +1261,11 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
         // Only acts when the previous location is exactly this point and its pipeline uses the
         // custom colour scheme.
         if (GetPreviousLocation() != null
-            && GetPreviousLocation().GetPipeline() != null
-            && GetPreviousLocation().GetLocation() == location
-            && GetPreviousLocation().GetPipeline().GetOptions() == ColorScheme.Custom)
+            && GetPreviousLocation().GetSecond() != null
+            && GetPreviousLocation().GetFirst() == location
+            && GetPreviousLocation().GetSecond().GetOptions() == ColorScheme.Custom)
         {
-            IPropertyProvider provider = GetPreviousLocation().GetPipeline().GetWriter();
+            IPropertyProvider provider = GetPreviousLocation().GetSecond().GetWriter();
             provider.Accept(new ItemInsertionVisitor(_styleWriter, location));
         }
     }

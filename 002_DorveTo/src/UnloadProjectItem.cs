@@ -6,6 +6,10 @@ using DorveTo.Core.Common.Domain.ProjectContent;
 /// </summary>
 sealed class UnloadProjectItem : OperationHandler, IItemHandle, IProjectItemOperation, IPayloadReceiver
 {
+    public UnloadProjectItem( IPropertyProvider itemContext, int index ) : base( itemContext, index )
+    {
+    }
+
     public override ProjectItemOperationType GetOperationType() => 
         ProjectItemOperationType.Unload;
 

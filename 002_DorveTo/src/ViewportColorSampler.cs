@@ -162,9 +162,9 @@ ViewportColorSampler : IColorMatrixProvider
         var
         color =
         Color.FromRgb(
-          red:   r,
-          green: g,
-          blue:  b);
+          r,
+          g,
+          b);
 
         result[
           y,
