@@ -207,7 +207,7 @@ internal sealed class SyncedValueStore : EventBus
         // Writes the store before notifying, so an updater that rereads sees the new JSON.
         var json = JsonConvert.SerializeObject(value);
         var primaryKey = SettingLabels.PrimaryLabels[key];
-        this._applicationCache.SetCache(primaryKey, json);
+        this._applicationCache.SetValue(primaryKey, json);
 
         if (this._cache.TryGetValue(primaryKey, out var record))
         {
@@ -232,7 +232,7 @@ internal sealed class SyncedValueStore : EventBus
         if (this._physicalCoordinateApplicationCache.TryResolvePath(primaryKey, out var current) == false ||
             value != current)
         {
-            this._applicationCache.SetCache(primaryKey, value);
+            this._applicationCache.SetValue(primaryKey, value);
 
             if (this._cache.TryGetValue(primaryKey, out var record))
             {

@@ -16,7 +16,7 @@ internal sealed class TempFolderCleaner : IBrowserInfo, IAsyncRefreshable
         this.textSetting = textSetting;
         // Every error from the source deletes the whole temp folder; the subscription is never
         // disposed.
-        errorSource.Errors().Subscribe(exception => DeleteTempFolder());
+        errorSource.ObserveErrors().Subscribe(exception => DeleteTempFolder());
     }
 
     private string GetTempFolder()

@@ -1,6 +1,17 @@
 /// <summary>
-/// The priority with which a map tile is fetched.
+/// The priority with which a map tile is fetched; PriorityComparer puts the higher ones first.
 /// </summary>
-internal enum TilePriority
+internal sealed class TilePriority
 {
+    private readonly int priority;
+
+    public TilePriority(int priority)
+    {
+        this.priority = priority;
+    }
+
+    public int GetPriority()
+    {
+        return priority;
+    }
 }

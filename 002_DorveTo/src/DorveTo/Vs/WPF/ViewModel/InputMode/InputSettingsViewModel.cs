@@ -111,6 +111,12 @@ namespace DorveTo.Vs.WPF.ViewModel.InputMode
 				.Subscribe(inputMode => _focusOnOffsetDeltaZEmitter.OnNext(true));
 		}
 
+		/// <summary>Moves focus to the offset delta Z field, as entering the offset line mode does.</summary>
+		public void StartSettingOffsetDeltaZ()
+		{
+			_focusOnOffsetDeltaZEmitter.OnNext(true);
+		}
+
 		/// <summary>The offset settings belong to the offset line mode.</summary>
 		public bool AreOffsetControlsVisible => ActiveInputMode == InputMode.OffsetLine;
 
