@@ -17,7 +17,7 @@ sealed class ObjectVisibilityHandler : DrawingLayer
         styleWriter.SetVisible( ( ( SourceWrapper ) item ).GetSource(), value );
 
     void DrawingLayer.SetVisible( IActiveSelectionView view, bool value ) => 
-        styleWriter.SetVisible( ( ( BoundaryData ) view ).GetBoundary(), value );
+        styleWriter.SetVisible( ( ( BoundaryData ) view ).GetInner(), value );
 
     void DrawingLayer.SetVisible( IVisibleElement element, bool value ) => 
         styleWriter.SetVisible( ( ( VisibilityAdapter ) element ).GetContext(), value );
@@ -29,7 +29,7 @@ sealed class ObjectVisibilityHandler : DrawingLayer
         styleWriter.SetHighlighted( ( ( SourceWrapper ) item ).GetSource(), value );
 
     void DrawingLayer.SetLocked( IActiveSelectionView view, bool value ) => 
-        styleWriter.SetHighlighted( ( ( BoundaryData ) view ).GetBoundary(), value );
+        styleWriter.SetHighlighted( ( ( BoundaryData ) view ).GetInner(), value );
 
     void DrawingLayer.SetSelected( IVisibleElement element, bool value ) => 
         styleWriter.SetHighlighted( ( ( VisibilityAdapter ) element ).GetContext(), value );
@@ -38,7 +38,7 @@ sealed class ObjectVisibilityHandler : DrawingLayer
         styleWriter.SetSelected( ( ( SourceWrapper ) item ).GetSource(), value );
 
     void DrawingLayer.SetSelected( IActiveSelectionView view, bool value ) => 
-        styleWriter.SetSelected( ( ( BoundaryData ) view ).GetBoundary(), value );
+        styleWriter.SetSelected( ( ( BoundaryData ) view ).GetInner(), value );
 
     /// <summary>
     /// Selection is the only state offered for child items and layer styles.
