@@ -151,7 +151,7 @@ internal sealed class LayerNameRegistry : IPositionProvider, IListSelection, IHo
     // *********************************************************************
     public HorizontalCoordinateSystem GetHorizontalSystem()
     {
-        var compoundCs = m_documentModel.GetCompoundCoordinateSystem();
+        var compoundCs = m_documentModel.GetCoordinateSystem();
         return (compoundCs == null) ? null : compoundCs.HorizontalCs;
     }
 
@@ -365,7 +365,7 @@ internal sealed class LayerNameRegistry : IPositionProvider, IListSelection, IHo
         // selection.
         m_curLayerHandle = -123;
         m_currentLayerHandleChanges.OnNext(m_curLayerHandle);
-        m_coordinateSystemTarget.SetCompoundCoordinateSystem(null);
+        m_coordinateSystemTarget.SetCoordinateSystem(null);
         // The naming infos are set to null here, and the naming getters and setters index that
         // dictionary, so they fail until SetNamingRules supplies a new set.
         ResetProjectItemNamingInfos();
@@ -386,7 +386,7 @@ internal sealed class LayerNameRegistry : IPositionProvider, IListSelection, IHo
     // *********************************************************************
     void IProjectSettingsSink.SetCoordinateSystem(HorizontalCoordinateSystem a_value)
     {
-        m_coordinateSystemTarget.SetCompoundCoordinateSystem(CoordinateSystemFacade.GetCompound(a_value, null));
+        m_coordinateSystemTarget.SetCoordinateSystem(CoordinateSystemFacade.GetCompound(a_value, null));
     }
 
 
@@ -460,7 +460,7 @@ internal sealed class LayerNameRegistry : IPositionProvider, IListSelection, IHo
     /// <param name="value">The new horizontal coordinate system.</param>
     private void SetCurrentHorizontalCs(HorizontalCoordinateSystem value)
     {
-        var currentCompoundCs = m_documentModel.GetCompoundCoordinateSystem();
+        var currentCompoundCs = m_documentModel.GetCoordinateSystem();
         var curHorzCs = (currentCompoundCs == null) ? null : currentCompoundCs.HorizontalCs;
         // The flush happens only on a real change; setting the same horizontal system again does
         // nothing.
@@ -468,7 +468,7 @@ internal sealed class LayerNameRegistry : IPositionProvider, IListSelection, IHo
         {
             // The new compound system pairs the horizontal system with an ellipsoidal height,
             // while SetCoordinateSystem passes null for the vertical part.
-            m_coordinateSystemTarget.SetCompoundCoordinateSystem(CoordinateSystemFacade.WithEllipsoidalHeight(value));
+            m_coordinateSystemTarget.SetCoordinateSystem(CoordinateSystemFacade.WithEllipsoidalHeight(value));
             m_flushable.Flush();
         }
     }

@@ -109,7 +109,7 @@ internal sealed class LayerStyleCoordinator
         var styles = CreateStyleFactory(index);
         // The first color is fully transparent and the second is opaque black.
         return new GridLayout(index, tolerance, ToolkitColor.FromArgb(0, 0, 0, 0), ToolkitColor.FromRgb(0, 0, 0),
-            _documentModel.GetGridOrigin(), _documentModel.GetGridSize(), styles);
+            _documentModel.GetAxisX(), _documentModel.GetAxisY(), styles);
     }
 
     private Func<IList<IDisposableSubscription>> CreateStyleFactory(int index)
@@ -153,7 +153,7 @@ internal sealed class LayerStyleCoordinator
         // Layers are visited immediately. The delegate only invokes the captured result factories
         // and yields a new list on every call.
         var layers = _dataProvider.GetLayers(index);
-        var visitor = new GeometryVisitor(_coordinateSystemFactory, _documentModel.GetVerticalSettings());
+        var visitor = new GeometryVisitor(_coordinateSystemFactory, _documentModel.GetCoordinateSystem());
         var layerFactories = new List<Func<IEventSubscriber>>();
         foreach (var layer in layers)
         {

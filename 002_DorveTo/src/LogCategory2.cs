@@ -39,5 +39,7 @@ internal enum LogCategory2
     Peak,
     // The project's load states that ProjectContentPresenter reads from the current value.
     Loaded,
-    Saved
+    Saved,
+    // The state in which SurveyPointEditor skips the input-mode guard.
+    Disabled
 }

@@ -160,7 +160,7 @@ internal sealed class NamingSelectionViewModel : INamingSelectionService
             // Closing the flag around the write keeps the resulting dirty notification from
             // republishing through SendNamingInfo.
             using var _ = _repeatOperationLimiter.CloseScope();
-            _loadedProjectStructureSelectionModule.Rename(_projectItemType.Value, name);
+            _loadedProjectStructureSelectionModule.SetItemPrefix(_projectItemType.Value, name);
         }
 
         return Task.CompletedTask;

@@ -834,7 +834,7 @@ internal sealed partial class ProfileOverlayPresenter : IDrawingCommands, IFeedS
 
                         if (busyScope == null)
                         {
-                            busyScope = m_StatusMonitor.BeginBusy();
+                            busyScope = m_StatusMonitor.Start();
                         }
 
                         m_BusySubject.OnNext(true);

@@ -54,7 +54,7 @@ internal sealed class ProjectSharingService2 : IProjectOperations, ISharingStatu
         _dataProvider = dataProvider;
         _itemRepository = itemRepository;
         _accountEvents = accountEvents;
-        _sharingStatus = storageState.SharingStatus;
+        _sharingStatus = storageState.ObserveIsReadOnly();
         InitializeSharingObservables(storageState, connectionService);
     }
 
@@ -115,7 +115,7 @@ internal sealed class ProjectSharingService2 : IProjectOperations, ISharingStatu
         string projectFileName = projectName + ProductSettings.PrimaryName;
         string projectFile = Path.Combine(projectFolder, projectFileName);
 
-        ValidatedResponse folderValidation = _dropboxService3.ValidateStorageFolder(parentFolder, default(Product?));
+        ValidatedResponse folderValidation = _dropboxService3.ValidatePath(parentFolder, default(Product?));
         // A non-null response here means validation failed and is returned as it is. Null means
         // the folder is acceptable.
         if (folderValidation != null)
@@ -125,7 +125,7 @@ internal sealed class ProjectSharingService2 : IProjectOperations, ISharingStatu
 
         ProjectStorageInfo storageInfo = _storageQuery.GetStorageInfo(projectFile);
         SurveyProfile profile = _itemRepository.GetItem(profileId);
-        SaveResponse saveResponse = await _projectOperations.OpenStorageProject(storageInfo, string.Empty, profile);
+        SaveResponse saveResponse = await _projectOperations.SaveProjectAsync(storageInfo, string.Empty, profile);
         // Warnings abort creation just like errors. Both are returned to the caller, and the
         // profile is not selected.
         if (saveResponse.HasWarnings() || saveResponse.HasErrors())
@@ -142,7 +142,7 @@ internal sealed class ProjectSharingService2 : IProjectOperations, ISharingStatu
 
     Task<OpenResponse> IProjectOperations.OpenProjectFromPath(string projectPath, string storageRoot, string relativePath, string accountName)
     {
-        return _projectOperations.OpenProjectFromPath(projectPath, storageRoot, relativePath, accountName);
+        return _projectOperations.OpenTerrainAsync(projectPath, storageRoot, relativePath, accountName);
     }
 
     async Task<SurveyState> DropboxProjectFeatureService.LoadUploadAsync()

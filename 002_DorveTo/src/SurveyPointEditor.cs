@@ -362,7 +362,7 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
     protected override async Task InterpolateZCoreAsync()
     {
         await base.InterpolateZCoreAsync();
-        if (_currentValueSource.GetCategory() != LogCategory2.Disabled)
+        if (_currentValueSource.GetCurrent() != LogCategory2.Disabled)
         {
             await _inputModeGuard.CanEnterMode(InputMode.InterpolateZ);
         }
@@ -377,7 +377,7 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
     protected override async Task ResumeCoreAsync()
     {
         await base.ResumeCoreAsync();
-        if (_currentValueSource.GetCategory() != LogCategory2.Disabled)
+        if (_currentValueSource.GetCurrent() != LogCategory2.Disabled)
         {
             await _inputModeGuard.CanEnterMode(InputMode.XYEditing);
         }
@@ -386,7 +386,7 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
     protected override async Task UpdateCoreAsync()
     {
         await base.UpdateCoreAsync();
-        if (_currentValueSource.GetCategory() != LogCategory2.Disabled)
+        if (_currentValueSource.GetCurrent() != LogCategory2.Disabled)
         {
             await _inputModeGuard.CanEnterMode(InputMode.ZEditing);
         }
@@ -417,7 +417,7 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
     /// </summary>
     private bool IsValidShape(IList<Vector32> vertices, out VertexCheckResult? result)
     {
-        if (!_documentModel.IsValidGeometry(vertices != null ? vertices.ToArray() : null))
+        if (!_documentModel.CanInclude(vertices != null ? vertices.ToArray() : null))
         {
             result = VertexCheckResult.InvalidGeometry;
             return false;

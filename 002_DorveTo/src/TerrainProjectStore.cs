@@ -110,12 +110,12 @@ internal sealed class TerrainProjectStore : IProjectOperationsService
 			string projectFolder = _storageState.GetFileName();
 			string elevationFolder = Path.GetDirectoryName(elevationFile);
 			string imageFolder = Path.GetDirectoryName(imageFile);
-			bool copyElevation = !PathHelper.IsSameDirectory(projectFolder, elevationFolder);
-			bool copyImage = !PathHelper.IsSameDirectory(projectFolder, imageFolder);
+			bool copyElevation = !PathHelper.PathEquals(projectFolder, elevationFolder);
+			bool copyImage = !PathHelper.PathEquals(projectFolder, imageFolder);
 			// The busy indicator is shown only when at least one copy actually happens.
 			if (copyElevation | copyImage)
 			{
-				using (_statusMonitor.BeginBusy())
+				using (_statusMonitor.Start())
 				{
 					if (copyElevation)
 					{
@@ -144,7 +144,7 @@ internal sealed class TerrainProjectStore : IProjectOperationsService
 
 		// Read before the layers are added, so Show runs only when the project had no terrains
 		// beforehand.
-		bool hadTerrains = _documentModel.HasTerrains();
+		bool hadTerrains = _documentModel.HasExtent();
 		// Both layers share the index looked up for this terrain name.
 		int index = _eventStream.GetIndex(terrainName);
 		_eventStream.SetIndex(index);
