@@ -14,7 +14,7 @@ internal sealed class RecordParser
         var fields = record.Split(',');
         if (fields.Length == 0)
         {
-            logger.Log(FormatMessage(StringResolver.ResolveString(-1973418611), record));
+            logger.Write(FormatMessage(StringResolver.ResolveString(-1973418611), record));
             return null;
         }
 
@@ -25,14 +25,14 @@ internal sealed class RecordParser
         // Records with any other title return only the title, with a log entry.
         if (!string.Equals(title, StringResolver.ResolveString(-1973312625)))
         {
-            logger.Log(FormatMessage(StringResolver.ResolveString(-1973418575), title));
+            logger.Write(FormatMessage(StringResolver.ResolveString(-1973418575), title));
             return labels;
         }
 
         // Without a match the record is logged and returned with only its title set.
         if (MatchRecord(record).Count < 1)
         {
-            logger.Log(FormatMessage(StringResolver.ResolveString(-1973418611), record));
+            logger.Write(FormatMessage(StringResolver.ResolveString(-1973418611), record));
             return labels;
         }
 
