@@ -13,7 +13,7 @@ internal sealed class MathHelper
       throw new ArgumentOutOfRangeException();
     }
 
-    CombinatoricsHelper.blqk(value, fromMin, fromMax);
+    value = CombinatoricsHelper.Clamp(value, fromMin, fromMax);
     int toRange = toMax - toMin;
     // Widened to long so the product cannot overflow int before dividing.
     long scaled = (long)(value - fromMin) * toRange;
