@@ -1,11 +1,12 @@
 /// <summary>
-/// HID usages of the Generic Desktop page (0x01), with the numbers of the HID usage tables.
+/// The usages of the Generic Desktop page of the USB HID usage tables that the input readers ask
+/// devices for.
 /// </summary>
 internal enum GenericDesktopUsage : ushort
 {
+    Mouse = 0x02,
     Joystick = 0x04,
     GamePad = 0x05,
-    Mouse = 0x02,
     Keyboard = 0x06,
     MultiAxisController = 0x08,
     X = 0x30,

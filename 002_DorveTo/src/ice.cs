@@ -36,9 +36,4 @@ internal sealed class ice : IReader
     {
         return keys.GetPoint(index);
     }
-
-    public string GetLabel(int index)
-    {
-        return keys.GetLabel(index);
-    }
 }
