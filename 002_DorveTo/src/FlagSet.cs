@@ -77,6 +77,15 @@ internal unsafe partial struct FlagSet : IEquatable<FlagSet> {
         SetDirty(value);
     }
 
+    /// <summary>
+    /// Adds another set's keys to this one (bits ORed, dirty flag ORed).
+    /// </summary>
+    internal void Merge(FlagSet other) {
+        for (int i = 0; i < 5; i++)
+            _bits[i] |= other._bits[i];
+        _isDirty |= other._isDirty;
+    }
+
     #endregion // Public methods
 
     #region Equality

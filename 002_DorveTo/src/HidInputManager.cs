@@ -93,7 +93,7 @@ internal sealed partial class HidInputManager : ISessionScope, IDisposable, IPoi
 	/// <summary>
 	/// The run loop mode used for scheduling.
 	/// </summary>
-	private readonly IntPtr runLoopMode = CoreFoundation.rju;
+	private readonly IntPtr runLoopMode = CoreFoundation.RunLoopDefaultMode;
 
 	private readonly ChannelStateBuilder channels = new ChannelStateBuilder();
 	private readonly List<ElementUsage> axisElements = new List<ElementUsage>();
@@ -105,15 +105,15 @@ internal sealed partial class HidInputManager : ISessionScope, IDisposable, IPoi
 
 	public HidInputManager()
 	{
-		runLoop = CoreFoundation.rki();
+		runLoop = CoreFoundation.CFRunLoopGetCurrent();
 		if (runLoop == IntPtr.Zero)
 		{
-			runLoop = CoreFoundation.rkh();
+			runLoop = CoreFoundation.CFRunLoopGetMain();
 		}
 		if (runLoop == IntPtr.Zero)
 			throw new InvalidOperationException();
 
-		CoreFoundation.rka(runLoop);
+		CoreFoundation.CFRetain(runLoop);
 
 		matchingCallback = DeviceMatching;
 		removalCallback = DeviceRemoval;
@@ -220,8 +220,8 @@ internal sealed partial class HidInputManager : ISessionScope, IDisposable, IPoi
 			(RunLoopContextId)mouseEventMask, eventTapCallback, IntPtr.Zero);
 		if (eventTap != IntPtr.Zero)
 		{
-			eventSource = CoreFoundation.rkk(IntPtr.Zero, eventTap, IntPtr.Zero);
-			CoreFoundation.rkl(runLoop, eventSource, CoreFoundation.rju);
+			eventSource = CoreFoundation.CFMachPortCreateRunLoopSource(IntPtr.Zero, eventTap, IntPtr.Zero);
+			CoreFoundation.CFRunLoopAddSource(runLoop, eventSource, CoreFoundation.RunLoopDefaultMode);
 		}
 	}
 
@@ -229,7 +229,7 @@ internal sealed partial class HidInputManager : ISessionScope, IDisposable, IPoi
 	{
 		try
 		{
-			currentMouse.ymg(true);
+			currentMouse.SetHighlighted(true);
 
 			switch (type)
 			{
@@ -250,14 +250,14 @@ internal sealed partial class HidInputManager : ISessionScope, IDisposable, IPoi
 				case RunLoopEventKind.RightMouseDragged:
 				case RunLoopEventKind.OtherMouseDragged:
 					GridPoint location = NativeBridge.bsbb(cgEvent);
-					currentMouse.ylo((int)Math.Round((double)location.x));
-					currentMouse.ylq((int)Math.Round((double)location.y));
+					currentMouse.SetLocationX((int)Math.Round((double)location.x));
+					currentMouse.SetLocationY((int)Math.Round((double)location.y));
 					break;
 
 				case RunLoopEventKind.ScrollWheel:
 					double horizontal = NativeBridge.bsax(cgEvent, AxisCode.ScrollWheelPointDeltaAxis2) * scale;
 					double vertical = NativeBridge.bsax(cgEvent, AxisCode.ScrollWheelPointDeltaAxis1) * scale;
-					currentMouse.ymi((float)(-horizontal), (float)vertical);
+					currentMouse.Grow((float)(-horizontal), (float)vertical);
 					break;
 			}
 		}
@@ -289,7 +289,7 @@ internal sealed partial class HidInputManager : ISessionScope, IDisposable, IPoi
 		IoKitNative.RegisterDeviceMatchingCallback(manager, matchingCallback, IntPtr.Zero);
 		IoKitNative.RegisterDeviceRemovalCallback(manager, removalCallback, IntPtr.Zero);
 		IoKitNative.ScheduleManager(manager, runLoop, runLoopMode);
-		IoKitNative.SetDeviceMatching(manager, matchingCriteria.xan());
+		IoKitNative.SetDeviceMatching(manager, matchingCriteria.GetHandle());
 		IoKitNative.OpenManager(manager, IntPtr.Zero);
 	}
 
@@ -401,7 +401,7 @@ internal sealed partial class HidInputManager : ISessionScope, IDisposable, IPoi
 	private void RecogniseMouseDevice(IntPtr sender, IntPtr device)
 	{
 		DeviceRecord mouse = new DeviceRecord(device);
-		mouse.State.ymg(true);
+		mouse.State.SetHighlighted(true);
 		mouseDevices.SetItem(device.ToInt64(), mouse);
 	}
 
@@ -426,16 +426,16 @@ internal sealed partial class HidInputManager : ISessionScope, IDisposable, IPoi
 				switch ((GenericDesktopUsage)(ushort)usage)
 				{
 					case GenericDesktopUsage.X:
-						mouse.State.ylo(mouse.State.yln() + value);
+						mouse.State.SetLocationX(mouse.State.LocationX() + value);
 						return;
 					case GenericDesktopUsage.Y:
-						mouse.State.ylq(mouse.State.ylp() + value);
+						mouse.State.SetLocationY(mouse.State.LocationY() + value);
 						return;
 					case GenericDesktopUsage.Z:
-						mouse.State.ymi(value, 0f); /* horizontal */
+						mouse.State.Grow(value, 0f); /* horizontal */
 						return;
 					case GenericDesktopUsage.Wheel:
-						mouse.State.ymi(0f, value); /* vertical */
+						mouse.State.Grow(0f, value); /* vertical */
 						return;
 				}
 				return;
@@ -444,7 +444,7 @@ internal sealed partial class HidInputManager : ISessionScope, IDisposable, IPoi
 				return;
 			case UsagePage.Consumer:
 				if ((ConsumerUsage)usage == ConsumerUsage.ACPan)
-					mouse.State.ymi(value, 0f); /* horizontal */
+					mouse.State.Grow(value, 0f); /* horizontal */
 				return;
 		}
 	}
@@ -490,11 +490,11 @@ internal sealed partial class HidInputManager : ISessionScope, IDisposable, IPoi
 		IntPtr productRef = IoKitNative.GetDeviceProperty(device, IoKitNative.ProductIdKey);
 		if (vendorRef != IntPtr.Zero)
 		{
-			CoreFoundation.rkg(vendorRef, CoreFoundation.CFNumberType.Long, out vendorId);
+			CoreFoundation.CFNumberGetValue(vendorRef, CoreFoundation.CFNumberType.Long, out vendorId);
 		}
 		if (productRef != IntPtr.Zero)
 		{
-			CoreFoundation.rkg(productRef, CoreFoundation.CFNumberType.Long, out productId);
+			CoreFoundation.CFNumberGetValue(productRef, CoreFoundation.CFNumberType.Long, out productId);
 		}
 
 		if (vendorId != 0L && productId != 0L)
@@ -532,7 +532,7 @@ internal sealed partial class HidInputManager : ISessionScope, IDisposable, IPoi
 		{
 			joystick = new HidDevice(device);
 			IntPtr nameRef = IoKitNative.GetDeviceProperty(device, IoKitNative.ProductNameKey);
-			string name = CoreFoundation.rke(nameRef);
+			string name = CoreFoundation.GetString(nameRef);
 			Guid guid = CreateDeviceGuid(device, name);
 
 			axisElements.Clear();
@@ -577,11 +577,11 @@ internal sealed partial class HidInputManager : ISessionScope, IDisposable, IPoi
 
 			joystick.ProductName = name;
 			joystick.InstanceId = guid;
-			joystick.OutputReport.apcz(true);
+			joystick.OutputReport.SetConnected(true);
 			joystick.ElementCounts = new DeviceInfo2(axisElements.Count, buttonElements.Count, hatElements.Count, true);
 		}
 
-		CoreFoundation.rkb(elements);
+		CoreFoundation.CFRelease(elements);
 		return joystick;
 	}
 
@@ -594,7 +594,7 @@ internal sealed partial class HidInputManager : ISessionScope, IDisposable, IPoi
 			if (element == IntPtr.Zero)
 				continue;
 
-			if ((IntPtr)CoreFoundation.rjz(element) != IoKitNative.GetElementTypeId())
+			if ((IntPtr)CoreFoundation.CFGetTypeID(element) != IoKitNative.GetElementTypeId())
 				continue;
 
 			IntPtr cookie = IoKitNative.GetElementCookie(element);
@@ -696,14 +696,14 @@ internal sealed partial class HidInputManager : ISessionScope, IDisposable, IPoi
 					short axisValue = ReadAxis(inValue, element);
 					index = joystick.ElementsByCookie[cookie].Index;
 					if (index >= 0 && index <= 64)
-						joystick.OutputReport.apcv(index, axisValue);
+						joystick.OutputReport.SetAxis(index, axisValue);
 				}
 				else if (desktopUsage == GenericDesktopUsage.Hatswitch)
 				{
 					HatDirection direction = ReadHat(inValue, element);
 					ControlId hat = (ControlId)joystick.ElementsByCookie[cookie].Index;
 					if ((int)hat >= 0 && (int)hat <= 3)
-						joystick.OutputReport.apcy(hat, new AccessMode(direction));
+						joystick.OutputReport.SetHat(hat, new AccessMode(direction));
 				}
 				return;
 
@@ -714,7 +714,7 @@ internal sealed partial class HidInputManager : ISessionScope, IDisposable, IPoi
 					short axisValue = ReadAxis(inValue, element);
 					index = joystick.ElementsByCookie[cookie].Index;
 					if (index >= 0 && index <= 64)
-						joystick.OutputReport.apcv(index, axisValue);
+						joystick.OutputReport.SetAxis(index, axisValue);
 				}
 				return;
 
@@ -722,7 +722,7 @@ internal sealed partial class HidInputManager : ISessionScope, IDisposable, IPoi
 				bool pressed = ReadButton(inValue, element);
 				index = joystick.ElementsByCookie[cookie].Index;
 				if (index >= 0 && index <= 64)
-					joystick.OutputReport.apcx(index, pressed);
+					joystick.OutputReport.SetButton(index, pressed);
 				return;
 		}
 	}
@@ -732,7 +732,7 @@ internal sealed partial class HidInputManager : ISessionScope, IDisposable, IPoi
 		int max = IoKitNative.GetLogicalMax(element).ToInt32();
 		int min = IoKitNative.GetLogicalMin(element).ToInt32();
 		int value = IoKitNative.GetIntegerValue(inValue).ToInt32();
-		return (short)MathHelper.bgti(value, min, max, short.MinValue, short.MaxValue);
+		return (short)MathHelper.Interpolate(value, min, max, short.MinValue, short.MaxValue);
 	}
 
 	private static bool ReadButton(IntPtr inValue, IntPtr element)
@@ -802,7 +802,7 @@ internal sealed partial class HidInputManager : ISessionScope, IDisposable, IPoi
 		{
 			while (enumerator.MoveNext())
 			{
-				state.ymf(enumerator.Current.State);
+				state.Merge(enumerator.Current.State);
 			}
 		}
 		return state;
@@ -848,7 +848,7 @@ internal sealed partial class HidInputManager : ISessionScope, IDisposable, IPoi
 		{
 			while (enumerator.MoveNext())
 			{
-				state.wru(enumerator.Current.ButtonStates);
+				state.Merge(enumerator.Current.ButtonStates);
 			}
 		}
 		return state;
@@ -912,8 +912,8 @@ internal sealed partial class HidInputManager : ISessionScope, IDisposable, IPoi
 			{
 				if (eventSource != IntPtr.Zero)
 				{
-					CoreFoundation.rkm(runLoop, eventSource, CoreFoundation.rju);
-					CoreFoundation.rkb(eventSource);
+					CoreFoundation.CFRunLoopRemoveSource(runLoop, eventSource, CoreFoundation.RunLoopDefaultMode);
+					CoreFoundation.CFRelease(eventSource);
 					eventSource = IntPtr.Zero;
 				}
 
@@ -947,7 +947,7 @@ internal sealed partial class HidInputManager : ISessionScope, IDisposable, IPoi
 
 				if (runLoop != IntPtr.Zero)
 				{
-					CoreFoundation.rkb(runLoop);
+					CoreFoundation.CFRelease(runLoop);
 				}
 			}
 			disposed = true;
@@ -1074,47 +1074,47 @@ internal sealed partial class HidInputManager : ISessionScope, IDisposable, IPoi
 		/// <summary>
 		/// The key for the HID device's vendor ID.
 		/// </summary>
-		public static readonly IntPtr VendorIdKey = CoreFoundation.rkd(StringResolver.ResolveString(-1973082471));
+		public static readonly IntPtr VendorIdKey = CoreFoundation.CreateCFString(StringResolver.ResolveString(-1973082471));
 
 		/// <summary>
 		/// The key for a HID device's manufacturer.
 		/// </summary>
-		public static readonly IntPtr ManufacturerKey = CoreFoundation.rkd(StringResolver.ResolveString(-1973082456));
+		public static readonly IntPtr ManufacturerKey = CoreFoundation.CreateCFString(StringResolver.ResolveString(-1973082456));
 
 		/// <summary>
 		/// The key for the HID device's product ID.
 		/// </summary>
-		public static readonly IntPtr ProductIdKey = CoreFoundation.rkd(StringResolver.ResolveString(-1973082555));
+		public static readonly IntPtr ProductIdKey = CoreFoundation.CreateCFString(StringResolver.ResolveString(-1973082555));
 
 		/// <summary>
 		/// The key for the HID device's transport type.
 		/// </summary>
-		public static readonly IntPtr TransportKey = CoreFoundation.rkd(StringResolver.ResolveString(-1973082539));
+		public static readonly IntPtr TransportKey = CoreFoundation.CreateCFString(StringResolver.ResolveString(-1973082539));
 
 		/// <summary>
 		/// The key for the HID device's version number.
 		/// </summary>
-		public static readonly IntPtr VersionNumberKey = CoreFoundation.rkd(StringResolver.ResolveString(-1973082527));
+		public static readonly IntPtr VersionNumberKey = CoreFoundation.CreateCFString(StringResolver.ResolveString(-1973082527));
 
 		/// <summary>
 		/// The key for a HID device's product name.
 		/// </summary>
-		public static readonly IntPtr ProductNameKey = CoreFoundation.rkd(StringResolver.ResolveString(-1973082500));
+		public static readonly IntPtr ProductNameKey = CoreFoundation.CreateCFString(StringResolver.ResolveString(-1973082500));
 
 		/// <summary>
 		/// The key for the HID device's location ID.
 		/// </summary>
-		public static readonly IntPtr LocationIdKey = CoreFoundation.rkd(StringResolver.ResolveString(-1973082610));
+		public static readonly IntPtr LocationIdKey = CoreFoundation.CreateCFString(StringResolver.ResolveString(-1973082610));
 
 		/// <summary>
 		/// The key for the HID device's serial number.
 		/// </summary>
-		public static readonly IntPtr SerialNumberKey = CoreFoundation.rkd(StringResolver.ResolveString(-1973082596));
+		public static readonly IntPtr SerialNumberKey = CoreFoundation.CreateCFString(StringResolver.ResolveString(-1973082596));
 
 		/// <summary>
 		/// The key for the HID device's primary usage.
 		/// </summary>
-		public static readonly IntPtr PrimaryUsageKey = CoreFoundation.rkd(StringResolver.ResolveString(-1973082570));
+		public static readonly IntPtr PrimaryUsageKey = CoreFoundation.CreateCFString(StringResolver.ResolveString(-1973082570));
 
 		/// <summary>
 		/// IOHIDValueCallback
