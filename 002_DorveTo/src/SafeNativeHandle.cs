@@ -113,6 +113,61 @@ internal sealed partial class SafeNativeHandle : INativeSession
         OnChanged(host);
     }
 
+    /// <summary>
+    /// Asks Cocoa for a pixel format matching the mode (color, depth, stencil, samples, accum,
+    /// buffers, stereo), a core profile for GL 3 and up, and hardware acceleration where the
+    /// system offers it; IntPtr.Zero when none matches.
+    /// </summary>
+    private unsafe IntPtr SelectPixelFormat(AssemblyInfo mode, int major, int minor)
+    {
+        List<ListItem2> attributes = new List<ListItem2>();
+        if (major >= 3)
+        {
+            AddAttribute(attributes, ListItem2.OpenGLProfile, 0x3200);
+        }
+        if ((int)mode.GetPrimaryFormat() > 0)
+        {
+            AddAttribute(attributes, ListItem2.ColorSize, (int)mode.GetPrimaryFormat());
+        }
+        if (mode.GetWidth() > 0)
+        {
+            AddAttribute(attributes, ListItem2.DepthSize, mode.GetWidth());
+        }
+        if (mode.GetHeight() > 0)
+        {
+            AddAttribute(attributes, ListItem2.StencilSize, mode.GetHeight());
+        }
+        if (mode.GetBitCount() > 1)
+        {
+            AddAttribute(attributes, ListItem2.SampleBuffers, 1);
+            AddAttribute(attributes, ListItem2.Samples, mode.GetBitCount());
+        }
+        if ((int)mode.GetSecondaryFormat() > 0)
+        {
+            AddAttribute(attributes, ListItem2.AccumSize, (int)mode.GetSecondaryFormat());
+        }
+        if (mode.GetLayers() > 1)
+        {
+            AddAttribute(attributes, ListItem2.DoubleBuffer);
+        }
+        if (mode.IsSrgb())
+        {
+            AddAttribute(attributes, ListItem2.Stereo);
+        }
+        if (SupportsPixelFormatAttribute())
+        {
+            AddAttribute(attributes, ListItem2.Accelerated);
+        }
+        attributes.Add((ListItem2)0);
+        ListItem2[] list = attributes.ToArray();
+        IntPtr formatClass = ModuleLoader.GetClass("NSOpenGLPixelFormat");
+        IntPtr format = NativeInvoker.SendIntPtr(formatClass, ObjcSelectors.Alloc);
+        fixed (ListItem2* pointer = list)
+        {
+            return NativeInvoker.SendIntPtr(format, ObjcSelectors.RegisterSelector("initWithAttributes:"), (IntPtr)pointer);
+        }
+    }
+
     private bool SupportsPixelFormatAttribute()
     {
         IntPtr pixelFormat = IntPtr.Zero;

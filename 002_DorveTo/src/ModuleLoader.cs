@@ -1,0 +1,11 @@
+using System;
+using System.Runtime.InteropServices;
+
+/// <summary>
+/// Looks up Objective-C classes by name in the macOS runtime.
+/// </summary>
+internal static class ModuleLoader
+{
+    [DllImport("/usr/lib/libobjc.dylib", EntryPoint = "objc_getClass")]
+    public static extern IntPtr GetClass(string name);
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Options for loading a macOS library image (NSAddImage): return zero on error instead of aborting.
+/// </summary>
+internal enum NativeAtomType
+{
+    ReturnOnError = 1
+}
