@@ -4,7 +4,7 @@ using System;
 /// A window holder that hands out its native view handle, which the Cocoa GL context
 /// (SafeNativeHandle) attaches itself to.
 /// </summary>
-internal interface IHandleHost
+internal interface IHandleHost : INativeHandleHolder
 {
     IntPtr GetHandle();
 }

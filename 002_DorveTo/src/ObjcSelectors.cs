@@ -9,7 +9,8 @@ internal static class ObjcSelectors
     [DllImport("/usr/lib/libobjc.dylib", EntryPoint = "sel_registerName")]
     public static extern nint RegisterSelector(string name);
 
-    public static readonly nint Alloc = RegisterSelector("alloc");
+    public static readonly nint AllocSelector = RegisterSelector("alloc");
+    public static readonly nint InitSelector = RegisterSelector("init");
     public static readonly nint SelectorHandle1 = RegisterSelector(StringResolver.ResolveString(-1973085826));
     public static readonly nint SelectorHandle2 = RegisterSelector(StringResolver.ResolveString(-1973085947));
     public static readonly nint SelectorHandle3 = RegisterSelector(StringResolver.ResolveString(-1973085922));

@@ -97,7 +97,7 @@ internal sealed partial class SafeNativeHandle : INativeSession
         {
             throw new NativeException(string.Format(StringResolver.ResolveString(-1973202064), mode));
         }
-        IntPtr context = NativeInvoker.SendIntPtr(contextClass, ObjcSelectors.Alloc);
+        IntPtr context = NativeInvoker.SendIntPtr(contextClass, ObjcSelectors.AllocSelector);
         context = NativeInvoker.SendIntPtr(context, ObjcSelectors.RegisterSelector(StringResolver.ResolveString(-1973202116)), pixelFormat, shared);
         if (context == IntPtr.Zero)
         {
@@ -161,7 +161,7 @@ internal sealed partial class SafeNativeHandle : INativeSession
         attributes.Add((ListItem2)0);
         ListItem2[] list = attributes.ToArray();
         IntPtr formatClass = ModuleLoader.GetClass("NSOpenGLPixelFormat");
-        IntPtr format = NativeInvoker.SendIntPtr(formatClass, ObjcSelectors.Alloc);
+        IntPtr format = NativeInvoker.SendIntPtr(formatClass, ObjcSelectors.AllocSelector);
         fixed (ListItem2* pointer = list)
         {
             return NativeInvoker.SendIntPtr(format, ObjcSelectors.RegisterSelector("initWithAttributes:"), (IntPtr)pointer);
