@@ -1,3 +1,4 @@
+using Item = Newtonsoft.Json.Linq.JToken;
 using App.Views;
 using System;
 using System.Collections.Generic;
