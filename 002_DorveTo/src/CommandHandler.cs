@@ -13,7 +13,7 @@ internal sealed class CommandHandler : IMessageSender
         textStore.SaveTexts(CreateTexts());
     }
 
-    System.Threading.Tasks.Task IMessageSender.__nec75b7abb00a9fc03ffed4c0(ToolKind kind)
+    System.Threading.Tasks.Task IMessageSender.SendAsync(ToolKind kind)
     {
         // The text key is the integer value of the tool kind.
         return textStore.DeleteText((int)kind);

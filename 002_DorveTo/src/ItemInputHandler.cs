@@ -36,7 +36,7 @@ internal sealed class ItemInputHandler : SurveyMapViewModelBase
 	return true;
     }
 
-    protected override bool AllowCommandLine()
+    protected override bool CanPublishSelection()
     {
 	return true;
     }
@@ -67,7 +67,7 @@ internal sealed class ItemInputHandler : SurveyMapViewModelBase
 	return true;
     }
 
-    protected override bool HandlesMouseDown()
+    protected override bool CanCopyLabels()
     {
 	return true;
     }

@@ -202,7 +202,7 @@ internal sealed class MarkerBatchRenderer :
     }
     
     
-    int IBufferList.GetIndexBuffer()
+    int IBufferList.GetVersion()
     {
         Update();
         

@@ -1,14 +1,15 @@
 /// <summary>
-/// Begin and Commit bracket a batch of edits, so Add, Remove and Clear calls belong between them.
+/// Add and Remove change the geometry that is snapped to; Refresh recomputes the selection and snap
+/// results, BroadcastChanges publishes them, and Reset empties it all.
 /// </summary>
 internal interface IGeometryEditor {
-    void Begin();
-    void Commit();
+    void Refresh();
+    void BroadcastChanges();
     void Remove(SourceWrapper source);
     void Remove(BoundaryData boundary);
     void Remove(AreaDrawable area);
     void Add(SourceWrapper source);
     void Add(BoundaryData boundary);
     void Add(AreaDrawable area);
-    void Clear();
+    void Reset();
 }
