@@ -6,5 +6,6 @@ internal enum ColorValue
     Crosshair,
     CrossRotated,
     Circle,
-    MaximumChannel
+    MaximumChannel,
+    Outline
 }

@@ -274,7 +274,7 @@ internal abstract class MeasurementToolBase : SurveyMapViewModelBase
                 // next refresh can remove all of them.
                 foreach (var childItem in measurement.OfType<ChildItem>())
                 {
-                    drawingLayer.Add(childItem, true);
+                    drawingLayer.SetLocked(childItem, true);
                 }
 
 

@@ -603,7 +603,7 @@ internal sealed class OffsetLineMode : SurveyMapViewModelBase
                 ItemList connector = new ItemList(new List<Vector32> { basePoint, raisedBasePoint, offsetPoint });
 
                 _connectorLine = _drawingFactory.CreateLine(connector, true, color, LineThickness.Normal, false);
-                _drawingLayer.Add(_connectorLine, true);
+                _drawingLayer.SetLocked(_connectorLine, true);
             }
 
             foreach (ItemSequence sequence in offsets.Item1)

@@ -325,7 +325,7 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
             // being rebuilt, so vertexPoints stays index-aligned with vertices.
             edgeColorizer.SetFrames(area, BuildPath());
             var point = drawingFactory.CreatePoint(vertex, true, SurveyColors.Vertex, ColorValue.Outline, PointSymbolSize.Normal, true);
-            drawingLayer.Add(point, true);
+            drawingLayer.SetLocked(point, true);
             vertexPoints.Insert(index.Value, point);
             SetSelection(new List<int> { index.Value }, index.Value);
             pendingVertex = null;
@@ -842,7 +842,7 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
         {
             var point = drawingFactory.CreatePoint(vertices[i], true, SurveyColors.Vertex, ColorValue.Outline, PointSymbolSize.Normal, true);
             vertexPoints.Add(point);
-            drawingLayer.Add(point, true);
+            drawingLayer.SetLocked(point, true);
         }
 
         if (vertices.Count > 1)
@@ -1008,7 +1008,7 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
             if (location.HasValue)
             {
                 insertionMarker = drawingFactory.CreatePoint(location.Value, true, SurveyColors.InsertionVertex, ColorValue.Outline, PointSymbolSize.Normal, true);
-                drawingLayer.Add(insertionMarker, true);
+                drawingLayer.SetLocked(insertionMarker, true);
                 return;
             }
         }

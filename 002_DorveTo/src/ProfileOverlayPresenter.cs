@@ -459,16 +459,16 @@ internal sealed partial class ProfileOverlayPresenter : IDrawingCommands, IFeedS
                 // 10000, gray from −10000 up to the ground.
                 var upperPath = new ItemList(new List<Vector32> { groundPoint, GeometryHelper.WithZ(location, 10000d) });
                 m_UpperLine = m_DrawingFactory.CreateLine(upperPath, true, Colors.White, LineThickness.Fine, false);
-                m_DrawingLayer.Add(m_UpperLine, true);
+                m_DrawingLayer.SetLocked(m_UpperLine, true);
 
                 var lowerPath = new ItemList(new List<Vector32> { GeometryHelper.WithZ(location, -10000d), groundPoint });
                 m_LowerLine = m_DrawingFactory.CreateLine(lowerPath, true, Colors.Gray, LineThickness.Fine, false);
-                m_DrawingLayer.Add(m_LowerLine, true);
+                m_DrawingLayer.SetLocked(m_LowerLine, true);
 
                 foreach (var markerPoint in markerPoints)
                 {
                     var point = m_DrawingFactory.CreatePoint(markerPoint.Item1, true, markerPoint.Item2, (ColorValue)3, PointSymbolSize.Small, false);
-                    m_DrawingLayer.Add(point, true);
+                    m_DrawingLayer.SetLocked(point, true);
                     m_Markers.Add(point);
                 }
             }
@@ -780,7 +780,7 @@ internal sealed partial class ProfileOverlayPresenter : IDrawingCommands, IFeedS
             var thickness = layer.GetLayerId() == mainIndex ? LineThickness.Normal : LineThickness.Fine;
 
             var line = m_DrawingFactory.CreateLine(profileLine, true, layer.Color, thickness, false);
-            m_DrawingLayer.Add(line, true);
+            m_DrawingLayer.SetLocked(line, true);
             m_ProfileLines.Add(line);
         }
     }

@@ -40,7 +40,7 @@ internal abstract class SurveyMapViewModelBase : IAsyncWorkflow, IInputControlle
 		// The cancel subscription is built ahead of the list and added second, so it sits in the
 		// same list that Subscribe and Unsubscribe iterate.
 		IObservableSubscription cancelledSubscription = new ObservableSubscription<ObservableBoolean>(
-			timedEventSource.CancelledStream(), _ => HandleDrawingCancelled());
+			timedEventSource.StoppedStream(), _ => HandleDrawingCancelled());
 
 		subscriptions.Add(new ObservableSubscription<IReadOnlyList<ISelectableItem>>(
 			_selectionState.SelectedListStream(), OnSelectedItemsChanged));
@@ -59,7 +59,7 @@ internal abstract class SurveyMapViewModelBase : IAsyncWorkflow, IInputControlle
 		subscriptions.Add(new ObservableSubscription<ISet<IFlagProvider2>>(
 			serviceLocator.GetReader().SelectedSetStream(), ApplySelectionGroups));
 		subscriptions.Add(new ObservableSubscription<bool>(
-			serviceLocator.GetStatusMonitor().DrawingModeStream(), ApplyDrawingMode));
+			serviceLocator.GetStatusMonitor().ObserveStatus(), ApplyDrawingMode));
 
 		// Exit notifications are exposed as a plain observable over the subject, so consumers only
 		// ever see true values pushed by NotifyExited.
@@ -323,7 +323,7 @@ internal abstract class SurveyMapViewModelBase : IAsyncWorkflow, IInputControlle
 
 	protected virtual Task SaveCoreAsync()
 	{
-		_flightController.SaveState();
+		_flightController.Restart();
 		return Task.CompletedTask;
 	}
 
@@ -459,7 +459,7 @@ internal abstract class SurveyMapViewModelBase : IAsyncWorkflow, IInputControlle
 		_messageSender.SendAsync(toolKind);
 		_selectionState.SetSelectionEnabled(GetInitialSelection());
 		_flightController.SetPaused(GetDefaultInputState());
-		_flightController.SetInputState(GetCurrentInputState());
+		_flightController.SetLoop(GetCurrentInputState());
 	}
 
 	#endregion
@@ -476,10 +476,10 @@ internal abstract class SurveyMapViewModelBase : IAsyncWorkflow, IInputControlle
 			// none qualifies, or selection is disabled, the pipeline is reset to null.
 			foreach (var selectedItem in _selectionState.GetSelectedList())
 			{
-				var item = _itemResolver.ResolveItem(selectedItem.GetFlagProvider());
-				if (item == null || !LabelHelper.CanLabel(item)) continue;
+				var item = _itemResolver.ResolveItem(selectedItem.GetStore());
+				if (item == null || !LabelHelper.HasFlag(item)) continue;
 
-				var exportPipeline = new ExportPipeline(selectedItem.GetPosition(), item, selectedItem.GetContext());
+				var exportPipeline = new ExportPipeline(selectedItem.GetConverter(), item, selectedItem.GetValidator());
 				if (!CanExport(exportPipeline)) continue;
 
 				_exportPipeline = exportPipeline;
@@ -553,14 +553,14 @@ internal abstract class SurveyMapViewModelBase : IAsyncWorkflow, IInputControlle
 	private IPlottedItem CreateLocationMarker(Vector32 position, Color color)
 	{
 		var marker = _drawingFactory.CreatePoint(position, true, color, ColorValue.Outline, PointSymbolSize.Large, false);
-		_drawingLayer.Add(marker, true);
+		_drawingLayer.SetLocked(marker, true);
 		return marker;
 	}
 
 	private IPlottedItem CreateVertexMarker(Vector32 position, Color color)
 	{
 		var marker = _drawingFactory.CreatePoint(position, true, color, ColorValue.Outline, PointSymbolSize.Small, false);
-		_drawingLayer.Add(marker, true);
+		_drawingLayer.SetLocked(marker, true);
 		return marker;
 	}
 
@@ -613,7 +613,7 @@ internal abstract class SurveyMapViewModelBase : IAsyncWorkflow, IInputControlle
 				_itemCollection.RemoveItems(nodes);
 				return;
 			}
-			_itemCollection.SetItems(nodes);
+			_itemCollection.AddRange(nodes);
 			return;
 		}
 
@@ -621,7 +621,7 @@ internal abstract class SurveyMapViewModelBase : IAsyncWorkflow, IInputControlle
 		// and the subclass asks for clearing.
 		if (!isGrouping && ShouldClearSelection())
 		{
-			_itemCollection.SetItems(Array.Empty<IPropertyProvider>());
+			_itemCollection.AddRange(Array.Empty<IPropertyProvider>());
 		}
 	}
 
@@ -684,11 +684,11 @@ internal abstract class SurveyMapViewModelBase : IAsyncWorkflow, IInputControlle
 			{
 				if (previousSelectionGroup != null)
 				{
-					_changeApplier.SetHighlighted(previousSelectionGroup.SelectedItem, previousSelectionGroup.GetItems(), false);
+					_changeApplier.ApplyRemove(previousSelectionGroup.SelectedItem, previousSelectionGroup.GetItems(), false);
 				}
 				if (GetSelectionGroup() != null)
 				{
-					_changeApplier.SetHighlighted(GetSelectionGroup().SelectedItem, GetSelectionGroup().GetItems(), true);
+					_changeApplier.ApplyRemove(GetSelectionGroup().SelectedItem, GetSelectionGroup().GetItems(), true);
 				}
 			}
 		}
@@ -701,7 +701,7 @@ internal abstract class SurveyMapViewModelBase : IAsyncWorkflow, IInputControlle
 	{
 		// Only the group reference is dropped here. Its highlight is not cleared, since the
 		// removed item no longer exists.
-		if (itemHandles.Any(itemHandle => ReferenceEquals(itemHandle.GetItem(), GetSelectionGroup()?.SelectedItem)))
+		if (itemHandles.Any(itemHandle => ReferenceEquals(itemHandle.GetItemContext(), GetSelectionGroup()?.SelectedItem)))
 		{
 			SetSelectionGroup(null);
 		}

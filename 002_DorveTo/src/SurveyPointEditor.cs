@@ -676,7 +676,7 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
         if (path != null)
         {
             _outline = _drawingFactory.CreateLine(path, true, SurveyColors.Outline, LineThickness.Normal, true);
-            _drawingLayer.Add(_outline, true);
+            _drawingLayer.SetLocked(_outline, true);
         }
         foreach (IPlottedItem marker in _vertexMarkers)
         {
@@ -687,7 +687,7 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
         {
             IPlottedItem marker = _drawingFactory.CreatePoint(_vertices[i], true, SurveyColors.Vertex, ColorValue.Solid, PointSymbolSize.Normal, true);
             _vertexMarkers.Add(marker);
-            _drawingLayer.Add(marker, true);
+            _drawingLayer.SetLocked(marker, true);
         }
         if (_vertices.Count > 1)
         {
@@ -1079,7 +1079,7 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
             if (location.HasValue)
             {
                 _insertionMarker = _drawingFactory.CreatePoint(location.Value, true, SurveyColors.InsertionPoint, ColorValue.Solid, PointSymbolSize.Normal, true);
-                _drawingLayer.Add(_insertionMarker, true);
+                _drawingLayer.SetLocked(_insertionMarker, true);
                 return;
             }
         }
@@ -1176,7 +1176,7 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
             }
             _edgeColorizer.SetBoundaryPoints(_outline, BuildOutlinePath());
             IPlottedItem marker = _drawingFactory.CreatePoint(vertex, true, SurveyColors.Vertex, ColorValue.Solid, PointSymbolSize.Normal, true);
-            _drawingLayer.Add(marker, true);
+            _drawingLayer.SetLocked(marker, true);
             _vertexMarkers.Insert(index.Value, marker);
             SelectIndices(new List<int> { index.Value }, index.Value);
             _insertionPoint = null;
