@@ -169,7 +169,7 @@ internal abstract class PolylineEditor : SurveyMapViewModelBase
         //must get an event with coordinate, otherwise don't.
         if (GetPreviousLocation() != null)
         {
-            var item = GeometryHelper.ToPoint(GetPreviousLocation().ToVector());
+            var item = GeometryHelper.ToPoint(GetPreviousLocation().GetFirst());
 
             // The first click seeds two copies of the point: the earlier one is the placed vertex,
             // the last one is the cursor point that OnCursorMoved keeps overwriting.
@@ -394,7 +394,7 @@ internal abstract class PolylineEditor : SurveyMapViewModelBase
 
             if (polygon != null)
                 polygonMark = drawingFactory
-                    .CreateDimension(SurveyItemFactory.Transform(polygon),
+                    .CreateDimension(SurveyItemFactory.ToItemGroup(polygon),
                         GetPolygonColor(), true);
 
             if (linestring != null)
@@ -453,7 +453,7 @@ internal sealed class SurveyReportRenderer : ToolBase
         var line = item.GetStyle();
         // The slope and bearing use only the first and last points of the line, ignoring any
         // vertices in between.
-        var slope = GeometryHelper.GetSlope(line.First(), line.Last());
+        var slope = GeometryHelper.GetSlopeAngle(line.First(), line.Last());
         var distOnGrid = host.ToMillimeters(GeometryExtensions4.GetLength(GeometryExtensions4.ToPath(line)));
         var dist = host.ToMillimeters(GeometryExtensions4.GetLength(line));
         // Percent grade is tan(slope) × 100, so a 45° slope gives 100.

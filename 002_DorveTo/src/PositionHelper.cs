@@ -51,12 +51,12 @@ internal static class PositionHelper
 
     public static string FormatRouteLength(IStyledItem item)
     {
-        return item.IsActive() ? LabelHelper.GetLabel(item) : string.Empty;
+        return item.IsActive() ? LabelHelper.GetDisplayName(item) : string.Empty;
     }
 
     public static string FormatLength(IStyledLayer layer)
     {
-        return layer.IsActive() ? LabelHelper.GetLabel(layer) : string.Empty;
+        return layer.IsActive() ? LabelHelper.GetDisplayName(layer) : string.Empty;
     }
 
     public static string FormatReading(PointElement point, DorveTo.Core.Common.Domain.MeasurementSystem.UnitSet? sourceUnits, DorveTo.Core.Common.Domain.MeasurementSystem.UnitSet? targetUnits)
@@ -66,7 +66,7 @@ internal static class PositionHelper
         bool coordinatesShown = false;
         if (point.IsActive())
         {
-            text += LabelHelper.GetLabel(point);
+            text += LabelHelper.GetDisplayName(point);
             hasText = true;
         }
 
@@ -174,7 +174,7 @@ internal static class PositionHelper
 
     public static string FormatHeading(IMarkerStyle marker)
     {
-        return marker.IsActive() ? LabelHelper.GetLabel(marker) : string.Empty;
+        return marker.IsActive() ? LabelHelper.GetDisplayName(marker) : string.Empty;
     }
 
     public static string FormatArea(IStrokeStyleProvider provider, DorveTo.Core.Common.Domain.MeasurementSystem.UnitSet? sourceUnits, DorveTo.Core.Common.Domain.MeasurementSystem.UnitSet? targetUnits, bool useAreaUnit)
@@ -183,7 +183,7 @@ internal static class PositionHelper
         bool hasText = false;
         if (provider.IsActive())
         {
-            text += LabelHelper.GetLabel(provider);
+            text += LabelHelper.GetDisplayName(provider);
             hasText = true;
         }
 
@@ -224,7 +224,7 @@ internal static class PositionHelper
     public static string FormatVolume(HighlightFeature feature, DorveTo.Core.Common.Domain.MeasurementSystem.UnitSet? sourceUnits, DorveTo.Core.Common.Domain.MeasurementSystem.UnitSet? targetUnits, bool useVolumeUnit, int gridIndex)
     {
         MeasurementRecord2 record = GridFilterFactory.FindRecord(feature, gridIndex);
-        return BuildVolumeText(feature.IsActive(), feature.ShowsVolume(), LabelHelper.GetLabel(feature), record, sourceUnits, targetUnits, useVolumeUnit);
+        return BuildVolumeText(feature.IsActive(), feature.ShowsVolume(), LabelHelper.GetDisplayName(feature), record, sourceUnits, targetUnits, useVolumeUnit);
     }
 
     public static string FormatVolumeSnapshot(IScopedItem item, DorveTo.Core.Common.Domain.MeasurementSystem.UnitSet? sourceUnits, DorveTo.Core.Common.Domain.MeasurementSystem.UnitSet? targetUnits, bool useVolumeUnit, int gridIndex)
@@ -235,7 +235,7 @@ internal static class PositionHelper
             record = new MeasurementRecord2(record.GetFirstIndex(), record.GetSecondIndex(), record.GetY(), record.GetX(), record.GetHeight(), record.GetDepth(), record.GetZ(), record.GetWidth(), record.IsDirty, record.GetKey());
         }
 
-        return BuildVolumeText(item.IsActive(), item.ShowsVolume(), LabelHelper.GetLabel(item), record, sourceUnits, targetUnits, useVolumeUnit);
+        return BuildVolumeText(item.IsActive(), item.ShowsVolume(), LabelHelper.GetDisplayName(item), record, sourceUnits, targetUnits, useVolumeUnit);
     }
 
     public static string BuildVolumeText(bool showLabel, bool showVolume, string label, MeasurementRecord2 record, DorveTo.Core.Common.Domain.MeasurementSystem.UnitSet? sourceUnits, DorveTo.Core.Common.Domain.MeasurementSystem.UnitSet? targetUnits, bool useVolumeUnit)

@@ -202,7 +202,7 @@ internal sealed class MeasurementLabelWriter : ToolBase
         foreach (Vector32 position in symbol.GetLayers())
         {
             surface.DrawKflMarker(position, symbol.GetColor(), layer);
-            string text = PositionHelper.FormatLocation(LabelHelper.GetLabel(symbol), symbol.IsActive(), symbol.IsOutlined(), symbol.IsFilled(), position, host.GetUnitSet2(), host.GetUnitSet());
+            string text = PositionHelper.FormatLocation(LabelHelper.GetDisplayName(symbol), symbol.IsActive(), symbol.IsOutlined(), symbol.IsFilled(), position, host.GetUnitSet2(), host.GetUnitSet());
             if (string.IsNullOrEmpty(text))
             {
                 continue;
@@ -224,8 +224,8 @@ internal sealed class MeasurementLabelWriter : ToolBase
     {
         if (style.ShowSurfaceTin)
         {
-            List<Vector32> vertices = style.Tin.GetVertices().ToList();
-            surface.DrawPolyline(vertices, style.Tin.GetTriangleIndices(), style.TinLineColor, LineThickness.Normal, layer);
+            List<Vector32> vertices = style.Tin.GetPoints().ToList();
+            surface.DrawPolyline(vertices, style.Tin.GetLines(), style.TinLineColor, LineThickness.Normal, layer);
         }
         else
         {
