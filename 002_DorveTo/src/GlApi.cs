@@ -6,14 +6,19 @@ using System.Threading;
 /// the calls draw nothing and do nothing: Gen*/Create* hand out increasing ids, GetUniformLocation
 /// hands out an id too, and the status queries report success (GetError and bxgw report no error,
 /// CheckFramebufferStatus reports a complete framebuffer, GetShader/GetProgram report a compiled or
-/// linked status); the info logs are empty. The enums it takes are in GlApiEnums.cs.
+/// linked status); the info logs are empty. The enums it takes are in GlApiEnums.cs. A GL context
+/// also makes one and loads its entry points (INativeSession.Reset): Execute loads none.
 /// </summary>
-internal static class GlApi
+internal sealed class GlApi
 {
     // GL_FRAMEBUFFER_COMPLETE
     private const int FramebufferComplete = 0x8CD5;
 
     private static int _lastId;
+
+    public void Execute()
+    {
+    }
 
     private static int NextId()
     {

@@ -69,6 +69,15 @@ internal static class JsonTypeHelper
     }
 
     /// <summary>
+    /// The default value of a type: a zeroed value for a value type, null for a reference type or
+    /// Nullable&lt;T&gt;.
+    /// </summary>
+    public static object CreateDefault(Type type)
+    {
+        return type.IsValueType ? Activator.CreateInstance(type) : null;
+    }
+
+    /// <summary>
     /// The parameterless instance constructor (public only unless nonPublic), or null.
     /// </summary>
     public static ConstructorInfo GetDefaultConstructor(Type type, bool nonPublic)

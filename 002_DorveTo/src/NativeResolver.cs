@@ -17,11 +17,11 @@ internal class NativeResolver : ResolverBase {
 
   public override void Reset() {
     var __Stopwatch____Starter___ = global::System.Diagnostics.Stopwatch.StartNew();
-    new GlApi().__nb27f2d28ecfa46c157c3d66e();
-    new HandleCheck().__nb27f2d28ecfa46c157c3d66e();
-    new CallSource().__nb27f2d28ecfa46c157c3d66e();
-    new StepSource().__nb27f2d28ecfa46c157c3d66e();
-    new ExportCheck().__nb27f2d28ecfa46c157c3d66e();
+    new GlApi().Execute();
+    new HandleCheck().Execute();
+    new CallSource().Execute();
+    new StepSource().Execute();
+    new ExportCheck().Execute();
   }
 
   /// <summary>

@@ -68,7 +68,7 @@ internal sealed class ProviderRegistry : IRequestFactory
             names = Enumerable.Empty<string>();
         }
 
-        if (names.All(n => SetHelper.ajlr(knownNames, n)))
+        if (names.All(n => SetHelper.ContainsIgnoreCase(knownNames, n)))
         {
             entries.TryGetValue(name, out var result);
             logger.Debug(string.Format(StringResolver.ResolveString(-1973316087), name, result != null));
