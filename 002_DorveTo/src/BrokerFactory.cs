@@ -28,10 +28,10 @@ internal sealed class BrokerFactory : IFilterChain
         if (settings == ReportSettings.System)
         {
             // The status is set on the state store before the session is created.
-            session.GetStateStore().SetStatus(StringResolver.ResolveString(-1973410495));
-            return new SystemSession(session.GetConnection().GetHandle(), session.GetStateStore(), context.GetOwner(), null);
+            session.GetStateStore().Info(StringResolver.ResolveString(-1973410495));
+            return new SystemSession(session.GetConnection().GetSyncService(), session.GetStateStore(), context.GetOwner(), null);
         }
-        session.GetStateStore().SetStatus(StringResolver.ResolveString(-1973410459));
+        session.GetStateStore().Info(StringResolver.ResolveString(-1973410459));
         return new ScopedExecution(context, session);
     }
 }

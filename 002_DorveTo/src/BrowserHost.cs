@@ -87,7 +87,7 @@ BrowserHost : FormBase
 
     if (dialogResult == DialogResult.Cancel)
     {
-      ros(AuthResult.aghb(ResultCode2.Cancelled));
+      ros(AuthResult.Create(ResultCode2.Cancelled));
 
       return;
     }

@@ -7,8 +7,8 @@ internal sealed class ScopedExecution : UriLoaderBase
 
 	public ScopedExecution(HostContext2 host, RenderSession session)
 	{
-		SetUserState(host?.bnbr());
-		SetSyncContext(host?.bnbj());
+		SetUserState(host?.GetOwner());
+		SetSyncContext(host?.GetSyncContext());
 		SetSession(session);
 	}
 

@@ -1,0 +1,115 @@
+using System;
+using System.Windows.Forms;
+using Microsoft.Identity.Client;
+
+/// <summary>
+/// Stand-in for the base of the embedded sign-in dialog: a plain form holding a web browser that
+/// loads the identity provider's page (at the address the sign-in settings give, on this machine)
+/// and watches each navigation for the redirect address, whose query becomes the result.
+/// </summary>
+public abstract class FormBase : Form
+{
+    private readonly object ownerWindow;
+    private readonly WebBrowser browser;
+    private RenderSession session;
+    private Uri requestUri;
+    private Uri redirectUri;
+    private AuthResult result;
+
+    protected FormBase(object ownerWindow)
+    {
+        this.ownerWindow = ownerWindow;
+        browser = new WebBrowser { Dock = DockStyle.Fill, ScriptErrorsSuppressed = true };
+        browser.Navigating += (sender, e) =>
+        {
+            BeforeNavigateEventArgs args = new BeforeNavigateEventArgs(e.Url.AbsoluteUri, null, string.Empty, 0, e.TargetFrameName, browser.ActiveXInstance);
+            OnDocumentEvent(sender, args);
+            e.Cancel = args.Cancel;
+        };
+        Controls.Add(browser);
+        Load += (sender, e) => browser.Navigate(requestUri);
+        // Closing the window before the redirect counts as the user cancelling.
+        FormClosing += (sender, e) =>
+        {
+            if (result == null && e.CloseReason == CloseReason.UserClosing)
+            {
+                ApplyResultCode(0);
+            }
+        };
+    }
+
+    protected WebBrowser rot() => browser;
+
+    protected IWin32Window rop() => ownerWindow as IWin32Window;
+
+    /// <summary>
+    /// Runs the action on the owner window's thread when the owner is a control of another thread.
+    /// </summary>
+    protected void roz(Action action)
+    {
+        Control owner = ownerWindow as Control;
+        if (owner != null && owner.InvokeRequired)
+        {
+            owner.Invoke(action);
+        }
+        else
+        {
+            action();
+        }
+    }
+
+    internal void ros(AuthResult value)
+    {
+        result = value;
+    }
+
+    protected Exception rpb(int code)
+    {
+        return new MsalClientException(MsalError.AuthenticationUiFailedError, "The sign-in dialog ended with code " + code + ".");
+    }
+
+    internal void roo(RenderSession value)
+    {
+        session = value;
+    }
+
+    /// <summary>
+    /// Loads the request address in the dialog and returns the result of the redirect, or the
+    /// result set while the dialog ran (a cancel).
+    /// </summary>
+    internal AuthResult roy(Uri request, Uri redirect)
+    {
+        session?.GetCancellationToken().ThrowIfCancellationRequested();
+        requestUri = request;
+        redirectUri = redirect;
+        result = null;
+        ResetState();
+        return result;
+    }
+
+    /// <summary>
+    /// After the dialog, the redirect address is no longer watched.
+    /// </summary>
+    protected virtual void ResetState()
+    {
+        redirectUri = null;
+    }
+
+    /// <summary>
+    /// A navigation to the redirect address is stopped; its query is the result and the dialog is
+    /// accepted.
+    /// </summary>
+    protected virtual void OnDocumentEvent(object sender, BeforeNavigateEventArgs e)
+    {
+        if (redirectUri != null && e.GetUrl().StartsWith(redirectUri.GetLeftPart(UriPartial.Path), StringComparison.OrdinalIgnoreCase))
+        {
+            e.Cancel = true;
+            result = AuthResult.ParseUri(e.GetUrl());
+            AcceptDialog();
+        }
+    }
+
+    protected abstract void AcceptDialog();
+
+    protected abstract void ApplyResultCode(int code);
+}
