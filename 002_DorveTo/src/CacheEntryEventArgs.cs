@@ -18,4 +18,8 @@ internal sealed class CacheEntryEventArgs : CancelEventArgs
         this.statusCode = statusCode;
         this.browserObject = browserObject;
     }
+
+    public string GetFrameName() => frameName;
+
+    public int GetStatusCode() => statusCode;
 }

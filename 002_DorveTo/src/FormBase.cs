@@ -3,14 +3,15 @@ using System.Windows.Forms;
 using Microsoft.Identity.Client;
 
 /// <summary>
-/// Stand-in for the base of the embedded sign-in dialog: a plain form holding a web browser that
-/// loads the identity provider's page (at the address the sign-in settings give, on this machine)
-/// and watches each navigation for the redirect address, whose query becomes the result.
+/// Stand-in for the base of the embedded sign-in dialog: a plain form holding the project's web
+/// browser control (WebBrowserHost) that loads the identity provider's page (at the address the
+/// sign-in settings give, on this machine) and watches each navigation for the redirect address,
+/// whose query becomes the result.
 /// </summary>
 public abstract class FormBase : Form
 {
     private readonly object ownerWindow;
-    private readonly WebBrowser browser;
+    private readonly WebBrowserHost browser;
     private RenderSession session;
     private Uri requestUri;
     private Uri redirectUri;
@@ -19,23 +20,20 @@ public abstract class FormBase : Form
     protected FormBase(object ownerWindow)
     {
         this.ownerWindow = ownerWindow;
-        browser = new WebBrowser { Dock = DockStyle.Fill, ScriptErrorsSuppressed = true };
-        browser.Navigating += (sender, e) =>
+        browser = new WebBrowserHost { Dock = DockStyle.Fill, ScriptErrorsSuppressed = true };
+        browser.AddBeforeNavigateHandler(OnDocumentEvent);
+        // A page of the main frame that fails to load before the redirect ends the dialog with its
+        // status code.
+        browser.AddNavigateErrorHandler((sender, e) =>
         {
-            BeforeNavigateEventArgs args = new BeforeNavigateEventArgs(e.Url.AbsoluteUri, null, string.Empty, 0, e.TargetFrameName, browser.ActiveXInstance);
-            OnDocumentEvent(sender, args);
-            e.Cancel = args.Cancel;
-        };
+            if (result == null && string.IsNullOrEmpty(e.GetFrameName()))
+            {
+                e.Cancel = true;
+                ApplyResultCode(e.GetStatusCode());
+            }
+        });
         Controls.Add(browser);
         Load += (sender, e) => browser.Navigate(requestUri);
-        // Closing the window before the redirect counts as the user cancelling.
-        FormClosing += (sender, e) =>
-        {
-            if (result == null && e.CloseReason == CloseReason.UserClosing)
-            {
-                ApplyResultCode(0);
-            }
-        };
     }
 
     protected WebBrowser rot() => browser;
