@@ -234,7 +234,7 @@ internal sealed class AlertViewModel : IHistoryBuffer, IFlushable2
     private void RefreshFlags()
     {
         _flags.Refresh();
-        _flags.Bind(_maskProgram, _maskFlagLocation);
+        _flags.SetRange(_maskProgram, _maskFlagLocation);
     }
 
     private static void BindSamplers(int program)
@@ -422,7 +422,7 @@ internal sealed class AlertViewModel : IHistoryBuffer, IFlushable2
                         GlApi.BindBuffer(BufferTarget.ArrayBuffer, colorBuffer);
                         GlApi.VertexAttribPointer(2, 3, GlDataType.UnsignedByte, true, 0, 0);
                     }
-                    if (_flags.IsSecondaryFlagSet())
+                    if (_flags.IsPending())
                     {
                         GlApi.ActiveTexture(TextureUnit.Texture1);
                         GlApi.BindTexture(TextureTarget.Texture2D, _patternTexture);

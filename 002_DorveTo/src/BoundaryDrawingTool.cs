@@ -58,7 +58,7 @@ internal sealed class BoundaryDrawingTool : LineDrawingTool
             {
                 // The item is added to the mapper obtained from the service locator at
                 // construction.
-                mapper.AddItems(new IPropertyProvider[] { item });
+                mapper.AddRange(new IPropertyProvider[] { item });
                 created = true;
             }
         }

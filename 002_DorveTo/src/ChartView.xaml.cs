@@ -78,9 +78,9 @@ internal sealed class ProfileController : IAsyncSession, IBooleanObservable
 
         Color[,] image = await GetProfileImageAsync();
 
-        // The success toast appears only when an image was produced and SaveJPG reports success; a
-        // failed or empty render ends silently.
-        if (image != null && _imageLoader.Load(image).SaveJPG(path))
+        // The success toast appears only when an image was produced and saving it as JPEG
+        // succeeds; a failed or empty render ends silently.
+        if (image != null && _imageLoader.Load(image).Save(path, Colors.Black, 75))
         {
             await _notificationManager.ShowToastAsync(ToastNotificationType.Success,
                 MessageResources.SaveProfile_SuccesToast);
@@ -135,7 +135,7 @@ internal sealed class ProfileController : IAsyncSession, IBooleanObservable
 
         Color[,] image = await _viewportImageProvider.GetColorMatrixAsync();
 
-        if (image != null && _imageLoader.Load(image).SaveJPG(path))
+        if (image != null && _imageLoader.Load(image).Save(path, Colors.Black, 75))
         {
             await this._notificationManager.ShowToastAsync(ToastNotificationType.Success,
                 MessageResources.SaveViewport_SuccesToast);
@@ -155,6 +155,6 @@ internal sealed class ProfileController : IAsyncSession, IBooleanObservable
     /// </summary>
     private async Task<Color[,]> GetProfileImageAsync()
     {
-        return await _colorMapProvider.RenderAsync(_dirtyCheck.IsDirty());
+        return await _colorMapProvider.GetColorMapAsync(_dirtyCheck.IsDirty());
     }
 }

@@ -315,11 +315,11 @@ internal sealed class DrawingToolsViewModel : IToggleSource, ElevationGrid2, IDr
             // with Mitered every mode except GuidedBreakline passes; any other category accepts
             // all. A refused mode is dropped silently: the field keeps its old value and nothing
             // is emitted.
-            if (this.currentValueSource.CurrentValue() == LogCategory2.Exact)
+            if (this.currentValueSource.GetCurrent() == LogCategory2.Exact)
             {
                 ok = lineDrawingMode == LineDrawingMode.Free;
             }
-            else if (this.currentValueSource.CurrentValue() == LogCategory2.Mitered)
+            else if (this.currentValueSource.GetCurrent() == LogCategory2.Mitered)
             {
                 ok = lineDrawingMode != LineDrawingMode.GuidedBreakline;
             }

@@ -13,7 +13,7 @@ if (code != ResultCode3.NoError)
 if (code == ResultCode3.OutOfMemory)
 throw new OutOfMemoryException(operation + StringResolver.ResolveString(-1973131231));
 
-throw new NativeException2(StringResolver.ResolveString(-1973322246) + code.ToString() + StringResolver.ResolveString(-1973091469) + operation);
+throw new NativeException(StringResolver.ResolveString(-1973322246) + code.ToString() + StringResolver.ResolveString(-1973091469) + operation);
 }
 }
 }

@@ -41,5 +41,8 @@ internal enum LogCategory2
     Loaded,
     Saved,
     // The state in which SurveyPointEditor skips the input-mode guard.
-    Disabled
+    Disabled,
+    // The states in which DrawingToolsViewModel accepts only some line drawing modes.
+    Exact,
+    Mitered
 }

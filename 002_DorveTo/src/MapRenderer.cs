@@ -266,7 +266,7 @@ internal sealed class MapRenderer : IEditSession, CalibrationModel
     private void ApplyFlags()
     {
         _flags.Refresh();
-        _flags.ApplyUniform(_gridPointsProgram, _gridSizeUniform);
+        _flags.SetRange(_gridPointsProgram, _gridSizeUniform);
     }
 
     private static void BindSamplers(int program)
@@ -466,7 +466,7 @@ internal sealed class MapRenderer : IEditSession, CalibrationModel
                 {
                     BindInstanceAttributes(batch.Mark());
 
-                    if (_flags.IsGridPointsEnabled())
+                    if (_flags.IsPending())
                     {
                         GlApi.ActiveTexture(TextureUnit.Texture4);
                         GlApi.BindTexture(TextureTarget.Texture2D, _gridPointsTexture);

@@ -95,7 +95,7 @@ internal sealed class PointDrawingTool : SurveyMapViewModelBase
         {
             // A snapped location keeps its exact position; otherwise the point is looked up from
             // the measurement source at the raw X and Y.
-            Vector32 point = this.GetPreviousLocation().GetSnapTarget() != null ? this.GetPreviousLocation().GetPosition() : _measurementSource.GetPointAt(this.GetPreviousLocation().GetPosition().X, this.GetPreviousLocation().GetPosition().Y);
+            Vector32 point = this.GetPreviousLocation().GetSecond() != null ? this.GetPreviousLocation().GetFirst() : _measurementSource.GetCoordinateWithValue(this.GetPreviousLocation().GetFirst().X, this.GetPreviousLocation().GetFirst().Y);
             // This must run before InsertPoint, because InsertPoint applies and then clears the
             // pending entries.
             RegisterPendingPoint(point);
@@ -114,11 +114,11 @@ internal sealed class PointDrawingTool : SurveyMapViewModelBase
         // Only a snap to a Custom colour scheme at the same position is recorded, so its style can
         // be copied onto the new point.
         if (this.GetPreviousLocation() != null
-            && this.GetPreviousLocation().GetSnapTarget() != null
-            && this.GetPreviousLocation().GetPosition() == point
-            && this.GetPreviousLocation().GetSnapTarget().GetColorScheme() == ColorScheme.Custom)
+            && this.GetPreviousLocation().GetSecond() != null
+            && this.GetPreviousLocation().GetFirst() == point
+            && this.GetPreviousLocation().GetSecond().GetOptions() == ColorScheme.Custom)
         {
-            _pendingPoints.Add(new Tuple<Vector32, IPropertyProvider>(point, this.GetPreviousLocation().GetSnapTarget().GetPropertyProvider()));
+            _pendingPoints.Add(new Tuple<Vector32, IPropertyProvider>(point, this.GetPreviousLocation().GetSecond().GetWriter()));
         }
     }
     private void InsertPoint(Vector32 point)

@@ -69,7 +69,7 @@ using DorveTo.Core.Common.Toolkit.Color;
             {
 				// The item is added before it is enabled, so the enable call acts on an item
 				// already in the collection.
-				this.projectModifier.AddItems(new IPropertyProvider[] { profile });
+				this.projectModifier.AddRange(new IPropertyProvider[] { profile });
 				this.projectManager.SetItemEnabled(profile, true);
             }
 

@@ -144,8 +144,8 @@ internal sealed class ShortcutBindings : ICommandBinder
     Task OnKeyDown(Key a) =>
         a switch
         {
-            Key.Left  => _ke.RotateLeftAsync(),
-              Key.Right => _ke.RotateRightAsync(),
+            Key.Left  => _ke.ArchiveProject(),
+              Key.Right => _ke.DiscardChanges(),
               _         => Task.CompletedTask
         };
 
@@ -161,17 +161,17 @@ internal sealed class ShortcutBindings : ICommandBinder
                 switch (a.Key)
                 {
                     case Key.Escape:
-                        return _ke.UndoAsync();
+                        return _ke.OpenProject();
                     case Key.Delete:
-                        return _ke.ClearAllAsync();
+                        return _ke.CloseProject();
                     case Key.Back:
                         return _ke.Pause();
                     case Key.Space:
                         return _ke.Close();
                     case Key.A:
-                        return _ke.SelectFacesAsync();
+                        return _ke.EndSurvey();
                     case Key.B:
-                        return _ke.InvertSelectionAsync();
+                        return _ke.RefreshProject();
                     case Key.F:
                         return _ke.Save();
                     case Key.G:
@@ -196,7 +196,7 @@ internal sealed class ShortcutBindings : ICommandBinder
                     case Key.Back:
                         return _ke.Resume();
                     case Key.A:
-                        return _ke.SelectAllFacesAsync();
+                        return _ke.ExportProject();
                     case Key.E:
                         return _ke.Update();
                 }

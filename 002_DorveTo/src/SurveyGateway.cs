@@ -23,7 +23,7 @@ internal sealed class SurveyGateway : IFileDialogService
 		// Awaiting inside the using block is required: returning the task unawaited would dispose
 		// the busy scope before the dialog closes. If the dialog throws, the scope is still
 		// disposed.
-		using (_statusMonitor.BeginBusy())
+		using (_statusMonitor.Start())
 		{
 			await _dialogService.ShowInfo(tag, text);
 		}
@@ -31,7 +31,7 @@ internal sealed class SurveyGateway : IFileDialogService
 
 	async Task<bool> IFileDialogService.ConfirmOverwriteAsync(string tag, string title)
 	{
-		using (_statusMonitor.BeginBusy())
+		using (_statusMonitor.Start())
 		{
 			// The dialog's answer is returned unchanged.
 			return await _dialogService.ConfirmAction(tag, title);
@@ -40,7 +40,7 @@ internal sealed class SurveyGateway : IFileDialogService
 
 	async Task<bool> IFileDialogService.TryDeleteAsync(string tag, string text)
 	{
-		using (_statusMonitor.BeginBusy())
+		using (_statusMonitor.Start())
 		{
 			return await _dialogService.ConfirmDelete(tag, text);
 		}
@@ -48,7 +48,7 @@ internal sealed class SurveyGateway : IFileDialogService
 
 	async Task IFileDialogService.RenameAsync(string tag, string text)
 	{
-		using (_statusMonitor.BeginBusy())
+		using (_statusMonitor.Start())
 		{
 			await _dialogService.ShowError(tag, text);
 		}
@@ -56,7 +56,7 @@ internal sealed class SurveyGateway : IFileDialogService
 
 	async Task<bool> IFileDialogService.ExistsAsync(string tag, string url)
 	{
-		using (_statusMonitor.BeginBusy())
+		using (_statusMonitor.Start())
 		{
 			return await _dialogService.ConfirmOverwrite(tag, url);
 		}
@@ -64,7 +64,7 @@ internal sealed class SurveyGateway : IFileDialogService
 
 	async Task<MessageBoxResult> IFileDialogService.ShowMessageBoxAsync(string tag, string text)
 	{
-		using (_statusMonitor.BeginBusy())
+		using (_statusMonitor.Start())
 		{
 			return await _dialogService.ShowMessage(tag, text);
 		}
@@ -72,7 +72,7 @@ internal sealed class SurveyGateway : IFileDialogService
 
 	async Task IFileDialogService.WriteTextAsync(string tag, string text)
 	{
-		using (_statusMonitor.BeginBusy())
+		using (_statusMonitor.Start())
 		{
 			await _dialogService.ShowWarning(tag, text);
 		}

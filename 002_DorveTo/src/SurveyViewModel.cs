@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using DorveTo.Core.Common.Facade;
 
 /// <summary>
@@ -129,5 +130,31 @@ internal sealed partial class SurveyViewModel : IRefreshable5, IRefreshable3
 
             return new Tuple<int, byte[]>(size, data);
         }
+    }
+
+    /// <summary>
+    /// The sky cube around the camera: six faces of two triangles each, corners at -1 and 1.
+    /// </summary>
+    private static float[] GetCubeVertices()
+    {
+        var vertices = new List<float>(108);
+        // Each face: the axis it is normal to, its sign, and the two axes that span it.
+        for (var axis = 0; axis < 3; axis++)
+        {
+            for (var sign = -1; sign <= 1; sign += 2)
+            {
+                int u = (axis + 1) % 3, v = (axis + 2) % 3;
+                float[][] corners = { new[] { -1f, -1f }, new[] { 1f, -1f }, new[] { 1f, 1f }, new[] { 1f, 1f }, new[] { -1f, 1f }, new[] { -1f, -1f } };
+                foreach (var corner in corners)
+                {
+                    var point = new float[3];
+                    point[axis] = sign;
+                    point[u] = corner[0];
+                    point[v] = corner[1];
+                    vertices.AddRange(point);
+                }
+            }
+        }
+        return vertices.ToArray();
     }
 }

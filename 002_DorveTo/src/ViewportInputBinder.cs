@@ -48,7 +48,7 @@ internal sealed class ViewportInputBinder
         viewportInputObservables.MouseWheelDeltaObservable.Subscribe(_mInputEventNotificationContext.SetZoomLevel);
         viewportInputObservables.ScreenCoordinatesObservable.Subscribe(_mInputEventNotificationContext.SetOverlayParams);
         // The size is passed on as separate width and height values.
-        viewportInputObservables.ViewportSizeObservable.Subscribe(dims => _mInputEventNotificationContext.NotifyViewPortSizeChanged(dims.GetWidth(), dims.GetHeight()));
+        viewportInputObservables.ViewportSizeObservable.Subscribe(dims => _mInputEventNotificationContext.SetOffset(dims.X, dims.Y));
     }
 
     /// <summary>

@@ -81,7 +81,7 @@ internal sealed class ViewportPresenter : IFlightCommands
   Task IFlightCommands.Stop()
   {
     // Stop resets the controller synchronously and is not logged.
-    flightController.Reset();
+    flightController.Stop();
 
     return Task.CompletedTask;
   }

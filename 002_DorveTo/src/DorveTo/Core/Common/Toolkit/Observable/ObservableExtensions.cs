@@ -1,8 +1,10 @@
 namespace DorveTo.Core.Common.Toolkit.Observable
 {
     using System;
+    using System.Reactive.Concurrency;
     using System.Reactive.Disposables;
     using System.Reactive.Linq;
+    using System.Threading.Tasks;
 
     internal static class ObservableExtensions
     {
@@ -54,6 +56,18 @@ namespace DorveTo.Core.Common.Toolkit.Observable
                     Complete);
                 return new CompositeDisposable(leftSubscription, rightSubscription);
             });
+        }
+
+        /// <summary>
+        /// Runs the asynchronous handler for each value on the scheduler, one value after another:
+        /// a value waits until the handler's task for the one before it has finished.
+        /// </summary>
+        public static IDisposable SubscribeAsync<T>(this IObservable<T> source, Func<T, Task> onNext, IScheduler scheduler)
+        {
+            return source.ObserveOn(scheduler)
+                         .Select(value => Observable.FromAsync(() => onNext(value), scheduler))
+                         .Concat()
+                         .Subscribe();
         }
     }
 }
