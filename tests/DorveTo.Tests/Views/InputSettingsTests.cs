@@ -1,8 +1,3 @@
-// These tests wait for InputSettingsViewModel and ViewModelInputModeKeeper to build: the contracts
-// IToggleSource and IEditTinModeService (InfrastructureContracts.cs, ServiceContracts.cs) and
-// CriticalSectionFlag (OrientedBoundingBoxSolver.cs) are still out. They passed against a build with
-// those files in; define INPUT_SETTINGS_BUILDS (or drop this guard) once they are in.
-#if INPUT_SETTINGS_BUILDS
 using System;
 using System.Collections.Generic;
 using System.Reactive.Linq;
@@ -197,4 +192,3 @@ namespace DorveTo.Tests.Views
         }
     }
 }
-#endif
