@@ -24,7 +24,7 @@ internal sealed class ItemQuadRenderer : IRefreshable, IItemDispatcher {
    }
    void IItemDispatcher.AddItem(FomArgs item) {
       this.items.Add(item);
-      global::System.ObservableExtensions.Subscribe<bool>(item.WhenChanged(), changed => {
+      global::System.ObservableExtensions.Subscribe<bool>(item.Changes(), changed => {
          this.isDirty = true;
       });
       this.isDirty = true;
@@ -49,14 +49,14 @@ internal sealed class ItemQuadRenderer : IRefreshable, IItemDispatcher {
          global::System.Collections.Generic.List<byte> colors = new global::System.Collections.Generic.List<byte>(this.items.Count * 16);
          global::System.Collections.Generic.List<float> scales = new global::System.Collections.Generic.List<float>(this.items.Count * 16);
          float xScale = 2f / this.snapshotSource.GetSnapshot().GetWidth();
-         float yScale = 2f / this.snapshotSource.GetSnapshot().GetHeight();
+         float yScale = 2f / this.snapshotSource.GetSnapshot().GetMarginY();
          int count = 0;
          foreach (FomArgs current in this.items) {
             if (current.IsVisible) {
-               Point22 bottomLeft = new Point22(current.GetMinimum().X, current.GetMinimum().Y);
-               Point22 topLeft = new Point22(current.GetMinimum().X, current.GetMaximum().Y);
-               Point22 bottomRight = new Point22(current.GetMaximum().X, current.GetMinimum().Y);
-               Point22 topRight = new Point22(current.GetMaximum().X, current.GetMaximum().Y);
+               Point22 bottomLeft = new Point22(current.GetPrimary().X, current.GetPrimary().Y);
+               Point22 topLeft = new Point22(current.GetPrimary().X, current.GetSecondary().Y);
+               Point22 bottomRight = new Point22(current.GetSecondary().X, current.GetPrimary().Y);
+               Point22 topRight = new Point22(current.GetSecondary().X, current.GetSecondary().Y);
                positions.Add(bottomLeft.X);
                positions.Add(bottomLeft.Y);
                positions.Add(bottomRight.X);
@@ -72,8 +72,8 @@ internal sealed class ItemQuadRenderer : IRefreshable, IItemDispatcher {
                   colors.Add(current.Color.Alpha);
                }
                
-               float scaleX = xScale / (current.GetMaximum().X - current.GetMinimum().X);
-               float scaleY = yScale / (current.GetMaximum().Y - current.GetMinimum().Y);
+               float scaleX = xScale / (current.GetSecondary().X - current.GetPrimary().X);
+               float scaleY = yScale / (current.GetSecondary().Y - current.GetPrimary().Y);
                scales.Add(0.0f);
                scales.Add(0.0f);
                scales.Add(scaleX);

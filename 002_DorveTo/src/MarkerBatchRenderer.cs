@@ -376,7 +376,7 @@ internal sealed class MarkerBatchRenderer :
                         }
                     }
                     
-                    float size = current.GetInverted() ? (-current.GetY()) : current.GetY();
+                    float size = current.IsSizeScaled ? (-current.GetY()) : current.GetY();
                     
                     int last = current.GetItems().Count - 1;
                     
@@ -458,15 +458,15 @@ internal sealed class MarkerBatchRenderer :
                         if (colors != null)
                         {
                             colors.Add(
-                                       current.Color.R
+                                       current.Color.Red
                                       );
                             
                             colors.Add(
-                                       current.Color.G
+                                       current.Color.Green
                                       );
                             
                             colors.Add(
-                                       current.Color.B
+                                       current.Color.Blue
                                       );
                         }
                         

@@ -118,7 +118,7 @@ internal sealed class ShaderProgramLoader : IVersionComparer
 		{
 			{
 				"</cpp:include>", new Tuple<string, Action<int>>(loadIncludeDir,
-				(int p) => { this.commands.__nfd35f763c759045ebb9bd1b0(p); })
+				(int p) => { this.commands.SetMode(p); })
 			},
 			{
 				"<cpp:include>", new Tuple<string, Action<int>>(ReadShaderResource(StringResolver.ResolveString(-1973131604)),
@@ -134,7 +134,7 @@ internal sealed class ShaderProgramLoader : IVersionComparer
 		string cppDefIncludeDir = ReadShaderResource("OpenGL.ShaderDefines.");
 
 		ret.Add("</cpp:define>", new Tuple<string, Action<int>>(cppDefIncludeDir,
-			delegate(int pr) { this.commands.__n1681d4bb560d46273d2c4596(pr); } ));
+			delegate(int pr) { this.commands.SetLevel(pr); } ));
 
 		string fifthDir = ReadShaderResource(StringResolver.ResolveString(-1973131373));
 
@@ -149,7 +149,7 @@ internal sealed class ShaderProgramLoader : IVersionComparer
 		string seventhDir = ReadShaderResource(StringResolver.ResolveString(-1973131483));
 
 		ret.Add(StringResolver.ResolveString(-1973135158), new Tuple<string, Action<int>>(seventhDir,
-			delegate(int pr) { this.commands.__na50cc7cce567b1e751ad5183(pr); } ));
+			delegate(int pr) { this.commands.SetOffset(pr); } ));
 
 		return ret;
 	}
@@ -218,7 +218,7 @@ internal sealed class ShaderProgramLoader : IVersionComparer
 	/// <param name="program">Program affected.</param>
 	private void ForwardCommandA(int program)
 	{
-		this.commands.__n461ecccb3038efcfd6f718bc(program);
+		this.commands.SetIndex(program);
 	}
 
 	/// <summary>
@@ -227,6 +227,6 @@ internal sealed class ShaderProgramLoader : IVersionComparer
 	/// <param name="program">Program affected.</param>
 	private void ForwardCommandB(int program)
 	{
-		this.commands.__n3d982cbe14a1c09cbdc241ef(program);
+		this.commands.SetCount(program);
 	}
 }

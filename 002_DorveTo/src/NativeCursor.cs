@@ -1,0 +1,7 @@
+/// <summary>
+/// The cursor event as native code passes it to a callback: a 32-bit code that is handed on as it
+/// comes.
+/// </summary>
+internal enum NativeCursor : uint
+{
+}
