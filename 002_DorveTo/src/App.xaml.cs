@@ -8,6 +8,7 @@ using Unity;
 using DorveTo.Core.Common.Domain.App;
 using DorveTo.Core.Common.Domain.GuiProfile;
 using DorveTo.Core.WPF.View;
+using DorveTo.Core.WPF.View.Ribbon;
 using DorveTo.Core.WPF.ViewModel;
 using DorveTo.Vs.WPF.View;
 using DorveTo.Vs.WPF.View.Ribbon;
