@@ -127,4 +127,19 @@ internal static class PathHelper
             return false;
         }
     }
+
+    /// <summary>
+    /// Returns the path itself when no file or folder stands there, else the first free path made
+    /// by appending a counter: "Survey", then "Survey(1)", "Survey(2)".
+    /// </summary>
+    public static string GetUniqueDirectoryPath(string path)
+    {
+        var result = path;
+        for (var counter = 1; Directory.Exists(result) || File.Exists(result); counter++)
+        {
+            result = path + "(" + counter + ")";
+        }
+
+        return result;
+    }
 }

@@ -409,6 +409,14 @@ internal sealed partial class ProjectService : IProjectService5, Cache2, IRecove
     }
 
     /// <summary>
+    /// Finds the recovery record of a project that has not been accepted or rejected yet.
+    /// </summary>
+    private static ProjectRecoveryRecordStorable FindRecoveryRecord(string projectFileFullName)
+    {
+        return GetProjectRecoveryInfo()?.RecoveryRecords?.FirstOrDefault(item => item.AcceptedOn == null && item.RejectedOn == null && PathHelper.PathEquals(item.OriginalProjectFileFullName, projectFileFullName));
+    }
+
+    /// <summary>
     /// Formats the last write time of a file.
     /// </summary>
     internal static string FormatFileTimestamp(string fileFullName)
@@ -1217,7 +1225,7 @@ internal sealed partial class ProjectService : IProjectService5, Cache2, IRecove
 
         // The prompt appears only for an active session with an open, modified project; in every
         // other case closing goes ahead.
-        if (_activityState.IsActive() && _openProjectSlot.GetSelection()?.IsUnmodified() == false)
+        if (_activityState.IsActive() && _openProjectSlot.GetSelection()?.HasChanges() == true)
         {
             var projectSavableTitle = _openProjectSlot.GetSelection()?.GetLocalFileFullName() ??
                                       GeneralProjectFunctionsResources.UnsavedChangesForProjectFile;
@@ -1415,8 +1423,8 @@ internal sealed partial class ProjectService : IProjectService5, Cache2, IRecove
 
         var openValidation = projectLoadOutcome.GetValidation();
         var validationMessage = openValidation.ValidationMessage;
-        var isClean = projectLoadOutcome.GetIsClean();
-        var requiresSave = projectLoadOutcome.GetRequiresSave();
+        var isClean = projectLoadOutcome.GetFirstFlag();
+        var requiresSave = projectLoadOutcome.GetSecondFlag();
 
         // Only a load without a message keeps the project; any message, including a cancel, closes
         // it again so the slot does not hold a half-loaded project.
@@ -1526,8 +1534,8 @@ internal sealed partial class ProjectService : IProjectService5, Cache2, IRecove
                     // content came from a recovery file.
                     var projectLoadResult = await _projectFile.ProcessAsync(projectProcessingResult.GetTag(), openProject.GetLocalFileFullName(), reportProgress, isLinked);
 
-                    isClean = projectLoadResult.GetIsClean();
-                    requiresSave = projectLoadResult.GetRequiresSave();
+                    isClean = projectLoadResult.GetPrimary();
+                    requiresSave = projectLoadResult.GetSecondary();
                 }
 
                 #endregion

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using DorveTo.Core.Common.Aspects.ExceptionHandling.OLD;
-using DorveTo.Core.Common.Aspects.ExceptionHandling.Stages;
 using DorveTo.Core.Common.Domain.Storage;
 using DorveTo.Core.Common.Facade;
 using DorveTo.Core.Common.Toolkit.Enum;

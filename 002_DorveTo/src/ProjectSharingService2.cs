@@ -344,14 +344,14 @@ internal sealed class ProjectSharingService2 : IProjectOperations, ISharingStatu
             // inside the loop repoints each source while the sequence is read.
             foreach (IInputStatus source in _dataProvider.GetSources().ToList())
             {
-                string sourcePath = source.GetSourcePath();
+                string sourcePath = source.GetValidatedFile().GetText();
                 string copyName = Path.GetFileName(sourcePath);
                 string copyPath = Path.Combine(projectFolder, copyName);
                 // Overwrite is allowed, so a file of the same name already in the new folder is
                 // replaced.
                 File.Copy(sourcePath, copyPath, true);
                 createdFiles.Add(copyPath);
-                _styleWriter.SetStyleSource(source, new TextFlag(copyPath, source.GetSourceKind()));
+                _styleWriter.SetStyleSource(source, new TextFlag(copyPath, source.GetValidatedFile().GetFlag()));
             }
         }
         catch (IOException ex)

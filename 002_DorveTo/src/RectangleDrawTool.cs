@@ -366,7 +366,7 @@ internal sealed class RectangleDrawTool : SurveyMapViewModelBase
         // Only boundary items get corner points; other items under the cursor are ignored.
         if (location != null && location.GetSecond()?.GetOptions() == ColorScheme.Boundary)
         {
-            return this.GetCurrentLocation()?.GetSecond()?.GetItem();
+            return this.GetCurrentLocation()?.GetSecond()?.GetWriter();
         }
 
         return null;
@@ -411,7 +411,7 @@ internal sealed class RectangleDrawTool : SurveyMapViewModelBase
 
             // The new boundary is selected before the inputs are reset, since the reset redraws
             // the overlay.
-            this.itemCollection.Select(new IPropertyProvider[] { boundary });
+            this.itemCollection.AddRange(new IPropertyProvider[] { boundary });
             this.ResetInputs();
         }
     }
@@ -449,8 +449,8 @@ internal sealed class RectangleDrawTool : SurveyMapViewModelBase
         // selection state, which costs less on each cursor move.
         if (sampleTerrain)
         {
-            firstCornerLocation = this.terrainSampler.Sample(firstCorner);
-            secondCornerLocation = this.terrainSampler.Sample(secondCorner);
+            firstCornerLocation = this.terrainSampler.GetCoordinateWithValue(firstCorner);
+            secondCornerLocation = this.terrainSampler.GetCoordinateWithValue(secondCorner);
         }
         else
         {

@@ -85,7 +85,7 @@ internal sealed partial class SelectionEvaluator : ISelectionSink, IPropertyObse
     public IObservable<bool> ObserveVisible() => affa;
     public IObservable<bool> ObserveAllowsEdit() => canOffsetStream;
     public IObservable<bool> ObserveAllowsDelete() => canIntersectStream;
-    public IObservable<bool> ObserveFlag25() => affd;
+    public IObservable<bool> ObserveAllowsMerge() => affd;
 
     /// <summary>
     /// These tool permissions are exposed as properties instead of methods, but they return stored

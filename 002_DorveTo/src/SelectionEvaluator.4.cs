@@ -51,7 +51,7 @@ internal sealed partial class SelectionEvaluator :
 		return allowsTextStream;
 	}
 
-	public IObservable<bool> ObserveOptionFlag()
+	public IObservable<bool> ObserveHighlighted()
 	{
 		return affo;
 	}
@@ -175,7 +175,7 @@ internal sealed partial class SelectionEvaluator :
 		return gridColorChange;
 	}
 
-	public IObservable<System.Tuple<System.Nullable<DorveTo.Core.Common.Toolkit.Color.Color>, bool>> SecondaryColorChanges()
+	public IObservable<System.Tuple<System.Nullable<DorveTo.Core.Common.Toolkit.Color.Color>, bool>> FillColorStateChanges()
 	{
 		return secondaryColorStream;
 	}

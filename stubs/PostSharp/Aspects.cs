@@ -63,6 +63,9 @@ namespace PostSharp.Aspects
         public Arguments Arguments { get; set; }
 
         public MethodBase Method { get; set; }
+
+        /// <summary>The exception the method threw, for OnException advice.</summary>
+        public Exception Exception { get; set; }
     }
 
     /// <summary>The arguments of an intercepted property or field read.</summary>
