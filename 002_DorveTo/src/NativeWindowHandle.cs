@@ -1,0 +1,7 @@
+/// <summary>
+/// A native window handle as native code passes it: one pointer-sized value.
+/// </summary>
+internal struct NativeWindowHandle
+{
+    public nint Handle;
+}

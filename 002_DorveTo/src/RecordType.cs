@@ -1,0 +1,6 @@
+/// <summary>
+/// The type field of a native record header.
+/// </summary>
+internal enum RecordType
+{
+}
