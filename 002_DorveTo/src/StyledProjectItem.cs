@@ -20,25 +20,25 @@ internal sealed class StyledProjectItem : VisibilityItem, IStrokeStyleProvider, 
     /// Each accessor casts the stored value, so every property must hold a value of the matching
     /// type or the cast throws.
     /// </summary>
-    public ItemSequence GetStrokeStyle() => (ItemSequence)ItemProperty[PropertyType.Polygon3D].Value;
-    public void SetPolygon3D(ItemSequence value) => ItemProperty[PropertyType.Polygon3D].Value = value;
+    public ItemSequence GetStrokeStyle() => (ItemSequence)GetProperties()[PropertyType.Polygon3D].Value;
+    public void SetPolygon3D(ItemSequence value) => GetProperties()[PropertyType.Polygon3D].Value = value;
 
-    public LineThickness Width { get => (LineThickness)ItemProperty[PropertyType.LineThickness].Value; set => ItemProperty[PropertyType.LineThickness].Value = value; }
+    public LineThickness Width { get => (LineThickness)GetProperties()[PropertyType.LineThickness].Value; set => GetProperties()[PropertyType.LineThickness].Value = value; }
 
-    public Color GetStrokeColor() => (Color)ItemProperty[PropertyType.LineColor].Value;
-    public void SetLineColor(Color value) => ItemProperty[PropertyType.LineColor].Value = value;
+    public Color GetStrokeColor() => (Color)GetProperties()[PropertyType.LineColor].Value;
+    public void SetLineColor(Color value) => GetProperties()[PropertyType.LineColor].Value = value;
 
-    public bool IsActive() => (bool)ItemProperty[PropertyType.ShowNameAnnotation].Value;
-    public void SetShowNameAnnotation(bool value) => ItemProperty[PropertyType.ShowNameAnnotation].Value = value;
+    public bool IsActive() => (bool)GetProperties()[PropertyType.ShowNameAnnotation].Value;
+    public void SetShowNameAnnotation(bool value) => GetProperties()[PropertyType.ShowNameAnnotation].Value = value;
 
-    public Color? GetFontColor() => (Color?)ItemProperty[PropertyType.AnnotationColor].Value;
-    public void SetAnnotationColor(Color? value) => ItemProperty[PropertyType.AnnotationColor].Value = value;
+    public Color? GetFontColor() => (Color?)GetProperties()[PropertyType.AnnotationColor].Value;
+    public void SetAnnotationColor(Color? value) => GetProperties()[PropertyType.AnnotationColor].Value = value;
 
-    public TextSize? GetAnnotationSize() => (TextSize?)ItemProperty[PropertyType.AnnotationSize].Value;
-    public void SetAnnotationSize(TextSize? value) => ItemProperty[PropertyType.AnnotationSize].Value = value;
+    public TextSize? GetAnnotationSize() => (TextSize?)GetProperties()[PropertyType.AnnotationSize].Value;
+    public void SetAnnotationSize(TextSize? value) => GetProperties()[PropertyType.AnnotationSize].Value = value;
 
-    public bool IsStrokeEnabled() => (bool)ItemProperty[PropertyType.ShowAreaAnnotation].Value;
-    public void SetShowAreaAnnotation(bool value) => ItemProperty[PropertyType.ShowAreaAnnotation].Value = value;
+    public bool IsStrokeEnabled() => (bool)GetProperties()[PropertyType.ShowAreaAnnotation].Value;
+    public void SetShowAreaAnnotation(bool value) => GetProperties()[PropertyType.ShowAreaAnnotation].Value = value;
 
     /// <summary>
     /// True when either the name annotation or the area annotation is turned on.
