@@ -184,7 +184,7 @@ internal sealed class LayerConverter : ItemVisitorBase
 
         // When no outline can be traced from the triangulation, the method returns before adding
         // anything, so neither cut/fill entities nor the TIN entity are produced for that item.
-        var outline = MeshExtensions.TraceOutline(TriangulationMesh.Create(item.TinGeometry)).abmn();
+        var outline = MeshExtensions.TraceOutline(TriangulationMesh.Create(item.TinGeometry))?.GetLeader();
         if (outline == null)
         {
             return Task.CompletedTask;

@@ -68,38 +68,5 @@ namespace DorveTo.Tests.ModelB
             Assert.Equal("Site", second.GetItem(template.GetId()).Name);
             Assert.Equal(template.GetId(), selected.GetId());
         }
-
-        /// <summary>Settings held in memory: each key replays its last value to new subscribers.</summary>
-        private sealed class SettingsInMemory : EventBus
-        {
-            private readonly Dictionary<object, BehaviorSubject<object>> _values = new Dictionary<object, BehaviorSubject<object>>();
-
-            public void SetCache<TValue>(DrawingSettingKey key, TValue value) => Subject(key).OnNext(value);
-
-            public void SetCache(DrawingSettingKey key, string value) => Subject(key).OnNext(value);
-
-            public void SetCache<TValue>(SecondarySetting key, TValue value) => Subject(key).OnNext(value);
-
-            public void SetCache(SecondarySetting key, string value) => Subject(key).OnNext(value);
-
-            public IObservable<TValue> Cache<TValue>(DrawingSettingKey key, TValue defaultValue) => Read(key, defaultValue);
-
-            public IObservable<TValue> Cache<TValue>(SecondarySetting key, TValue defaultValue) => Read(key, defaultValue);
-
-            public Task RefreshAsync() => Task.CompletedTask;
-
-            private IObservable<TValue> Read<TValue>(object key, TValue defaultValue) => Subject(key).Select(value => value == null ? defaultValue : (TValue)value);
-
-            private BehaviorSubject<object> Subject(object key)
-            {
-                if (!_values.TryGetValue(key, out var subject))
-                {
-                    subject = new BehaviorSubject<object>(null);
-                    _values.Add(key, subject);
-                }
-
-                return subject;
-            }
-        }
     }
 }
