@@ -40,7 +40,7 @@ internal sealed class ProjectSharingService : IAccessPermissionValidator
   /// The sharing entry points run under the exception handling aspect. The permission listing does
   /// not, because it only reads enum values.
   /// </summary>
-  [ExceptionHandlingAspect]
+  [DorveTo.Core.Common.Aspects.ExceptionHandling.OLD.ExceptionHandlingAspect]
   Task<ValidationMessage> IAccessPermissionValidator.ValidateAccess(
     string shareFolderLocalPath,
     AccessPermission accessPermission,
@@ -49,14 +49,14 @@ internal sealed class ProjectSharingService : IAccessPermissionValidator
     return this.ShareFolderContentsInternalAsync(shareFolderLocalPath, accessPermission, emailAddress);
   }
 
-  [ExceptionHandlingAspect]
+  [DorveTo.Core.Common.Aspects.ExceptionHandling.OLD.ExceptionHandlingAspect]
   Task<ValidationMessage> IAccessPermissionValidator.ValidateName(
     string shareFolderLocalPath)
   {
     return this.ShareFolderAsPublicLinkInternalAsync(shareFolderLocalPath);
   }
 
-  [ExceptionHandlingAspect]
+  [DorveTo.Core.Common.Aspects.ExceptionHandling.OLD.ExceptionHandlingAspect]
   Task<ValidationMessage> IAccessPermissionValidator.ValidateAccess(
     string shareFolderLocalPath,
     AccessPermission accessPermission)
@@ -222,7 +222,7 @@ internal sealed class ProjectSharingService : IAccessPermissionValidator
       File.Copy(keyValuePair.Key.GetValidatedFile().GetText(), keyValuePair.Value);
       // After the copy, the source is pointed at the local copy and keeps its commit id, so the
       // project references the file inside the shared folder.
-      shareFolderManager._presentationModeEventChannel.SetStyleSource(keyValuePair.Key, new TextFlag(keyValuePair.Value, keyValuePair.Key.GetCommitId()));
+      shareFolderManager._presentationModeEventChannel.SetStyleSource(keyValuePair.Key, new TextFlag(keyValuePair.Value, keyValuePair.Key.GetValidatedFile().GetFlag()));
     }
     return true;
   }
