@@ -8,7 +8,7 @@ internal sealed class LockProvider : ExecutionContext, IStateFactory
     /// Both interface methods hand out the same lock object, so callers through either share one
     /// lock.
     /// </summary>
-    object ExecutionContext.CreateState()
+    object ExecutionContext.GetSyncRoot()
     {
         return Locker;
     }

@@ -223,11 +223,11 @@ internal abstract class CameraBase : IRenderSettings2, IPoint
         SetBounds(null);
     }
 
-    Angle IPoint.GetVerticalFieldOfView() {
+    Angle IPoint.GetFieldOfView() {
         return Angle.FromRadians(GetLineWidth());
     }
 
-    Angle IPoint.GetHorizontalFieldOfView() {
+    Angle IPoint.GetViewAngle() {
         lock (GetSyncRoot()) {
             // Both sizes are read under the same lock, so a concurrent ResizeViewport cannot mix
             // the old width with the new height. A height of zero yields an infinite or NaN
@@ -240,25 +240,25 @@ internal abstract class CameraBase : IRenderSettings2, IPoint
         }
     }
 
-    Vector33 IPoint.GetForwardVector() {
+    Vector33 IPoint.GetForward() {
         lock (GetSyncRoot()) {
             return VectorExtensions.ToSingleVector(GetPrimaryColor());
         }
     }
 
-    Vector33 IPoint.GetRightVector() {
+    Vector33 IPoint.GetRight() {
         lock (GetSyncRoot()) {
             return VectorExtensions.ToSingleVector(GetSecondaryColor());
         }
     }
 
-    Vector33 IPoint.GetUpVector() {
+    Vector33 IPoint.GetUp() {
         lock (GetSyncRoot()) {
             return VectorExtensions.ToSingleVector(GetAccentColor());
         }
     }
 
-    Nullable<Measurement2> IPoint.PickPoint(Point2D point) {
+    Nullable<Measurement2> IPoint.CreateRay(Point2D point) {
         lock (GetSyncRoot()) {
             LocatedFeature feature = GetStyleFor(VectorExtensions.ToFloatPoint2D(point));
             try {
@@ -284,25 +284,25 @@ internal abstract class CameraBase : IRenderSettings2, IPoint
         }
     }
 
-    Position IPoint.GetNavigationPosition() {
+    Position IPoint.GetPosition() {
         lock (GetSyncRoot()) {
             return new Position(VectorExtensions.ToDoubleVector(GetPosition()), VectorExtensions.ToDoublePlane(GetFont()));
         }
     }
 
-    int IPoint.GetViewportWidth() {
+    int IPoint.GetWidth() {
         lock (GetSyncRoot()) {
             return GetWidth();
         }
     }
 
-    int IPoint.GetViewportHeight() {
+    int IPoint.GetHeight() {
         lock (GetSyncRoot()) {
             return GetMarginY();
         }
     }
 
-    TetraFacets IPoint.GetFrustumFor(Rectangle2 a) {
+    TetraFacets IPoint.GetFrustum(Rectangle2 a) {
         // A zero-width or zero-height rectangle has no volume, so null is returned before the lock
         // is taken.
         if (a.GetWidth() == 0d || a.GetHeight() == 0d) {

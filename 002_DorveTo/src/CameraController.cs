@@ -117,7 +117,7 @@ internal sealed class CameraController: IBatchControl, IFlightController, IViewp
         return _rotationChanges;
     }
 
-    Angle IFlightController.GetFieldOfView() {
+    Angle IFlightController.GetCurrentTarget() {
         return _camera.GetFieldOfView();
     }
 
@@ -137,7 +137,7 @@ internal sealed class CameraController: IBatchControl, IFlightController, IViewp
         return _viewportMode == ViewportMode.Mode3D;
     }
 
-    void IBatchControl.Tick() {
+    void IBatchControl.BeginBatch() {
         // All per-tick camera changes happen inside this lock, so they do not interleave with
         // other code locking the same state object.
         lock (_stateFactory.CreateState()) {
@@ -355,7 +355,7 @@ internal sealed class CameraController: IBatchControl, IFlightController, IViewp
         SetTargetRotation(rotation);
     }
 
-    Position IFlightController.GetCameraPosition() {
+    Position IFlightController.GetPosition() {
         // Converts to world units. For the orthographic camera the reported height is the terrain
         // height plus the view height, not the camera's fixed scene Z.
         Vector32 location = _converter.ToWorldPoint(_camera.GetLocation());
@@ -382,7 +382,7 @@ internal sealed class CameraController: IBatchControl, IFlightController, IViewp
         return VectorExtensions2.ToUnitVector(_converter.ToWorldDirection(_camera.GetUp()));
     }
 
-    Angle IFlightController.GetBearing() {
+    Angle IFlightController.GetHeading() {
         Vector33 up = _camera.GetUp();
         // Y is negated to move the camera's up vector into the frame used for north here, and the
         // result follows the same sign and 90-degree offset convention as SetTarget.
@@ -392,7 +392,7 @@ internal sealed class CameraController: IBatchControl, IFlightController, IViewp
         return Angle.FromDegrees((VectorExtensions2.Cross(north, direction).Z > 0d ? -1 : 1) * VectorExtensions2.AngularDistance(flat, north).ToDegrees() - 90d);
     }
 
-    Quaternion IFlightController.GetLookRotation(Direction3D direction) {
+    Quaternion IFlightController.ToRotation(Direction3D direction) {
         return _mapController.GetLookRotation(_converter.ToSceneDirection(direction));
     }
 
@@ -442,7 +442,7 @@ internal sealed class CameraController: IBatchControl, IFlightController, IViewp
             _visitor.Visit(_pivotMarker);
     }
 
-    void IFlightController.StartRoute(IReadOnlyList<Position> route, int startIndex, bool loop, double speed) {
+    void IFlightController.SetPath(IReadOnlyList<Position> route, int startIndex, bool loop, double speed) {
         // Route positions arrive in world units and are converted to scene points before the
         // tracker gets them.
         List<Position> sceneRoute = route.Select(f => new Position(_converter.ToScenePoint(f.Location), f.Rotation)).ToList();
@@ -454,11 +454,11 @@ internal sealed class CameraController: IBatchControl, IFlightController, IViewp
             _visitor.Visit(_pivotMarker);
     }
 
-    void IFlightController.StopFlying() {
+    void IFlightController.Stop() {
         _isFlying = false;
     }
 
-    void IFlightController.SetAutoZoom(bool enabled) {
+    void IFlightController.SetLoop(bool enabled) {
         _autoZoomEnabled = enabled;
     }
 

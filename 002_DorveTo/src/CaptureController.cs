@@ -108,7 +108,7 @@ internal sealed class CaptureController : IVisibility, IFlagSource3, IResettable
                 _graphicsController.Initialize();
             }
             using (_tracingScope.BeginScope(StringResolver.ResolveString(-1973128794))) {
-                _geometryEditor.Rebuild();
+                _geometryEditor.Begin();
                 _refreshable.Refresh();
                 // Ready is signalled last, after geometry has been rebuilt and refreshed.
                 _readySubject.OnNext(true);

@@ -287,7 +287,7 @@ internal sealed class SkyboxTexture : IGridCellInfo, IResettable4
     /// The texture must be bound before parameters and image data are set, as those calls act on
     /// the bound texture.
     /// </summary>
-    void IResettable4.Initialize()
+    void IResettable4.Reset()
     {
         textureHandle = GlApi.GenTexture();
         GlApi.BindTexture(TextureTarget.Texture2DArray, textureHandle);

@@ -181,7 +181,7 @@ sealed class FeatureTarget : ISelectionState, IGeometryEditor {
   #endregion
 
   #region IGeometryEditor methods
-  void IGeometryEditor.Refresh () {
+  void IGeometryEditor.Begin () {
     IPoint viewpoint = _mapController.GetViewpoint ();
     _toggleSetting.ResetSetting ();
     if (_toggleSetting.GetSettingValue () != null) {
@@ -198,7 +198,7 @@ sealed class FeatureTarget : ISelectionState, IGeometryEditor {
     }
   }
 
-  void IGeometryEditor.BroadcastChanges () {
+  void IGeometryEditor.Commit () {
     _hoveredPointChangesSubject.OnNext (_itemSelectionState.GetHoveredItem ());
     _targetPointChangesSubject.OnNext (_itemSelectionState.GetTargetPoint ());
 
@@ -323,7 +323,7 @@ sealed class FeatureTarget : ISelectionState, IGeometryEditor {
     }
   }
 
-  void IGeometryEditor.Reset () {
+  void IGeometryEditor.Clear () {
     ResetState ();
   }
   #endregion

@@ -60,11 +60,11 @@ internal sealed class GeometryFactory
 	{
 		// Every factory method creates and registers its piece under this one lock, so display
 		// services never see a half-registered piece.
-		lock (modelDataService.__n6fe255f5ff23077c772fff9c())
+		lock (modelDataService.GetSyncRoot())
 		{
 			TerrainSamples samples = (TerrainSamples)(object)elevation;
 			CachedBlobContent blob = (CachedBlobContent)(object)content;
-			TetraFacets facets = layerService.GetSnapshot().__n47929487a83d94c4fb893f03();
+			TetraFacets facets = layerService.GetSnapshot().GetDefaultPen();
 			Vector34 position = VectorExtensions.ToFloatVector(origin);
 			Vector34 size = VectorExtensions.ToFloatVector(extent);
 			// Minimum Y is the origin plus the height scale times the extent height, and maximum Y
@@ -82,15 +82,15 @@ internal sealed class GeometryFactory
 			IdleMessage result = polyLabelStylingService.CreateFrame(frameId, samples.GetXSamples(), blob.GetData(), samples.GetYSamples(), samples.GetZSamples(), minimum, maximum, size, position, outside);
 
 			// This is called after every registration, while the lock is still held.
-			logUndoOperationService.__n13eeaa6780b832a0d5073ed7();
+			logUndoOperationService.NotifyChanged();
 
 			return result;
 		}
 	}
 
-	IPolygonShape GizmoFactory.__n1aa97f0b75d555e0feee92bc(ItemList pointList, bool addFace, DorveTo.Core.Common.Toolkit.Color.Color tint, DorveTo.Core.Common.Domain.Drawing.LineThickness lineThickness)
+	IPolygonShape GizmoFactory.CreateLine(ItemList pointList, bool addFace, DorveTo.Core.Common.Toolkit.Color.Color tint, DorveTo.Core.Common.Domain.Drawing.LineThickness lineThickness)
 	{
-		lock (modelDataService.__n6fe255f5ff23077c772fff9c())
+		lock (modelDataService.GetSyncRoot())
 		{
 			// Input points are converted to float vectors before the polyline is built. The list
 			// is materialised once so that the shape owns its own copy.
@@ -99,102 +99,102 @@ internal sealed class GeometryFactory
 				return VectorExtensions.ToFloatVector(p);
 			})), addFace, tint, DrawingScales.ajrp(lineThickness));
 
-			polygonMeshStylingService.__n897e89cb5516deef6e90d1dc(polyline);
+			polygonMeshStylingService.Subscribe(polyline);
 
-			logUndoOperationService.__n13eeaa6780b832a0d5073ed7();
+			logUndoOperationService.NotifyChanged();
 
 			return polyline;
 		}
 	}
 
-	IRenderable GizmoFactory.__n45d421a4ab0d5ef814be7e62(ReadOnlyFrameList pointBounds, float labelAngle, DorveTo.Core.Common.Toolkit.Color.Color tint, DorveTo.Core.Common.Domain.Drawing.LineThickness lineThickness, bool drawInFront, bool useLabelGridValue)
+	IRenderable GizmoFactory.CreateArea(ReadOnlyFrameList pointBounds, float labelAngle, DorveTo.Core.Common.Toolkit.Color.Color tint, DorveTo.Core.Common.Domain.Drawing.LineThickness lineThickness, bool drawInFront, bool useLabelGridValue)
 	{
-		lock (modelDataService.__n6fe255f5ff23077c772fff9c())
+		lock (modelDataService.GetSyncRoot())
 		{
 			ColorSettingsModel grid = new ColorSettingsModel(System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select((System.Collections.Generic.IEnumerable<Point2D>)pointBounds, (Point2D p) =>
 			{
 				return VectorExtensions.ToFloatPoint2D(p);
 			})), useLabelGridValue, tint, labelAngle, DrawingScales.ajrp(lineThickness), drawInFront);
 
-			polygonMeshWithCutoutsStylingService.__n897e89cb5516deef6e90d1dc(grid);
+			polygonMeshWithCutoutsStylingService.Apply(grid);
 
-			logUndoOperationService.__n13eeaa6780b832a0d5073ed7();
+			logUndoOperationService.NotifyChanged();
 
 			return grid;
 		}
 	}
 
-	IVisibleItem3 GizmoFactory.__n55847aae5957e09c1b214158(Vector32 position, bool drawLabelInside, DorveTo.Core.Common.Toolkit.Color.Color labelTextColor, ColorValue labelTextBoxAlignment, DorveTo.Core.Common.Domain.Drawing.PointSymbolSize pointSymbolSize)
+	IVisibleItem3 GizmoFactory.CreatePoint(Vector32 position, bool drawLabelInside, DorveTo.Core.Common.Toolkit.Color.Color labelTextColor, ColorValue labelTextBoxAlignment, DorveTo.Core.Common.Domain.Drawing.PointSymbolSize pointSymbolSize)
 	{
-		lock (modelDataService.__n6fe255f5ff23077c772fff9c())
+		lock (modelDataService.GetSyncRoot())
 		{
 			MarkerViewModel marker = new MarkerViewModel(VectorExtensions.ToFloatVector(position), labelTextColor, DrawingScales.ajrp(pointSymbolSize), pointsOfInterestStylingFactoryService.GetCellStyle(labelTextBoxAlignment), drawLabelInside);
 
 			environmentService.Attach(marker);
 
-			logUndoOperationService.__n13eeaa6780b832a0d5073ed7();
+			logUndoOperationService.NotifyChanged();
 
 			return marker;
 		}
 	}
 
-	ITextShape GizmoFactory.__nb68f4c62dd0c3b86adf8ab76(Vector32 position, string definitionName, DorveTo.Core.Common.Toolkit.Color.Color tint, DorveTo.Core.Common.Domain.Drawing.TextSize textSizeOverride, FontStyle fontStyle, ITextStyle textStyle, bool useWhiteBackground)
+	ITextShape GizmoFactory.CreateText(Vector32 position, string definitionName, DorveTo.Core.Common.Toolkit.Color.Color tint, DorveTo.Core.Common.Domain.Drawing.TextSize textSizeOverride, FontStyle fontStyle, ITextStyle textStyle, bool useWhiteBackground)
 	{
-		lock (modelDataService.__n6fe255f5ff23077c772fff9c())
+		lock (modelDataService.GetSyncRoot())
 		{
 			EtdArgs label = new EtdArgs(stylingService.ReadStreamItems(definitionName, fontStyle, textStyle), VectorExtensions.ToFloatVector(position), DrawingScales.ajrp(textSizeOverride), tint, fontStyle, textStyle, useWhiteBackground);
 
 			strokedPolyLabelStylingService.AddOverlay(label);
 
-			logUndoOperationService.__n13eeaa6780b832a0d5073ed7();
+			logUndoOperationService.NotifyChanged();
 
 			return label;
 		}
 	}
 
-	IMarkerShape GizmoFactory.__n2ed8ccc859ff504c4849fde6(Vector32 position, Quaternion orientation, Vector33 pointVector, Document2 metrics)
+	IMarkerShape GizmoFactory.CreateMarker(Vector32 position, Quaternion orientation, Vector33 pointVector, Document2 metrics)
 	{
-		lock (modelDataService.__n6fe255f5ff23077c772fff9c())
+		lock (modelDataService.GetSyncRoot())
 		{
 			ShapeRenderer shape = new ShapeRenderer(VectorExtensions.ToFloatVector(position), VectorExtensions.ToFloatPlane(orientation), VectorExtensions.ToFloatVector(pointVector), true, MarkerKind.Default, null, (MeshDataBase)(object)metrics);
 
-			linkCollectionStylingService.__neec1734e9d9e7baf7aa6a1fa(shape);
+			linkCollectionStylingService.AddDragListener(shape);
 
-			logUndoOperationService.__n13eeaa6780b832a0d5073ed7();
+			logUndoOperationService.NotifyChanged();
 
 			return shape;
 		}
 	}
 
-	IMarkerShape GizmoFactory.__n00531047b1a0f58bc391e746(Vector32 position, Quaternion orientation, Vector33 pointVector, DorveTo.Core.Common.Toolkit.Color.Color overrideColor, Document2 metrics)
+	IMarkerShape GizmoFactory.CreateCircle(Vector32 position, Quaternion orientation, Vector33 pointVector, DorveTo.Core.Common.Toolkit.Color.Color overrideColor, Document2 metrics)
 	{
-		lock (modelDataService.__n6fe255f5ff23077c772fff9c())
+		lock (modelDataService.GetSyncRoot())
 		{
 			ShapeRenderer shape = new ShapeRenderer(VectorExtensions.ToFloatVector(position), VectorExtensions.ToFloatPlane(orientation), VectorExtensions.ToFloatVector(pointVector), true, MarkerKind.Colored, overrideColor, (MeshDataBase)(object)metrics);
 
-			linkCollectionStylingService.__neec1734e9d9e7baf7aa6a1fa(shape);
+			linkCollectionStylingService.AddDragListener(shape);
 
-			logUndoOperationService.__n13eeaa6780b832a0d5073ed7();
+			logUndoOperationService.NotifyChanged();
 
 			return shape;
 		}
 	}
 
-	Dimension GizmoFactory.__n9bdb6196be5c8de034441acc(Point2D vertexA, Point2D vertexB, DorveTo.Core.Common.Toolkit.Color.Color tint, bool flipNormalsIfNecessary)
+	Dimension GizmoFactory.CreateRectangle(Point2D vertexA, Point2D vertexB, DorveTo.Core.Common.Toolkit.Color.Color tint, bool flipNormalsIfNecessary)
 	{
-		lock (modelDataService.__n6fe255f5ff23077c772fff9c())
+		lock (modelDataService.GetSyncRoot())
 		{
 			FomArgs dimension = new FomArgs(VectorExtensions.ToFloatPoint2D(vertexA), VectorExtensions.ToFloatPoint2D(vertexB), flipNormalsIfNecessary, tint);
 
 			planarPolyBoundaryStylingService.AddItem(dimension);
 
-			logUndoOperationService.__n13eeaa6780b832a0d5073ed7();
+			logUndoOperationService.NotifyChanged();
 
 			return dimension;
 		}
 	}
 
-	IColoredItem GizmoFactory.__nc30d80a2f4b2aa66e8301762(Surface2 surface, DorveTo.Core.Common.Toolkit.Color.Color tint, bool weldPlanarBoundaries)
+	IColoredItem GizmoFactory.CreateArrow(Surface2 surface, DorveTo.Core.Common.Toolkit.Color.Color tint, bool weldPlanarBoundaries)
 	{
 		// Vertex, normal and index arrays are all built outside the lock, and only construction
 		// and registration of the mesh are done under it.
@@ -240,13 +240,13 @@ internal sealed class GeometryFactory
 			}
 		}
 
-		lock (modelDataService.__n6fe255f5ff23077c772fff9c())
+		lock (modelDataService.GetSyncRoot())
 		{
 			ColorStateNotifier mesh = new ColorStateNotifier(vertices, normals, indices, tint, weldPlanarBoundaries);
 
 			planarPolyStylingService.Attach(mesh);
 
-			logUndoOperationService.__n13eeaa6780b832a0d5073ed7();
+			logUndoOperationService.NotifyChanged();
 
 			return mesh;
 		}
@@ -256,7 +256,7 @@ internal sealed class GeometryFactory
 	/// Same winding rule as the surface mesh, but it works in 2D on the polygon points and does not
 	/// compute normals.
 	/// </summary>
-	IColorItem GizmoFactory.__nf8905368480a912dc29788d5(IProjectCollections polygon, float polygonSmoothness, DorveTo.Core.Common.Toolkit.Color.Color tint, bool flipNormalsIfNecessary)
+	IColorItem GizmoFactory.CreateDimension(IProjectCollections polygon, float polygonSmoothness, DorveTo.Core.Common.Toolkit.Color.Color tint, bool flipNormalsIfNecessary)
 	{
 		System.Collections.Generic.IReadOnlyList<Point2D> points = polygon.GetPoints();
 		Point22[] vertices = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(points, (Point2D p) => VectorExtensions.ToFloatPoint2D(p)));
@@ -286,13 +286,13 @@ internal sealed class GeometryFactory
 			}
 		}
 
-		lock (modelDataService.__n6fe255f5ff23077c772fff9c())
+		lock (modelDataService.GetSyncRoot())
 		{
 			MarkerStyle shape = new MarkerStyle(vertices, indices, polygonSmoothness, tint, flipNormalsIfNecessary);
 
 			planarPolyLabelStylingService.ApplyResult(shape);
 
-			logUndoOperationService.__n13eeaa6780b832a0d5073ed7();
+			logUndoOperationService.NotifyChanged();
 
 			return shape;
 		}

@@ -14,17 +14,17 @@ internal interface IRenderSettings2
 
 	float GetLineWidth();
 
-	Vector34 GetHighlightColor();
+	Vector34 GetPosition();
 
 	Quaternion2 GetFont();
 
-	int GetMarginX();
+	int GetWidth();
 
 	int GetMarginY();
 
 	float GetTextSize();
 
-	float GetLineSpacing();
+	float GetFarPlane();
 
 	/// <summary>
 	/// Style lookup is per point; GetPenFor below works on a rectangle.

@@ -262,12 +262,12 @@ internal sealed class NativeDeviceSession : INativeSession
         return new NativeHandle4(NativeApi2.ghx.ahbe());
     }
 
-    public override void ReleaseNativeHandle()
+    public override void Reset3()
     {
         NativeApi2.ghx.ahbl(GetHandleHolder().GetHandle());
     }
 
-    public override void __naba518b36c42324edf6ca840(INativeHandleHolder window)
+    public override void Attach(INativeHandleHolder window)
     {
         int status;
         if (window != null)
@@ -281,28 +281,28 @@ internal sealed class NativeDeviceSession : INativeSession
             status = NativeApi2.ghx.ahbi(global::System.IntPtr.Zero, global::System.IntPtr.Zero);
     }
 
-    public override global::System.IntPtr ConvertHandle(global::System.IntPtr a)
+    public override global::System.IntPtr Resolve(global::System.IntPtr a)
     {
         return NativeApi2.ghx.ahbg(a);
     }
 
-    public override bool IsStatusOk()
+    public override bool IsActive()
     {
         return Factories.aarm() == __n2e0e0bf91a64aef57580f9e6();
     }
 
-    public override int GetSequence()
+    public override int Count()
     {
         return NativeApi2.ghx.ahbh();
     }
 
-    public override void SetSequence(int value)
+    public override void SetCount(int value)
     {
         NativeApi2.ghx.ahbk(value);
     }
     #endregion // Public
 
-    protected override void DisposeNativeResources(bool a)
+    protected override void Dispose2(bool a)
     {
         if (!__nd0ea85644c667f3ac8e32ccf())
         {

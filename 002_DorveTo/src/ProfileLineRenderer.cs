@@ -29,7 +29,7 @@ internal sealed class ProfileLineRenderer : IColorMapProvider
     /// Runs on the dispatcher because the profile view is rendered into bitmaps here.
     /// </summary>
     [Dispatched]
-    Task<Color[,]?> IColorMapProvider.MakeSymbolImageDataArray(bool shifts)
+    Task<Color[,]?> IColorMapProvider.GetColorMapAsync(bool shifts)
     {
         var (bm, bl) = MapView.GetProfileLineView().RenderPlotAndLegendToBitmap(shifts);
 

@@ -74,7 +74,7 @@ internal sealed class ProportionalStagnatingScalablePerspectiveCamera : CameraBa
         }
     }
 
-    float Color2.GetFieldOfView()
+    float Color2.GetViewHeight()
     {
         lock (GetSyncRoot())
         {

@@ -64,7 +64,7 @@ internal sealed class SensorViewModel : JbcHandlerType, INotifiable
 
 
 
-	void JbcHandlerType.Render()
+	void JbcHandlerType.ClearResults()
 	{
 		// Attribute layout: 0 is a two-float position, 1 a four-byte color normalized to 0..1, 2 a
 		// one-float size.

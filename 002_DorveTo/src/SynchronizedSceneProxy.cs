@@ -36,17 +36,17 @@ internal sealed class SynchronizedSceneProxy : IMapController, ISnapshotSource
         }
     }
 
-    Color2 IMapController.CreateProjection()
+    Color2 IMapController.CreateOrthographicCamera()
     {
         lock (_context.GetSyncRoot())
         {
             // Near plane 0.1 and far plane 220000 are shared with the overlay so both use the same
             // depth range. The same sync root is handed to the projection.
-            return new PerspectiveProjection(_width, _height, (float)_fieldOfView.Ordinate, 0.1f, 220000f, _context.GetSyncRoot());
+            return new ProportionalStagnatingScalablePerspectiveCamera(_width, _height, (float)_fieldOfView.Ordinate, 0.1f, 220000f, _context.GetSyncRoot());
         }
     }
 
-    Brush3 IMapController.CreateOverlay()
+    Brush3 IMapController.CreatePerspectiveCamera()
     {
         lock (_context.GetSyncRoot())
         {
@@ -54,7 +54,7 @@ internal sealed class SynchronizedSceneProxy : IMapController, ISnapshotSource
         }
     }
 
-    void IMapController.SetCamera(IPoint camera)
+    void IMapController.SetActiveCamera(IPoint camera)
     {
         lock (_context.GetSyncRoot())
         {
@@ -65,7 +65,7 @@ internal sealed class SynchronizedSceneProxy : IMapController, ISnapshotSource
         }
     }
 
-    IPoint IMapController.GetCamera()
+    IPoint IMapController.GetViewpoint()
     {
         lock (_context.GetSyncRoot())
         {
@@ -73,7 +73,7 @@ internal sealed class SynchronizedSceneProxy : IMapController, ISnapshotSource
         }
     }
 
-    void IMapController.SetPosition(IPoint camera, Position position)
+    void IMapController.SetCameraPosition(IPoint camera, Position position)
     {
         lock (_context.GetSyncRoot())
         {
@@ -84,7 +84,7 @@ internal sealed class SynchronizedSceneProxy : IMapController, ISnapshotSource
         }
     }
 
-    void IMapController.SetLocation(IPoint camera, Vector32 location)
+    void IMapController.SetCameraLocation(IPoint camera, Vector32 location)
     {
         lock (_context.GetSyncRoot())
         {
@@ -93,16 +93,16 @@ internal sealed class SynchronizedSceneProxy : IMapController, ISnapshotSource
         }
     }
 
-    void IMapController.SetFieldOfView(Color2 projection, float fieldOfView)
+    void IMapController.SetViewHeight(Color2 projection, float fieldOfView)
     {
         lock (_context.GetSyncRoot())
         {
-            ((PerspectiveProjection)projection).UpdateFieldOfView(fieldOfView);
+            ((ProportionalStagnatingScalablePerspectiveCamera)projection).UpdateFieldOfView(fieldOfView);
             _changeNotifier.NotifyChanged();
         }
     }
 
-    void IMapController.SetRotation(IPoint camera, Quaternion rotation)
+    void IMapController.SetCameraRotation(IPoint camera, Quaternion rotation)
     {
         lock (_context.GetSyncRoot())
         {
@@ -111,7 +111,7 @@ internal sealed class SynchronizedSceneProxy : IMapController, ISnapshotSource
         }
     }
 
-    void IMapController.LookAt(IPoint camera, Vector32 eye, Vector33 target, Angle angle)
+    void IMapController.RotateAround(IPoint camera, Vector32 eye, Vector33 target, Angle angle)
     {
         lock (_context.GetSyncRoot())
         {
@@ -120,7 +120,7 @@ internal sealed class SynchronizedSceneProxy : IMapController, ISnapshotSource
         }
     }
 
-    void IMapController.PointAt(IPoint camera, Vector32 target)
+    void IMapController.LookAt(IPoint camera, Vector32 target)
     {
         lock (_context.GetSyncRoot())
         {
@@ -132,7 +132,7 @@ internal sealed class SynchronizedSceneProxy : IMapController, ISnapshotSource
     /// <summary>
     /// Pure math on the arguments with no camera state, so no lock is taken.
     /// </summary>
-    Quaternion IMapController.GetRotation(Direction3D direction)
+    Quaternion IMapController.GetLookRotation(Direction3D direction)
     {
         var forward = VectorExtensions.ToFloatVector(direction);
         var backward = -forward;
@@ -143,7 +143,7 @@ internal sealed class SynchronizedSceneProxy : IMapController, ISnapshotSource
         return VectorExtensions.ToDoublePlane(BrushValue.CreateLookAt(origin, forward, up).GetRotation(true).Inverted());
     }
 
-    Quaternion IMapController.Interpolate(Quaternion from, Quaternion to, double amount)
+    Quaternion IMapController.Slerp(Quaternion from, Quaternion to, double amount)
     {
         var start = VectorExtensions.ToFloatPlane(from);
         var end = VectorExtensions.ToFloatPlane(to);

@@ -68,7 +68,7 @@ internal sealed class VoronoiSweep : DiagramBuilderBase
         return result;
     }
 
-    public IEntityCatalog BuildDiagram(IList<ScaledPoint> sites, ProviderPair providers)
+    public override IEntityCatalog ComputeConvexHull(IList<ScaledPoint> sites, ProviderPair providers)
     {
         _calculator = providers.GetFirstProvider().Invoke();
         _triangulation = new ITriangleSource(providers);
