@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-internal sealed partial class FontMatcher : IFontMatcher
+internal sealed partial class FontMatcher : IChannelMapper
 {
     private readonly IntPtr _deviceContext;
 

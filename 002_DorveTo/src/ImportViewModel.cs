@@ -40,7 +40,7 @@ internal sealed class ImportViewModel : IEventSubscriber2, ImportRequestModel
     /// <summary>
     /// Sets up the shader program and the index buffer before any rendering.
     /// </summary>
-    void ImportRequestModel.Initialize()
+    void ImportRequestModel.Reset()
     {
         program = shaderProvider.CompareVersions(StringResolver.ResolveString(-1973129494), StringResolver.ResolveString(-1973129589), null);
 

@@ -1,5 +1,3 @@
-using DorveTo.Core.Common.Domain.Data;
-
 namespace DorveTo.Core.Common.Domain.App
 {
     /// <summary>
