@@ -45,7 +45,7 @@ internal sealed class CoordinateSystemSelector : ICoordinateSource
         // selection refills it.
         guiModeSource.BooUpdates().Subscribe(OnGuiModeChanged);
 
-        compoundCoordinateSystem = horizontalSystemSource.ObserveHorizontalSystem().Select(cs => cs.GetCompound(null));
+        compoundCoordinateSystem = horizontalSystemSource.ObserveHorizontalSystem().Select(cs => CoordinateSystemFacade.GetCompound(cs, null));
     }
 
     IObservable<CompoundCoordinateSystem> ICoordinateSource.ObserveCompound() => compoundCoordinateSystem;

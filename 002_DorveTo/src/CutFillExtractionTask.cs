@@ -86,11 +86,11 @@ internal sealed class CutFillExtractionTask : SurveyMapViewModelBase
     this.compositeItem = compositeItem;
     this.selectionState = serviceLocator.GetReader();
     // Each subscription is added to the base class list, so all of them share its lifetime.
-    IObservableSubscription subscription = new ObservableSubscription<ObservableBoolean>(serviceLocator.GetConverter().GetChangeNotifier(), new Action<ObservableBoolean>(this.OnCommandChanged));
+    IObservableSubscription subscription = new ObservableSubscription<ObservableBoolean>(serviceLocator.GetConverter().FailedStream(), new Action<ObservableBoolean>(this.OnCommandChanged));
     subscriptions.Add(subscription);
-    subscriptions.Add(new ObservableSubscription<IReadOnlyList<IPayloadReceiver>>(observableList.GetChangedItems(), new Action<IReadOnlyList<IPayloadReceiver>>(this.OnItemsChanged)));
+    subscriptions.Add(new ObservableSubscription<IReadOnlyList<IPayloadReceiver>>(observableList.ObserveChanges(), new Action<IReadOnlyList<IPayloadReceiver>>(this.OnItemsChanged)));
     // Any change of tree selection leaves drawing mode.
-    subscriptions.Add(new ObservableSubscription<IEnumerable<ITreeNode>>(serviceLocator.GetMapper().GetSelectionNotifier(), (Action<IEnumerable<ITreeNode>>) (nodes =>
+    subscriptions.Add(new ObservableSubscription<IEnumerable<ITreeNode>>(serviceLocator.GetMapper().GetItemChanges(), (Action<IEnumerable<ITreeNode>>) (nodes =>
     {
       ExitDrawing();
     })));
@@ -294,7 +294,7 @@ internal sealed class CutFillExtractionTask : SurveyMapViewModelBase
       }
       else
       {
-        if (value > this.compositeItem.GetLowerThreshold())
+        if (value > this.compositeItem.GetMinCutDifference())
           return;
         contours = this.lowerContours;
       }
@@ -320,10 +320,10 @@ internal sealed class CutFillExtractionTask : SurveyMapViewModelBase
       }
       // The region is dropped if no ring can be built from its points mapped into base source
       // coordinates.
-      if (GeometryExtensions5.BuildRing(area.Select(areaPoint => baseSource.ToVector(areaPoint))) == null)
+      if (GeometryExtensions5.BuildRing(area.Select(areaPoint => baseSource.GetCoordinateWithValue(areaPoint))) == null)
         return;
       SampleStatistics statistics = await this.fileDownloader.DownloadFile(area, difference, reporter);
-      MeasurementRecord2 record = new MeasurementRecord2(this.eventStreamProvider.GetIndex(), this.compositeItem.GetReferenceStateId(), statistics.GetTolerance(), statistics.GetMinimum(), this.compositeItem.GetLowerThreshold(), statistics.GetAverage(), this.compositeItem.GetShadowOffset(), statistics.GetScale(), false, Guid.NewGuid());
+      MeasurementRecord2 record = new MeasurementRecord2(this.eventStreamProvider.GetIndex(), this.compositeItem.GetReferenceStateId(), statistics.GetTolerance(), statistics.GetMinimum(), this.compositeItem.GetMinCutDifference(), statistics.GetAverage(), this.compositeItem.GetShadowOffset(), statistics.GetScale(), false, Guid.NewGuid());
       // Ranges come from the record's Z, height, width and depth; the label receives them both
       // negated and as they are.
       double lowerRange = Math.Min(Math.Abs(record.GetZ()), record.GetHeight());
@@ -338,7 +338,7 @@ internal sealed class CutFillExtractionTask : SurveyMapViewModelBase
       {
         string typeName = this.projectItemNamer.GetTypeName(ProjectItemType.CutFillMap);
         int? typeOrder = this.projectItemNamer.GetTypeOrder(ProjectItemType.CutFillMap);
-        this.itemFactory.CreateContourLabel(typeName, typeOrder, this.listSelection.GetSelectedCount(), this.eventStreamProvider.GetIndex(), true, this.statisticsProvider.GetDistinctCount(), area, this.compositeItem.GetStrokeWidth(), this.compositeItem.GetFillColor(), this.compositeItem.GetStrokeColor(), -lowerRange, -upperRange, this.compositeItem.GetHighlightColor(), this.compositeItem.GetShadowColor(), lowerRange, upperRange, new List<MeasurementRecord2> { record }, false, false, false, this.compositeItem.GetReferenceStateId(), clippedSurface, null, null, this.compositeItem.GetRotation());
+        this.itemFactory.CreateContourLabel(typeName, typeOrder, this.listSelection.GetSelectedCount(), this.eventStreamProvider.GetIndex(), true, this.statisticsProvider.GetDistinctCount(), area, (float)this.compositeItem.GetOpacity(), this.compositeItem.GetFillColor(), this.compositeItem.GetStrokeColor(), -lowerRange, -upperRange, this.compositeItem.GetHighlightColor(), this.compositeItem.GetShadowColor(), lowerRange, upperRange, new List<MeasurementRecord2> { record }, false, false, false, this.compositeItem.GetReferenceStateId(), clippedSurface, null, null, this.compositeItem.GetRotation());
         this.drawnCount = this.drawnCount + 1;
       }
     }
@@ -372,13 +372,13 @@ internal sealed class CutFillExtractionTask : SurveyMapViewModelBase
     {
       // When both thresholds are equal, one contour set serves both cut and fill, and its build
       // uses the whole progress range instead of half.
-      bool separateThresholds = this.compositeItem.GetLowerThreshold() != this.compositeItem.GetShadowOffset();
+      bool separateThresholds = this.compositeItem.GetMinCutDifference() != this.compositeItem.GetShadowOffset();
       Func<double, Task> firstReporter = reporter;
       if (separateThresholds)
         firstReporter = toBeReported => reporter(toBeReported * 0.5);
       // Smoothing is 70% of the interval, 0.175 for the default 0.25.
       double smoothing = interval * 0.7;
-      this.lowerContours = await ContourBuilder2.LoadContoursAsync((float) this.compositeItem.GetLowerThreshold(), interval, smoothing, MaxContourPoints, this.compositeItem.GetOutline(), difference, firstReporter);
+      this.lowerContours = await ContourBuilder2.LoadContoursAsync((float) this.compositeItem.GetMinCutDifference(), interval, smoothing, MaxContourPoints, this.compositeItem.GetOutline(), difference, firstReporter);
       if (separateThresholds)
         this.upperContours = await ContourBuilder2.LoadContoursAsync((float) this.compositeItem.GetShadowOffset(), interval, smoothing, MaxContourPoints, this.compositeItem.GetOutline(), difference, toBeReported => reporter(0.5 + toBeReported * 0.5));
       else
@@ -394,7 +394,7 @@ internal sealed class CutFillExtractionTask : SurveyMapViewModelBase
   /// </summary>
   private Surface2 ExpandSurface(Surface2 surface, double horizontalOffset, double verticalOffset)
   {
-    ItemSequence outline = this.geometryTransformer.Offset(MeshExtensions.TraceOutline(surface).ToPointList(), horizontalOffset, verticalOffset);
+    ItemSequence outline = this.geometryTransformer.Offset(MeshExtensions.TraceOutline(surface).GetLeader(), horizontalOffset, verticalOffset);
     return ContourBuilder.BuildShape(new List<Vector32>(), MeshExtensions.GetEdges(surface), outline, (IReadOnlyList<ItemSequence>) null);
   }
 

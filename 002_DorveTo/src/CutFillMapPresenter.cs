@@ -206,10 +206,10 @@ internal sealed class CutFillMapPresenter : CutFillMapFeatureService, IStatusNot
             var minDif = _unitSettings.ToMillimeters(first.GetShadowOffset());
             var opacity = _unitSettings.ToMillimeters(first.GetBlur());
             // A missing excluded value is reported as -1.
-            var excludedValue = first.ExcludedValue ?? -1;
+            var excludedValue = first.GetReferenceStateId() ?? -1;
             // ExcludeNull must hold for every selected item, while all other settings come from
             // the first one.
-            var excludeNull = rasterCellMaps.All(i => i.ExcludeNull);
+            var excludeNull = rasterCellMaps.All(i => i.HasSurface());
 
             var maxAndMin = GetMaxMinRaster(first);
             var minValue = maxAndMin.Item1;

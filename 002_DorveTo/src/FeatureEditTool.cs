@@ -73,7 +73,7 @@ internal sealed class FeatureEditTool : SurveyMapViewModelBase
             i => OnTargetPayloadsChanged()));
 
         subscriptions.Add(new ObservableSubscription<IEnumerable<ITreeNode>>(
-            services.GetMapper().GetSelectedNodes(),
+            services.GetMapper().GetItemChanges(),
             OnItemSelectionsChanged));
     }
 

@@ -41,5 +41,10 @@ internal enum LogCategory2
     Loaded,
     Saved,
     // The state in which SurveyPointEditor skips the input-mode guard.
-    Disabled
+    Disabled,
+    // What the current position source requires for a volume calculation (ModeOptionsViewModel):
+    // the current position, the current position or a centre line, or a centre line.
+    CurrentPositionMandatory,
+    CurrentPositionOrCenterline,
+    CenterlineMandatory
 }

@@ -404,7 +404,7 @@ internal sealed class ModeOptionsViewModel : IJobScheduler,
 
                 // Results are added in one batch after the loop. If the run is cancelled, the
                 // catch below discards every feature built so far.
-                itemCollection.AddItems(itemsWithVolumeOperations);
+                itemCollection.AddRange(itemsWithVolumeOperations);
             }
         }
         catch (OperationCanceledException)
@@ -507,7 +507,7 @@ internal sealed class ModeOptionsViewModel : IJobScheduler,
                 null,
                 null,
                 null,
-                SurveyDefaults.GetUnitFactor(unitSettings.GetUnitSet().LengthUnit));
+                SurveyDefaults.GetUnitFactor(unitSettings.GetUnitSet().Value.LengthUnit));
         }
     }
 
@@ -613,7 +613,7 @@ internal sealed class ModeOptionsViewModel : IJobScheduler,
                 volumeOperationData,
                 null,
                 null,
-                SurveyDefaults.GetUnitFactor(unitSettings.GetUnitSet().LengthUnit));
+                SurveyDefaults.GetUnitFactor(unitSettings.GetUnitSet().Value.LengthUnit));
         }
     }
 
@@ -1111,7 +1111,7 @@ internal sealed class ModeOptionsViewModel : IJobScheduler,
 
                     // All created points are added in one batch. If the run is cancelled first,
                     // the catch discards every point created so far.
-                    itemCollection.AddItems(createdItems);
+                    itemCollection.AddRange(createdItems);
                 }
             }
         }

@@ -60,7 +60,7 @@ internal sealed class OffsetLineMode : SurveyMapViewModelBase
 
         _setBaseLine(initialBaseLine);
         subscriptions.Add(new ObservableSubscription<IEnumerable<ITreeNode>>(
-            serviceLocator.GetMapper().GetSelectedNodes(), _onSelectedNodesChanged));
+            serviceLocator.GetMapper().GetItemChanges(), _onSelectedNodesChanged));
 
         _measurementSource = pagedSource.GetItemAt(null, 100);
 

@@ -231,7 +231,7 @@ internal sealed class ReprojectionService : IReprojectionService
             IEnumerable<Vector32> vertices = transformation.Convert(tin.TinGeometry.Vertices);
             // Only the vertices are transformed. The triangle indices are reused, so the mesh
             // topology stays the same.
-            tin.TinGeometry = new IndexedMesh(vertices, tin.TinGeometry.Triangles);
+            tin.TinGeometry = new IndexedMesh(vertices.ToList(), tin.TinGeometry.Triangles);
             return Task.CompletedTask;
         }
 
@@ -250,7 +250,7 @@ internal sealed class ReprojectionService : IReprojectionService
         public override Task RunFuuOperation(TinTerrainModifier2 modifier)
         {
             IEnumerable<Vector32> vertices = transformation.Convert(modifier.Geometry.Vertices);
-            modifier.Geometry = new IndexedMesh(vertices, modifier.Geometry.Triangles);
+            modifier.Geometry = new IndexedMesh(vertices.ToList(), modifier.Geometry.Triangles);
             return Task.CompletedTask;
         }
 

@@ -195,11 +195,11 @@ internal sealed class SurveyCommands : SurfaceFeatureService
                     var newSurface = this.itemFactory.CreateTextStyle(
                         surface.GetName(),
                         surface.GetOrder(),
-                        surface.GetGroupIndex(),
+                        surface.GetLayerId(),
                         surface.GetHeight(),
                         surface.IsVisible,
                         clippedSurface,
-                        surface.GetColor(),
+                        surface.TinLineColor,
                         surface.TinLineThickness,
                         surface.ShowSurfaceTin,
                         surface.ShowSurfaceContours,
@@ -217,7 +217,7 @@ internal sealed class SurveyCommands : SurfaceFeatureService
             this.entityVisitor.Remove(surface);
         }
 
-        this.itemCollection.AddItems(newSurfaces);
+        this.itemCollection.AddRange(newSurfaces);
     }
 
     async Task SurfaceFeatureService.RebuildAsync()
@@ -257,7 +257,7 @@ internal sealed class SurveyCommands : SurfaceFeatureService
                     var index = surfaces.IndexOf(surface);
                     var optimizedSurface = await TopologyOptimizer.OptimizeAsync(
                         surface.Tin,
-                        point => measurementSource.ToVector(point),
+                        point => measurementSource.GetCoordinateWithValue(point),
                         async fraction => await progress.OnStartAsync()(fraction * (1d / surfaces.Count) + (double)index / (double)surfaces.Count));
                     results.Add(new Tuple<IMarkerStyle, Surface2>(surface, optimizedSurface));
                     // Lines are counted on the surface's current TIN. SetArrowGeometry has not yet
@@ -372,11 +372,11 @@ internal sealed class SurveyCommands : SurfaceFeatureService
                     var newSurface = this.itemFactory.CreateTextStyle(
                         surface.GetName(),
                         surface.GetOrder(),
-                        surface.GetGroupIndex(),
+                        surface.GetLayerId(),
                         surface.GetHeight(),
                         surface.IsVisible,
                         clippedSurface,
-                        surface.GetColor(),
+                        surface.TinLineColor,
                         surface.TinLineThickness,
                         surface.ShowSurfaceTin,
                         surface.ShowSurfaceContours,
@@ -392,7 +392,7 @@ internal sealed class SurveyCommands : SurfaceFeatureService
             this.entityVisitor.Remove(surface);
         }
 
-        this.itemCollection.AddItems(newSurfaces);
+        this.itemCollection.AddRange(newSurfaces);
     }
 
     private async Task TriangulateAsync()
@@ -423,7 +423,7 @@ internal sealed class SurveyCommands : SurfaceFeatureService
 
                 await progress.OnStartAsync()(1d);
                 var item = this.converterFactory.CreateFromFpv(surface);
-                this.itemCollection.AddItems(new IPropertyProvider[] { item });
+                this.itemCollection.AddRange(new IPropertyProvider[] { item });
             }
         }
         catch (OperationCanceledException)
@@ -437,7 +437,7 @@ internal sealed class SurveyCommands : SurfaceFeatureService
         // With no boundaries found, a no-selection notice is shown and no progress dialog opens.
         if (!boundaries.Any())
         {
-            await this.nameChecker.ShowNoSelectionAsync(TriangulationResources.TriangulationWithinBoundaryOperationDescription);
+            await this.nameChecker.CreateAsync(TriangulationResources.TriangulationWithinBoundaryOperationDescription);
             return;
         }
 
@@ -489,7 +489,7 @@ internal sealed class SurveyCommands : SurfaceFeatureService
 
                     // Items are added inside the suspension and progress scope. A cancellation
                     // before this point adds none of the batch.
-                    this.itemCollection.AddItems(newItems);
+                    this.itemCollection.AddRange(newItems);
                 }
             }
 

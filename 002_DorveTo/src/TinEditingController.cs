@@ -67,7 +67,7 @@ internal sealed class TinEditingController : SurveyMapViewModelBase
                 .Where(ContainsSurface)
                 .Select(items => ObservableBoolean.Default), OnSurfaceItemsChanged));
         subscriptions.Add(new ObservableSubscription<System.Collections.Generic.IReadOnlyList<ISelectableItem>>(serviceLocator.GetReader().SelectedListStream(), OnSelectedObjectsChanged));
-        subscriptions.Add(new ObservableSubscription<System.Collections.Generic.IEnumerable<ITreeNode>>(serviceLocator.GetMapper().OnChanged, OnTreeClearanceRequested));
+        subscriptions.Add(new ObservableSubscription<System.Collections.Generic.IEnumerable<ITreeNode>>(serviceLocator.GetMapper().GetItemChanges(), OnTreeClearanceRequested));
 
         _surface = surface;
     }
