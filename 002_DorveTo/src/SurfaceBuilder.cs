@@ -18,7 +18,7 @@ internal sealed class SurfaceBuilder : IRendererFactory
     Surface2 IRendererFactory.CreateRenderer(ItemSequence items, IStrokeStyleProvider excludedStroke)
     {
         var boundary = GeometryExtensions5.ToPolygon(items);
-        var candidates = _dataProvider.GetItemsWithin(boundary);
+        var candidates = _dataProvider.GetEntitiesIn(boundary);
         // Containment is tested with tolerance, so points lying on the boundary are kept.
         Func<Point2D, bool> isInside = point => GeometryExtensions5.ContainsPointWithTolerance(boundary, point);
         var points = new List<Vector32>();
