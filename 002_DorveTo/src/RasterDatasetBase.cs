@@ -66,6 +66,90 @@ internal abstract partial class RasterDatasetBase : IPropertyBag, System.IDispos
         return epsgCode;
     }
 
+    string IPropertyBag.GetName() {
+        return GetPath();
+    }
+
+    // The pixel size: GetMinimum is a pixel's width, GetMaximum its height (negative for a north-up raster).
+    double IPropertyBag.GetMinimum() {
+        return CallWithRetry(() => DatasetExtensions.GetPixelWidth(GetDataset()), true, nameof(IPropertyBag.GetMinimum));
+    }
+
+    double IPropertyBag.GetMaximum() {
+        return CallWithRetry(() => DatasetExtensions.GetPixelHeight(GetDataset()), true, nameof(IPropertyBag.GetMaximum));
+    }
+
+    bool IPropertyBag.IsEnabled() {
+        return CallWithRetry(() => DatasetExtensions.HasRotation(GetDataset()), true, nameof(IPropertyBag.IsEnabled));
+    }
+
+    // A raster in geographic degrees: its horizontal system is picked from the UTM zone of its centre.
+    bool IPropertyBag.IsLocked() {
+        return CallWithRetry(() => {
+            OSGeo.OSR.SpatialReference reference = GetDataset().GetSpatialRef();
+            return reference != null && reference.IsGeographic() == 1;
+        }, true, nameof(IPropertyBag.IsLocked));
+    }
+
+    bool IPropertyBag.IsReadOnly() {
+        return access == OSGeo.GDAL.Access.GA_ReadOnly;
+    }
+
+    int IPropertyBag.GetDepth() {
+        return CallWithRetry(() => GetDataset().RasterCount, true, nameof(IPropertyBag.GetDepth));
+    }
+
+    int IPropertyBag.GetWidth() {
+        return CallWithRetry(GetRasterWidth, true, nameof(IPropertyBag.GetWidth));
+    }
+
+    int IPropertyBag.GetHeight() {
+        return CallWithRetry(GetRasterHeight, true, nameof(IPropertyBag.GetHeight));
+    }
+
+    double? IPropertyBag.GetMinValue() {
+        return CallWithRetry(() => {
+            GetDataset().GetRasterBand(1).GetMinimum(out double value, out int hasValue);
+            return hasValue != 0 ? value : default(double?);
+        }, true, nameof(IPropertyBag.GetMinValue));
+    }
+
+    double? IPropertyBag.GetMaxValue() {
+        return CallWithRetry(() => {
+            GetDataset().GetRasterBand(1).GetMaximum(out double value, out int hasValue);
+            return hasValue != 0 ? value : default(double?);
+        }, true, nameof(IPropertyBag.GetMaxValue));
+    }
+
+    string IPropertyBag.GetDescription() {
+        return CallWithRetry(GetUnitsMetadata, true, nameof(IPropertyBag.GetDescription));
+    }
+
+    public void Dispose() {
+        dataset?.Dispose();
+        dataset = null;
+    }
+
+    protected void ReloadDataset() {
+        dataset?.Dispose();
+        dataset = OpenDataset();
+    }
+
+    // The extent is read once for each key and kept.
+    protected Rectangle2 GetCachedExtent(string key) {
+        lock (extentCache) {
+            if (!extentCache.TryGetValue(key, out Rectangle2 extent)) {
+                extent = CallWithRetry(GetExtentAndProjection, true, nameof(GetCachedExtent)).Item1;
+                extentCache[key] = extent;
+            }
+            return extent;
+        }
+    }
+
+    protected string ReadUnitText() {
+        return CallWithRetry(GetProjection, true, nameof(ReadUnitText));
+    }
+
     protected T CallWithRetry<T>(System.Func<T> function, bool retry, string operation) {
         RetryContext<T> context = new RetryContext<T>();
         context.Owner = this;
@@ -382,5 +466,9 @@ internal abstract partial class RasterDatasetBase : IPropertyBag, System.IDispos
     private sealed partial class RetryContext<T0> {
         public RasterDatasetBase Owner;
         public System.Func<T0> Function;
+
+        internal T0 RunOnDispatcher() {
+            return Owner.GetDispatcher().StartTaskWithResult(Function).Result;
+        }
     }
 }

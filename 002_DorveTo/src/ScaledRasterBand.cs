@@ -53,6 +53,82 @@ internal partial class ScaledRasterBand : RasterDatasetBase, IElevationGrid, IPr
         return ComputeAverage();
     }
 
+    double IElevationGrid.GetMinimum2()
+    {
+        return ComputeMinimum();
+    }
+
+    /// <summary>
+    /// The raster's extent, with the lowest and highest elevation as its Z range; null when the
+    /// raster has no extent or no elevation statistics.
+    /// </summary>
+    Envelope IElevationGrid.GetBounds()
+    {
+        Rectangle2 extent = GetCachedExtent(string.Empty);
+        if (extent == null || !((IElevationGrid)this).HasData())
+        {
+            return null;
+        }
+
+        return new Envelope(extent.GetMinX(), extent.GetMinY(), ComputeMinimum(), extent.GetMaxX(), extent.GetMaxY(), ComputeMaximum());
+    }
+
+    int IElevationGrid.GetCount()
+    {
+        return CallWithRetry(() => GetDataset().RasterCount, true, nameof(IElevationGrid.GetCount));
+    }
+
+    private double ComputeMinimum()
+    {
+        return CallWithRetry(GetMinimumTerrainElevationMeters, true, nameof(ComputeMinimum));
+    }
+
+    private double ComputeMaximum()
+    {
+        return CallWithRetry(GetMaximumTerrainElevationMeters, true, nameof(ComputeMaximum));
+    }
+
+    /// <summary>
+    /// The mean of the band's cells that hold data, scaled and offset like the cells.
+    /// </summary>
+    private double ComputeAverage()
+    {
+        return CallWithRetry(() =>
+        {
+            GetDataset().GetRasterBand(1).ComputeStatistics(false, out _, out _, out double mean, out _, null, null);
+            return mean * scale + offset;
+        }, true, nameof(ComputeAverage));
+    }
+
+    private string GetDisplayName()
+    {
+        return System.IO.Path.GetFileName(GetPath());
+    }
+
+    /// <summary>
+    /// Reads the area into a grid of totalNumRows by totalNumColumns, its first row at the area's
+    /// minimum Y; cells outside the raster hold the no-data value.
+    /// </summary>
+    private float[,] ReadFloatRasterBand(Rectangle2 area, int totalNumColumns, int totalNumRows)
+    {
+        RasterWindowReader reader = new RasterWindowReader
+        {
+            owner = this,
+            sourceExtent = area,
+            totalNumColumns = totalNumColumns,
+            targetExtent = GetCachedExtent(string.Empty),
+            totalNumRows = totalNumRows
+        };
+        RasterBlock block = CallWithRetry(reader.ReadWindow, true, nameof(ReadFloatRasterBand));
+        if (block == null)
+        {
+            return GridCache.CreateFloatGrid((float)GetNoDataValue2(), totalNumRows, totalNumColumns);
+        }
+
+        float[,] data = GetRasterArrayPortion(block.GetValues(), block.GetWidth(), block.GetHeight(), scale, block.GetNoData(), offset);
+        return PadToSize(data, block.GetOffsetX(), block.GetOffsetY(), totalNumRows, totalNumColumns, block.GetNoData());
+    }
+
     /// <summary>
     /// Uses the band's own no-data value if it has one, otherwise -99999.
     /// </summary>
