@@ -42,6 +42,11 @@ internal enum LogCategory2
     Saved,
     // The state in which SurveyPointEditor skips the input-mode guard.
     Disabled,
+    // What the current position source requires for a volume calculation (ModeOptionsViewModel):
+    // the current position, the current position or a centre line, or a centre line.
+    CurrentPositionMandatory,
+    CurrentPositionOrCenterline,
+    CenterlineMandatory,
     // The states in which DrawingToolsViewModel accepts only some line drawing modes.
     Exact,
     Mitered

@@ -1,15 +1,7 @@
 /// <summary>
-/// Where a pointer crossing or focus change happened relative to the window (X11's NotifyAncestor
-/// to NotifyDetailNone), the detail field of a <see cref="NativeFocusEvent"/>.
+/// The icon handle of a native window as native code passes it: one pointer-sized value.
 /// </summary>
-internal enum NativeIconInfo
+internal struct NativeIconInfo
 {
-    Ancestor = 0,
-    Virtual = 1,
-    Inferior = 2,
-    Nonlinear = 3,
-    NonlinearVirtual = 4,
-    Pointer = 5,
-    PointerRoot = 6,
-    None = 7
+    public nint Handle;
 }
