@@ -88,7 +88,7 @@ internal sealed class SceneRenderer : ITripleIntSink
         controlBindings.Reset();
         listenerRegistry.Deactivate();
         eventSubscriber.RaiseThirdEvent();
-        handlerCommands.Reset();
+        handlerCommands.Cancel();
         etdHandler.Reset();
         renderer.Present();
         workQueue.Clear();
@@ -99,7 +99,7 @@ internal sealed class SceneRenderer : ITripleIntSink
         IRenderSettings2 snapshot = snapshotSource.GetSnapshot();
         using (tracer.BeginScope(StringResolver.ResolveString(-1973133250)))
         {
-            renderSettings.Prepare(snapshot);
+            renderSettings.Apply(snapshot);
         }
         // Layers must be rendered before the scene, because the scene pass samples the layer
         // texture.
@@ -126,8 +126,8 @@ internal sealed class SceneRenderer : ITripleIntSink
             GlApi.FramebufferTextureLayer(FramebufferTarget.Framebuffer, FramebufferAttachment.ColorAttachment0, texture, 0, layer);
             GlApi.Clear(ClearBufferMask.ColorBufferBit | ClearBufferMask.DepthBufferBit);
             listenerRegistry.Clear();
-            jbcHandler.Process();
-            handlerCommands.Apply();
+            jbcHandler.ClearResults();
+            handlerCommands.Reset();
         }
         // Layer 0 is reattached so the framebuffer is not left pointing at the last layer written.
         GlApi.FramebufferTextureLayer(FramebufferTarget.Framebuffer, FramebufferAttachment.ColorAttachment0, texture, 0, 0);
@@ -214,7 +214,7 @@ internal sealed class SceneRenderer : ITripleIntSink
             }
             using (tracer.BeginScope(queueScope))
             {
-                workQueue.Process();
+                workQueue.Start();
             }
             using (tracer.BeginScope(overlayScope))
             {
@@ -260,7 +260,7 @@ internal sealed class SceneRenderer : ITripleIntSink
             }
             using (tracer.BeginScope(queueScope))
             {
-                workQueue.Process();
+                workQueue.Start();
             }
             using (tracer.BeginScope(overlayScope))
             {

@@ -62,7 +62,7 @@ internal sealed class SynchronizedSceneUpdater : IRefreshTrigger
 			controlBindings.Stop();
 			listenerRegistry.Activate();
 			eventSubscriber.RaiseSecondEvent();
-			handlerCommands.Reset();
+			handlerCommands.Save();
 			renderer.Clear();
 			etdHandler.RefreshOverlays();
 			itemDispatcher.Redo();

@@ -40,6 +40,8 @@ namespace DorveTo.Core.WPF.ViewModel
 
         public string DebugText { get; set; }
 
+        public bool IsWatermarkVisible { get; set; }
+
         internal Viewport3DViewModel(IFlightCommands navigationService, ViewportTooltipViewModel viewportTooltipViewModel)
         {
             ViewportTooltipViewModel = viewportTooltipViewModel;
