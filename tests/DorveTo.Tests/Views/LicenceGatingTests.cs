@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using DorveTo.Core.Common.Domain.ApplicationMode;
 using DorveTo.Core.Common.Domain.Input;
 using DorveTo.Core.WPF.ViewModel.Contract;
@@ -56,14 +55,6 @@ namespace DorveTo.Tests.Views
             _tools.DrawProfileLineCommand.Execute(null);
 
             Assert.Equal(InputMode.ProfileLineDrawing, _keeper.ActiveInputMode);
-        }
-
-        /// <summary>The shared input mode, kept as set.</summary>
-        private sealed class InputModeKeeper : IViewModelInputModeKeeper
-        {
-            public event PropertyChangedEventHandler PropertyChanged;
-
-            public InputMode ActiveInputMode { get; set; }
         }
     }
 }

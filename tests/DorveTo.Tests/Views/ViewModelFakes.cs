@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Globalization;
 using System.Reactive.Subjects;
 using DorveTo.Core.Common.Domain.ApplicationMode;
 using DorveTo.Core.Common.Domain.GuiProfile;
+using DorveTo.Core.Common.Domain.Input;
 using DorveTo.Core.Common.Domain.MeasurementSystem;
 using DorveTo.Core.Common.Toolkit.Observable;
 using DorveTo.Core.WPF.ViewModel.Contract;
@@ -44,5 +46,13 @@ namespace DorveTo.Tests.Views
             public CultureInfo NumberFormatUiCulture => CultureInfo.InvariantCulture;
             public IReadOnlyList<CultureInfo> AvailableAppCultures => new[] { CultureInfo.InvariantCulture };
         }
+    }
+
+    /// <summary>The shared input mode, kept as set.</summary>
+    internal sealed class InputModeKeeper : IViewModelInputModeKeeper
+    {
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public InputMode ActiveInputMode { get; set; }
     }
 }
