@@ -11,6 +11,16 @@ internal class DefaultSessionFactory : FallbackServiceBase
 {
     private const string NotAvailable = "The native windowing API backend is not part of this build.";
 
+    private static bool usingDefaultContext;
+
+    /// <summary>
+    /// Whether full screen covers the desktop in its current mode (the default context) rather than
+    /// switching the display mode; the screen list sets it as a screen or one of its modes is picked.
+    /// </summary>
+    public static bool IsUsingDefaultContext() => usingDefaultContext;
+
+    public static void SetUsingDefaultContext(bool value) => usingDefaultContext = value;
+
     public override IWindowHost CreateBuilder(int x, int y, int width, int height, string title, AssemblyInfo info, CreateFlags flags, ScreenCell cell)
         => throw new PlatformNotSupportedException(NotAvailable);
 
