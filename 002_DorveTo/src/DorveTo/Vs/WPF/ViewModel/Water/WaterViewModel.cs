@@ -20,10 +20,13 @@ namespace DorveTo.Vs.WPF.ViewModel.Water
 		/// being sent back.
 		/// </summary>
 		public WaterViewModel(IViewModelObservables viewModelObservables, IProgressReporter2 waterFeatureService)
-			: base(viewModelObservables, true)
+			: base(viewModelObservables, false)
 		{
 			_waterFeatureService = waterFeatureService;
 			waterFeatureService.ObserveProgress().Subscribe(OnSelectedLevelChanged);
+			// The first units arrive as the base starts listening, and their handler sends the level
+			// to the water service, so the service must be set first.
+			InitializeViewModelBase();
 		}
 
 		/// <summary>The level of the selected water, in the display unit; a value set here goes to the water.</summary>
