@@ -124,6 +124,11 @@ internal static class GeometryHelper
     public static UnitVector2 Direction(Point2D from, Point2D to) => abwz(from, to);
 
     /// <summary>
+    /// The plan direction from the first point to the second; null when they meet.
+    /// </summary>
+    public static UnitVector2? abxa(Point2D from, Point2D to) => UnitVector2.TryNormalize(to.X - from.X, to.Y - from.Y);
+
+    /// <summary>
     /// The plan direction from the first point to the second, or null when they meet.
     /// </summary>
     public static UnitVector2? GetDirection(Point2D from, Point2D to) => UnitVector2.TryNormalize(to.X - from.X, to.Y - from.Y);
