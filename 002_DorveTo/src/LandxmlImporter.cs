@@ -356,7 +356,7 @@ internal sealed partial class LandXmlImporter : IStringValidator, ICoordinateSys
                         Point2D point1 = GeometryHelper.ToPoint2D(start);
                         Point2D point2 = GeometryHelper.ToPoint2D(center);
                         Point2D point3 = GeometryHelper.ToPoint2D(end);
-                        var subpoints = ArcGeometry.ArcThroughPoints(point1, point2, point3, 60);
+                        var subpoints = new FrameSample(point2, GeometryHelper.Distance(point2, point1)).SampleArc(point1, point3, curve.Rot == "cw", 60);
                         // Arc points take the start elevation, except the last, which takes the
                         // end elevation so the next element joins exactly.
                         var points3D = subpoints.Select(p => GeometryHelper.To3D(p, start.Z)).ToList();
@@ -399,7 +399,7 @@ internal sealed partial class LandXmlImporter : IStringValidator, ICoordinateSys
                     Point2D point1 = GeometryHelper.ToPoint2D(start);
                     Point2D point2 = GeometryHelper.ToPoint2D(center);
                     Point2D point3 = GeometryHelper.ToPoint2D(end);
-                    var subpoints = ArcGeometry.ArcThroughPoints(point1, point2, point3, 60);
+                    var subpoints = new FrameSample(point2, GeometryHelper.Distance(point2, point1)).SampleArc(point1, point3, curve.Rot == "cw", 60);
                     var points3D = subpoints.Select(p => GeometryHelper.To3D(p, start.Z)).ToList();
                     points3D[points3D.Count - 1] = GeometryHelper.To3D(subpoints.Last(), end.Z);
 

@@ -1,11 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using DorveTo.Core.Engine.Logic.Impl.LandXML;
 using Xunit;
 
 namespace DorveTo.Tests.ImportExport
 {
-    /// <summary>LandXML surfaces (job 12): the reader that the LandXML importer runs, on a file the test writes.</summary>
+    /// <summary>LandXML surfaces (job 12): the LandXML importer on a file the test writes.</summary>
     public class LandXmlTests : IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "dorveto-landxml-" + Guid.NewGuid().ToString("N"));
@@ -53,33 +55,53 @@ namespace DorveTo.Tests.ImportExport
 </LandXML>";
 
         [Fact]
-        public void ReadsSurfacePointsFacesAndControlPoints()
+        public void ImportsSurfaceBreaklineControlPointsAndCurve()
         {
             string path = Path.Combine(folder, "ground.xml");
             File.WriteAllText(path, Surface);
+            string wkt = "unset";
+            int? epsg = null;
 
-            LandXML landXml = LandXmlReader.Read(path);
+            ImportResult result = ((ICoordinateSystemResolver)new LandXmlImporter()).Import(path, (w, e) => { wkt = w; epsg = e; return null; });
 
-            Assert.Equal("32633", landXml.CoordinateSystem.EpsgCode);
-            Surface surface = Assert.Single(landXml.Surfaces.Surface);
-            Assert.Equal("Ground", surface.Name);
-            Assert.Equal(new[] { "1", "2", "3" }, surface.Definition.Pnts.Points.ConvertAll(p => p.Id));
-            Assert.Equal("1 2 3", Assert.Single(surface.Definition.Faces.F).Text);
-            Assert.Equal("5000 1000 10 5010 1000 12", Assert.Single(surface.SourceData.Breaklines.Breakline).PntList3D);
-            CgPoints control = Assert.Single(landXml.CgPoints);
-            Assert.Equal("1", control.CgPoint[1].PntRef);
-            Assert.Equal("BM", control.CgPoint[0].Code);
-            Curve curve = Assert.Single(Assert.Single(landXml.PlanFeatures.PlanFeature).CoordGeom.Curve);
-            Assert.Equal("5000 1005", curve.Center.Text);
+            Assert.Null(result.ValidationMessage);
+            Assert.Null(wkt);
+            Assert.Equal(32633, epsg);
+            List<DrawableItem> items = result.GetItems();
+            MeshShape surface = Assert.Single(items.OfType<MeshShape>());
+            Assert.Equal("Ground", surface.GetTitle());
+            Assert.Equal(3, surface.GetMesh().Vertices.Count);
+            Assert.Single(surface.GetMesh().Triangles);
+            // LandXML writes northing first: "5010 1000 12" is X 1000, Y 5010.
+            Assert.Contains(surface.GetMesh().Vertices, v => v.X == 1000 && v.Y == 5010 && v.Z == 12);
+            Polyline3DFeature[] lines = items.OfType<Polyline3DFeature>().ToArray();
+            Polyline3DFeature breakline = Assert.Single(lines, l => l.GetTitle() == "Edge");
+            Assert.Equal(2, breakline.GetPoints().Count);
+            // The control point and the one that refers to it, both named by the first one's code.
+            PointFeature[] points = items.OfType<PointFeature>().ToArray();
+            Assert.Equal(2, points.Length);
+            Assert.All(points, p => Assert.Equal(12.5, p.GetPosition().Z));
+            // The kerb: a clockwise half circle about its centre (1005, 5000) from (1000, 5000) to
+            // (1010, 5000), so it passes north of the centre, 5 from it all along.
+            Polyline3DFeature kerb = Assert.Single(lines, l => l.GetTitle() == "Kerb");
+            List<Vector32> arc = kerb.GetPoints();
+            Assert.True(arc.Count > 2);
+            Assert.Equal(1000, arc[0].X, 6);
+            Assert.Equal(1010, arc[arc.Count - 1].X, 6);
+            Assert.All(arc, p => Assert.Equal(5, Math.Sqrt((p.X - 1005) * (p.X - 1005) + (p.Y - 5000) * (p.Y - 5000)), 6));
+            Assert.True(arc[arc.Count / 2].Y > 5004);
         }
 
         [Fact]
-        public void MalformedFileThrows()
+        public void MalformedFileGivesTheCannotOpenMessageAndNoItems()
         {
             string path = Path.Combine(folder, "broken.xml");
             File.WriteAllText(path, "<LandXML><Surfaces>");
 
-            Assert.ThrowsAny<InvalidOperationException>(() => LandXmlReader.Read(path));
+            ImportResult result = ((ICoordinateSystemResolver)new LandXmlImporter()).Import(path, (w, e) => null);
+
+            Assert.NotNull(result.ValidationMessage);
+            Assert.Empty(result.GetItems());
         }
     }
 }
