@@ -17,7 +17,7 @@ internal sealed class InterceptedService : IAsyncCommands
         return _baseClassManager.OpenAsync();
     }
     [LasReadPoints]
-    Task IAsyncCommands.LasReadPointsAsync()
+    Task IAsyncCommands.SaveAsync()
     {
         // The interface name and the inner method name differ here, and the returned task is
         // passed through without awaiting.
