@@ -60,6 +60,12 @@ namespace DorveTo.Tests.ImportExport
         }
 
         [Fact]
+        public void UnitWithoutADxfMappingIsRefused()
+        {
+            Assert.Throws<ArgumentOutOfRangeException>(() => new DxfExporter(DxfVersion.AutoCad2013, LengthUnit.Kilometer));
+        }
+
+        [Fact]
         public void UnreadableFileGivesTheCannotOpenMessage()
         {
             string path = Path.Combine(folder, "broken.dxf");
