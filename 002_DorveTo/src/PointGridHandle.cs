@@ -3,6 +3,10 @@ using DorveTo.Core.Common.Toolkit.Color;
 
 internal sealed class PointGridHandle : RasterColorReader, IImageWriter, IRasterSource, IPropertyBag, IDisposable
 {
+    public PointGridHandle(string fileName, DedicatedThreadScheduler scheduler) : base(fileName, OSGeo.GDAL.Access.GA_Update, scheduler)
+    {
+    }
+
     void IDisposable.Dispose()
     {
         // Flushes pending writes before disposing so buffered raster data reaches storage.

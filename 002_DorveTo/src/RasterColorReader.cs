@@ -5,9 +5,69 @@ internal partial class RasterColorReader : RasterDatasetBase, IRasterSource, IPr
 {
 	private static bool initialized;
 
+	public RasterColorReader(string path, DedicatedThreadScheduler scheduler) : base(path, OSGeo.GDAL.Access.GA_ReadOnly, scheduler)
+	{
+	}
+
+	protected RasterColorReader(string path, OSGeo.GDAL.Access access, DedicatedThreadScheduler scheduler) : base(path, access, scheduler)
+	{
+	}
+
 	Color[,] IRasterSource.ReadPixels(Rectangle2 a, int b, int c)
 	{
 		return btyd(a, b, c);
+	}
+
+	/// <summary>
+	/// The raster's band count: one for a grid of values, three for a colour image.
+	/// </summary>
+	int IRasterSource.GetPixelCount()
+	{
+		return CallWithRetry(() => GetDataset().RasterCount, true, nameof(IRasterSource.GetPixelCount));
+	}
+
+	/// <summary>
+	/// Reads the region into a c by b grid of colours, its first row at the region's minimum Y; cells
+	/// outside the raster stay transparent.
+	/// </summary>
+	private Color[,] btyd(Rectangle2 a, int b, int c)
+	{
+		Rectangle2 extent = GetCachedExtent(string.Empty);
+		DecodedWindow window = CallWithRetry(() => ReadWindow(a, b, c, extent), true, nameof(IRasterSource.ReadPixels));
+		if (window == null)
+		{
+			return GridCache.CreateColorGrid(Color.FromArgb(0, 0, 0, 0), c, b);
+		}
+		Color[,] colors = DecodeColors(window.GetPixels(), window.GetWidth(), window.GetHeight());
+		return PlaceInFrame(colors, window.GetOffsetX(), window.GetOffsetY(), c, b);
+	}
+
+	/// <summary>
+	/// The red, green and blue bands of the part of the raster that the region covers, one plane
+	/// after the other, at the region's resolution; null when the region misses the raster.
+	/// </summary>
+	private DecodedWindow ReadWindow(Rectangle2 region, int width, int height, Rectangle2 extent)
+	{
+		OSGeo.GDAL.Dataset dataset = GetDataset();
+		ComputeWindowForward(region.GetMinX(), region.GetMaxX(), width, extent.GetMinX(), extent.GetMaxX(), dataset.RasterXSize, out int xOff, out int xSize, out int startX, out int numX, out double dfXOff, out double dfXSize);
+		ComputeWindowReverse(region.GetMinY(), region.GetMaxY(), height, extent.GetMinY(), extent.GetMaxY(), dataset.RasterYSize, out int yOff, out int ySize, out int startY, out int numY, out double dfYOff, out double dfYSize);
+		if (numX == 0 || numY == 0)
+		{
+			return null;
+		}
+		byte[] pixels = new byte[numX * numY * 3];
+		OSGeo.GDAL.RasterIOExtraArg extraArgs = new OSGeo.GDAL.RasterIOExtraArg
+		{
+			nVersion = 1,
+			eResampleAlg = OSGeo.GDAL.RIOResampleAlg.GRIORA_Bilinear,
+			dfXOff = dfXOff,
+			dfYOff = dfYOff,
+			dfXSize = dfXSize,
+			dfYSize = dfYSize,
+			bFloatingPointWindowValidity = 1
+		};
+		dataset.ReadRaster(xOff, yOff, xSize, ySize, pixels, numX, numY, 3, new[] { 1, 2, 3 }, 0, 0, 0, extraArgs);
+		return new DecodedWindow(pixels, numX, numY, startX, startY);
 	}
 
 	private Color[,] DecodeColors(byte[] a, int b, int c)
