@@ -65,6 +65,13 @@ internal sealed class CoordinateSystemTransformer : IMeasurementSession, IDispos
         return _transformation != null;
     }
 
+    /// <summary>
+    /// The transformation is built in the constructor, so nothing is left to prepare here.
+    /// </summary>
+    public void Initialize()
+    {
+    }
+
     public CompoundCoordinateSystem GetCoordinateSystem()
     {
         return _sourceCs;

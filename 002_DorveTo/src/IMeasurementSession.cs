@@ -9,6 +9,11 @@ internal interface IMeasurementSession : IDisposable
 {
 	bool IsAvailable();
 
+	/// <summary>
+	/// Prepares the session before its first conversion.
+	/// </summary>
+	void Initialize();
+
 	CompoundCoordinateSystem GetCoordinateSystem();
 
 	CompoundCoordinateSystem GetDefaultCoordinateSystem();
