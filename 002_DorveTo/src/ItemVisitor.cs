@@ -87,7 +87,7 @@ internal sealed class ItemVisitor : ItemVisitor2
 		if (targetReadOrder != model.GetReadOrder())
 		{
 			model.SetReadOrder(targetReadOrder);
-			if (item.IsVisible())
+			if (item.IsVisible)
 			{
 				SetChanged(true);
 			}
@@ -102,7 +102,7 @@ internal sealed class ItemVisitor : ItemVisitor2
 		if (targetReadOrder != model.GetReadOrder())
 		{
 			model.SetReadOrder(targetReadOrder);
-			if (item.IsVisible())
+			if (item.IsVisible)
 			{
 				SetChanged(true);
 			}

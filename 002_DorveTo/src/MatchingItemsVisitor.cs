@@ -59,7 +59,7 @@ internal sealed class MatchingItemsVisitor : ItemVisitor2
     public override void Visit(IMarkerStyle item)
     {
         // Matches if any vertex of the item's triangulation lies inside the area.
-        SetHasMatches(item.get_Tin().GetVertices().Any(point => GeometryExtensions5.ContainsPointWithTolerance(_area, GeometryHelper.ToPlanarPoint(point))));
+        SetHasMatches(item.Tin.GetPoints().Any(point => GeometryExtensions5.ContainsPointWithTolerance(_area, GeometryHelper.ToPlanarPoint(point))));
         SetMatchedItems(null);
     }
 

@@ -98,13 +98,13 @@ internal sealed class SelectionBuilder : IAsyncSolver
                 // no shape, so it cannot hide other points.
                 if (MeshExtensions.TraceOutline(markerStyle.Tin) == null)
                 {
-                    points.AddRange(markerStyle.Tin.GetVertices());
+                    points.AddRange(markerStyle.Tin.GetPoints());
                     segments.AddRange(MeshExtensions.GetEdges(markerStyle.Tin));
                     continue;
                 }
                 // The outline is traced a second time here, once for the null test and once for
                 // use.
-                ItemSequence outline = MeshExtensions.TraceOutline(markerStyle.Tin).ToSequence();
+                ItemSequence outline = MeshExtensions.TraceOutline(markerStyle.Tin).GetLeader();
                 if (outline == null)
                 {
                     continue;

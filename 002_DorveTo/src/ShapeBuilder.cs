@@ -30,10 +30,10 @@ internal sealed class ShapeBuilder : FeatureLookup, ILabelBuilder
     List<IActiveSelectionView> FeatureLookup.CreateSurfaceTin(IMarkerStyle style)
     {
         var surfaceStyle = (TinSurfaceStyle)style;
-        var surface = style.get_Tin();
-        var color = style.GetTinLineColor();
-        var thickness = style.get_TinLineThickness();
-        var showTin = style.get_ShowSurfaceTin();
+        var surface = style.Tin;
+        var color = style.TinLineColor;
+        var thickness = style.TinLineThickness;
+        var showTin = style.ShowSurfaceTin;
 
         // An item is drawn only when the style is visible and the surface style's own GetVisible
         // flag is false.
@@ -53,8 +53,8 @@ internal sealed class ShapeBuilder : FeatureLookup, ILabelBuilder
                 var line = GeometryExtensions4.MakeValidRing(
                     new[]
                     {
-                        points[edge.FirstIndex],
-                        points[edge.SecondIndex],
+                        points[edge.First],
+                        points[edge.Second],
                     });
 
                 var drawing = drawingFactory.CreateLine(
@@ -117,10 +117,10 @@ internal sealed class ShapeBuilder : FeatureLookup, ILabelBuilder
     List<IActiveSelectionView> FeatureLookup.CreateSurfaceContours(IMarkerStyle style)
     {
         var surfaceStyle = (TinSurfaceStyle)style;
-        var surface = style.get_Tin();
-        var color = style.get_ContourLineColor();
-        var interval = style.get_ContourInterval();
-        var showContours = style.get_ShowSurfaceContours();
+        var surface = style.Tin;
+        var color = style.ContourLineColor;
+        var interval = style.ContourInterval;
+        var showContours = style.ShowSurfaceContours;
 
         var visible = style.IsVisible && !surfaceStyle.GetVisible();
 
@@ -191,8 +191,8 @@ internal sealed class ShapeBuilder : FeatureLookup, ILabelBuilder
                 var line = GeometryExtensions4.MakeValidRing(
                     new[]
                     {
-                        value[edge.FirstIndex],
-                        value[edge.SecondIndex],
+                        value[edge.First],
+                        value[edge.Second],
                     });
 
                 var drawingItem = drawingFactory.CreateLine(

@@ -224,7 +224,7 @@ internal sealed class ShapeVisitor : ItemVisitor2
             // The heading label is placed on the traced outline of the surface mesh, which is
             // computed only when there is text to show.
             var position = PositionHelper.ComputeRouteLocation(
-                GeometryExtensions5.ToPolygon(MeshExtensions.TraceOutline(style.Tin).GetVertices()), _measurementSource, _defaultMetricUnitSet.LengthUnit);
+                GeometryExtensions5.ToPolygon(MeshExtensions.TraceOutline(style.Tin).GetLeader()), _measurementSource, _defaultMetricUnitSet.LengthUnit);
 
             if (surfaceStyle.GetTinSurface() == null)
             {
