@@ -273,7 +273,7 @@ internal sealed class SyncedValueStore : EventBus
     {
         var json = JsonConvert.SerializeObject(value);
         var primaryKey = SettingLabels.SecondaryLabels[key];
-        this._physicalCoordinateApplicationCache.SetCache(primaryKey, json);
+        this._physicalCoordinateApplicationCache.RenameProject(primaryKey, json);
 
         if (this._physicalCache.TryGetValue(primaryKey, out var record))
         {
@@ -296,7 +296,7 @@ internal sealed class SyncedValueStore : EventBus
         if (this._physicalCoordinateApplicationCache.TryResolvePath(primaryKey, out var current) == false ||
             value != current)
         {
-            this._physicalCoordinateApplicationCache.SetCache(primaryKey, value);
+            this._physicalCoordinateApplicationCache.RenameProject(primaryKey, value);
 
             if (this._physicalCache.TryGetValue(primaryKey, out var record))
             {

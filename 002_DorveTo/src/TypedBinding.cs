@@ -13,7 +13,7 @@ internal sealed class TypedBinding : SelectionState
     /// </summary>
     public TypedBinding(Type type) : base(type)
     {
-        Phase = InitPhase.Completed;
+        Category = InitPhase.Completed;
     }
 
     public ParamsHandler<object> GetBindingInfo()

@@ -7,6 +7,6 @@ internal sealed class TypedColumnBinding : TypedBinding2
 {
     public TypedColumnBinding(Type constraint) : base(constraint)
     {
-        Order = InitPhase.Late;
+        Category = InitPhase.Late;
     }
 }

@@ -166,7 +166,7 @@ internal sealed class WaterDrawingTool : SurveyMapViewModelBase
                 filterHeight,
                 filterPolygon);
 
-            _itemCollection.AddOrUpdate(new IPropertyProvider[] { filter });
+            _itemCollection.AddRange(new IPropertyProvider[] { filter });
         }
     }
 }
