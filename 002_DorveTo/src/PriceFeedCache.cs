@@ -43,7 +43,7 @@ internal sealed class PriceFeedCache : IAnimationPlayer, IDisposable
         _timerHandle = intervalObservable.Subscribe(OnTimerTick);
 
         _bindingMap = bindingMap;
-        _uiLaunchHandle = countingLockFactory.NewLockToken();
+        _uiLaunchHandle = countingLockFactory.Start();
     }
 
     /// <summary>

@@ -56,7 +56,7 @@ internal sealed class ResourceSubscriptionManager
           continue;
         }
 
-        IPropertyBag resource = this.coordinateSystemFactory.CreateHorizontalSystem(status.GetName(), null);
+        IPropertyBag resource = this.coordinateSystemFactory.CreateHorizontalSystem(status.GetValidatedFile().GetText(), null);
         // A null result from the factory leaves the item with no entry, so the next handler
         // operation tries to create it again.
         if (resource == null)

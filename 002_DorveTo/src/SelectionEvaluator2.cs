@@ -23,7 +23,7 @@ internal sealed class SelectionEvaluator2 : NodeVisitor
     public override void Visit(IColorLayer layer)
     {
         // The source is created per visit and disposed right after the selection is taken from it.
-        using (IRasterSource source = coordinateSystemFactory.CreateCompoundCoordinateSystem(layer.GetName(), horizontalSystemProvider.GetHorizontalCoordinateSystem()))
+        using (IRasterSource source = coordinateSystemFactory.CreateCompoundCoordinateSystem(layer.GetName(), horizontalSystemProvider.GetHorizontalSystem()))
         {
             SetSelection(source.GetValue(string.Empty));
         }
@@ -32,6 +32,6 @@ internal sealed class SelectionEvaluator2 : NodeVisitor
     public override void Visit(ICompositeItem item)
     {
         // The selection is the bounding box of all points in the item's geometry.
-        SetSelection(GeometryExtensions.BoundsOf(GeometryExtensions5.ToPointList(item.GetGeometry())));
+        SetSelection(GeometryExtensions.BoundsOf(GeometryExtensions5.ToPointList(item.GetOutline())));
     }
 }
