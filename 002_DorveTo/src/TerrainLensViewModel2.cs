@@ -3,7 +3,6 @@ using System.Reactive.Linq;
 using System.Threading.Tasks;
 using PostSharp.Patterns.Model;
 using PostSharp.Patterns.Threading;
-using DorveTo.Common;
 using DorveTo.Core.Common.Domain.TerrainLens;
 using DorveTo.Core.Common.Toolkit.Color;
 

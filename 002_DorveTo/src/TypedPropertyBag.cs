@@ -1,5 +1,6 @@
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using PropertyBag = Newtonsoft.Json.Linq.JObject;
 
 /// <summary>
 /// Holds four typed maps of named settings plus a name, and renders them as one nested description.
@@ -106,7 +107,7 @@ internal sealed class TypedPropertyBag : IMetadataProvider3
     /// them.
     /// </summary>
     public IReadOnlyDictionary<string, bool> GetFlags() => this.__flags;
-    public IReadOnlyDictionary<string, long> GetLongMembers() => this.__longMembers;
+    public IReadOnlyDictionary<string, long> GetCounters() => this.__longMembers;
     public IReadOnlyDictionary<string, int> GetLimits() => this.__intMembers;
     public IReadOnlyDictionary<string, string> GetLabels() => this.__strings;
     
