@@ -12,6 +12,10 @@ internal sealed class StatusMessageOperation : ActionKindVisitor
         private set { _description = value; }
     }
 
+    protected override void VisitOne()
+    {
+    }
+
     protected override void VisitTwo()
     {
         // Each kind maps to a fixed resource key.
