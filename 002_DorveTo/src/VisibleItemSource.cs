@@ -101,7 +101,7 @@ internal sealed partial class VisibleItemSource : IDataProvider
         {
             // An id may appear in several streams, so every match from every stream is kept; an
             // unknown id gives an empty list.
-            entities.AddRange(collectionQuery.GetItemsPage(stream).Where(entity => entity.GetId() == id));
+            entities.AddRange(collectionQuery.GetItemsPage(stream).Where(entity => entity.GetLayerId() == id));
         }
 
         return entities;
@@ -109,6 +109,6 @@ internal sealed partial class VisibleItemSource : IDataProvider
 
     IReadOnlyList<IPropertyProvider> IDataProvider.GetEntityRange(int id, int? page)
     {
-        return collectionQuery.GetItemsPage(page).Where(entity => entity.GetId() == id).ToList();
+        return collectionQuery.GetItemsPage(page).Where(entity => entity.GetLayerId() == id).ToList();
     }
 }
