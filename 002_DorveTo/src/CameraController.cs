@@ -241,7 +241,7 @@ internal sealed class CameraController: IBatchControl, IFlightController, IViewp
         // nothing is orbited.
         if (IsMode2D()) {
             Triad topView = new Triad(Angle.FromDegrees(-90d), heading, Angle.FromDegrees(0d));
-            SetTargetRotation(QuaternionMath.FromEuler(topView));
+            SetTargetRotation(QuaternionMath.FromEulerAngles(topView));
             return;
         }
         Vector32? focus = _selectionState.GetFocusPoint();
@@ -349,7 +349,7 @@ internal sealed class CameraController: IBatchControl, IFlightController, IViewp
             Triad angles = current.ToEulerAngles();
             Triad topView = new Triad(Angle.FromDegrees(-90d), angles.Second, angles.Third);
             location = new Vector32(x, y, z);
-            rotation = QuaternionMath.FromEuler(topView);
+            rotation = QuaternionMath.FromEulerAngles(topView);
         }
         MoveTo(location);
         SetTargetRotation(rotation);
@@ -556,7 +556,7 @@ internal sealed class CameraController: IBatchControl, IFlightController, IViewp
     /// </summary>
     private static Quaternion LevelRotation(Quaternion rotation) {
         Triad angles = rotation.ToEulerAngles();
-        return QuaternionMath.FromEuler(new Triad(Angle.FromDegrees(-90d), angles.Second, angles.Third));
+        return QuaternionMath.FromEulerAngles(new Triad(Angle.FromDegrees(-90d), angles.Second, angles.Third));
     }
 
     private void MoveTo(Vector32 location) {
@@ -707,12 +707,12 @@ internal sealed class CameraController: IBatchControl, IFlightController, IViewp
         Quaternion? change = null;
         if (_inputState.Intersects(InputAction.MoveLeft)) {
             Triad angles = new Triad(Angle.FromDegrees(0d), Angle.FromDegrees(0d), Angle.FromDegrees(step));
-            change = QuaternionMath.FromEuler(angles);
+            change = QuaternionMath.FromEulerAngles(angles);
             rotation = rotation.Rotate(change.Value);
         }
         if (_inputState.Intersects(InputAction.MoveRight)) {
             Triad angles = new Triad(Angle.FromDegrees(0d), Angle.FromDegrees(0d), Angle.FromDegrees(-step));
-            change = QuaternionMath.FromEuler(angles);
+            change = QuaternionMath.FromEulerAngles(angles);
             rotation = rotation.Rotate(change.Value);
         }
         if (_inputState.Intersects(InputAction.MoveUp)) {
@@ -823,7 +823,7 @@ internal sealed class CameraController: IBatchControl, IFlightController, IViewp
     private void RotateTopView(Angle angle) {
         Quaternion rotation = _camera.GetRotation();
         Angle yaw = rotation.ToEulerAngles().Third + angle;
-        Quaternion target = LevelRotation(QuaternionMath.FromEuler(new Triad(Angle.FromDegrees(-90d), Angle.FromDegrees(0d), yaw)));
+        Quaternion target = LevelRotation(QuaternionMath.FromEulerAngles(new Triad(Angle.FromDegrees(-90d), Angle.FromDegrees(0d), yaw)));
         _mapController.SetCameraRotation(_camera, target);
     }
 

@@ -128,7 +128,7 @@ internal sealed partial class HomePositionController : IPlaybackController
     {
         // Ids that do not convert to a property provider are ignored, and the task still
         // completes.
-        IPropertyProvider b = _idConverter.__n691636004edeb1e9b788963d(a);
+        IPropertyProvider b = _idConverter.FromId(a);
 
         if (b != null)
         {
@@ -146,7 +146,7 @@ internal sealed partial class HomePositionController : IPlaybackController
     {
         string message = StringResolver.ResolveString(-1973154924);
         ResourceLoader.CreateReader().tye(ResourceLoader.GetResourceStream(), ",9e;E-ROj#", new object[]{message});
-        Position a = _flightController.__n81829fee0acfa8b871d30485();
+        Position a = _flightController.GetPosition();
         string b = _projectItemNamer.GetTypeName(DorveTo.Core.Common.Domain.Project.ProjectItemType.Position);
         int? c = _projectItemNamer.GetTypeOrder(DorveTo.Core.Common.Domain.Project.ProjectItemType.Position);
         _itemFactory.CreatePositionLabel(b, c, _listSelection.GetSelectedCount(), _eventStreamProvider.GetIndex(), a);
@@ -175,7 +175,7 @@ internal sealed partial class HomePositionController : IPlaybackController
 
         // The current camera pose overwrites the stored home, and the toast is awaited only after
         // the new home is set.
-        _positionProvider.SetPosition(_flightController.__n81829fee0acfa8b871d30485());
+        _positionProvider.SetPosition(_flightController.GetPosition());
 
         await _toastPresenter.ShowToastAsync(DorveTo.Core.Common.Domain.ToastNotification.ToastNotificationType.Success, DorveTo.Core.Resources.L10N.Common.MessageResources.HomePositionSet_SuccessToast);
     }

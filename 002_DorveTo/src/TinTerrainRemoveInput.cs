@@ -193,8 +193,8 @@ internal sealed class TinTerrainRemoveInput : SurveyMapViewModelBase
             // early return after a success.
             using (IMeasurementSource source = this.pagedSource.GetItemAt(null, 100))
             {
-                Point2D position = GeometryHelper.ToPoint2D(GetCurrentLocation().GetCoordinates());
-                UnitSet units = this.unitSettings.GetUnitSet();
+                Point2D position = GeometryHelper.ToPoint2D(GetCurrentLocation().GetFirst());
+                UnitSet units = this.unitSettings.GetUnitSet().Value;
                 // A null sequence, a null shape or a null result from CreateItem all fall through
                 // to the failure count.
                 ItemSequence sequence = this.geometryTransformer.Transform(position, units, source);
@@ -211,7 +211,7 @@ internal sealed class TinTerrainRemoveInput : SurveyMapViewModelBase
                         // fifth argument.
                         int missingCount = this.statisticsProvider.GetMissingCount();
 
-                        if (this.itemFactory.CreateItem(
+                        if (this.itemFactory.CreateTerrainModifier(
                                 name,
                                 order,
                                 this.listSelection.GetSelectedCount(),
