@@ -46,5 +46,8 @@ internal enum LogCategory2
     // the current position, the current position or a centre line, or a centre line.
     CurrentPositionMandatory,
     CurrentPositionOrCenterline,
-    CenterlineMandatory
+    CenterlineMandatory,
+    // The states in which DrawingToolsViewModel accepts only some line drawing modes.
+    Exact,
+    Mitered
 }
