@@ -176,7 +176,7 @@ internal sealed class BoundaryCircleDrawingTool : SurveyMapViewModelBase
             // first click again.
             startPoint = GetCurrentLocation()?.GetFirst();
             SetDrawingMode(BreaklineStatus.Active);
-            itemCollection.SetItems(Array.Empty<IPropertyProvider>());
+            itemCollection.AddRange(Array.Empty<IPropertyProvider>());
         }
         else
         {
@@ -189,7 +189,7 @@ internal sealed class BoundaryCircleDrawingTool : SurveyMapViewModelBase
                 if (circle != null)
                 {
                     IStrokeStyleProvider boundary = converterFactory.CreateFromMde(circle);
-                    itemCollection.SetItems(new IPropertyProvider[] { boundary });
+                    itemCollection.AddRange(new IPropertyProvider[] { boundary });
                 }
                 startPoint = null;
                 SetDrawingMode(BreaklineStatus.None);
@@ -241,7 +241,7 @@ internal sealed class BoundaryCircleDrawingTool : SurveyMapViewModelBase
                 Vector2D offset = VectorMath.Rotate(radius, angle, true);
                 Point2D point = center + offset;
                 Vector32 vertex = useMeasurement
-                    ? measurementSource.GetLocation(point)
+                    ? measurementSource.GetCoordinateWithValue(point)
                     : selectionState.FindSelectedItem(point);
                 points.Add(vertex);
             }

@@ -100,7 +100,7 @@ internal static class OffsetGeometry
             {
                 // A negative cross product of the segment-to-point vector with the segment bearing
                 // puts the point on the negative side.
-                result = VectorMath.Cross(GeometryHelper.GetVector(projected, point), segment.Bearing()) < 0d;
+                result = VectorMath.Cross(GeometryHelper.VectorBetween(projected, point), segment.Bearing()) < 0d;
                 nearest = distance;
             }
         }
@@ -215,15 +215,15 @@ internal static class OffsetGeometry
                 for (var index = 0; index < ring.Count; index++)
                 {
                     Point2D vertex = ring[index];
-                    Vector2D fromStart = GeometryHelper.GetVector(start, vertex);
-                    Vector2D fromEnd = GeometryHelper.GetVector(end, vertex);
+                    Vector2D fromStart = GeometryHelper.VectorBetween(start, vertex);
+                    Vector2D fromEnd = GeometryHelper.VectorBetween(end, vertex);
                     Point2D onStartLeft = GeometryExtensions3.ProjectPoint(startLeftLine, vertex, true);
                     double startLeftDistance = GeometryHelper.Distance(onStartLeft, vertex);
                     Angle startLeftAngle = VectorMath.AngleBetween(fromStart, startLeft);
                     // A vertex counts as on a cap line if it is within 0.01 of it, or nearly
                     // collinear with it and within 1. Its signed extent is then recorded for both
                     // directions, so each side keeps its farthest vertex.
-                    if (startLeftDistance < 0.01 || (startLeftAngle.Value < 0.0001 && startLeftDistance < 1d))
+                    if (startLeftDistance < 0.01 || (startLeftAngle.Ordinate < 0.0001 && startLeftDistance < 1d))
                     {
                         double along = GeometryHelper.Distance(onStartLeft, start);
                         if (along > startLeftExtent)
@@ -242,7 +242,7 @@ internal static class OffsetGeometry
                     Angle startRightAngle = VectorMath.AngleBetween(fromStart, startRight);
                     double startRightDistance = GeometryHelper.Distance(onStartRight, vertex);
 
-                    if (startRightDistance < 0.01 || (startRightAngle.Value < 0.0001 && startRightDistance < 1d))
+                    if (startRightDistance < 0.01 || (startRightAngle.Ordinate < 0.0001 && startRightDistance < 1d))
                     {
                         double along = GeometryHelper.Distance(onStartRight, start);
                         if (along > startRightExtent)
@@ -260,7 +260,7 @@ internal static class OffsetGeometry
                     Angle endLeftAngle = VectorMath.AngleBetween(fromEnd, endLeft);
                     Point2D onEndLeft = GeometryExtensions3.ProjectPoint(endLeftLine, vertex, true);
                     double endLeftDistance = GeometryHelper.Distance(onEndLeft, vertex);
-                    if (endLeftDistance < 0.01 || (endLeftAngle.Value < 0.0001 && endLeftDistance < 1d))
+                    if (endLeftDistance < 0.01 || (endLeftAngle.Ordinate < 0.0001 && endLeftDistance < 1d))
                     {
                         double along = GeometryHelper.Distance(onEndLeft, end);
                         if (along > endLeftExtent)
@@ -278,7 +278,7 @@ internal static class OffsetGeometry
                     Angle endRightAngle = VectorMath.AngleBetween(fromEnd, endRight);
                     Point2D onEndRight = GeometryExtensions3.ProjectPoint(endRightLine, vertex, true);
                     double endRightDistance = GeometryHelper.Distance(onEndRight, vertex);
-                    if (endRightDistance < 0.01 || (endRightAngle.Value < 0.0001 && endRightDistance < 1d))
+                    if (endRightDistance < 0.01 || (endRightAngle.Ordinate < 0.0001 && endRightDistance < 1d))
                     {
                         double along = GeometryHelper.Distance(onEndRight, end);
                         if (along > endRightExtent)
@@ -383,7 +383,7 @@ internal static class OffsetGeometry
             }
         }
         double averageZ = candidates.Average();
-        return GeometryHelper.WithZ(point, averageZ);
+        return GeometryHelper.ToVector(point, averageZ);
     }
 
     /// <summary>Turns a polyline into a collection of points</summary>

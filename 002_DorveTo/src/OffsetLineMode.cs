@@ -190,7 +190,7 @@ internal sealed class OffsetLineMode : SurveyMapViewModelBase
 
             // All created features go inside one batch so the list sees them as a single change
             // rather than one change per feature.
-            using (_observableList.BeginBatch())
+            using (_observableList.DeferChanges())
             {
                 foreach (ItemSequence sequence in sequences)
                 {
@@ -305,7 +305,7 @@ internal sealed class OffsetLineMode : SurveyMapViewModelBase
             if (_offsetPoint.HasValue)
             {
                 bool keepOriginal = false;
-                AnalysisProfile analysisProfile = _offsetSettings.GetAnalysisProfile();
+                AnalysisProfile analysisProfile = _offsetSettings.GetProfile();
                 List<ItemSequence> offsetSequences = new List<ItemSequence>();
                 List<ItemList> offsetLines = new List<ItemList>();
                 double distance = GeometryHelper.Distance(GeometryHelper.To2D(_baseLineTestPoint.Value), _offsetPoint.Value);
@@ -346,10 +346,10 @@ internal sealed class OffsetLineMode : SurveyMapViewModelBase
                         onTerrain = true;
                         break;
                     case OffsetZMethod.DeltaZ:
-                        zOffset = _offsetSettings.GetDeltaZ();
+                        zOffset = _offsetSettings.GetOffset();
                         break;
                     case OffsetZMethod.Slope:
-                        Angle slope = _offsetSettings.GetSlope();
+                        Angle slope = _offsetSettings.GetAngle();
                         // Height change is proportional to horizontal distance regardless of side.
                         // For example, a 45° slope at a distance of 5 gives a 5 rise, and a
                         // negative angle lowers the copy.
@@ -369,7 +369,7 @@ internal sealed class OffsetLineMode : SurveyMapViewModelBase
                         if (forPreview)
                             result = GeometryExtensions5.BuildRing(sequence.Select(point => _selectionState.FindSelectedItem(GeometryHelper.To2D(point))));
                         else
-                            result = GeometryExtensions5.BuildRing(sequence.Select(point => GetProjector().GetPointAt(GeometryHelper.To2D(point))));
+                            result = GeometryExtensions5.BuildRing(sequence.Select(point => GetProjector().GetCoordinateWithValue(GeometryHelper.To2D(point))));
                     }
                     else
                     {
@@ -394,7 +394,7 @@ internal sealed class OffsetLineMode : SurveyMapViewModelBase
                         if (forPreview)
                             result = GeometryExtensions4.MakeValidRing(line.Select(point => _selectionState.FindSelectedItem(GeometryHelper.To2D(point))));
                         else
-                            result = GeometryExtensions4.MakeValidRing(line.Select(point => GetProjector().GetPointAt(GeometryHelper.To2D(point))));
+                            result = GeometryExtensions4.MakeValidRing(line.Select(point => GetProjector().GetCoordinateWithValue(GeometryHelper.To2D(point))));
                     }
                     else
                     {
@@ -479,7 +479,7 @@ internal sealed class OffsetLineMode : SurveyMapViewModelBase
 
         if (GetCurrentLocation() != null)
         {
-            Point2D location = GeometryHelper.To2D(GetCurrentLocation().GetPosition());
+            Point2D location = GeometryHelper.To2D(GetCurrentLocation().GetFirst());
             int closestIndex = -1;
             Point2D closestPoint = Point2D.Zero();
             double closestDistance = double.MaxValue;

@@ -60,7 +60,7 @@ internal sealed class TinEditingController : SurveyMapViewModelBase
 
         // Any change of edit mode reconfigures the services so that the tool page matches FlipEdge
         // or RemoveEdge.
-        _modeService.EditTinNodeModeChanged.Subscribe(mode => ConfigureServices());
+        _modeService.ObserveEditMode().Subscribe(mode => ConfigureServices());
         // Only filter changes that touch this surface trigger a refresh; the payload is replaced
         // by a fixed value because only the fact of the change matters.
         subscriptions.Add(new ObservableSubscription<ObservableBoolean>(serviceLocator.GetFilter().GetProjectItemOperations()
@@ -105,7 +105,7 @@ internal sealed class TinEditingController : SurveyMapViewModelBase
     protected override bool GetInitialSelection()
     {
         // Initial selection is enabled only in RemoveEdge mode.
-        return _modeService.EditTinNodeMode == EditTinMode.RemoveEdge;
+        return _modeService.GetEditMode() == EditTinMode.RemoveEdge;
     }
 
     /// <inheritdoc/>
@@ -162,7 +162,7 @@ internal sealed class TinEditingController : SurveyMapViewModelBase
     protected override ToolKind GetPageKey()
     {
         // Only FlipEdge and RemoveEdge have a tool page; any other mode throws.
-        switch (_modeService.EditTinNodeMode)
+        switch (_modeService.GetEditMode())
         {
             case EditTinMode.FlipEdge:
                 return ToolKind.FlipEdge;
@@ -299,13 +299,13 @@ internal sealed class TinEditingController : SurveyMapViewModelBase
         // are created, so the resulting change notifications reach RefreshSurface but do not
         // reload the surface and discard the edge objects being edited.
         using (_criticalSection.CloseScope())
-        using (_styleUpdateLockService.Lock())
+        using (_styleUpdateLockService.DeferChanges())
         {
             _styleWriter.SetArrowGeometry(_surface, _meshModel);
 
             foreach (var mesh in meshes.Skip(1))
             {
-                _itemFactory.CreateTextStyle(_surface.GetName(), _surface.GetOrder(), _surface.GetWidth(), _surface.GetHeight(), _surface.IsVisible, mesh, _surface.Color, _surface.TinLineThickness, _surface.ShowSurfaceTin, _surface.ShowSurfaceContours, _surface.ContourLineColor, _surface.ContourInterval, _surface.IsActive(), _surface.GetFontColor(), _surface.DisplayTriangleMaxEdgeLen);
+                _itemFactory.CreateTextStyle(_surface.GetName(), _surface.GetOrder(), _surface.GetWidth(), _surface.GetHeight(), _surface.IsVisible, mesh, _surface.TinLineColor, _surface.TinLineThickness, _surface.ShowSurfaceTin, _surface.ShowSurfaceContours, _surface.ContourLineColor, _surface.ContourInterval, _surface.IsActive(), _surface.GetFontColor(), _surface.GetAnnotationSize());
             }
         }
 
@@ -329,14 +329,14 @@ internal sealed class TinEditingController : SurveyMapViewModelBase
         {
             switch (status)
             {
-                case FlipStatus.Failed_triangle_overlap:
+                case TopologyOptimizer.FlipStatus.NotOnBoundary:
                 {
                     var message = $"{MessageResources.CannotFlipEdge}{Environment.NewLine}{MessageResources.SurfaceOverlapTriangles}";
                     _toastPresenter.ShowToastAsync(ToastNotificationType.Failure, message);
                     break;
                 }
 
-                case FlipStatus.Failed_input_triangle:
+                case TopologyOptimizer.FlipStatus.TriangleNotFound:
                 {
                     _toastPresenter.ShowToastAsync(ToastNotificationType.Failure, MessageResources.CannotFlipOuterEdge_FailToast);
                     break;
@@ -352,7 +352,7 @@ internal sealed class TinEditingController : SurveyMapViewModelBase
         // through the change subscription; the edge objects are synced incrementally afterwards
         // instead.
         using (_criticalSection.CloseScope())
-        using (_styleUpdateLockService.Lock())
+        using (_styleUpdateLockService.DeferChanges())
         {
             _styleWriter.SetArrowGeometry(_surface, _meshModel);
         }
@@ -396,7 +396,7 @@ internal sealed class TinEditingController : SurveyMapViewModelBase
     /// </summary>
     private void ApplyEdit(System.Collections.Generic.IReadOnlyList<IActiveSelectionView> edgeObjects)
     {
-        var mode = _modeService.EditTinNodeMode;
+        var mode = _modeService.GetEditMode();
         switch (mode)
         {
             case EditTinMode.RemoveEdge:
@@ -413,7 +413,7 @@ internal sealed class TinEditingController : SurveyMapViewModelBase
 
     private void ApplyEdit(IActiveSelectionView edgeObject)
     {
-        var mode = _modeService.EditTinNodeMode;
+        var mode = _modeService.GetEditMode();
         switch (mode)
         {
             case EditTinMode.FlipEdge:
@@ -470,7 +470,7 @@ internal sealed class TinEditingController : SurveyMapViewModelBase
         var normalized = GeometryExtensions3.NormalizeSegment3D(edge);
         var polyline = GeometryExtensions3.ToPolyline3D(normalized);
         var edgeObject = _drawingFactory.CreateLine(polyline, true, DefaultEdgeColor, DorveTo.Core.Common.Domain.Drawing.LineThickness.Fine, true);
-        _drawingLayer.AddModelToMap(edgeObject, true);
+        _drawingLayer.SetVisible(edgeObject, true);
         _edgeObjects.Add(normalized, edgeObject);
         _edgesByObject.Add(edgeObject, normalized);
     }
@@ -483,7 +483,7 @@ internal sealed class TinEditingController : SurveyMapViewModelBase
         {
             // Only the first selected item that is one of this surface's edge objects counts; all
             // others are ignored.
-            if (item.AssociatedDisplayObject is IActiveSelectionView view && _edgesByObject.ContainsKey(view))
+            if (item.GetStore() is IActiveSelectionView view && _edgesByObject.ContainsKey(view))
             {
                 selected = view;
                 break;
@@ -494,7 +494,7 @@ internal sealed class TinEditingController : SurveyMapViewModelBase
         // is not applied.
         if (_selectedEdgeObject != null)
         {
-            _drawingLayer.SetZoomOnModelOption(_selectedEdgeObject, false);
+            _drawingLayer.SetSelected(_selectedEdgeObject, false);
             _edgeColorizer.SetBoundaryColor(_selectedEdgeObject, DefaultEdgeColor);
         }
 
@@ -506,7 +506,7 @@ internal sealed class TinEditingController : SurveyMapViewModelBase
 
             if (_selectedEdgeObject != null)
             {
-                _drawingLayer.SetZoomOnModelOption(_selectedEdgeObject, true);
+                _drawingLayer.SetSelected(_selectedEdgeObject, true);
                 _edgeColorizer.SetBoundaryColor(_selectedEdgeObject, SelectedEdgeColor);
             }
         }
