@@ -95,7 +95,7 @@ internal sealed class ArcDrawingTool : SurveyMapViewModelBase
 
             if (state == ArcSurveyLineState.SettingEndPoint)
             {
-                endPoint = GetCurrentLocation().GetPosition();
+                endPoint = GetCurrentLocation().GetFirst();
                 // The midpoint is kept current while the end moves because UpdateArc builds the
                 // bisector from it.
                 midPoint = GeometryHelper.Midpoint(startPoint, endPoint);
@@ -251,17 +251,17 @@ internal sealed class ArcDrawingTool : SurveyMapViewModelBase
         // CompleteArc.
         itemCollection.Clear();
 
-        startPoint = GetCurrentLocation().GetPosition();
-        startAnchor = GetCurrentLocation()?.GetAnchor();
+        startPoint = GetCurrentLocation().GetFirst();
+        startAnchor = GetCurrentLocation()?.GetSecond();
         startDirections.Clear();
-        startDirections.AddRange(GetDirections(GetCurrentLocation().GetAnchor()));
+        startDirections.AddRange(GetDirections(GetCurrentLocation().GetSecond()));
 
         state = ArcSurveyLineState.SettingEndPoint;
         SetDrawingMode(BreaklineStatus.Active);
 
         // End starts on the start point so the chord preview has a defined zero-length segment
         // until the cursor moves.
-        endPoint = GetCurrentLocation().GetPosition();
+        endPoint = GetCurrentLocation().GetFirst();
         midPoint = GeometryHelper.Midpoint(startPoint, endPoint);
 
         UpdateGraphics();
@@ -272,13 +272,13 @@ internal sealed class ArcDrawingTool : SurveyMapViewModelBase
         // A zero-length chord has no bisector and no circle, so the click is ignored.
         if (state != ArcSurveyLineState.SettingEndPoint ||
             GetCurrentLocation() == null ||
-            startPoint == GetCurrentLocation().GetPosition())
+            startPoint == GetCurrentLocation().GetFirst())
             return;
 
-        endPoint = GetCurrentLocation().GetPosition();
-        endAnchor = GetCurrentLocation()?.GetAnchor();
+        endPoint = GetCurrentLocation().GetFirst();
+        endAnchor = GetCurrentLocation()?.GetSecond();
         endDirections.Clear();
-        endDirections.AddRange(GetDirections(GetCurrentLocation().GetAnchor()));
+        endDirections.AddRange(GetDirections(GetCurrentLocation().GetSecond()));
 
         // Candidates depend on both endpoints and their directions, so they are built once here,
         // before the bulge stage.
@@ -329,14 +329,14 @@ internal sealed class ArcDrawingTool : SurveyMapViewModelBase
                     }
                     else
                     {
-                        points.Add(measurementSource.Sample(GeometryHelper.ToPoint2D(samples[i])));
+                        points.Add(measurementSource.GetCoordinateWithValue(GeometryHelper.ToPoint2D(samples[i])));
                     }
                 }
 
                 arcItem = converterFactory.CreateFromHpu(GeometryExtensions4.MakeValidRing(points));
             }
 
-            itemCollection.AddItems(new IPropertyProvider[] { arcItem });
+            itemCollection.AddRange(new IPropertyProvider[] { arcItem });
         }
 
         // Runs even with no arc (collinear picks), so the tool always returns to the start stage.
@@ -494,7 +494,7 @@ internal sealed class ArcDrawingTool : SurveyMapViewModelBase
         // The bisector direction is the chord rotated by 90 degrees, (y, -x).
         var bisector = new PlanePoint(mid, new Vector2D(chord.GetScaleY(), -chord.GetScaleX()));
 
-        Point2D cursor = GeometryHelper.ToPoint2D(GetCurrentLocation().GetPosition());
+        Point2D cursor = GeometryHelper.ToPoint2D(GetCurrentLocation().GetFirst());
         double offset = bisector.DistanceTo(cursor);
         Point2D apex = bisector.Origin + VectorMath.Scale(bisector.Direction, offset);
 

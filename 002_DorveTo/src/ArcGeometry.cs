@@ -52,8 +52,8 @@ internal static class ArcGeometry
     //
     public static ReadOnlyFrameList SampleArc(this FrameSample arc, Point2D start, Point2D end, bool clockwise, int segmentsPerTurn)
     {
-        UnitVector2? startDirection = GeometryHelper.abxa(arc.GetFrame(), start);
-        UnitVector2? endDirection = GeometryHelper.abxa(arc.GetFrame(), end);
+        UnitVector2? startDirection = GeometryHelper.GetDirection(arc.GetFrame(), start);
+        UnitVector2? endDirection = GeometryHelper.GetDirection(arc.GetFrame(), end);
         if (!startDirection.HasValue || !endDirection.HasValue)
         {
             return null;

@@ -1,4 +1,4 @@
-using DorveTo.Core.Resources;
+using DorveTo.Core.Resources.L10N.Common;
 
 internal sealed class DescriptionVisitor : MessageHandlerBase2
 {

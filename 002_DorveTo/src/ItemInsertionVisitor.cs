@@ -11,9 +11,9 @@ internal sealed class ItemInsertionVisitor : ItemVisitor2 {
    }
    public override void Visit(IStyledItem item) {
       int index = FindNearestEdge(GeometryExtensions4.GetEdges(item.GetStyle()), this.insertedPoint);
-      global::System.Collections.Generic.List<Vector32> points = global::System.Linq.Enumerable.ToList<Vector32>((global::System.Collections.Generic.IEnumerable<Vector32>) GeometryExtensions4.ToPointList(item.GetStyle()));
+      global::System.Collections.Generic.List<Vector32> points = global::System.Linq.Enumerable.ToList<Vector32>((global::System.Collections.Generic.IEnumerable<Vector32>) item.GetStyle());
       points.Insert(index + 1, this.insertedPoint);
-      this.styleWriter.SetStyleGeometry(item, GeometryExtensions4.MakeValidRing(points));
+      this.styleWriter.SetLineGeometry(item, GeometryExtensions4.MakeValidRing(points));
    }
    public override void Visit(IStrokeStyleProvider provider) {
       int index = FindNearestEdge(GeometryExtensions5.GetEdges(provider.GetStrokeStyle()), this.insertedPoint);
