@@ -99,7 +99,7 @@ internal sealed class CaptureController : IVisibility, IFlagSource3, IResettable
                 _blockSource.Release();
             }
             using (_tracingScope.BeginScope(StringResolver.ResolveString(-1973128723))) {
-                _geometryEditor.Clear();
+                _geometryEditor.Reset();
             }
             using (_tracingScope.BeginScope(StringResolver.ResolveString(-1973128705))) {
                 _batchControl.BeginBatch();
@@ -108,7 +108,7 @@ internal sealed class CaptureController : IVisibility, IFlagSource3, IResettable
                 _graphicsController.Initialize();
             }
             using (_tracingScope.BeginScope(StringResolver.ResolveString(-1973128794))) {
-                _geometryEditor.Begin();
+                _geometryEditor.Refresh();
                 _refreshable.Refresh();
                 // Ready is signalled last, after geometry has been rebuilt and refreshed.
                 _readySubject.OnNext(true);

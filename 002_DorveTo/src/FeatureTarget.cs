@@ -181,7 +181,7 @@ sealed class FeatureTarget : ISelectionState, IGeometryEditor {
   #endregion
 
   #region IGeometryEditor methods
-  void IGeometryEditor.Begin () {
+  void IGeometryEditor.Refresh () {
     IPoint viewpoint = _mapController.GetViewpoint ();
     _toggleSetting.ResetSetting ();
     if (_toggleSetting.GetSettingValue () != null) {
@@ -198,7 +198,7 @@ sealed class FeatureTarget : ISelectionState, IGeometryEditor {
     }
   }
 
-  void IGeometryEditor.Commit () {
+  void IGeometryEditor.BroadcastChanges () {
     _hoveredPointChangesSubject.OnNext (_itemSelectionState.GetHoveredItem ());
     _targetPointChangesSubject.OnNext (_itemSelectionState.GetTargetPoint ());
 
@@ -323,7 +323,7 @@ sealed class FeatureTarget : ISelectionState, IGeometryEditor {
     }
   }
 
-  void IGeometryEditor.Clear () {
+  void IGeometryEditor.Reset () {
     ResetState ();
   }
   #endregion

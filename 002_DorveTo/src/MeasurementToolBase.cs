@@ -153,7 +153,7 @@ internal abstract class MeasurementToolBase : SurveyMapViewModelBase
             var interactions = new List<Vector32> { position, position };
 
             OnUserInteractionChanged(interactions);
-            itemCollection.SelectItems(Array.Empty<IPropertyProvider>());
+            itemCollection.AddRange(Array.Empty<IPropertyProvider>());
 
         }
         else if (GeometryHelper.Quantize(userInteractions[userInteractions.Count - 2]) != GeometryHelper.Quantize(position))
@@ -216,7 +216,7 @@ internal abstract class MeasurementToolBase : SurveyMapViewModelBase
 
             if (measurement != null)
             {
-                itemCollection.SelectItems(new IPropertyProvider[] { measurement });
+                itemCollection.AddRange(new IPropertyProvider[] { measurement });
                 isRecorded = true;
             }
         }
@@ -262,12 +262,12 @@ internal abstract class MeasurementToolBase : SurveyMapViewModelBase
             var points = GeometryExtensions4.MakeValidRing(userInteractions);
             if (points != null)
             {
-                var measurement = labelBuilder.BuildLabels(
+                var measurement = labelBuilder.BuildSlopeDrawables(
                     points,
                     applicationPreferences.MeasurementLineColor,
                     applicationPreferences.MeasurementTextColor,
                     applicationPreferences.MeasurementTextSize, ResolveTextStyle(), applicationPreferences.MeasurementSlopeStyle,
-                    unitSettings.GetDistanceUnit(),
+                    unitSettings.GetUnitSetOrDefault(),
                     unitSettings.GetUnitSet());
 
                 // Only child items go to the drawing layer, but every built item is tracked so the

@@ -35,7 +35,7 @@ sealed class ProfileTarget : IObservableSource
     void IObservableSource.Reset()
     {
         batchControl.CancelBatch();
-        geometryEditor.Clear();
+        geometryEditor.Reset();
         annotationSource.Clear();
 
         // Editing state is cleared before any refresh, so the redraw, extent and trigger all see
