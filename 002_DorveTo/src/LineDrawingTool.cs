@@ -135,7 +135,7 @@ abstract partial class LineDrawingTool : SurveyMapViewModelBase
 	{
 		base.PublishCurrentSelection();
 
-		if (GetDrawingMode() != BreaklineStatus.Suspended)
+		if (DrawingMode != BreaklineStatus.Suspended)
 		{
 			if (GetPreviousLocation() != null)
 			{
@@ -149,7 +149,7 @@ abstract partial class LineDrawingTool : SurveyMapViewModelBase
 					{
 						// A free, unsnapped cursor position is taken through the point cache
 						// rather than used raw.
-						newCoordinate = GetPointCache().Measure(GeometryHelper.ToPoint2D(_CurrentLocation.Value));
+						newCoordinate = GetPointCache().GetCoordinateWithValue(GeometryHelper.ToPoint2D(_CurrentLocation.Value));
 					}
 				}
 				else if (GetPreviousLocation().GetSecond() != null)
@@ -159,7 +159,7 @@ abstract partial class LineDrawingTool : SurveyMapViewModelBase
 				}
 				else
 				{
-					newCoordinate = GetPointCache().Measure(GetPreviousLocation().GetFirst().X, GetPreviousLocation().GetFirst().Y);
+					newCoordinate = GetPointCache().GetCoordinateWithValue(GetPreviousLocation().GetFirst().X, GetPreviousLocation().GetFirst().Y);
 				}
 
 				_AddSelectedPoint(newCoordinate);
@@ -171,7 +171,7 @@ abstract partial class LineDrawingTool : SurveyMapViewModelBase
 	{
 		base.OnDrawingEnded();
 
-		if (GetDrawingMode() != BreaklineStatus.Suspended)
+		if (DrawingMode != BreaklineStatus.Suspended)
 		{
 			UpdatePreview();
 		}
@@ -179,7 +179,7 @@ abstract partial class LineDrawingTool : SurveyMapViewModelBase
 
 	protected override Task ShowCoreAsync()
 	{
-		if (GetDrawingMode() != BreaklineStatus.Suspended)
+		if (DrawingMode != BreaklineStatus.Suspended)
 		{
 			if (_PointCountAccumulator.Count > 0)
 			{
@@ -209,7 +209,7 @@ abstract partial class LineDrawingTool : SurveyMapViewModelBase
 
 	protected override Task LoadCoreAsync()
 	{
-		if (GetDrawingMode() != BreaklineStatus.Suspended)
+		if (DrawingMode != BreaklineStatus.Suspended)
 		{
 			if (_PointCountAccumulator.Count > 0)
 			{
