@@ -136,6 +136,44 @@ internal struct BrushValue
         };
     }
 
+    /// <summary>
+    /// The rotation of the upper 3x3 part as a quaternion, the inverse of CreateRotation; with
+    /// normalizeRows the three rows are scaled to unit length first, so a scale is dropped.
+    /// </summary>
+    public Quaternion2 ToQuaternion(bool normalizeRows)
+    {
+        Vector34 row1 = new Vector34(M11, M12, M13);
+        Vector34 row2 = new Vector34(M21, M22, M23);
+        Vector34 row3 = new Vector34(M31, M32, M33);
+        if (normalizeRows)
+        {
+            row1 = row1.Normalized();
+            row2 = row2.Normalized();
+            row3 = row3.Normalized();
+        }
+        float m11 = row1.X, m12 = row1.Y, m13 = row1.Z;
+        float m21 = row2.X, m22 = row2.Y, m23 = row2.Z;
+        float m31 = row3.X, m32 = row3.Y, m33 = row3.Z;
+        float trace = m11 + m22 + m33;
+        if (trace > 0f)
+        {
+            float s = (float)Math.Sqrt(trace + 1f) * 2f;
+            return new Quaternion2((m23 - m32) / s, (m31 - m13) / s, (m12 - m21) / s, s / 4f);
+        }
+        if (m11 > m22 && m11 > m33)
+        {
+            float s = (float)Math.Sqrt(1f + m11 - m22 - m33) * 2f;
+            return new Quaternion2(s / 4f, (m12 + m21) / s, (m31 + m13) / s, (m23 - m32) / s);
+        }
+        if (m22 > m33)
+        {
+            float s = (float)Math.Sqrt(1f + m22 - m11 - m33) * 2f;
+            return new Quaternion2((m12 + m21) / s, s / 4f, (m23 + m32) / s, (m31 - m13) / s);
+        }
+        float t = (float)Math.Sqrt(1f + m33 - m11 - m22) * 2f;
+        return new Quaternion2((m31 + m13) / t, (m23 + m32) / t, t / 4f, (m12 - m21) / t);
+    }
+
     public static BrushValue operator *(BrushValue a, BrushValue b)
     {
         BrushValue r = new BrushValue();

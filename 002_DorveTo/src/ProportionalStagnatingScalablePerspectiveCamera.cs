@@ -108,7 +108,7 @@ internal sealed class ProportionalStagnatingScalablePerspectiveCamera : CameraBa
         SetViewHeight((float)Math.Tan(GetLineWidth() * 0.5f) * 2f * FieldOfView());
         SetAspectRatio(GetOpacity() * ViewHeight());
 
-        SetView(BrushValue.CreatePerspective(AspectRatio(), ViewHeight(), GetTextSize(), GetFarPlaneDistance()));
+        SetView(BrushValue.CreatePerspective(AspectRatio(), ViewHeight(), GetTextSize(), GetFarPlane()));
         SetBounds(null);
     }
 }

@@ -140,7 +140,7 @@ internal sealed class SynchronizedSceneProxy : IMapController, ISnapshotSource
         // The up vector is world Z made perpendicular to the view direction. A direction parallel
         // to Z leaves a zero up vector.
         var up = Vector34.Cross(Vector34.Cross(backward, Vector34.UnitZ), backward);
-        return VectorExtensions.ToDoublePlane(BrushValue.CreateLookAt(origin, forward, up).GetRotation(true).Inverted());
+        return VectorExtensions.ToDoublePlane(BrushValue.CreateLookAt(origin, forward, up).ToQuaternion(true).Inverted());
     }
 
     Quaternion IMapController.Slerp(Quaternion from, Quaternion to, double amount)
