@@ -3,21 +3,23 @@ using System;
 /// <summary>
 /// The view volume (frustum) of a screen rectangle: the rectangle's corners, in the -1..1 range of
 /// the projected view, taken back through the camera's view and projection transforms to the near
-/// and far planes. TetraFacets wants three near corners (bottom-left, bottom-right, top-right)
-/// and three far ones (bottom-left, top-left, top-right).
+/// and far planes. TetraFacets takes three near corners and three far ones, each of its six facets
+/// facing into the volume (IsPointInside counts a point in front of every facet as inside).
 /// </summary>
 internal static class BoundsFactory
 {
     public static TetraFacets Create(double minX, double minY, double maxX, double maxY, BrushValue view, BrushValue projection)
     {
         double[,] inverse = Invert(view * projection);
+        // The projected view is left-handed (depth grows away from the eye), so the rectangle is
+        // taken with its y mirrored to keep every facet's normal pointing into the volume.
         return new TetraFacets(
-            Unproject(inverse, minX, minY, -1d),
-            Unproject(inverse, maxX, minY, -1d),
+            Unproject(inverse, minX, maxY, -1d),
             Unproject(inverse, maxX, maxY, -1d),
-            Unproject(inverse, minX, minY, 1d),
+            Unproject(inverse, maxX, minY, -1d),
             Unproject(inverse, minX, maxY, 1d),
-            Unproject(inverse, maxX, maxY, 1d));
+            Unproject(inverse, minX, minY, 1d),
+            Unproject(inverse, maxX, minY, 1d));
     }
 
     private static Vector32 Unproject(double[,] inverse, double x, double y, double z)
