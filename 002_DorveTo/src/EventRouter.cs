@@ -57,7 +57,7 @@ internal sealed class EventRouter : IVisitor {
     }
     void IVisitor.Visit(IRenderable renderable) {
         lock (context.GetSyncRoot()) {
-            handlerCommands.Unsubscribe((ColorSettingsModel)(object)renderable);
+            handlerCommands.Preview((ColorSettingsModel)(object)renderable);
             changeNotifier.NotifyChanged();
         }
     }
@@ -69,7 +69,7 @@ internal sealed class EventRouter : IVisitor {
     }
     void IVisitor.Visit(ITextShape shape) {
         lock (context.GetSyncRoot()) {
-            etdHandler.Remove((EtdArgs)(object)shape);
+            etdHandler.RemoveOverlay((EtdArgs)(object)shape);
             changeNotifier.NotifyChanged();
         }
     }
@@ -81,13 +81,13 @@ internal sealed class EventRouter : IVisitor {
     }
     void IVisitor.Visit(IColoredItem item) {
         lock (context.GetSyncRoot()) {
-            workQueue.Unregister((ColorStateNotifier)(object)item);
+            workQueue.Detach((ColorStateNotifier)(object)item);
             changeNotifier.NotifyChanged();
         }
     }
     void IVisitor.Visit(IColorItem item) {
         lock (context.GetSyncRoot()) {
-            markerStyleHandler.Unregister((MarkerStyle)(object)item);
+            markerStyleHandler.RemoveResult((MarkerStyle)(object)item);
             changeNotifier.NotifyChanged();
         }
     }

@@ -97,7 +97,7 @@ internal sealed class GeometryFactory
 			GwmArgs polyline = new GwmArgs(System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select((System.Collections.Generic.IEnumerable<Vector32>)pointList, (Vector32 p) =>
 			{
 				return VectorExtensions.ToFloatVector(p);
-			})), addFace, tint, DrawingScales.ajrp(lineThickness));
+			})), addFace, tint, DrawingScales.GetSize(lineThickness));
 
 			polygonMeshStylingService.Subscribe(polyline);
 
@@ -114,7 +114,7 @@ internal sealed class GeometryFactory
 			ColorSettingsModel grid = new ColorSettingsModel(System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select((System.Collections.Generic.IEnumerable<Point2D>)pointBounds, (Point2D p) =>
 			{
 				return VectorExtensions.ToFloatPoint2D(p);
-			})), useLabelGridValue, tint, labelAngle, DrawingScales.ajrp(lineThickness), drawInFront);
+			})), useLabelGridValue, tint, labelAngle, DrawingScales.GetSize(lineThickness), drawInFront);
 
 			polygonMeshWithCutoutsStylingService.Apply(grid);
 
@@ -128,7 +128,7 @@ internal sealed class GeometryFactory
 	{
 		lock (modelDataService.GetSyncRoot())
 		{
-			MarkerViewModel marker = new MarkerViewModel(VectorExtensions.ToFloatVector(position), labelTextColor, DrawingScales.ajrp(pointSymbolSize), pointsOfInterestStylingFactoryService.GetCellStyle(labelTextBoxAlignment), drawLabelInside);
+			MarkerViewModel marker = new MarkerViewModel(VectorExtensions.ToFloatVector(position), labelTextColor, DrawingScales.GetSize(pointSymbolSize), pointsOfInterestStylingFactoryService.GetCellStyle(labelTextBoxAlignment), drawLabelInside);
 
 			environmentService.Attach(marker);
 
@@ -142,7 +142,7 @@ internal sealed class GeometryFactory
 	{
 		lock (modelDataService.GetSyncRoot())
 		{
-			EtdArgs label = new EtdArgs(stylingService.ReadStreamItems(definitionName, fontStyle, textStyle), VectorExtensions.ToFloatVector(position), DrawingScales.ajrp(textSizeOverride), tint, fontStyle, textStyle, useWhiteBackground);
+			EtdArgs label = new EtdArgs(stylingService.ReadStreamItems(definitionName, fontStyle, textStyle), VectorExtensions.ToFloatVector(position), DrawingScales.GetSize(textSizeOverride), tint, fontStyle, textStyle, useWhiteBackground);
 
 			strokedPolyLabelStylingService.AddOverlay(label);
 
