@@ -73,13 +73,13 @@ internal sealed class BlockLayerTarget : BlockSource, IItemSelectionState
 
     void BlockSource.Release()
     {
-        IPoint view = this.mapController.GetView();
+        IPoint view = this.mapController.GetViewpoint();
 
         // Without an active selection the cursor is cleared, which makes every cursor-derived
         // value below null as well.
         if (this.cameraState.IsSelected())
         {
-            this.cursorPosition = this.cameraState.GetCursorPosition();
+            this.cursorPosition = this.cameraState.GetOrigin();
         }
         else
         {
@@ -87,7 +87,7 @@ internal sealed class BlockLayerTarget : BlockSource, IItemSelectionState
         }
 
         this.originPoint = this.cursorPosition.HasValue
-            ? view.Unproject(this.cursorPosition.Value)
+            ? view.CreateRay(this.cursorPosition.Value)
             : default(Measurement2?);
 
         this.targetPoint = this.originPoint.HasValue
@@ -128,16 +128,16 @@ internal sealed class BlockLayerTarget : BlockSource, IItemSelectionState
             this.selectedItem = null;
             // With no cursor the anchor is placed 500 units ahead of the camera along its view
             // direction.
-            this.anchorPoint = view.GetPosition() + VectorExtensions2.Scale(view.GetDirection(), 500d);
+            this.anchorPoint = view.GetLocation() + VectorExtensions2.Scale(view.GetForward(), 500d);
         }
 
         this.hoveredItem = this.selectedItem.HasValue
-            ? this.valueConverter.ConvertVector(this.selectedItem.Value)
+            ? this.valueConverter.Convert(this.selectedItem.Value)
             : default(Vector32?);
 
-        Vector32 position = view.GetPosition();
+        Vector32 position = view.GetLocation();
         // Point (0.5, 0.5) is the middle of the view in normalized screen coordinates.
-        Measurement2? center = view.Unproject(new Point2D(0.5, 0.5));
+        Measurement2? center = view.CreateRay(new Point2D(0.5, 0.5));
 
         this.centerPoint = center.HasValue
             ? this.converterResolver.Resolve(center.Value)
@@ -152,7 +152,7 @@ internal sealed class BlockLayerTarget : BlockSource, IItemSelectionState
         // Views exposing their own thickness use it; others fall back to the camera's height above
         // that ground, taken as absolute so the value is never negative.
         float thickness = color != null
-            ? color.GetThickness()
+            ? color.GetViewHeight()
             : (float)Math.Abs(position.Z - ground.Z);
 
         this.paletteSettings.SetThickness(thickness);
