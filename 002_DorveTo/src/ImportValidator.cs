@@ -119,7 +119,7 @@ internal sealed class ImportValidator : IImportValidator
     bool IImportValidator.CanImport( ReadOnlyPointList points, double offset )
     {
         double min = _document.GetMinY();
-        double max = _document.GetMaxY();
+        double max = _document.ElevationCeiling();
         // The Y range is widened on one side only: a positive offset raises max, while a zero or
         // negative offset lowers min. For example, min 10, max 20 and offset -5 give 5..20.
         if( offset > 0d )

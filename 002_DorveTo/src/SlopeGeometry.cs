@@ -303,7 +303,7 @@ internal static class SlopeGeometry
 	{
 		var midPoint = GeometryHelper.GetMidPoint(before, after);
 		var degree = GeometryHelper.GetInclination(before, after);
-		return new Tuple<Vector32, double>(new Vector32(midPoint.X, midPoint.Y, midPoint.Z), degree);
+		return new Tuple<Vector32, double>(new Vector32(midPoint.X, midPoint.Y, midPoint.Z), degree.ToDegrees());
 	}
 
 	private static Tuple<Vector32, double> CreatesMiddlePoint(Vector32 left, Vector32 right, UnitSet unitSet)
