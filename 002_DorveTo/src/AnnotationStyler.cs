@@ -203,7 +203,7 @@ internal sealed class AnnotationStyler : IAnnotationStyler
     {
         var items = m_items.GetBaseItems()
             .OfType<ICompositeItem>()
-            .Where(item => item.GetMeasurements().Any())
+            .Where(item => item.GetRecords().Any())
             .ToList();
 
         var textColor = m_drawingStyle.TextColor;
@@ -267,7 +267,7 @@ internal sealed class AnnotationStyler : IAnnotationStyler
 
         var items = m_items.GetBaseItems()
             .OfType<ICompositeItem>()
-            .Where(item => item.GetMeasurements().Any())
+            .Where(item => item.GetRecords().Any())
             .ToList();
 
         using (m_observableList.DeferChanges())

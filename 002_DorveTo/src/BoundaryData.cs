@@ -37,6 +37,6 @@ internal sealed class BoundaryData : IActiveSelectionView, IFlagProvider2 {
     }
 
     bool IFlagProvider2.IsEnabled() {
-        return GetInner().IsEnabled();
+        return GetInner().IsSelected;
     }
 }
