@@ -132,7 +132,7 @@ internal sealed class BlockLayerTarget : BlockSource, IItemSelectionState
         }
 
         this.hoveredItem = this.selectedItem.HasValue
-            ? this.valueConverter.Convert(this.selectedItem.Value)
+            ? this.valueConverter.ConvertBack(this.selectedItem.Value)
             : default(Vector32?);
 
         Vector32 position = view.GetLocation();
