@@ -268,7 +268,8 @@ internal static class TriangleGeometry
 
 		const double EPSILON = 0.00001d;
 
-		if (alpha < -EPSILON || beta < -EPSILON || r < -EPSILON)
+		// Written so that NaN weights (a triangle flat in plan) also give no height.
+		if (!(alpha >= -EPSILON && beta >= -EPSILON && r >= -EPSILON))
 		{
 			return null;
 		}
@@ -292,7 +293,7 @@ internal static class TriangleGeometry
 
 		const double EPSILON = 0.0000001d;
 
-		if (alpha <= EPSILON || beta <= EPSILON || r <= EPSILON)
+		if (!(alpha > EPSILON && beta > EPSILON && r > EPSILON))
 		{
 			return null;
 		}

@@ -38,6 +38,24 @@ namespace DorveTo.Tests.Geometry
         }
 
         [Fact]
+        public void ATriangleGivesHeightsOnItAndOneFlatInPlanGivesNone()
+        {
+            // The terrain and volume grids take their heights from the TIN's triangles this way
+            // (Point2D3): inclusive on the edges, strict inside only.
+            var triangle = new Projection(new Triangle(new Vector32(0d, 0d, 0d), new Vector32(4d, 0d, 4d), new Vector32(0d, 4d, 8d)));
+            Assert.Equal(3d, triangle.InterpolateZInclusive(new Point2D(1d, 1d)).Value, 12);
+            Assert.Equal(2d, triangle.InterpolateZInclusive(new Point2D(2d, 0d)).Value, 12);
+            Assert.Null(triangle.InterpolateZStrict(new Point2D(2d, 0d)));
+            Assert.Null(triangle.InterpolateZInclusive(new Point2D(3d, 3d)));
+
+            // Corners on one line in plan enclose no ground: no height anywhere, not NaN.
+            var flat = new Projection(new Triangle(new Vector32(0d, 0d, 1d), new Vector32(1d, 1d, 2d), new Vector32(2d, 2d, 3d)));
+            Assert.Null(flat.InterpolateZInclusive(new Point2D(1d, 1d)));
+            Assert.Null(flat.InterpolateZInclusive(new Point2D(0.5d, 0.7d)));
+            Assert.Null(flat.InterpolateZStrict(new Point2D(0.5d, 0.7d)));
+        }
+
+        [Fact]
         public void PlanMeasuresIgnoreHeightAndBearingsRunClockwiseFromNorth()
         {
             var from = new Vector32(0d, 0d, 10d);
