@@ -110,5 +110,18 @@ namespace DorveTo.Tests.Geometry
             Assert.Equal(dirty.GetKey(), record.GetKey());
             Assert.Equal(200d, record.GetY(), 6);
         }
+
+        [Fact]
+        public void AnEmptyBoundaryIsRefusedBeforeAStockpileIsMade()
+        {
+            // ItemFactory makes a stockpile only over a boundary its validator takes: one with no
+            // extent is refused (measuring it would fail on its area).
+            var document = new SurveyGridController(null, null);
+            IImportValidator validator = new ImportValidator(document, document, null, null);
+
+            Assert.False(validator.CanImportPoints(new ReadOnlyPointList(new Point2D[0])));
+            Assert.False(validator.CanImportPoints(null));
+            Assert.True(validator.CanImportPoints(Square));
+        }
     }
 }
