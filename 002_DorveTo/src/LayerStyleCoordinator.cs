@@ -157,7 +157,7 @@ internal sealed class LayerStyleCoordinator
         var layerFactories = new List<Func<IEventSubscriber>>();
         foreach (var layer in layers)
         {
-            layer.Accept(visitor);
+            layer.Attach(visitor);
             if (visitor.GetResultFactory() != null)
             {
                 layerFactories.Add(visitor.GetResultFactory());
