@@ -46,6 +46,19 @@ internal unsafe abstract partial class NativeStringHelper
         return new string((sbyte*)pointer.ToPointer(), 0, length, System.Text.Encoding.UTF8);
     }
 
+    /// <summary>
+    /// Writes the string as NUL-terminated UTF-8 into newly allocated native memory, the form
+    /// FromNativeString reads; release with FreeNativeString.
+    /// </summary>
+    protected static IntPtr StringToNative(string value)
+    {
+        byte[] bytes = System.Text.Encoding.UTF8.GetBytes(value);
+        IntPtr pointer = Marshal.AllocHGlobal(bytes.Length + 1);
+        Marshal.Copy(bytes, 0, pointer, bytes.Length);
+        Marshal.WriteByte(pointer, bytes.Length, 0);
+        return pointer;
+    }
+
     protected static void FreeNativeString(IntPtr pointer)
     {
         Marshal.FreeHGlobal(pointer);
