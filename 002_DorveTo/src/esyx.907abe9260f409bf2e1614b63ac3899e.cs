@@ -183,6 +183,22 @@ internal static partial class DatasetExtensions
     public static void ResampleAverage(OSGeo.GDAL.Dataset dataset, Func<double, bool> action) => Resample(dataset, ResamplingMethod.Average, action);
 
     /// <summary>
+    /// Builds the dataset's overviews by <paramref name="method"/>, at factors 2, 4, 8, ... until the larger
+    /// side is 256 pixels or less; the callback gets the raw 0..1 fraction.
+    /// </summary>
+    private static void Resample(OSGeo.GDAL.Dataset dataset, ResamplingMethod method, Func<double, bool> action)
+    {
+        var levels = new System.Collections.Generic.List<int>();
+        for (int level = 2; Math.Max(dataset.RasterXSize, dataset.RasterYSize) / (level / 2) > 256; level *= 2)
+        {
+            levels.Add(level);
+        }
+
+        var state = new UnscaledProgressState { callback = action };
+        dataset.BuildOverviews(method.ToString().ToUpperInvariant(), levels.ToArray(), state.OnUnscaledProgress, null);
+    }
+
+    /// <summary>
     /// Expands a bounding box by half a pixel on each side.
     /// </summary>
     /// <param name="coordArea">The coordinate bounding box (this instance is not modified).</param>

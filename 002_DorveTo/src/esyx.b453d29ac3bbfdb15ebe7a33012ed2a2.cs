@@ -116,7 +116,7 @@ internal static class ReflectionCache6
     public static ParamsHandler<object> CreateSingleArgInvoker(Type type)
     {
         var genericMethodInfo = genericMethod.MakeGenericMethod(type);
-        var invoker = ConverterFactory.GetInstance().CreateInvoker(genericMethodInfo);
+        var invoker = ConverterFactory.CreatePlatformAdapter().CreateDelegateInvoker(genericMethodInfo);
 
         return invoker;
     }
@@ -135,7 +135,7 @@ internal static class ReflectionCache6
         // Null when the constructed type has no such constructor; the invoker is then built from
         // null.
         var constructorInfo = constructedType.GetConstructor(constructorArgumentTypes);
-        converter.factory = ConverterFactory.GetInstance().CreateInvoker(constructorInfo);
+        converter.factory = ConverterFactory.CreatePlatformAdapter().CreateDelegateInvoker(constructorInfo);
 
         return new ParamsHandler<object>(converter.Convert);
     }

@@ -19,6 +19,9 @@ namespace OSGeo.GDAL
         internal readonly Dictionary<string, string> Metadata = new Dictionary<string, string>();
         internal bool Dirty;
 
+        /// <summary>The reduced copies that BuildOverviews made, largest first; kept in memory only.</summary>
+        internal readonly List<Dataset> Overviews = new List<Dataset>();
+
         /// <summary>Reads the cells of a dataset opened from a file, once, when first needed.</summary>
         internal Action<Dataset> Loader;
 
@@ -126,6 +129,82 @@ namespace OSGeo.GDAL
 
             return 0;
         }
+
+        /// <summary>Builds a reduced copy of every band for each factor of <paramref name="overviewlist"/>, by
+        /// "NEAREST", "AVERAGE" (mean of the cells that hold data) or "LANCZOS" (windowed sinc, a = 3).
+        /// A callback answering 0 stops it with 3 (failure) returned.</summary>
+        public int BuildOverviews(string resampling, int[] overviewlist, Gdal.GDALProgressFuncDelegate callback, string callback_data)
+        {
+            string method = (resampling ?? "NEAREST").ToUpperInvariant();
+            if (method != "NEAREST" && method != "AVERAGE" && method != "LANCZOS")
+            {
+                throw new ApplicationException("Unsupported resampling method: " + resampling);
+            }
+
+            Overviews.Clear();
+            for (int i = 0; i < overviewlist.Length; i++)
+            {
+                int width = Math.Max(1, (Width + overviewlist[i] - 1) / overviewlist[i]);
+                int height = Math.Max(1, (Height + overviewlist[i] - 1) / overviewlist[i]);
+                double fx = (double)Width / width, fy = (double)Height / height;
+                Dataset overview = CreateLike(null, width, height, Bands);
+                overview.Dirty = false;
+                overview.Transform = new[] { Transform[0], Transform[1] * fx, Transform[2] * fy, Transform[3], Transform[4] * fx, Transform[5] * fy };
+                for (int b = 0; b < Bands.Count; b++)
+                {
+                    Band source = Bands[b], target = overview.Bands[b];
+                    target.NoData = source.NoData;
+                    for (int row = 0; row < height; row++)
+                    {
+                        for (int column = 0; column < width; column++)
+                        {
+                            target.Values[(long)row * width + column] = Band.Clamp(Reduce(source, method, column, row, fx, fy), source.DataType);
+                        }
+
+                        double done = (i + (b + (row + 1.0) / height) / Bands.Count) / overviewlist.Length;
+                        if (callback != null && callback(done, IntPtr.Zero, IntPtr.Zero) == 0)
+                        {
+                            return 3;
+                        }
+                    }
+                }
+
+                Overviews.Add(overview);
+            }
+
+            return 0;
+        }
+
+        /// <summary>The value of overview cell (column, row) whose cells are fx by fy source cells.</summary>
+        private double Reduce(Band source, string method, int column, int row, double fx, double fy)
+        {
+            if (method == "NEAREST")
+            {
+                return source.Sample((column + 0.5) * fx, (row + 0.5) * fy, false) ?? source.NoData ?? 0;
+            }
+
+            double centreX = (column + 0.5) * fx - 0.5, centreY = (row + 0.5) * fy - 0.5;
+            double reachX = method == "LANCZOS" ? 3 * fx : fx / 2, reachY = method == "LANCZOS" ? 3 * fy : fy / 2;
+            double sum = 0, weights = 0;
+            for (int y = Math.Max(0, (int)Math.Ceiling(centreY - reachY)); y <= Math.Min(Height - 1, (int)Math.Floor(centreY + reachY)); y++)
+            {
+                for (int x = Math.Max(0, (int)Math.Ceiling(centreX - reachX)); x <= Math.Min(Width - 1, (int)Math.Floor(centreX + reachX)); x++)
+                {
+                    double v = source.Values[(long)y * Width + x];
+                    double w = method == "LANCZOS" ? Lanczos((x - centreX) / fx) * Lanczos((y - centreY) / fy) : 1;
+                    if (source.IsData(v) && w != 0)
+                    {
+                        sum += w * v;
+                        weights += w;
+                    }
+                }
+            }
+
+            return weights != 0 ? sum / weights : source.NoData ?? 0;
+        }
+
+        private static double Lanczos(double t) =>
+            t == 0 ? 1 : Math.Abs(t) >= 3 ? 0 : 3 * Math.Sin(Math.PI * t) * Math.Sin(Math.PI * t / 3) / (Math.PI * Math.PI * t * t);
 
         internal void Load()
         {
