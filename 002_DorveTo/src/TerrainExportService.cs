@@ -166,6 +166,29 @@ internal sealed partial class TerrainExportService : IExportService2, IStatusStr
     }
 
     /// <summary>
+    /// The finest spacing among the visible orthophoto layers; null when none is shown.
+    /// </summary>
+    private double? GetImageSamplingDistance()
+    {
+        var distances = _dataProvider.GetSections(null).Where(layer => layer.IsVisible).Select(GetAreaSamplingDistance).ToList();
+        return distances.Count == 0 ? (double?)null : distances.Min();
+    }
+
+    /// <summary>
+    /// The finest spacing among the visible elevation grids, surfaces and point sets; null when
+    /// none is shown.
+    /// </summary>
+    private double? GetElevationSamplingDistance()
+    {
+        var layers = _dataProvider.GetLayers(null);
+        var distances = _dataProvider.GetGroups().Where(grid => grid.IsVisible).Select(GetVisibleSamplingDistance)
+            .Concat(layers.OfType<ITerrainSource>().Where(terrain => terrain.IsVisible).Select(GetRegionSamplingDistance))
+            .Concat(layers.OfType<IDocumentModel2>().Where(model => model.IsVisible).Select(GetTrackSamplingDistance))
+            .ToList();
+        return distances.Count == 0 ? (double?)null : distances.Min();
+    }
+
+    /// <summary>
     /// Any failure is ignored so that cleanup after a failed or cancelled export never throws.
     /// File.Delete does not throw for a path that is absent.
     /// </summary>
@@ -306,15 +329,15 @@ internal sealed partial class TerrainExportService : IExportService2, IStatusStr
                 var index = 0;
                 foreach (var item in items)
                 {
-                    var unitSet = _unitSettings.GetUnitSet();
-                    var tolerance = MeasurementSystemHelper.ConvertTo(AreaUnit.SquareMetre, unitSet.AreaUnit, 0.001);
+                    var unitSet = _unitSettings.GetUnitSetOrDefault();
+                    var tolerance = MeasurementSystemHelper.ConvertTo(AreaUnit.SquareMeter, unitSet.AreaUnit, 0.001);
                     var outline = GeometryExtensions5.ToPolygon(item.GetStrokeStyle());
                     var boundary = DelayedOperations.RunWithDelay(outline, tolerance, null);
                     var bounds = GeometryExtensions.BoundsOf(GeometryExtensions5.ToPointList(boundary));
 
                     // A single boundary keeps the chosen name; with several, each file gets the
                     // item's name appended so they do not collide.
-                    var baseName = itemCount == 1 ? basePath : basePath + StringResolver.ResolveString(-1973312676) + LabelHelper.GetName(item);
+                    var baseName = itemCount == 1 ? basePath : basePath + StringResolver.ResolveString(-1973312676) + LabelHelper.GetDisplayName(item);
                     var targetPath = baseName + extension;
                     var suffix = 0;
                     // Existing files are never overwritten; a number is added until a free name is
@@ -375,7 +398,7 @@ internal sealed partial class TerrainExportService : IExportService2, IStatusStr
                             if (isImage)
                             {
                                 var colors = ExportTerrainImages(rasterGrid, tileBounds, columnCount, rowCount, pixelSize, boundary);
-                                imageWriter.WriteBlock(columnStart, rowStart, columnCount, rowCount, colors);
+                                imageWriter.FillSheet(columnStart, rowStart, columnCount, rowCount, colors);
                             }
                             else
                             {
@@ -398,7 +421,7 @@ internal sealed partial class TerrainExportService : IExportService2, IStatusStr
                     catch (Exception)
                     {
                         await _fileDialogService.RenameAsync(
-                            string.Format(ImportExportResources.CouldNotExportTerrainNodataMessage, LabelHelper.GetName(item)),
+                            string.Format(ImportExportResources.CouldNotExportTerrainNodataMessage, LabelHelper.GetDisplayName(item)),
                             ImportExportResources.CouldNotExportTerrainCaption);
                         failed = true;
                     }
@@ -475,7 +498,7 @@ internal sealed partial class TerrainExportService : IExportService2, IStatusStr
     private double GetSamplingDistance(IScalableItem item)
     {
         using (var elevationGrid = _coordinateSystemFactory.CreateCoordinateSystem(
-            item.GetFilePath(),
+            item.GetValidatedFileText(),
             CoordinateSystemFacade.WithEllipsoidalHeight(_horizontalSystemProvider.GetHorizontalSystem()),
             (float)item.GetWeight()))
         {
@@ -485,7 +508,7 @@ internal sealed partial class TerrainExportService : IExportService2, IStatusStr
 
     private double GetSamplingDistance(IColorLayer layer)
     {
-        using (var rasterSource = _coordinateSystemFactory.CreateCompoundCoordinateSystem(layer.GetFilePath(), _horizontalSystemProvider.GetHorizontalSystem()))
+        using (var rasterSource = _coordinateSystemFactory.CreateCompoundCoordinateSystem(layer.GetValidatedFileText(), _horizontalSystemProvider.GetHorizontalSystem()))
         {
             return rasterSource.GetMinimum();
         }
@@ -493,8 +516,8 @@ internal sealed partial class TerrainExportService : IExportService2, IStatusStr
 
     private double GetSamplingDistance(ITerrainSource terrain)
     {
-        var area = GeometryExtensions5.ComputeArea(GeometryExtensions5.ToPolygon(MeshExtensions.TraceOutline(terrain.GetTerrainSource()).ToShape()));
-        var count = terrain.GetTerrainSource().GetVertices().Count;
+        var area = GeometryExtensions5.ComputeArea(GeometryExtensions5.ToPolygon(MeshExtensions.TraceOutline(terrain.GetTerrainSource()).GetLeader()));
+        var count = terrain.GetTerrainSource().GetPoints().Count;
         return GetSamplingDistance(area, count);
     }
 
@@ -528,7 +551,7 @@ internal sealed partial class TerrainExportService : IExportService2, IStatusStr
     {
         var sampleBlock = measurementSource.GetSampleBlock(extent, pixelSizeX, pixelSizeY);
         var invalidElevationValue = sampleBlock.GetNoDataValue();
-        float[,] numArray = sampleBlock.ToArray();
+        float[,] numArray = sampleBlock.GetHeights();
         var rowCount = numArray.GetLength(0);
         var columnCount = numArray.GetLength(1);
         var minY = extent.GetMinY();
