@@ -182,10 +182,10 @@ internal sealed class FileImportService : IStringFilter
                 var width = MeasurementSystemHelper.ConvertTo(lengthUnit, LengthUnit.Meter, bounds.GetWidth());
                 var height = MeasurementSystemHelper.ConvertTo(lengthUnit, LengthUnit.Meter, bounds.GetHeight());
 
-                // Both extents are compared in metres against the document's precise threshold;
+                // Both extents are compared in metres against the document's maximum extent;
                 // exceeding it in either direction rejects the file. Example: bounds 3000 x 500 in
                 // feet become about 914 x 152 m, so only a threshold below 914 m rejects the file.
-                if (width > i_DocumentModel.GetPreciseThreshold() || height > i_DocumentModel.GetPreciseThreshold())
+                if (width > i_DocumentModel.GetMaximumExtent() || height > i_DocumentModel.GetMaximumExtent())
                 {
                     errorFilePathList.Add(item.GetFilePath());
                 }
@@ -273,7 +273,7 @@ internal sealed class FileImportService : IStringFilter
         // a manually chosen measurement system, and choosing neither cancels the whole import.
         if (coordinateSystem == null)
         {
-            var settings = new CoordinateSettings(null, i_CoordinateSystemService.GetAvailableCoordinateSystems().ToList(), false, null);
+            var settings = new CoordinateSettings(null, i_CoordinateSystemService.GetAllHorizontalSystems().ToList(), false, null);
             var result = await i_RemoteGateway.ConfigureImportCoordinateSettingsForm(settings);
 
             if (result.GetSelectedCoordinateSystem() != null)
@@ -282,7 +282,7 @@ internal sealed class FileImportService : IStringFilter
             }
             else if (result.ManuallySelectedMeasurementSystem.HasValue)
             {
-                coordinateSystem = i_CoordinateSystemService.CreateDefaultCoordinateSystem(result.ManuallySelectedMeasurementSystem.Value);
+                coordinateSystem = i_CoordinateSystemService.GetDefaultHorizontalSystemFor(result.ManuallySelectedMeasurementSystem.Value);
             }
             else
             {
@@ -340,7 +340,7 @@ internal sealed class FileImportService : IStringFilter
             displaySettings.ManuallySelectedMeasurementSystem = null;
             displaySettings.SetTrueNorthEnabled(false);
             displaySettings.SetSelectedCoordinateSystem(null);
-            displaySettings.SortedAvailableCoordinateSystems = i_CoordinateSystemService.GetAvailableCoordinateSystems().ToList();
+            displaySettings.SortedAvailableCoordinateSystems = i_CoordinateSystemService.GetAllHorizontalSystems().ToList();
 
             var states = CreateStateTexts();
 
@@ -454,7 +454,7 @@ internal sealed class FileImportService : IStringFilter
 
             if (measurementSystem != null)
             {
-                return i_CoordinateSystemService.CreateDefaultCoordinateSystem(result.ManuallySelectedMeasurementSystem.Value);
+                return i_CoordinateSystemService.GetDefaultHorizontalSystemFor(result.ManuallySelectedMeasurementSystem.Value);
             }
 
             return null;
