@@ -38,14 +38,14 @@ internal sealed class GridHandle : ScaledRasterBand, IProjectSession, IElevation
     {
         RunWithRetry(() =>
         {
-            DatasetExtensions.ComputeStatisticsWithProgress(GetDataset(), progress => true);
+            DatasetExtensions.ComputeStatisticsWithProgress(GetDataset(), progress => false);
             GetDataset().FlushCache();
         }, false, nameof(IProjectSession.Flush));
     }
 
     /// <summary>
     /// Fills the no-data cells from the data cells up to the given number of cells away, reporting
-    /// its progress as a fraction; the visitor answers false to stop.
+    /// its progress as a fraction; the visitor answers true to stop.
     /// </summary>
     void IProjectSession.ForEachSample(int step, Func<double, bool> visitor)
     {
