@@ -182,7 +182,7 @@ internal sealed class FileImportService : IStringFilter
                 var width = MeasurementSystemHelper.ConvertTo(lengthUnit, LengthUnit.Meter, bounds.GetWidth());
                 var height = MeasurementSystemHelper.ConvertTo(lengthUnit, LengthUnit.Meter, bounds.GetHeight());
 
-                // Both extents are compared in metres against the document's precise threshold;
+                // Both extents are compared in metres against the document's maximum extent;
                 // exceeding it in either direction rejects the file. Example: bounds 3000 x 500 in
                 // feet become about 914 x 152 m, so only a threshold below 914 m rejects the file.
                 if (width > i_DocumentModel.GetMaximumExtent() || height > i_DocumentModel.GetMaximumExtent())
