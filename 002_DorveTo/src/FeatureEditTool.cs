@@ -206,9 +206,9 @@ internal sealed class FeatureEditTool : SurveyMapViewModelBase
         return Task.CompletedTask;
     }
 
-    protected override async Task StartCoreAsync()
+    protected override async Task DetachCoreAsync()
     {
-        await base.StartCoreAsync();
+        await base.DetachCoreAsync();
         await mInputModeGuard.CanEnterMode(InputMode.InterpolateZ);
     }
 

@@ -163,11 +163,11 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
     }
 
     /// <inheritdoc/>
-    protected override bool IsExportBlocked(ExportPipeline pipeline)
+    protected override bool CanExport(ExportPipeline pipeline)
     {
         // Exports are blocked only while a vertex drag is in progress, and then only for pipelines
         // that write somewhere other than the edited layer.
-        return !(dragIndex == -1 || pipeline.GetWriter() == layer);
+        return dragIndex == -1 || pipeline.GetWriter() == layer;
     }
 
     /// <inheritdoc/>
@@ -197,7 +197,7 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
     }
 
     /// <inheritdoc/>
-    protected override Task SelectAllCoreAsync()
+    protected override Task HideCoreAsync()
     {
         SelectAll();
         return Task.CompletedTask;

@@ -206,13 +206,13 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
     {
     }
 
-    protected override bool IsExportBlocked(ExportPipeline pipeline)
+    protected override bool CanExport(ExportPipeline pipeline)
     {
-        // Export is blocked only while a drag is active and the pipeline writes to an item other
+        // Export is allowed unless a drag is active and the pipeline writes to an item other
         // than the one being edited.
         bool notDragging = _dragIndex == -1;
         bool isEditedItem = ReferenceEquals(pipeline.GetWriter(), _editedNode.SelectedItem);
-        return !(notDragging | isEditedItem);
+        return notDragging | isEditedItem;
     }
 
     protected override ProjectItemType? ReadProjectItemType()
@@ -237,7 +237,7 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
         return Task.CompletedTask;
     }
 
-    protected override Task SelectAllCoreAsync()
+    protected override Task HideCoreAsync()
     {
         SelectAll();
         return Task.CompletedTask;
@@ -359,9 +359,9 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
         return base.DisposeCoreAsync();
     }
 
-    protected override async Task InterpolateZCoreAsync()
+    protected override async Task DetachCoreAsync()
     {
-        await base.InterpolateZCoreAsync();
+        await base.DetachCoreAsync();
         if (_currentValueSource.GetCurrent() != LogCategory2.Disabled)
         {
             await _inputModeGuard.CanEnterMode(InputMode.InterpolateZ);
