@@ -294,7 +294,7 @@ internal sealed class FeatureEditTool : SurveyMapViewModelBase
         // Only markers owned by this tool count; the first selected one found becomes the
         // highlight, and anything else clears it.
         var meshPointRenderingInfos = mSelectionState.GetSelectedList()
-            .Select(i => i.GetDrawable())
+            .Select(i => i.GetStore())
             .OfType<IPlottedItem>();
 
         foreach (var i in meshPointRenderingInfos)
@@ -348,8 +348,8 @@ internal sealed class FeatureEditTool : SurveyMapViewModelBase
 
         // The outline of a closed shape repeats its first point at the end, as CollectSegment adds
         // it.
-        mLineToDelete = mDrawingFactory.CreateLine(outline, true, SurveyColors.Outline, LineThickness.Normal, true);
-        mDrawingLayer.AddItem(mLineToDelete, true);
+        mLineToDelete = mDrawingFactory.CreateLine(outline, true, SurveyColors.Default, LineThickness.Normal, true);
+        mDrawingLayer.SetLocked(mLineToDelete, true);
 
         foreach (var i in mPointRenderingInfos)
         {
@@ -361,9 +361,9 @@ internal sealed class FeatureEditTool : SurveyMapViewModelBase
 
         for (var i = 0; i < mPoints.Count; i++)
         {
-            var pointRenderingInfo = mDrawingFactory.CreatePoint(mPoints[i], true, SurveyColors.Vertex, ColorValue.Filled, PointSymbolSize.Normal, true);
+            var pointRenderingInfo = mDrawingFactory.CreatePoint(mPoints[i], true, SurveyColors.Default, ColorValue.MaximumChannel, PointSymbolSize.Normal, true);
             mPointRenderingInfos.Add(pointRenderingInfo);
-            mDrawingLayer.AddItem(pointRenderingInfo, true);
+            mDrawingLayer.SetLocked(pointRenderingInfo, true);
         }
 
         var selectionInformation = mSelectionFilterSource.GetFilter();
@@ -455,8 +455,8 @@ internal sealed class FeatureEditTool : SurveyMapViewModelBase
 
             if (mLineToRedraw == null)
             {
-                mLineToRedraw = mDrawingFactory.CreateLine(polygon, true, SurveyColors.Highlight, LineThickness.Normal, false);
-                mDrawingLayer.AddItem(mLineToRedraw, true);
+                mLineToRedraw = mDrawingFactory.CreateLine(polygon, true, SurveyColors.Active, LineThickness.Normal, false);
+                mDrawingLayer.SetLocked(mLineToRedraw, true);
             }
             else
             {
@@ -474,10 +474,10 @@ internal sealed class FeatureEditTool : SurveyMapViewModelBase
         var indicesHashSet = lineIndices.ToHashSet();
         for (var i = 0; i < mPointRenderingInfos.Count; i++)
         {
-            var color = SurveyColors.Vertex;
+            var color = SurveyColors.Default;
             if (indicesHashSet.Contains(i))
             {
-                color = SurveyColors.Highlight;
+                color = SurveyColors.Active;
             }
 
             mEdgeColorizer.SetMarkerColor(mPointRenderingInfos[i], color);

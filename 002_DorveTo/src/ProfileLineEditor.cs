@@ -324,7 +324,7 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
             // The area and the vertex drawings are updated in place after the save instead of
             // being rebuilt, so vertexPoints stays index-aligned with vertices.
             edgeColorizer.SetFrames(area, BuildPath());
-            var point = drawingFactory.CreatePoint(vertex, true, SurveyColors.Vertex, ColorValue.Outline, PointSymbolSize.Normal, true);
+            var point = drawingFactory.CreatePoint(vertex, true, SurveyColors.Default, ColorValue.Outline, PointSymbolSize.Normal, true);
             drawingLayer.SetLocked(point, true);
             vertexPoints.Insert(index.Value, point);
             SetSelection(new List<int> { index.Value }, index.Value);
@@ -829,7 +829,7 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
         var path = BuildPath();
         if (path != null)
         {
-            area = drawingFactory.CreateArea(path, -0.8f, SurveyColors.Area, LineThickness.Normal, true, true);
+            area = drawingFactory.CreateArea(path, -0.8f, SurveyColors.ActiveTranslucent, LineThickness.Normal, true, true);
         }
 
         foreach (var point in vertexPoints)
@@ -840,7 +840,7 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
         vertexPoints.Clear();
         for (int i = 0; i < vertices.Count; i++)
         {
-            var point = drawingFactory.CreatePoint(vertices[i], true, SurveyColors.Vertex, ColorValue.Outline, PointSymbolSize.Normal, true);
+            var point = drawingFactory.CreatePoint(vertices[i], true, SurveyColors.Default, ColorValue.Outline, PointSymbolSize.Normal, true);
             vertexPoints.Add(point);
             drawingLayer.SetLocked(point, true);
         }
@@ -920,17 +920,17 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
     {
         for (int i = 0; i < vertexPoints.Count; i++)
         {
-            var color = SurveyColors.Vertex;
+            var color = SurveyColors.Default;
             if (i == hoveredIndex)
             {
-                color = SurveyColors.HoveredVertex;
+                color = SurveyColors.Accepted;
             }
 
             // The selected colour is applied after the hover colour, so a selected vertex keeps
             // the selected colour while hovered.
             if (selectedIndices.Contains(i))
             {
-                color = SurveyColors.SelectedVertex;
+                color = SurveyColors.Active;
             }
 
             edgeColorizer.SetMarkerColor(vertexPoints[i], color);
@@ -1007,7 +1007,7 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
         {
             if (location.HasValue)
             {
-                insertionMarker = drawingFactory.CreatePoint(location.Value, true, SurveyColors.InsertionVertex, ColorValue.Outline, PointSymbolSize.Normal, true);
+                insertionMarker = drawingFactory.CreatePoint(location.Value, true, SurveyColors.Accepted, ColorValue.Outline, PointSymbolSize.Normal, true);
                 drawingLayer.SetLocked(insertionMarker, true);
                 return;
             }

@@ -114,7 +114,7 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
         // Only payloads whose item context is the edited item cause a refresh; unrelated payload
         // changes are ignored.
         subscriptions.Add(new ObservableSubscription<ObservableBoolean>(
-            observableList.PayloadsStream()
+            observableList.ObserveChanges()
                 .Where(payloads => payloads.Any(IsRelatedPayload))
                 .Select(_ => ObservableBoolean.Default),
             _ => OnPayloadsChanged()));
@@ -464,10 +464,10 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
         // Every edge goes into a spatial index and is then tested against the rest, so any
         // crossing between edges makes the shape invalid.
         SegmentIndex2 index = new SegmentIndex2(50d, 250);
-        edges.ForEach(edge => index.Insert(edge));
+        edges.ForEach(edge => index.AddSite(edge));
         foreach (PointPair2 edge in edges)
         {
-            if (index.HasIntersection(edge, false))
+            if (index.HasNearestSite(edge, false))
             {
                 result = VertexCheckResult.SelfIntersection;
                 return false;
@@ -675,7 +675,7 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
         ItemList path = BuildOutlinePath();
         if (path != null)
         {
-            _outline = _drawingFactory.CreateLine(path, true, SurveyColors.Outline, LineThickness.Normal, true);
+            _outline = _drawingFactory.CreateLine(path, true, SurveyColors.Default, LineThickness.Normal, true);
             _drawingLayer.SetLocked(_outline, true);
         }
         foreach (IPlottedItem marker in _vertexMarkers)
@@ -685,7 +685,7 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
         _vertexMarkers.Clear();
         for (int i = 0; i < _vertices.Count; i++)
         {
-            IPlottedItem marker = _drawingFactory.CreatePoint(_vertices[i], true, SurveyColors.Vertex, ColorValue.Solid, PointSymbolSize.Normal, true);
+            IPlottedItem marker = _drawingFactory.CreatePoint(_vertices[i], true, SurveyColors.Default, ColorValue.MaximumChannel, PointSymbolSize.Normal, true);
             _vertexMarkers.Add(marker);
             _drawingLayer.SetLocked(marker, true);
         }
@@ -836,7 +836,7 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
         bool noneHovered = true;
         // Hover is taken from whichever vertex marker sits under the input; if no marker is there,
         // a hit on the outline becomes the candidate insertion point.
-        foreach (IPlottedItem marker in _selectionState.GetSelectedList().Select(item => item.GetDrawing()).OfType<IPlottedItem>())
+        foreach (IPlottedItem marker in _selectionState.GetSelectedList().Select(item => item.GetStore()).OfType<IPlottedItem>())
         {
             for (int i = 0; i < _vertexMarkers.Count; i++)
             {
@@ -858,9 +858,9 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
             _insertionPoint = null;
             foreach (ISelectableItem item in selected)
             {
-                if (item.GetDrawing() == _outline)
+                if (item.GetStore() == _outline)
                 {
-                    _insertionPoint = item.GetLocation();
+                    _insertionPoint = item.GetConverter();
                     break;
                 }
             }
@@ -1045,15 +1045,15 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
     {
         for (int i = 0; i < _vertexMarkers.Count; i++)
         {
-            Color color = SurveyColors.Vertex;
+            Color color = SurveyColors.Default;
             if (i == _hoveredIndex)
             {
-                color = SurveyColors.HoveredVertex;
+                color = SurveyColors.Accepted;
             }
             // Selected beats hovered: a vertex that is both is drawn in the selected colour.
             if (selectedIndices.Contains(i))
             {
-                color = SurveyColors.SelectedVertex;
+                color = SurveyColors.Active;
             }
             _edgeColorizer.SetMarkerColor(_vertexMarkers[i], color);
         }
@@ -1078,7 +1078,7 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
         {
             if (location.HasValue)
             {
-                _insertionMarker = _drawingFactory.CreatePoint(location.Value, true, SurveyColors.InsertionPoint, ColorValue.Solid, PointSymbolSize.Normal, true);
+                _insertionMarker = _drawingFactory.CreatePoint(location.Value, true, SurveyColors.Accepted, ColorValue.MaximumChannel, PointSymbolSize.Normal, true);
                 _drawingLayer.SetLocked(_insertionMarker, true);
                 return;
             }
@@ -1142,7 +1142,7 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
             _isValid = isValid;
             if (_outline != null)
             {
-                _edgeColorizer.SetMarkerColor(_outline, _isValid ? Colors.Green : Colors.Red);
+                _edgeColorizer.SetBoundaryColor(_outline, _isValid ? Colors.Green : Colors.Red);
             }
         }
     }
@@ -1175,7 +1175,7 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
                 }
             }
             _edgeColorizer.SetBoundaryPoints(_outline, BuildOutlinePath());
-            IPlottedItem marker = _drawingFactory.CreatePoint(vertex, true, SurveyColors.Vertex, ColorValue.Solid, PointSymbolSize.Normal, true);
+            IPlottedItem marker = _drawingFactory.CreatePoint(vertex, true, SurveyColors.Default, ColorValue.MaximumChannel, PointSymbolSize.Normal, true);
             _drawingLayer.SetLocked(marker, true);
             _vertexMarkers.Insert(index.Value, marker);
             SelectIndices(new List<int> { index.Value }, index.Value);
