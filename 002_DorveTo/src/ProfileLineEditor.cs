@@ -82,10 +82,10 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
         vertices = new List<Vector32>();
 
         subscriptions.Add(new ObservableSubscription<ObservableBoolean>(timedEventSource.StartedStream(), OnDragStarted));
-        subscriptions.Add(new ObservableSubscription<ObservableBoolean>(timedEventSource.EndedStream(), OnDragEnded));
+        subscriptions.Add(new ObservableSubscription<ObservableBoolean>(timedEventSource.CompletedStream(), OnDragEnded));
         subscriptions.Add(new ObservableSubscription<Measurement2?>(selectionState.SelectedJnaStream(), OnSelectedMeasurementChanged));
         subscriptions.Add(new ObservableSubscription<ObservableBoolean>(
-            itemList.PayloadChanges()
+            itemList.ObserveChanges()
                 .Where(receivers => receivers.Any(IsOwnLayerPayload))
                 .Select(_ => ObservableBoolean.Default),
             _ => OnLayerPropertiesChanged()));
@@ -628,7 +628,7 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
             bool nothingHovered = true;
             // A vertex counts as hovered when its drawing is among the items under the pointer.
             // Hovering a vertex cancels any pending insertion point.
-            foreach (var point in selectionState.GetSelectedList().Select(item => item.GetSource()).OfType<IPlottedItem>())
+            foreach (var point in selectionState.GetSelectedList().Select(item => item.GetStore()).OfType<IPlottedItem>())
             {
                 for (int i = 0; i < vertexPoints.Count; i++)
                 {
@@ -654,7 +654,7 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
                 {
                     // With no vertex hovered, the nearest point on the layer's line to the cursor
                     // becomes the pending insertion point and is shown by the insertion marker.
-                    Point2D? nearest = valueResolver.ResolveNearestPoint(layer.GetLayerStyle(), GeometryHelper.ToPoint2D(cursor.Value));
+                    Point2D? nearest = valueResolver.Resolve(layer.GetLayerStyle(), GeometryHelper.ToPoint2D(cursor.Value));
                     if (nearest.HasValue)
                     {
                         pendingVertex = selectionState.FindSelectedItem(nearest.Value);
@@ -690,7 +690,7 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
         var origin = positions[draggedIndex];
         // Returns null when no previous pointer location is known, and the caller then skips the
         // update for this event.
-        Vector32? target = GetPreviousLocation()?.ToVector32();
+        Vector32? target = GetPreviousLocation()?.GetFirst();
         if (!target.HasValue)
         {
             return null;
@@ -1047,12 +1047,12 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
 
         var edges = GeometryExtensions4.GetEdges(frames).ToList();
         var segmentIndex = new SegmentIndex2(50d, 250);
-        edges.ForEach(edge => segmentIndex.Add(edge));
+        edges.ForEach(edge => segmentIndex.AddSite(edge));
         foreach (var edge in edges)
         {
             // Every edge is tested against the index that contains all edges, including itself.
             // The false argument presumably governs how such touching cases count.
-            if (segmentIndex.Intersects(edge, false))
+            if (segmentIndex.HasNearestSite(edge, false))
             {
                 error = PathValidationError.SelfIntersection;
                 return false;
@@ -1077,7 +1077,7 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
 
     private void SaveVertices()
     {
-        styleWriter.WriteVertices(layer, GeometryExtensions4.MakeValidPath(vertices.Select(vertex => GeometryHelper.ToPoint2D(vertex))));
+        styleWriter.SetAreaGeometry(layer, GeometryExtensions4.MakeValidPath(vertices.Select(vertex => GeometryHelper.ToPoint2D(vertex))));
     }
 
     private ReadOnlyFrameList BuildPath()
