@@ -7,5 +7,6 @@ internal enum ColorValue
     CrossRotated,
     Circle,
     MaximumChannel,
-    Outline
+    Outline,
+    Filled
 }

@@ -6,6 +6,7 @@ using DorveTo.Core.Common.Domain.Drawing;
 using DorveTo.Core.Common.Domain.Input;
 using DorveTo.Core.Common.Domain.ToastNotification;
 using DorveTo.Core.Common.Toolkit.Color;
+using DorveTo.Core.Data.Base.Disposables.Disposable;
 using DorveTo.Core.Resources.L10N.Common;
 
 abstract partial class LineDrawingTool : SurveyMapViewModelBase
@@ -269,7 +270,7 @@ abstract partial class LineDrawingTool : SurveyMapViewModelBase
 	{
 		if (_CanComplete())
 		{
-			using (observableList.DeferUpdates())
+			using (observableList.DeferChanges())
 			{
 				// An invalid path returns inside the using block, so the deferral still ends and
 				// the drawing stays on screen for editing.
@@ -277,6 +278,8 @@ abstract partial class LineDrawingTool : SurveyMapViewModelBase
 				{
 					return;
 				}
+
+				++_FiguresTotal;
 
 				foreach (var item in _CoordinateTracker)
 				{
@@ -349,8 +352,8 @@ abstract partial class LineDrawingTool : SurveyMapViewModelBase
 
 	bool _CanExtendGuidedBreakline()
 	{
-		if (currentValueSource.GetCurrentCategory() != LogCategory2.Mesh &&
-			currentValueSource.GetCurrentCategory() != LogCategory2.Surface)
+		if (currentValueSource.GetCurrent() != LogCategory2.Mesh &&
+			currentValueSource.GetCurrent() != LogCategory2.Surface)
 		{
 			return false;
 		}
@@ -405,7 +408,7 @@ abstract partial class LineDrawingTool : SurveyMapViewModelBase
 
 			foreach (var coordinate in _Coordinates)
 			{
-				temporaryCoordinateMarkers.Add(drawingFactory.CreatePoint(coordinate, true, vertexColor, ColorValue.Fill, PointSymbolSize.Small, false));
+				temporaryCoordinateMarkers.Add(drawingFactory.CreatePoint(coordinate, true, vertexColor, ColorValue.Filled, PointSymbolSize.Small, false));
 			}
 
 			var figure = GeometryExtensions4.MakeValidRing(_Coordinates);
@@ -649,7 +652,7 @@ abstract partial class LineDrawingTool : SurveyMapViewModelBase
 					var content = string.Format(StringResolver.ResolveString(-1973147851), _AngleRight.Value.ToDegrees());
 					var color = Colors.Green;
 					informationValue1 = drawingFactory.CreateText(coordinate2, content, color, TextSize.Normal, FontStyle.Center, ITextStyle.Bottom, true);
-					drawingLayer.AddTemporary(informationValue1, true);
+					drawingLayer.SetLocked(informationValue1, true);
 				}
 
 				if (_AngleLeft.HasValue)
@@ -657,7 +660,7 @@ abstract partial class LineDrawingTool : SurveyMapViewModelBase
 					var content = string.Format(StringResolver.ResolveString(-1973147851), _AngleLeft.Value.ToDegrees());
 					var color = Colors.Green;
 					informationValue2 = drawingFactory.CreateText(_Coordinates[0], content, color, TextSize.Normal, FontStyle.Center, ITextStyle.Bottom, true);
-					drawingLayer.AddTemporary(informationValue2, true);
+					drawingLayer.SetLocked(informationValue2, true);
 				}
 			}
 		}
@@ -673,12 +676,12 @@ abstract partial class LineDrawingTool : SurveyMapViewModelBase
 			var k1					= GeometryHelper.ToPoint2D(thisCoordinate);
 			var k2					= GeometryHelper.ToPoint2D(coordinate2);
 
-			var extendedDelta		= GeometryHelper.GetVector(GeometryHelper.ToPoint2D(_Coordinates[_Coordinates.Count - 2]), k1);
+			var extendedDelta		= GeometryHelper.VectorBetween(GeometryHelper.ToPoint2D(_Coordinates[_Coordinates.Count - 2]), k1);
 			var possibles			= ArcGeometry.TangentCircle(new PlanePoint(GeometryHelper.ToPoint2D(thisCoordinate), extendedDelta), k2);
 
 			if (possibles.HasValue)
 			{
-				var newDelta			= GeometryHelper.GetVector(k2, GeometryHelper.ToPoint2D(thisCoordinate));
+				var newDelta			= GeometryHelper.VectorBetween(k2, GeometryHelper.ToPoint2D(thisCoordinate));
 				// The sign of the cross product decides which side of the tangent the arc bends
 				// to.
 				var actualNewPosition	= VectorMath.CrossProduct(extendedDelta, newDelta) >= 0d;
@@ -724,7 +727,7 @@ abstract partial class LineDrawingTool : SurveyMapViewModelBase
 		var text = unitSettings.FormatMeters(distance);
 		var color = Colors.White;
 		var info = drawingFactory.CreateText(coordinate1, text, color, TextSize.Normal, FontStyle.Center, ITextStyle.Bottom, true);
-		drawingLayer.AddTemporary(info, true);
+		drawingLayer.SetLocked(info, true);
 		return info;
 	}
 
@@ -826,9 +829,9 @@ abstract partial class LineDrawingTool : SurveyMapViewModelBase
 		{
 			// Only snapped items with the editable scheme are tracked for insertion when the shape
 			// completes.
-			if (GetPreviousLocation().GetSecond().GetScheme() == ColorScheme.Editable)
+			if (GetPreviousLocation().GetSecond().GetOptions() == ColorScheme.Editable)
 			{
-				_CoordinateTracker.Add(new Tuple<Vector32, IPropertyProvider>(newCoordinate, GetPreviousLocation().GetSecond().GetProvider()));
+				_CoordinateTracker.Add(new Tuple<Vector32, IPropertyProvider>(newCoordinate, GetPreviousLocation().GetSecond().GetWriter()));
 			}
 		}
 	}
@@ -836,6 +839,28 @@ abstract partial class LineDrawingTool : SurveyMapViewModelBase
 	void _OnItemIdChanged(Vector32? itemId)
 	{
 		_ProcessMouseMove();
+	}
+
+	void _AddSelectedPoint(Vector32 newCoordinate)
+	{
+		// A guided breakline is traced on from its last segment towards the picked point as one
+		// batch; otherwise the picked point joins the line on its own.
+		if (_CanExtendGuidedBreakline())
+		{
+			var selection = selectionState.GetSelectedJna();
+			var inserter = new PointBatchInserter
+			{
+				segment		= new LineSegment(_Coordinates[_Coordinates.Count - 2], _Coordinates[_Coordinates.Count - 1]),
+				start		= newCoordinate,
+				tolerance	= selectionState.ScaleSelection(GeometryHelper.GetDistance(selection.Value.Origin, newCoordinate)),
+				owner		= this
+			};
+			_ = inserter.InsertPointsAsync();
+			return;
+		}
+
+		_ = _TryAddCoordinateAsync(newCoordinate, true);
+		++_PointsTotal;
 	}
 
 	Task _TryAddCoordinateAsync(Vector32 newCoordinate, bool createNewPath)

@@ -49,5 +49,7 @@ internal enum LogCategory2
     CenterlineMandatory,
     // The states in which DrawingToolsViewModel accepts only some line drawing modes.
     Exact,
-    Mitered
+    Mitered,
+    // With Surface, the state in which LineDrawingTool extends a guided breakline.
+    Mesh
 }
