@@ -1,0 +1,73 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using DorveTo.Tests.ModelB;
+using Xunit;
+
+namespace DorveTo.Tests.Geometry
+{
+    /// <summary>
+    /// Job 20 (boundary polygon): BoundaryDrawingTool takes each picked point through the point
+    /// cache, and when the drawing ends the closed ring goes to the converter and the made
+    /// boundary into the item collection.
+    /// </summary>
+    public class BoundaryDrawingTests
+    {
+        [Fact]
+        public void FourPickedPointsMakeOneBoundaryThroughTheirRing()
+        {
+            Vector32? cursor = null;
+            var rings = new List<ItemSequence>();
+            var added = new List<IPropertyProvider>();
+            var boundary = Stub<IStrokeStyleProvider>.Create();
+            var stubs = new Dictionary<Type, object>
+            {
+                [typeof(ISelectionState)] = Stub<ISelectionState>.Create(("GetSelectedKfl", _ => cursor)),
+                [typeof(IItemCollection3)] = Stub<IItemCollection3>.Create(("AddRange", a => { added.AddRange((IEnumerable<IPropertyProvider>)a[0]); return null; })),
+            };
+            var locator = Stub<IServiceLocator>.Create(typeof(IServiceLocator).GetMethods()
+                .Select(m => (m.Name, (Func<object[], object>)(_ => Idle(stubs, m.ReturnType)))).ToArray());
+            // The point cache gives each picked plan position a height of 5.
+            var cache = Stub<IMeasurementSource>.Create(("GetCoordinateWithValue", a => a.Length == 1
+                ? new Vector32(((Point2D)a[0]).X, ((Point2D)a[0]).Y, 5d)
+                : new Vector32((double)a[0], (double)a[1], 5d)));
+
+            var tool = new BoundaryDrawingTool(
+                Stub<ICurrentValueSource>.Create(), locator, Stub<IUnitSettings2>.Create(), Stub<ISnapCalculator>.Create(),
+                Stub<IConverterFactory>.Create(("CreateFromMde", a => { rings.Add((ItemSequence)a[0]); return boundary; })),
+                Stub<DrawingStyle>.Create(), Stub<IObjectSource>.Create(("GetPayload", _ => new object())),
+                Stub<IPathPlanner>.Create(), Stub<ILineDrawingState>.Create(), Stub<IObservableList>.Create(),
+                Stub<IStyleWriter>.Create(), Stub<IDirtyState>.Create(),
+                Stub<IPagedSource>.Create(("GetItemAt", _ => cache)), Stub<IToastPresenter>.Create());
+
+            foreach (var point in new[] { (0d, 0d), (4d, 0d), (4d, 3d), (0d, 3d) })
+            {
+                cursor = new Vector32(point.Item1, point.Item2, 0d);
+                Call(tool, "RefreshLocation");
+                Call(tool, "PublishCurrentSelection");
+            }
+            Call(tool, "OnDrawingEnded");
+
+            Assert.Same(boundary, Assert.Single(added));
+            var ring = Assert.Single(rings);
+            Assert.Contains(new Vector32(4d, 3d, 5d), ring);
+            Assert.Equal(4, ring.Distinct().Count());
+        }
+
+        private static void Call(object tool, string name) =>
+            tool.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tool, null);
+
+        private static object Idle(Dictionary<Type, object> stubs, Type type)
+        {
+            if (!stubs.TryGetValue(type, out var stub) && type.IsInterface)
+            {
+                stub = typeof(Stub<>).MakeGenericType(type).GetMethod("Create")
+                    .Invoke(null, new object[] { Array.Empty<(string, Func<object[], object>)>() });
+                stubs[type] = stub;
+            }
+
+            return stub;
+        }
+    }
+}
