@@ -1,6 +1,6 @@
 internal sealed partial class RemoteDownloader : IAsyncValidator
 {
-    private readonly IHttpApiClient httpClient;
+    private IHttpApiClient httpClient;
 
     private readonly AppCredentials credentials;
 

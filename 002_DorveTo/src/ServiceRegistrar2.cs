@@ -13,7 +13,7 @@ internal static class ServiceRegistrar2
         locator.RegisterMapping<IEntityLookup, SurveyGatewayClient>();
         
         locator.RegisterMapping<IAuditLog, LeaseService>();
-        locator.RegisterMapping<IIdentitySettingsStore, SymbolSerializer>();
+        locator.RegisterMapping<IIdentitySettingsStore, IdentitySettingsStore>();
         locator.RegisterMapping<IGuidStore, CompanyLogoService>();
     }
 }
