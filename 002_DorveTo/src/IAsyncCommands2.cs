@@ -10,4 +10,9 @@ internal interface IAsyncCommands2 {
     System.Threading.Tasks.Task LoadAsync();
     System.Threading.Tasks.Task SaveAsync();
     System.Threading.Tasks.Task ResetAsync();
+    System.Threading.Tasks.Task OpenAsync();
+    System.Threading.Tasks.Task ReadPointsAsync();
+    System.Threading.Tasks.Task ExportAsync();
+    System.Threading.Tasks.Task ImportAsync();
+    System.Threading.Tasks.Task CloseAsync();
 }
