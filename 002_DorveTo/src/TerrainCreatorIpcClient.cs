@@ -9,7 +9,7 @@
             return IsTerrainCreatorRunning();
         }
 
-        bool IStateFlags.__ndedaaca990e0796fb562179c()
+        bool IStateFlags.IsVisible()
         {
             if (!IsTerrainCreatorRunning())
             {
@@ -23,6 +23,32 @@
 
             // Success means a reply came back with no error message; no reply payload is read.
             return result != null && string.IsNullOrEmpty(result.ErrorMessage);
+        }
+
+        /// <summary>
+        /// Asks the companion tool for its state, the request that IpcMessageHandler answers with
+        /// its service identifiers: status is the open project's location (null when none is
+        /// open), and isError is the handler's activity state (ProjectSessionController reads it as
+        /// unsaved changes).
+        /// </summary>
+        bool IStateFlags.TryReadStatus(out string status, out bool isError)
+        {
+            status = null;
+            isError = false;
+            if (!IsTerrainCreatorRunning())
+            {
+                return false;
+            }
+
+            var result = CreateClient().SendRequest(StringResolver.ResolveString(-1973054146), new System.Collections.Generic.Dictionary<string, string>());
+            if (result == null || !string.IsNullOrEmpty(result.ErrorMessage))
+            {
+                return false;
+            }
+
+            result.ReturnValues.TryGetValue("serviceStateJson", out status);
+            isError = JsonHelper2.Deserialize<bool>(result.ReturnValues["defaultProjectLocation"]);
+            return true;
         }
 
         bool IStateFlags.SetActive(bool active)
