@@ -361,7 +361,7 @@ internal sealed class FeatureEditTool : SurveyMapViewModelBase
 
         for (var i = 0; i < mPoints.Count; i++)
         {
-            var pointRenderingInfo = mDrawingFactory.CreatePoint(mPoints[i], true, SurveyColors.Default, ColorValue.MaximumChannel, PointSymbolSize.Normal, true);
+            var pointRenderingInfo = mDrawingFactory.CreatePoint(mPoints[i], true, SurveyColors.Default, ColorValue.Filled, PointSymbolSize.Normal, true);
             mPointRenderingInfos.Add(pointRenderingInfo);
             mDrawingLayer.SetLocked(pointRenderingInfo, true);
         }

@@ -685,7 +685,7 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
         _vertexMarkers.Clear();
         for (int i = 0; i < _vertices.Count; i++)
         {
-            IPlottedItem marker = _drawingFactory.CreatePoint(_vertices[i], true, SurveyColors.Default, ColorValue.MaximumChannel, PointSymbolSize.Normal, true);
+            IPlottedItem marker = _drawingFactory.CreatePoint(_vertices[i], true, SurveyColors.Default, ColorValue.Filled, PointSymbolSize.Normal, true);
             _vertexMarkers.Add(marker);
             _drawingLayer.SetLocked(marker, true);
         }
@@ -1078,7 +1078,7 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
         {
             if (location.HasValue)
             {
-                _insertionMarker = _drawingFactory.CreatePoint(location.Value, true, SurveyColors.Accepted, ColorValue.MaximumChannel, PointSymbolSize.Normal, true);
+                _insertionMarker = _drawingFactory.CreatePoint(location.Value, true, SurveyColors.Accepted, ColorValue.Filled, PointSymbolSize.Normal, true);
                 _drawingLayer.SetLocked(_insertionMarker, true);
                 return;
             }
@@ -1175,7 +1175,7 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
                 }
             }
             _edgeColorizer.SetBoundaryPoints(_outline, BuildOutlinePath());
-            IPlottedItem marker = _drawingFactory.CreatePoint(vertex, true, SurveyColors.Default, ColorValue.MaximumChannel, PointSymbolSize.Normal, true);
+            IPlottedItem marker = _drawingFactory.CreatePoint(vertex, true, SurveyColors.Default, ColorValue.Filled, PointSymbolSize.Normal, true);
             _drawingLayer.SetLocked(marker, true);
             _vertexMarkers.Insert(index.Value, marker);
             SelectIndices(new List<int> { index.Value }, index.Value);
