@@ -55,7 +55,7 @@ internal sealed class PolylineDrawingMode : LineDrawingTool
             if (line != null)
             {
                 // The new line is imported as a one-element batch.
-                subNormalImportService.ImportSubNormalData(new IPropertyProvider[] { line });
+                subNormalImportService.AddRange(new IPropertyProvider[] { line });
                 handled = true;
             }
         }
