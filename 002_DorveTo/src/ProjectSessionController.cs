@@ -123,7 +123,7 @@ internal sealed class ProjectSessionController : IAsyncLifecycle
         this.sessionService.Clear();
 
         // When this is false, the stored id stays, so the next Start can reopen that project.
-        if (this.stateFlags.ShouldClear())
+        if (this.stateFlags.IsVisible())
         {
             await this.textStream.CloseAsync();
         }
