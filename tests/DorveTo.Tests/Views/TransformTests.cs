@@ -22,7 +22,7 @@ namespace DorveTo.Tests.Views
 
         public TransformTests()
         {
-            _tab = new TransformViewModel(_app, new InputModeKeeper(), _transforms, new Permissions());
+            _tab = new TransformViewModel(_app, new InputModeKeeper(), _transforms, new ToolPermissions());
         }
 
         [Fact]
@@ -73,25 +73,6 @@ namespace DorveTo.Tests.Views
                 Sent.Add(text);
                 return Task.CompletedTask;
             }
-        }
-
-        private sealed class Permissions : IToolPermissions
-        {
-            public IObservable<bool> ObserveAllowsEdit() => Observable.Never<bool>();
-            public IObservable<bool> ObserveAllowsDelete() => Observable.Never<bool>();
-            public IObservable<bool> ObserveAllowsMerge() => Observable.Never<bool>();
-            public IObservable<bool> AllowsExtractBoundary => Observable.Never<bool>();
-            public IObservable<bool> AllowsExtractSurface => Observable.Never<bool>();
-            public IObservable<bool> AllowsTriangulateWithin => Observable.Never<bool>();
-            public IObservable<bool> AllowsCreateWater => Observable.Never<bool>();
-            public IObservable<bool> AllowsExtractPoints => Observable.Never<bool>();
-            public IObservable<bool> AllowsMergePolylines => Observable.Never<bool>();
-            public IObservable<bool> AllowsConvertToBoundary => Observable.Never<bool>();
-            public IObservable<bool> AllowsCrossSections => Observable.Never<bool>();
-            public IObservable<bool> AllowsConvertToProfile => Observable.Never<bool>();
-            public IObservable<bool> AllowsParallelLines => Observable.Never<bool>();
-            public IObservable<bool> ObserveAllowsSplit() => Observable.Never<bool>();
-            public IObservable<bool> ObserveAllowsJoin() => Observable.Never<bool>();
         }
     }
 }

@@ -18,7 +18,7 @@ namespace DorveTo.Tests.Views
     {
         private readonly AppState _app = new AppState();
         private readonly Surfaces _surfaces = new Surfaces();
-        private readonly Permissions _permissions = new Permissions();
+        private readonly ToolPermissions _permissions = new ToolPermissions();
         private readonly ToposurfaceViewModel _topo;
 
         public TriangulationTests()
@@ -76,27 +76,6 @@ namespace DorveTo.Tests.Views
                 Sent.Add(text);
                 return Task.CompletedTask;
             }
-        }
-
-        private sealed class Permissions : IToolPermissions
-        {
-            public readonly Subject<bool> Within = new Subject<bool>();
-
-            public IObservable<bool> AllowsTriangulateWithin => Within;
-            public IObservable<bool> ObserveAllowsEdit() => Observable.Never<bool>();
-            public IObservable<bool> ObserveAllowsDelete() => Observable.Never<bool>();
-            public IObservable<bool> ObserveAllowsMerge() => Observable.Never<bool>();
-            public IObservable<bool> AllowsExtractBoundary => Observable.Never<bool>();
-            public IObservable<bool> AllowsExtractSurface => Observable.Never<bool>();
-            public IObservable<bool> AllowsCreateWater => Observable.Never<bool>();
-            public IObservable<bool> AllowsExtractPoints => Observable.Never<bool>();
-            public IObservable<bool> AllowsMergePolylines => Observable.Never<bool>();
-            public IObservable<bool> AllowsConvertToBoundary => Observable.Never<bool>();
-            public IObservable<bool> AllowsCrossSections => Observable.Never<bool>();
-            public IObservable<bool> AllowsConvertToProfile => Observable.Never<bool>();
-            public IObservable<bool> AllowsParallelLines => Observable.Never<bool>();
-            public IObservable<bool> ObserveAllowsSplit() => Observable.Never<bool>();
-            public IObservable<bool> ObserveAllowsJoin() => Observable.Never<bool>();
         }
     }
 }
