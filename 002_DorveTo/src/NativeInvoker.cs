@@ -29,11 +29,12 @@ internal static class NativeInvoker
     [DllImport(Library, EntryPoint = "objc_msgSend")]
     public static extern void Send(IntPtr receiver, IntPtr selector, IntPtr arg1, int arg2);
 
-    [DllImport(Library, EntryPoint = "objc_msgSend")]
-    public static extern IntPtr SendMessage(IntPtr receiver, IntPtr selector);
+    /// <summary>
+    /// The autorelease pool's names for the two-argument sends above.
+    /// </summary>
+    public static IntPtr SendMessage(IntPtr receiver, IntPtr selector) => SendIntPtr(receiver, selector);
 
-    [DllImport(Library, EntryPoint = "objc_msgSend")]
-    public static extern void SendVoidMessage(IntPtr receiver, IntPtr selector);
+    public static void SendVoidMessage(IntPtr receiver, IntPtr selector) => Send(receiver, selector);
 
     /// <summary>
     /// Nothing to prepare: the runtime is loaded with the first message sent.

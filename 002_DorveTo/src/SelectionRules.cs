@@ -20,7 +20,7 @@ internal static class SelectionRules
     /// </summary>
     public static bool IsPrimaryItemOfList(IPropertyProvider item)
     {
-        return item is IStrokeStyleProvider || item is IStyledItem;
+        return IsPrimaryItem(item);
     }
 
     /// <summary>
@@ -40,7 +40,7 @@ internal static class SelectionRules
             var children = node.GetItems();
             return children != null && children.Any();
         }
-        return item is IStrokeStyleProvider || item is IStyledItem || item is PointElement;
+        return IsPrimaryItem(item) || item is PointElement;
     }
 
     /// <summary>
