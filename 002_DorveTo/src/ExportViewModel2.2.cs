@@ -33,104 +33,81 @@ internal sealed partial class ExportViewModel2
         this.isBusySubject.OnNext(items.OfType<ICompositeItem>().Any());
     }
 
-    private async Task ExportStockpileAsync(StockpileExportFormat format)
+    private Task ExportStockpileAsync(StockpileExportFormat format)
     {
-        if (!await this.inputModeGuard.CanEnterMode(InputMode.Default))
-        {
-            return;
-        }
-
-        var items = this.itemCollection.GetBaseItems().OfType<IScopedItem>().ToList();
-        if (items.Count == 0)
-        {
-            return;
-        }
-
-        string fileType;
-        switch (format)
-        {
-            case StockpileExportFormat.Csv:
-                fileType = StringResources.Text + ".csv";
-                break;
-            case StockpileExportFormat.Shp:
-                fileType = ImportExportResources.ExportFileTypeShapeFile + ".shp";
-                break;
-            default:
-                throw new ArgumentOutOfRangeException(nameof(format), format, null);
-        }
-
-        // A null or empty path means the save dialog was cancelled.
-        var filePath = await this.textService.Apply(fileType, 1, false);
-        if (string.IsNullOrEmpty(filePath))
-        {
-            return;
-        }
-
-        await this.RunExportAsync(filePath, MessageResources.ExportStockpile_SuccessToast,
-            progress => format == StockpileExportFormat.Csv
+        return this.ExportItemsAsync<IScopedItem>(() =>
+            {
+                switch (format)
+                {
+                    case StockpileExportFormat.Csv:
+                        return StringResources.Text + ".csv";
+                    case StockpileExportFormat.Shp:
+                        return ImportExportResources.ExportFileTypeShapeFile + ".shp";
+                    default:
+                        throw new ArgumentOutOfRangeException(nameof(format), format, null);
+                }
+            },
+            MessageResources.ExportStockpile_SuccessToast,
+            (items, progress, filePath) => format == StockpileExportFormat.Csv
                 ? this.ExportVolumesCsvAsync(items, progress, filePath)
                 : this.ExportVolumeReportAsync(items, progress, filePath));
     }
 
-    private async Task ExportCutFillMapAsync(CutFillMapExportFormat format)
+    private Task ExportCutFillMapAsync(CutFillMapExportFormat format)
     {
-        if (!await this.inputModeGuard.CanEnterMode(InputMode.Default))
-        {
-            return;
-        }
-
-        var items = this.itemCollection.GetBaseItems().OfType<ICompositeItem>().ToList();
-        if (items.Count == 0)
-        {
-            return;
-        }
-
-        string fileType;
-        switch (format)
-        {
-            case CutFillMapExportFormat.Csv:
-                fileType = StringResources.Text + ".csv";
-                break;
-            default:
-                throw new ArgumentOutOfRangeException(nameof(format), format, null);
-        }
-
-        var filePath = await this.textService.Apply(fileType, 1, false);
-        if (string.IsNullOrEmpty(filePath))
-        {
-            return;
-        }
-
-        await this.RunExportAsync(filePath, MessageResources.ExportCutFill_SuccessToast,
-            progress => this.ExportCutFillCsvAsync(items, progress, filePath));
+        return this.ExportItemsAsync<ICompositeItem>(() =>
+            {
+                switch (format)
+                {
+                    case CutFillMapExportFormat.Csv:
+                        return StringResources.Text + ".csv";
+                    default:
+                        throw new ArgumentOutOfRangeException(nameof(format), format, null);
+                }
+            },
+            MessageResources.ExportCutFill_SuccessToast,
+            (items, progress, filePath) => this.ExportCutFillCsvAsync(items, progress, filePath));
     }
 
     /// <summary>
     /// The stockpile PDF report; the flags choose its material table, pile table and pile details
     /// pages, in that order.
     /// </summary>
-    private async Task ExportWithFlagsAsync(bool materialTable, bool pileTable, bool pileDetails)
+    private Task ExportWithFlagsAsync(bool materialTable, bool pileTable, bool pileDetails)
+    {
+        return this.ExportItemsAsync<IScopedItem>(() => $"{"pdf"}{".pdf"}",
+            MessageResources.ExportStockpile_SuccessToast,
+            (items, progress, filePath) => this.ExportStockpileReportAsync(items, progress, filePath,
+                materialTable, pileTable, pileDetails));
+    }
+
+    /// <summary>
+    /// An export of the project's items of one kind: nothing happens outside the default input mode
+    /// or without such an item; the file type is asked for only then, and the export runs on the
+    /// path the save dialog gives.
+    /// </summary>
+    private async Task ExportItemsAsync<T>(Func<string> fileType, string successToast,
+        Func<List<T>, IProgressReporter, string, Task> export)
     {
         if (!await this.inputModeGuard.CanEnterMode(InputMode.Default))
         {
             return;
         }
 
-        var items = this.itemCollection.GetBaseItems().OfType<IScopedItem>().ToList();
+        var items = this.itemCollection.GetBaseItems().OfType<T>().ToList();
         if (items.Count == 0)
         {
             return;
         }
 
-        var filePath = await this.textService.Apply($"{"pdf"}{".pdf"}", 1, false);
+        // A null or empty path means the save dialog was cancelled.
+        var filePath = await this.textService.Apply(fileType(), 1, false);
         if (string.IsNullOrEmpty(filePath))
         {
             return;
         }
 
-        await this.RunExportAsync(filePath, MessageResources.ExportStockpile_SuccessToast,
-            progress => this.ExportStockpileReportAsync(items, progress, filePath, materialTable, pileTable,
-                pileDetails));
+        await this.RunExportAsync(filePath, successToast, progress => export(items, progress, filePath));
     }
 
     /// <summary>
