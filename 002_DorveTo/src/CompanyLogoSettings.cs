@@ -47,18 +47,19 @@ internal sealed partial class CompanyLogoSettings : IValidationSession, ILogoPat
         string basePath;
         switch (ProductInfoHelper.Product)
         {
+            case Product.DorveTo:
             case Product.TheModelMaker:
-                basePath = PathProvider.GetPrimaryResourceName();
+                basePath = AppPaths.GetRootPath();
                 break;
             case Product.TerrainCreator:
-                basePath = PathProvider.GetSecondaryResourceName();
+                basePath = AppPaths.GetSecondaryPath();
                 break;
             default:
                 throw new ArgumentOutOfRangeException();
         }
 
         // For example, a base path B in a release runtime gives B combined with "_LMS".
-        return PathHelper.Combine(new[] { basePath, mSharedFilesSuffix });
+        return Path.Combine(basePath, mSharedFilesSuffix);
     });
 
     private readonly IImageLoader mImageLoader;
@@ -398,6 +399,32 @@ internal sealed partial class CompanyLogoSettings : IValidationSession, ILogoPat
 
             return ((Guid?)companyLogoRepoId, path);
         });
+    }
+
+    /// <summary>
+    /// The logo that the setting names, with its file path, each time the setting changes; the
+    /// fields follow it from the start, whether or not anyone listens yet.
+    /// </summary>
+    private IObservable<(Guid?, string)> CreateFilePathObservable()
+    {
+        return mEventBus.Cache(SecondarySetting.CustomCompanyLogoRepositoryId, (string)null)
+                        .Select(ParseCompanyLogoRepositoryId)
+                        .Select(id => id.HasValue
+                                          ? Observable.FromAsync(() => LoadCompanyLogoStateAsync(id.Value))
+                                          : Observable.Return(((Guid?)null, (string)null)))
+                        .Switch()
+                        .Do(ApplyCompanyLogoState)
+                        .Replay(1)
+                        .AutoConnect(0);
+    }
+
+    /// <summary>
+    /// Browsing for a new logo removes the current one first, so it waits until the current logo
+    /// is known.
+    /// </summary>
+    private IObservable<bool> CreateCanUserBrowseObservable()
+    {
+        return mLogoState.Select(_ => true).StartWith(false).DistinctUntilChanged();
     }
 
     private void ApplyCompanyLogoState((Guid?, string) state)

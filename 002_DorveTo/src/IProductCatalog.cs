@@ -28,4 +28,12 @@ internal interface IProductCatalog {
     /// </summary>
     void UploadEntries(System.Collections.Generic.IEnumerable<DropboxEntry> entries, DorveTo.Core.Common.Domain.ProductVersion.Product product);
     void DownloadEntries(System.Collections.Generic.IEnumerable<DropboxEntry> entries, DorveTo.Core.Common.Domain.ProductVersion.Product product);
+    /// <summary>
+    /// The Dropbox folder of the current team or personal project, and the folder chosen for the
+    /// team or personal account, each relative to its Dropbox root and kept for the product.
+    /// </summary>
+    void SetCurrentTeamProjectPath(string path, DorveTo.Core.Common.Domain.ProductVersion.Product product);
+    void SetCurrentPersonalProjectPath(string path, DorveTo.Core.Common.Domain.ProductVersion.Product product);
+    void SaveTeamRelativePath(string path, DorveTo.Core.Common.Domain.ProductVersion.Product product);
+    void SavePersonalRelativePath(string path, DorveTo.Core.Common.Domain.ProductVersion.Product product);
 }

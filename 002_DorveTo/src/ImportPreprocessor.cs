@@ -91,7 +91,7 @@ internal sealed class ImportPreprocessor : IStepController
             // 取れる場合は更新して再取り込み
             process.SetCurrent(reacquired);
             // Reacquired data that is not enabled is stored but not preprocessed again.
-            if (reacquired.IsEnabled())
+            if (reacquired.IsFlagSet())
             {
                 BeginAsyncImportPreprocess(process);
             }
@@ -252,11 +252,11 @@ internal sealed class ImportPreprocessor : IStepController
         var newId = MakeNewId();
         var initState = ImportPreprocessState.Waiting;
         var isExclusive = reAcquireDTMElevation != null;
-        // Jobs that carry a reacquire function start in None and do not run here. They start only
+        // Jobs that carry a reacquire function start in Settings and do not run here. They start only
         // from LoadPageAsync once the reacquired data is enabled.
         if (isExclusive) // 元データ取得が必要な場合は、ダイアログが出るまで待ち
         {
-            initState = ImportPreprocessState.None;
+            initState = ImportPreprocessState.Settings;
         }
 
         var process = new ImportStep(newId, reacquire, isRestrictionEnable, filePathCollection, getMatchedFileList, preprocess, initState, originalDTMElevation, reAcquireDTMElevation);

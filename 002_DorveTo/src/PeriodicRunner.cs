@@ -12,8 +12,11 @@ internal abstract class PeriodicRunner : IProgressReporter, IDisposable
     private readonly CancellationToken _cancellationToken;
     private CancellationTokenSource _cancellationSource = new CancellationTokenSource();
 
-    public PeriodicRunner(IStatusMonitor statusMonitor, double intervalSeconds)
+    public PeriodicRunner(IStatusMonitor statusMonitor, IObserver<ObserverState> observer, double intervalSeconds)
     {
+        _observer = observer;
+        _cancellationToken = _cancellationSource.Token;
+        _observer?.OnNext(ObserverState.Start);
         _statusSubscription = statusMonitor != null ? statusMonitor.Start() : null;
         bool tickFired = false;
         // Observable.Interval runs on Scheduler.Default, so this flag is set from a pool thread

@@ -251,4 +251,27 @@ internal sealed class ProductBridge
                 }
         }
     }
+
+    void IProductCatalog.SetCurrentTeamProjectPath(string path, Product product) => SetProductPath(SecondarySetting.DorveToTeamProjectPath, SecondarySetting.TerrainCreatorTeamProjectPath, path, product);
+
+    void IProductCatalog.SetCurrentPersonalProjectPath(string path, Product product) => SetProductPath(SecondarySetting.DorveToPersonalProjectPath, SecondarySetting.TerrainCreatorPersonalProjectPath, path, product);
+
+    void IProductCatalog.SaveTeamRelativePath(string path, Product product) => SetProductPath(SecondarySetting.DorveToTeamRelativePath, SecondarySetting.TerrainCreatorTeamRelativePath, path, product);
+
+    void IProductCatalog.SavePersonalRelativePath(string path, Product product) => SetProductPath(SecondarySetting.DorveToPersonalRelativePath, SecondarySetting.TerrainCreatorPersonalRelativePath, path, product);
+
+    private void SetProductPath(SecondarySetting dorveToSetting, SecondarySetting terrainCreatorSetting, string path, Product product)
+    {
+        switch (product)
+        {
+            case Product.DorveTo:
+                m_EventBus.SetCache(dorveToSetting, path);
+                break;
+            case Product.TerrainCreator:
+                m_EventBus.SetCache(terrainCreatorSetting, path);
+                break;
+            default:
+                throw new System.ArgumentOutOfRangeException(nameof(product), product, null);
+        }
+    }
 }

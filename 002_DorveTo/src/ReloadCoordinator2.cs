@@ -27,8 +27,8 @@ internal sealed class ReloadCoordinator2 : IAsyncToggle
         // is never ended by an error.
         try
         {
-            var angle = flightController.GetCurrentAngle();
-            flagSetter.SetAngle(angle.ToDegrees());
+            var angle = flightController.GetHeading();
+            flagSetter.SetValue(angle.ToDegrees());
         }
         catch (Exception)
         {

@@ -37,4 +37,12 @@ internal enum SecondarySetting
     TerrainCreatorAntennaVertexList,
     SelectedProjectTemplate,
     ProjectTemplates,
+    DorveToTeamProjectPath,
+    TerrainCreatorTeamProjectPath,
+    DorveToPersonalProjectPath,
+    TerrainCreatorPersonalProjectPath,
+    DorveToTeamRelativePath,
+    TerrainCreatorTeamRelativePath,
+    DorveToPersonalRelativePath,
+    TerrainCreatorPersonalRelativePath,
 }

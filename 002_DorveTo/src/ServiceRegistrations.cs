@@ -108,7 +108,7 @@ internal static class ServiceRegistrations
         registry.RegisterMapping<IPausable, PauseController>();
         registry.RegisterMapping<IWorkspaceState, WorkspaceState>();
         registry.RegisterMapping<ILogSink2, ErrorLog>();
-        registry.RegisterMapping<ICultureSwitch, CultureSetter>();
+        registry.RegisterMapping<ICultureSetter, CultureSettings>();
         registry.RegisterMapping<ISourceFactory, SyncedValueHolder>();
         registry.RegisterMapping<IEntryStore, ForwardingGateway>();
         registry.RegisterMapping<IDocumentSession, DocumentSession>();

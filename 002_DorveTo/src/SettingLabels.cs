@@ -120,7 +120,15 @@ internal static class SettingLabels
         { SecondarySetting.DorveToAntennaVertexList, nameof(SecondarySetting.DorveToAntennaVertexList) },
         { SecondarySetting.TerrainCreatorAntennaVertexList, nameof(SecondarySetting.TerrainCreatorAntennaVertexList) },
         { SecondarySetting.SelectedProjectTemplate, nameof(SecondarySetting.SelectedProjectTemplate) },
-        { SecondarySetting.ProjectTemplates, nameof(SecondarySetting.ProjectTemplates) }
+        { SecondarySetting.ProjectTemplates, nameof(SecondarySetting.ProjectTemplates) },
+        { SecondarySetting.DorveToTeamProjectPath, nameof(SecondarySetting.DorveToTeamProjectPath) },
+        { SecondarySetting.TerrainCreatorTeamProjectPath, nameof(SecondarySetting.TerrainCreatorTeamProjectPath) },
+        { SecondarySetting.DorveToPersonalProjectPath, nameof(SecondarySetting.DorveToPersonalProjectPath) },
+        { SecondarySetting.TerrainCreatorPersonalProjectPath, nameof(SecondarySetting.TerrainCreatorPersonalProjectPath) },
+        { SecondarySetting.DorveToTeamRelativePath, nameof(SecondarySetting.DorveToTeamRelativePath) },
+        { SecondarySetting.TerrainCreatorTeamRelativePath, nameof(SecondarySetting.TerrainCreatorTeamRelativePath) },
+        { SecondarySetting.DorveToPersonalRelativePath, nameof(SecondarySetting.DorveToPersonalRelativePath) },
+        { SecondarySetting.TerrainCreatorPersonalRelativePath, nameof(SecondarySetting.TerrainCreatorPersonalRelativePath) }
     };
 
     /// <summary>

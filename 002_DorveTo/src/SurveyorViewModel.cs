@@ -91,7 +91,7 @@ internal sealed class SurveyorViewModel : IGraphicsSettingsStore
     /// </summary>
     private string WhenTargetViewerChanged(ObservableBoolean _)
     {
-        return _graphicsState.GetCurrentName();
+        return _graphicsState.GetTitle();
     }
 
     #endregion

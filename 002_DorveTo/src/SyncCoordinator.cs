@@ -63,7 +63,7 @@ using System.Threading.Tasks;
             if (accountId.HasValue) {
                 await this.accountProfile.SetAccountFlag(accountId.Value, flag);
             }
-            this.documentSession.Open(value.GetValue());
+            this.documentSession.Open(value.GetFileName());
         }
 
         async Task ISessionService.Close(Guid accountId) {

@@ -201,7 +201,7 @@ internal sealed class ZalveRenService : IValidationRules2
         IPropertyBag terrainFileReport,
         out string errorMessage)
     {
-        errorMessage = $"Geotiff file {Path.GetFileName(terrainFileReport.GetFilePath())}" +
+        errorMessage = $"Geotiff file {Path.GetFileName(terrainFileReport.GetName())}" +
                        $" does not have a same pixel size{Environment.NewLine}";
 
         var mappingToleranceX = report.GetMinimum() / terrainFileReport.GetMinimum();
@@ -230,9 +230,9 @@ internal sealed class ZalveRenService : IValidationRules2
             return false;
         }
 
-        if (!Path.GetExtension(report.GetFilePath())
+        if (!Path.GetExtension(report.GetName())
                 .ToUpper()
-                .Equals(Path.GetExtension(terrainFileReport.GetFilePath())
+                .Equals(Path.GetExtension(terrainFileReport.GetName())
                     .ToUpper()))
         {
             errorMessage += $"Extension does not match";

@@ -38,7 +38,7 @@ internal sealed class LockedSurveyAdapter : IStyleWriter2 {
 
     void IStyleWriter2.SetSymbolSize(IVisibleItem3 item, DorveTo.Core.Common.Domain.Drawing.PointSymbolSize size) {
         lock (_executionContext.GetSyncRoot()) {
-            ((MarkerViewModel)item).UpdateSize(DrawingScales.ToScale(size));
+            ((MarkerViewModel)item).UpdateSize(DrawingScales.GetSize(size));
             _changeNotifier.NotifyChanged();
         }
     }
@@ -81,9 +81,9 @@ internal sealed class LockedSurveyAdapter : IStyleWriter2 {
     void IStyleWriter2.SetPoints(IPolygonShape shape, ItemList vertices) {
         lock (_executionContext.GetSyncRoot()) {
             var polygon = (GwmArgs)shape;
-            // ToList runs the projection now, while the lock is held, so SetVertices gets a
+            // ToList runs the projection now, while the lock is held, so RefreshGeoSpatialPointList gets a
             // finished list rather than a lazy sequence. An empty input sets an empty vertex list.
-            polygon.SetVertices(System.Linq.Enumerable.ToList<Vector34>(System.Linq.Enumerable.Select<Vector32, Vector34>(vertices, vertex => VectorExtensions.ToFloatVector(vertex))));
+            polygon.RefreshGeoSpatialPointList(System.Linq.Enumerable.ToList<Vector34>(System.Linq.Enumerable.Select<Vector32, Vector34>(vertices, vertex => VectorExtensions.ToFloatVector(vertex))));
             _changeNotifier.NotifyChanged();
         }
     }
@@ -92,11 +92,11 @@ internal sealed class LockedSurveyAdapter : IStyleWriter2 {
         lock (_executionContext.GetSyncRoot()) {
             var polygon = (GwmArgs)shape;
             // Copies the vertices, replaces one entry and writes the whole list back. An index
-            // outside 0..Count-1 throws from the list indexer before SetVertices runs, so the
+            // outside 0..Count-1 throws from the list indexer before RefreshGeoSpatialPointList runs, so the
             // polygon is left unchanged and no notification is sent.
-            var list = System.Linq.Enumerable.ToList<Vector34>(polygon.GetVertices());
+            var list = System.Linq.Enumerable.ToList<Vector34>(polygon.GetGeoPointList());
             list[index] = VectorExtensions.ToFloatVector(vertex);
-            polygon.SetVertices(list);
+            polygon.RefreshGeoSpatialPointList(list);
             _changeNotifier.NotifyChanged();
         }
     }
@@ -107,9 +107,9 @@ internal sealed class LockedSurveyAdapter : IStyleWriter2 {
             // Same copy-and-replace pattern as SetVertex. The new vertex always goes last. For a
             // polygon with 3 vertices, the list written back has 4 entries and the new one is at
             // index 3.
-            var list = System.Linq.Enumerable.ToList<Vector34>(polygon.GetVertices());
+            var list = System.Linq.Enumerable.ToList<Vector34>(polygon.GetGeoPointList());
             list.Add(VectorExtensions.ToFloatVector(vertex));
-            polygon.SetVertices(list);
+            polygon.RefreshGeoSpatialPointList(list);
             _changeNotifier.NotifyChanged();
         }
     }
@@ -123,21 +123,21 @@ internal sealed class LockedSurveyAdapter : IStyleWriter2 {
 
     void IStyleWriter2.SetLineThickness(IPolygonShape shape, DorveTo.Core.Common.Domain.Drawing.LineThickness thickness) {
         lock (_executionContext.GetSyncRoot()) {
-            ((GwmArgs)shape).SetThickness(DrawingScales.ToScale(thickness));
+            ((GwmArgs)shape).SetLineWidth(DrawingScales.GetSize(thickness));
             _changeNotifier.NotifyChanged();
         }
     }
 
     void IStyleWriter2.SetClosed(IPolygonShape shape, bool closed) {
         lock (_executionContext.GetSyncRoot()) {
-            ((GwmArgs)shape).SetClosed(closed);
+            ((GwmArgs)shape).SetVisibility(closed);
             _changeNotifier.NotifyChanged();
         }
     }
 
     void IStyleWriter2.SetSelected(IPolygonShape shape, bool selected) {
         lock (_executionContext.GetSyncRoot()) {
-            ((GwmArgs)shape).SetSelected(selected);
+            ((GwmArgs)shape).SetSelection(selected);
             _changeNotifier.NotifyChanged();
         }
     }
@@ -158,7 +158,7 @@ internal sealed class LockedSurveyAdapter : IStyleWriter2 {
 
     void IStyleWriter2.SetVisible(IPolygonShape shape, bool highlighted) {
         lock (_executionContext.GetSyncRoot()) {
-            ((GwmArgs)shape).SetHighlighted(highlighted);
+            ((GwmArgs)shape).SetManualSelection(highlighted);
             _changeNotifier.NotifyChanged();
         }
     }
@@ -172,7 +172,7 @@ internal sealed class LockedSurveyAdapter : IStyleWriter2 {
 
     void IStyleWriter2.SetLocked(IPolygonShape shape, bool active) {
         lock (_executionContext.GetSyncRoot()) {
-            ((GwmArgs)shape).SetActive(active);
+            ((GwmArgs)shape).SetDelineation(active);
             _changeNotifier.NotifyChanged();
         }
     }
@@ -195,7 +195,7 @@ internal sealed class LockedSurveyAdapter : IStyleWriter2 {
         lock (_executionContext.GetSyncRoot()) {
             var model = (ColorSettingsModel)renderable;
             // Projects the points to float points and materialises the list inside the lock, in
-            // the same way as SetVertices.
+            // the same way as RefreshGeoSpatialPointList.
             model.UpdateItems(System.Linq.Enumerable.ToList<Point22>(System.Linq.Enumerable.Select<Point2D, Point22>(points, point => VectorExtensions.ToFloatPoint2D(point))));
             _changeNotifier.NotifyChanged();
         }
@@ -233,7 +233,7 @@ internal sealed class LockedSurveyAdapter : IStyleWriter2 {
         lock (_executionContext.GetSyncRoot()) {
             // The text is parsed with the shape's own style and settings state, read inside the
             // lock, so those values cannot change between the read and SetContent.
-            var items = _streamSerializer.ReadStreamItems(text, shape.GetTextStyle(), shape.GetSettingsState());
+            var items = _streamSerializer.ReadStreamItems(text, shape.GetFontStyle(), shape.GetSettingsState());
             ((IShapeProperties)(EtdArgs)shape).SetContent(items);
             _changeNotifier.NotifyChanged();
         }
@@ -263,7 +263,7 @@ internal sealed class LockedSurveyAdapter : IStyleWriter2 {
     void IStyleWriter2.SetTextSize(ITextShape shape, DorveTo.Core.Common.Domain.Drawing.TextSize size) {
         // The scale is worked out before the lock is taken because it depends only on the
         // argument. This keeps the time spent holding the shared lock short.
-        float scale = DrawingScales.ToScale(size);
+        float scale = DrawingScales.GetSize(size);
         lock (_executionContext.GetSyncRoot()) {
             ((IShapeProperties)(EtdArgs)shape).SetOpacity(scale);
             _changeNotifier.NotifyChanged();
@@ -272,7 +272,7 @@ internal sealed class LockedSurveyAdapter : IStyleWriter2 {
 
     void IStyleWriter2.SetDimension(Dimension dimension, Point2D start, Point2D end) {
         lock (_executionContext.GetSyncRoot()) {
-            ((FomArgs)dimension).SetEndPoints(VectorExtensions.ToFloatPoint2D(start), VectorExtensions.ToFloatPoint2D(end));
+            ((FomArgs)dimension).Update(VectorExtensions.ToFloatPoint2D(start), VectorExtensions.ToFloatPoint2D(end));
             _changeNotifier.NotifyChanged();
         }
     }

@@ -33,7 +33,7 @@ namespace DorveTo.Core.WPF.ViewModel.TerrainCheckPoints
         /// <summary>
         /// Values arrive already formatted as text and are shown unchanged.
         /// </summary>
-        protected TerrainCheckPointsStatisticsViewModel(string numberOfPoints, string minError, string maxError, string average, string rmse)
+        internal TerrainCheckPointsStatisticsViewModel(string numberOfPoints, string minError, string maxError, string average, string rmse)
         
     {
             TerrainCheckPointNumberOfPointsText = numberOfPoints;
