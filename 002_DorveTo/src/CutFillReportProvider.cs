@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using DorveTo.Core.Resources.L10N;
@@ -27,6 +28,7 @@ internal sealed class CutFillReportProvider : IMeshBuilder
     private readonly IPagedSource _pagedSource;
     private readonly IItemResolver2 _surfaceResolver;
     private readonly IViewportService _viewportService;
+    private ITreeNode _selectionGroup;
 
     public CutFillReportProvider(IUnitSettings2 unitSettings, IGraticuleStyle graticuleStyle,
         IFlightController flightController, ISelectionState selectionState, IValueResolver valueResolver,
@@ -54,6 +56,27 @@ internal sealed class CutFillReportProvider : IMeshBuilder
         _pagedSource = pagedSource;
         _surfaceResolver = surfaceResolver;
         _viewportService = viewportService;
+    }
+
+    /// <summary>
+    /// Groups the items under the first of them that resolves to a project item. The group built
+    /// last is handed back while it holds the same item and items, so the caller swaps highlighting
+    /// only on a real change. Null when nothing resolves.
+    /// </summary>
+    ITreeNode IMeshBuilder.BuildMesh(HashSet<IFlagProvider2> items)
+    {
+        var selectedItem = items?.Select(_itemResolver.ResolveItem).FirstOrDefault(item => item != null);
+        if (selectedItem == null)
+        {
+            return _selectionGroup = null;
+        }
+
+        ITreeNode group = new ItemSelection(selectedItem, items.Where(item => _itemResolver.ResolveItem(item) == selectedItem));
+        if (_selectionGroup == null || !_selectionGroup.ContainsNode(group))
+        {
+            _selectionGroup = group;
+        }
+        return _selectionGroup;
     }
 
     Task IMeshBuilder.RebuildAsync()

@@ -252,9 +252,9 @@ internal sealed class ElementRegistrar : ItemVisitor2
 		if (!styledLayer.IsReadOnly())
 		{
 			Callout callout = (Callout)styledLayer;
-			callout.SetArea(_drawingFactory.CreateArea(
+			callout.SetStore(_drawingFactory.CreateArea(
 				callout.GetLayerKind(), -0.1f, callout.GetLayerColor(), LineThickness.Normal, true, callout.IsVisible));
-			_elementLookup.Add((IFlagProvider2)callout.GetArea(), callout);
+			_elementLookup.Add((IFlagProvider2)callout.GetStore(), callout);
 			callout.SetRegistered(true);
 			TrackElement(callout);
 		}

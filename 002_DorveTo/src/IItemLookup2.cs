@@ -1,7 +1,7 @@
 /// <summary>
-/// Looks up a factory result by its name.
+/// Opens a point reader on the file of the given name.
 /// </summary>
 internal interface IItemLookup2
 {
-    FactoryResult FindByName(string name);
+    IDataReader FindByName(string name);
 }

@@ -149,6 +149,81 @@ internal sealed class PointDataRecorder : IColorSurface, IDisposable
 		Close();
 	}
 
+	/// <summary>
+	/// Reads the recorded points back into the tile's grid, GetChannels() rows (bottom row first)
+	/// by GetStride() columns, padded by GetCellCount() cells on each side while filtering: each
+	/// cell takes its lowest height and the colour of its last point; height spikes are removed,
+	/// then both grids take the median of a window reaching GetCellCount() cells, so the padding
+	/// gives the edge cells the same window as the inner ones. Points flagged for the secondary
+	/// grid stay out of the heights. An empty cell is NaN in the heights and transparent in the
+	/// colours. A grid not asked for, or with no colour file, is null.
+	/// </summary>
+	(float[,], Color[,]) IColorSurface.ComputeBuffers(bool heights, bool colors, bool normalize)
+	{
+		Close();
+		var positions = BytesToDoubles(File.ReadAllBytes(terrainPath));
+		var pointColors = hasColorData ? File.ReadAllBytes(colorPath) : null;
+		var flags = hasVigorData ? File.ReadAllBytes(vigorPath) : null;
+
+		var pad = GetCellCount();
+		var rows = GetChannels() + 2 * pad;
+		var columns = GetStride() + 2 * pad;
+		var cellWidth = GetCellSize();
+		var cellHeight = GetGrid().GetHeight() / GetChannels();
+		var z = new float?[rows, columns];
+		var c = new Color?[rows, columns];
+		for (var i = 0; i + 2 < positions.Length; i += 3)
+		{
+			var point = i / 3;
+			var row = (int)Math.Floor((positions[i + 1] - GetGrid().GetMinY()) / cellHeight) + pad;
+			var column = (int)Math.Floor((positions[i] - GetGrid().GetMinX()) / cellWidth) + pad;
+			if (row < 0 || row >= rows || column < 0 || column >= columns)
+			{
+				continue;
+			}
+
+			var secondary = flags != null && point < flags.Length && flags[point] != 0;
+			if (!secondary && (z[row, column] == null || positions[i + 2] < z[row, column]))
+			{
+				z[row, column] = (float)positions[i + 2];
+			}
+
+			if (pointColors != null && 3 * point + 2 < pointColors.Length)
+			{
+				c[row, column] = Color.FromRgb(pointColors[3 * point], pointColors[3 * point + 1], pointColors[3 * point + 2]);
+			}
+		}
+
+		float[,] heightGrid = null;
+		if (heights)
+		{
+			SmoothingFilter(z, cellWidth, lengthUnit);
+			heightGrid = new float[GetChannels(), GetStride()];
+			for (var row = 0; row < GetChannels(); row++)
+			{
+				for (var column = 0; column < GetStride(); column++)
+				{
+					heightGrid[row, column] = GetMedianOfPixels(z, v => v, row + pad, column + pad, pad) ?? float.NaN;
+				}
+			}
+		}
+
+		Color[,] colorGrid = null;
+		if (colors && pointColors != null)
+		{
+			colorGrid = new Color[GetChannels(), GetStride()];
+			for (var row = 0; row < GetChannels(); row++)
+			{
+				for (var column = 0; column < GetStride(); column++)
+				{
+					colorGrid[row, column] = GetMedianOfPixels(c, v => v?.GrayScale, row + pad, column + pad, pad) ?? Color.FromArgb(0, 0, 0, 0);
+				}
+			}
+		}
+
+		return (heightGrid, colorGrid);
+	}
+
 	#region Filtering (Smoothing)
 
 	/// <summary>

@@ -182,8 +182,8 @@ internal sealed class RemoveShapeVisitor : ItemVisitor2
 		if (!styledLayer.IsReadOnly())
 		{
 			Callout callout = (Callout)styledLayer;
-			_elementLookup.Remove((IFlagProvider2)callout.GetArea());
-			_graphicsLayer.Visit(callout.GetArea());
+			_elementLookup.Remove((IFlagProvider2)callout.GetStore());
+			_graphicsLayer.Visit(callout.GetStore());
 			Untrack(callout);
 		}
 	}

@@ -391,7 +391,7 @@ internal sealed class SurveyMapBuilder
     var hasZ = false;
     long totalDatCount;
     string source;
-    using (FactoryResult reader = itemLookup.FindByName(sourceIndexPath))
+    using (IDataReader reader = itemLookup.FindByName(sourceIndexPath))
     {
       var sinceLastProgress = 0;
       totalDatCount = reader.GetRecordId();

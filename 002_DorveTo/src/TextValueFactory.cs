@@ -4,7 +4,7 @@
 /// </summary>
 internal sealed class TextValueFactory : IItemLookup2
 {
-	FactoryResult IItemLookup2.FindByName(string name)
+	IDataReader IItemLookup2.FindByName(string name)
 	{
 		return new NativeRecordReader(name);
 	}
