@@ -98,7 +98,7 @@ internal sealed class CameraController: IBatchControl, IFlightController, IViewp
         _panStartTime = null;
         ResetFlags();
         _heightSource = pagedSource.GetItemAt(null, 100);
-        _markerDocument = itemLookup.GetItem(StringResolver.ResolveString(-1973128410));
+        _markerDocument = itemLookup.FindItem(StringResolver.ResolveString(-1973128410));
     }
 
     IObservable<ViewportMode> IViewportService.ViewportModeChanges() {
@@ -244,7 +244,7 @@ internal sealed class CameraController: IBatchControl, IFlightController, IViewp
             SetTargetRotation(QuaternionMath.FromEulerAngles(topView));
             return;
         }
-        Vector32? focus = _selectionState.GetFocusPoint();
+        Vector32? focus = _selectionState.GetPreviousItem();
         Vector32 pivot;
         if (focus.HasValue)
             pivot = focus.Value;
@@ -285,7 +285,7 @@ internal sealed class CameraController: IBatchControl, IFlightController, IViewp
         double y = (bounds.GetMinY() + bounds.GetMaxY()) / 2d;
         // The camera sits that distance above the highest point of the bounds and looks straight
         // down.
-        double z = _boundsProvider.GetMaxZ() + distance;
+        double z = _boundsProvider.GetCellSize() + distance;
         SetTargetRotation(QuaternionMath.FromAxisAngle(Direction3D.UnitX(), Angle.FromDegrees(-90d)));
         MoveTo(new Vector32(x, y, z));
     }
@@ -300,7 +300,7 @@ internal sealed class CameraController: IBatchControl, IFlightController, IViewp
 
     void IFlightController.SetOptions(Envelope bounds) {
         Direction3D viewDirection = default;
-        Position position = ((IFlightController)this).GetCameraPosition();
+        Position position = ((IFlightController)this).GetPosition();
         Vector32 location;
         Quaternion rotation;
         if (IsMode3D()) {
@@ -333,7 +333,7 @@ internal sealed class CameraController: IBatchControl, IFlightController, IViewp
             }
             Vector32 eye = center + offset;
             Direction3D lookDirection = GeometryHelper.DirectionBetween(eye, center);
-            Quaternion lookRotation = _mapController.GetLookRotation(_converter.ToSceneDirection(lookDirection));
+            Quaternion lookRotation = _mapController.GetLookRotation(_converter.ConvertDirection(lookDirection));
             location = eye;
             rotation = lookRotation;
         }
@@ -358,12 +358,12 @@ internal sealed class CameraController: IBatchControl, IFlightController, IViewp
     Position IFlightController.GetPosition() {
         // Converts to world units. For the orthographic camera the reported height is the terrain
         // height plus the view height, not the camera's fixed scene Z.
-        Vector32 location = _converter.ToWorldPoint(_camera.GetLocation());
+        Vector32 location = _converter.ConvertBack(_camera.GetLocation());
         Color2 orthographicCamera = _camera as Color2;
         if (orthographicCamera != null) {
             double groundHeight = _heightSource.ComputeValue(GeometryHelper.ToPoint2D(location));
             double viewHeight = orthographicCamera.GetViewHeight();
-            double worldViewHeight = _converter.ToWorldDistance(viewHeight);
+            double worldViewHeight = _converter.ToFloatZ(viewHeight);
             double z = groundHeight + worldViewHeight;
             location = new Vector32(location.X, location.Y, z);
         }
@@ -371,15 +371,15 @@ internal sealed class CameraController: IBatchControl, IFlightController, IViewp
     }
 
     Direction3D IFlightController.GetStartPoint() {
-        return VectorExtensions2.ToUnitVector(_converter.ToWorldDirection(_camera.GetForward()));
+        return VectorExtensions2.ToUnitVector(_converter.ConvertVector(_camera.GetForward()));
     }
 
     Direction3D IFlightController.GetEndPoint() {
-        return VectorExtensions2.ToUnitVector(_converter.ToWorldDirection(_camera.GetRight()));
+        return VectorExtensions2.ToUnitVector(_converter.ConvertVector(_camera.GetRight()));
     }
 
     Direction3D IFlightController.GetCenterPoint() {
-        return VectorExtensions2.ToUnitVector(_converter.ToWorldDirection(_camera.GetUp()));
+        return VectorExtensions2.ToUnitVector(_converter.ConvertVector(_camera.GetUp()));
     }
 
     Angle IFlightController.GetHeading() {
@@ -393,7 +393,7 @@ internal sealed class CameraController: IBatchControl, IFlightController, IViewp
     }
 
     Quaternion IFlightController.ToRotation(Direction3D direction) {
-        return _mapController.GetLookRotation(_converter.ToSceneDirection(direction));
+        return _mapController.GetLookRotation(_converter.ConvertDirection(direction));
     }
 
     void IFlightController.SetActive(bool value) {
@@ -412,10 +412,10 @@ internal sealed class CameraController: IBatchControl, IFlightController, IViewp
         // Patterns start from the current pose and circle or follow a line about the focus point,
         // or about a point 500 units ahead when there is none.
         Position position = _camera.GetPosition();
-        Vector32? focus = _selectionState.GetFocusPoint();
+        Vector32? focus = _selectionState.GetPreviousItem();
         Vector32 center;
         if (focus.HasValue) {
-            focus = _selectionState.GetFocusPoint();
+            focus = _selectionState.GetPreviousItem();
             center = focus.Value;
         }
         else {
@@ -445,7 +445,7 @@ internal sealed class CameraController: IBatchControl, IFlightController, IViewp
     void IFlightController.SetPath(IReadOnlyList<Position> route, int startIndex, bool loop, double speed) {
         // Route positions arrive in world units and are converted to scene points before the
         // tracker gets them.
-        List<Position> sceneRoute = route.Select(f => new Position(_converter.ToScenePoint(f.Location), f.Rotation)).ToList();
+        List<Position> sceneRoute = route.Select(f => new Position(_converter.Convert(f.Location), f.Rotation)).ToList();
         _flyPattern = new RouteTracker(_seriesCombiner, sceneRoute, loop, startIndex, new Func<Quaternion, Quaternion, double, Quaternion>(_mapController.Slerp));
         _patternSpeed = speed;
         _isFlying = true;
@@ -532,8 +532,8 @@ internal sealed class CameraController: IBatchControl, IFlightController, IViewp
         Color2 orthographicCamera = _camera as Color2;
         if (orthographicCamera != null) {
             Vector2D size = orthographicCamera.GetViewSize();
-            double width = _converter.ToWorldDistance(size.GetX());
-            double height = _converter.ToWorldDistance(size.GetY());
+            double width = _converter.ToFloatZ(size.GetX());
+            double height = _converter.ToFloatZ(size.GetY());
             extent = new Vector2D(width, height);
         }
         return extent;
@@ -560,13 +560,13 @@ internal sealed class CameraController: IBatchControl, IFlightController, IViewp
     }
 
     private void MoveTo(Vector32 location) {
-        Vector32 sceneLocation = _converter.ToScenePoint(location);
+        Vector32 sceneLocation = _converter.Convert(location);
         SetTargetLocation(sceneLocation);
         // For the orthographic camera the requested height becomes a view height above the
         // terrain, at least 0.1 scene units, because its own Z stays fixed.
         if (_camera is Color2) {
             double groundHeight = _heightSource.ComputeValue(GeometryHelper.ToPoint2D(location));
-            double sceneGroundHeight = _converter.ToSceneDistance(groundHeight);
+            double sceneGroundHeight = _converter.ToFloatX(groundHeight);
             double viewHeight = Math.Max(0.1, sceneLocation.Z - sceneGroundHeight);
             _targetViewHeight = (float)viewHeight;
         }
@@ -590,7 +590,7 @@ internal sealed class CameraController: IBatchControl, IFlightController, IViewp
             || _inputState.Intersects(InputAction.MoveDown)
             || _inputState.Intersects(InputAction.ZoomIn)
             || _inputState.Intersects(InputAction.ZoomOut)
-            || _inputState.GetWheelDelta() != 0;
+            || _inputState.GetLevel() != 0;
     }
 
     private void ResetFlags() {
@@ -600,7 +600,7 @@ internal sealed class CameraController: IBatchControl, IFlightController, IViewp
 
     private void HandlePan() {
         Point2D pointer = _inputState.GetOrigin();
-        Vector32 pointerLocation = _selectionState.GetPointerLocation();
+        Vector32 pointerLocation = _selectionState.GetCurrentItem();
         // Keyboard panning needs the keys enabled and the modifier up, because the modifier turns
         // the same keys into rotation.
         bool keyboardPan = _keysEnabled && (!_inputState.Intersects(InputAction.Modifier) && (_inputState.Intersects(InputAction.MoveUp) || _inputState.Intersects(InputAction.MoveLeft) || _inputState.Intersects(InputAction.MoveRight) || _inputState.Intersects(InputAction.MoveDown)));
@@ -665,7 +665,7 @@ internal sealed class CameraController: IBatchControl, IFlightController, IViewp
                     height = orthographicCamera.GetViewHeight();
                 }
                 else {
-                    double floor = _converter.ToSceneDistance(_boundsProvider.GetMinX());
+                    double floor = _converter.ToFloatX(_boundsProvider.GetMinX());
                     height = Math.Abs(location.Z - floor);
                 }
                 // Each key step moves 1 percent of the height above the floor, or of the view
@@ -675,7 +675,7 @@ internal sealed class CameraController: IBatchControl, IFlightController, IViewp
                 Vector33 down = VectorExtensions2.Scale(up, -1d);
                 Vector33 side = VectorExtensions2.Cross(up, Direction3D.UnitZ());
                 Vector33 otherSide = VectorExtensions2.Scale(side, -1d);
-                Vector33 offset = Vector33.Zero();
+                Vector33 offset = Vector33.Zero;
                 if (_inputState.Intersects(InputAction.MoveLeft))
                     offset += VectorExtensions2.Scale(down, step);
                 if (_inputState.Intersects(InputAction.MoveUp))
@@ -748,7 +748,7 @@ internal sealed class CameraController: IBatchControl, IFlightController, IViewp
     }
 
     private Vector32? HandleRotation() {
-        Vector32 pointerLocation = _selectionState.GetPointerLocation();
+        Vector32 pointerLocation = _selectionState.GetCurrentItem();
         if (_inputState.Intersects(InputAction.Rotate) || _inputState.Intersects(InputAction.RotateAlternative)) {
             // When a drag starts, the fling stops and the pivot is fixed at the point under the
             // pointer, which is marked for the whole drag.
@@ -828,7 +828,7 @@ internal sealed class CameraController: IBatchControl, IFlightController, IViewp
     }
 
     private void HandleZoom() {
-        int steps = _inputState.GetWheelDelta();
+        int steps = _inputState.GetLevel();
         bool fromKeys = false;
         if (_inputState.Intersects(InputAction.ZoomIn)) {
             steps++;
@@ -871,7 +871,7 @@ internal sealed class CameraController: IBatchControl, IFlightController, IViewp
             _velocity = new Vector33(0d, 0d, 0d);
             if (IsMode2D()) {
                 if (_selectionState.GetOriginPoint().HasValue)
-                    ZoomOrthographic(_selectionState.GetPointerScreenPosition(), steps > 0);
+                    ZoomOrthographic(_selectionState.GetCursorPosition(), steps > 0);
                 return;
             }
             Vector32 location = _camera.GetLocation();
@@ -906,7 +906,7 @@ internal sealed class CameraController: IBatchControl, IFlightController, IViewp
         if (!selected.HasValue)
             return;
         if (IsMode2D()) {
-            ZoomOrthographic(_selectionState.GetPointerScreenPosition(), true);
+            ZoomOrthographic(_selectionState.GetCursorPosition(), true);
             return;
         }
         Vector32 location = _camera.GetLocation();
@@ -1021,7 +1021,7 @@ internal sealed class CameraController: IBatchControl, IFlightController, IViewp
         // The velocity is per unit of the per-tick factor and is never reduced here, so a fling
         // keeps moving until input, a target or a flight clears it.
         Vector33 offset = VectorExtensions2.Scale(_velocity, _inputState.GetZoom());
-        if (offset != Vector33.Zero()) {
+        if (offset != Vector33.Zero) {
             Vector32 location = Clamp(_camera.GetLocation() + offset);
             _mapController.SetCameraLocation(_camera, location);
         }
@@ -1060,9 +1060,9 @@ internal sealed class CameraController: IBatchControl, IFlightController, IViewp
     }
 
     private double GetTopViewHeight() {
-        double maximumZ = _boundsProvider.GetMaxZ();
+        double maximumZ = _boundsProvider.GetCellSize();
         // 0.1 scene units above the highest bounds point keeps the top-down camera above all
         // content.
-        return _converter.ToSceneDistance(maximumZ) + 0.1;
+        return _converter.ToFloatX(maximumZ) + 0.1;
     }
 }

@@ -75,7 +75,7 @@ internal sealed class CoordinateEventHandler : ItemVisitor2
     {
         // The grid is disposed once its bounds are read; the horizontal system is given an
         // ellipsoidal height and the weight is narrowed to float.
-        using (IElevationGrid grid = coordinateSystemFactory.CreateCoordinateSystem(item.GetFilePath(), CoordinateSystemFacade.WithEllipsoidalHeight(horizontalCoordinateSystem), (float)item.GetWeight()))
+        using (IElevationGrid grid = coordinateSystemFactory.CreateCoordinateSystem(item.GetValidatedFileText(), CoordinateSystemFacade.WithEllipsoidalHeight(horizontalCoordinateSystem), (float)item.GetWeight()))
         {
             flightController.SetOptions(grid.GetBounds());
         }
@@ -83,7 +83,7 @@ internal sealed class CoordinateEventHandler : ItemVisitor2
 
     public override void Visit(IColorLayer layer)
     {
-        using (IRasterSource source = coordinateSystemFactory.CreateCompoundCoordinateSystem(layer.GetFilePath(), horizontalCoordinateSystem))
+        using (IRasterSource source = coordinateSystemFactory.CreateCompoundCoordinateSystem(layer.GetValidatedFileText(), horizontalCoordinateSystem))
         {
             Rectangle2 bounds = source.GetValue(string.Empty);
             // A raster gives only a horizontal extent, so the vertical range falls back to the
@@ -142,7 +142,7 @@ internal sealed class CoordinateEventHandler : ItemVisitor2
 
     public override void Visit(IStyledLayer layer)
     {
-        Rectangle2 bounds = GeometryExtensions.BoundsOf(GeometryExtensions4.ToVertexList(layer.GetLayerKind()));
+        Rectangle2 bounds = GeometryExtensions.BoundsOf(layer.GetLayerKind());
         flightController.SetOptions(ToEnvelope(bounds));
     }
 

@@ -23,23 +23,23 @@ internal sealed class DistanceFilter : IValueResolver
         var (nearest, distance) = GeometryExtensions4.FindNearestPoint(adapter.GetPresenter(), point);
         // Distance is converted before the comparison, so distance and tolerance must be in the
         // same units.
-        distance = converter.Convert(distance);
-        double tolerance = adapter.GetContext().GetTolerance();
+        distance = converter.ToFloatY(distance);
+        double tolerance = adapter.GetContext().GetY();
         // A zoom-scaled tolerance is multiplied by the focus scale; for example tolerance 4 at
         // scale 2.5 accepts distances up to 10.
-        if (adapter.GetContext().ScalesWithZoom())
+        if (adapter.GetContext().IsSizeScaled)
         {
-            IPoint focus = mapController.GetFocus();
+            IPoint focus = mapController.GetViewpoint();
             var color = focus as Color2;
             double scale;
             if (color != null)
             {
-                scale = color.GetScale();
+                scale = color.GetUnitsPerPixel();
             }
             else
             {
                 // A focus that is not a Color2 supplies its position's Z as the scale.
-                scale = focus.GetPosition().Z;
+                scale = focus.GetPosition().Location.Z;
             }
             tolerance *= scale;
         }

@@ -49,6 +49,7 @@ internal interface IRenderable
     float GetY();
     bool IsSelected();
     ReadOnlyFrameList GetBounds();
+    bool IsSizeScaled { get; }
 }
 
 internal interface IRasterSource : IPropertyBag, IDisposable

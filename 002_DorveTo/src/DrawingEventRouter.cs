@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using DorveTo.Core.Common.Domain.Material;
 
 internal sealed partial class DrawingEventRouter
@@ -58,7 +59,7 @@ internal sealed partial class DrawingEventRouter
                     {
                         continue;
                     }
-                    _styleWriter.InvalidateLayer(feature, record.GetKey());
+                    _styleWriter.SetParentLayerId(feature, record.GetKey());
                 }
             }
         }
@@ -117,6 +118,38 @@ internal sealed partial class DrawingEventRouter
                 }
             }
         }
+    }
+    /// <summary>
+    /// Every volume feature of the project, in all terrain states.
+    /// </summary>
+    private IList<HighlightFeature> GetFeatures()
+    {
+        return _collectionQuery.GetAllItems().OfType<HighlightFeature>().ToList();
+    }
+    /// <summary>
+    /// Redraws the stockpiles that are drawn in the given material's colour; no index (the default
+    /// material's colour or state changed) redraws them all.
+    /// </summary>
+    private void RefreshFeatures(int? materialIndex)
+    {
+        foreach (LayerNode node in _collectionQuery.GetAllItems().OfType<LayerNode>())
+        {
+            if (!materialIndex.HasValue || node.GetOptionalIndex() == materialIndex)
+            {
+                _mapLayerUpdater.ApplyFilter(node);
+            }
+        }
+    }
+    private void OnVisibilityChanged()
+    {
+        RefreshFeatures(default(int?));
+    }
+    /// <summary>
+    /// Switching the shown terrain state redraws the stockpiles with the materials as they are now.
+    /// </summary>
+    private void UpdateRange(int previousIndex, int currentIndex)
+    {
+        RefreshFeatures(default(int?));
     }
     private void OnItemChanged(Tuple<Rectangle2, int> change)
     {

@@ -134,9 +134,9 @@ sealed class FeatureTarget : ISelectionState, IGeometryEditor {
   /// outer space.
   /// </summary>
   Vector32 ISelectionState.FindSelectedItem (Point2D p) {
-    Point2D worldPoint = _converter.ToWorld (p);
+    Point2D worldPoint = _converter.Convert (p);
     Vector32 resolved = _converterResolver.Resolve (worldPoint);
-    return _converter.FromWorld (resolved);
+    return _converter.ConvertBack (resolved);
   }
 
   void ISelectionState.SetSelectionEnabled (bool enabled) {
@@ -417,7 +417,7 @@ sealed class FeatureTarget : ISelectionState, IGeometryEditor {
     HashSet<IFlagProvider2> selected = new HashSet<IFlagProvider2> ();
     TetraFacets frustum = viewpoint.GetFrustum (rect);
     // If the rectangle yields no frustum, the selection is empty rather than null.
-    TetraFacets worldFrustum = frustum == null ? null : _converter.ToWorldFacets (frustum);
+    TetraFacets worldFrustum = frustum == null ? null : _converter.ConvertFacets (frustum);
     if (worldFrustum != null) {
       foreach (RenderRect cell in _cells.GetPending ()) {
         CollectSelected (worldFrustum, cell, selected);
@@ -656,7 +656,7 @@ sealed class FeatureTarget : ISelectionState, IGeometryEditor {
     }
 
     Vector2D viewSize = camera.GetViewSize ();
-    double scaleFactor = _converter.ToWorldLength (viewSize.GetX () * 0.5) * 2f;
+    double scaleFactor = _converter.ToFloatZ (viewSize.GetX () * 0.5) * 2f;
     return (a, b) => b * scaleFactor;
   }
 
@@ -753,7 +753,7 @@ sealed class FeatureTarget : ISelectionState, IGeometryEditor {
         // Hidden points still snap while highlighted. Boundaries follow the same rule, while areas
         // must be visible.
         if (source.GetSource ().IsVisible || source.GetSource ().IsHighlighted ()) {
-          float tolerance = source.GetSource ().GetSnapRadius ();
+          float tolerance = source.GetSource ().GetScale ();
           TimedSample? snap = PointSnapper.FindSnapTarget (point, target, tolerance, scale);
           if (snap.HasValue) {
             results.Add (new Tuple<TimedSample, IFlagProvider2> (snap.Value, source));

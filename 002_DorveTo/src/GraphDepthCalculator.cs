@@ -15,9 +15,9 @@ sealed partial class GraphDepthCalculator : IStatisticsProvider
         int count = 0;
         foreach (var layer in GetColorLayers())
         {
-            if (layer.GetIndex() >= count)
+            if (layer.GetReadOrder() >= count)
             {
-                count = layer.GetIndex() + 1;
+                count = layer.GetReadOrder() + 1;
             }
         }
         return count;
@@ -28,9 +28,9 @@ sealed partial class GraphDepthCalculator : IStatisticsProvider
         int count = 0;
         foreach (var item in GetCompositeItems())
         {
-            if (item.GetIndex() >= count)
+            if (item.GetReadOrder() >= count)
             {
-                count = item.GetIndex() + 1;
+                count = item.GetReadOrder() + 1;
             }
         }
         return count;
@@ -41,9 +41,9 @@ sealed partial class GraphDepthCalculator : IStatisticsProvider
         int count = 0;
         foreach (var attachable in GetAttachables())
         {
-            if (attachable.GetIndex() >= count)
+            if (attachable.GetReadOrder() >= count)
             {
-                count = attachable.GetIndex() + 1;
+                count = attachable.GetReadOrder() + 1;
             }
         }
         return count;
@@ -118,7 +118,26 @@ sealed partial class GraphDepthCalculator : IStatisticsProvider
             }
         }
 
-        return dict.Where(i => i.Key != i.Value.GetIndex()).ToDictionary(i => i.Value, i => i.Key);
+        return dict.Where(i => i.Key != i.Value.GetReadOrder()).ToDictionary(i => i.Value, i => i.Key);
+    }
+
+    /// <summary>
+    /// The shown terrain state's layers of each kind (with the pinned ones), whose read orders the
+    /// counts and moves work on.
+    /// </summary>
+    private List<IColorLayer> GetColorLayers()
+    {
+        return collectionQuery.GetItemsOrDefault(null).OfType<IColorLayer>().ToList();
+    }
+
+    private List<ICompositeItem> GetCompositeItems()
+    {
+        return collectionQuery.GetItemsOrDefault(null).OfType<ICompositeItem>().ToList();
+    }
+
+    private List<IAttachable2> GetAttachables()
+    {
+        return collectionQuery.GetItemsOrDefault(null).OfType<IAttachable2>().ToList();
     }
 
     private static IDictionary<int, IDocumentPart> RepatriateToEndOfStations(List<IDocumentPart> allStations)

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using DorveTo.Core.Engine.Domain.Navigation;
 
@@ -67,11 +69,11 @@ internal sealed partial class HomePositionController : IPlaybackController
     }
 
     /// <summary>
-    /// Heading and the locked flag are passed straight on to the view update.
+    /// Speed and the loop flag are passed straight on to the fly-through.
     /// </summary>
-    System.Threading.Tasks.Task IPlaybackController.SeekAsync(double heading, bool locked)
+    System.Threading.Tasks.Task IPlaybackController.SeekAsync(double speed, bool loop)
     {
-        return UpdateViewAsync(heading, locked);
+        return UpdateViewAsync(speed, loop);
     }
 
     System.Threading.Tasks.Task IPlaybackController.SetVolumeAsync(double speed)
@@ -150,6 +152,25 @@ internal sealed partial class HomePositionController : IPlaybackController
         string b = _projectItemNamer.GetTypeName(DorveTo.Core.Common.Domain.Project.ProjectItemType.Position);
         int? c = _projectItemNamer.GetTypeOrder(DorveTo.Core.Common.Domain.Project.ProjectItemType.Position);
         _itemFactory.CreatePositionLabel(b, c, _listSelection.GetSelectedCount(), _eventStreamProvider.GetIndex(), a);
+        return System.Threading.Tasks.Task.CompletedTask;
+    }
+
+    /// <summary>
+    /// Flies the camera through the stored positions in their numbered order, starting at the
+    /// selected position (the first when none is selected). Speed is converted to feet as in
+    /// SetSpeedAsync; the flight runs in the 3D view. With no stored position nothing happens.
+    /// </summary>
+    private System.Threading.Tasks.Task UpdateViewAsync(double speed, bool loop)
+    {
+        List<PositionItem> items = _collectionQuery.GetItemsOrDefault<PositionItem>(null).OrderBy(item => item.GetOrder() ?? int.MaxValue).ToList();
+        if (items.Count == 0)
+        {
+            return System.Threading.Tasks.Task.CompletedTask;
+        }
+
+        int startIndex = Math.Max(0, items.FindIndex(item => _itemCollection.ContainsBaseItem(item)));
+        _viewportService.SetViewportMode(DorveTo.Core.Common.Domain.ViewportMode.ViewportMode.Mode3D);
+        _flightController.SetPath(items.Select(item => item.Position).ToList(), startIndex, loop, _unitSettings.ToFeet(speed));
         return System.Threading.Tasks.Task.CompletedTask;
     }
 

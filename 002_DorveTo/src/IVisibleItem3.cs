@@ -13,4 +13,6 @@ internal interface IVisibleItem3
 	/// Takes no arguments, so it tests against state the implementer holds.
 	/// </summary>
 	bool Contains();
+
+	bool IsHighlighted();
 }

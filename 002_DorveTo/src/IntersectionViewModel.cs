@@ -49,7 +49,7 @@ internal sealed class IntersectionViewModel : IProgressReporter2 {
         itemCollection.GetItemChanges().Subscribe(nodes => {
             var selectedItem = nodes.Select(node => node.SelectedItem).OfType<AreaResult>().FirstOrDefault();
             if (selectedItem != null) {
-                var distance = this.unitSettings.ToMillimeters(selectedItem.GetHeight());
+                var distance = this.unitSettings.ToMillimeters(selectedItem.GetWaterLevel());
                 progressSubject.OnNext(distance);
             }
         });
@@ -88,12 +88,12 @@ internal sealed class IntersectionViewModel : IProgressReporter2 {
         IList<IStrokeStyleProvider> boundaries = dataProvider.GetPoints().ToList();
         // With no boundaries, the user is told the prerequisite is missing and nothing is created.
         if (!boundaries.Any()) {
-            await asyncNameChecker.ShowMissingPrerequisiteAsync(TriangulationResources.TriangulationWithinBoundaryOperationDescription);
+            await asyncNameChecker.CreateAsync(TriangulationResources.TriangulationWithinBoundaryOperationDescription);
             return;
         }
 
         var createdItems = new List<IPropertyProvider>();
-        using (observableList.BeginBatchUpdate()) {
+        using (observableList.DeferChanges()) {
             foreach (var boundary in boundaries) {
                 var outline = GeometryExtensions5.ToPolygon(boundary.GetStrokeStyle());
                 var maxZ = boundary.GetStrokeStyle().Max(a => a.Z);
@@ -106,19 +106,19 @@ internal sealed class IntersectionViewModel : IProgressReporter2 {
             }
             // All new areas are added in a single call inside the batch, so observers see one
             // update.
-            itemCollection.AddItems(createdItems);
+            itemCollection.AddRange(createdItems);
         }
     }
 
     Task ApplyDistance(double distance) {
-        var triangles = dataProvider.GetAreaResults().ToList();
+        var triangles = dataProvider.GetAreas().ToList();
         if (!triangles.Any())
             return Task.CompletedTask;
 
         // The incoming value is converted to metres before it is written to every area result;
         // when there are none, nothing happens.
         var rl = unitSettings.ToMeters(distance);
-        using (observableList.BeginBatchUpdate()) {
+        using (observableList.DeferChanges()) {
             foreach (var tri in triangles) {
                 styleWriter.SetDimensionOffset(tri, rl);
             }
@@ -130,11 +130,11 @@ internal sealed class IntersectionViewModel : IProgressReporter2 {
         if (!await inputModeGuard.CanEnterMode(InputMode.Default))
             return;
 
-        var triangles = dataProvider.GetAreaResults().ToList();
+        var triangles = dataProvider.GetAreas().ToList();
         if (!triangles.Any())
             return;
 
-        using (observableList.BeginBatchUpdate()) {
+        using (observableList.DeferChanges()) {
             try {
                 using (var rc = await progressDialogService.LoadAdditionalContent(StringResources.CalculatingIntersectionDots, StringResources.CancelingDots)) {
                     // Each area gets an equal share of the progress range. With 4 areas the share
@@ -162,7 +162,7 @@ internal sealed class IntersectionViewModel : IProgressReporter2 {
                             Task ProgressAdapter(double rlp) {
                                 return rc.OnStartAsync()(seedOffset2 + rlp * seedOffset);
                             }
-                            var (hex, msg) = await ContourBuilder2.LoadTilesAsync((float)triangle.GetHeight(), resultSpacing, triangle.GetOutline(), source, ProgressAdapter);
+                            var (hex, msg) = await ContourBuilder2.LoadTilesAsync((float)triangle.GetWaterLevel(), resultSpacing, triangle.GetClipPolygon(), source, ProgressAdapter);
                             // The offset passed to both delayed operations is 70 percent of the
                             // final spacing, for example 0.35 when the spacing is 0.5.
                             var resultOffset = resultSpacing * 0.7;
@@ -170,12 +170,12 @@ internal sealed class IntersectionViewModel : IProgressReporter2 {
                                 var kvp = DelayedOperations.RunWithDelay(contour, resultOffset, null);
                                 // Every point is given the area's height, so each generated ring
                                 // lies flat at that level.
-                                var hf = GeometryExtensions5.BuildRing(kvp.Select(a => new Vector32(a.X, a.Y, triangle.GetHeight())));
+                                var hf = GeometryExtensions5.BuildRing(kvp.Select(a => new Vector32(a.X, a.Y, triangle.GetWaterLevel())));
                                 converterFactory.CreateFromMde(hf);
                             }
                             foreach (var line in msg) {
                                 var kp = DelayedOperations.ExecuteWithDelay(line, resultOffset, null);
-                                var ag = GeometryExtensions4.MakeValidRing(kp.Select(a => new Vector32(a.X, a.Y, triangle.GetHeight())));
+                                var ag = GeometryExtensions4.MakeValidRing(kp.Select(a => new Vector32(a.X, a.Y, triangle.GetWaterLevel())));
                                 converterFactory.CreateFromHpu(ag);
                             }
                             var elapsedTs = DateTime.UtcNow - stopwatch;
@@ -206,7 +206,7 @@ internal sealed class IntersectionViewModel : IProgressReporter2 {
 
         var ocs = GeometryExtensions5.ToPolygon(outMangers[0].GetStrokeStyle());
 
-        using (observableList.BeginBatchUpdate()) {
+        using (observableList.DeferChanges()) {
             foreach (var triangle in triangles) {
                 styleWriter.SetAnchorPoint(triangle, ocs);
             }

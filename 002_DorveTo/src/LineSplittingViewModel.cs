@@ -296,7 +296,7 @@ internal sealed class LineSplittingViewModel : SurveyMapViewModelBase
         IReadOnlyList<ISelectableItem> selection = selectionState.GetSelectedList();
 
         IEnumerable<IPlottedItem> selectedMarkers = selection
-            .Select(item => item.ymn())
+            .Select(item => item.GetStore())
             .OfType<IPlottedItem>();
 
         // The end vertices of an open line are excluded, since splitting there would leave a piece
@@ -345,16 +345,16 @@ internal sealed class LineSplittingViewModel : SurveyMapViewModelBase
 
             foreach (ISelectableItem item in current)
             {
-                if (item.ymn() == outline)
+                if (item.GetStore() == outline)
                 {
                     // A click on the outline counts as a split point only if it landed on the line
                     // itself.
-                    if (item.ymp() != ColorScheme.Line)
+                    if (item.GetValidator() != ColorScheme.Line)
                     {
                         break;
                     }
 
-                    splitPosition = item.ymo();
+                    splitPosition = item.GetConverter();
                     break;
                 }
             }
@@ -374,10 +374,10 @@ internal sealed class LineSplittingViewModel : SurveyMapViewModelBase
             if (posToUse.HasValue)
             {
                 splitMarker = drawingFactory.CreatePoint(posToUse.Value,
-                    true, highlightColor, ColorValue.CrossHair,
+                    true, highlightColor, ColorValue.Crosshair,
                     PointSymbolSize.Normal, true);
 
-                drawingLayer.__nc07c541d4b421412910e0295(splitMarker, true);
+                drawingLayer.SetLocked(splitMarker, true);
             }
         }
         else
@@ -503,17 +503,17 @@ internal sealed class LineSplittingViewModel : SurveyMapViewModelBase
             {
                 // Creating the new item, selecting it and deleting the original are grouped in one
                 // tracked change scope.
-                using (changeTracker.__n793d75a7f3132a982eb5fe75())
+                using (changeTracker.DeferChanges())
                 {
                     var original = (IStrokeStyleProvider)lineToSplit;
 
                     IStyledItem line = itemFactory.CreateLineStyle(original.GetName(), original.GetOrder(),
-                        original.__n18ccebc9dcbd93aa5d97481c(), original.GetHeight(), original.IsVisible,
+                        original.GetLayerId(), original.GetHeight(), original.IsVisible,
                         splitLine, original.Width, original.GetStrokeColor(), original.IsActive(),
-                        original.GetFontColor(), original.__ncfade887abb149c9807fd5cc());
+                        original.GetFontColor(), original.GetAnnotationSize());
 
                     lineToSplit = line;
-                    itemCollection.__n76092912c064d34537e5dfde(new IPropertyProvider[] { lineToSplit });
+                    itemCollection.AddRange(new IPropertyProvider[] { lineToSplit });
                     entityVisitor.Remove(original);
                 }
             }
@@ -534,22 +534,22 @@ internal sealed class LineSplittingViewModel : SurveyMapViewModelBase
             {
                 var original = (IStyledItem)lineToSplit;
 
-                using (changeTracker.__n793d75a7f3132a982eb5fe75())
+                using (changeTracker.DeferChanges())
                 {
                     IStyledItem first = itemFactory.CreateLineStyle(original.GetName(), original.GetOrder(),
-                        original.__n18ccebc9dcbd93aa5d97481c(), original.GetHeight(), original.IsVisible,
+                        original.GetLayerId(), original.GetHeight(), original.IsVisible,
                         firstLine, original.Width, original.GetColor(), original.IsActive(),
-                        original.GetFontColor(), original.__ncfade887abb149c9807fd5cc());
+                        original.GetFontColor(), original.GetAnnotationSize());
 
                     // The second piece is created but not kept; from here the tool continues on
                     // the first piece only.
                     itemFactory.CreateLineStyle(original.GetName(), original.GetOrder(),
-                        original.__n18ccebc9dcbd93aa5d97481c(), original.GetHeight(), original.IsVisible,
+                        original.GetLayerId(), original.GetHeight(), original.IsVisible,
                         secondLine, original.Width, original.GetColor(), original.IsActive(),
-                        original.GetFontColor(), original.__ncfade887abb149c9807fd5cc());
+                        original.GetFontColor(), original.GetAnnotationSize());
 
                     lineToSplit = first;
-                    itemCollection.__n76092912c064d34537e5dfde(new IPropertyProvider[] { lineToSplit });
+                    itemCollection.AddRange(new IPropertyProvider[] { lineToSplit });
                     entityVisitor.Remove(original);
                 }
             }
@@ -590,12 +590,12 @@ internal sealed class LineSplittingViewModel : SurveyMapViewModelBase
         for (int index = 0; index < vertices.Count; index++)
         {
             IPlottedItem marker = drawingFactory.CreatePoint(vertices[index],
-                true, normalColor, ColorValue.CrossHair,
+                true, normalColor, ColorValue.Crosshair,
                 PointSymbolSize.Normal, true);
 
             vertexMarkers.Add(marker);
 
-            drawingLayer.__nc07c541d4b421412910e0295(marker, true);
+            drawingLayer.SetLocked(marker, true);
         }
 
         // Now add the outline of the line
@@ -611,7 +611,7 @@ internal sealed class LineSplittingViewModel : SurveyMapViewModelBase
             outline = drawingFactory.CreateLine(outlinePoints, true,
                 DorveTo.Core.Common.Toolkit.Color.Colors.Green, LineThickness.Normal, true);
 
-            drawingLayer.__nc07c541d4b421412910e0295(outline, true);
+            drawingLayer.SetLocked(outline, true);
         }
     }
 

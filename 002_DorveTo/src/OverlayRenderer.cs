@@ -106,7 +106,7 @@ internal sealed class OverlayRenderer : IGraticuleStyle, ExtentSource
 			// RedisplayAfter.
 			var visibility = value ? 0.5f : 1;
 			m_IsAxisVisible = value;
-			m_PaletteSettings.SetBaseOpacity(visibility);
+			m_PaletteSettings.SetScale(visibility);
 		}
 	}
 
@@ -228,7 +228,7 @@ internal sealed class OverlayRenderer : IGraticuleStyle, ExtentSource
 	void IGraticuleStyle.SetColorBands(IReadOnlyList<Tuple<Color, Angle>> value)
 	{
 		// Band angles are stored as degrees in float.
-		m_ColorBands = value.Select(x => new Tuple<Color, float>(x.Item1, (float) x.Item2.Degrees)).ToList();
+		m_ColorBands = value.Select(x => new Tuple<Color, float>(x.Item1, (float) x.Item2.ToDegrees())).ToList();
 
 		if (m_IsLegendVisible)
 		{
@@ -250,7 +250,7 @@ internal sealed class OverlayRenderer : IGraticuleStyle, ExtentSource
 	{
 		// Scale is the absolute product of the bounds scale X and the factor, so a negative axis
 		// scale still gives a positive spacing; for example X of -2 and a factor of 3 give 6.
-		var scale = Math.Abs(m_BoundsProvider.GetScaleVector().X*value);
+		var scale = Math.Abs(m_BoundsProvider.GetPatternC().X*value);
 		m_Scale = scale;
 
 		if (m_IsShadowEnabled)
@@ -313,16 +313,16 @@ internal sealed class OverlayRenderer : IGraticuleStyle, ExtentSource
 		{
 			var patternA = m_BoundsProvider.GetPatternA();
 			var patternB = m_BoundsProvider.GetPatternB();
-			var factor = m_BoundsProvider.GetScaleVector();
+			var factor = m_BoundsProvider.GetPatternC();
 			// The offset is the remainder of pattern A modulo one grid step of Scale times pattern
 			// B, times the scale vector; for example 25 % (2*10) = 5, times 0.5, gives 2.5.
 			var offsetX = patternA.X % (m_Scale*patternB.X)*factor.X;
 			var offsetY = patternA.Y % (m_Scale*patternB.Y)*factor.Y;
 
-			m_PaletteSettings.SetGraticule((float)m_Scale, (float)offsetX, (float)offsetY, m_GraticuleColor);
+			m_PaletteSettings.SetLighting((float)m_Scale, (float)offsetX, (float)offsetY, m_GraticuleColor);
 		}
 
-		m_PaletteSettings.SetLayerVisibility(m_IsOutlineVisible, m_IsLegendVisible, m_IsSnapEnabled, m_IsTickVisible,
+		m_PaletteSettings.SetOptions(m_IsOutlineVisible, m_IsLegendVisible, m_IsSnapEnabled, m_IsTickVisible,
 			m_IsGridVisible, m_IsLabelVisible, m_IsShadowEnabled);
 	}
 }

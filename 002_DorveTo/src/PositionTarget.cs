@@ -21,86 +21,86 @@ internal sealed class PositionTarget : EdgeColorizer
     void EdgeColorizer.SetMarkerPosition( IPlottedItem item, Vector32 position )
     {
         var marker = (SourceWrapper)item;
-        // Cached markers are bracketed by BeginEdit/EndEdit so that the position write and
-        // SetTarget count as one edit.
+        // Cached markers are taken out of the editor's snap index before the move and put back
+        // after it, so the index holds them at their new position.
         if( marker.GetIsCached() )
         {
-            _editor.BeginEdit( marker );
+            _editor.Remove( marker );
         }
 
-        Vector32 converted = _converter.ConvertPosition( position );
+        Vector32 converted = _converter.Convert( position );
         // The writer receives the converted position, while the marker keeps the unconverted
         // input.
-        _writer.WriteMarkerPosition( marker.GetSource(), converted );
+        _writer.SetPosition( marker.GetSource(), converted );
         marker.SetTarget( position );
 
         if( marker.GetIsCached() )
         {
-            _editor.EndEdit( marker );
+            _editor.Add( marker );
         }
     }
 
     void EdgeColorizer.SetMarkerColor( IPlottedItem item, Color color )
     {
         var marker = (SourceWrapper)item;
-        _writer.WriteMarkerColor( marker.GetSource(), color );
+        _writer.SetColor( marker.GetSource(), color );
     }
 
     void EdgeColorizer.SetMarkerColorValue( IPlottedItem item, ColorValue color )
     {
         var marker = (SourceWrapper)item;
-        _writer.WriteMarkerColorValue( marker.GetSource(), color );
+        _writer.SetColorValue( marker.GetSource(), color );
     }
 
     void EdgeColorizer.SetMarkerSize( IPlottedItem item, PointSymbolSize size )
     {
         var marker = (SourceWrapper)item;
-        _writer.WriteMarkerSize( marker.GetSource(), size );
+        _writer.SetSymbolSize( marker.GetSource(), size );
     }
 
     void EdgeColorizer.SetMarkerVisible( IPlottedItem item, bool visible )
     {
         var marker = (SourceWrapper)item;
-        _writer.WriteMarkerVisible( marker.GetSource(), visible );
+        _writer.SetVisible( marker.GetSource(), visible );
     }
 
     void EdgeColorizer.SetBoundaryPoints( IActiveSelectionView view, ItemList points )
     {
         var boundary = (BoundaryData)view;
-        ItemList converted = _converter.ConvertPoints( points );
-        // Locked selections get the same update wrapped in an edit bracket; unlocked ones are
-        // written directly.
+        ItemList converted = _converter.ConvertItems( points );
+        // Locked selections are taken out of the editor's index and put back around the same
+        // update; unlocked ones are written directly.
         if( boundary.IsSelectionLocked() )
         {
-            _editor.BeginEdit( boundary );
+            _editor.Remove( boundary );
             // The boundary stores the original points, and only the writer receives the converted
             // ones.
-            boundary.SetPoints( points );
-            _writer.WriteBoundaryPoints( boundary.GetShape(), converted );
-            _editor.EndEdit( boundary );
+            boundary.SetState( points );
+            _writer.SetPoints( boundary.GetInner(), converted );
+            _editor.Add( boundary );
             return;
         }
 
-        boundary.SetPoints( points );
-        _writer.WriteBoundaryPoints( boundary.GetShape(), converted );
+        boundary.SetState( points );
+        _writer.SetPoints( boundary.GetInner(), converted );
     }
 
     void EdgeColorizer.SetBoundaryColor( IActiveSelectionView view, Color color )
     {
         var boundary = (BoundaryData)view;
-        _writer.WriteBoundaryColor( boundary.GetShape(), color );
+        _writer.SetLineColor( boundary.GetInner(), color );
     }
 
     void EdgeColorizer.SetBoundaryThickness( IActiveSelectionView view, LineThickness thickness )
     {
         var boundary = (BoundaryData)view;
-        _writer.WriteBoundaryThickness( boundary.GetShape(), thickness );
+        _writer.SetLineThickness( boundary.GetInner(), thickness );
     }
 
     void EdgeColorizer.SetBoundaryVisible( IActiveSelectionView view, bool visible )
     {
         var boundary = (BoundaryData)view;
-        _writer.WriteBoundaryVisible( boundary.GetShape(), visible );
+        _writer.SetVisible( boundary.GetInner(), visible );
     }
 
     void EdgeColorizer.SetFrames( IVisibleElement element, ReadOnlyFrameList frames )
@@ -110,62 +110,62 @@ internal sealed class PositionTarget : EdgeColorizer
         // As with markers and boundaries, the adapter keeps the unconverted frames and the writer
         // gets the converted copy.
         adapter.SetPresenter( frames );
-        _writer.WriteFrames( adapter.GetContext(), converted );
+        _writer.SetFrames( adapter.GetContext(), converted );
     }
 
     void EdgeColorizer.SetFramesVisible( IVisibleElement element, bool visible )
     {
         var adapter = (VisibilityAdapter)element;
-        _writer.WriteFramesVisible( adapter.GetContext(), visible );
+        _writer.SetFilled( adapter.GetContext(), visible );
     }
 
     void EdgeColorizer.SetFramesColor( IVisibleElement element, Color color )
     {
         var adapter = (VisibilityAdapter)element;
-        _writer.WriteFramesColor( adapter.GetContext(), color );
+        _writer.SetFillColor( adapter.GetContext(), color );
     }
 
     void EdgeColorizer.SetItemVisible( IVisibleColorItem item, bool visible )
     {
         var wrapper = (ItemWrapper)item;
-        _writer.WriteItemVisible( wrapper.GetItem(), visible );
+        _writer.SetHighlighted( wrapper.GetItem(), visible );
     }
 
     public void SetLayerVisible( ILayerStyle style, bool visible )
     {
         var drawable = (AreaDrawable)style;
-        _writer.WriteLayerVisible( drawable.GetShape(), visible );
+        _writer.SetColored( drawable.GetDrawable(), visible );
     }
 
     void EdgeColorizer.SetLabelText( ChildItem item, string text )
     {
         var label = (TextBoxWrapper)item;
-        _writer.WriteLabelText( label.GetTextSource(), text );
+        _writer.SetText( label.GetTextSource(), text );
     }
 
     void EdgeColorizer.SetLabelPosition( ChildItem item, Vector32 position )
     {
         var label = (TextBoxWrapper)item;
         // Labels store nothing locally; only the converted position is written.
-        Vector32 converted = _converter.ConvertPosition( position );
-        _writer.WriteLabelPosition( label.GetTextSource(), converted );
+        Vector32 converted = _converter.Convert( position );
+        _writer.SetTextPosition( label.GetTextSource(), converted );
     }
 
     void EdgeColorizer.SetLabelVisible( ChildItem item, bool visible )
     {
         var label = (TextBoxWrapper)item;
-        _writer.WriteLabelVisible( label.GetTextSource(), visible );
+        _writer.SetBold( label.GetTextSource(), visible );
     }
 
     void EdgeColorizer.SetLabelColor( ChildItem item, Color color )
     {
         var label = (TextBoxWrapper)item;
-        _writer.WriteLabelColor( label.GetTextSource(), color );
+        _writer.SetTextColor( label.GetTextSource(), color );
     }
 
     void EdgeColorizer.SetLabelSize( ChildItem item, TextSize size )
     {
         var label = (TextBoxWrapper)item;
-        _writer.WriteLabelSize( label.GetTextSource(), size );
+        _writer.SetTextSize( label.GetTextSource(), size );
     }
 }

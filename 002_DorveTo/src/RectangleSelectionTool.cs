@@ -128,7 +128,7 @@ internal sealed class RectangleSelectionTool : IToggleSetting
             }
             else
             {
-                _styleWriter.MoveRectangle(
+                _styleWriter.SetDimension(
                     _gizmo,
                     new Point2D(rectangle.GetMinX(), rectangle.GetMinY()),
                     new Point2D(rectangle.GetMaxX(), rectangle.GetMaxY()));
@@ -147,7 +147,7 @@ internal sealed class RectangleSelectionTool : IToggleSetting
     /// </summary>
     private Point2D GetClampedPointerPosition()
     {
-        Point2D position = _camera.GetPointerPosition();
+        Point2D position = _camera.GetOrigin();
         double x = Math.Min(1d, Math.Max(0d, position.X));
         double y = Math.Min(1d, Math.Max(0d, position.Y));
         return new Point2D(x, y);

@@ -46,9 +46,9 @@ internal sealed class WaterDrawingTool : SurveyMapViewModelBase
         // threshold and the label.
         GetItemIdChanges().Subscribe(UpdateLabel);
 
-        // Redraws the water item whenever the surface filtering flag changes, whatever its new
-        // value.
-        IObservableSubscription filteringSubscription = new ObservableSubscription<ObservableBoolean>(serviceLocator.GetConverter().IsSurfaceFilteringEnabled(), enabled => DrawSurfaceFilter());
+        // Draws the water item at the cursor on each pick from the map, as the level tool captures
+        // its level.
+        IObservableSubscription filteringSubscription = new ObservableSubscription<ObservableBoolean>(serviceLocator.GetConverter().FailedStream(), enabled => DrawSurfaceFilter());
 
         subscriptions.Add(filteringSubscription);
     }
