@@ -4,4 +4,14 @@
 internal interface IOrderResolver
 {
     int GetOrder(IPropertyProvider item);
+
+    /// <summary>
+    /// The number that the next new item takes.
+    /// </summary>
+    int NextOrder();
+
+    /// <summary>
+    /// Gives the item this number again (an undone removal, or a new item under NextOrder).
+    /// </summary>
+    void SetOrder(IPropertyProvider item, int order);
 }

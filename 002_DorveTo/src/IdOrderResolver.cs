@@ -18,6 +18,21 @@ internal sealed class IdOrderResolver : IOrderResolver, IIdConverter
         return this.ToId(item);
     }
 
+    int IOrderResolver.NextOrder()
+    {
+        return this.nextId;
+    }
+
+    void IOrderResolver.SetOrder(IPropertyProvider item, int order)
+    {
+        if (this.idsByItem.TryGetValue(item, out var old))
+            this.itemsById.Remove(old);
+        this.idsByItem[item] = order;
+        this.itemsById[order] = item;
+        if (order >= this.nextId)
+            this.nextId = order + 1;
+    }
+
     int IIdConverter.ToId(IPropertyProvider item)
     {
         return this.ToId(item);

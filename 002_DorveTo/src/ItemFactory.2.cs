@@ -15,15 +15,15 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
     {
         // Text size can apply to many kinds of items, so a visitor performs the update. The change
         // is registered only if the visitor reports that something differed.
-        var state = new TextSizeChangeState { Owner = this, Target = item };
+        var state = new TextSizeChangeState { Owner = this, Source = item };
         var visitor = new TextSizeVisitor(drawingContext, textSize);
         item.Accept(visitor);
         state.TextSize = visitor.GetCurrentTextSize();
         if (visitor.IsChanged())
         {
-            ankk.RegisterChange((IPropertyProvider)item, PropertyType.AnnotationSize);
+            undoManager.PropertyEdited((IPropertyProvider)item, PropertyType.AnnotationSize);
         }
-        ankc.Flush();
+        flushable.Flush();
         return state.BuildTextSizeDelegate;
     }
 
@@ -32,8 +32,8 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         var state = new GroupItemCommand { Owner = this, Item = item, OldLocation = item.GetLocation() };
         item.SetLocation(location);
         drawingContext.SetMarkerPosition(item.GetContext(), location);
-        ankk.RegisterChange(item, PropertyType.Location);
-        ankc.Flush();
+        undoManager.PropertyEdited(item, PropertyType.Location);
+        flushable.Flush();
         return state.CreateDelegate;
     }
 
@@ -42,19 +42,19 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         var state = new ForegroundColorClosure { Owner = this, Source = item, Color = item.GetSymbolColor() };
         item.SetSymbolColor(color);
         drawingContext.SetMarkerColor(item.GetContext(), color);
-        ankk.RegisterChange(item, PropertyType.SymbolColor);
-        ankc.Flush();
+        undoManager.PropertyEdited(item, PropertyType.SymbolColor);
+        flushable.Flush();
         return state.BuildForegroundColorDelegate;
     }
 
     private Func<Func<object>> ApplySymbolShape(PointSymbolItem item, PointSymbolShape shape)
     {
-        var state = new PointShapeClosure { Owner = this, Source = item, Shape = item.GetSymbolShape() };
+        var state = new PointShapeClosure { Owner = this, Symbol = item, Shape = item.GetSymbolShape() };
         item.SetSymbolShape(shape);
         ColorValue shapeValue = PointSymbolConverter.ConvertShape(shape);
         drawingContext.SetMarkerColorValue(item.GetContext(), shapeValue);
-        ankk.RegisterChange(item, PropertyType.SymbolShape);
-        ankc.Flush();
+        undoManager.PropertyEdited(item, PropertyType.SymbolShape);
+        flushable.Flush();
         return state.BuildShapeDelegate;
     }
 
@@ -63,8 +63,8 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         var state = new PointSizeClosure { Owner = this, Source = item, PointSize = item.GetSymbolSize() };
         item.SetSymbolSize(size);
         drawingContext.SetMarkerSize(item.GetContext(), size);
-        ankk.RegisterChange(item, PropertyType.SymbolSize);
-        ankc.Flush();
+        undoManager.PropertyEdited(item, PropertyType.SymbolSize);
+        flushable.Flush();
         return state.BuildPointSizeDelegate;
     }
 
@@ -72,8 +72,8 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
     {
         var state = new ElevationAnnotationChangeState { Owner = this, Group = item, Visible = visible };
         item.SetShowElevationAnnotation(visible);
-        ankk.RegisterChange(item, PropertyType.ShowElevationAnnotation);
-        ankc.Flush();
+        undoManager.PropertyEdited(item, PropertyType.ShowElevationAnnotation);
+        flushable.Flush();
         return state.CreateDelegate;
     }
 
@@ -81,17 +81,17 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
     {
         var state = new GroupHiddenCommand { Owner = this, Group = item, Visible = visible };
         item.SetShowXyAnnotation(visible);
-        ankk.RegisterChange(item, PropertyType.ShowXyAnnotation);
-        ankc.Flush();
+        undoManager.PropertyEdited(item, PropertyType.ShowXyAnnotation);
+        flushable.Flush();
         return state.CreateDelegate;
     }
 
     private Func<Func<object>> SetMultipoints(BorderElement element, IEnumerable<Vector32> points)
     {
         var state = new LayerItemsCommand { Owner = this, Element = element, Points = points };
-        ankg.AddFeatures(element, points);
-        ankk.RegisterChange(element, PropertyType.Multipoints);
-        ankc.Flush();
+        mapLayerUpdater.AddFeatures(element, points);
+        undoManager.PropertyEdited(element, PropertyType.Multipoints);
+        flushable.Flush();
         return state.CreateDelegate;
     }
 
@@ -100,7 +100,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         // Both lists are read by the same index up to oldPoints.Count, so newPoints must have at
         // least as many entries as oldPoints. Index i in each list refers to the same slot: a null
         // new entry removes the point, a null old entry adds one, and two values move it.
-        var state = new MultipointsReplaceState { Owner = this, Element = element, NewPoints = newPoints, Second = oldPoints };
+        var state = new MultipointsReplaceState { Owner = this, Source = element, First = newPoints, Second = oldPoints };
 
         // Removals run first and as a single batch. A slot holding a value in the old list and
         // null in the new list is dropped; for example old [A, B, null] and new [A', null, C]
@@ -118,7 +118,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         // The removed points must leave the feature set before the point map is rekeyed below, so
         // that a moved point whose new position equals a removed old position does not collide
         // with a key that is still present.
-        ankg.RemoveFeatures(element, removed);
+        mapLayerUpdater.RemoveFeatures(element, removed);
 
         var added = new List<Vector32>();
         for (int index = 0; index < oldPoints.Count; index++)
@@ -152,10 +152,10 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         }
         // Only slots that had no old point are added, and they are added in one batch after all
         // moves are done. In the example above, C is the only added point.
-        ankg.AddFeatures(element, added);
+        mapLayerUpdater.AddFeatures(element, added);
 
-        ankk.RegisterChange(element, PropertyType.Multipoints);
-        ankc.Flush();
+        undoManager.PropertyEdited(element, PropertyType.Multipoints);
+        flushable.Flush();
         return state.BuildPairListDelegate;
     }
 
@@ -165,9 +165,9 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
     private Func<Func<object>> AddMultipoints(BorderElement element, IEnumerable<Vector32> points)
     {
         var state = new ItemsCommand { Owner = this, Element = element, Points = points };
-        ankg.RemoveFeatures(element, points);
-        ankk.RegisterChange(element, PropertyType.Multipoints);
-        ankc.Flush();
+        mapLayerUpdater.RemoveFeatures(element, points);
+        undoManager.PropertyEdited(element, PropertyType.Multipoints);
+        flushable.Flush();
         return state.CreateDelegate;
     }
 
@@ -181,8 +181,8 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         {
             drawingContext.SetMarkerColor(point, color);
         }
-        ankk.RegisterChange(element, PropertyType.SymbolColor);
-        ankc.Flush();
+        undoManager.PropertyEdited(element, PropertyType.SymbolColor);
+        flushable.Flush();
         return state.BuildColorDelegate;
     }
 
@@ -197,8 +197,8 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         {
             drawingContext.SetMarkerColorValue(point, shapeValue);
         }
-        ankk.RegisterChange(element, PropertyType.SymbolShape);
-        ankc.Flush();
+        undoManager.PropertyEdited(element, PropertyType.SymbolShape);
+        flushable.Flush();
         return state.BuildPointSymbolDelegate;
     }
 
@@ -210,8 +210,8 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         {
             drawingContext.SetMarkerSize(point, size);
         }
-        ankk.RegisterChange(element, PropertyType.SymbolSize);
-        ankc.Flush();
+        undoManager.PropertyEdited(element, PropertyType.SymbolSize);
+        flushable.Flush();
         return state.CreateDelegate;
     }
 
@@ -219,8 +219,8 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
     {
         var state = new FlagClosure { Owner = this, Source = element, Flag = visible };
         element.SetShowElevationAnnotation(visible);
-        ankk.RegisterChange(element, PropertyType.ShowElevationAnnotation);
-        ankc.Flush();
+        undoManager.PropertyEdited(element, PropertyType.ShowElevationAnnotation);
+        flushable.Flush();
         return state.BuildFlagDelegate;
     }
 
@@ -228,21 +228,21 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
     {
         var state = new MultipointXyState { Owner = this, Element = element, Visible = visible };
         element.SetShowXyAnnotation(visible);
-        ankk.RegisterChange(element, PropertyType.ShowXyAnnotation);
-        ankc.Flush();
+        undoManager.PropertyEdited(element, PropertyType.ShowXyAnnotation);
+        flushable.Flush();
         return state.CreateDelegate;
     }
 
     private Func<Func<object>> SetPolyline3D(PolylineProperties properties, ItemList polyline)
     {
-        var state = new AnchorClosure { Owner = this, Properties = properties, OldPolyline = properties.GetStyle() };
+        var state = new AnchorClosure { Owner = this, Source = properties, Items = properties.GetStyle() };
         properties.SetPolyline3D(polyline);
         drawingContext.SetBoundaryPoints(properties.GetOwner(), polyline);
-        ankk.RegisterChange(properties, PropertyType.Polyline3D);
+        undoManager.PropertyEdited(properties, PropertyType.Polyline3D);
         // This runs after the geometry and the change record are updated, so it checks the vertex
         // list that has already been applied.
         ItemValidator.CanImportLayers(GeometryExtensions4.ToVertexList(polyline));
-        ankc.Flush();
+        flushable.Flush();
         return state.BuildAnchorDelegate;
     }
 
@@ -251,8 +251,8 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         var state = new FillColorClosure { Owner = this, Source = properties, Color = properties.GetColor() };
         properties.SetLineColor(color);
         drawingContext.SetBoundaryColor(properties.GetOwner(), color);
-        ankk.RegisterChange(properties, PropertyType.LineColor);
-        ankc.Flush();
+        undoManager.PropertyEdited(properties, PropertyType.LineColor);
+        flushable.Flush();
         return state.BuildFillColorDelegate;
     }
 
@@ -261,29 +261,29 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         var state = new LineThicknessState { Owner = this, Properties = properties, Thickness = properties.Width };
         properties.Width = thickness;
         drawingContext.SetBoundaryThickness(properties.GetOwner(), thickness);
-        ankk.RegisterChange(properties, PropertyType.LineThickness);
-        ankc.Flush();
+        undoManager.PropertyEdited(properties, PropertyType.LineThickness);
+        flushable.Flush();
         return state.CreateDelegate;
     }
 
     private Func<Func<object>> SetProfileLine(Callout callout, ReadOnlyFrameList profileLine)
     {
-        var state = new ProfileLineState { Owner = this, Source = callout, ProfileLine = callout.GetProfileLine() };
+        var state = new ProfileLineState { Owner = this, Source = callout, Frames = callout.GetLayerKind() };
         callout.SetProfileLine(profileLine);
-        drawingContext.SetFrames(callout.GetOwner(), profileLine);
-        ankk.RegisterChange(callout, PropertyType.ProfileLine);
+        drawingContext.SetFrames(callout.GetStore(), profileLine);
+        undoManager.PropertyEdited(callout, PropertyType.ProfileLine);
         ItemValidator.CanImportPoints(profileLine);
-        ankc.Flush();
+        flushable.Flush();
         return state.BuildSelectorDelegate;
     }
 
     private Func<Func<object>> SetProfileLineColor(Callout callout, Color color)
     {
-        var state = new FeatureColorCommand { Owner = this, Callout = callout, Color = callout.GetColor() };
-        callout.SetColor(color);
-        drawingContext.SetFramesColor(callout.GetOwner(), color);
-        ankk.RegisterChange(callout, PropertyType.LineColor);
-        ankc.Flush();
+        var state = new FeatureColorCommand { Owner = this, Callout = callout, Color = callout.GetLayerColor() };
+        callout.SetLineColor(color);
+        drawingContext.SetFramesColor(callout.GetStore(), color);
+        undoManager.PropertyEdited(callout, PropertyType.LineColor);
+        flushable.Flush();
         return state.CreateDelegate;
     }
 
@@ -294,9 +294,9 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         // The stored polygon stays as given, while the drawing receives a closed ring built from
         // it.
         drawingContext.SetBoundaryPoints(item.GetOwner(), GeometryExtensions5.ToClosedRing(polygon));
-        ankk.RegisterChange(item, PropertyType.Polygon3D);
+        undoManager.PropertyEdited(item, PropertyType.Polygon3D);
         ItemValidator.CanImportLayers(polygon);
-        ankc.Flush();
+        flushable.Flush();
         return state.BuildStyleDelegate;
     }
 
@@ -305,8 +305,8 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         var state = new BoundaryDeferral { Owner = this, Item = item, Color = item.GetStrokeColor() };
         item.SetLineColor(color);
         drawingContext.SetBoundaryColor(item.GetOwner(), color);
-        ankk.RegisterChange(item, PropertyType.LineColor);
-        ankc.Flush();
+        undoManager.PropertyEdited(item, PropertyType.LineColor);
+        flushable.Flush();
         return state.BuildBoundaryDelegate;
     }
 
@@ -315,8 +315,8 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         var state = new PolygonThicknessState { Owner = this, Item = item, Thickness = item.Width };
         item.Width = thickness;
         drawingContext.SetBoundaryThickness(item.GetOwner(), thickness);
-        ankk.RegisterChange(item, PropertyType.LineThickness);
-        ankc.Flush();
+        undoManager.PropertyEdited(item, PropertyType.LineThickness);
+        flushable.Flush();
         return state.CreateDelegate;
     }
 
@@ -324,39 +324,39 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
     {
         var state = new AreaAnnotationState { Owner = this, Source = item, Enabled = visible };
         item.SetShowAreaAnnotation(visible);
-        ankk.RegisterChange(item, PropertyType.ShowAreaAnnotation);
-        ankc.Flush();
+        undoManager.PropertyEdited(item, PropertyType.ShowAreaAnnotation);
+        flushable.Flush();
         return state.BuildEnabledDelegate;
     }
 
     private Func<Func<object>> SetSlopeLineColor(DrawingPropertySet propertySet, Color color)
     {
-        var state = new ProfileLineDeferral { Owner = this, PropertySet = propertySet, Color = propertySet.LineColor() };
+        var state = new ProfileLineDeferral { Owner = this, Settings = propertySet, Color = propertySet.LineColor };
         propertySet.SetLineColor(color);
-        ankg.ApplyStyle(propertySet);
-        ankk.RegisterChange(propertySet, PropertyType.LineColor);
-        ankc.Flush();
+        mapLayerUpdater.ApplyStyle(propertySet);
+        undoManager.PropertyEdited(propertySet, PropertyType.LineColor);
+        flushable.Flush();
         return state.BuildProfileLineDelegate;
     }
 
     private Func<Func<object>> SetSlopeMeasurementStyle(DrawingPropertySet propertySet, SlopeMeasurementStyle slopeStyle)
     {
-        var state = new SlopeMeasurementStyleState { Owner = this, Source = propertySet, SlopeStyle = propertySet.SlopeMeasurementStyle() };
+        var state = new SlopeMeasurementStyleState { Owner = this, Source = propertySet, SlopeStyle = propertySet.SlopeMeasurementStyle };
         propertySet.SetSlopeMeasurementStyle(slopeStyle);
         // The stored style always changes, but the drawing is only re-styled while the measurement
         // type is Slope. With any other type the new style is kept and has no visible effect yet.
-        if (propertySet.MeasurementType() == MeasurementType.Slope)
+        if (propertySet.MeasurementType == MeasurementKind.Slope)
         {
-            ankg.ApplyStyle(propertySet);
+            mapLayerUpdater.ApplyStyle(propertySet);
         }
-        ankk.RegisterChange(propertySet, PropertyType.SlopeMeasurementStyle);
-        ankc.Flush();
+        undoManager.PropertyEdited(propertySet, PropertyType.SlopeMeasurementStyle);
+        flushable.Flush();
         return state.BuildSlopeStyleDelegate;
     }
 
     private Func<Func<object>> SetSlopeAnnotationColor(DrawingPropertySet propertySet, Color color)
     {
-        var state = new ItemColorCommand { Owner = this, PropertySet = propertySet, Color = propertySet.AnnotationColor() };
+        var state = new ItemColorCommand { Owner = this, PropertySet = propertySet, Color = propertySet.AnnotationColor };
         propertySet.SetAnnotationColor(color);
         // The annotation colour is a property of the whole set, but each segment carries its own
         // annotation, so all segments are updated.
@@ -364,30 +364,30 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         {
             drawingContext.SetLabelColor(segment, color);
         }
-        ankk.RegisterChange(propertySet, PropertyType.AnnotationColor);
-        ankc.Flush();
+        undoManager.PropertyEdited(propertySet, PropertyType.AnnotationColor);
+        flushable.Flush();
         return state.CreateDelegate;
     }
 
     private Func<Func<object>> SetSlopeAnnotationSize(DrawingPropertySet propertySet, TextSize textSize)
     {
-        var state = new SlopeAnnotationSizeState { Owner = this, PropertySet = propertySet, TextSize = propertySet.AnnotationSize() };
+        var state = new SlopeAnnotationSizeState { Owner = this, Source = propertySet, TextSize = propertySet.AnnotationSize };
         propertySet.SetAnnotationSize(textSize);
         foreach (ChildItem segment in propertySet.GetAllSegments())
         {
             drawingContext.SetLabelSize(segment, textSize);
         }
-        ankk.RegisterChange(propertySet, PropertyType.AnnotationSize);
-        ankc.Flush();
+        undoManager.PropertyEdited(propertySet, PropertyType.AnnotationSize);
+        flushable.Flush();
         return state.BuildTextSizeValueDelegate;
     }
 
     private Func<Func<object>> AddVolumeHistoryEntry(FillElement element, MeasurementRecord2 entry)
     {
-        var state = new RouteDeferral { Owner = this, Element = element, Entry = entry };
+        var state = new RouteDeferral { Owner = this, Fill = element, Record = entry };
         element.GetVolumeHistory().Add(entry);
-        ankk.RegisterChange(element, PropertyType.VolumeHistory);
-        ankc.Flush();
+        undoManager.PropertyEdited(element, PropertyType.VolumeHistory);
+        flushable.Flush();
         return state.BuildRouteDelegate;
     }
 
@@ -397,8 +397,8 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         // Enabling or disabling an entry goes through SetDirty on the entry itself. The change is
         // then registered against the owning element, not against the entry.
         entry.SetDirty(enabled);
-        ankk.RegisterChange(element, PropertyType.VolumeHistory);
-        ankc.Flush();
+        undoManager.PropertyEdited(element, PropertyType.VolumeHistory);
+        flushable.Flush();
         return state.CreateDelegate;
     }
 
@@ -406,26 +406,26 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
     {
         var state = new KeyCommand { Owner = this, Element = element, Entry = entry };
         element.GetVolumeHistory().Remove(entry);
-        ankk.RegisterChange(element, PropertyType.VolumeHistory);
-        ankc.Flush();
+        undoManager.PropertyEdited(element, PropertyType.VolumeHistory);
+        flushable.Flush();
         return state.CreateDelegate;
     }
 
     private Func<Func<object>> SetVolumeAnnotationVisible(CutFillStyleSettings settings, bool visible)
     {
-        var state = new VisibilityClosure { Owner = this, Source = settings, Visible = visible };
+        var state = new VisibilityClosure { Owner = this, Source = settings, Hidden = visible };
         settings.SetShowVolumeAnnotation(visible);
-        ankk.RegisterChange(settings, PropertyType.ShowVolumeAnnotation);
-        ankc.Flush();
+        undoManager.PropertyEdited(settings, PropertyType.ShowVolumeAnnotation);
+        flushable.Flush();
         return state.BuildVisibilityDelegate;
     }
 
     private Func<Func<object>> SetStockpileVolumeAnnotationVisible(LayerNode node, bool visible)
     {
-        var state = new OptionalFlagClosure { Owner = this, Node = node, Visible = visible };
+        var state = new OptionalFlagClosure { Owner = this, Source = node, Hidden = visible };
         node.SetShowVolumeAnnotation(visible);
-        ankk.RegisterChange(node, PropertyType.ShowVolumeAnnotation);
-        ankc.Flush();
+        undoManager.PropertyEdited(node, PropertyType.ShowVolumeAnnotation);
+        flushable.Flush();
         return state.BuildOptionalFlagDelegate;
     }
 
@@ -433,8 +433,8 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
     {
         var state = new SpotHeightAnnotationState { Owner = this, Settings = settings, Hidden = visible };
         settings.SetShowSpotHeightAnnotations(visible);
-        ankk.RegisterChange(settings, PropertyType.ShowSpotHeightAnnotations);
-        ankc.Flush();
+        undoManager.PropertyEdited(settings, PropertyType.ShowSpotHeightAnnotations);
+        flushable.Flush();
         return state.CreateDelegate;
     }
 
@@ -442,10 +442,10 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
     {
         // The undo state records the value returned by GetRotation as its Scale, and that captured
         // value is what the returned delegate carries.
-        var state = new ScaleClosure { Owner = this, Settings = settings, Scale = settings.GetRotation() };
+        var state = new ScaleClosure { Owner = this, Source = settings, Scale = settings.GetRotation() };
         settings.SetSpotHeightSpacing(spacing);
-        ankk.RegisterChange(settings, PropertyType.SpotHeightSpacing);
-        ankc.Flush();
+        undoManager.PropertyEdited(settings, PropertyType.SpotHeightSpacing);
+        flushable.Flush();
         return state.BuildScaleDelegate;
     }
 
@@ -453,9 +453,9 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
     {
         var state = new ValueCommand { Owner = this, Data = data, Value = data.GetWaterLevel() };
         data.SetWaterLevel(waterLevel);
-        ankg.ApplyLayer(data);
-        ankk.RegisterChange(data, PropertyType.WaterLevel);
-        ankc.Flush();
+        mapLayerUpdater.ApplyLayer(data);
+        undoManager.PropertyEdited(data, PropertyType.WaterLevel);
+        flushable.Flush();
         return state.CreateDelegate;
     }
 
@@ -463,9 +463,9 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
     {
         var state = new ContourDeferral { Owner = this, Source = node, Material = node.GetOptionalIndex() };
         node.SetStockpileMaterial(material);
-        ankg.ApplyFilter(node);
-        ankk.RegisterChange(node, PropertyType.StockpileMaterial);
-        ankc.Flush();
+        mapLayerUpdater.ApplyFilter(node);
+        undoManager.PropertyEdited(node, PropertyType.StockpileMaterial);
+        flushable.Flush();
         return state.BuildContourDelegate;
     }
 
@@ -473,18 +473,18 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
     {
         var state = new BackgroundColorClosure { Owner = this, Source = style, Color = style.TinLineColor };
         style.TinLineColor = color;
-        // The tin feature list is walked while holding the payload lock from anka, so that other
+        // The tin feature list is walked while holding the payload lock from objectSource, so that other
         // code taking the same lock cannot change the drawn features mid-update. The contour and
         // thickness methods below use the same lock.
-        lock (anka.GetPayload())
+        lock (objectSource.GetPayload())
         {
             foreach (IActiveSelectionView feature in style.GetTinFeatures())
             {
                 drawingContext.SetBoundaryColor(feature, color);
             }
         }
-        ankk.RegisterChange(style, PropertyType.TinLineColor);
-        ankc.Flush();
+        undoManager.PropertyEdited(style, PropertyType.TinLineColor);
+        flushable.Flush();
         return state.BuildBackgroundColorDelegate;
     }
 
@@ -492,15 +492,15 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
     {
         var state = new ShapeThicknessCommand { Owner = this, Shape = style, Thickness = style.TinLineThickness };
         style.TinLineThickness = thickness;
-        lock (anka.GetPayload())
+        lock (objectSource.GetPayload())
         {
             foreach (IActiveSelectionView feature in style.GetTinFeatures())
             {
                 drawingContext.SetBoundaryThickness(feature, thickness);
             }
         }
-        ankk.RegisterChange(style, PropertyType.TinLineThickness);
-        ankc.Flush();
+        undoManager.PropertyEdited(style, PropertyType.TinLineThickness);
+        flushable.Flush();
         return state.CreateDelegate;
     }
 
@@ -508,31 +508,31 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
     {
         var state = new ContourLineColorState { Owner = this, Style = style, Color = style.ContourLineColor };
         style.ContourLineColor = color;
-        lock (anka.GetPayload())
+        lock (objectSource.GetPayload())
         {
             foreach (IActiveSelectionView feature in style.GetContourFeatures())
             {
                 drawingContext.SetBoundaryColor(feature, color);
             }
         }
-        ankk.RegisterChange(style, PropertyType.ContourLineColor);
-        ankc.Flush();
+        undoManager.PropertyEdited(style, PropertyType.ContourLineColor);
+        flushable.Flush();
         return state.BuildItemColorDelegate;
     }
 
     private Func<Func<object>> SetContourInterval(TinSurfaceStyle style, double interval)
     {
-        var state = new ContourIntervalState { Owner = this, Style = style, Interval = style.ContourInterval };
+        var state = new ContourIntervalState { Owner = this, Source = style, Interval = style.ContourInterval };
         style.ContourInterval = interval;
         // Contour features are only rebuilt when contours are shown. A hidden surface keeps the
         // new interval, and that interval is used when contours are next displayed.
         if (style.ShowSurfaceContours)
         {
-            List<IActiveSelectionView> features = anki.FindContourFeatures(style);
-            ankg.RemoveRecords(style, features);
+            List<IActiveSelectionView> features = featureLookup.CreateSurfaceContours(style);
+            mapLayerUpdater.RemoveRecords(style, features);
         }
-        ankk.RegisterChange(style, PropertyType.ContourInterval);
-        ankc.Flush();
+        undoManager.PropertyEdited(style, PropertyType.ContourInterval);
+        flushable.Flush();
         return state.BuildRotationDelegate;
     }
 
@@ -542,10 +542,10 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         style.ShowSurfaceTin = visible;
         // The features are looked up after ShowSurfaceTin has been set, so the lookup reflects the
         // new visibility.
-        List<IActiveSelectionView> features = anki.FindTinFeatures(style);
-        ankg.AddRecords(style, features);
-        ankk.RegisterChange(style, PropertyType.ShowSurfaceTin);
-        ankc.Flush();
+        List<IActiveSelectionView> features = featureLookup.CreateSurfaceTin(style);
+        mapLayerUpdater.AddRecords(style, features);
+        undoManager.PropertyEdited(style, PropertyType.ShowSurfaceTin);
+        flushable.Flush();
         return state.CreateDelegate;
     }
 
@@ -553,10 +553,10 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
     {
         var state = new EnabledCommand { Owner = this, Style = style, Visible = style.ShowSurfaceContours };
         style.ShowSurfaceContours = visible;
-        List<IActiveSelectionView> features = anki.FindContourFeatures(style);
-        ankg.RemoveRecords(style, features);
-        ankk.RegisterChange(style, PropertyType.ShowSurfaceContours);
-        ankc.Flush();
+        List<IActiveSelectionView> features = featureLookup.CreateSurfaceContours(style);
+        mapLayerUpdater.RemoveRecords(style, features);
+        undoManager.PropertyEdited(style, PropertyType.ShowSurfaceContours);
+        flushable.Flush();
         return state.CreateDelegate;
     }
 
@@ -566,12 +566,12 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         // added again against the new surface.
         var state = new SourceOptionsCommand { Owner = this, Style = style, Options = style.Tin };
         style.Tin = surface;
-        List<IActiveSelectionView> contourFeatures = anki.FindContourFeatures(style);
-        ankg.RemoveRecords(style, contourFeatures);
-        List<IActiveSelectionView> tinFeatures = anki.FindTinFeatures(style);
-        ankg.AddRecords(style, tinFeatures);
-        ankk.RegisterChange(style, PropertyType.Tin);
-        ankc.Flush();
+        List<IActiveSelectionView> contourFeatures = featureLookup.CreateSurfaceContours(style);
+        mapLayerUpdater.RemoveRecords(style, contourFeatures);
+        List<IActiveSelectionView> tinFeatures = featureLookup.CreateSurfaceTin(style);
+        mapLayerUpdater.AddRecords(style, tinFeatures);
+        undoManager.PropertyEdited(style, PropertyType.Tin);
+        flushable.Flush();
         return state.CreateDelegate;
     }
 
@@ -581,15 +581,15 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         // Whether the clip polygon actually changed is decided by the visitor. The change is only
         // registered when the visitor reports a modification, but the flush and the returned undo
         // delegate happen either way.
-        var visitor = new ValueChangeVisitor(ankg, polygon);
+        var visitor = new ValueChangeVisitor(mapLayerUpdater, polygon);
         source.Accept(visitor);
         state.Key = visitor.GetValues();
         if (visitor.IsModified())
         {
             var provider = (IPropertyProvider)source;
-            ankk.RegisterChange(provider, PropertyType.ClipPolygon);
+            undoManager.PropertyEdited(provider, PropertyType.ClipPolygon);
         }
-        ankc.Flush();
+        flushable.Flush();
         return state.BuildKeyedDelegate;
     }
 }

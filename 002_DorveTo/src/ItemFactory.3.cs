@@ -27,10 +27,10 @@ internal sealed partial class ItemFactory
         closure.Source.SetOffsetZ(offsetZ);
         // Listeners hear about the change only after the value is stored, so they read the new
         // value.
-        ankk.NotifyPropertyChanged(closure.Source, PropertyType.OffsetZ);
+        undoManager.PropertyEdited(closure.Source, PropertyType.OffsetZ);
         // Flush comes after the notification so pending changes are pushed out once, with the new
         // value already in place.
-        ankc.Flush();
+        flushable.Flush();
         return closure.BuildRatioDelegate;
     }
 
@@ -42,11 +42,11 @@ internal sealed partial class ItemFactory
     {
         var closure = new ScaledSourceCommand();
         closure.Owner = this;
-        closure.Source = layer;
-        closure.Scale = closure.Source.GetImageTransparency();
-        closure.Source.SetImageTransparency(transparency);
-        ankk.NotifyPropertyChanged(closure.Source, PropertyType.ImageTransparency);
-        ankc.Flush();
+        closure.Node = layer;
+        closure.Scale = closure.Node.GetImageTransparency();
+        closure.Node.SetImageTransparency(transparency);
+        undoManager.PropertyEdited(closure.Node, PropertyType.ImageTransparency);
+        flushable.Flush();
         return closure.CreateDelegate;
     }
 
@@ -61,8 +61,8 @@ internal sealed partial class ItemFactory
         closure.Source = layer;
         closure.OldColor = closure.Source.NoDataColor;
         closure.Source.NoDataColor = color;
-        ankk.NotifyPropertyChanged(closure.Source, PropertyType.ImageNoDataColor);
-        ankc.Flush();
+        undoManager.PropertyEdited(closure.Source, PropertyType.ImageNoDataColor);
+        flushable.Flush();
         return closure.CreateDelegate;
     }
 
@@ -75,8 +75,8 @@ internal sealed partial class ItemFactory
         // closure's Tolerance field holds whatever that returns.
         closure.Tolerance = closure.Source.GetAlpha();
         closure.Source.SetNoDataTolerance(tolerance);
-        ankk.NotifyPropertyChanged(closure.Source, PropertyType.ImageNoDataTolerance);
-        ankc.Flush();
+        undoManager.PropertyEdited(closure.Source, PropertyType.ImageNoDataTolerance);
+        flushable.Flush();
         return closure.CreateDelegate;
     }
 
@@ -90,8 +90,8 @@ internal sealed partial class ItemFactory
         closure.Source = element;
         closure.Limit = closure.Source.GetReferenceStateId();
         closure.Source.SetReferenceStateId(referenceStateId);
-        ankk.NotifyPropertyChanged(closure.Source, PropertyType.ReferenceStateId);
-        ankc.Flush();
+        undoManager.PropertyEdited(closure.Source, PropertyType.ReferenceStateId);
+        flushable.Flush();
         return closure.CreateDelegate;
     }
 
@@ -102,8 +102,8 @@ internal sealed partial class ItemFactory
         closure.Source = settings;
         closure.Transparency = closure.Source.GetImageTransparency();
         closure.Source.SetImageTransparency(transparency);
-        ankk.NotifyPropertyChanged(closure.Source, PropertyType.ImageTransparency);
-        ankc.Flush();
+        undoManager.PropertyEdited(closure.Source, PropertyType.ImageTransparency);
+        flushable.Flush();
         return closure.CreateDelegate;
     }
 
@@ -127,11 +127,11 @@ internal sealed partial class ItemFactory
         closure.Target.SetMaxCutDifference(maxCutDifference);
         closure.Target.SetMinFillDifference(minFillDifference);
         closure.Target.SetMaxFillDifference(maxFillDifference);
-        ankk.NotifyPropertyChanged(closure.Target, PropertyType.MinCutDifference);
-        ankk.NotifyPropertyChanged(closure.Target, PropertyType.MaxCutDifference);
-        ankk.NotifyPropertyChanged(closure.Target, PropertyType.MinFillDifference);
-        ankk.NotifyPropertyChanged(closure.Target, PropertyType.MaxFillDifference);
-        ankc.Flush();
+        undoManager.PropertyEdited(closure.Target, PropertyType.MinCutDifference);
+        undoManager.PropertyEdited(closure.Target, PropertyType.MaxCutDifference);
+        undoManager.PropertyEdited(closure.Target, PropertyType.MinFillDifference);
+        undoManager.PropertyEdited(closure.Target, PropertyType.MaxFillDifference);
+        flushable.Flush();
         return closure.CreateDelegate;
     }
 
@@ -155,11 +155,11 @@ internal sealed partial class ItemFactory
         closure.Target.SetMaxCutColor(maxCutColor);
         closure.Target.SetMinFillColor(minFillColor);
         closure.Target.SetMaxFillColor(maxFillColor);
-        ankk.NotifyPropertyChanged(closure.Target, PropertyType.MinCutColor);
-        ankk.NotifyPropertyChanged(closure.Target, PropertyType.MaxCutColor);
-        ankk.NotifyPropertyChanged(closure.Target, PropertyType.MinFillColor);
-        ankk.NotifyPropertyChanged(closure.Target, PropertyType.MaxFillColor);
-        ankc.Flush();
+        undoManager.PropertyEdited(closure.Target, PropertyType.MinCutColor);
+        undoManager.PropertyEdited(closure.Target, PropertyType.MaxCutColor);
+        undoManager.PropertyEdited(closure.Target, PropertyType.MinFillColor);
+        undoManager.PropertyEdited(closure.Target, PropertyType.MaxFillColor);
+        flushable.Flush();
         return closure.CreateDelegate;
     }
 
@@ -170,137 +170,137 @@ internal sealed partial class ItemFactory
     /// </summary>
     void IEntityVisitor.Remove(PointElement item)
     {
-        var index = ankd.GetItemIndex(item);
+        var index = orderResolver.GetOrder(item);
         var updater = BuildPointChange((PointSymbolItem)item, index);
-        ankk.PerformUndoableAction(updater);
+        undoManager.Record(updater);
     }
 
     void IEntityVisitor.Remove(IStyledItem item)
     {
-        var index = ankd.GetItemIndex(item);
+        var index = orderResolver.GetOrder(item);
         var updater = BuildLineChange((PolylineProperties)item, index);
-        ankk.PerformUndoableAction(updater);
+        undoManager.Record(updater);
     }
 
     void IEntityVisitor.Remove(IStrokeStyleProvider item)
     {
-        var index = ankd.GetItemIndex(item);
+        var index = orderResolver.GetOrder(item);
         var updater = BuildPolygonChange((StyledProjectItem)item, index);
-        ankk.PerformUndoableAction(updater);
+        undoManager.Record(updater);
     }
 
     void IEntityVisitor.Remove(IMarkerStyle item)
     {
         // The compound scope groups everything recorded inside it into one undo step; disposing it
         // closes the group even if the builder throws.
-        using (ankk.BeginCompoundAction())
+        using (undoManager.BeginChange())
         {
-            var index = ankd.GetItemIndex(item);
+            var index = orderResolver.GetOrder(item);
             var updater = BuildTextChange((TinSurfaceStyle)item, index);
-            ankk.PerformUndoableAction(updater);
+            undoManager.Record(updater);
         }
     }
 
     void IEntityVisitor.Remove(IScalableItem item)
     {
-        using (ankk.BeginCompoundAction())
+        using (undoManager.BeginChange())
         {
             // A coordinate system is created only to get the grid's footprint for the zoom request
             // and is disposed right after; the request is pushed before the item is registered.
-            using (var grid = ankl.CreateCoordinateSystem(item.GetName(), ankb.GetCoordinateSystem(), (float)item.GetWeight()))
+            using (var grid = coordinateSystemFactory.CreateCoordinateSystem(item.GetName(), documentModel.GetCoordinateSystem(), (float)item.GetWeight()))
             {
                 // Each zoom request pairs a bounding rectangle with the item's height.
-                ankn.OnNext(new Tuple<Rectangle2, int>(GeometryExtensions.Footprint(grid.GetBounds()), item.GetHeight()));
+                itemChangesSubject.OnNext(new Tuple<Rectangle2, int>(GeometryExtensions.Footprint(grid.GetBounds()), item.GetHeight()));
             }
-            var index = ankd.GetItemIndex(item);
+            var index = orderResolver.GetOrder(item);
             var updater = BuildLineBatchChange((SurveyItem2)item, index);
-            ankk.PerformUndoableAction(updater);
+            undoManager.Record(updater);
         }
     }
 
     void IEntityVisitor.Remove(IColorLayer item)
     {
-        using (ankk.BeginCompoundAction())
+        using (undoManager.BeginChange())
         {
-            var index = ankd.GetItemIndex(item);
+            var index = orderResolver.GetOrder(item);
             var updater = BuildAreaChange((BorderNode)item, index);
-            ankk.PerformUndoableAction(updater);
+            undoManager.Record(updater);
         }
     }
 
     void IEntityVisitor.Remove(ITerrainSource item)
     {
-        using (ankk.BeginCompoundAction())
+        using (undoManager.BeginChange())
         {
             // The zoom request is emitted before the add action, inside the same compound scope.
-            ankn.OnNext(new Tuple<Rectangle2, int>(MeshExtensions.GetBoundingBox(item.GetTerrainSource()), item.GetHeight()));
-            var index = ankd.GetItemIndex(item);
+            itemChangesSubject.OnNext(new Tuple<Rectangle2, int>(MeshExtensions.GetBoundingBox(item.GetTerrainSource()), item.GetHeight()));
+            var index = orderResolver.GetOrder(item);
             var updater = BuildItemChange((BranchItemModel)item, index);
-            ankk.PerformUndoableAction(updater);
+            undoManager.Record(updater);
         }
     }
 
     void IEntityVisitor.Remove(IDocumentModel2 item)
     {
-        using (ankk.BeginCompoundAction())
+        using (undoManager.BeginChange())
         {
-            ankn.OnNext(new Tuple<Rectangle2, int>(GeometryExtensions5.ToShape(item.GetGeometry()), item.GetHeight()));
-            var index = ankd.GetItemIndex(item);
+            itemChangesSubject.OnNext(new Tuple<Rectangle2, int>(GeometryExtensions5.ToShape(item.GetGeometry()), item.GetHeight()));
+            var index = orderResolver.GetOrder(item);
             var updater = BuildItemChange((SurveyItem)item, index);
-            ankk.PerformUndoableAction(updater);
+            undoManager.Record(updater);
         }
     }
 
     void IEntityVisitor.Remove(AccountEvent item)
     {
-        var index = ankd.GetItemIndex(item);
+        var index = orderResolver.GetOrder(item);
         var updater = BuildItemChange((DrawingPropertySet)item, index);
-        ankk.PerformUndoableAction(updater);
+        undoManager.Record(updater);
     }
 
     void IEntityVisitor.Remove(PositionItem item)
     {
-        var index = ankd.GetItemIndex(item);
+        var index = orderResolver.GetOrder(item);
         var updater = BuildItemChange((PositionedItem)item, index);
-        ankk.PerformUndoableAction(updater);
+        undoManager.Record(updater);
     }
 
     void IEntityVisitor.Remove(ICompositeItem item)
     {
-        using (ankk.BeginCompoundAction())
+        using (undoManager.BeginChange())
         {
-            var index = ankd.GetItemIndex(item);
+            var index = orderResolver.GetOrder(item);
             var updater = BuildSymbolChange((CutFillStyleSettings)item, index);
-            ankk.PerformUndoableAction(updater);
+            undoManager.Record(updater);
         }
     }
 
     void IEntityVisitor.Remove(IScopedItem item)
     {
-        var index = ankd.GetItemIndex(item);
+        var index = orderResolver.GetOrder(item);
         var updater = BuildContourChange((LayerNode)item, index);
-        ankk.PerformUndoableAction(updater);
+        undoManager.Record(updater);
     }
 
     void IEntityVisitor.Remove(IPointSymbol item)
     {
-        var index = ankd.GetItemIndex(item);
+        var index = orderResolver.GetOrder(item);
         var updater = BuildGridChange((BorderElement)item, index);
-        ankk.PerformUndoableAction(updater);
+        undoManager.Record(updater);
     }
 
     void IEntityVisitor.Remove(IStyledLayer item)
     {
-        var index = ankd.GetItemIndex(item);
+        var index = orderResolver.GetOrder(item);
         var updater = BuildElevationChange((Callout)item, index);
-        ankk.PerformUndoableAction(updater);
+        undoManager.Record(updater);
     }
 
     void IEntityVisitor.Remove(AreaResult item)
     {
-        var index = ankd.GetItemIndex(item);
+        var index = orderResolver.GetOrder(item);
         var updater = BuildSpotChange((AreaItemData)item, index);
-        ankk.PerformUndoableAction(updater);
+        undoManager.Record(updater);
     }
 
     void IEntityVisitor.Remove(IPropertyProvider item)
@@ -336,7 +336,7 @@ internal sealed partial class ItemFactory
 
     /// <summary>
     /// Add builders share one order: store item and index in the closure, check for null, pass the
-    /// item to ankh.Accept, register it, restore its index, then flush. The index is written after
+    /// item to itemAcceptor.Accept, register it, restore its index, then flush. The index is written after
     /// registration so it reflects the slot read by the visitor.
     /// </summary>
     private Func<Func<object>> BuildPointChange(PointSymbolItem item, int index)
@@ -346,10 +346,10 @@ internal sealed partial class ItemFactory
         closure.Source = item;
         closure.Count = index;
         EnsureNotNull(closure.Source);
-        ankh.Accept(closure.Source);
-        ankk.RegisterItem(closure.Source);
-        ankd.SetItemIndex(closure.Source, closure.Count);
-        ankc.Flush();
+        itemAcceptor.Accept(closure.Source);
+        undoManager.ItemRemoved(closure.Source);
+        orderResolver.SetOrder(closure.Source, closure.Count);
+        flushable.Flush();
         return closure.BuildCountDelegate;
     }
 
@@ -358,12 +358,12 @@ internal sealed partial class ItemFactory
         var closure = new LevelClosure();
         closure.Owner = this;
         closure.Source = item;
-        closure.Index = index;
+        closure.Level = index;
         EnsureNotNull(closure.Source);
-        ankh.Accept(closure.Source);
-        ankk.RegisterItem(closure.Source);
-        ankd.SetItemIndex(closure.Source, closure.Index);
-        ankc.Flush();
+        itemAcceptor.Accept(closure.Source);
+        undoManager.ItemRemoved(closure.Source);
+        orderResolver.SetOrder(closure.Source, closure.Level);
+        flushable.Flush();
         return closure.BuildLevelDelegate;
     }
 
@@ -374,10 +374,10 @@ internal sealed partial class ItemFactory
         closure.Source = item;
         closure.Index = index;
         EnsureNotNull(closure.Source);
-        ankh.Accept(closure.Source);
-        ankk.RegisterItem(closure.Source);
-        ankd.SetItemIndex(closure.Source, closure.Index);
-        ankc.Flush();
+        itemAcceptor.Accept(closure.Source);
+        undoManager.ItemRemoved(closure.Source);
+        orderResolver.SetOrder(closure.Source, closure.Index);
+        flushable.Flush();
         return closure.CreateDelegate;
     }
 
@@ -388,10 +388,10 @@ internal sealed partial class ItemFactory
         closure.Source = item;
         closure.Index = index;
         EnsureNotNull(closure.Source);
-        ankh.Accept(closure.Source);
-        ankk.RegisterItem(closure.Source);
-        ankd.SetItemIndex(closure.Source, closure.Index);
-        ankc.Flush();
+        itemAcceptor.Accept(closure.Source);
+        undoManager.ItemRemoved(closure.Source);
+        orderResolver.SetOrder(closure.Source, closure.Index);
+        flushable.Flush();
         return closure.CreateDelegate;
     }
 
@@ -399,13 +399,13 @@ internal sealed partial class ItemFactory
     {
         var closure = new GridDeferral();
         closure.Owner = this;
-        closure.Source = item;
+        closure.Item = item;
         closure.Index = index;
-        EnsureNotNull(closure.Source);
-        ankh.Accept(closure.Source);
-        ankk.RegisterItem(closure.Source);
-        ankd.SetItemIndex(closure.Source, closure.Index);
-        ankc.Flush();
+        EnsureNotNull(closure.Item);
+        itemAcceptor.Accept(closure.Item);
+        undoManager.ItemRemoved(closure.Item);
+        orderResolver.SetOrder(closure.Item, closure.Index);
+        flushable.Flush();
         return closure.BuildGridDelegate;
     }
 
@@ -414,12 +414,12 @@ internal sealed partial class ItemFactory
         var closure = new TextBatchClosure();
         closure.Owner = this;
         closure.Source = item;
-        closure.Index = index;
+        closure.Weight = index;
         EnsureNotNull(closure.Source);
-        ankh.Accept(closure.Source);
-        ankk.RegisterItem(closure.Source);
-        ankd.SetItemIndex(closure.Source, closure.Index);
-        ankc.Flush();
+        itemAcceptor.Accept(closure.Source);
+        undoManager.ItemRemoved(closure.Source);
+        orderResolver.SetOrder(closure.Source, closure.Weight);
+        flushable.Flush();
         return closure.BuildWeightDelegate;
     }
 
@@ -430,10 +430,10 @@ internal sealed partial class ItemFactory
         closure.Source = item;
         closure.Depth = index;
         EnsureNotNull(closure.Source);
-        ankh.Accept(closure.Source);
-        ankk.RegisterItem(closure.Source);
-        ankd.SetItemIndex(closure.Source, closure.Depth);
-        ankc.Flush();
+        itemAcceptor.Accept(closure.Source);
+        undoManager.ItemRemoved(closure.Source);
+        orderResolver.SetOrder(closure.Source, closure.Depth);
+        flushable.Flush();
         return closure.BuildDepthDelegate;
     }
 
@@ -441,13 +441,13 @@ internal sealed partial class ItemFactory
     {
         var closure = new SurfaceDeferral();
         closure.Owner = this;
-        closure.Source = item;
+        closure.Branch = item;
         closure.Index = index;
-        EnsureNotNull(closure.Source);
-        ankh.Accept(closure.Source);
-        ankk.RegisterItem(closure.Source);
-        ankd.SetItemIndex(closure.Source, closure.Index);
-        ankc.Flush();
+        EnsureNotNull(closure.Branch);
+        itemAcceptor.Accept(closure.Branch);
+        undoManager.ItemRemoved(closure.Branch);
+        orderResolver.SetOrder(closure.Branch, closure.Index);
+        flushable.Flush();
         return closure.BuildSurfaceDelegate;
     }
 
@@ -458,10 +458,10 @@ internal sealed partial class ItemFactory
         closure.Source = item;
         closure.Sequence = index;
         EnsureNotNull(closure.Source);
-        ankh.Accept(closure.Source);
-        ankk.RegisterItem(closure.Source);
-        ankd.SetItemIndex(closure.Source, closure.Sequence);
-        ankc.Flush();
+        itemAcceptor.Accept(closure.Source);
+        undoManager.ItemRemoved(closure.Source);
+        orderResolver.SetOrder(closure.Source, closure.Sequence);
+        flushable.Flush();
         return closure.BuildSequenceDelegate;
     }
 
@@ -472,10 +472,10 @@ internal sealed partial class ItemFactory
         closure.Item = item;
         closure.Index = index;
         EnsureNotNull(closure.Item);
-        ankh.Accept(closure.Item);
-        ankk.RegisterItem(closure.Item);
-        ankd.SetItemIndex(closure.Item, closure.Index);
-        ankc.Flush();
+        itemAcceptor.Accept(closure.Item);
+        undoManager.ItemRemoved(closure.Item);
+        orderResolver.SetOrder(closure.Item, closure.Index);
+        flushable.Flush();
         return closure.CreateDelegate;
     }
 
@@ -483,13 +483,13 @@ internal sealed partial class ItemFactory
     {
         var closure = new MarkerChangeClosure();
         closure.Owner = this;
-        closure.Source = item;
+        closure.Item = item;
         closure.Index = index;
-        EnsureNotNull(closure.Source);
-        ankh.Accept(closure.Source);
-        ankk.RegisterItem(closure.Source);
-        ankd.SetItemIndex(closure.Source, closure.Index);
-        ankc.Flush();
+        EnsureNotNull(closure.Item);
+        itemAcceptor.Accept(closure.Item);
+        undoManager.ItemRemoved(closure.Item);
+        orderResolver.SetOrder(closure.Item, closure.Index);
+        flushable.Flush();
         return closure.BuildRouteLineDelegate;
     }
 
@@ -497,13 +497,13 @@ internal sealed partial class ItemFactory
     {
         var closure = new ContourChangeClosure();
         closure.Owner = this;
-        closure.Source = item;
+        closure.Layer = item;
         closure.Index = index;
-        EnsureNotNull(closure.Source);
-        ankh.Accept(closure.Source);
-        ankk.RegisterItem(closure.Source);
-        ankd.SetItemIndex(closure.Source, closure.Index);
-        ankc.Flush();
+        EnsureNotNull(closure.Layer);
+        itemAcceptor.Accept(closure.Layer);
+        undoManager.ItemRemoved(closure.Layer);
+        orderResolver.SetOrder(closure.Layer, closure.Index);
+        flushable.Flush();
         return closure.BuildTraverseDelegate;
     }
 
@@ -514,10 +514,10 @@ internal sealed partial class ItemFactory
         closure.Source = item;
         closure.Index = index;
         EnsureNotNull(closure.Source);
-        ankh.Accept(closure.Source);
-        ankk.RegisterItem(closure.Source);
-        ankd.SetItemIndex(closure.Source, closure.Index);
-        ankc.Flush();
+        itemAcceptor.Accept(closure.Source);
+        undoManager.ItemRemoved(closure.Source);
+        orderResolver.SetOrder(closure.Source, closure.Index);
+        flushable.Flush();
         return closure.CreateDelegate;
     }
 
@@ -528,10 +528,10 @@ internal sealed partial class ItemFactory
         closure.Source = item;
         closure.Index = index;
         EnsureNotNull(closure.Source);
-        ankh.Accept(closure.Source);
-        ankk.RegisterItem(closure.Source);
-        ankd.SetItemIndex(closure.Source, closure.Index);
-        ankc.Flush();
+        itemAcceptor.Accept(closure.Source);
+        undoManager.ItemRemoved(closure.Source);
+        orderResolver.SetOrder(closure.Source, closure.Index);
+        flushable.Flush();
         return closure.CreateDelegate;
     }
 
@@ -542,19 +542,19 @@ internal sealed partial class ItemFactory
         closure.Source = item;
         closure.Index = index;
         EnsureNotNull(closure.Source);
-        ankh.Accept(closure.Source);
-        ankk.RegisterItem(closure.Source);
-        ankd.SetItemIndex(closure.Source, closure.Index);
-        ankc.Flush();
+        itemAcceptor.Accept(closure.Source);
+        undoManager.ItemRemoved(closure.Source);
+        orderResolver.SetOrder(closure.Source, closure.Index);
+        flushable.Flush();
         return closure.CreateDelegate;
     }
 
     /// <summary>
-    /// Attaches the item to ankm without recording an undo step.
+    /// Passes the item to eventForwarder, which calls the Remove overload for its kind.
     /// </summary>
     private void ApplyItem(IPropertyProvider item)
     {
-        item.Attach(ankm);
+        item.Accept(eventForwarder);
     }
 
     PointElement IItemFactory.CreatePointStyle(string descriptor, int? number, int layerId, int terrainStateId, bool isVisible, Vector32 location, PointSymbolShape symbolShape, PointSymbolSize symbolSize, Color symbolColor, bool showNameAnnotation, bool showElevationAnnotation, bool showXyAnnotation, Color? annotationColor, TextSize? annotationSize)
@@ -602,12 +602,12 @@ internal sealed partial class ItemFactory
 
         // The next free index is taken just before the add, so the point gets the slot after
         // existing items.
-        var index = ankd.GetNextItemIndex();
+        var index = orderResolver.NextOrder();
         var updater = DeferPointItem(point, index);
-        ankk.PerformUndoableAction(updater);
+        undoManager.Record(updater);
         // Flushed again after the undoable action so its effects are pushed before the point is
         // returned.
-        ankc.Flush();
+        flushable.Flush();
         return point;
     }
 }

@@ -75,12 +75,12 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
 
         // Each item takes the next loading order before it is enqueued, so the queue can load
         // items in creation order.
-        var loadingOrder = ankd.NextOrder();
+        var loadingOrder = orderResolver.NextOrder();
         var deferral = DeferLineItem(item, loadingOrder);
-        ankk.Enqueue(deferral);
+        undoManager.Record(deferral);
         // Flush runs right after every enqueue, so lines, areas and surfaces created outside a
         // batch are pushed one by one.
-        ankc.Flush();
+        flushable.Flush();
 
         return item;
     }
@@ -147,10 +147,10 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
             new ItemProperty<TextSize?>(PropertyType.AnnotationSize, annotationSize),
         }.ToArray());
 
-        var loadingOrder = ankd.NextOrder();
+        var loadingOrder = orderResolver.NextOrder();
         var deferral = DeferAreaItem(item, loadingOrder);
-        ankk.Enqueue(deferral);
-        ankc.Flush();
+        undoManager.Record(deferral);
+        flushable.Flush();
 
         return item;
     }
@@ -222,10 +222,10 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
             new ItemProperty<TextSize?>(PropertyType.AnnotationSize, annotationSize),
         }.ToArray());
 
-        var loadingOrder = ankd.NextOrder();
+        var loadingOrder = orderResolver.NextOrder();
         var deferral = DeferTextItem(item, loadingOrder);
-        ankk.Enqueue(deferral);
-        ankc.Flush();
+        undoManager.Record(deferral);
+        flushable.Flush();
 
         return item;
     }
@@ -245,7 +245,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         ReadOnlyPointList clipPolygon, 
         double offsetZ)
     {
-        using (ankk.BeginBatch())
+        using (undoManager.BeginChange())
         {
             Envelope extent = null;
 
@@ -263,7 +263,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
             // When the flag is false the parse is skipped and extent stays null. Footprint is then
             // called with null, so whatever it returns for a missing envelope is what gets
             // reported.
-            ankn.OnNext(new Tuple<Rectangle2, int>(GeometryExtensions.Footprint(extent), terrainStateId));
+            itemChangesSubject.OnNext(new Tuple<Rectangle2, int>(GeometryExtensions.Footprint(extent), terrainStateId));
 
             var item = new SurveyItem2(new List<ItemProperty>
             {
@@ -279,12 +279,12 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
                 new ItemProperty<double>(PropertyType.OffsetZ, offsetZ),
             }.ToArray());
 
-            var loadingOrder = ankd.NextOrder();
+            var loadingOrder = orderResolver.NextOrder();
             var deferral = DeferGridItem(item, loadingOrder);
             // Inside BeginBatch, the enqueue and flush are grouped with the extent notification
             // until the batch is disposed.
-            ankk.Enqueue(deferral);
-            ankc.Flush();
+            undoManager.Record(deferral);
+            flushable.Flush();
 
             return item;
         }
@@ -307,7 +307,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         byte imageNoDataTolerance,
         ReadOnlyPointList clipPolygon)
     {
-        using (ankk.BeginBatch())
+        using (undoManager.BeginChange())
         {
             // The same flag gate as the grid path applies here, so a cleared flag accepts the item
             // without checking its format.
@@ -333,10 +333,10 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
                 new ItemProperty<bool>(PropertyType.IsLoaded, false),
             }.ToArray());
 
-            var loadingOrder = ankd.NextOrder();
+            var loadingOrder = orderResolver.NextOrder();
             var deferral = DeferProfileItem(item, loadingOrder);
-            ankk.Enqueue(deferral);
-            ankc.Flush();
+            undoManager.Record(deferral);
+            flushable.Flush();
 
             return item;
         }
@@ -358,7 +358,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
     {
         // The whole create-and-enqueue sequence runs inside one batch, so the early null return
         // also leaves through the batch's Dispose.
-        using (ankk.BeginBatch())
+        using (undoManager.BeginChange())
         {
             if (!ItemValidator.CanImportProfile(tin))
             {
@@ -367,7 +367,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
 
             // The bounding box is paired with the terrain state id, so subscribers learn which
             // state and which area are affected. It is published before the item exists.
-            ankn.OnNext(new Tuple<Rectangle2, int>(MeshExtensions.GetBoundingBox(tin), terrainStateId));
+            itemChangesSubject.OnNext(new Tuple<Rectangle2, int>(MeshExtensions.GetBoundingBox(tin), terrainStateId));
 
             var item = new BranchItemModel(new List<ItemProperty>
             {
@@ -382,10 +382,10 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
                 new ItemProperty<bool>(PropertyType.IsLoaded, false),
             }.ToArray());
 
-            var loadingOrder = ankd.NextOrder();
+            var loadingOrder = orderResolver.NextOrder();
             var deferral = DeferSurfaceItem(item, loadingOrder);
-            ankk.Enqueue(deferral);
-            ankc.Flush();
+            undoManager.Record(deferral);
+            flushable.Flush();
 
             return item;
         }

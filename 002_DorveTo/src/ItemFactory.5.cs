@@ -20,7 +20,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
     {
         // Validation, extent reporting, id allocation and queuing all run under the model's read
         // lock.
-        using (ankk.EnterReadLock())
+        using (undoManager.BeginChange())
         {
             if (!ItemValidator.CanImportSurface(polygon2D, offset))
                 return null;
@@ -28,7 +28,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
             // Extents are reported only after the polygon passes validation, so a rejected surface
             // never reaches listeners. The value pairs the polygon's shape with its terrain state
             // id.
-            ankn.OnNext(new Tuple<Rectangle2, int>(GeometryExtensions5.ToShape(polygon2D), terrainStateId));
+            itemChangesSubject.OnNext(new Tuple<Rectangle2, int>(GeometryExtensions5.ToShape(polygon2D), terrainStateId));
             var surface = new SurveyItem(new List<ItemProperty>
                 {
                     new ItemProperty<string>(PropertyType.Descriptor, name),
@@ -43,13 +43,13 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
                 }.ToArray());
             // Each item gets the next id before its model update is queued. The item is only
             // queued here, not yet added to the model.
-            var id = ankd.GetNext();
+            var id = orderResolver.NextOrder();
             Func<Func<object>> siteModelDelegate = DeferBoundaryItem(surface, id);
             // The queued delegate is not run by this call, so the returned surface still carries
             // IsLoaded = false.
-            ankk.AddWorldUpdatesDelegate(siteModelDelegate);
+            undoManager.Record(siteModelDelegate);
             // The refresh follows the queuing so the view sees the pending item.
-            ankc.RefreshVisuals();
+            flushable.Flush();
             return surface;
         }
     }
@@ -83,10 +83,10 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
                 new ItemProperty<bool>(PropertyType.IsLoaded, false),
 
             }.ToArray());
-        var id = ankd.GetNext();
+        var id = orderResolver.NextOrder();
         Func<Func<object>> siteModelDelegate = DeferProfileLineItem(alignment, id);
-        ankk.AddWorldUpdatesDelegate(siteModelDelegate);
-        ankc.RefreshVisuals();
+        undoManager.Record(siteModelDelegate);
+        flushable.Flush();
         return alignment;
     }
 
@@ -108,10 +108,10 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
                 new ItemProperty<bool>(PropertyType.IsLoaded, false)
             }.ToArray());
 
-        var id = ankd.GetNext();
+        var id = orderResolver.NextOrder();
         Func<Func<object>> siteModelDelegate = DeferRouteItem(machine, id);
-        ankk.AddWorldUpdatesDelegate(siteModelDelegate);
-        ankc.RefreshVisuals();
+        undoManager.Record(siteModelDelegate);
+        flushable.Flush();
         return machine;
     }
 
@@ -130,7 +130,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         Color? annotationColor, TextSize? annotationSize,
         double spotHeightSpacing)
     {
-        using (ankk.EnterReadLock())
+        using (undoManager.BeginChange())
         {
             // A null clip polygon is rejected before the validator is called.
             if (clipPolygon == null)
@@ -180,10 +180,10 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
             if (volumeHistory != null)
                 items.Add(new ItemProperty<IList<MeasurementRecord2>>(PropertyType.VolumeHistory, volumeHistory));
             var raster = new CutFillStyleSettings(items.ToArray());
-            var id = ankd.GetNext();
+            var id = orderResolver.NextOrder();
             Func<Func<object>> siteModelDelegate = DeferContourItem(raster, id);
-            ankk.AddWorldUpdatesDelegate(siteModelDelegate);
-            ankc.RefreshVisuals();
+            undoManager.Record(siteModelDelegate);
+            flushable.Flush();
             return raster;
         }
     }
@@ -227,10 +227,10 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         if (volumeHistory != null)
             items.Add(new ItemProperty<IList<MeasurementRecord2>>(PropertyType.VolumeHistory, volumeHistory));
         var layerNode = new LayerNode(items.ToArray());
-        var id = ankd.GetNext();
+        var id = orderResolver.NextOrder();
         Func<Func<object>> siteModelDelegate = DeferTraverseItem(layerNode, id);
-        ankk.AddWorldUpdatesDelegate(siteModelDelegate);
-        ankc.RefreshVisuals();
+        undoManager.Record(siteModelDelegate);
+        flushable.Flush();
         return layerNode;
     }
 }

@@ -81,15 +81,15 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
 
         // The index is taken before the deferred operation is built, because the Defer helpers
         // register the item at this index straight away.
-        var number1 = ankd.__na2931c43cab356a0da44aca7();
+        var number1 = orderResolver.NextOrder();
         // Building the operation already registers the item with the project; the returned nested
         // delegate is what the undo stack keeps.
         Func<Func<object>> operation = DeferPointData(saveData, number1);
         // The operation is handed over only after registration, so the undo entry refers to an
         // item that already exists.
-        ankk.__n3bd4655e9a771d32dc4b0cda(operation);
+        undoManager.Record(operation);
         // The view is refreshed last, once the item is registered and its undo entry recorded.
-        ankc.__n87f239eaffff0e74bc447b69();
+        flushable.Flush();
 
         // The same object that was registered is returned, so later edits by the caller act on the
         // project's item.
@@ -139,11 +139,11 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
 
         // Same order as for point sets: take the index, register through the Defer helper, hand
         // the operation over, then refresh.
-        var number2 = ankd.__na2931c43cab356a0da44aca7();
+        var number2 = orderResolver.NextOrder();
         Func<Func<object>> operation = DeferLineData(saveData, number2);
 
-        ankk.__n3bd4655e9a771d32dc4b0cda(operation);
-        ankc.__n87f239eaffff0e74bc447b69();
+        undoManager.Record(operation);
+        flushable.Flush();
 
         return saveData;
     }
@@ -178,10 +178,10 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
                                         }.ToArray());
 
         // Same register, hand over and refresh order as the other two create methods.
-        var number3 = ankd.__na2931c43cab356a0da44aca7();
+        var number3 = orderResolver.NextOrder();
         Func<Func<object>> operation = DeferAreaData(saveData, number3);
-        ankk.__n3bd4655e9a771d32dc4b0cda(operation);
-        ankc.__n87f239eaffff0e74bc447b69();
+        undoManager.Record(operation);
+        flushable.Flush();
 
         return saveData;
     }
@@ -193,111 +193,111 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
     /// </summary>
     private Func<Func<object>> DeferPointItem(PointSymbolItem item, int index)
     {
-        var closure = new MarginClosure { aobe = this, Source = item, Margin = index };
+        var closure = new MarginClosure { Owner = this, Source = item, Margin = index };
         // Inserts the item at the given index; the two calls after it take only the item, so the
         // index matters at this point only.
-        ankd.__n7c2828a47cf461effb5d6d6c(closure.Source, closure.Margin);
-        ankk.__n80092d129bec7ad431642401(closure.Source);
-        ankf.__nedc4477feabb14b2a177db5b(closure.Source);
+        orderResolver.SetOrder(closure.Source, closure.Margin);
+        undoManager.ItemCreated(closure.Source);
+        attachable.Attach(closure.Source);
         return closure.BuildMarginDelegate;
     }
 
     private Func<Func<object>> DeferLineItem(PolylineProperties item, int index)
     {
-        var closure = new LineBuildState { anur = this, anus = item, anut = index };
-        ankd.__n7c2828a47cf461effb5d6d6c(closure.anus, closure.anut);
-        ankk.__n80092d129bec7ad431642401(closure.anus);
-        ankf.__nedc4477feabb14b2a177db5b(closure.anus);
+        var closure = new LineBuildState { Owner = this, Item = item, Index = index };
+        orderResolver.SetOrder(closure.Item, closure.Index);
+        undoManager.ItemCreated(closure.Item);
+        attachable.Attach(closure.Item);
         return closure.CreateDelegate;
     }
 
     private Func<Func<object>> DeferAreaItem(StyledProjectItem item, int index)
     {
-        var closure = new AreaBuildState { anvp = this, Layer = item, anvr = index };
-        ankd.__n7c2828a47cf461effb5d6d6c(closure.Layer, closure.anvr);
-        ankk.__n80092d129bec7ad431642401(closure.Layer);
-        ankf.__nedc4477feabb14b2a177db5b(closure.Layer);
+        var closure = new AreaBuildState { Owner = this, Layer = item, Index = index };
+        orderResolver.SetOrder(closure.Layer, closure.Index);
+        undoManager.ItemCreated(closure.Layer);
+        attachable.Attach(closure.Layer);
         return closure.CreateDelegate;
     }
 
     private Func<Func<object>> DeferTextItem(TinSurfaceStyle item, int index)
     {
-        var closure = new TextBuildState { anys = this, anyt = item, Width = index };
-        ankd.__n7c2828a47cf461effb5d6d6c(closure.anyt, closure.Width);
-        ankk.__n80092d129bec7ad431642401(closure.anyt);
-        ankf.__nedc4477feabb14b2a177db5b(closure.anyt);
+        var closure = new TextBuildState { Owner = this, Source = item, Width = index };
+        orderResolver.SetOrder(closure.Source, closure.Width);
+        undoManager.ItemCreated(closure.Source);
+        attachable.Attach(closure.Source);
         return closure.BuildWidthDelegate;
     }
 
     private Func<Func<object>> DeferGridItem(SurveyItem2 item, int index)
     {
-        var closure = new GridBuildState { Owner = this, anvi = item, Index = index };
-        ankd.__n7c2828a47cf461effb5d6d6c(closure.anvi, closure.Index);
-        ankk.__n80092d129bec7ad431642401(closure.anvi);
-        ankf.__nedc4477feabb14b2a177db5b(closure.anvi);
+        var closure = new GridBuildState { Owner = this, Item = item, Index = index };
+        orderResolver.SetOrder(closure.Item, closure.Index);
+        undoManager.ItemCreated(closure.Item);
+        attachable.Attach(closure.Item);
         return closure.CreateDelegate;
     }
 
     private Func<Func<object>> DeferProfileItem(BorderNode item, int index)
     {
         var closure = new IndexedClosure { Owner = this, Source = item, Index = index };
-        ankd.__n7c2828a47cf461effb5d6d6c(closure.Source, closure.Index);
-        ankk.__n80092d129bec7ad431642401(closure.Source);
-        ankf.__nedc4477feabb14b2a177db5b(closure.Source);
+        orderResolver.SetOrder(closure.Source, closure.Index);
+        undoManager.ItemCreated(closure.Source);
+        attachable.Attach(closure.Source);
         return closure.BuildIndexedDelegate;
     }
 
     private Func<Func<object>> DeferContourItem(CutFillStyleSettings item, int index)
     {
         var closure = new ContourBuildState { Owner = this, Target = item, Index = index };
-        ankd.__n7c2828a47cf461effb5d6d6c(closure.Target, closure.Index);
-        ankk.__n80092d129bec7ad431642401(closure.Target);
-        ankf.__nedc4477feabb14b2a177db5b(closure.Target);
+        orderResolver.SetOrder(closure.Target, closure.Index);
+        undoManager.ItemCreated(closure.Target);
+        attachable.Attach(closure.Target);
         return closure.CreateDelegate;
     }
 
     private Func<Func<object>> DeferSurfaceItem(BranchItemModel item, int index)
     {
-        var closure = new ExtentClosure { aoca = this, Source = item, Extent = index };
-        ankd.__n7c2828a47cf461effb5d6d6c(closure.Source, closure.Extent);
-        ankk.__n80092d129bec7ad431642401(closure.Source);
-        ankf.__nedc4477feabb14b2a177db5b(closure.Source);
+        var closure = new ExtentClosure { Owner = this, Source = item, Extent = index };
+        orderResolver.SetOrder(closure.Source, closure.Extent);
+        undoManager.ItemCreated(closure.Source);
+        attachable.Attach(closure.Source);
         return closure.BuildExtentDelegate;
     }
 
     private Func<Func<object>> DeferBoundaryItem(SurveyItem item, int index)
     {
-        var closure = new BoundaryBuildState { anvt = this, Group = item, Index = index };
-        ankd.__n7c2828a47cf461effb5d6d6c(closure.Group, closure.Index);
-        ankk.__n80092d129bec7ad431642401(closure.Group);
-        ankf.__nedc4477feabb14b2a177db5b(closure.Group);
+        var closure = new BoundaryBuildState { Owner = this, Group = item, Index = index };
+        orderResolver.SetOrder(closure.Group, closure.Index);
+        undoManager.ItemCreated(closure.Group);
+        attachable.Attach(closure.Group);
         return closure.CreateDelegate;
     }
 
     private Func<Func<object>> DeferProfileLineItem(DrawingPropertySet item, int index)
     {
-        var closure = new PriorityClosure { aoas = this, aoat = item, Priority = index };
-        ankd.__n7c2828a47cf461effb5d6d6c(closure.aoat, closure.Priority);
-        ankk.__n80092d129bec7ad431642401(closure.aoat);
-        ankf.__nedc4477feabb14b2a177db5b(closure.aoat);
+        var closure = new PriorityClosure { Owner = this, Source = item, Priority = index };
+        orderResolver.SetOrder(closure.Source, closure.Priority);
+        undoManager.ItemCreated(closure.Source);
+        attachable.Attach(closure.Source);
         return closure.BuildPriorityDelegate;
     }
 
     private Func<Func<object>> DeferRouteItem(PositionedItem item, int index)
     {
         var closure = new RouteItemDeferral { Owner = this, Item = item, Index = index };
-        ankd.__n7c2828a47cf461effb5d6d6c(closure.Item, closure.Index);
-        ankk.__n80092d129bec7ad431642401(closure.Item);
-        ankf.__nedc4477feabb14b2a177db5b(closure.Item);
+        orderResolver.SetOrder(closure.Item, closure.Index);
+        undoManager.ItemCreated(closure.Item);
+        attachable.Attach(closure.Item);
         return closure.BuildRouteItemDelegate;
     }
 
     private Func<Func<object>> DeferTraverseItem(LayerNode item, int index)
     {
         var closure = new TraverseSourceDeferral { Owner = this, Layer = item, Index = index };
-        ankd.__n7c2828a47cf461effb5d6d6c(closure.Layer, closure.Index);
-        ankk.__n80092d129bec7ad431642401(closure.Layer);
-        ankf.__nedc4477feabb14b2a177db5b(closure.Layer);
+        orderResolver.SetOrder(closure.Layer, closure.Index);
+        undoManager.ItemCreated(closure.Layer);
+        attachable.Attach(closure.Layer);
         return closure.BuildTraverseSourceDelegate;
     }
 
@@ -307,28 +307,28 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
     /// </summary>
     private Func<Func<object>> DeferPointData(BorderElement item, int index)
     {
-        var closure = new IndexCommand { Owner = this, anry = item, Index = index };
-        ankd.__n7c2828a47cf461effb5d6d6c(closure.anry, closure.Index);
-        ankk.__n80092d129bec7ad431642401(closure.anry);
-        ankf.__nedc4477feabb14b2a177db5b(closure.anry);
+        var closure = new IndexCommand { Owner = this, Item = item, Index = index };
+        orderResolver.SetOrder(closure.Item, closure.Index);
+        undoManager.ItemCreated(closure.Item);
+        attachable.Attach(closure.Item);
         return closure.CreateDelegate;
     }
 
     private Func<Func<object>> DeferLineData(Callout item, int index)
     {
-        var closure = new LineDataBuildState { aoag = this, Source = item, Timeout = index };
-        ankd.__n7c2828a47cf461effb5d6d6c(closure.Source, closure.Timeout);
-        ankk.__n80092d129bec7ad431642401(closure.Source);
-        ankf.__nedc4477feabb14b2a177db5b(closure.Source);
+        var closure = new LineDataBuildState { Owner = this, Source = item, Timeout = index };
+        orderResolver.SetOrder(closure.Source, closure.Timeout);
+        undoManager.ItemCreated(closure.Source);
+        attachable.Attach(closure.Source);
         return closure.BuildTimeoutDelegate;
     }
 
     private Func<Func<object>> DeferAreaData(AreaItemData item, int index)
     {
-        var closure = new AreaDataBuildState { Owner = this, anxy = item, Offset = index };
-        ankd.__n7c2828a47cf461effb5d6d6c(closure.anxy, closure.Offset);
-        ankk.__n80092d129bec7ad431642401(closure.anxy);
-        ankf.__nedc4477feabb14b2a177db5b(closure.anxy);
+        var closure = new AreaDataBuildState { Owner = this, Source = item, Offset = index };
+        orderResolver.SetOrder(closure.Source, closure.Offset);
+        undoManager.ItemCreated(closure.Source);
+        attachable.Attach(closure.Source);
         return closure.BuildOffsetDelegate;
     }
 
@@ -426,7 +426,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
 
         internal Func<object> BuildRouteItemDelegate()
         {
-            return Owner.anng(Item, Index);
+            return Owner.BuildItemChange(Item, Index);
         }
     }
 

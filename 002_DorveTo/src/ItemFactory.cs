@@ -217,7 +217,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         // here, but the add path below still passes every item, duplicates included.
         if (element.GetLayers().Count == distinctItems.Count)
         {
-            var order = this.orderResolver.ResolveOrder(symbol);
+            var order = this.orderResolver.GetOrder(symbol);
             this.undoManager.Record(this.BuildGridChange(element, order));
             return;
         }
@@ -314,7 +314,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
     {
         // Same rule for the head color: when both the old and the new alpha are zero, no step is
         // recorded.
-        if (style.GetHeadColor().Alpha != 0 || value.Alpha != 0)
+        if (style.ContourLineColor.Alpha != 0 || value.Alpha != 0)
         {
             var update = this.SetContourLineColor((TinSurfaceStyle)style, value);
             this.undoManager.Record(update);
@@ -369,14 +369,14 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         if (status is SurveyItem2 surveyItem)
         {
             surveyItem.SetValidatedFile(file);
-            this.undoManager.RecordChange(surveyItem, PropertyType.ValidatedFileName);
+            this.undoManager.PropertyEdited(surveyItem, PropertyType.ValidatedFileName);
             this.flushable.Flush();
             return;
         }
         if (status is BorderNode borderNode)
         {
             borderNode.SetValidatedFile(file);
-            this.undoManager.RecordChange(borderNode, PropertyType.ValidatedFileName);
+            this.undoManager.PropertyEdited(borderNode, PropertyType.ValidatedFileName);
             this.flushable.Flush();
         }
     }
@@ -413,7 +413,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
             // The footprint comes from a coordinate system built from the item's current WKT and
             // weight before the offset is changed; the using block disposes it once the bounds
             // have been read.
-            using (var grid = this.coordinateSystemFactory.CreateCoordinateSystem(item.GetWkt(), this.documentModel.GetCoordinateSystem(), (float)item.GetWeight()))
+            using (var grid = this.coordinateSystemFactory.CreateCoordinateSystem(item.GetName(), this.documentModel.GetCoordinateSystem(), (float)item.GetWeight()))
             {
                 this.itemChangesSubject.OnNext(new Tuple<Rectangle2, int>(GeometryExtensions.Footprint(grid.GetBounds()), item.GetHeight()));
             }
@@ -476,7 +476,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
     void IStyleWriter.SetLayerId(HighlightFeature feature, Guid id)
     {
         var filter = new GuidMatchFilter();
-        filter.Id = id;
+        filter.Identifier = id;
         var fillElement = (FillElement)feature;
         // First throws if no volume history entry matches the id, before any batch is opened.
         var entry = fillElement.GetVolumeHistory().First(filter.MatchesIdentifier);
@@ -488,14 +488,14 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
     }
     void IStyleWriter.SetParentLayerId(HighlightFeature feature, Guid id)
     {
-        var closure = new CheckedClosure();
-        closure.Id = id;
+        var closure = new GuidMatchFilter();
+        closure.Identifier = id;
         using (this.undoManager.BeginChange())
         {
             var fillElement = (FillElement)feature;
             // Here the lookup runs inside the batch, so a missing id throws while the batch is
             // open and the using block disposes it.
-            var entry = fillElement.GetVolumeHistory().First(closure.Matches);
+            var entry = fillElement.GetVolumeHistory().First(closure.MatchesIdentifier);
             var update = this.SetVolumeHistoryEntryEnabled(fillElement, entry, true);
             this.undoManager.Record(update);
         }
@@ -542,11 +542,11 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
     {
         var deferral = new ProfileDeferral();
         deferral.Owner = this;
-        deferral.Item = item;
-        deferral.IsVisible = isVisible;
+        deferral.Properties = item;
+        deferral.Hidden = isVisible;
         var visibilityApplier = new VisibilityApplier(this.drawingContext, isVisible);
         item.Accept(visibilityApplier);
-        this.undoManager.RecordChange(item, PropertyType.IsVisible);
+        this.undoManager.PropertyEdited(item, PropertyType.IsVisible);
         this.flushable.Flush();
         return new Func<Func<object>>(deferral.BuildProfileDelegate);
     }
@@ -560,7 +560,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         // a null order survives because the field is nullable.
         closure.OptionalIndex = element.GetOrder();
         element.SetOrder(number);
-        this.undoManager.RecordChange(item, PropertyType.Number);
+        this.undoManager.PropertyEdited(item, PropertyType.Number);
         this.flushable.Flush();
         return new Func<Func<object>>(closure.BuildOptionalIndexDelegate);
     }
@@ -572,7 +572,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         var element = (ElementBase)item;
         closure.PreviousName = element.GetName();
         element.SetName(descriptor);
-        this.undoManager.RecordChange(item, PropertyType.Descriptor);
+        this.undoManager.PropertyEdited(item, PropertyType.Descriptor);
         this.flushable.Flush();
         return new Func<Func<object>>(closure.CreateDelegate);
     }
@@ -580,11 +580,11 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
     {
         var closure = new LayerIdClosure();
         closure.Owner = this;
-        closure.Item = item;
+        closure.Source = item;
         var element = (ElementBase)item;
-        closure.PreviousLayerId = element.GetLayerId();
+        closure.LayerId = element.GetLayerId();
         element.SetLayerId(layerId);
-        this.undoManager.RecordChange(item, PropertyType.LayerId);
+        this.undoManager.PropertyEdited(item, PropertyType.LayerId);
         this.flushable.Flush();
         return new Func<Func<object>>(closure.BuildLimitDelegate);
     }
@@ -600,7 +600,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         this.itemAcceptor.Accept(item);
         element.SetHeight(terrainState);
         this.attachable.Attach(item);
-        this.undoManager.RecordChange(item, PropertyType.TerrainStateId);
+        this.undoManager.PropertyEdited(item, PropertyType.TerrainStateId);
         this.flushable.Flush();
         return new Func<Func<object>>(command.CreateDelegate);
     }
@@ -615,7 +615,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         // says something changed, but the flush always runs.
         command.Index = readOrderVisitor.GetCurrentReadOrder();
         if (readOrderVisitor.GetChanged())
-            this.undoManager.RecordChange(item, PropertyType.ReadOrder);
+            this.undoManager.PropertyEdited(item, PropertyType.ReadOrder);
         this.flushable.Flush();
         return new Func<Func<object>>(command.CreateDelegate);
     }
@@ -630,7 +630,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         // synchronizer actually applied it.
         deferral.Invert = synchronizer.GetObservedState();
         if (synchronizer.GetWasApplied())
-            this.undoManager.RecordChange((IPropertyProvider)styleOverride, PropertyType.ShowNameAnnotation);
+            this.undoManager.PropertyEdited((IPropertyProvider)styleOverride, PropertyType.ShowNameAnnotation);
         this.flushable.Flush();
         return new Func<Func<object>>(deferral.BuildProfileRefDelegate);
     }
@@ -638,14 +638,14 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
     {
         var closure = new AnnotationColorClosure();
         closure.Owner = this;
-        closure.Item = styleOverride;
+        closure.Source = styleOverride;
         var colorVisitor = new ColorStyleVisitor(this.drawingContext, value);
         styleOverride.Accept(colorVisitor);
         // The previous color may be null, meaning no override, and is kept so undo can bring that
         // back.
-        closure.PreviousColor = colorVisitor.GetCurrentColor();
+        closure.Color = colorVisitor.GetCurrentColor();
         if (colorVisitor.IsColorChanged())
-            this.undoManager.RecordChange((IPropertyProvider)styleOverride, PropertyType.AnnotationColor);
+            this.undoManager.PropertyEdited((IPropertyProvider)styleOverride, PropertyType.AnnotationColor);
         this.flushable.Flush();
         return new Func<Func<object>>(closure.BuildOptionalColorDelegate);
     }
