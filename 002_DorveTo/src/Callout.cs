@@ -15,6 +15,10 @@ internal sealed class Callout : VisibilityItem, IStyledLayer, IVisibleItem, IPro
     private IVisibleElement store;
     private ChildItem styleSet;
 
+    public Callout(params ItemProperty[] properties) : base(properties)
+    {
+    }
+
     #region Properties
     /// <summary>
     /// Gets the profile line which the callout is relative to

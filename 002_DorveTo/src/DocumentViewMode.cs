@@ -12,6 +12,10 @@ using Colors = DorveTo.Core.Common.Toolkit.Color.Colors;
 internal sealed class SurveyItem2 : VisibilityItem, IScalableItem, IAttachable2, IDocumentPart, IDescribable, IInputStatus,
     IVisibleItem, IPropertyProvider, AnchorSource
 {
+    public SurveyItem2(params ItemProperty[] properties) : base(properties)
+    {
+    }
+
     public string GetValidatedFileText() =>
         ((TextFlag)GetProperties()[PropertyType.ValidatedFileName].Value).GetText();
 

@@ -22,7 +22,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         // lock.
         using (undoManager.BeginChange())
         {
-            if (!ItemValidator.CanImportSurface(polygon2D, offset))
+            if (!ItemValidator.CanImport(polygon2D, offset))
                 return null;
 
             // Extents are reported only after the polygon passes validation, so a rejected surface

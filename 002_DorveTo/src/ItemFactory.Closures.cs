@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using DorveTo.Core.Common.Domain.CoordinateSystem;
 using DorveTo.Core.Common.Domain.Drawing;
+using DorveTo.Core.Common.Domain.Property;
 using DorveTo.Core.Common.Toolkit.Color;
 
 internal sealed partial class ItemFactory
@@ -373,6 +375,184 @@ internal sealed partial class ItemFactory
         public int Index;
 
         internal Func<object> CreateDelegate() => this.Owner.BuildGridChange(this.Item, this.Index);
+    }
+
+    /// <summary>
+    /// Reads the area an attached item covers now (terrain modifier, surface or grid), so that the
+    /// region is redrawn before the item changes.
+    /// </summary>
+    private sealed class ChangeRecord : RenderBase
+    {
+        private readonly ICoordinateSystemFactory2 coordinateSystemFactory;
+        private readonly CompoundCoordinateSystem coordinateSystem;
+        private Rectangle2 changedBounds;
+
+        public ChangeRecord(ICoordinateSystemFactory2 coordinateSystemFactory, CompoundCoordinateSystem coordinateSystem)
+        {
+            this.coordinateSystemFactory = coordinateSystemFactory;
+            this.coordinateSystem = coordinateSystem;
+        }
+
+        public Rectangle2 GetChangedBounds() => this.changedBounds;
+
+        public override void ApplyStyle(ITerrainSource source)
+        {
+            this.changedBounds = MeshExtensions.GetBoundingBox(source.GetTerrainSource());
+        }
+
+        public override void ApplyLayout(IDocumentModel2 model)
+        {
+            this.changedBounds = GeometryExtensions5.ToShape(model.GetGeometry());
+        }
+
+        public override void ApplyInput(IScalableItem item)
+        {
+            using (var grid = this.coordinateSystemFactory.CreateCoordinateSystem(item.GetName(), this.coordinateSystem, (float)item.GetWeight()))
+            {
+                this.changedBounds = GeometryExtensions.Footprint(grid.GetBounds());
+            }
+        }
+    }
+
+    /// <summary>
+    /// Shows or hides an item: sets its IsVisible and the drawn shapes it has.
+    /// </summary>
+    private sealed class VisibilityApplier : ItemVisitor2
+    {
+        private readonly EdgeColorizer colorizer;
+        private readonly bool isVisible;
+
+        public VisibilityApplier(EdgeColorizer colorizer, bool isVisible)
+        {
+            this.colorizer = colorizer;
+            this.isVisible = isVisible;
+        }
+
+        private void SetVisible(object item)
+        {
+            if (item is VisibilityItem visibilityItem)
+                visibilityItem.IsVisible = this.isVisible;
+        }
+
+        private void SetBoundaries(IEnumerable<IActiveSelectionView> views)
+        {
+            foreach (var view in views)
+                this.colorizer.SetBoundaryVisible(view, this.isVisible);
+        }
+
+        public override void Visit(PointElement element)
+        {
+            this.SetVisible(element);
+            var context = ((PointSymbolItem)element).GetContext();
+            if (context != null)
+                this.colorizer.SetMarkerVisible(context, this.isVisible);
+        }
+
+        public override void Visit(IStyledItem item)
+        {
+            this.SetVisible(item);
+            var owner = ((PolylineProperties)item).GetOwner();
+            if (owner != null)
+                this.colorizer.SetBoundaryVisible(owner, this.isVisible);
+        }
+
+        public override void Visit(IStrokeStyleProvider provider)
+        {
+            this.SetVisible(provider);
+            var owner = ((StyledProjectItem)provider).GetOwner();
+            if (owner != null)
+                this.colorizer.SetBoundaryVisible(owner, this.isVisible);
+        }
+
+        public override void Visit(IMarkerStyle style)
+        {
+            this.SetVisible(style);
+            var surface = (TinSurfaceStyle)style;
+            this.SetBoundaries(surface.GetTinFeatures());
+            this.SetBoundaries(surface.GetContourFeatures());
+        }
+
+        public override void Visit(IPointSymbol symbol)
+        {
+            this.SetVisible(symbol);
+            foreach (var point in ((BorderElement)symbol).GetFeatures())
+                this.colorizer.SetMarkerVisible(point, this.isVisible);
+        }
+
+        public override void Visit(IStyledLayer layer)
+        {
+            this.SetVisible(layer);
+            var frames = ((Callout)layer).GetStore();
+            if (frames != null)
+                this.colorizer.SetFramesVisible(frames, this.isVisible);
+        }
+
+        public override void Visit(IScopedItem item)
+        {
+            this.SetVisible(item);
+            foreach (var part in ((LayerNode)item).GetParts())
+                this.colorizer.SetFramesVisible(part, this.isVisible);
+        }
+
+        public override void Visit(ITerrainSource source) => this.SetVisible(source);
+
+        public override void Visit(IDocumentModel2 model) => this.SetVisible(model);
+
+        public override void Visit(IScalableItem item) => this.SetVisible(item);
+
+        public override void Visit(IColorLayer layer) => this.SetVisible(layer);
+
+        public override void Visit(AccountEvent accountEvent) => this.SetVisible(accountEvent);
+
+        public override void Visit(PositionItem item) => this.SetVisible(item);
+
+        public override void Visit(ICompositeItem item) => this.SetVisible(item);
+
+        public override void Visit(AreaResult result) => this.SetVisible(result);
+    }
+
+    /// <summary>
+    /// Sets whether a style override shows its name annotation; reads back the state found before
+    /// and whether it changed.
+    /// </summary>
+    private sealed class StateSynchronizer : ItemVisitorBase2
+    {
+        private readonly bool showName;
+        private bool observedState;
+        private bool wasApplied;
+
+        public StateSynchronizer(bool showName)
+        {
+            this.showName = showName;
+        }
+
+        public bool GetObservedState() => this.observedState;
+
+        public bool GetWasApplied() => this.wasApplied;
+
+        private void Apply(object item)
+        {
+            this.observedState = ((IStyleOverride)item).IsActive();
+            this.wasApplied = this.observedState != this.showName;
+            if (this.wasApplied)
+                ((ElementBase)item).GetProperties()[PropertyType.ShowNameAnnotation].Value = this.showName;
+        }
+
+        public override void Visit(PointElement item) => this.Apply(item);
+
+        public override void Visit(IPointSymbol item) => this.Apply(item);
+
+        public override void Visit(IMarkerStyle item) => this.Apply(item);
+
+        public override void Visit(IStyledItem item) => this.Apply(item);
+
+        public override void Visit(IStrokeStyleProvider item) => this.Apply(item);
+
+        public override void Visit(HighlightFeature item) => this.Apply(item);
+
+        public override void Visit(IScopedItem item) => this.Apply(item);
+
+        public override void Visit(IStyledLayer item) => this.Apply(item);
     }
 
     private sealed partial class ScaledSourceCommand

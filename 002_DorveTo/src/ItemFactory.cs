@@ -81,7 +81,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
             if (item is IAttachable2 attachableItem)
             {
                 var changeRecord = new ChangeRecord(this.coordinateSystemFactory, this.documentModel.GetCoordinateSystem());
-                attachableItem.AcceptVisitor(changeRecord);
+                attachableItem.Attach(changeRecord);
                 this.itemChangesSubject.OnNext(new Tuple<Rectangle2, int>(changeRecord.GetChangedBounds(), item.GetHeight()));
             }
             var update = this.BuildVisibilityUpdate(item, isVisible);
@@ -117,7 +117,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
             if (item is IAttachable2 attachableItem)
             {
                 var changeRecord = new ChangeRecord(this.coordinateSystemFactory, this.documentModel.GetCoordinateSystem());
-                attachableItem.AcceptVisitor(changeRecord);
+                attachableItem.Attach(changeRecord);
                 this.itemChangesSubject.OnNext(new Tuple<Rectangle2, int>(changeRecord.GetChangedBounds(), item.GetHeight()));
             }
             var update = this.BuildReadOrderUpdate(item, readOrder);
@@ -389,7 +389,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
             if (source is IAttachable2 attachableItem)
             {
                 var changeRecord = new ChangeRecord(this.coordinateSystemFactory, this.documentModel.GetCoordinateSystem());
-                attachableItem.AcceptVisitor(changeRecord);
+                attachableItem.Attach(changeRecord);
                 this.itemChangesSubject.OnNext(new Tuple<Rectangle2, int>(changeRecord.GetChangedBounds(), ((IPropertyProvider)source).GetHeight()));
             }
             if (source is FillElement fillElement)
