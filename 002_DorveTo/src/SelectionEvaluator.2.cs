@@ -49,7 +49,7 @@ internal sealed partial class SelectionEvaluator : ISelectionSink, IPropertyObse
         canMoveStream = selection.Select<SelectionInfo, bool>(predicates.IsAllAnnotatable).DistinctUntilChanged();
         canScaleStream = selection.Select<SelectionInfo, bool>(predicates.IsAllElevationAnnotatable).DistinctUntilChanged();
         canMirrorStream = selection.Select<SelectionInfo, bool>(predicates.IsAllXyAnnotatable).DistinctUntilChanged();
-        volumeAnnotatableStream = selection.Select<SelectionInfo, bool>(predicates.IsAllVolumeAnnotatable).DistinctUntilChanged();
+        flagStream1 = selection.Select<SelectionInfo, bool>(predicates.IsAllVolumeAnnotatable).DistinctUntilChanged();
         canGroupStream = selection.Select<SelectionInfo, bool>(predicates.IsAllDifferenceAnnotatable).DistinctUntilChanged();
         canLockStream = selection.Select<SelectionInfo, bool>(predicates.IsAllAreaAnnotatable).DistinctUntilChanged();
         // Each style stream pairs the shared value with a flag from SelectionInfo or the
@@ -60,15 +60,15 @@ internal sealed partial class SelectionEvaluator : ISelectionSink, IPropertyObse
         opacityStream = selection.Select<SelectionInfo, Tuple<double?, bool>>(predicates.GetSpotHeightSpacingState).DistinctUntilChanged();
         hasFill = selection.Select<SelectionInfo, bool>(predicates.IsSingleVisibleVertexEditable).DistinctUntilChanged();
         hasBorder = selection.Select<SelectionInfo, bool>(predicates.IsSingleBoundaryOrSurveyLine).DistinctUntilChanged();
-        singleBoundaryLineOrProfileStream = selection.Select<SelectionInfo, bool>(predicates.IsSingleBoundaryLineOrProfile).DistinctUntilChanged();
+        flagStream2 = selection.Select<SelectionInfo, bool>(predicates.IsSingleBoundaryLineOrProfile).DistinctUntilChanged();
         canDrawStream = selection.Select<SelectionInfo, bool>(predicates.CanDraw).DistinctUntilChanged();
         // Requires exactly one item in total and that it is a visible surface; two visible
         // surfaces, or one surface plus any other item, give false.
-        singleVisibleSurfaceStream = selection.Select(_ => _.TotalNumberOfItems == 1 && _.VisibleSurfaceItems == 1).DistinctUntilChanged();
-        singleProfileStream = selection.Select(_ => _.TotalNumberOfItems == 1 && _.ProfileItems == 1).DistinctUntilChanged();
-        primaryRuleStream = selection.Select<SelectionInfo, bool>(predicates.EvaluatePrimaryRule).DistinctUntilChanged();
-        secondaryRuleStream = selection.Select<SelectionInfo, bool>(predicates.EvaluateSecondaryRule).DistinctUntilChanged();
-        tertiaryRuleStream = selection.Select<SelectionInfo, bool>(predicates.EvaluateTertiaryRule).DistinctUntilChanged();
+        flagStream3 = selection.Select(_ => _.TotalNumberOfItems == 1 && _.VisibleSurfaceItems == 1).DistinctUntilChanged();
+        flagStream4 = selection.Select(_ => _.TotalNumberOfItems == 1 && _.ProfileItems == 1).DistinctUntilChanged();
+        flagStream5 = selection.Select<SelectionInfo, bool>(predicates.EvaluatePrimaryRule).DistinctUntilChanged();
+        flagStream6 = selection.Select<SelectionInfo, bool>(predicates.EvaluateSecondaryRule).DistinctUntilChanged();
+        flagStream7 = selection.Select<SelectionInfo, bool>(predicates.EvaluateTertiaryRule).DistinctUntilChanged();
         // True only when the selection is one surface plus any number of boundaries and nothing
         // else. For example, 1 surface and 2 boundaries with a total of 3 gives true; 2 surfaces
         // give false.
@@ -77,38 +77,38 @@ internal sealed partial class SelectionEvaluator : ISelectionSink, IPropertyObse
         canExportStream = selection.Select(_ => _.TotalNumberOfItems > 0).DistinctUntilChanged();
         // Unlike its neighbours this stream has no DistinctUntilChanged, so it re-emits on every
         // selection push.
-        singleSplittableStream = selection.Select(_ => _.TotalNumberOfItems == 1 && _.SplittableItems == 1);
+        flagStream21 = selection.Select(_ => _.TotalNumberOfItems == 1 && _.SplittableItems == 1);
         canImportStream = selection.Select<SelectionInfo, bool>(predicates.CanImport).DistinctUntilChanged();
         canPrintStream = selection.Select<SelectionInfo, bool>(predicates.CanPrint).DistinctUntilChanged();
-        auxiliaryRuleStream = selection.Select<SelectionInfo, bool>(predicates.EvaluateAuxiliaryRule).DistinctUntilChanged();
+        flagStream8 = selection.Select<SelectionInfo, bool>(predicates.EvaluateAuxiliaryRule).DistinctUntilChanged();
         // The check linearItems > 0 keeps an empty selection from matching, because 0 == 0 would
         // otherwise pass. For example, 2 survey lines, 1 boundary and 0 profiles with a total of 3
         // gives true; adding a surface makes the total 4 and gives false.
-        onlyLinearItemsStream = selection.Select(_ =>
+        flagStream9 = selection.Select(_ =>
         {
             var linearItems = _.SurveyLineItems + _.BoundaryItems + _.ProfileItems;
             return linearItems > 0 && linearItems == _.TotalNumberOfItems;
         }).DistinctUntilChanged();
         // The same rule of at least one and nothing else applies in all the "only X" streams: an
         // empty selection always gives false.
-        onlySurfacesStream = selection.Select(_ => _.SurfaceItems > 0 && _.SurfaceItems == _.TotalNumberOfItems).DistinctUntilChanged();
+        flagStream10 = selection.Select(_ => _.SurfaceItems > 0 && _.SurfaceItems == _.TotalNumberOfItems).DistinctUntilChanged();
         // This stream uses SelectionInfo properties directly, without a predicate, and pairs the
         // shared point colour with the multiple-colours flag.
         borderColorChange = selection.Select(_ => new Tuple<Color?, bool>(_.SelectionPointColor, _.MultiplePointColorsSelected)).DistinctUntilChanged();
         pointSizeStream = selection.Select<SelectionInfo, Tuple<PointSymbolSize?, bool>>(predicates.GetPointSizeState).DistinctUntilChanged();
         pointShapeStream = selection.Select<SelectionInfo, Tuple<PointSymbolShape?, bool>>(predicates.GetPointShapeState).DistinctUntilChanged();
-        lineColorStream = selection.Select<SelectionInfo, Tuple<Color?, bool>>(predicates.GetLineColorState).DistinctUntilChanged();
-        lineThicknessStream = selection.Select<SelectionInfo, Tuple<LineThickness?, bool>>(predicates.GetLineThicknessState).DistinctUntilChanged();
-        secondaryLineColorStream = selection.Select<SelectionInfo, Tuple<Color?, bool>>(predicates.GetSecondaryLineColorState).DistinctUntilChanged();
-        secondaryLineThicknessStream = selection.Select<SelectionInfo, Tuple<LineThickness?, bool>>(predicates.GetSecondaryLineThicknessState).DistinctUntilChanged();
-        tertiaryColorStream = selection.Select<SelectionInfo, Tuple<Color?, bool>>(predicates.GetTertiaryColorState).DistinctUntilChanged();
-        doubleOptionStream = selection.Select<SelectionInfo, Tuple<double?, bool>>(predicates.GetDoubleOptionState).DistinctUntilChanged();
+        colorChange1 = selection.Select<SelectionInfo, Tuple<Color?, bool>>(predicates.GetLineColorState).DistinctUntilChanged();
+        lineThicknessChange1 = selection.Select<SelectionInfo, Tuple<LineThickness?, bool>>(predicates.GetLineThicknessState).DistinctUntilChanged();
+        colorChange2 = selection.Select<SelectionInfo, Tuple<Color?, bool>>(predicates.GetSecondaryLineColorState).DistinctUntilChanged();
+        lineThicknessChange2 = selection.Select<SelectionInfo, Tuple<LineThickness?, bool>>(predicates.GetSecondaryLineThicknessState).DistinctUntilChanged();
+        colorChange3 = selection.Select<SelectionInfo, Tuple<Color?, bool>>(predicates.GetTertiaryColorState).DistinctUntilChanged();
+        valueChange1 = selection.Select<SelectionInfo, Tuple<double?, bool>>(predicates.GetDoubleOptionState).DistinctUntilChanged();
         dashEnabledChange = selection.Select<SelectionInfo, Tuple<bool?, bool>>(predicates.GetDashEnabledState).DistinctUntilChanged();
-        showContoursStream = selection.Select(_ => new Tuple<bool?, bool>(_.SelectionShowSurfaceContours, _.MultipleShowSurfaceContoursSelected)).DistinctUntilChanged();
+        toggleChange1 = selection.Select(_ => new Tuple<bool?, bool>(_.SelectionShowSurfaceContours, _.MultipleShowSurfaceContoursSelected)).DistinctUntilChanged();
         canSmoothStream = selection.Select<SelectionInfo, bool>(predicates.CanSmooth).DistinctUntilChanged();
-        onlyBoundariesStream = selection.Select(_ => _.BoundaryItems > 0 && _.BoundaryItems == _.TotalNumberOfItems).DistinctUntilChanged();
+        flagStream11 = selection.Select(_ => _.BoundaryItems > 0 && _.BoundaryItems == _.TotalNumberOfItems).DistinctUntilChanged();
         allowsTextStream = selection.Select<SelectionInfo, bool>(predicates.AllowsText).DistinctUntilChanged();
-        quaternaryRuleStream = selection.Select<SelectionInfo, bool>(predicates.EvaluateQuaternaryRule).DistinctUntilChanged();
+        flagStream19 = selection.Select<SelectionInfo, bool>(predicates.EvaluateQuaternaryRule).DistinctUntilChanged();
         allowsDimensionStream = selection.Select<SelectionInfo, bool>(predicates.AllowsDimension).DistinctUntilChanged();
         // Cut/fill maps and stockpiles count together. For example, 1 map and 2 stockpiles with a
         // total of 3 pass only if VolumesCanBeRecalculated is also true.
@@ -118,32 +118,32 @@ internal sealed partial class SelectionEvaluator : ISelectionSink, IPropertyObse
             _.VolumesCanBeRecalculated).DistinctUntilChanged();
         canOffsetStream = selection.Select<SelectionInfo, bool>(predicates.CanOffset).DistinctUntilChanged();
         canIntersectStream = selection.Select<SelectionInfo, bool>(predicates.CanIntersect).DistinctUntilChanged();
-        allGeometryStream = selection.Select<SelectionInfo, bool>(predicates.CoversAllGeometryItems).DistinctUntilChanged();
-        surfaceCutFillStockpileStream = selection.Select<SelectionInfo, bool>(predicates.MatchesSurfaceCutFillStockpileTotal).DistinctUntilChanged();
-        volumeOnTinStream = selection.Select<SelectionInfo, bool>(predicates.AreAllItemsVolumeBasedOnTin).DistinctUntilChanged();
-        triangulableBoundariesStream = selection.Select<SelectionInfo, bool>(predicates.AreAllItemsBoundariesTriangulable).DistinctUntilChanged();
+        flagStream12 = selection.Select<SelectionInfo, bool>(predicates.CoversAllGeometryItems).DistinctUntilChanged();
+        flagStream13 = selection.Select<SelectionInfo, bool>(predicates.MatchesSurfaceCutFillStockpileTotal).DistinctUntilChanged();
+        flagStream14 = selection.Select<SelectionInfo, bool>(predicates.AreAllItemsVolumeBasedOnTin).DistinctUntilChanged();
+        flagStream15 = selection.Select<SelectionInfo, bool>(predicates.AreAllItemsBoundariesTriangulable).DistinctUntilChanged();
         allowsCreateWaterStream = selection.Select<SelectionInfo, bool>(predicates.AreAllItemsBoundaries).DistinctUntilChanged();
-        boundarySurveyLineSurfaceMultipointStream = selection.Select<SelectionInfo, bool>(predicates.MatchesBoundarySurveyLineSurfaceMultipointTotal).DistinctUntilChanged();
+        flagStream16 = selection.Select<SelectionInfo, bool>(predicates.MatchesBoundarySurveyLineSurfaceMultipointTotal).DistinctUntilChanged();
         allowsMergePolylinesStream = selection.Select<SelectionInfo, bool>(predicates.AreAllItemsSurveyLinesMinTwo).DistinctUntilChanged();
         allowsConvertToBoundaryStream = selection.Select<SelectionInfo, bool>(predicates.AreAllItemsSurveyLinesPresent).DistinctUntilChanged();
-        pointsMergeableStream = selection.Select<SelectionInfo, bool>(predicates.ArePointsMergeable).DistinctUntilChanged();
+        flagStream22 = selection.Select<SelectionInfo, bool>(predicates.ArePointsMergeable).DistinctUntilChanged();
         allowsUngroupStream = selection.Select<SelectionInfo, bool>(predicates.AreAllItemsOrderEditable).DistinctUntilChanged();
-        surveyLineAndProfileStream = selection.Select<SelectionInfo, bool>(predicates.MatchesSurveyLineAndProfileTotal).DistinctUntilChanged();
-        surveyLinesOnlyStream = selection.Select<SelectionInfo, bool>(predicates.AreAllItemsSurveyLinesOnly).DistinctUntilChanged();
-        singleBoundaryOrSurveyLineItemStream = selection.Select<SelectionInfo, bool>(predicates.IsSingleBoundaryOrSurveyLineItem).DistinctUntilChanged();
+        flagStream17 = selection.Select<SelectionInfo, bool>(predicates.MatchesSurveyLineAndProfileTotal).DistinctUntilChanged();
+        flagStream18 = selection.Select<SelectionInfo, bool>(predicates.AreAllItemsSurveyLinesOnly).DistinctUntilChanged();
+        flagStream20 = selection.Select<SelectionInfo, bool>(predicates.IsSingleBoundaryOrSurveyLineItem).DistinctUntilChanged();
         allowsEditStream = selection.Select<SelectionInfo, bool>(predicates.AreAllItemsInvisible).DistinctUntilChanged();
         allowsScaleStream = selection.Select<SelectionInfo, bool>(predicates.IncludesClippingItems).DistinctUntilChanged();
         allowsMirrorStream = selection.Select<SelectionInfo, bool>(predicates.IncludesUnclippingItems).DistinctUntilChanged();
-        clippableAndBoundaryStream = selection.Select<SelectionInfo, bool>(predicates.MatchesClippableAndBoundaryTotal).DistinctUntilChanged();
+        flagStream23 = selection.Select<SelectionInfo, bool>(predicates.MatchesClippableAndBoundaryTotal).DistinctUntilChanged();
         allowsLabelStream = selection.Select(_ => _.DemItems > 0 && _.DemItems == _.TotalNumberOfItems).DistinctUntilChanged();
         angleChange = selection.Select<SelectionInfo, Tuple<double?, bool>>(predicates.GetRasterOffsetZWithMultipleFlag).DistinctUntilChanged();
-        allImagesStream = selection.Select<SelectionInfo, bool>(predicates.AreAllItemsImages).DistinctUntilChanged();
+        flagStream24 = selection.Select<SelectionInfo, bool>(predicates.AreAllItemsImages).DistinctUntilChanged();
         allowsRotateStream = selection.Select<SelectionInfo, bool>(predicates.HasOrthophotoItems).DistinctUntilChanged();
-        // This stream has the same test as onlyBoundariesStream and is kept as a separate stream
+        // This stream has the same test as flagStream11 and is kept as a separate stream
         // for its own consumer.
         allowsSelectWithinStream = selection.Select(_ => _.BoundaryItems > 0 && _.BoundaryItems == _.TotalNumberOfItems).DistinctUntilChanged();
-        emptySelectionStream = selection.Select<SelectionInfo, bool>(predicates.IsEmptySelection).DistinctUntilChanged();
-        pointBoundaryLineOrSurfaceStream = selection.Select<SelectionInfo, bool>(predicates.HasPointBoundaryLineOrSurfaceItems).DistinctUntilChanged();
+        flagStream25 = selection.Select<SelectionInfo, bool>(predicates.IsEmptySelection).DistinctUntilChanged();
+        flagStream26 = selection.Select<SelectionInfo, bool>(predicates.HasPointBoundaryLineOrSurfaceItems).DistinctUntilChanged();
         allowsHideStream = selection.Select<SelectionInfo, bool>(predicates.AreAllItemsWater).DistinctUntilChanged();
         // Requires exactly one boundary plus one or more water items and nothing else. For
         // example, 3 water items, 1 boundary and a total of 4 gives true; 2 boundaries give false.
@@ -160,8 +160,8 @@ internal sealed partial class SelectionEvaluator : ISelectionSink, IPropertyObse
         allowsAnnotationStream = selection.Select<SelectionInfo, bool>(predicates.HasOnlyStockpileItems).DistinctUntilChanged();
         allowsAngleStream = selection.Select(_ => _.ProfileItems > 0 && _.ProfileItems == _.TotalNumberOfItems).DistinctUntilChanged();
         intOptionStream = selection.Select<SelectionInfo, Tuple<int?, bool>>(predicates.GetMaterialState).DistinctUntilChanged();
-        stockpileHasTinReferenceStream = selection.Select(_ => new Tuple<bool?, bool>(_.SelectionStockpileHasTinReference, _.MultipleStockpileReferencesSelected)).DistinctUntilChanged();
-        stockpileReferenceStream = selection.Select<SelectionInfo, Tuple<int?, bool>>(predicates.GetStockpileReferenceState).DistinctUntilChanged();
+        toggleChange2 = selection.Select(_ => new Tuple<bool?, bool>(_.SelectionStockpileHasTinReference, _.MultipleStockpileReferencesSelected)).DistinctUntilChanged();
+        intOptionStream2 = selection.Select<SelectionInfo, Tuple<int?, bool>>(predicates.GetStockpileReferenceState).DistinctUntilChanged();
         // Has no DistinctUntilChanged, so an unchanged result is emitted again on every push.
         allowsSelectAllStream = selection.Select<SelectionInfo, bool>(predicates.IsTriangulatable);
         // Item display updates are filtered for repeats separately from the selection signal;

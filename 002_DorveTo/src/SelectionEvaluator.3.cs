@@ -14,14 +14,14 @@ internal sealed partial class SelectionEvaluator : ISelectionSink, IPropertyObse
     /// bindings.
     /// </summary>
     [Dispatched]
-    void ISelectionSink.SetSelection(SelectionInfo selection) { }
+    void ISelectionSink.SetSelection(SelectionInfo selection) => OnSelectionChanged(selection);
 
     /// <summary>
     /// Display updates are marshalled to the user-interface thread in the same way, so they and
     /// selection updates run one at a time, in the order they were posted.
     /// </summary>
     [Dispatched]
-    void ISelectionSink.SetDisplayInfo(ItemDisplayInfo displayInfo) { }
+    void ISelectionSink.SetDisplayInfo(ItemDisplayInfo displayInfo) => OnItemDisplayChanged(displayInfo);
 
     /// <summary>
     /// Each accessor hands out the same stored stream on every call rather than building a new one,
@@ -40,7 +40,7 @@ internal sealed partial class SelectionEvaluator : ISelectionSink, IPropertyObse
     public IObservable<bool> ObserveFlag09() => canMoveStream;
     public IObservable<bool> ObserveFlag10() => canScaleStream;
     public IObservable<bool> ObserveFlag11() => canMirrorStream;
-    public IObservable<bool> ObserveFlag12() => afds;
+    public IObservable<bool> ObserveFlag12() => flagStream1;
     public IObservable<bool> ObserveFlag13() => canGroupStream;
     public IObservable<bool> ObserveFlag14() => canLockStream;
     /// <summary>
@@ -52,49 +52,49 @@ internal sealed partial class SelectionEvaluator : ISelectionSink, IPropertyObse
     public IObservable<Tuple<double?, bool>> ObserveValueSelection() => opacityStream;
     public IObservable<bool> ObserveFlag15() => hasFill;
     public IObservable<bool> ObserveFlag16() => hasBorder;
-    public IObservable<bool> ObserveFlag17() => afea;
+    public IObservable<bool> ObserveFlag17() => flagStream2;
     public IObservable<bool> ObserveFlag18() => canDrawStream;
-    public IObservable<bool> ObserveFlag19() => afec;
-    public IObservable<bool> ObserveFlag20() => afed;
-    public IObservable<bool> ObserveFlag21() => afee;
-    public IObservable<bool> ObserveFlag22() => afef;
-    public IObservable<bool> ObserveFlag23() => afeg;
+    public IObservable<bool> ObserveFlag19() => flagStream3;
+    public IObservable<bool> ObserveFlag20() => flagStream4;
+    public IObservable<bool> ObserveFlag21() => flagStream5;
+    public IObservable<bool> ObserveFlag22() => flagStream6;
+    public IObservable<bool> ObserveFlag23() => flagStream7;
     public IObservable<bool> ObserveFlag24() => canFlattenStream;
     public IObservable<bool> CanSelectChanges() => canExportStream;
     public IObservable<bool> IsReadyChanges() => canImportStream;
     public IObservable<bool> ObserveEnabled() => canPrintStream;
-    public IObservable<bool> ObserveSelected2() => afel;
-    public IObservable<bool> ObserveExpanded() => afem;
-    public IObservable<bool> ObserveFocused() => afen;
+    public IObservable<bool> ObserveSelected2() => flagStream8;
+    public IObservable<bool> ObserveExpanded() => flagStream9;
+    public IObservable<bool> ObserveFocused() => flagStream10;
     public IObservable<Tuple<Color?, bool>> ObserveColor() => borderColorChange;
     /// <summary>
     /// Point symbol size and shape follow the same value-and-flag tuple shape as the colour and
     /// text-size streams.
     /// </summary>
-    public IObservable<Tuple<PointSymbolSize?, bool>> ObserveSymbolSize() => afep;
+    public IObservable<Tuple<PointSymbolSize?, bool>> ObserveSymbolSize() => pointSizeStream;
     public IObservable<Tuple<PointSymbolShape?, bool>> ObserveSymbolShape() => pointShapeStream;
-    public IObservable<Tuple<Color?, bool>> ObserveFillColor() => afer;
-    public IObservable<Tuple<Color?, bool>> ObserveOutlineColor() => afes;
-    public IObservable<Tuple<Color?, bool>> ObserveTextColor() => afet;
+    public IObservable<Tuple<Color?, bool>> ObserveFillColor() => colorChange1;
+    public IObservable<Tuple<Color?, bool>> ObserveOutlineColor() => colorChange2;
+    public IObservable<Tuple<Color?, bool>> ObserveTextColor() => colorChange3;
     public IObservable<Tuple<bool?, bool>> ObserveBoldFlag() => dashEnabledChange;
-    public IObservable<Tuple<bool?, bool>> ObserveItalicFlag() => afev;
-    public IObservable<Tuple<double?, bool>> ObserveOpacity() => afew;
-    public IObservable<Tuple<LineThickness?, bool>> ObserveLineThickness() => afex;
-    public IObservable<Tuple<LineThickness?, bool>> ObserveLineWeight() => afey;
+    public IObservable<Tuple<bool?, bool>> ObserveItalicFlag() => toggleChange1;
+    public IObservable<Tuple<double?, bool>> ObserveOpacity() => valueChange1;
+    public IObservable<Tuple<LineThickness?, bool>> ObserveLineThickness() => lineThicknessChange1;
+    public IObservable<Tuple<LineThickness?, bool>> ObserveLineWeight() => lineThicknessChange2;
     public IObservable<bool> StatusChanges() => canSmoothStream;
-    public IObservable<bool> ObserveVisible() => affa;
+    public IObservable<bool> ObserveVisible() => flagStream11;
     public IObservable<bool> ObserveAllowsEdit() => canOffsetStream;
     public IObservable<bool> ObserveAllowsDelete() => canIntersectStream;
-    public IObservable<bool> ObserveAllowsMerge() => affd;
+    public IObservable<bool> ObserveAllowsMerge() => flagStream12;
 
     /// <summary>
     /// These tool permissions are exposed as properties instead of methods, but they return stored
     /// streams in the same way as the accessors above.
     /// </summary>
-    public IObservable<bool> AllowsExtractBoundary => affe;
-    public IObservable<bool> AllowsExtractSurface => afff;
-    public IObservable<bool> AllowsTriangulateWithin => affg;
+    public IObservable<bool> AllowsExtractBoundary => flagStream13;
+    public IObservable<bool> AllowsExtractSurface => flagStream14;
+    public IObservable<bool> AllowsTriangulateWithin => flagStream15;
     public IObservable<bool> AllowsCreateWater => allowsCreateWaterStream;
-    public IObservable<bool> AllowsExtractPoints => affi;
+    public IObservable<bool> AllowsExtractPoints => flagStream16;
     public IObservable<bool> AllowsMergePolylines => allowsMergePolylinesStream;
 }

@@ -1,5 +1,6 @@
 using System;
 using DorveTo.Core.Common.Toolkit.Observable;
+using DorveTo.Core.Data.Base.Disposables.Disposable;
 
 internal sealed partial class SelectionEvaluator :
 	ISelectionSink,
@@ -38,12 +39,12 @@ internal sealed partial class SelectionEvaluator :
 	/// </summary>
 	public IObservable<bool> AllowsCrossSections
 	{
-		get { return affl; }
+		get { return flagStream17; }
 	}
 
 	public IObservable<bool> AllowsConvertToProfile
 	{
-		get { return affm; }
+		get { return flagStream18; }
 	}
 
 	public IObservable<bool> ObserveSelected()
@@ -53,7 +54,7 @@ internal sealed partial class SelectionEvaluator :
 
 	public IObservable<bool> ObserveHighlighted()
 	{
-		return affo;
+		return flagStream19;
 	}
 
 	public IObservable<bool> ObserveLocked()
@@ -68,22 +69,22 @@ internal sealed partial class SelectionEvaluator :
 
 	public IObservable<bool> AllowsParallelLines
 	{
-		get { return affr; }
+		get { return flagStream20; }
 	}
 
 	public IObservable<bool> ObserveAllowsSplit()
 	{
-		return affs;
+		return flagStream21;
 	}
 
 	public IObservable<bool> ObserveAllowsJoin()
 	{
-		return afft;
+		return flagStream22;
 	}
 
 	public IObservable<DorveTo.Core.Common.Domain.SelectionInfo.ItemDisplayInfo> ObserveItemDisplay()
 	{
-		return affu;
+		return itemDisplayStream;
 	}
 
 	public IObservable<System.Collections.Generic.List<DorveTo.Core.Common.Domain.SelectionInfo.SelectionCountInfo>> ObserveSelectionCounts()
@@ -98,12 +99,12 @@ internal sealed partial class SelectionEvaluator :
 
 	public IObservable<bool> ObserveConnected()
 	{
-		return affx;
+		return flagStream23;
 	}
 
 	public IObservable<bool> IsConnectedStream()
 	{
-		return affy;
+		return flagStream24;
 	}
 
 	public IObservable<bool> IsReadyStream()
@@ -133,7 +134,7 @@ internal sealed partial class SelectionEvaluator :
 
 	public IObservable<bool> ConnectedChanges()
 	{
-		return afge;
+		return flagStream25;
 	}
 
 	public IObservable<bool> IsDirtyChanges()
@@ -143,7 +144,7 @@ internal sealed partial class SelectionEvaluator :
 
 	public IObservable<bool> IsBusyChanges()
 	{
-		return afgg;
+		return flagStream26;
 	}
 
 	public IObservable<bool> ObserveFlagA()
@@ -202,12 +203,12 @@ internal sealed partial class SelectionEvaluator :
 
 	public IObservable<System.Tuple<System.Nullable<bool>, bool>> ObserveNullableFlag()
 	{
-		return stockpileHasTinReferenceStream;
+		return toggleChange2;
 	}
 
 	public IObservable<System.Tuple<System.Nullable<int>, bool>> ObserveSecondaryIndex()
 	{
-		return stockpileReferenceStream;
+		return intOptionStream2;
 	}
 
 	public IObservable<bool> GetAllowsLabel()
@@ -247,7 +248,7 @@ internal sealed partial class SelectionEvaluator :
 
 		// Counts and single-item display are published after the end notice, outside the bracketed
 		// update.
-		afde.OnNext(argument.SelectionCountInfo);
+		selectionCountSignal.OnNext(argument.SelectionCountInfo);
 		// The display info is pushed after the counts, so both streams reflect the same selection
 		// by the time display listeners run.
 		itemDisplaySignal.OnNext(argument.SingleItemDisplayInfo);
