@@ -274,7 +274,7 @@ internal sealed class AnnotationStyler : IAnnotationStyler
         {
             foreach (var item in items)
             {
-                m_styleWriter.SetAnnotationSize(item, meters);
+                m_styleWriter.SetOpacity(item, meters);
             }
         }
 

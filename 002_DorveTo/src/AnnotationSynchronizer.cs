@@ -102,6 +102,34 @@ internal sealed partial class AnnotationSynchronizer
         }
     }
 
+    /// <summary>
+    /// A change of unit set rewrites the labels of every item in the new units.
+    /// </summary>
+    private void PropogateSettingsFromProject()
+    {
+        using(var maxCount = _pagedSource.GetItemAt(null, 100))
+        {
+            foreach(var item in _collectionQuery.GetAllItems())
+            {
+                _unitConverter.ApplyUnitsTo(
+                    _unitSettings.GetUnitSet2(), _unitSettings.GetUnitSet(), item, maxCount);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Terrain changed in the given regions: the spot heights of the cut/fill items are recomputed
+    /// there.
+    /// </summary>
+    private void OnWatchedQueueCountChanged(IReadOnlyList<Tuple<Rectangle2, int>> changes)
+    {
+        var items = _collectionQuery.GetAllItems().OfType<ICompositeItem>().ToList();
+        if(items.Any())
+        {
+            RecalculateItems(items, changes);
+        }
+    }
+
     private bool IsPertinentChange(IProjectItemOperation e)
     {
         // An operation that is not a property change counts only when it is a group item.
@@ -144,7 +172,7 @@ internal sealed partial class AnnotationSynchronizer
         IProgressReporter progressReporter = null;
         // The progress dialog appears only when at least one item is dirty. When it is absent,
         // progressReporter stays null and reporting becomes a no-op.
-        if(items.Any(x => x.IsDirty()))
+        if(items.Any(x => x.HasShadow()))
         {
             progressReporter = await _progressDialogService.LoadAdditionalContent(
                 UpdatingAnnotations,

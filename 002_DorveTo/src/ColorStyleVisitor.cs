@@ -190,9 +190,9 @@ internal sealed class ColorStyleVisitor : ItemVisitorBase2
         if (_color != GetCurrentColor())
         {
             callout.SetAnnotationColor(_color);
-            if (callout.GetAnchor() != null && _color.HasValue)
+            if (callout.GetStyleSet() != null && _color.HasValue)
             {
-                _edgeColorizer.SetLabelColor(callout.GetAnchor(), _color.Value);
+                _edgeColorizer.SetLabelColor(callout.GetStyleSet(), _color.Value);
             }
             SetColorChanged(true);
         }

@@ -410,7 +410,7 @@ internal sealed class FeatureLayerVisitor : ProjectOperationBase
         var readOrder = aggregatorSchema.ReadOrder;
         var offset = aggregatorSchema.Offset;
 
-        SetLastResult(_formatter.CreateOffsetArea(descriptor,
+        SetLastResult(_formatter.CreateDocumentModel(descriptor,
                                                   number,
                                                   layerId,
                                                   terrainStateId,

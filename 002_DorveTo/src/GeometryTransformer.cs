@@ -118,7 +118,7 @@ internal sealed class GeometryTransformer : IValueConverter2
 		ReadOnlyPointList newValue = GeometryExtensions5.BuildPolygon(this.ToDevicePoints(a.GetPrimary().ToList<Point2D>()));
 		IEnumerable<ReadOnlyPointList> items = a.GetItems();
 		List<ReadOnlyPointList> newValue2 = Enumerable.ToList<ReadOnlyPointList>(Enumerable.Select<ReadOnlyPointList, ReadOnlyPointList>(items, new Func<ReadOnlyPointList, ReadOnlyPointList>(this.TransformPolygonShape)));
-		ItemGroup result = SurveyItemFactory.CreateGroup(newValue, newValue2);
+		ItemGroup result = SurveyItemFactory.CreateItemGroup(newValue, newValue2);
 		return result;
 	}
 
@@ -153,16 +153,16 @@ internal sealed class GeometryTransformer : IValueConverter2
 	{
 		// Only the points are converted, and the lines are reused unchanged. Their indices stay
 		// valid because ToDevicePoints keeps both count and order.
-		IList<Vector32> points = this.ToDevicePoints(a.GetPoints().ToList<Vector32>());
-		IEnumerable<LineRecord> items = a.GetLines();
+		IReadOnlyList<Vector32> points = this.ToDevicePoints(a.GetPoints().ToList<Vector32>()).ToList();
+		IReadOnlyList<LineRecord> items = a.GetLines();
 		TriangulationMesh result = TriangulationMesh.Create(new IndexedMesh(points, items));
 		return result;
 	}
 
 	Surface2 IValueConverter2.ConvertSurfaceBack(Surface2 a)
 	{
-		IList<Vector32> points = this.ToWorldPoints(a.GetPoints().ToList<Vector32>());
-		IEnumerable<LineRecord> items = a.GetLines();
+		IReadOnlyList<Vector32> points = this.ToWorldPoints(a.GetPoints().ToList<Vector32>()).ToList();
+		IReadOnlyList<LineRecord> items = a.GetLines();
 		Surface2 result = TriangulationMesh.Create(new IndexedMesh(points, items));
 		return result;
 	}

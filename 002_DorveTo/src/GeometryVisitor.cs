@@ -55,13 +55,13 @@ internal sealed class GeometryVisitor : RenderBase
     public override void ApplyInput(IScalableItem input)
     {
         // Input without points gets a null index rather than an index built from a null list.
-        var index = input.GetPoints() == null ? null : new SpatialBucketIndex(input.GetPoints());
+        var index = input.GetClipPolygon() == null ? null : new SpatialBucketIndex(input.GetClipPolygon());
 
         // The coordinate system is created on each call of the factory, not when the input is
         // applied.
         SetResultFactory(() =>
         {
-            var coordinateSystem = _coordinateSystemFactory.CreateCoordinateSystem(input.GetName(), _coordinateSystem, (float)input.GetWeight());
+            var coordinateSystem = _coordinateSystemFactory.CreateCoordinateSystem(input.GetValidatedFileText(), _coordinateSystem, (float)input.GetWeight());
 
             return new ElevationGridInterpolator(coordinateSystem, index);
         });

@@ -2,7 +2,7 @@
 /// A selectable item on the map: whether its selection shows and whether it is locked against
 /// selection.
 /// </summary>
-internal interface IActiveSelectionView
+internal interface IActiveSelectionView : IFlagProvider2
 {
 	bool IsSelectionVisible();
 

@@ -8,4 +8,6 @@ internal interface IColorLayer : ILabelSource, IDocumentPart, IDescribable, IInp
     Color NoDataColor { get; }
 
     byte GetAlpha();
+
+    float GetImageTransparency();
 }

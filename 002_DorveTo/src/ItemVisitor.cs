@@ -128,7 +128,7 @@ internal sealed class ItemVisitor : ItemVisitor2
 		if (targetReadOrder != model.GetReadOrder())
 		{
 			model.SetReadOrder(targetReadOrder);
-			if (item.GetLinkedId().HasValue)
+			if (item.GetReferenceStateId().HasValue)
 			{
 				SetChanged(true);
 			}

@@ -95,17 +95,17 @@ internal sealed class ItemVisitor4 : GraphicsLayer
         // wrappers.
         if (wrapper.GetIsCached())
         {
-            editor.Visit(wrapper);
+            editor.Remove(wrapper);
         }
     }
 
     private void VisitSelection(IActiveSelectionView item)
     {
         BoundaryData boundary = (BoundaryData)item;
-        visitor.Visit(boundary.GetBoundary());
+        visitor.Visit(boundary.GetInner());
         if (item.IsSelectionLocked())
         {
-            editor.Visit(boundary);
+            editor.Remove(boundary);
         }
     }
 
@@ -132,10 +132,10 @@ internal sealed class ItemVisitor4 : GraphicsLayer
     private void VisitStyle(ILayerStyle item)
     {
         AreaDrawable drawable = (AreaDrawable)item;
-        visitor.Visit(drawable.GetArea());
+        visitor.Visit(drawable.GetDrawable());
         if (item.IsHighlighted())
         {
-            editor.Visit(drawable);
+            editor.Remove(drawable);
         }
     }
 }

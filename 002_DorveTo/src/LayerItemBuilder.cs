@@ -213,7 +213,7 @@ internal sealed class LayerItemBuilder : ItemVisitor2
         item.TerrainStateId = MapTerrainState(entity.GetHeight());
         item.ReadOrder = entity.GetReadOrder();
         item.FileFullName = entity.GetValidatedFileText();
-        item.Transparency = entity.GetTransparency();
+        item.Transparency = entity.GetImageTransparency();
         item.NoDataColor = entity.NoDataColor;
         // The no-data tolerance is taken from GetAlpha.
         item.NoDataTolerance = entity.GetAlpha();
@@ -267,7 +267,7 @@ internal sealed class LayerItemBuilder : ItemVisitor2
 
         // Volumes are remapped before the entry is built, so a missing terrain-state key throws
         // before anything is added to the list.
-        var volumes = MapVolumes(entity.GetVolumes());
+        var volumes = MapVolumes(entity.GetRecords());
 
         var item = new CutFillEntity();
         item.IsVisible = entity.IsVisible;
@@ -276,7 +276,7 @@ internal sealed class LayerItemBuilder : ItemVisitor2
         item.LayerId = MapLayer(entity.GetLayerId());
         item.TerrainStateId = MapTerrainState(entity.GetHeight());
         item.ReadOrder = entity.GetReadOrder();
-        item.Transparency = entity.GetTransparency();
+        item.Transparency = (float)entity.GetOpacity();
         // Min/max cut and fill settings are read from the colour, stroke, highlight, shadow and
         // blur getters in this order; keep the pairs matched if either side changes.
         item.MinCutColor = entity.GetFillColor();
@@ -290,14 +290,14 @@ internal sealed class LayerItemBuilder : ItemVisitor2
         item.ReferenceStateId = referenceStateId;
         item.Volumes = volumes.Select(volume => SurfaceExtensions.ToVolumeDto(volume)).ToList();
         item.ShowNameAnnotation = entity.IsActive();
-        item.ShowVolumeAnnotation = entity.IsVolumeAnnotationShown();
-        item.ShowSpotHeightAnnotations = entity.IsSpotHeightShown();
+        item.ShowVolumeAnnotation = entity.ShowsVolume();
+        item.ShowSpotHeightAnnotations = entity.HasShadow();
         // Spot-height spacing is taken from GetRotation.
         item.SpotHeightSpacing = entity.GetRotation();
         // Unlike the material-volume visit, the clip polygon is passed to the converter without a
         // null check.
         item.ClipPolygon = SurfaceExtensions.ToPolygonDto(entity.GetClipPolygon());
-        item.ReferenceTin = MeshExtensions.ToMesh(entity.GetReferenceTin());
+        item.ReferenceTin = MeshExtensions.ToMesh(entity.GetSurface());
         item.TextColor = entity.GetFontColor();
         item.TextSize = entity.GetAnnotationSize();
         GetVolumeLayers().Add(item);
@@ -309,7 +309,7 @@ internal sealed class LayerItemBuilder : ItemVisitor2
     /// </summary>
     public override void Visit(IScopedItem entity)
     {
-        var volumes = MapVolumes(entity.GetVolumes());
+        var volumes = MapVolumes(entity.GetRecords());
 
         int? referenceStateId = null;
         if (entity.GetReferenceStateId().HasValue)
@@ -326,8 +326,8 @@ internal sealed class LayerItemBuilder : ItemVisitor2
         item.MaterialId = MapMaterial(entity.GetOptionalIndex());
         item.Volumes = volumes.Select(volume => SurfaceExtensions.ToVolumeDto(volume)).ToList();
         item.ShowNameAnnotation = entity.IsActive();
-        item.ShowVolumeAnnotation = entity.IsVolumeAnnotationShown();
-        item.ReferenceTin = MeshExtensions.ToMesh(entity.GetReferenceTin());
+        item.ShowVolumeAnnotation = entity.ShowsVolume();
+        item.ReferenceTin = MeshExtensions.ToMesh(entity.GetSurface());
         var clipPolygon = entity.GetClipPolygon();
         // A null clip polygon stays null here, rather than becoming an empty shape.
         item.ClipPolygon = clipPolygon == null ? null : SurfaceExtensions.ToPolygonDto(clipPolygon);

@@ -335,7 +335,7 @@ internal sealed class LayerStyleCoordinator
             {
                 // Color layers that are not loaded are ignored entirely, including file name
                 // changes.
-                if (colorLayer.IsLoaded())
+                if (colorLayer.GetValidatedFileFlag())
                 {
                     if (isItemChange)
                     {
@@ -368,7 +368,7 @@ internal sealed class LayerStyleCoordinator
             {
                 // Scalable items that are not loaded are ignored entirely, including file name
                 // changes.
-                if (scalable.IsLoaded())
+                if (scalable.GetValidatedFileFlag())
                 {
                     if (isItemChange)
                     {
@@ -462,8 +462,8 @@ internal sealed class LayerStyleCoordinator
             foreach (var pair in layerSources)
             {
                 // The handler is reused across sources, so GetResult is read right after each
-                // Accept.
-                pair.Key.Accept(handler);
+                // Attach.
+                pair.Key.Attach(handler);
                 foreach (var index in pair.Value)
                 {
                     regions.Add(new Tuple<Rectangle2, int>(handler.GetResult(), index));

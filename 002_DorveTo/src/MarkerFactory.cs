@@ -43,21 +43,21 @@
             IColorLayer contourInterval)
         {
             // The index is built once at visit time, not each time the builder runs.
-            var intervalInterval = contourInterval.__n985fa0db26e2128d25ddd7be() == null
+            var intervalInterval = contourInterval.GetClipPolygon() == null
                 ? null
-                : new SpatialBucketIndex(contourInterval.__n985fa0db26e2128d25ddd7be());
+                : new SpatialBucketIndex(contourInterval.GetClipPolygon());
 
             SetBuilder(() =>
             {
                 // The condition is checked when the builder runs, so it reflects the layer's state
                 // at that moment.
-                if (contourInterval.__n5a163b54c1195ccaf0666957())
+                if (contourInterval.GetValidatedFileFlag())
                 {
-                    var bound = coordinateSystemFactory.CreateCompoundCoordinateSystem(contourInterval.__nc9ae09c380fc57dc6312dec0(), regionCoordinateSystem);
+                    var bound = coordinateSystemFactory.CreateCompoundCoordinateSystem(contourInterval.GetValidatedFileText(), regionCoordinateSystem);
 
                     return new MarkerElement(
                         bound,
-                        contourInterval.__n0543191a732978e92069fa6e(),
+                        contourInterval.GetImageTransparency(),
                         contourInterval.NoDataColor,
                         contourInterval.GetAlpha(),
                         intervalInterval);
@@ -72,10 +72,10 @@
             ICompositeItem elevationColorRangeTable)
         {
             // Visiting without either source leaves the previous builder in place.
-            if (elevationColorRangeTable.__n611a127d3547db0d0a268e0c() != null ||
-                elevationColorRangeTable.__n2d75f4abe6521b2a2bea3ae7().HasValue)
+            if (elevationColorRangeTable.GetSurface() != null ||
+                elevationColorRangeTable.GetReferenceStateId().HasValue)
             {
-                var intervalInterval = new SpatialBucketIndex(elevationColorRangeTable.__n985fa0db26e2128d25ddd7be());
+                var intervalInterval = new SpatialBucketIndex(elevationColorRangeTable.GetClipPolygon());
 
                 SetBuilder(() =>
                 {
@@ -83,17 +83,17 @@
 
                     // A resolved item takes precedence over the paged position when both are
                     // present.
-                    if (elevationColorRangeTable.__n611a127d3547db0d0a268e0c() != null)
+                    if (elevationColorRangeTable.GetSurface() != null)
                     {
                         colorComposition = itemResolver.Resolve(
-                            elevationColorRangeTable.__n611a127d3547db0d0a268e0c());
+                            elevationColorRangeTable.GetSurface());
                     }
-                    else if (elevationColorRangeTable.__n2d75f4abe6521b2a2bea3ae7().HasValue)
+                    else if (elevationColorRangeTable.GetReferenceStateId().HasValue)
                     {
                         // Fetches from the paged source at the stored position with the same size
                         // argument used below.
                         colorComposition = pagedSource.GetItemAt(
-                            elevationColorRangeTable.__n2d75f4abe6521b2a2bea3ae7().Value,
+                            elevationColorRangeTable.GetReferenceStateId().Value,
                             100);
                     }
 
@@ -101,12 +101,12 @@
                     if (colorComposition != null)
                     {
                         return new ThresholdColorizer(
-                            elevationColorRangeTable.__n0543191a732978e92069fa6e(),
+                            (float)elevationColorRangeTable.GetOpacity(),
                             elevationColorRangeTable.GetStrokeColor(),
                             elevationColorRangeTable.GetShadowColor(),
                             elevationColorRangeTable.GetFillColor(),
                             elevationColorRangeTable.GetHighlightColor(),
-                            elevationColorRangeTable.__nb2b632bce9d43933100ffdde(),
+                            elevationColorRangeTable.GetMinCutDifference(),
                             elevationColorRangeTable.GetShadowOffset(),
                             elevationColorRangeTable.GetStrokeWidth(),
                             elevationColorRangeTable.GetBlur(),

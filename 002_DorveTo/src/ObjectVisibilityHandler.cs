@@ -26,13 +26,13 @@ sealed class ObjectVisibilityHandler : DrawingLayer
         styleWriter.SetVisible( ( ( ItemWrapper ) item ).GetItem(), value );
 
     void DrawingLayer.SetLocked( IPlottedItem item, bool value ) => 
-        styleWriter.SetHighlighted( ( ( SourceWrapper ) item ).GetSource(), value );
+        styleWriter.SetLocked( ( ( SourceWrapper ) item ).GetSource(), value );
 
     void DrawingLayer.SetLocked( IActiveSelectionView view, bool value ) => 
-        styleWriter.SetHighlighted( ( ( BoundaryData ) view ).GetInner(), value );
+        styleWriter.SetLocked( ( ( BoundaryData ) view ).GetInner(), value );
 
     void DrawingLayer.SetSelected( IVisibleElement element, bool value ) => 
-        styleWriter.SetHighlighted( ( ( VisibilityAdapter ) element ).GetContext(), value );
+        styleWriter.SetLocked( ( ( VisibilityAdapter ) element ).GetContext(), value );
 
     void DrawingLayer.SetSelected( IPlottedItem item, bool value ) => 
         styleWriter.SetSelected( ( ( SourceWrapper ) item ).GetSource(), value );

@@ -23,19 +23,19 @@ internal sealed class ReformatVisitor : ItemVisitor2
     public override void Visit(PointElement element)
     {
         PointSymbolItem item = (PointSymbolItem)element;
-        layer.Reformat(item.GetContext(), force);
+        layer.SetLocked(item.GetContext(), force);
     }
 
     public override void Visit(IStyledItem element)
     {
         PolylineProperties properties = (PolylineProperties)element;
-        layer.Reformat(properties.GetOwner(), force);
+        layer.SetLocked(properties.GetOwner(), force);
     }
 
     public override void Visit(IStrokeStyleProvider element)
     {
         StyledProjectItem item = (StyledProjectItem)element;
-        layer.Reformat(item.GetOwner(), force);
+        layer.SetLocked(item.GetOwner(), force);
     }
 
     public override void Visit(IMarkerStyle element)
@@ -47,11 +47,11 @@ internal sealed class ReformatVisitor : ItemVisitor2
         {
             foreach (IActiveSelectionView feature in style.GetTinFeatures())
             {
-                layer.Reformat(feature, force);
+                layer.SetLocked(feature, force);
             }
             foreach (IActiveSelectionView feature in style.GetContourFeatures())
             {
-                layer.Reformat(feature, force);
+                layer.SetLocked(feature, force);
             }
         }
     }
@@ -103,7 +103,7 @@ internal sealed class ReformatVisitor : ItemVisitor2
             IPlottedItem plotted = item as IPlottedItem;
             if (plotted != null)
             {
-                layer.Reformat(plotted, force);
+                layer.SetLocked(plotted, force);
             }
         }
     }

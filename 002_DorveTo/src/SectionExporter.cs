@@ -112,7 +112,7 @@ internal sealed class SectionExporter : IMoveCommands
 
             foreach (IStrokeStyleProvider item in strokeItems)
                 {
-                List<ItemSequence> polygons = OffsetGeometry.OffsetPolygon(item.GetStrokeStyle(), offset, AnalysisProfile.Round, false);
+                List<ItemSequence> polygons = OffsetGeometry.OffsetPointFeatures(item.GetStrokeStyle(), offset, AnalysisProfile.Round, false);
 
                 foreach (ItemSequence polygon in polygons)
                     {
@@ -167,7 +167,7 @@ internal sealed class SectionExporter : IMoveCommands
                     ItemGroup group = GridFilterFactory.CreateGroup(feature);
                     // Each ring point is sampled through the measurement source to get its
                     // elevation before the ring is closed.
-                    ItemSequence outer = GeometryExtensions5.BuildRing(group.GetPrimary().Select(p => source.Sample(p)));
+                    ItemSequence outer = GeometryExtensions5.BuildRing(group.GetPrimary().Select(p => source.GetCoordinateWithValue(p)));
                     IStrokeStyleProvider stroke = _itemFactory.CreateExtendedLineStyle(feature.GetName(), feature.GetOrder(), selectedCount, index, true, outer, _defaultStyles.PolyLineThickness, _defaultStyles.PolyLineColor, false, false, null, null);
                     created.Add(stroke);
 
@@ -175,7 +175,7 @@ internal sealed class SectionExporter : IMoveCommands
                     // name.
                     foreach (ReadOnlyPointList hole in group.GetItems())
                         {
-                        ItemSequence inner = GeometryExtensions5.BuildRing(hole.Select(p => source.Sample(p)));
+                        ItemSequence inner = GeometryExtensions5.BuildRing(hole.Select(p => source.GetCoordinateWithValue(p)));
                         stroke = _itemFactory.CreateExtendedLineStyle(feature.GetName(), feature.GetOrder(), selectedCount, index, true, inner, _defaultStyles.PolyLineThickness, _defaultStyles.PolyLineColor, false, false, null, null);
                         created.Add(stroke);
                         }
@@ -187,7 +187,7 @@ internal sealed class SectionExporter : IMoveCommands
         // created.
         if (created.Any())
             {
-            _items.AddItems(created);
+            _items.AddRange(created);
             }
 
         return Task.CompletedTask;
@@ -222,7 +222,7 @@ internal sealed class SectionExporter : IMoveCommands
 
         if (created.Any())
             {
-            _items.AddItems(created);
+            _items.AddRange(created);
             }
 
         return Task.CompletedTask;
@@ -308,7 +308,7 @@ internal sealed class SectionExporter : IMoveCommands
                 int index = _eventStream.GetIndex();
                 LineThickness thickness = _drawingStyle.PolyLineThickness;
                 Color color = _drawingStyle.PolylineColor;
-                List<Tuple<ItemList, double>> sections = CrossSectionBuilder.BuildSections(path, spacing, width, both);
+                List<Tuple<ItemList, double>> sections = CurveSampler.SampleCurve(path, spacing, width, both);
 
                 if (profiles)
                     {
@@ -347,9 +347,9 @@ internal sealed class SectionExporter : IMoveCommands
                         // The last section is always kept so the boundary reaches the end of the
                         // path. Any other section start is kept only if its half-line does not
                         // cross one already kept, so tight bends add no crossing edges.
-                        if (i == sections.Count - 1 || !forwardIndex.Intersects(segment, false))
+                        if (i == sections.Count - 1 || !forwardIndex.HasNearestSite(segment, false))
                             {
-                            forwardIndex.Insert(segment);
+                            forwardIndex.AddSite(segment);
                             boundary.Add(start);
                             }
                         }
@@ -366,9 +366,9 @@ internal sealed class SectionExporter : IMoveCommands
                         var segment = new PointPair2(GeometryHelper.ToPoint2D(end), GeometryHelper.ToPoint2D(section[1]));
                         // The first section is always kept on the way back so the ring returns
                         // next to the path start.
-                        if (i == 0 || !backwardIndex.Intersects(segment, false))
+                        if (i == 0 || !backwardIndex.HasNearestSite(segment, false))
                             {
-                            backwardIndex.Insert(segment);
+                            backwardIndex.AddSite(segment);
                             boundary.Add(end);
                             }
                         }
@@ -381,11 +381,11 @@ internal sealed class SectionExporter : IMoveCommands
                     }
 
                 double length = GeometryExtensions4.GetLength(GeometryExtensions4.ToPath(path));
-                UnitSet units = _unitSettings.GetUnitSet();
+                UnitSet units = _unitSettings.GetUnitSetOrDefault();
                 double lengthInMeters = MeasurementSystemHelper.ConvertTo(units.LengthUnit, LengthUnit.Meter, length);
-                units = _unitSettings.GetUnitSet();
+                units = _unitSettings.GetUnitSetOrDefault();
                 double widthInMeters = MeasurementSystemHelper.ConvertTo(units.LengthUnit, LengthUnit.Meter, width);
-                units = _unitSettings.GetUnitSet();
+                units = _unitSettings.GetUnitSetOrDefault();
                 double spacingInMeters = MeasurementSystemHelper.ConvertTo(units.LengthUnit, LengthUnit.Meter, spacing);
 
                 var entries = new List<IReportEntry>();

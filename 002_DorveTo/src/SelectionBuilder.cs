@@ -125,7 +125,7 @@ internal sealed class SelectionBuilder : IAsyncSolver
             IStyledItem styledItem = selectedItem as IStyledItem;
             if (styledItem != null)
             {
-                points.AddRange(GeometryExtensions4.ToPointList(styledItem.GetStyle()));
+                points.AddRange(styledItem.GetStyle());
                 segments.AddRange(GeometryExtensions4.GetEdges(styledItem.GetStyle()));
                 continue;
             }
@@ -141,7 +141,7 @@ internal sealed class SelectionBuilder : IAsyncSolver
                 // Nodes with child items take their points from the mapped items; otherwise the
                 // symbol's own layers are used.
                 IReadOnlyCollection<Vector32> symbolPoints = node.GetItems() != null
-                    ? SelectionRules.GetMappedItems(node)
+                    ? node.GetItems().OfType<IPlottedItem>().Select(item => item.GetGeometry()).ToList()
                     : pointSymbol.GetLayers();
                 points.AddRange(symbolPoints);
             }

@@ -226,10 +226,10 @@ internal sealed class ShapeBuilder : FeatureLookup, ILabelBuilder
             // non-null endPoints to run.
             fieldPath = outline == null
                 ? null
-                : SurveyItemFactory.CreateGroup(outline);
+                : SurveyItemFactory.ToItemGroup(outline);
             endPoints = fieldPath == null
                 ? null
-                : SurveyItemFactory.GetPointLists(fieldPath)
+                : SurveyItemFactory.GetRings(fieldPath)
                     .Where(x => x != null)
                     .ToList();
         }
@@ -239,7 +239,7 @@ internal sealed class ShapeBuilder : FeatureLookup, ILabelBuilder
             // as the dimension path.
             endPoints =
                 new List<ReadOnlyPointList>() { node.GetOutline(), };
-            fieldPath = SurveyItemFactory.CreateGroup(node.GetOutline());
+            fieldPath = SurveyItemFactory.ToItemGroup(node.GetOutline());
         }
 
         // 点位到画面对象的转换

@@ -294,13 +294,13 @@ internal sealed class ShapeVisitor : ItemVisitor2
 
         // Segment labels receive the imperial set, but extra labels receive only the default
         // metric set.
-        foreach (var label in _featureLookup.CreateSegmentLabels(accountEvent, _defaultMetricUnitSet, _imperialUnitSet))
+        foreach (var label in _featureLookup.CreateSlopeLengthLabels(accountEvent, _defaultMetricUnitSet, _imperialUnitSet))
         {
             propertySet.GetSegments().Add(label);
             _attachAction((IFlagProvider2)label, (IPropertyProvider)propertySet);
         }
 
-        foreach (var label in _featureLookup.CreateExtraLabels(accountEvent, _defaultMetricUnitSet))
+        foreach (var label in _featureLookup.CreateSlopePercentLabels(accountEvent, _defaultMetricUnitSet))
         {
             propertySet.GetExtras().Add(label);
             _attachAction((IFlagProvider2)label, (IPropertyProvider)propertySet);
@@ -335,7 +335,7 @@ internal sealed class ShapeVisitor : ItemVisitor2
             if (!item.GetAnnotationSize().HasValue || !item.GetFontColor().HasValue)
                 throw new InvalidOperationException(StringResolver.ResolveString(-1973092926));
 
-            var position = PositionHelper.ComputeRouteLocation(item.GetBoundary(), _measurementSource, _defaultMetricUnitSet.LengthUnit);
+            var position = PositionHelper.ComputeRouteLocation(item.GetOutline(), _measurementSource, _defaultMetricUnitSet.LengthUnit);
 
             if (fillElement.GetLabel() == null)
             {
@@ -381,7 +381,7 @@ internal sealed class ShapeVisitor : ItemVisitor2
             if (!item.GetAnnotationSize().HasValue || !item.GetFontColor().HasValue)
                 throw new InvalidOperationException(StringResolver.ResolveString(-1973092926));
 
-            var position = PositionHelper.ComputeRouteLocation(item.GetBoundary(), _measurementSource, _defaultMetricUnitSet.LengthUnit);
+            var position = PositionHelper.ComputeRouteLocation(item.GetOutline(), _measurementSource, _defaultMetricUnitSet.LengthUnit);
 
             if (layerNode.GetLabel() == null)
             {
@@ -417,7 +417,7 @@ internal sealed class ShapeVisitor : ItemVisitor2
         {
             var position = PositionHelper.RaisePosition(key, _defaultMetricUnitSet.LengthUnit);
             var text = PositionHelper.FormatLocation(
-                LabelHelper.GetName(symbol),
+                LabelHelper.GetDisplayName(symbol),
                 border.IsActive(),
                 border.IsOutlined(),
                 border.IsFilled(),
@@ -485,12 +485,12 @@ internal sealed class ShapeVisitor : ItemVisitor2
 
         if (distanceString == string.Empty)
         {
-            if (callout.GetLabel() != null)
+            if (callout.GetStyleSet() != null)
             {
-                _detachAction((IFlagProvider2)callout.GetLabel());
-                _textRectangleVisibilityModifier.Visit(callout.GetLabel());
+                _detachAction((IFlagProvider2)callout.GetStyleSet());
+                _textRectangleVisibilityModifier.Visit(callout.GetStyleSet());
 
-                callout.SetLabel(null);
+                callout.SetStyleSet(null);
             }
         }
         else
@@ -498,9 +498,9 @@ internal sealed class ShapeVisitor : ItemVisitor2
             if (!layer.GetAnnotationSize().HasValue || !layer.GetFontColor().HasValue)
                 throw new InvalidOperationException(StringResolver.ResolveString(-1973092926));
 
-            if (callout.GetLabel() == null)
+            if (callout.GetStyleSet() == null)
             {
-                callout.SetLabel(_textRectangleFactory.CreateText(
+                callout.SetStyleSet(_textRectangleFactory.CreateText(
                     position,
                     distanceString,
                     layer.GetFontColor().Value,
@@ -510,14 +510,14 @@ internal sealed class ShapeVisitor : ItemVisitor2
                     callout.IsVisible
                 ));
 
-                _attachAction((IFlagProvider2)callout.GetLabel(), (IPropertyProvider)callout);
+                _attachAction((IFlagProvider2)callout.GetStyleSet(), (IPropertyProvider)callout);
             }
             else
             {
-                _textRectangleUpdater.SetLabelText(callout.GetLabel(), distanceString);
-                _textRectangleUpdater.SetLabelPosition(callout.GetLabel(), position);
-                _textRectangleUpdater.SetLabelColor(callout.GetLabel(), layer.GetFontColor().Value);
-                _textRectangleUpdater.SetLabelSize(callout.GetLabel(), layer.GetAnnotationSize().Value);
+                _textRectangleUpdater.SetLabelText(callout.GetStyleSet(), distanceString);
+                _textRectangleUpdater.SetLabelPosition(callout.GetStyleSet(), position);
+                _textRectangleUpdater.SetLabelColor(callout.GetStyleSet(), layer.GetFontColor().Value);
+                _textRectangleUpdater.SetLabelSize(callout.GetStyleSet(), layer.GetAnnotationSize().Value);
             }
         }
     }

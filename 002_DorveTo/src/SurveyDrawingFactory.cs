@@ -20,19 +20,19 @@ internal sealed class SurveyDrawingFactory : IDrawingFactory
         _unityObjectCreator = unityObjectCreator;
         // This deserializes once per factory, so every circle from this instance shares the same
         // settings object.
-        _settings = serializationToolkit.Deserialize(StringResolver.ResolveString(-1973125259));
+        _settings = serializationToolkit.FindItem(StringResolver.ResolveString(-1973125259));
     }
 
     IActiveSelectionView IDrawingFactory.CreateLine(ItemList location, bool isClosed, Color color, LineThickness lineThickness, bool isDorveToObject)
     {
-        var actualLocation = _monobehaviourToolkit.UpdateLine(location);
+        var actualLocation = _monobehaviourToolkit.ConvertItems(location);
         // The wrapper keeps the caller's original location while the drawn object gets the
         // adjusted one. Both are needed, so don't substitute one for the other.
         var result = new BoundaryData(_unityObjectCreator.CreateLine(actualLocation, isClosed, color, lineThickness), isDorveToObject, location);
 
         if (isDorveToObject)
         {
-            _graphicObjectContainer.AddGraphicObject(result);
+            _graphicObjectContainer.Add(result);
         }
 
         return result;
@@ -40,7 +40,7 @@ internal sealed class SurveyDrawingFactory : IDrawingFactory
 
     IVisibleElement IDrawingFactory.CreateArea(ReadOnlyFrameList location, float opacity, Color color, LineThickness lineThickness, bool isDorveToObject, bool isFilled)
     {
-        var actualLocation = _monobehaviourToolkit.UpdateArea(location);
+        var actualLocation = _monobehaviourToolkit.ConvertFrames(location);
         // Areas are never added to the geometry editor, even when isDorveToObject is true.
         // The flag is only passed on to the created object.
         return new VisibilityAdapter(_unityObjectCreator.CreateArea(actualLocation, opacity, color, lineThickness, isDorveToObject, isFilled), location);
@@ -48,14 +48,14 @@ internal sealed class SurveyDrawingFactory : IDrawingFactory
 
     IPlottedItem IDrawingFactory.CreatePoint(Vector32 location, bool isDorveToObject, Color color, ColorValue fillColor, PointSymbolSize size, bool addToPanel)
     {
-        var actualLocation = _monobehaviourToolkit.UpdatePoint(location);
+        var actualLocation = _monobehaviourToolkit.Convert(location);
         // Registration here depends on addToPanel, not isDorveToObject. A survey point
         // created with addToPanel false never reaches the geometry editor.
         var result = new SourceWrapper(_unityObjectCreator.CreatePoint(actualLocation, isDorveToObject, color, fillColor, size), addToPanel, location);
 
         if (addToPanel)
         {
-            _graphicObjectContainer.AddGraphicObject(result);
+            _graphicObjectContainer.Add(result);
         }
 
         return result;
@@ -63,7 +63,7 @@ internal sealed class SurveyDrawingFactory : IDrawingFactory
 
     CircleShape IDrawingFactory.CreateCircle(Vector32 point, Color color, double groundZ, double locationZ)
     {
-        var actualLocation = _monobehaviourToolkit.UpdatePoint(point);
+        var actualLocation = _monobehaviourToolkit.Convert(point);
         // The third vector carries groundZ and locationZ with a fixed 1 as its last component. The
         // settings loaded once in the constructor are passed to every circle.
         return new ScopeProvider(_unityObjectCreator.CreateCircle(actualLocation, Quaternion.Default2, new Vector33(groundZ, locationZ, 1d), color, _settings));
@@ -71,13 +71,13 @@ internal sealed class SurveyDrawingFactory : IDrawingFactory
 
     ChildItem IDrawingFactory.CreateText(Vector32 location, string text, Color color, TextSize size, FontStyle fontStyle, ITextStyle textStyle, bool stickToConstantSize)
     {
-        var actualLocation = _monobehaviourToolkit.UpdatePoint(location);
+        var actualLocation = _monobehaviourToolkit.Convert(location);
         return new TextBoxWrapper(_unityObjectCreator.CreateText(actualLocation, text, color, size, fontStyle, textStyle, stickToConstantSize));
     }
 
     ILayerStyle IDrawingFactory.CreateArrow(Surface2 location, Color color, bool isFilled, bool isDorveToObject)
     {
-        var actualLocation = _monobehaviourToolkit.UpdateSurface(location);
+        var actualLocation = _monobehaviourToolkit.ConvertSurface(location);
         var arrow = _unityObjectCreator.CreateArrow(actualLocation, color, isFilled);
         // Unlike text and circles, arrows keep their unadjusted location and are registered when
         // they belong to the survey.
@@ -85,7 +85,7 @@ internal sealed class SurveyDrawingFactory : IDrawingFactory
 
         if (isDorveToObject)
         {
-            _graphicObjectContainer.AddGraphicObject(result);
+            _graphicObjectContainer.Add(result);
         }
 
         return result;
@@ -100,7 +100,7 @@ internal sealed class SurveyDrawingFactory : IDrawingFactory
             return null;
         }
 
-        var actualLocation = _monobehaviourToolkit.UpdateGroup(location);
+        var actualLocation = _monobehaviourToolkit.ConvertPoints(location);
 
         if (actualLocation == null)
         {

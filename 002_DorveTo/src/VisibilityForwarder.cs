@@ -68,7 +68,7 @@ internal sealed class VisibilityForwarder : IItemVisibility
         // updated.
         if (node.GetHighlight() != null)
         {
-            colorizer.ApplyLayerVisibility(node.GetHighlight(), visible);
+            colorizer.SetItemVisible(node.GetHighlight(), visible);
         }
 
         foreach (IVisibleElement element in node.GetParts())
@@ -80,6 +80,6 @@ internal sealed class VisibilityForwarder : IItemVisibility
     void IItemVisibility.ApplyVisibility(IStyledLayer item, bool visible)
     {
         Callout callout = (Callout)item;
-        colorizer.SetFramesVisible(callout.GetElement(), visible);
+        colorizer.SetFramesVisible(callout.GetStore(), visible);
     }
 }

@@ -773,6 +773,12 @@ namespace DorveTo.Core.Resources.L10N.Common {
             }
         }
 
+        public static string UpdatingAnnotations {
+            get {
+                return ResourceManager.GetString("UpdatingAnnotations", resourceCulture);
+            }
+        }
+
         public static string Value {
             get {
                 return ResourceManager.GetString("Value", resourceCulture);
