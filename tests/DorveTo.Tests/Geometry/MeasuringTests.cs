@@ -1,8 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
-using System.Reflection;
 using DorveTo.Tests.ModelB;
+using DorveTo.Tests.Views;
 using Xunit;
 
 namespace DorveTo.Tests.Geometry
@@ -15,18 +14,10 @@ namespace DorveTo.Tests.Geometry
     public class MeasuringTests
     {
         private readonly List<(ItemList Line, MeasurementKind Kind)> _made = new List<(ItemList, MeasurementKind)>();
-        private readonly List<IPropertyProvider> _added = new List<IPropertyProvider>();
-        private Vector32? _cursor;
+        private readonly MapToolHarness _map = new MapToolHarness();
 
         private MeasurementToolBase Make(Type mode)
         {
-            var stubs = new Dictionary<Type, object>
-            {
-                [typeof(ISelectionState)] = Stub<ISelectionState>.Create(("GetSelectedKfl", _ => _cursor)),
-                [typeof(IItemCollection3)] = Stub<IItemCollection3>.Create(("AddRange", a => { _added.AddRange((IEnumerable<IPropertyProvider>)a[0]); return null; })),
-            };
-            var locator = Stub<IServiceLocator>.Create(typeof(IServiceLocator).GetMethods()
-                .Select(m => (m.Name, (Func<object[], object>)(_ => Idle(stubs, m.ReturnType)))).ToArray());
             var factory = Stub<IItemFactory>.Create(("CreateSlopeLabel", a =>
             {
                 _made.Add(((ItemList)a[5], (MeasurementKind)a[10]));
@@ -34,17 +25,12 @@ namespace DorveTo.Tests.Geometry
             }));
             var labels = Stub<ILabelBuilder>.Create(("BuildSlopeDrawables", _ => new List<IFlagProvider2>()));
 
-            return (MeasurementToolBase)Activator.CreateInstance(mode, locator, Stub<IUnitSettings2>.Create(), Stub<DrawingStyle>.Create(),
+            return (MeasurementToolBase)Activator.CreateInstance(mode, _map.Locator, Stub<IUnitSettings2>.Create(), Stub<DrawingStyle>.Create(),
                 Stub<IObjectSource>.Create(("GetPayload", _ => new object())), Stub<IListSelection>.Create(), Stub<IProjectItemNamer>.Create(),
                 factory, labels, Stub<IDirtyState>.Create(), Stub<IEventStreamProvider>.Create());
         }
 
-        private void Pick(MeasurementToolBase tool, double x, double y, double z)
-        {
-            _cursor = new Vector32(x, y, z);
-            Call(tool, "RefreshLocation");
-            Call(tool, "PublishCurrentSelection");
-        }
+        private void Pick(MeasurementToolBase tool, double x, double y, double z) => _map.Pick(tool, x, y, z);
 
         [Fact]
         public void AHeightIsMeasuredBetweenTheFirstTwoDistinctPoints()
@@ -59,7 +45,7 @@ namespace DorveTo.Tests.Geometry
             var made = Assert.Single(_made);
             Assert.Equal(MeasurementKind.Height, made.Kind);
             Assert.Equal(new[] { new Vector32(0, 0, 1), new Vector32(3, 4, 5) }, made.Line);
-            Assert.Single(_added);
+            Assert.Single(_map.Added);
         }
 
         [Fact]
@@ -71,26 +57,11 @@ namespace DorveTo.Tests.Geometry
             Pick(tool, 3, 4, 0);
             Pick(tool, 3, 8, 0);
             Assert.Empty(_made);
-            Call(tool, "OnExitDrawingMode");
+            MapToolHarness.Call(tool, "OnExitDrawingMode");
 
             var made = Assert.Single(_made);
             Assert.Equal(MeasurementKind.Distance, made.Kind);
             Assert.Equal(new[] { new Vector32(0, 0, 0), new Vector32(3, 4, 0), new Vector32(3, 8, 0) }, made.Line);
-        }
-
-        private static void Call(object tool, string name) =>
-            tool.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tool, null);
-
-        private static object Idle(Dictionary<Type, object> stubs, Type type)
-        {
-            if (!stubs.TryGetValue(type, out var stub) && type.IsInterface)
-            {
-                stub = typeof(Stub<>).MakeGenericType(type).GetMethod("Create")
-                    .Invoke(null, new object[] { Array.Empty<(string, Func<object[], object>)>() });
-                stubs[type] = stub;
-            }
-
-            return stub;
         }
     }
 }
