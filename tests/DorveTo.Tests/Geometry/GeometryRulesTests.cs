@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Xunit;
 
 namespace DorveTo.Tests.Geometry
@@ -9,6 +10,16 @@ namespace DorveTo.Tests.Geometry
     /// </summary>
     public class GeometryRulesTests
     {
+        [Fact]
+        public void InterpolatedHeightsRiseWithThePlanDistanceAlongTheLine()
+        {
+            // Job 31 (interpolate Z): the ends keep their heights; each vertex between takes its
+            // share of the rise by the plan distance travelled (3, 7 of 10 m).
+            var line = new ItemList(new[] { new Vector32(0d, 0d, 10d), new Vector32(3d, 0d, 0d), new Vector32(3d, 4d, 99d), new Vector32(6d, 4d, 20d) });
+
+            Assert.Equal(new[] { 10d, 13d, 17d, 20d }, line.InterpolateHeights().Select(vertex => Math.Round(vertex.Z, 9)));
+        }
+
         [Fact]
         public void PlaneThroughThreePointsMeasuresSignedDistanceAndCutsSegments()
         {
