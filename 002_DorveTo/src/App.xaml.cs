@@ -52,6 +52,10 @@ namespace DorveTo.Startup
             ReportExtensions.SubmitReport(registry);
             SurfaceCommands.ApplyCommands(registry);
 
+            // The static hand-offs: the error log and the usage-event store.
+            ExceptionReporter.SetLogger(registry.Resolve<ILogSink2>());
+            HostBridge.SetHost(registry.Resolve<IEntryStore>());
+
             // The view models apply the application culture as they are built: give it its source first.
             CultureHelper.SetContext(registry.Resolve<ICultureProvider>());
 

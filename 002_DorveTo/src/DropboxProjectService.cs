@@ -39,6 +39,16 @@ internal sealed class DropboxProjectService : IDropboxService3
 	private static readonly string defaultLocalSharedFolderPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
 
 	//==============================================================================================================
+	public DropboxProjectService(IDropboxService dropboxService, IDropboxConnectionService dropboxConnectionService, IProductCatalog productCatalog, IProjectStorageQuery projectStorageQuery, EventBus eventBus)
+	{
+		this.dropboxService = dropboxService;
+		this.dropboxConnectionService = dropboxConnectionService;
+		this.productCatalog = productCatalog;
+		this.projectStorageQuery = projectStorageQuery;
+		this.eventBus = eventBus;
+	}
+
+	//==============================================================================================================
 	public string GetDropboxRootPath()
 	{
 		return dropboxRootPath;
