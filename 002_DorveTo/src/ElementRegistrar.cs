@@ -90,8 +90,8 @@ internal sealed class ElementRegistrar : ItemVisitor2
 		if (!marker.IsReadOnly())
 		{
 			TinSurfaceStyle style = (TinSurfaceStyle)marker;
-			style.SetTinFeatures(_featureLookup.FindTinFeatures(style));
-			style.SetContourFeatures(_featureLookup.FindContourFeatures(style));
+			style.SetTinFeatures(_featureLookup.CreateSurfaceTin(style));
+			style.SetContourFeatures(_featureLookup.CreateSurfaceContours(style));
 			// Both TIN and contour features map back to the same style, so a hit on any of them
 			// resolves to this element.
 			foreach (IActiveSelectionView feature in style.GetTinFeatures())
@@ -174,13 +174,13 @@ internal sealed class ElementRegistrar : ItemVisitor2
 		if (!accountEvent.IsReadOnly())
 		{
 			DrawingPropertySet propertySet = (DrawingPropertySet)accountEvent;
-			foreach (IPlottedItem label in _featureLookup.FindLabels(accountEvent))
+			foreach (IPlottedItem label in _featureLookup.CreateSlopePoints(accountEvent))
 			{
 				propertySet.GetLabels().Add(label);
 				_elementLookup.Add((IFlagProvider2)label, propertySet);
 			}
 
-			foreach (IActiveSelectionView note in _featureLookup.FindNotes(accountEvent))
+			foreach (IActiveSelectionView note in _featureLookup.CreateSlopeLines(accountEvent))
 			{
 				propertySet.GetNotes().Add(note);
 				_elementLookup.Add((IFlagProvider2)note, propertySet);

@@ -775,7 +775,7 @@ internal sealed class GroupLayerRegistry : IEventStreamProvider, IIndexedSource,
             propertySet.GetLabels().Clear();
             propertySet.GetNotes().Clear();
 
-            foreach (IPlottedItem label in featureLookup.CreateLabels(propertySet))
+            foreach (IPlottedItem label in featureLookup.CreateSlopePoints(propertySet))
             {
                 propertySet.GetLabels().Add(label);
                 shapeOwners.Add(label, propertySet);
@@ -785,7 +785,7 @@ internal sealed class GroupLayerRegistry : IEventStreamProvider, IIndexedSource,
                 }
             }
 
-            foreach (IActiveSelectionView note in featureLookup.CreateNotes(propertySet))
+            foreach (IActiveSelectionView note in featureLookup.CreateSlopeLines(propertySet))
             {
                 propertySet.GetNotes().Add(note);
                 shapeOwners.Add(note, propertySet);

@@ -51,6 +51,7 @@ interface ITerrainLensSettings {
     bool HasOutline();
     DorveTo.Core.Common.Toolkit.Color.Color GetOutlineColor();
     bool IsShadowEnabled();
+    bool IsSlopeDirectionShown();
     double GetOpacity();
     void SetVisible(bool visible);
     void SetClipped(bool clipped);

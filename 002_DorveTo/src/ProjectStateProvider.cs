@@ -318,7 +318,7 @@ internal sealed class ProjectStateProvider
 
     LensSettings GetTerrainLensSettings()
     {
-        var unitSet = _unitSettings.GetUnitSet();
+        var unitSet = _unitSettings.GetUnitSet().Value;
 
         double? minimumElevation = null;
         var minimumValue = _terrainLensSettings.GetMinimumValue();
@@ -358,10 +358,10 @@ internal sealed class ProjectStateProvider
                 AutoUpdateElevationLensMaximum = _terrainLensSettings.IsCapped(),
                 MinimumElevationInMeters = minimumElevation,
                 MaximumElevationInMeters = maximumElevation,
-                SlopeThresholdDegrees = _terrainLensSettings.GetSlopeThreshold().ToDegrees(),
+                SlopeThresholdDegrees = _terrainLensSettings.GetStyle().ToDegrees(),
                 ElevationLensColorPalette = ( int )_terrainLensSettings.GetElevationPalette(),
                 SlopeSteepnessColorPalette = ( int )_terrainLensSettings.GetSlopePalette(),
-                SlopeDirectionArrowColor = _terrainLensSettings.GetArrowColor(),
+                SlopeDirectionArrowColor = _terrainLensSettings.GetLowColor(),
                 MajorContourColor = _terrainLensSettings.GetMidColor(),
                 MinorContourColor = _terrainLensSettings.GetHighColor(),
                 GraticuleColor = _terrainLensSettings.GetOutlineColor(),
@@ -537,7 +537,7 @@ internal sealed class ProjectStateProvider
         _settingsSink.SetNamingRules( project_.NamingInfoLookup );
         var terrainSettings = project_.TerrainLensSettings;
 
-        var unitSet = _unitSettings.GetUnitSet();
+        var unitSet = _unitSettings.GetUnitSet().Value;
         // The lens flags and intervals are passed to setters whose names differ from the getters
         // used when saving. Each pairing here must match the one in GetTerrainLensSettings, or
         // values will swap on a round trip.
@@ -552,7 +552,7 @@ internal sealed class ProjectStateProvider
         var elevationPalette = EnumFacade.GetEnumForIntValue<ElevationLensColorPalette>( terrainSettings.ElevationLensColorPalette );
         _terrainLensSettings.SetElevationPalette( elevationPalette.GetValueOrDefault() );
         _terrainLensSettings.SetAutoRange( terrainSettings.AutoUpdateElevationLensMinimum );
-        _terrainLensSettings.SetAutoRangeMaximum( terrainSettings.AutoUpdateElevationLensMaximum );
+        _terrainLensSettings.SetRangeLocked( terrainSettings.AutoUpdateElevationLensMaximum );
 
         // Elevations are stored in meters and converted back to the current length unit. A null
         // value clears the limit instead of leaving the previous one in place.
@@ -576,7 +576,7 @@ internal sealed class ProjectStateProvider
             _terrainLensSettings.SetMaximumValue( null );
         }
 
-        _terrainLensSettings.SetElevationLensActive( terrainSettings.IsElevationLensActive );
+        _terrainLensSettings.SetLocked( terrainSettings.IsElevationLensActive );
         _terrainLensSettings.SetClipped( terrainSettings.IsGraticuleLensActive );
 
         var contourInterval = MeasurementSystemHelper.ConvertTo( LengthUnit.Meter,
@@ -587,7 +587,7 @@ internal sealed class ProjectStateProvider
                                                                    unitSet.LengthUnit,
                                                                    terrainSettings.GraticuleIntervalInMeters );
         _terrainLensSettings.SetStepSize( graticuleInterval );
-        _terrainLensSettings.SetDynamicInterval( terrainSettings.UseDynamicContourInterval );
+        _terrainLensSettings.SetEnabled( terrainSettings.UseDynamicContourInterval );
 
         _terrainLensSettings.SetSmoothing( terrainSettings.IsContourLensActive );
 

@@ -57,13 +57,13 @@ internal sealed class RangeAccumulator : RenderBase
 
 	public override void ApplyInput(IScalableItem block)
 	{
-		if (block.__n5a163b54c1195ccaf0666957())
+		if (block.GetValidatedFileFlag())
 		{
 			// Both values are read before the grid is disposed at the end of the using block.
-			using (IElevationGrid elevationGrid = coordinateSystemFactory.CreateCoordinateSystem(block.__nc9ae09c380fc57dc6312dec0(), CoordinateSystemFacade.WithEllipsoidalHeight(coordinateSystem), (float)block.GetWeight()))
+			using (IElevationGrid elevationGrid = coordinateSystemFactory.CreateCoordinateSystem(block.GetValidatedFileText(), CoordinateSystemFacade.WithEllipsoidalHeight(coordinateSystem), (float)block.GetWeight()))
 			{
-				SetAzimuth(elevationGrid.GetMaximum2());
-				SetElevation(elevationGrid.GetAverage());
+				SetAzimuth(elevationGrid.GetMinimum2());
+				SetElevation(elevationGrid.GetMaximum2());
 			}
 		}
 		else

@@ -28,8 +28,8 @@ internal sealed class ScopedTaskRunner : IItemReceiver
         {
             // The current horizontal system and the document's Y range are read once and fixed
             // into the handler.
-            CoordinateEventHandler handler = new CoordinateEventHandler(source, flightController, viewportService, coordinateSystemFactory, horizontalSystemProvider.GetHorizontalSystem(), documentModel.GetMinY(), documentModel.GetMaxY());
-            item.AttachHandler(handler);
+            CoordinateEventHandler handler = new CoordinateEventHandler(source, flightController, viewportService, coordinateSystemFactory, horizontalSystemProvider.GetHorizontalSystem(), documentModel.GetMinY(), documentModel.ElevationCeiling());
+            item.Accept(handler);
         }
     }
 }

@@ -49,7 +49,7 @@ internal sealed class StatusMonitor : ITimedEventSource, IRefreshable6
 	void IRefreshable6.Refresh()
 	{
 		// 开始指标
-		if (cameraState.IsDown(InputAction.RotateCamera))
+		if (cameraState.Contains(InputAction.RotateCamera))
 		{
 			startedSubject.OnNext(true);
 		}
@@ -59,17 +59,17 @@ internal sealed class StatusMonitor : ITimedEventSource, IRefreshable6
 			stoppedSubject.OnNext(true);
 		}
 
-		if (cameraState.IsLocked)
+		if (cameraState.IsLocked())
 		{
 			failedSubject.OnNext(true);
 		}
 
-		if (cameraState.IsReady)
+		if (cameraState.IsReady())
 		{
 			completedSubject.OnNext(true);
 		}
 
-		if (cameraState.IsDown(InputAction.PanCamera))
+		if (cameraState.Contains(InputAction.PanCamera))
 		{
 			pausedSubject.OnNext(true);
 		}
@@ -80,15 +80,15 @@ internal sealed class StatusMonitor : ITimedEventSource, IRefreshable6
 		}
 
 		// 其他条件计算
-		bool noOtherConditions = cameraState.Intersects(InputAction.RotateCamera) || cameraState.Intersects(InputAction.PanCamera) || cameraState.Intersects(InputAction.ZoomCamera) || cameraState.ActiveInputCount != 0;
+		bool noOtherConditions = cameraState.Intersects(InputAction.RotateCamera) || cameraState.Intersects(InputAction.PanCamera) || cameraState.Intersects(InputAction.ZoomCamera) || cameraState.GetLevel() != 0;
 		// 抬起条件
-		if (cameraState.Velocity.Length == 0d && !noOtherConditions)
+		if (cameraState.GetDirection().GetLength() == 0d && !noOtherConditions)
 		{
 			// The idle start time is recorded only once, so later idle updates measure from the
 			// first one.
 			if (!lastUpdated.HasValue)
 			{
-				if (cameraState.IsEnabled)
+				if (cameraState.IsEnabled())
 					lastUpdated = DateTime.Now;
 				else
 					lastUpdated = null;

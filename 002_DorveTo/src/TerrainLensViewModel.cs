@@ -2,6 +2,7 @@
 
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using DorveTo.Core.Common.Domain.TerrainLens;
@@ -234,6 +235,14 @@ internal sealed partial class TerrainLensViewModel : ITerrainLensSettings
     bool ITerrainLensSettings.IsShadowEnabled()
     {
         return _graticuleStyle.IsShadowEnabled();
+    }
+
+    /// <summary>
+    /// Reads the flag that SetCapped writes.
+    /// </summary>
+    bool ITerrainLensSettings.IsSlopeDirectionShown()
+    {
+        return _graticuleStyle.IsTickVisible();
     }
 
     bool ITerrainLensSettings.IsInterpolated()
@@ -568,6 +577,15 @@ internal sealed partial class TerrainLensViewModel : ITerrainLensSettings
     }
 
     /// <summary>
+    /// The items that carry elevations (terrain sources and elevation grids) of the current group.
+    /// </summary>
+    private IEnumerable<IAttachable2> GetElevationSources()
+    {
+        return _itemListProvider.GetItemsOrDefault<ITerrainSource>(null).Cast<IAttachable2>()
+            .Concat(_itemListProvider.GetItemsOrDefault<IScalableItem>(null));
+    }
+
+    /// <summary>
     /// Recomputes the effective elevation range, pushes new colour stops to the style and reports
     /// both ends. The range is read from the data when either end is automatic or when either user
     /// limit is still unset. With no data it falls back to 0..0.
@@ -581,7 +599,7 @@ internal sealed partial class TerrainLensViewModel : ITerrainLensSettings
         if (_isAutoMinimum || _isAutoMaximum || !_minimumValue.HasValue || !_maximumValue.HasValue)
         {
             var sources = GetElevationSources();
-            var accumulator = new RangeAccumulator(_coordinateSystemFactory, _documentModel.GetCoordinateReference()?.HorizontalCs);
+            var accumulator = new RangeAccumulator(_coordinateSystemFactory, _documentModel.GetCoordinateSystem()?.HorizontalCs);
             // The sentinels make the first reported value always win the comparisons below.
             minimum = double.MaxValue;
             maximum = double.MinValue;
@@ -591,8 +609,8 @@ internal sealed partial class TerrainLensViewModel : ITerrainLensSettings
             {
                 // The accumulator is shared across sources, so after each source it holds the
                 // running extremes of every source so far, not just this one.
-                source.AccumulateInto(accumulator);
-                var lowest = accumulator.GetMinimum();
+                source.Attach(accumulator);
+                var lowest = accumulator.GetAzimuth();
                 if (lowest.HasValue && lowest.Value < minimum)
                 {
                     // The stored minimum is 0.01 above the lowest value. The next comparison is
@@ -602,7 +620,7 @@ internal sealed partial class TerrainLensViewModel : ITerrainLensSettings
                     minimum = lowest.Value + 0.01;
                     foundMinimum = true;
                 }
-                var highest = accumulator.GetMaximum();
+                var highest = accumulator.GetElevation();
                 if (highest.HasValue && highest.Value > maximum)
                 {
                     maximum = highest.Value;

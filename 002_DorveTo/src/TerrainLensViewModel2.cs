@@ -112,7 +112,7 @@ internal sealed partial class TerrainLensViewModel2 : ILensSettings, ITerrainLen
     [Safe]
     IObservable<bool> ITerrainLensChanges.IsCappedChanges()
     {
-        return _TerrainLensSettings.ShowLegendChanges();
+        return _TerrainLensSettings.IsCappedChanges();
     }
 
     [Safe]
@@ -227,7 +227,7 @@ internal sealed partial class TerrainLensViewModel2 : ILensSettings, ITerrainLen
         string name = StringResolver.ResolveString( -1973156813 );
         ILogger logger = ResourceLoader.CreateReader();
         logger.Write( ResourceLoader.GetResourceStream(), ",9e;E-ROj#", new object[] { name } );
-        _TerrainLensSettings.SetShowSlope( value );
+        _TerrainLensSettings.SetLocked( value );
         return Task.CompletedTask;
     }
 
@@ -264,7 +264,7 @@ internal sealed partial class TerrainLensViewModel2 : ILensSettings, ITerrainLen
     [Writable, Safe]
     Task ILensSettings.SetSmoothShading( bool value )
     {
-        _TerrainLensSettings.SetSmoothShading( value );
+        _TerrainLensSettings.SetEnabled( value );
         return Task.CompletedTask;
     }
 
@@ -306,7 +306,7 @@ internal sealed partial class TerrainLensViewModel2 : ILensSettings, ITerrainLen
     [Writable, Safe]
     Task ILensSettings.SetShowLegend( bool value )
     {
-        _TerrainLensSettings.SetShowLegend( value );
+        _TerrainLensSettings.SetRangeLocked( value );
         return Task.CompletedTask;
     }
 
@@ -369,7 +369,7 @@ internal sealed partial class TerrainLensViewModel2 : ILensSettings, ITerrainLen
 
     /// <summary>
     /// Sets the start-up state: first elevation palette, continuous slope palette, a 45 degree
-    /// style, auto range on and legend on. Called only from the constructor.
+    /// style, auto range on and legend on. Called from the constructor and by ResetToDefaults.
     /// </summary>
     private void ConfigureDefaults()
     {
@@ -377,7 +377,16 @@ internal sealed partial class TerrainLensViewModel2 : ILensSettings, ITerrainLen
         _TerrainLensSettings.SetSlopePalette( SlopeSteepnessColorPalette.Continuous );
         _TerrainLensSettings.SetStyle( Angle.FromDegrees( 45d ) );
         _TerrainLensSettings.SetAutoRange( true );
-        _TerrainLensSettings.SetShowLegend( true );
+        _TerrainLensSettings.SetRangeLocked( true );
+    }
+
+    /// <summary>
+    /// Puts the start-up state back; the work is synchronous, so the task is already complete.
+    /// </summary>
+    private Task ResetToDefaults()
+    {
+        ConfigureDefaults();
+        return Task.CompletedTask;
     }
 
     /// <summary>

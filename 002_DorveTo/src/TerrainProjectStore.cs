@@ -145,8 +145,8 @@ internal sealed class TerrainProjectStore : IProjectOperationsService
 		// Read before the layers are added, so Show runs only when the project had no terrains
 		// beforehand.
 		bool hadTerrains = _documentModel.HasExtent();
-		// Both layers share the index looked up for this terrain name.
-		int index = _eventStream.GetIndex(terrainName);
+		// Both layers share the index of this terrain name, added when no group has it yet.
+		int index = _eventStream.FindValue(terrainName) ?? _eventStream.Add(terrainName);
 		_eventStream.SetIndex(index);
 		int missingCount = _statistics.GetMissingCount();
 		// Layers point at the copied files whenever a copy was made, not at the sources.

@@ -219,15 +219,15 @@ internal sealed class ThresholdColorizer:
             {
                 double x = columnToX.Invoke(column);
                 global::DorveTo.Core.Common.Toolkit.Color.Color color = global::DorveTo.Core.Common.Toolkit.Color.Color.FromArgb(0, 0, 0, 0);
-                if (bucketIndex.blik(new Point2D(x, y)))
+                if (bucketIndex.Contains(new Point2D(x, y)))
                 {
-                    float baseValue = baseGrid.akpx()[row, column];
-                    float compareValue = compareGrid.akpx()[row, column];
+                    float baseValue = baseGrid.GetHeights()[row, column];
+                    float compareValue = compareGrid.GetHeights()[row, column];
                     float difference;
-                    // A sample equal to its grid's akpy value counts as having no reading, so the
+                    // A sample equal to its grid's no-data value counts as having no reading, so the
                     // difference is forced to 0 and the cell stays transparent instead of being
                     // coloured from a meaningless value.
-                    if (baseValue == baseGrid.akpy() || compareValue == compareGrid.akpy())
+                    if (baseValue == baseGrid.GetNoDataValue() || compareValue == compareGrid.GetNoDataValue())
                     {
                         difference = 0f;
                     }
