@@ -15,6 +15,10 @@ internal abstract partial class BackgroundJob
     private ManualResetEvent _stoppedEvent = new ManualResetEvent(false);
     public string DisplayName;
     public volatile int WaitCount;
+    /// <summary>
+    /// Where the job stands when a work queue sorts its ready jobs (WorkQueue.SortQueue): lowest first.
+    /// </summary>
+    public int Rank;
     private bool _isAsync;
     [ThreadStatic]
     private static BackgroundJob _current;

@@ -6,7 +6,7 @@ using System;
 /// </summary>
 [ ModelMarker ]
 
-[ Flag( bfhk = true ) ]
+[ Flag( Enabled = true ) ]
 
 internal sealed class IdentityProviderSettings
 {

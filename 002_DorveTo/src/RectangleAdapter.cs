@@ -5,22 +5,22 @@ internal struct RectangleAdapter
     public GridPoint position;
     public GridSize size;
 
-    public GridUnit Width
+    public kgs Width
     {
         get { return size.width; }
     }
 
-    public GridUnit Height
+    public kgs Height
     {
         get { return size.height; }
     }
 
-    public GridUnit GetX()
+    public kgs GetX()
     {
         return position.x;
     }
 
-    public GridUnit GetY()
+    public kgs GetY()
     {
         return position.y;
     }

@@ -1,0 +1,9 @@
+/// <summary>
+/// A value that carries a rank (WeightedValue).
+/// </summary>
+internal interface IRankedValue
+{
+    int GetRank();
+
+    float Value { get; }
+}
