@@ -1,0 +1,44 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using DorveTo.Core.Common.Domain.Storage;
+using DorveTo.Tests.ModelB;
+using Xunit;
+
+namespace DorveTo.Tests.Cloud
+{
+    /// <summary>
+    /// Connect and disconnect Dropbox (job 47): DropboxConnectionService signs in through the
+    /// Dropbox service (the sign-in is a stand-in here) and keeps the account's token in the
+    /// connection store, which then holds the account; disconnecting drops the token and the
+    /// account's project list is read again.
+    /// </summary>
+    public class DropboxConnectTests
+    {
+        [Fact]
+        public async Task ASignedInAccountIsConnectedAndDisconnectedAgain()
+        {
+            var signals = new List<string>();
+            var dropbox = Stub<IDropboxService>.Create(
+                ("GetAccountStatusAsync", _ => Task.FromResult(("token-1", true))),
+                ("GetConnectedPairAsync", a => Task.FromResult(new ConnectedDropboxConnectionsPair
+                {
+                    PersonalAccount = ((IEnumerable<string>)a[0]).Select(token => new DropboxConnection(token, "a@b.c", DropboxAccountType.Personal, "Me", "/d", "", null, false)).FirstOrDefault(),
+                })));
+            var store = new DropboxConnectionStore(dropbox);
+            IDropboxService2 connections = new DropboxConnectionService(
+                Stub<IAsyncSignal>.Create(("SignalAsync", _ => { signals.Add("signed in"); return Task.CompletedTask; })),
+                dropbox, store, store,
+                Stub<AccountEvents>.Create(("RefreshDropboxProjects", _ => { signals.Add("projects"); return null; })),
+                Stub<IObservableNotifier>.Create());
+
+            await connections.ConnectStorageToDorveTo();
+            var account = store.GetSecondaryConnection();
+            Assert.Equal("token-1", account.RefreshToken);
+
+            await connections.ConnectAsync(account);
+            Assert.Null(store.GetSecondaryConnection());
+            Assert.Equal(new[] { "signed in", "projects" }, signals);
+        }
+    }
+}
