@@ -1,0 +1,47 @@
+using System;
+using System.Collections.Generic;
+using DorveTo.Core.Common.Domain.Navigation;
+using DorveTo.Core.Engine.Domain.Navigation;
+using DorveTo.Tests.ModelB;
+using Xunit;
+
+namespace DorveTo.Tests.Geometry
+{
+    /// <summary>
+    /// Job 57 (navigation, fly the chosen pattern): CameraController circles the camera about the
+    /// point in the middle of the view, a tenth of a turn per unit of the per-tick factor, at its
+    /// height and distance, looking at that point.
+    /// </summary>
+    public class CameraFlightTests
+    {
+        [Fact]
+        public void TheCirclePatternTurnsTheCameraAboutTheViewCentre()
+        {
+            var pose = new Position(new Vector32(100d, 0d, 50d), Quaternion.Default2);
+            var looks = new List<Direction3D>();
+            var camera = Stub<Brush3>.Create(("GetPosition", _ => pose), ("GetLocation", _ => pose.Location),
+                ("GetRotation", _ => pose.Rotation));
+            var map = Stub<IMapController>.Create(("CreatePerspectiveCamera", _ => camera),
+                ("SetCameraPosition", a => pose = (Position)a[1]),
+                ("GetLookRotation", a => { looks.Add((Direction3D)a[0]); return Quaternion.Default2; }));
+            var controller = new CameraController(Stub<IValueConverter2>.Create(), Stub<ISeriesCombiner>.Create(),
+                Stub<IItemLookup>.Create(), Stub<ICameraState>.Create(("GetZoom", _ => 2.5d)), Stub<IToggleSetting>.Create(),
+                Stub<IBoundsProvider>.Create(), Stub<IItemSelectionState>.Create(("GetPreviousItem", _ => (Vector32?)new Vector32(0d, 0d, 0d))),
+                Stub<GizmoFactory>.Create(), Stub<IVisitor>.Create(), map,
+                Stub<IStateFactory>.Create(("CreateState", _ => new object())), Stub<IPagedSource>.Create());
+
+            ((IFlightController)controller).SetPattern(FlyPattern.Circle);
+            ((IBatchControl)controller).BeginBatch();
+
+            Assert.Equal(0d, pose.Location.X, 6);
+            Assert.Equal(100d, pose.Location.Y, 6);
+            Assert.Equal(50d, pose.Location.Z, 6);
+            Assert.True(looks[looks.Count - 1].Y < 0d && looks[looks.Count - 1].Z < 0d);
+
+            ((IBatchControl)controller).BeginBatch();
+
+            Assert.Equal(-100d, pose.Location.X, 6);
+            Assert.Equal(0d, pose.Location.Y, 6);
+        }
+    }
+}
