@@ -31,12 +31,11 @@ internal static class GridExtensions
 		var ty = precisemeasurementY - flooredY;
 		var dty = 1 - ty;
 
-		// Each weight is a quarter of a sum of two fractions and the four add up to 1; at tx = ty
-		// = 0.5 every weight is 0.25.
-		var sum1 = (ty + dtx) * 0.25;
-		var sum2 = (ty + tx) * 0.25;
-		var sum3 = (dty + dtx) * 0.25;
-		var sum4 = (dty + tx) * 0.25;
+		// Bilinear weights: the first row lies at flooredY, the first column at flooredX.
+		var sum1 = dty * dtx;
+		var sum2 = dty * tx;
+		var sum3 = ty * dtx;
+		var sum4 = ty * tx;
 
 		var weights = new double[,]
 		{

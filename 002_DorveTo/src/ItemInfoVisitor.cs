@@ -251,8 +251,8 @@ internal sealed class ItemInfoVisitor : ItemVisitor2
                     // Detail is the smaller of the two magnitudes, so sign does not matter. For
                     // example, a minimum of -0.5 and a maximum of 2 give 0.5.
                     var detail = Math.Min(Math.Abs(report.GetMinimum()), Math.Abs(report.GetMaximum()));
-                    var minHeight = report.GetMaximum2();
-                    var maxHeight = report.GetAverage();
+                    var minHeight = report.GetMinimum2();
+                    var maxHeight = report.GetMaximum2();
 
                     var distanceUnit = _coordinateSystemService.ParseUnitSet(report.GetUnitText());
                     // The report's own unit is used only when it parses and the project unit is

@@ -235,8 +235,8 @@ internal sealed partial class RasterCache : ICoordinateSystemFactory2, ILifecycl
         {
             try
             {
-                verticalMin = localReader.GetMaximum2();
-                verticalMax = localReader.GetAverage();
+                verticalMin = localReader.GetMinimum2();
+                verticalMax = localReader.GetMaximum2();
                 succeeded = true;
             }
             catch (Exception)

@@ -13,8 +13,8 @@ internal sealed class ShapeRenderer : IMarkerShape
     private readonly Color? color;
     private readonly Vector34 scale;
     /// <summary>
-    /// This field is the orientation (a quaternion) although it is named translation, and
-    /// rotation below is the offset; the matrix reads each as what it is.
+    /// The factory hands the position in as scale, the orientation as translation and the size as
+    /// rotation; the matrix reads each as what it is.
     /// </summary>
     private readonly Quaternion2 translation;
     private readonly Vector34 rotation;
@@ -75,11 +75,11 @@ internal sealed class ShapeRenderer : IMarkerShape
     }
     private void UpdateMatrix()
     {
-        // The factors are multiplied in the order rotation, translation, scale. Matrix products
-        // don't commute, so reordering the factors changes the resulting placement.
-        var matrix = BrushValue.CreateRotation(GetTranslation()) *
-                     BrushValue.CreateTranslation(GetRotation()) *
-                     BrushValue.CreateScale(GetScale());
+        // The marker is sized, then turned, then moved to its position (row vectors: A * B
+        // applies A first).
+        var matrix = BrushValue.CreateScale(GetRotation()) *
+                     BrushValue.CreateRotation(GetTranslation()) *
+                     BrushValue.CreateTranslation(GetScale());
 
         SetMatrixValues(Matrix4Extensions.ToFloatArray(matrix));
     }

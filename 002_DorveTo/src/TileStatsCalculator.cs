@@ -117,6 +117,9 @@ internal sealed class TileStatsCalculator : IFileDownloader {
         double cellSize = GetCellSize(area);
         Rectangle2 bounds = GeometryExtensions.BoundsOf(GeometryExtensions5.ToPointList(tileId));
         double tileSize = 255d * cellSize;
+        // The statistics pass's samples (cell centres), so the weights from its totals add to one.
+        double tileStep = tileSize + cellSize;
+        double halfCell = cellSize * 0.5;
         double tileCount = System.Math.Ceiling(bounds.GetWidth() / tileSize) * System.Math.Ceiling(bounds.GetHeight() / tileSize);
         weight = 1d / tileCount;
         // Sums are kept relative to the bounds' corner and the first surface's centre height, and
@@ -134,9 +137,9 @@ internal sealed class TileStatsCalculator : IFileDownloader {
         int positiveCount = 0;
         int negativeCount = 0;
         int tileCounter = 0;
-        for (double x = bounds.GetMinX(); x < bounds.GetMaxX(); x += tileSize) {
+        for (double x = bounds.GetMinX() + halfCell; x < bounds.GetMaxX(); x += tileStep) {
             double right = x + tileSize;
-            for (double y = bounds.GetMinY(); y < bounds.GetMaxY(); y += tileSize) {
+            for (double y = bounds.GetMinY() + halfCell; y < bounds.GetMaxY(); y += tileStep) {
                 double top = y + tileSize;
                 Rectangle2 tile = new Rectangle2(x, y, right, top);
                 ElevationGrid firstGrid = firstSampler.GetSampleAt(tile, 256);

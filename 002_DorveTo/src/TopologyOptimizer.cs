@@ -46,7 +46,7 @@ internal static class TopologyOptimizer {
         if (inBoundaryList.Count == 0) return new List<Surface2>();
         else {
 
-            var inBoundary = TriangulationMesh.Create(new IndexedMesh(inBoundaryList));
+            var inBoundary = TriangulationMesh.Create(new IndexedMesh(inBoundaryList).WeldDuplicateVertices());
 
             if (inBoundary != null)
                 return BuildPolygons(inBoundary);
@@ -105,7 +105,7 @@ internal static class TopologyOptimizer {
         triangs[faces[0]] = newTrian1;
         triangs[faces[1]] = newTrian2;
 
-        var newTriangles = new IndexedMesh(triangs);
+        var newTriangles = new IndexedMesh(triangs).WeldDuplicateVertices();
         result = TriangulationMesh.Create(newTriangles);
         reason = null;
         return true;
@@ -123,7 +123,7 @@ internal static class TopologyOptimizer {
                 trian.Add(newTrian);
             }
 
-            var newTriangles = new IndexedMesh(trian);
+            var newTriangles = new IndexedMesh(trian).WeldDuplicateVertices();
             var newTriangles2 = TriangulationMesh.Create(newTriangles);
             // Groups that Create rejects are skipped, so the result can hold fewer surfaces than
             // there are groups.
