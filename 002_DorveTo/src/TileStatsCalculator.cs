@@ -168,7 +168,7 @@ internal sealed class TileStatsCalculator : IFileDownloader {
                                 positiveY += relativeY * pointWeight;
                                 positiveZ += relativeZ * pointWeight;
                                 positiveCount++;
-                            } else {
+                            } else if (difference < 0d) {
                                 double pointWeight = System.Math.Abs(difference) * negativeWeight;
                                 negativeX += relativeX * pointWeight;
                                 negativeY += relativeY * pointWeight;

@@ -7,7 +7,8 @@ using Xunit;
 namespace DorveTo.Tests.Geometry
 {
     /// <summary>
-    /// Slips that gave wrong results: the terrain height between samples, the cut/fill map's centres,
+    /// Slips that gave wrong results: the terrain height between samples, the cut/fill map's centres
+    /// (a half cell off; a centre of cut at NaN where the outline reaches past the ground),
     /// a marker's placement and a TIN edge flipped twice.
     /// </summary>
     public class SlipTests
@@ -30,12 +31,17 @@ namespace DorveTo.Tests.Geometry
             var document = new SurveyGridController(null, null);
             IItemResolver2 resolver = new TerrainSurfaceFactory(document, states);
 
-            var (cut, fill) = await ((IFileDownloader)new TileStatsCalculator(resolver, document)).DownloadRange(
-                VolumeTests.Square, states.GetItemAt(null, 100), states.GetItemAt(1, 100), p => Task.CompletedTask);
+            // The second outline reaches past the surveyed ground, where the difference is zero: no cut.
+            var beyond = new ReadOnlyPointList(new[] { new Point2D(0d, 0d), new Point2D(20d, 0d), new Point2D(20d, 20d), new Point2D(0d, 20d) });
+            foreach (var outline in new[] { VolumeTests.Square, beyond })
+            {
+                var (cut, fill) = await ((IFileDownloader)new TileStatsCalculator(resolver, document)).DownloadRange(
+                    outline, states.GetItemAt(null, 100), states.GetItemAt(1, 100), p => Task.CompletedTask);
 
-            Assert.Null(cut);
-            Assert.Equal(5d, fill.Value.X, 6);
-            Assert.Equal(5d, fill.Value.Y, 6);
+                Assert.Null(cut);
+                Assert.Equal(5d, fill.Value.X, 6);
+                Assert.Equal(5d, fill.Value.Y, 6);
+            }
         }
 
         [Fact]
