@@ -4,28 +4,33 @@ using System.Reactive.Subjects;
 /// <summary>
 /// Where ExceptionReporter sends the exceptions it is given (ILogSink2): each goes on to the error
 /// reporter, a handled one as a warning and an unhandled one as an error; a fatal one is reported
-/// and also told to those that clean up after a failure (IErrorSource).
+/// and also told to those that clean up after a failure (IErrorSource). The reporter is made on the
+/// first report, as DispatchedExceptionLogger makes it, not when the log is built.
 /// </summary>
 internal sealed class ErrorLog : IErrorSource, ILogSink2
 {
-    private readonly IErrorReporter reporter;
+    private readonly Func<IErrorReporter> reporterFactory;
+
+    private IErrorReporter reporter;
 
     private readonly Subject<Exception> fatalErrors = new Subject<Exception>();
 
-    public ErrorLog(IErrorReporter reporter)
+    public ErrorLog(Func<IErrorReporter> reporterFactory)
     {
-        this.reporter = reporter;
+        this.reporterFactory = reporterFactory;
     }
+
+    private IErrorReporter GetReporter() => reporter ?? (reporter = reporterFactory());
 
     IObservable<Exception> IErrorSource.ObserveErrors() => fatalErrors;
 
-    void ILogSink2.LogException(Exception exception, bool handled) => reporter.ReportWarning(exception, handled);
+    void ILogSink2.LogException(Exception exception, bool handled) => GetReporter().ReportWarning(exception, handled);
 
-    void ILogSink2.LogError(Exception exception, bool handled) => reporter.ReportError(exception, handled);
+    void ILogSink2.LogError(Exception exception, bool handled) => GetReporter().ReportError(exception, handled);
 
     void ILogSink2.LogFatal(Exception exception)
     {
         fatalErrors.OnNext(exception);
-        reporter.Report(exception);
+        GetReporter().Report(exception);
     }
 }
