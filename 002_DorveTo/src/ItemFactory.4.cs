@@ -281,7 +281,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
 
             var loadingOrder = orderResolver.NextOrder();
             var deferral = DeferGridItem(item, loadingOrder);
-            // Inside BeginBatch, the enqueue and flush are grouped with the extent notification
+            // Inside BeginChange, the enqueue and flush are grouped with the extent notification
             // until the batch is disposed.
             undoManager.Record(deferral);
             flushable.Flush();

@@ -18,8 +18,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
     IDocumentModel2 IItemFactory.CreateDocumentModel(string name, int? number, int layerId,
         int terrainStateId, bool isVisible, ReadOnlyPointList polygon2D, int readOrder, double offset)
     {
-        // Validation, extent reporting, id allocation and queuing all run under the model's read
-        // lock.
+        // Validation, extent reporting, id allocation and queuing all run in one change batch.
         using (undoManager.BeginChange())
         {
             if (!ItemValidator.CanImport(polygon2D, offset))
