@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using DorveTo.Core.Resources.L10N;
+using Common = DorveTo.Core.Resources.L10N.Common;
 
 /// <summary>
 /// Builds the cursor label table comparing the reference elevation with the surface or layer under
@@ -103,7 +104,7 @@ internal sealed class CutFillReportProvider : IMeshBuilder
         // overlapping items are never examined.
         foreach (var item in _dataProvider.GetLabels(null).OfType<ICompositeItem>())
         {
-            var isSurface = item.IsSurface();
+            var isSurface = item.HasSurface();
 
             // Items that are neither a surface nor tied to a layer index have nothing to compare
             // against.
@@ -112,7 +113,7 @@ internal sealed class CutFillReportProvider : IMeshBuilder
                 continue;
             }
 
-            if (!GeometryExtensions5.ContainsPoint(item.GetBoundary(), point))
+            if (!GeometryExtensions5.ContainsPoint(item.GetOutline(), point))
             {
                 continue;
             }
@@ -159,7 +160,7 @@ internal sealed class CutFillReportProvider : IMeshBuilder
     {
         using (var source = _surfaceResolver.Resolve(surface))
         {
-            return source.GetElevationAt(point);
+            return source.ComputeValueOrNull(point);
         }
     }
 
@@ -168,7 +169,7 @@ internal sealed class CutFillReportProvider : IMeshBuilder
         // The source is disposed after one lookup, so every label request resolves it again.
         using (var source = _pagedSource.GetItemAt(index, 100))
         {
-            return source.GetElevationAt(point);
+            return source.ComputeValueOrNull(point);
         }
     }
 }

@@ -417,7 +417,7 @@ internal sealed class GroupLayerRegistry : IEventStreamProvider, IIndexedSource,
                 .Where(symbol => symbol.GetShowElevationAnnotation() || symbol.IsActive() || symbol.GetShowXyAnnotation());
             foreach (PointSymbolItem symbol in symbols)
             {
-                symbol.Accept(visitor);
+                ((IPropertyProvider)symbol).Accept(visitor);
             }
 
             IEnumerable<BorderElement> borders = shapesByGroup[groupId][typeof(IPointSymbol)]
@@ -425,7 +425,7 @@ internal sealed class GroupLayerRegistry : IEventStreamProvider, IIndexedSource,
                 .Where(border => border.IsFilled() || border.IsActive() || border.IsOutlined());
             foreach (BorderElement border in borders)
             {
-                border.Accept(visitor);
+                ((IPropertyProvider)border).Accept(visitor);
             }
 
             IEnumerable<CutFillStyleSettings> settingsList = shapesByGroup[groupId][typeof(ICompositeItem)]
@@ -433,7 +433,7 @@ internal sealed class GroupLayerRegistry : IEventStreamProvider, IIndexedSource,
                 .Where(settings => settings.ShowsVolume());
             foreach (CutFillStyleSettings settings in settingsList)
             {
-                settings.Accept(visitor);
+                ((IPropertyProvider)settings).Accept(visitor);
             }
 
             IEnumerable<LayerNode> nodes = shapesByGroup[groupId][typeof(IScopedItem)]
@@ -441,17 +441,17 @@ internal sealed class GroupLayerRegistry : IEventStreamProvider, IIndexedSource,
                 .Where(node => node.ShowsVolume() || node.IsActive());
             foreach (LayerNode node in nodes)
             {
-                node.Accept(visitor);
+                ((IPropertyProvider)node).Accept(visitor);
             }
 
             foreach (DrawingPropertySet propertySet in shapesByGroup[groupId][typeof(AccountEvent)].Select(shape => (DrawingPropertySet)shape))
             {
-                propertySet.Accept(visitor);
+                ((IPropertyProvider)propertySet).Accept(visitor);
             }
 
             foreach (StyledProjectItem item in shapesByGroup[groupId][typeof(IStrokeStyleProvider)].Select(shape => (StyledProjectItem)shape))
             {
-                item.Accept(visitor);
+                ((IPropertyProvider)item).Accept(visitor);
             }
         }
     }
@@ -488,7 +488,7 @@ internal sealed class GroupLayerRegistry : IEventStreamProvider, IIndexedSource,
         }
 
         bool noReference = HasNoReference(settings);
-        if (settings.ShowGridValues() && !noReference)
+        if (settings.GetShowSpotHeightAnnotations() && !noReference)
         {
             // The grid uses the outline's bounding box. Its start is the first multiple of spacing
             // at or above the minimum corner. For example, minX 12.3 with spacing 5 starts at 15;
@@ -554,7 +554,7 @@ internal sealed class GroupLayerRegistry : IEventStreamProvider, IIndexedSource,
         // A full rebuild is needed when there is no grid yet, when grid values are hidden, or when
         // the layer has no reference surface. Only otherwise can single points be refreshed in
         // place.
-        bool reloadAll = settings.GetGridLabels() == null || !settings.ShowGridValues();
+        bool reloadAll = settings.GetGridLabels() == null || !settings.GetShowSpotHeightAnnotations();
         if (reloadAll | noReference)
         {
             await ((IUnitConverter)this).ApplyUnitsAsync(fromUnits, toUnits, layer, terrain, sourceFactory, progressReporter);
@@ -562,7 +562,7 @@ internal sealed class GroupLayerRegistry : IEventStreamProvider, IIndexedSource,
         }
 
         // A hidden layer that would show grid values is left untouched, and this reports false.
-        if (!settings.IsVisible && settings.ShowGridValues())
+        if (!settings.IsVisible && settings.GetShowSpotHeightAnnotations())
         {
             return false;
         }
@@ -664,14 +664,14 @@ internal sealed class GroupLayerRegistry : IEventStreamProvider, IIndexedSource,
     {
         foreach (IActiveSelectionView feature in style.GetTinFeatures())
         {
-            shapeOwners.Remove(feature);
+            shapeOwners.Remove((IFlagProvider2)feature);
             graphicsLayer.Visit(feature);
         }
 
         style.SetTinFeatures(features.ToList());
         foreach (IActiveSelectionView feature in style.GetTinFeatures())
         {
-            shapeOwners.Add(feature, style);
+            shapeOwners.Add((IFlagProvider2)feature, style);
         }
     }
 
@@ -682,14 +682,14 @@ internal sealed class GroupLayerRegistry : IEventStreamProvider, IIndexedSource,
     {
         foreach (IActiveSelectionView feature in style.GetContourFeatures())
         {
-            shapeOwners.Remove(feature);
+            shapeOwners.Remove((IFlagProvider2)feature);
             graphicsLayer.Visit(feature);
         }
 
         style.SetContourFeatures(features.ToList());
         foreach (IActiveSelectionView feature in style.GetContourFeatures())
         {
-            shapeOwners.Add(feature, style);
+            shapeOwners.Add((IFlagProvider2)feature, style);
         }
     }
 
@@ -748,7 +748,7 @@ internal sealed class GroupLayerRegistry : IEventStreamProvider, IIndexedSource,
             graphicsLayer.Visit(area.GetArrow());
             // The old arrow's color and selection lock are read before it is replaced, so the new
             // arrow keeps them.
-            area.SetArrow(drawingFactory.CreateArrow(outline, area.GetArrow().Color, area.IsVisible, area.GetArrow().IsSelectionLocked()));
+            area.SetArrow(drawingFactory.CreateArrow(outline, area.GetArrow().Color, area.IsVisible, area.GetArrow().IsHighlighted()));
             shapeOwners.Add(area.GetArrow(), area);
         }
     }
@@ -768,7 +768,7 @@ internal sealed class GroupLayerRegistry : IEventStreamProvider, IIndexedSource,
 
             foreach (IActiveSelectionView note in propertySet.GetNotes())
             {
-                shapeOwners.Remove(note);
+                shapeOwners.Remove((IFlagProvider2)note);
                 graphicsLayer.Visit(note);
             }
 
@@ -788,7 +788,7 @@ internal sealed class GroupLayerRegistry : IEventStreamProvider, IIndexedSource,
             foreach (IActiveSelectionView note in featureLookup.CreateSlopeLines(propertySet))
             {
                 propertySet.GetNotes().Add(note);
-                shapeOwners.Add(note, propertySet);
+                shapeOwners.Add((IFlagProvider2)note, propertySet);
                 if (selected)
                 {
                     drawingLayer.SetSelected(note, true);

@@ -225,7 +225,7 @@ internal sealed partial class ProfileOverlayPresenter : IDrawingCommands, IFeedS
 
         // Batches the list updates. The batch is closed before the items are added to the
         // collection.
-        using (m_ObservableList.BeginUpdate())
+        using (m_ObservableList.DeferChanges())
         {
             foreach (var styledItem in styledItems)
             {
@@ -239,7 +239,7 @@ internal sealed partial class ProfileOverlayPresenter : IDrawingCommands, IFeedS
                     styledItem.GetColor(),
                     styledItem.IsActive(),
                     styledItem.GetColor(),
-                    styledItem.GetExtraValue());
+                    styledItem.GetAnnotationSize());
 
                 createdItems.Add(item);
 
@@ -247,7 +247,7 @@ internal sealed partial class ProfileOverlayPresenter : IDrawingCommands, IFeedS
             }
         }
 
-        m_ItemCollection.AddItems(createdItems);
+        m_ItemCollection.AddItems(createdItems.Select(created => (ITreeNode)new ItemSelection(created, null)).ToArray());
 
         // The first item is selected only when something was created.
         if (createdItems.Any())
@@ -304,7 +304,7 @@ internal sealed partial class ProfileOverlayPresenter : IDrawingCommands, IFeedS
 
         if (item != null)
         {
-            m_ItemCollection.AddItems(new IPropertyProvider[] { item });
+            m_ItemCollection.AddItems(new ITreeNode[] { new ItemSelection(item, null) });
         }
 
         return Task.CompletedTask;
@@ -319,7 +319,7 @@ internal sealed partial class ProfileOverlayPresenter : IDrawingCommands, IFeedS
 
     Task IDrawingCommands.SetItemColor(int index)
     {
-        using (m_ObservableList.BeginUpdate())
+        using (m_ObservableList.DeferChanges())
         {
             var mainIndex = m_EventStreams.GetIndex();
 
@@ -347,7 +347,7 @@ internal sealed partial class ProfileOverlayPresenter : IDrawingCommands, IFeedS
 
     Task IDrawingCommands.RemoveItem(int index)
     {
-        using (m_ObservableList.BeginUpdate())
+        using (m_ObservableList.DeferChanges())
         {
             m_IndexSource.ClearColor(index);
 
@@ -387,7 +387,7 @@ internal sealed partial class ProfileOverlayPresenter : IDrawingCommands, IFeedS
         {
             var position = LocateAlongPath(path, profilePoint.X).Item2;
 
-            points.Add(GeometryHelper.WithZ(position, profilePoint.Y));
+            points.Add(GeometryHelper.ToVector(position, profilePoint.Y));
         }
 
         return GeometryExtensions4.MakeValidRing(points);
@@ -457,11 +457,11 @@ internal sealed partial class ProfileOverlayPresenter : IDrawingCommands, IFeedS
 
                 // Two vertical guide lines meet at the ground point: white from the ground up to
                 // 10000, gray from −10000 up to the ground.
-                var upperPath = new ItemList(new List<Vector32> { groundPoint, GeometryHelper.WithZ(location, 10000d) });
+                var upperPath = new ItemList(new List<Vector32> { groundPoint, GeometryHelper.ToVector(location, 10000d) });
                 m_UpperLine = m_DrawingFactory.CreateLine(upperPath, true, Colors.White, LineThickness.Fine, false);
                 m_DrawingLayer.SetLocked(m_UpperLine, true);
 
-                var lowerPath = new ItemList(new List<Vector32> { GeometryHelper.WithZ(location, -10000d), groundPoint });
+                var lowerPath = new ItemList(new List<Vector32> { GeometryHelper.ToVector(location, -10000d), groundPoint });
                 m_LowerLine = m_DrawingFactory.CreateLine(lowerPath, true, Colors.Gray, LineThickness.Fine, false);
                 m_DrawingLayer.SetLocked(m_LowerLine, true);
 
@@ -477,10 +477,10 @@ internal sealed partial class ProfileOverlayPresenter : IDrawingCommands, IFeedS
 
     private void FlyToSection(IStyledLayer item, double from, double to)
     {
-        // Camera distance that fits half the section into half the field of view, with FieldOfView
+        // Camera distance that fits half the section into half the field of view, with its Ordinate
         // in radians. Example: from 100 to 300 with a field of view of π/3 gives 100 / tan(π/6) ≈
         // 173.2.
-        var distance = (to - from) / 2d / Math.Tan(m_FlightController.GetSelectedTarget().FieldOfView / 2d);
+        var distance = (to - from) / 2d / Math.Tan(m_FlightController.GetSelectedTarget().Ordinate / 2d);
 
         var location = LocateAlongPath(item.GetLayerKind(), (from + to) / 2d);
         var segment = location.Item1;
@@ -503,7 +503,7 @@ internal sealed partial class ProfileOverlayPresenter : IDrawingCommands, IFeedS
             cameraPosition = target + shift;
 
             var direction = GeometryHelper.DirectionBetween(cameraPosition, target);
-            orientation = m_FlightController.ToOrientation(direction);
+            orientation = m_FlightController.ToRotation(direction);
         }
         else
         {
@@ -512,7 +512,7 @@ internal sealed partial class ProfileOverlayPresenter : IDrawingCommands, IFeedS
             cameraPosition = new Vector32(target.X, target.Y, target.Z + distance);
 
             var bearing = segment.Bearing();
-            orientation = m_FlightController.ToOrientation(VectorExtensions2.ToUnitVector(VectorMath.ToVector3D(bearing.Left, 0d)));
+            orientation = m_FlightController.ToRotation(VectorExtensions2.ToUnitVector(VectorMath.ToVector3D(bearing.Left, 0d)));
         }
 
         m_FlightController.AddItem(orientation);
@@ -852,7 +852,7 @@ internal sealed partial class ProfileOverlayPresenter : IDrawingCommands, IFeedS
 
                 // Profiles are stored in the base unit. They are converted only when the active
                 // length unit differs from it.
-                if (unitSet.HasValue && unitSet.Value.LengthUnit != m_UnitSettings.GetBaseUnitSet().LengthUnit)
+                if (unitSet.HasValue && unitSet.Value.LengthUnit != m_UnitSettings.GetUnitSetOrDefault().LengthUnit)
                 {
                     profile = GeometryExtensions4.MakeValidPath(profile.Select(ToMillimeterPoint));
                 }
@@ -904,7 +904,7 @@ internal sealed partial class ProfileOverlayPresenter : IDrawingCommands, IFeedS
 
     private ReadOnlyFrameList ComputeProfile(IStyledLayer item, int index)
     {
-        var baseUnitSet = m_UnitSettings.GetBaseUnitSet();
+        var baseUnitSet = m_UnitSettings.GetUnitSetOrDefault();
         // Samples every 0.01 m, expressed in the base length unit. With millimetres as the base
         // unit the spacing is 10.
         var spacing = MeasurementSystemHelper.ConvertTo(LengthUnit.Meter, baseUnitSet.LengthUnit, 0.01);
@@ -932,6 +932,14 @@ internal sealed partial class ProfileOverlayPresenter : IDrawingCommands, IFeedS
         }
 
         return GeometryExtensions4.MakeValidPath(profile);
+    }
+
+    /// <summary>
+    /// The names of the visible profile lines of the current group.
+    /// </summary>
+    private IReadOnlyCollection<string> GetVisibleTextLabels()
+    {
+        return m_CollectionQuery.GetItemsOrDefault<IStyledLayer>(null).Where(item => item.IsVisible).Select(item => item.GetName()).ToList();
     }
 
     private List<KeyValuePair<int, string>> GetAvailableEntries()

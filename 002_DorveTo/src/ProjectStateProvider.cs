@@ -429,7 +429,7 @@ internal sealed class ProjectStateProvider
         IDictionary<string, string> localPaths = new ConcurrentDictionary<string, string>();
         foreach ( var sourceName in sourceNames.Values )
         {
-            var localPath = _dropboxService.GetLocalPath( sourceName );
+            var localPath = _dropboxService.GetRootPathForLocalPath( sourceName );
             if ( localPath != null && localPaths.ContainsKey( sourceName ) == false )
             {
                 localPaths.Add( sourceName, localPath );
@@ -459,7 +459,7 @@ internal sealed class ProjectStateProvider
 
         foreach ( var state in project_.TerrainStates )
         {
-            _eventStreamProvider.AddName( state );
+            _eventStreamProvider.Add( state );
         }
         _eventStreamProvider.SetIndex( project_.ActiveTerrainState );
 
@@ -486,23 +486,23 @@ internal sealed class ProjectStateProvider
         var coordinateSystem = _coordinateSystemService.FindHorizontalSystem( project_.DataWkt );
         if ( coordinateSystem == null && itemCount > 0 )
         {
-            var coordinateSystemList = _coordinateSystemService.GetHorizontalSystems().ToList();
+            var coordinateSystemList = _coordinateSystemService.GetAllHorizontalSystems().ToList();
             const bool enforceLonLat = false;
             MeasurementSystem? measurementSystem = null;
 
-            var survey = await _remoteGateway.ResolveCoordinatesAsync(
+            var survey = await _remoteGateway.ConfigureImportCoordinateSettingsForm(
                                                                       new CoordinateSettings(
                                                                                              null,
                                                                                              coordinateSystemList,
                                                                                              enforceLonLat,
                                                                                              measurementSystem ) );
-            if ( survey.GetCoordinateSystem() != null )
+            if ( survey.GetSelectedCoordinateSystem() != null )
             {
-                coordinateSystem = survey.GetCoordinateSystem();
+                coordinateSystem = survey.GetSelectedCoordinateSystem();
             }
             else if ( survey.ManuallySelectedMeasurementSystem.HasValue )
             {
-                coordinateSystem = _coordinateSystemService.CreateHorizontalSystem( survey.ManuallySelectedMeasurementSystem.Value );
+                coordinateSystem = _coordinateSystemService.GetDefaultHorizontalSystemFor( survey.ManuallySelectedMeasurementSystem.Value );
             }
 
             // If the dialog yields neither a system nor a manual measurement system, the whole

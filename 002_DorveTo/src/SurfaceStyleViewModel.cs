@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
@@ -69,7 +70,7 @@ internal sealed class SurfaceStyleViewModel : IDisplaySettingsWriter, IPaletteOb
                            {
                                var mode = newValue[0];
 
-                               _valueRatioSubject.OnNext( mode.GetValueRatio() );
+                               _valueRatioSubject.OnNext( mode is IColorLayer layer ? layer.GetImageTransparency() : (float?)( mode as ICompositeItem )?.GetOpacity() );
 
                                // If that item is not an IColorLayer, the no-data colour and alpha
                                // keep their previous values. Only the value ratio is updated.
@@ -138,11 +139,11 @@ internal sealed class SurfaceStyleViewModel : IDisplaySettingsWriter, IPaletteOb
 
         if( boundaries.Count == 1 )
         {
-            var unitSet = _unitSettings.GetUnitSet();
+            var unitSet = _unitSettings.GetUnitSet().Value;
 
             // The tolerance is 0.001 square metres expressed in the user's current area unit, so
             // the polygon tolerance tracks the unit setting.
-            var tolerance = ConvertTo( AreaUnit.SquareMeters, unitSet.AreaUnit, 0.001 );
+            var tolerance = AreaUnit.SquareMeter.ConvertTo( unitSet.AreaUnit, 0.001 );
 
             var clipArea = DelayedOperations.RunWithDelay( GeometryExtensions5.ToPolygon( boundaries[0].GetStrokeStyle() ), tolerance, null );
 
@@ -152,7 +153,7 @@ internal sealed class SurfaceStyleViewModel : IDisplaySettingsWriter, IPaletteOb
 
             // The writes happen while the lock is held, so the anchor sources are collected into a
             // list before it is taken.
-            using( _lockActions.Lock() )
+            using( _lockActions.DeferChanges() )
             {
                 foreach( var anchorSource in anchorSources )
                 {
@@ -180,7 +181,7 @@ internal sealed class SurfaceStyleViewModel : IDisplaySettingsWriter, IPaletteOb
                                                                    .OfType<AnchorSource>()
                                                                    .ToList();
 
-        using( _lockActions.Lock() )
+        using( _lockActions.DeferChanges() )
         {
             foreach( var anchorSource in anchorSources )
             {
@@ -200,7 +201,7 @@ internal sealed class SurfaceStyleViewModel : IDisplaySettingsWriter, IPaletteOb
     Task IDisplaySettingsWriter.SetBackground( Color color )
     {
         // we need to broadcast this to all layers
-        using( _lockActions.Lock() )
+        using( _lockActions.DeferChanges() )
         {
             // Each writer call runs under one lock, so the whole broadcast is applied as a single
             // batch.
@@ -217,7 +218,7 @@ internal sealed class SurfaceStyleViewModel : IDisplaySettingsWriter, IPaletteOb
     Task IDisplaySettingsWriter.SetOpacity( byte alpha )
     {
         // we need to broadcast this to all layers
-        using( _lockActions.Lock() )
+        using( _lockActions.DeferChanges() )
         {
             foreach( var layer in _itemCollection.GetBaseItems().OfType<IColorLayer>() )
             {
@@ -232,7 +233,7 @@ internal sealed class SurfaceStyleViewModel : IDisplaySettingsWriter, IPaletteOb
     Task IDisplaySettingsWriter.SetScale( float valueRatio )
     {
         // we need to broadcast this to all layers
-        using( _lockActions.Lock() )
+        using( _lockActions.DeferChanges() )
         {
             // The base items are fetched once and filtered twice, so both loops see the same set.
             var items = _itemCollection.GetBaseItems();
@@ -241,7 +242,7 @@ internal sealed class SurfaceStyleViewModel : IDisplaySettingsWriter, IPaletteOb
             // composite items get the same ratio as stroke width.
             foreach( var layer in items.OfType<IColorLayer>() )
             {
-                _styleWriter.SetMarkerScale( layer, valueRatio );
+                _styleWriter.SetMarkerSize( layer, valueRatio );
             }
 
             foreach( var composite in items.OfType<ICompositeItem>() )
@@ -265,7 +266,7 @@ internal sealed class SurfaceStyleViewModel : IDisplaySettingsWriter, IPaletteOb
         var colorLayers    = items.OfType<IColorLayer>().ToList();
         var compositeItems = items.OfType<ICompositeItem>().ToList();
 
-        using( _lockActions.Lock() )
+        using( _lockActions.DeferChanges() )
         {
             // Each group is passed to the statistics provider only when it is non-empty, so an
             // empty group's depths are never touched.

@@ -193,7 +193,7 @@ internal sealed class SurveyMapBuilder
               var res = r.Result;
               if (hasPrimaryOutput)
               {
-                bathyBag?.WriteRasteriezedPoints(
+                bathyBag?.WriteBlock(
                   res.Item1.GetWidth(),
                   res.Item1.GetHeight(),
                   res.Item1.GetStride(),
@@ -260,7 +260,7 @@ internal sealed class SurveyMapBuilder
 
         if (hasPrimaryOutput)
         {
-          bathyBag?.WriteRasteriezedPoints(
+          bathyBag?.WriteBlock(
             res.Item1.GetWidth(),
             res.Item1.GetHeight(),
             res.Item1.GetStride(),
@@ -290,14 +290,14 @@ internal sealed class SurveyMapBuilder
       {
         bathyBag?.Dispose();
         File.Delete(bathymetricGridFilePath);
-        fileCleaner.DeleteOrSchedule(bathymetricGridFilePath);
+        fileCleaner.ReleaseFileName(bathymetricGridFilePath);
       }
 
       if (generateTopographicGrid)
       {
         topoBag?.Dispose();
         File.Delete(topographicGridFilePath);
-        fileCleaner.DeleteOrSchedule(topographicGridFilePath);
+        fileCleaner.ReleaseFileName(topographicGridFilePath);
       }
 
       return null;
