@@ -8,5 +8,14 @@ internal enum ColorValue
     Circle,
     MaximumChannel,
     Outline,
-    Filled
+    Filled,
+    // The keys of the marker texture's eight layers (SkyboxTexture).
+    White,
+    Black,
+    Green,
+    Red,
+    Blue,
+    Yellow,
+    Cyan,
+    Magenta
 }

@@ -1,5 +1,5 @@
 [ModelMarker]
-[Flag(bfhk = true)]
+[Flag(Enabled = true)]
 internal sealed class ContourHolder
 {
 	/// <summary>

@@ -26,8 +26,8 @@ internal sealed class DynamicMemberAccessor : SelectionState
 
     public DynamicMemberAccessor(Type type) : base(type)
     {
-        Phase = InitPhase.Ready;
-        _bindingTable = new MemberBindingTable(GetTargetType());
+        Category = InitPhase.Ready;
+        _bindingTable = new MemberBindingTable(UnderlyingType);
     }
 
     public MemberBindingTable GetBindingTable()

@@ -25,7 +25,7 @@ internal sealed class EnvironmentLabels
 
     string name, template;
     // Every non-Release environment takes this branch.
-    if (RunTimeEnvironmentHelper.ActiveRuntimeEnvironmentType != RuntimeEnvironment.RuntimeEnvironmentType.Release)
+    if (RunTimeEnvironmentHelper.ActiveRuntimeEnvironmentType != DorveTo.Core.Common.Domain.RuntimeEnvironment.RuntimeEnvironmentType.Release)
       {
         name = StringResolver.ResolveString(-1973053151);
         TitleText = StringResolver.ResolveString(-1973052733);

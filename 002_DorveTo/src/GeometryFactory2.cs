@@ -12,7 +12,7 @@ internal sealed class GeometryFactory2 : IGeometryBuilder
     {
     }
 
-    public SegmentNode CreateNode(double a, double b) => new SegmentNode(a, b);
+    public SegmentNode CreateNode(double a, double b) => new SegmentNode(a, b, null);
 
     public LayoutNode CreateShape(SegmentNode a, Ring b) => new LayoutNode(a, b);
 

@@ -31,7 +31,7 @@ internal sealed class GeometryPools : IGeometryBuilder
     // TryTake again.
     while (s_needMorePoints1cnt)
     {
-      this._pointsref.Return(new SegmentNode(0d, 0d));
+      this._pointsref.Return(new SegmentNode(0d, 0d, null));
 
       s_needMorePoints1cnt = this._pointsref.Count < expectedPoints1cnt;
     }
@@ -74,7 +74,7 @@ internal sealed class GeometryPools : IGeometryBuilder
       return s_point;
     }
 
-    s_point = new SegmentNode(xpos, ypos);
+    s_point = new SegmentNode(xpos, ypos, null);
     // A new object is added as taken, so it is kept for reuse after the next Reset.
     this._pointsref.Return(s_point);
 

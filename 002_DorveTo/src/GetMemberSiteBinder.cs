@@ -17,6 +17,9 @@ internal sealed class GetMemberSiteBinder : GetMemberBinder
     /// </summary>
     public override DynamicMetaObject FallbackGetMember(DynamicMetaObject target, DynamicMetaObject errorSuggestion)
     {
-        return innerBinder.FallbackGetMember(target, errorSuggestion);
+        // A member the target lacks gives SentinelValues.NoResult, as the set binder does.
+        return innerBinder.FallbackGetMember(target, errorSuggestion ?? new DynamicMetaObject(
+            System.Linq.Expressions.Expression.Constant(SentinelValues.NoResult),
+            BindingRestrictions.GetTypeRestriction(target.Expression, target.LimitType)));
     }
 }

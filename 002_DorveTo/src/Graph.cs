@@ -156,7 +156,7 @@ internal class Graph {
             LayoutNode parent = node.parent;
             if (node.depth >= parent.depth)
                 continue;
-            pairs.Add(new IntTriple(node.item.bqdl, parent.item.bqdl));
+            pairs.Add(new IntTriple(node.item.bqdl, parent.item.bqdl, 0));
         }
         return pairs;
     }

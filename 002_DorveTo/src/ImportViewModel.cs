@@ -133,7 +133,7 @@ internal sealed class ImportViewModel : IEventSubscriber2, ImportRequestModel
                 GlApi.VertexAttribPointer(3, 1, GlDataType.UnsignedByte, false, 0, 0);
                 GlApi.VertexAttribDivisor(3, 1);
 
-                int depth = subelem.GetLayer();
+                int depth = subelem.GetCapacity();
                 GlApi.BindBuffer(BufferTarget.ArrayBuffer, depth);
                 GlApi.VertexAttribPointer(4, 1, GlDataType.Float, false, 0, 0);
                 GlApi.VertexAttribDivisor(4, 1);

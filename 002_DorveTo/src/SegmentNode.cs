@@ -4,6 +4,9 @@ internal sealed class SegmentNode : Point2D4
 {
 	internal LayoutNode link;
 
+	// The node's number, which the graph's checks and mirror lookup key on.
+	internal int bqdl;
+
 	public SegmentNode(double x, double y, LayoutNode node)
 		: base(x, y)
 	{
@@ -39,6 +42,6 @@ internal sealed class SegmentNode : Point2D4
 
 	public override string ToString()
 	{
-		return string.Format(StringResolver.ResolveString(-1973034125), Value);
+		return string.Format(StringResolver.ResolveString(-1973034125), bqdl);
 	}
 }

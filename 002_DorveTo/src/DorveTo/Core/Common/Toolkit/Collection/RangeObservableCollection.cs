@@ -4,6 +4,7 @@ namespace DorveTo.Core.Common.Toolkit.Collection
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using System.Collections.Specialized;
+    using DorveTo.Core.Data.Base.Disposables.Disposable;
     /// <summary>
     /// The range observable collection.
     /// </summary>
