@@ -13,7 +13,7 @@ namespace DorveTo.Tests.ModelB
     /// <summary>
     /// The item visitors, builders and painters under the map: a group carried into the scene, an
     /// image layer painted into the map grid, a selected point highlighted, labels rewritten on a
-    /// change of units, and a cut/fill map's read order.
+    /// change of units, a cut/fill map's read order, and points extracted from a line.
     /// </summary>
     public class MapItemVisitorTests
     {
@@ -141,6 +141,33 @@ namespace DorveTo.Tests.ModelB
 
             Assert.Equal(5, withReference.GetReadOrder());
             Assert.Equal(5, withoutReference.GetReadOrder());
+        }
+
+        [Fact]
+        public async Task ExtractingPointsMakesOneDefaultPointPerVertexOfALine()
+        {
+            IStyledItem line = null;
+            line = Stub<IStyledItem>.Create(
+                ("GetStyle", _ => new ItemList(new[] { new Vector32(0d, 0d, 1d), new Vector32(5d, 0d, 2d), new Vector32(5d, 5d, 3d) })),
+                ("GetName", _ => "Road"),
+                ("GetOrder", _ => (int?)4),
+                ("Accept", args => { ((ItemVisitor2)args[0]).Visit(line); return null; }));
+            var created = new List<object[]>();
+            var factory = Stub<IItemFactory>.Create(("CreatePointStyle", args => { created.Add(args); return null; }));
+            var defaults = Stub<DefaultStyles>.Create(("get_PointSymbolColor", _ => Red));
+            IMoveCommands commands = new SectionExporter(Stub<IUnitSettings2>.Create(), Stub<DrawingStyle>.Create(), Stub<IConverterFactory>.Create(),
+                Stub<IListSelection>.Create(("GetSelectedCount", _ => 2)), Stub<IFileDialogService>.Create(), Stub<IObservableList>.Create(), factory,
+                Stub<IStyleWriter>.Create(), Stub<IItemCollection3>.Create(("GetBaseItems", _ => new IPropertyProvider[] { line })),
+                defaults, Stub<IPagedSource>.Create(), Stub<IEventStreamProvider>.Create(("GetIndex", _ => 7)));
+
+            await commands.ResetMove();
+
+            Assert.Equal(new[] { 1d, 2d, 3d }, created.Select(args => ((Vector32)args[5]).Z));
+            Assert.All(created, args =>
+            {
+                Assert.Equal(new object[] { "Road", 4, 2, 7, true }, args.Take(5));
+                Assert.Equal(Red, args[8]);
+            });
         }
 
         private static CutFillStyleSettings CutFill(int readOrder, int? referenceState)
