@@ -94,7 +94,7 @@ internal sealed class ItemInfoVisitor : ItemVisitor2
         SetSelectionInfo(new List<ItemInfoRecord>
         {
             new ItemInfoRecord(StringResources.Layer,
-                _idService.GetIdStringForLog(point.GetParentContainer()), false),
+                _idService.GetNameAt(point.GetLayerId()), false),
             new ItemInfoRecord(StringResources.Descriptor, GetDescriptorString(point), false),
             new ItemInfoRecord(StringResources.Number, GetNumberString(point), false),
             new ItemInfoRecord(StringResolver.ResolveString(-1973331365),
@@ -120,7 +120,7 @@ internal sealed class ItemInfoVisitor : ItemVisitor2
         var itemInfoRecords = new List<ItemInfoRecord>
         {
             new ItemInfoRecord(StringResources.Layer,
-                _idService.GetIdStringForLog(styledItem.GetParentContainer()), false),
+                _idService.GetNameAt(styledItem.GetLayerId()), false),
             new ItemInfoRecord(StringResources.Descriptor, GetDescriptorString(styledItem), false),
             new ItemInfoRecord(StringResources.Number, GetNumberString(styledItem), false),
             new ItemInfoRecord(ItemDisplayInfoResources.Length3DHeader,
@@ -159,7 +159,7 @@ internal sealed class ItemInfoVisitor : ItemVisitor2
         SetSelectionInfo(new List<ItemInfoRecord>
         {
             new ItemInfoRecord(StringResources.Layer,
-                _idService.GetIdStringForLog(strokeStyleProvider.GetParentContainer()), false),
+                _idService.GetNameAt(strokeStyleProvider.GetLayerId()), false),
             new ItemInfoRecord(StringResources.Descriptor, GetDescriptorString(strokeStyleProvider), false),
             new ItemInfoRecord(StringResources.Number, GetNumberString(strokeStyleProvider), false),
             new ItemInfoRecord(ItemDisplayInfoResources.Perimeter3DHeader,
@@ -178,9 +178,9 @@ internal sealed class ItemInfoVisitor : ItemVisitor2
         var tin = markerStyle.Tin;
         var area3d = MeshExtensions.ComputeVolume(tin);
         var area2d = MeshExtensions.GetFaceTriangles(tin)
-            .Select(triangle => new TripleSet(GeometryHelper.ToVertex(triangle.GetVertexA()),
-                GeometryHelper.ToVertex(triangle.GetVertexB()),
-                GeometryHelper.ToVertex(triangle.GetVertexC())))
+            .Select(triangle => new TripleSet(GeometryHelper.ToVertex(triangle.GetVertex0()),
+                GeometryHelper.ToVertex(triangle.GetVertex1()),
+                GeometryHelper.ToVertex(triangle.GetVertex2())))
             .Select(tripleSet => TriangleGeometry.Area(tripleSet))
             .Sum();
         // Min and Max throw on an empty sequence, so the TIN must have at least one point.
@@ -190,7 +190,7 @@ internal sealed class ItemInfoVisitor : ItemVisitor2
         SetSelectionInfo(new List<ItemInfoRecord>
         {
             new ItemInfoRecord(StringResources.Layer,
-                _idService.GetIdStringForLog(markerStyle.GetParentContainer()), false),
+                _idService.GetNameAt(markerStyle.GetLayerId()), false),
             new ItemInfoRecord(StringResources.Descriptor, GetDescriptorString(markerStyle), false),
             new ItemInfoRecord(StringResources.Number, GetNumberString(markerStyle), false),
             new ItemInfoRecord(ItemDisplayInfoResources.Area3DHeader, GetAreaString(area3d), false),
@@ -207,11 +207,11 @@ internal sealed class ItemInfoVisitor : ItemVisitor2
         SetSelectionInfo(new List<ItemInfoRecord>
         {
             new ItemInfoRecord(StringResources.Layer,
-                _idService.GetIdStringForLog(terrainSource.GetParentContainer()), false),
+                _idService.GetNameAt(terrainSource.GetLayerId()), false),
             new ItemInfoRecord(StringResources.Descriptor, GetDescriptorString(terrainSource), false),
             new ItemInfoRecord(StringResources.Number, GetNumberString(terrainSource), false),
             new ItemInfoRecord(ItemDisplayInfoResources.OrderHeader,
-                terrainSource.GetSortOrder().ToString(), false)
+                terrainSource.GetReadOrder().ToString(), false)
         });
 
         SetShowDirtyWarning(false);
@@ -223,11 +223,11 @@ internal sealed class ItemInfoVisitor : ItemVisitor2
         SetSelectionInfo(new List<ItemInfoRecord>
         {
             new ItemInfoRecord(StringResources.Layer,
-                _idService.GetIdStringForLog(breakpoint.GetParentContainer()), false),
+                _idService.GetNameAt(breakpoint.GetLayerId()), false),
             new ItemInfoRecord(StringResources.Descriptor, GetDescriptorString(breakpoint), false),
             new ItemInfoRecord(StringResources.Number, GetNumberString(breakpoint), false),
             new ItemInfoRecord(ItemDisplayInfoResources.OrderHeader,
-                breakpoint.GetSortOrder().ToString(), false),
+                breakpoint.GetReadOrder().ToString(), false),
             new ItemInfoRecord(StringResources.OffsetZ, offsetZ, false)
         });
         SetShowDirtyWarning(false);
@@ -236,11 +236,11 @@ internal sealed class ItemInfoVisitor : ItemVisitor2
     public override void Visit(IScalableItem pc)
     {
         List<ItemInfoRecord> itemInfoRecords;
-        if (pc.IsGeoreferenced())
+        if (pc.GetValidatedFileFlag())
         {
             // The report is disposed when the block ends. It can be null, so the placeholders stay
             // in place unless line 225 finds a report.
-            using (var report = _tinContainerSpatialFacade.CreateCoordinateSystem(pc.GetSourcePath(),
+            using (var report = _tinContainerSpatialFacade.CreateCoordinateSystem(pc.GetValidatedFileText(),
                 CoordinateSystemFacade.WithEllipsoidalHeight(_horizontalCoordinateSystem), (float)pc.GetWeight()))
             {
                 var minHeightString = StringResolver.ResolveString(-1973157820);
@@ -280,11 +280,11 @@ internal sealed class ItemInfoVisitor : ItemVisitor2
                 itemInfoRecords = new List<ItemInfoRecord>
                 {
                     new ItemInfoRecord(StringResources.Layer,
-                        _idService.GetIdStringForLog(pc.GetParentContainer()), false),
+                        _idService.GetNameAt(pc.GetLayerId()), false),
                     new ItemInfoRecord(StringResources.Descriptor, GetDescriptorString(pc), false),
                     new ItemInfoRecord(StringResources.Number, GetNumberString(pc), false),
                     new ItemInfoRecord(ItemDisplayInfoResources.OrderHeader,
-                        pc.GetSortOrder().ToString(), false),
+                        pc.GetReadOrder().ToString(), false),
                     new ItemInfoRecord(StringResources.OffsetZ, offsetZ, false),
                     new ItemInfoRecord(ItemDisplayInfoResources.MinimumZHeader, minHeightString,
                         false),
@@ -302,7 +302,7 @@ internal sealed class ItemInfoVisitor : ItemVisitor2
             itemInfoRecords = new List<ItemInfoRecord>
             {
                 new ItemInfoRecord(StringResources.Layer,
-                    _idService.GetIdStringForLog(pc.GetParentContainer()), false),
+                    _idService.GetNameAt(pc.GetLayerId()), false),
                 new ItemInfoRecord(StringResources.Descriptor, GetDescriptorString(pc), false),
                 new ItemInfoRecord(StringResources.Number, GetNumberString(pc), false)
             };
@@ -315,9 +315,9 @@ internal sealed class ItemInfoVisitor : ItemVisitor2
     public override void Visit(IColorLayer colorLayer)
     {
         List<ItemInfoRecord> itemInfoRecords;
-        if (colorLayer.IsGeoreferenced())
+        if (colorLayer.GetValidatedFileFlag())
         {
-            using (var report = _tinContainerSpatialFacade.CreateCompoundCoordinateSystem(colorLayer.GetSourcePath(),
+            using (var report = _tinContainerSpatialFacade.CreateCompoundCoordinateSystem(colorLayer.GetValidatedFileText(),
                 _horizontalCoordinateSystem))
             {
                 var detailString = StringResolver.ResolveString(-1973157820);
@@ -344,11 +344,11 @@ internal sealed class ItemInfoVisitor : ItemVisitor2
                 itemInfoRecords = new List<ItemInfoRecord>
                 {
                     new ItemInfoRecord(StringResources.Layer,
-                        _idService.GetIdStringForLog(colorLayer.GetParentContainer()), false),
+                        _idService.GetNameAt(colorLayer.GetLayerId()), false),
                     new ItemInfoRecord(StringResources.Descriptor, GetDescriptorString(colorLayer), false),
                     new ItemInfoRecord(StringResources.Number, GetNumberString(colorLayer), false),
                     new ItemInfoRecord(ItemDisplayInfoResources.OrderHeader,
-                        colorLayer.GetSortOrder().ToString(), false),
+                        colorLayer.GetReadOrder().ToString(), false),
                     new ItemInfoRecord(ItemDisplayInfoResources.TerrainDetailHeader, detailString, false)
                 };
             }
@@ -358,7 +358,7 @@ internal sealed class ItemInfoVisitor : ItemVisitor2
             itemInfoRecords = new List<ItemInfoRecord>
             {
                 new ItemInfoRecord(StringResources.Layer,
-                    _idService.GetIdStringForLog(colorLayer.GetParentContainer()), false),
+                    _idService.GetNameAt(colorLayer.GetLayerId()), false),
                 new ItemInfoRecord(StringResources.Descriptor, GetDescriptorString(colorLayer), false),
                 new ItemInfoRecord(StringResources.Number, GetNumberString(colorLayer), false)
             };
@@ -375,7 +375,7 @@ internal sealed class ItemInfoVisitor : ItemVisitor2
         SetSelectionInfo(new List<ItemInfoRecord>
         {
             new ItemInfoRecord(StringResources.Layer,
-                _idService.GetIdStringForLog(multiLine.GetParentContainer()), false),
+                _idService.GetNameAt(multiLine.GetLayerId()), false),
             new ItemInfoRecord(StringResources.Descriptor, GetDescriptorString(multiLine), false),
             new ItemInfoRecord(StringResources.Number, GetNumberString(multiLine), false)
         });
@@ -392,7 +392,7 @@ internal sealed class ItemInfoVisitor : ItemVisitor2
         // Distances are summed per edge, so they follow the whole polyline. Slope and azimuth use
         // only the two end points.
         var edges = GeometryExtensions4.GetEdges(multiLine.Polyline3D);
-        var distance2d = edges.Sum(edge => GeometryExtensions3.ProjectTo2D(edge).GetLength());
+        var distance2d = edges.Sum(edge => GeometryExtensions3.ProjectTo2D(edge).Length());
         var distance3d = edges.Sum(edge => edge.ComputeDistance());
         var horizontalAzimuth = GeometryHelper.GetAzimuth(point1, point2).ToDegrees();
 
@@ -434,7 +434,7 @@ internal sealed class ItemInfoVisitor : ItemVisitor2
         SetSelectionInfo(new List<ItemInfoRecord>
         {
             new ItemInfoRecord(StringResources.Layer,
-                _idService.GetIdStringForLog(positionItem.GetParentContainer()), false),
+                _idService.GetNameAt(positionItem.GetLayerId()), false),
             new ItemInfoRecord(StringResources.Descriptor, GetDescriptorString(positionItem), false),
             new ItemInfoRecord(StringResources.Number, GetNumberString(positionItem), false)
         });
@@ -502,7 +502,7 @@ internal sealed class ItemInfoVisitor : ItemVisitor2
         var itemInfoRecords = new List<ItemInfoRecord>
         {
             new ItemInfoRecord(StringResources.Layer,
-                _idService.GetIdStringForLog(surface.GetParentContainer()), false),
+                _idService.GetNameAt(surface.GetLayerId()), false),
             new ItemInfoRecord(StringResources.Descriptor, GetDescriptorString(surface), false),
             new ItemInfoRecord(StringResources.Number, GetNumberString(surface), false),
             new ItemInfoRecord(StringResources.Reference, referenceName, false),
@@ -596,7 +596,7 @@ internal sealed class ItemInfoVisitor : ItemVisitor2
 
         // Same precedence as for surfaces: only the Volume category depends on the reference
         // surface being present.
-        var showDirtyWarning = materialBoundary.GetReferenceSurface() != null &&
+        var showDirtyWarning = materialBoundary.GetReferenceStateId() != null &&
                                _activeCategory == LogCategory2.Volume ||
                                _activeCategory == LogCategory2.Stockpile ||
                                _activeCategory == LogCategory2.Inventory;
@@ -605,7 +605,7 @@ internal sealed class ItemInfoVisitor : ItemVisitor2
         var itemInfoRecords = new List<ItemInfoRecord>
         {
             new ItemInfoRecord(StringResources.Layer,
-                _idService.GetIdStringForLog(materialBoundary.GetParentContainer()), false),
+                _idService.GetNameAt(materialBoundary.GetLayerId()), false),
             new ItemInfoRecord(StringResources.Descriptor, GetDescriptorString(materialBoundary), false),
             new ItemInfoRecord(StringResources.Number, GetNumberString(materialBoundary), false),
             new ItemInfoRecord(StringResources.Material, material.Name, false),
@@ -641,7 +641,7 @@ internal sealed class ItemInfoVisitor : ItemVisitor2
             SetSelectionInfo(new List<ItemInfoRecord>
             {
                 new ItemInfoRecord(StringResources.Layer,
-                    _idService.GetIdStringForLog(intermediateContainer.GetParentContainer()), false),
+                    _idService.GetNameAt(intermediateContainer.GetLayerId()), false),
                 new ItemInfoRecord(StringResources.Descriptor, GetDescriptorString(intermediateContainer),
                     false),
                 new ItemInfoRecord(StringResources.Number, GetNumberString(intermediateContainer), false),
@@ -657,7 +657,7 @@ internal sealed class ItemInfoVisitor : ItemVisitor2
             SetSelectionInfo(new List<ItemInfoRecord>
             {
                 new ItemInfoRecord(StringResources.Layer,
-                    _idService.GetIdStringForLog(intermediateContainer.GetParentContainer()), false),
+                    _idService.GetNameAt(intermediateContainer.GetLayerId()), false),
                 new ItemInfoRecord(StringResources.Descriptor, GetDescriptorString(intermediateContainer),
                     false),
                 new ItemInfoRecord(StringResources.Number, GetNumberString(intermediateContainer), false),
@@ -683,7 +683,7 @@ internal sealed class ItemInfoVisitor : ItemVisitor2
         var itemInfoRecords = new List<ItemInfoRecord>
         {
             new ItemInfoRecord(StringResources.Layer,
-                _idService.GetIdStringForLog(waterline.GetParentContainer()), false),
+                _idService.GetNameAt(waterline.GetLayerId()), false),
             new ItemInfoRecord(StringResources.Descriptor, GetDescriptorString(waterline), false),
             new ItemInfoRecord(StringResources.Number, GetNumberString(waterline), false),
             new ItemInfoRecord(StringResources.WaterLevel,
@@ -700,7 +700,7 @@ internal sealed class ItemInfoVisitor : ItemVisitor2
         var itemInfoRecords = new List<ItemInfoRecord>
         {
             new ItemInfoRecord(StringResources.Layer,
-                _idService.GetIdStringForLog(styledLayer.GetParentContainer()), false),
+                _idService.GetNameAt(styledLayer.GetLayerId()), false),
             new ItemInfoRecord(StringResources.Descriptor, GetDescriptorString(styledLayer), false),
             new ItemInfoRecord(StringResources.Number, GetNumberString(styledLayer), false),
             new ItemInfoRecord(ItemDisplayInfoResources.Length2DHeader, GetDistanceString(length), false)
