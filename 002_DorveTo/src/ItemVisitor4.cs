@@ -117,8 +117,6 @@ internal sealed class ItemVisitor4 : GraphicsLayer
 
     private void VisitCircle(CircleShape item)
     {
-        // The cast goes through object because CircleShape and ScopeProvider are not related at
-        // compile time.
         ScopeProvider provider = (ScopeProvider)(object)item;
         visitor.Visit(provider.GetInner());
     }
