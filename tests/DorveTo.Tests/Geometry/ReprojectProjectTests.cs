@@ -10,10 +10,10 @@ namespace DorveTo.Tests.Geometry
 {
     /// <summary>
     /// Job 54 (reproject the project): ReprojectionService moves every item of the project from its
-    /// system to the chosen one through the program's coordinate system service (on the OSR stand-in; the systems
-    /// are made from their EPSG codes: the catalog's own list, the embedded CoordinateSystems.dat, is not in
-    /// the repository),
-    /// gives the project the new system and runs it again; choosing the same system does nothing.
+    /// system to the chosen one through the program's coordinate system service (on the OSR
+    /// stand-in), gives the project the new system and runs it again; choosing the same system does
+    /// nothing. The systems are made from their EPSG codes: the catalog's own list, the embedded
+    /// CoordinateSystems.dat, is not in the repository.
     /// </summary>
     public class ReprojectProjectTests
     {
