@@ -1,6 +1,7 @@
 using Unity;
 using PostSharp.Patterns.Threading;
 using DorveTo.Vs.Engine.Logic.Impl.Drawing;
+using DorveTo.Lib.Rendering.DrawTasks;
 
 internal static class ServiceRegistrar3
 {
