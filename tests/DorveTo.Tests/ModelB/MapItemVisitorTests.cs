@@ -13,7 +13,8 @@ namespace DorveTo.Tests.ModelB
     /// <summary>
     /// The item visitors, builders and painters under the map: a group carried into the scene, an
     /// image layer painted into the map grid, a selected point highlighted, labels rewritten on a
-    /// change of units, a cut/fill map's read order, and points extracted from a line.
+    /// change of units, a cut/fill map's read order, points extracted from a line, and the hull of
+    /// the visible selection.
     /// </summary>
     public class MapItemVisitorTests
     {
@@ -168,6 +169,26 @@ namespace DorveTo.Tests.ModelB
                 Assert.Equal(new object[] { "Road", 4, 2, 7, true }, args.Take(5));
                 Assert.Equal(Red, args[8]);
             });
+        }
+
+        [Fact]
+        public void HullOfTheVisibleSelectionTakesTheSelectedPointsOfASymbol()
+        {
+            var line = Stub<IStyledItem>.Create(
+                ("get_IsVisible", _ => true),
+                ("GetStyle", _ => new ItemList(new[] { new Vector32(0d, 0d, 0d), new Vector32(10d, 0d, 0d), new Vector32(10d, 10d, 0d) })));
+            var symbol = Stub<IPointSymbol>.Create(
+                ("get_IsVisible", _ => true),
+                ("GetLayers", _ => new[] { new Vector32(50d, 50d, 0d) }));
+            var marker = Stub<IPlottedItem>.Create(("GetGeometry", _ => new Vector32(0d, 10d, 0d)));
+            var hidden = Stub<IStyledItem>.Create(("GetStyle", _ => new ItemList(new[] { new Vector32(100d, 100d, 0d) })));
+            var selection = new ITreeNode[] { new ItemSelection(line, null), new ItemSelection(symbol, new IFlagProvider2[] { marker }), new ItemSelection(hidden, null) };
+            IAsyncSolver solver = new SelectionBuilder(Stub<IDataProvider>.Create(), Stub<IItemCollection3>.Create(("GetItems", _ => selection)));
+
+            var ring = solver.GetSecondaryResult();
+
+            var places = ring.Select(p => (p.X, p.Y)).Distinct().OrderBy(p => p).ToList();
+            Assert.Equal(new[] { (0d, 0d), (0d, 10d), (10d, 0d), (10d, 10d) }, places);
         }
 
         private static CutFillStyleSettings CutFill(int readOrder, int? referenceState)
