@@ -51,5 +51,9 @@ internal enum LogCategory2
     Exact,
     Mitered,
     // With Surface, the state in which LineDrawingTool extends a guided breakline.
-    Mesh
+    Mesh,
+    // The active categories in which ItemInfoVisitor shows a volume's dirty warning.
+    Volume,
+    Stockpile,
+    Inventory
 }
