@@ -51,8 +51,7 @@ namespace DorveTo.Tests.Geometry
 
             VolumeTests.Scheduler(GroundAtOneDesignAtThree, map, null, factory).Complete().GetAwaiter().GetResult();
 
-            // Halfway between ground and design, over the middle of the square (to a sample: the
-            // centres are sampled from the outline's corner, the volumes half a cell in).
+            // Halfway between ground and design, over the middle of the square.
             var centre = Assert.Single(marked);
             Assert.Equal(5d, centre.X, 1);
             Assert.Equal(5d, centre.Y, 1);
