@@ -63,6 +63,8 @@ namespace DorveTo.Tests.ImportExport
             Assert.Equal(2, lines.Length);
             var row = lines[1].Split(';');
             Assert.Equal("Pile A", row[1]);
+            // The 10 x 10 m outline: its area and its perimeter.
+            Assert.Equal(new[] { "100.00", "40.00" }, row[3..5]);
             // Volume: cut minus fill; mass 1.8 t/m3 * 220 m3; cost 12 per t.
             Assert.Equal(new[] { "220.00", "Base" }, row[7..9]);
             Assert.Equal(new[] { "Gravel", "1.80", "396.00", "4752.00" }, row[11..]);
