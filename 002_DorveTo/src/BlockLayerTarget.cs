@@ -79,7 +79,7 @@ internal sealed class BlockLayerTarget : BlockSource, IItemSelectionState
         // value below null as well.
         if (this.cameraState.IsSelected())
         {
-            this.cursorPosition = this.cameraState.GetOrigin();
+            this.cursorPosition = this.cameraState.Transform(this.cameraState.GetOrigin());
         }
         else
         {

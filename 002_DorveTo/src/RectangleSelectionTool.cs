@@ -147,7 +147,7 @@ internal sealed class RectangleSelectionTool : IToggleSetting
     /// </summary>
     private Point2D GetClampedPointerPosition()
     {
-        Point2D position = _camera.GetOrigin();
+        Point2D position = _camera.Transform(_camera.GetOrigin());
         double x = Math.Min(1d, Math.Max(0d, position.X));
         double y = Math.Min(1d, Math.Max(0d, position.Y));
         return new Point2D(x, y);

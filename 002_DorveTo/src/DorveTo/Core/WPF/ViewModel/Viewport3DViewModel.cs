@@ -42,7 +42,7 @@ namespace DorveTo.Core.WPF.ViewModel
 
         public bool IsWatermarkVisible { get; set; }
 
-        internal Viewport3DViewModel(IFlightCommands navigationService, ViewportTooltipViewModel viewportTooltipViewModel)
+        public Viewport3DViewModel(IFlightCommands navigationService, ViewportTooltipViewModel viewportTooltipViewModel)
         {
             ViewportTooltipViewModel = viewportTooltipViewModel;
             _navigationService = navigationService;

@@ -13,10 +13,10 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
     internal class RibbonToolBarViewModel
     {
         /// <summary>
-        /// Protected, so instances come only from a derived class; the three button view models are
-        /// taken as given and never replaced afterwards.
+        /// Public, so the container can build it; the three button view models are taken as given
+        /// and never replaced afterwards.
         /// </summary>
-        protected RibbonToolBarViewModel( 
+        public RibbonToolBarViewModel( 
             ConnectYourDropboxButtonViewModel connectYourDropboxButtonViewModel,
             MoveToDropboxButtonsViewModel moveToDropboxButtonsViewModel,
             ShareProjectButtonViewModel shareProjectButtonViewModel
