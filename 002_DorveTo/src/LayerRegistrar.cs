@@ -54,5 +54,38 @@ internal static class LayerRegistrar
         registry.RegisterMapping<GridLayerTarget, PositionTracker>();
         registry.RegisterMapping<IUnhandledExceptionRelay, StaThreadHost>();
         registry.RegisterMapping<IWindowController, CaptureController>();
+        // The scene's own parts that the layer types above take: camera and scene access, the
+        // gizmos, the item remover, the sync root, the render surface and the per-kind renderers.
+        registry.RegisterMapping<IMapController, SynchronizedSceneProxy>();
+        registry.RegisterMapping<ISnapshotSource, SynchronizedSceneProxy>();
+        registry.RegisterMapping<GizmoFactory, GeometryFactory>();
+        registry.RegisterMapping<IStyleWriter2, LockedSurveyAdapter>();
+        registry.RegisterMapping<IVisitor, EventRouter>();
+        registry.RegisterMapping<IItemLookup, DocumentLoader>();
+        registry.RegisterMapping<ExecutionContext, LockProvider>();
+        registry.RegisterMapping<IStateFactory, LockProvider>();
+        registry.RegisterMapping<ChangeNotifier, ActivationFlag>();
+        registry.RegisterMapping<IRefreshTrigger, SynchronizedSceneUpdater>();
+        registry.RegisterMapping<IFormSection, RenderSurface>();
+        registry.RegisterMapping<IPaletteSettings, PaletteRenderSettings>();
+        registry.RegisterMapping<IScopeTracer, CacheAdapter>();
+        registry.RegisterMapping<IVersionComparer, ShaderProgramLoader>();
+        registry.RegisterMapping<IIntegerCommands, GlRenderState>();
+        registry.RegisterMapping<IFlagSource, GlRenderState>();
+        registry.RegisterMapping<IStreamSerializer, TextLayout>();
+        registry.RegisterMapping<IGridCellInfo, SkyboxTexture>();
+        registry.RegisterMapping<IControlBindings, MarkerRenderer>();
+        registry.RegisterMapping<IListenerRegistry, MeshBufferRenderer>();
+        registry.RegisterMapping<IHandlerCommands, ColorSettingsRenderer>();
+        registry.RegisterMapping<IDragHandler, UpdateViewModel>();
+        registry.RegisterMapping<IItemDispatcher, ItemQuadRenderer>();
+        registry.RegisterMapping<IWorkQueue, ColorStateRenderer>();
+        registry.RegisterMapping<JbcHandlerType, SensorViewModel>();
+        registry.RegisterMapping<IRenderer, ConditionalRouter>();
+        registry.RegisterMapping<EtdHandlerType, TextOverlayRenderer>();
+        registry.RegisterMapping<IEditSession, MapRenderer>();
+        registry.RegisterMapping<CalibrationModel, MapRenderer>();
+        registry.RegisterMapping<IHistoryBuffer, AlertViewModel>();
+        registry.RegisterMapping<IFlushable2, AlertViewModel>();
     }
 }
