@@ -97,6 +97,7 @@ internal static class ServiceRegistrations
         registry.RegisterMapping<IUnitObservables, RenderUnitObserver>();
         registry.RegisterMapping<IRenderLifecycle, RenderUnitObserver>();
         registry.RegisterMapping<IMeasurementValidator, SurveyMapBuilder>();
+        registry.RegisterMapping<IItemLookup2, TextValueFactory>();
         registry.RegisterMapping<IBrowserInfo, TempFolderCleaner>();
         registry.RegisterMapping<IAsyncRefreshable, TempFolderCleaner>();
         registry.RegisterMapping<IProjectImporter, MissingFileResolver>();
