@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 
-internal sealed class ReformatVisitor : ItemVisitor2
+internal class ReformatVisitor : ItemVisitor2
 {
     private readonly DrawingLayer layer;
     private readonly IObjectSource source;
@@ -23,19 +23,19 @@ internal sealed class ReformatVisitor : ItemVisitor2
     public override void Visit(PointElement element)
     {
         PointSymbolItem item = (PointSymbolItem)element;
-        layer.SetLocked(item.GetContext(), force);
+        Apply(layer, item.GetContext(), force);
     }
 
     public override void Visit(IStyledItem element)
     {
         PolylineProperties properties = (PolylineProperties)element;
-        layer.SetLocked(properties.GetOwner(), force);
+        Apply(layer, properties.GetOwner(), force);
     }
 
     public override void Visit(IStrokeStyleProvider element)
     {
         StyledProjectItem item = (StyledProjectItem)element;
-        layer.SetLocked(item.GetOwner(), force);
+        Apply(layer, item.GetOwner(), force);
     }
 
     public override void Visit(IMarkerStyle element)
@@ -47,11 +47,11 @@ internal sealed class ReformatVisitor : ItemVisitor2
         {
             foreach (IActiveSelectionView feature in style.GetTinFeatures())
             {
-                layer.SetLocked(feature, force);
+                Apply(layer, feature, force);
             }
             foreach (IActiveSelectionView feature in style.GetContourFeatures())
             {
-                layer.SetLocked(feature, force);
+                Apply(layer, feature, force);
             }
         }
     }
@@ -103,7 +103,7 @@ internal sealed class ReformatVisitor : ItemVisitor2
             IPlottedItem plotted = item as IPlottedItem;
             if (plotted != null)
             {
-                layer.SetLocked(plotted, force);
+                Apply(layer, plotted, force);
             }
         }
     }
@@ -115,4 +115,11 @@ internal sealed class ReformatVisitor : ItemVisitor2
     public override void Visit(AreaResult element)
     {
     }
+
+    /// <summary>
+    /// The one layer call each drawn part gets; StyleUpdateVisitor shows or hides instead.
+    /// </summary>
+    protected virtual void Apply(DrawingLayer layer, IPlottedItem item, bool value) => layer.SetLocked(item, value);
+
+    protected virtual void Apply(DrawingLayer layer, IActiveSelectionView item, bool value) => layer.SetLocked(item, value);
 }
