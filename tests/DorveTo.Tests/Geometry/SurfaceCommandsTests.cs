@@ -8,8 +8,8 @@ namespace DorveTo.Tests.Geometry
 {
     /// <summary>
     /// Job 28 (triangulate all): SurveyCommands takes the outline of all points (the hull step's
-    /// primary result, GeometryExtensions5.CreateRing; SelectionBuilder is still out of the build,
-    /// so it is handed in), and SurfaceBuilder triangulates the survey points inside it into a
+    /// primary result, which SelectionBuilder rings with GeometryExtensions5.CreateRing; here it is
+    /// handed in), and SurfaceBuilder triangulates the survey points inside it into a
     /// surface that becomes an item.
     /// </summary>
     public class SurfaceCommandsTests

@@ -34,8 +34,7 @@ namespace DorveTo.Tests.Geometry
 
             var modifier = Assert.Single(made);
             Assert.Equal(2d, modifier.Offset);
-            // As GeometryVisitor.ApplyLayout and ApplyStyle make the layers (that file is still out of
-            // the build).
+            // As GeometryVisitor.ApplyLayout and ApplyStyle make the layers.
             Func<IEventSubscriber> offsetLayer = () => new SurfaceOffsetModifier(modifier.Polygon, (float)modifier.Offset);
             Func<IEventSubscriber> terrainLayer = () => new Point2D3(VolumeTests.Tin(1d, 1d), TinTerrainModifierType.Replace);
 
