@@ -170,7 +170,8 @@ internal sealed partial class AnnotationSynchronizer
         IReadOnlyList<ICompositeItem> items, IReadOnlyList<Tuple<Rectangle2, int>> selectedPoints)
     {
         IProgressReporter progressReporter = null;
-        // The progress dialog appears only when at least one item is dirty. When it is absent,
+        // The progress dialog appears only when at least one item shows spot heights, the costly
+        // part of the recalculation. When it is absent,
         // progressReporter stays null and reporting becomes a no-op.
         if(items.Any(x => x.HasShadow()))
         {
