@@ -197,6 +197,9 @@ internal static class CoordinateHelper
         // Matching is case-insensitive. Unrecognised names give null rather than a default system.
         switch (wkt.ToLower())
         {
+            // The unit names that OSR reports for a system (GetLinearUnitsName, "...|UNIT").
+            case "metre":
+            case "meter":
             case "cs_metric":
             case "cs_metric_projected":
             case "cs_metric_geographic":
@@ -206,6 +209,7 @@ internal static class CoordinateHelper
             case "cs_metricold_projected":
             case "cs_metricold_geographic":
                 return MeasurementSystem.Metric;
+            case "foot":
             case "cs_feetint":
             case "cs_feetint_projected":
             case "cs_feetint_geographic":
@@ -220,6 +224,8 @@ internal static class CoordinateHelper
             case "cs_feetny_geographic":
             case "cs_feetold_geographic":
                 return MeasurementSystem.ImperialIntl;
+            case "us survey foot":
+            case "foot_us":
             case "cs_feet_us_geographic":
             case "cs_feet_us_projected":
             case "cs_feetus":

@@ -12,8 +12,7 @@ namespace DorveTo.Tests.Geometry
     /// Job 54 (reproject the project): ReprojectionService moves every item of the project from its
     /// system to the chosen one through the program's coordinate system service (on the OSR
     /// stand-in), gives the project the new system and runs it again; choosing the same system does
-    /// nothing. The systems are made from their EPSG codes: the catalog's own list, the embedded
-    /// CoordinateSystems.dat, is not in the repository.
+    /// nothing. The systems are made from their EPSG codes.
     /// </summary>
     public class ReprojectProjectTests
     {
