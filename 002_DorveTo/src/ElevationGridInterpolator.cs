@@ -42,8 +42,8 @@ internal sealed class ElevationGridInterpolator : IEventSubscriber, IDisposable
 		// Fewer than two samples on an axis divides by zero.
 		double x = regionExtent.GetHeight() / (double)(xRawLength - 1);
 		double y = regionExtent.GetWidth() / (double)(yRawLength - 1);
-		// Source cells equal to this value are skipped, and the original value is kept.
-		float specialHeight = (float)elevationGrid.GetMinimum2();
+		// Source cells holding the grid's no-data value are skipped, and the original value is kept.
+		float specialHeight = (float)elevationGrid.GetNoDataValue2();
 		for (int i = neededRange.GetThird(); i <= neededRange.GetFourth(); i++)
 		{
 			double latitude = minLat + (double)i * x;

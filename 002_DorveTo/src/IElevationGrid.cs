@@ -11,6 +11,7 @@ internal interface IElevationGrid : IPropertyBag, IDisposable
     /// </summary>
     float[,] ReadGrid(Rectangle2 area, int width, int height);
     double GetMinimum2();
+    double GetNoDataValue2();
     bool HasData();
     double GetMaximum2();
     double GetAverage();

@@ -90,19 +90,18 @@ internal sealed class RasterValidator : IValidationRules
 
         FixRasterProject(tempFile);
 
-        // The temp raster's minimum decides the vertical handling passed to the compound warp.
+        // The temp raster's no-data value decides the vertical handling passed to the compound warp.
         var isCustomVerticalEpsgCode = false;
         using (var tempFileDataSource = _coordinateSystemFactory.CreateCoordinateSystem(tempFile, null, 0f))
         {
             // A null data source is reported as a probable file lock on the model.
             if (tempFileDataSource == null)
                 throw new InvalidOperationException("Error when converting " + tempFile + "! Model may be previously opened and locked.");
-            var minimum = tempFileDataSource.GetMinimum2();
+            var noData = tempFileDataSource.GetNoDataValue2();
 
-            // A minimum outside ±1e37 is treated as a custom vertical code rather than as real
-            // elevation data.
+            // A no-data value outside ±1e37 is treated as a custom vertical code.
             var tooLargeOrTooSmall = Math.Pow(10d, 37d);
-            if (minimum < -tooLargeOrTooSmall || minimum > tooLargeOrTooSmall)
+            if (noData < -tooLargeOrTooSmall || noData > tooLargeOrTooSmall)
                 isCustomVerticalEpsgCode = true;
         }
 

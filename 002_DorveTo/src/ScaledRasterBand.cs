@@ -132,7 +132,7 @@ internal partial class ScaledRasterBand : RasterDatasetBase, IElevationGrid, IPr
     /// <summary>
     /// Uses the band's own no-data value if it has one, otherwise -99999.
     /// </summary>
-    protected double GetNoDataValue2()
+    public double GetNoDataValue2()
     {
         GetDataset().GetRasterBand(1).GetNoDataValue(out double value, out int hasValue);
         if (hasValue > 0)

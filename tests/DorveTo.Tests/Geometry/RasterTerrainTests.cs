@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using DorveTo.Core.Common.Toolkit.Color;
 using OSGeo.GDAL;
 using Xunit;
@@ -54,6 +55,31 @@ namespace DorveTo.Tests.Geometry
                 Assert.Equal(-2d, grid.GetMaximum());
                 Assert.Null(((ICoordinateSystemService)new CoordinateSystemCatalog2(null)).GetHorizontalSystem(grid));
             }
+        }
+
+        [Fact]
+        public void RasterTerrainLayerSkipsNoDataCellsAndTakesTheLowestHeight()
+        {
+            // 2 x 2 cells of 1 m over (0, 0)-(2, 2); one cell is no-data, the lowest height is 5.
+            string dem = Path.Combine(folder, "holes.tif");
+            using (Dataset dataset = Gdal.GetDriverByName("GTiff").Create(dem, 2, 2, 1, DataType.GDT_Float32, Array.Empty<string>()))
+            {
+                dataset.SetGeoTransform(new double[] { 0, 1, 0, 2, 0, -1 });
+                dataset.GetRasterBand(1).SetNoDataValue(-9999);
+                dataset.GetRasterBand(1).WriteRaster(0, 0, 2, 2, new float[] { -9999, 5, 5, 8 }, 2, 2, 0, 0);
+                dataset.GetRasterBand(1).ComputeStatistics(false, out _, out _, out _, out _, null, null);
+            }
+
+            // The terrain's cells start unset (-99999); the raster layer fills those it has heights for.
+            var cells = new float[,] { { -99999, -99999 }, { -99999, -99999 } };
+            var region = new ProjectionGrid(cells, new Func<float, float>[2, 2], -99999f, 0f, new Rectangle2(0, 0, 2, 2), default, default);
+            using (IDisposable layer = new ElevationGridInterpolator(factory.CreateCoordinateSystem(dem, null, 0f), null))
+            {
+                ((IEventSubscriber)layer).Accept(region);
+            }
+
+            Assert.Equal(new float[] { -99999, 5, 5, 8 }, cells.Cast<float>().OrderBy(z => z));
+            Assert.Equal(1, region.Count());
         }
 
         [Fact]
