@@ -25,6 +25,7 @@ internal static class ServiceRegistrar3
         registrations.RegisterMapping<IInputModeGuard, ProjectInputController>();
         registrations.RegisterMapping<IProjectModeProvider, ProjectInputController>();
         registrations.RegisterMapping<IInputHandlerFactory, InputHandlerFactory>();
+        registrations.RegisterMapping<Notifier, InputSettingsHost>();
 
         // DrawingToolsViewModel is registered against eight interfaces in this method, including
         // the abstract-looking ElevationGrid2. Its constructor dependencies must not require any
@@ -86,12 +87,14 @@ internal static class ServiceRegistrar3
         // so keep each pair together when editing.
         registrations.RegisterMapping<IExportService3, SurveyExportHandler>();
         registrations.RegisterMapping<IExportService4, ExportViewModel2>();
+        registrations.RegisterMapping<IReportBuilder, PdfReportGenerator>();
         registrations.RegisterMapping<IExportService2, TerrainExportService>();
         registrations.RegisterMapping<IExportService5, ExportService>();
 
         // ProfileController serves both the session and boolean-observable roles.
         registrations.RegisterMapping<IAsyncSession, ProfileController>();
         registrations.RegisterMapping<IBooleanObservable, ProfileController>();
+        registrations.RegisterMapping<IColorMapProvider, ProfileLineRenderer>();
         registrations.RegisterMapping<IStatusStreams2, TerrainExportService>();
         registrations.RegisterMapping<IStatusStreams, ExportViewModel2>();
 
@@ -128,6 +131,7 @@ internal static class ServiceRegistrar3
         registrations.RegisterMapping<ISharingStatusProvider, ProjectSharingService2>();
 
         registrations.RegisterMapping<IAccessPermissionValidator, ProjectSharingService>();
+        registrations.RegisterMapping<IActivatable2, ShareProjectNavigator>();
         registrations.RegisterMapping<IAnnotationStyler, AnnotationStyler>();
         registrations.RegisterMapping<IFlushable3, FlushCoordinator>();
         registrations.RegisterMapping<SurfaceFeatureService, SurveyCommands>();
