@@ -76,6 +76,7 @@ internal static class LayerRegistrar
         registry.RegisterMapping<IGridCellInfo, SkyboxTexture>();
         registry.RegisterMapping<IControlBindings, MarkerRenderer>();
         registry.RegisterMapping<IListenerRegistry, MeshBufferRenderer>();
+        registry.RegisterMapping<IEventSubscriber2, GridTerrainRenderer>();
         registry.RegisterMapping<IHandlerCommands, ColorSettingsRenderer>();
         registry.RegisterMapping<IDragHandler, UpdateViewModel>();
         registry.RegisterMapping<IItemDispatcher, ItemQuadRenderer>();
