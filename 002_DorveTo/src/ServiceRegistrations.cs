@@ -113,12 +113,6 @@ internal static class ServiceRegistrations
         registry.RegisterMapping<ISourceFactory, SyncedValueHolder>();
         registry.RegisterMapping<IEntryStore, ForwardingGateway>();
         registry.RegisterMapping<IDocumentSession, DocumentSession>();
-        // Taken by the export tab, the share button, the profile chart and the input handlers, and
-        // mapped nowhere else.
-        registry.RegisterMapping<IReportBuilder, PdfReportGenerator>();
-        registry.RegisterMapping<IActivatable2, ShareProjectNavigator>();
-        registry.RegisterMapping<IColorMapProvider, ProfileLineRenderer>();
-        registry.RegisterMapping<Notifier, InputSettingsHost>();
         // Concrete types registered without a contract, so they can be resolved by their own type.
         registry.RegisterMapping<PositionSyncer>();
         registry.RegisterMapping<SubscriptionHandler>();
