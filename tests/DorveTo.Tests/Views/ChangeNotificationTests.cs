@@ -1,0 +1,68 @@
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Threading.Tasks;
+using DorveTo.Core.Common.Domain.Proxy;
+using DorveTo.Core.Engine.Feature.Contract.Feature.Proxy;
+using DorveTo.Core.WPF.ViewModel;
+using DorveTo.Core.WPF.ViewModel.ViewModel.Backstage;
+using Xunit;
+
+namespace DorveTo.Tests.Views
+{
+    /// <summary>
+    /// The [NotifyPropertyChanged] aspect, woven by stubs/PostSharp.Fody and PropertyChanged.Fody:
+    /// setting a plain auto-property raises its change and those of the properties that read it,
+    /// so bound views refresh; a class with the aspect that does not implement
+    /// INotifyPropertyChanged itself gets it (job 55's proxy settings listen to their own changes).
+    /// </summary>
+    public class ChangeNotificationTests
+    {
+        [Fact]
+        public void SettingAnAutoPropertyRaisesItAndThePropertiesReadingIt()
+        {
+            var state = new AppState();
+            var toast = new ToastNotificationViewModel(state);
+            var raised = new List<string>();
+            toast.PropertyChanged += (sender, e) => raised.Add(e.PropertyName);
+
+            state.Busy.OnNext(true);
+            state.Busy.OnNext(true);
+
+            Assert.True(toast.IsAppBusy);
+            Assert.Equal(1, raised.FindAll(name => name == nameof(toast.IsAppBusy)).Count);
+            Assert.Contains(nameof(toast.IsEnabled), raised);
+        }
+
+        [Fact]
+        public async Task AProxyEditIsSavedOnClosingAndTheLoadedSettingsAreNot()
+        {
+            var service = new ProxyService();
+            var settings = new ProxySettingsViewModel(service);
+            await Task.Yield();
+            Assert.IsAssignableFrom<INotifyPropertyChanged>(settings);
+            Assert.Equal("10.0.0.2", settings.ProxyHost);
+            settings.HandleProxySettingsClosed();
+            Assert.Empty(service.Saved);
+
+            settings.ProxyHost = "10.0.0.3";
+            settings.HandleProxySettingsClosed();
+            settings.HandleProxySettingsClosed();
+
+            Assert.Equal(new[] { "10.0.0.3" }, service.Saved.ConvertAll(saved => saved.ProxyHost));
+        }
+
+        private sealed class ProxyService : IProxySettingsService
+        {
+            public readonly List<ProxySettingsDto> Saved = new List<ProxySettingsDto>();
+
+            public Task<ProxySettingsDto> GetProxySettingsAsync() => Task.FromResult(new ProxySettingsDto
+                    { ActiveProxyServerOption = ProxyServerOption.HttpProxy, ProxyHost = "10.0.0.2", ProxyPort = 8080 });
+
+            public Task SaveProxySettingsAsync(ProxySettingsDto settings)
+            {
+                Saved.Add(settings);
+                return Task.CompletedTask;
+            }
+        }
+    }
+}
