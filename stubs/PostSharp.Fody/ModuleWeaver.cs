@@ -1,8 +1,10 @@
 // Stand-in for PostSharp's weaving of [NotifyPropertyChanged] (PostSharp.Patterns.Model), which no
-// registry serves. PropertyChanged.Fody does the weaving: it raises PropertyChanged from the setters
-// of every class that implements INotifyPropertyChanged. A class that carries the aspect without
-// implementing the interface is handed to it marked [AddINotifyPropertyChangedInterface], so that
-// it gets the interface and the event that the aspect introduces; its subclasses come along.
+// registry serves. PropertyChanged.Fody does the weaving, after this weaver: it raises
+// PropertyChanged from the setters of the classes that implement INotifyPropertyChanged. A class
+// that carries the aspect without implementing the interface is marked for it
+// [AddINotifyPropertyChangedInterface], so that it gets the interface and the event that the aspect
+// introduces (its subclasses come along); the properties of a class that notifies by hand, with the
+// aspect on neither it nor a base, are marked [DoNotNotify], as the aspect leaves them alone.
 using System.Collections.Generic;
 using System.Linq;
 using Fody;
@@ -10,8 +12,6 @@ using Mono.Cecil;
 
 public class ModuleWeaver : BaseModuleWeaver
 {
-    const string Aspect = "PostSharp.Patterns.Model.NotifyPropertyChangedAttribute";
-
     public override IEnumerable<string> GetAssembliesForScanning()
     {
         yield return "PropertyChanged";
@@ -19,31 +19,29 @@ public class ModuleWeaver : BaseModuleWeaver
 
     public override void Execute()
     {
-        var addInterface = ModuleDefinition.ImportReference(
-                FindTypeDefinition("PropertyChanged.AddINotifyPropertyChangedInterfaceAttribute")
-                        .Methods.First(m => m.IsConstructor && !m.HasParameters));
-        foreach (var type in ModuleDefinition.GetTypes().Where(IsAspectRoot).ToList()) {
-            type.CustomAttributes.Add(new CustomAttribute(addInterface));
-        }
-    }
-
-    /// <summary>An instance class with the aspect, with no base that notifies or has the aspect.</summary>
-    static bool IsAspectRoot(TypeDefinition type)
-    {
-        if (!type.IsClass || (type.IsAbstract && type.IsSealed) || !HasAspect(type)) {
-            return false;
-        }
-        for (var t = type; t != null; t = t.BaseType?.Resolve()) {
-            if ((t != type && HasAspect(t))
-                    || t.Interfaces.Any(i => i.InterfaceType.FullName == "System.ComponentModel.INotifyPropertyChanged")) {
-                return false;
+        var addInterface = Attribute("PropertyChanged.AddINotifyPropertyChangedInterfaceAttribute");
+        var doNotNotify = Attribute("PropertyChanged.DoNotNotifyAttribute");
+        foreach (var type in ModuleDefinition.GetTypes().Where(t => t.IsClass && !(t.IsAbstract && t.IsSealed)).ToList()) {
+            var chain = new List<TypeDefinition>();
+            for (var t = type; t != null; t = t.BaseType?.Resolve()) {
+                chain.Add(t);
+            }
+            var notifies = chain.Any(t => t.Interfaces.Any(i => i.InterfaceType.FullName == "System.ComponentModel.INotifyPropertyChanged"));
+            if (!notifies && HasAspect(type) && !chain.Skip(1).Any(HasAspect)) {
+                type.CustomAttributes.Add(new CustomAttribute(addInterface));
+            } else if (notifies && !chain.Any(HasAspect)) {
+                foreach (var property in type.Properties) {
+                    property.CustomAttributes.Add(new CustomAttribute(doNotNotify));
+                }
             }
         }
-        return true;
     }
 
+    MethodReference Attribute(string name) =>
+            ModuleDefinition.ImportReference(FindTypeDefinition(name).Methods.First(m => m.IsConstructor && !m.HasParameters));
+
     static bool HasAspect(TypeDefinition type) =>
-            type.CustomAttributes.Any(a => a.AttributeType.FullName == Aspect);
+            type.CustomAttributes.Any(a => a.AttributeType.FullName == "PostSharp.Patterns.Model.NotifyPropertyChangedAttribute");
 
     public override bool ShouldCleanReference => false;
 }
