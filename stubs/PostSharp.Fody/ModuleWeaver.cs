@@ -4,11 +4,14 @@
 // that carries the aspect without implementing the interface is marked for it
 // [AddINotifyPropertyChangedInterface], so that it gets the interface and the event that the aspect
 // introduces (its subclasses come along); the properties of a class that notifies by hand, with the
-// aspect on neither it nor a base, are marked [DoNotNotify], as the aspect leaves them alone.
+// aspect on neither it nor a base, are marked [DoNotNotify], as the aspect leaves them alone. The
+// aspect never skips a setter: a setter that does more than store the value is marked
+// [DoNotCheckEquality], so that it runs on every set, as it did, and raises each time.
 using System.Collections.Generic;
 using System.Linq;
 using Fody;
 using Mono.Cecil;
+using Mono.Cecil.Cil;
 
 public class ModuleWeaver : BaseModuleWeaver
 {
@@ -21,6 +24,7 @@ public class ModuleWeaver : BaseModuleWeaver
     {
         var addInterface = Attribute("PropertyChanged.AddINotifyPropertyChangedInterfaceAttribute");
         var doNotNotify = Attribute("PropertyChanged.DoNotNotifyAttribute");
+        var doNotCheckEquality = Attribute("PropertyChanged.DoNotCheckEqualityAttribute");
         foreach (var type in ModuleDefinition.GetTypes().Where(t => t.IsClass && !(t.IsAbstract && t.IsSealed)).ToList()) {
             var chain = new List<TypeDefinition>();
             for (var t = type; t != null; t = t.BaseType?.Resolve()) {
@@ -29,7 +33,12 @@ public class ModuleWeaver : BaseModuleWeaver
             var notifies = chain.Any(t => t.Interfaces.Any(i => i.InterfaceType.FullName == "System.ComponentModel.INotifyPropertyChanged"));
             if (!notifies && HasAspect(type) && !chain.Skip(1).Any(HasAspect)) {
                 type.CustomAttributes.Add(new CustomAttribute(addInterface));
-            } else if (notifies && !chain.Any(HasAspect)) {
+            }
+            if (chain.Any(HasAspect)) {
+                foreach (var property in type.Properties.Where(p => p.SetMethod?.HasBody == true && !StoresOnly(p.SetMethod.Body))) {
+                    property.CustomAttributes.Add(new CustomAttribute(doNotCheckEquality));
+                }
+            } else if (notifies) {
                 foreach (var property in type.Properties) {
                     property.CustomAttributes.Add(new CustomAttribute(doNotNotify));
                 }
@@ -39,6 +48,11 @@ public class ModuleWeaver : BaseModuleWeaver
 
     MethodReference Attribute(string name) =>
             ModuleDefinition.ImportReference(FindTypeDefinition(name).Methods.First(m => m.IsConstructor && !m.HasParameters));
+
+    static bool StoresOnly(MethodBody setter) =>
+            setter.Instructions.Count(i => i.OpCode == OpCodes.Stfld) == 1
+            && setter.Instructions.All(i => i.OpCode == OpCodes.Nop || i.OpCode == OpCodes.Ldarg_0
+                    || i.OpCode == OpCodes.Ldarg_1 || i.OpCode == OpCodes.Stfld || i.OpCode == OpCodes.Ret);
 
     static bool HasAspect(TypeDefinition type) =>
             type.CustomAttributes.Any(a => a.AttributeType.FullName == "PostSharp.Patterns.Model.NotifyPropertyChangedAttribute");
