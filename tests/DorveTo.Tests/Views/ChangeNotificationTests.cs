@@ -29,7 +29,7 @@ namespace DorveTo.Tests.Views
             state.Busy.OnNext(true);
 
             Assert.True(toast.IsAppBusy);
-            Assert.Equal(1, raised.FindAll(name => name == nameof(toast.IsAppBusy)).Count);
+            Assert.Single(raised.FindAll(name => name == nameof(toast.IsAppBusy)));
             Assert.Contains(nameof(toast.IsEnabled), raised);
         }
 
