@@ -6,7 +6,8 @@
 // introduces (its subclasses come along); the properties of a class that notifies by hand, with the
 // aspect on neither it nor a base, are marked [DoNotNotify], as the aspect leaves them alone. The
 // aspect never skips a setter: a setter that does more than store the value is marked
-// [DoNotCheckEquality], so that it runs on every set, as it did, and raises each time.
+// [DoNotCheckEquality], so that it runs on every set, as it did, and raises each time; a property
+// marked [IgnoreAutoChangeNotification] is marked [DoNotNotify].
 using System.Collections.Generic;
 using System.Linq;
 using Fody;
@@ -37,6 +38,9 @@ public class ModuleWeaver : BaseModuleWeaver
             if (chain.Any(HasAspect)) {
                 foreach (var property in type.Properties.Where(p => p.SetMethod?.HasBody == true && !StoresOnly(p.SetMethod.Body))) {
                     property.CustomAttributes.Add(new CustomAttribute(doNotCheckEquality));
+                }
+                foreach (var property in type.Properties.Where(p => p.CustomAttributes.Any(a => a.AttributeType.FullName == "PostSharp.Patterns.Model.IgnoreAutoChangeNotificationAttribute"))) {
+                    property.CustomAttributes.Add(new CustomAttribute(doNotNotify));
                 }
             } else if (notifies) {
                 foreach (var property in type.Properties) {
