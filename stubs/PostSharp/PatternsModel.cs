@@ -1,7 +1,7 @@
 // Stand-in for PostSharp (PostSharp.Patterns.Model), which no registry serves: the change
-// notification attributes. No weaver runs here, so [NotifyPropertyChanged] adds no
-// INotifyPropertyChanged code to a class; the attributes only mark, and the services flush
-// nothing because nothing is ever held back.
+// notification attributes. They only mark: stubs/PostSharp.Fody and the served PropertyChanged.Fody
+// weave [NotifyPropertyChanged] (002_DorveTo/FodyWeavers.xml). The woven setters raise at once, so
+// the services flush nothing because nothing is ever held back.
 using System;
 using PostSharp.Aspects;
 
@@ -13,7 +13,7 @@ namespace PostSharp.Patterns.Model
         Explicit,
     }
 
-    /// <summary>Makes a class raise PropertyChanged for its properties (with a weaver).</summary>
+    /// <summary>Makes a class raise PropertyChanged for its properties (stubs/PostSharp.Fody weaves it).</summary>
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct | AttributeTargets.Interface, AllowMultiple = true, Inherited = true)]
     public sealed class NotifyPropertyChangedAttribute : TypeLevelAspect
     {
