@@ -23,8 +23,9 @@ using DorveTo.Core.Resources.L10N.Common;
 internal sealed class DropboxStorageService : IDropboxService
 {
     private static readonly AppCredentials DropboxAppName;
-    private readonly Uri _localListeningUriAuth = new Uri(StringResolver.ResolveString(-1973043064));
-    private readonly Uri _localListeningUriAuthCallback = new Uri(StringResolver.ResolveString(-1973043021));
+    // Built when the sign-in listens, so that the service can be made before then.
+    private Uri _localListeningUriAuth => new Uri(StringResolver.ResolveString(-1973043064));
+    private Uri _localListeningUriAuthCallback => new Uri(StringResolver.ResolveString(-1973043021));
 
     private DropboxSession _teamDropboxClient;
     private DropboxSession _personalDropboxClient;
