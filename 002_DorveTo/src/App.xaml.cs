@@ -4,6 +4,7 @@ using System.Reactive.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
+using System.Windows.Interop;
 using Unity;
 using DorveTo.Core.Common.Domain.App;
 using DorveTo.Core.Common.Domain.GuiProfile;
@@ -52,12 +53,17 @@ namespace DorveTo.Startup
             ReportExtensions.SubmitReport(registry);
             SurfaceCommands.ApplyCommands(registry);
 
-            // The static hand-offs: the error log and the usage-event store.
+            // The static hand-offs: the error log (also for what background code relays) and the
+            // usage-event store.
             ExceptionReporter.SetLogger(registry.Resolve<ILogSink2>());
+            ExceptionRelay.SetHandler(exception => ExceptionReporter.LogException(exception, false));
             HostBridge.SetHost(registry.Resolve<IEntryStore>());
 
             // The view models apply the application culture as they are built: give it its source first.
             CultureHelper.SetContext(registry.Resolve<ICultureProvider>());
+
+            // The computing thread's scheduling, handed on before anything can schedule.
+            SchedulerBridge.SetHost(registry.Resolve<ITaskScheduling>());
 
             // Startup steps that the registries map and nothing else runs.
             registry.Resolve<HeaderView>().PrepareForSequentialProcessing();
@@ -81,6 +87,15 @@ namespace DorveTo.Startup
             }
 
             var mainView = (VsMainView)registry.Resolve<IMainView>();
+
+            // The computing thread starts with the main window's handle (made as the view is built); the
+            // start waits for its signal that the thread's scheduler exists.
+            using (var computingThreadStarted = new ManualResetEvent(false))
+            {
+                registry.Resolve<IUnhandledExceptionRelay>().RegisterWaitHandle(new WindowInteropHelper(mainView).EnsureHandle(), computingThreadStarted);
+                computingThreadStarted.WaitOne();
+            }
+
             mainView.DataContext = registry.Resolve<VsMainViewModel>();
             mainView.SetViewPort3D(registry.Resolve<Viewport3D>());
             mainView.Show();

@@ -11,8 +11,9 @@ internal static class LayerRegistrar
     public static void RegisterLayerTypes(ITypeRegistry registry)
     {
         // StaThreadHost answers task scheduling here and the unhandled exception relay at the end
-        // of this method.
+        // of this method; its thread's message-pump window is a stand-in.
         registry.RegisterMapping<ITaskScheduling, StaThreadHost>();
+        registry.RegisterMapping<IBufferSink2, MessagePumpWindow>();
         registry.RegisterMapping<IVisibility, CaptureController>();
         registry.RegisterMapping<IFlagSource3, CaptureController>();
         registry.RegisterMapping<IGraticuleStyle, OverlayRenderer>();
