@@ -1,91 +1,74 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
+using System.Reflection;
 using System.Threading.Tasks;
+using Dropbox.Api;
+using DorveTo.Core.Common.Domain.ProductVersion;
 using DorveTo.Core.Common.Domain.Storage;
 using DorveTo.Core.Common.Facade;
-using DorveTo.Core.Common.Toolkit.Validation;
+using DorveTo.Tests.ModelB;
 using Xunit;
 
 namespace DorveTo.Tests.Cloud
 {
     /// <summary>
-    /// Dropbox save, list and open of a project file in the synced folder, through the connection
-    /// store and the Dropbox path classes. DropboxStorageService itself can't be built here (its
-    /// listening addresses are hidden strings), so the account it would report comes from a test
-    /// double rooted at the local-folder stand-in (DROPBOX_STANDIN_FOLDER).
+    /// Dropbox save, list and open of a project (jobs 47-49) through DropboxStorageService on the
+    /// Dropbox.Api stand-in, whose Dropbox is a temporary DROPBOX_STANDIN_FOLDER. The service's own
+    /// sign-in listens on hidden addresses, and on connecting it finds the synced folder through the
+    /// sync app's settings, named by hidden strings too (and it makes its client with an HTTP handler
+    /// that .NET 10 lacks), so connecting can't run here: the test hands the service the connected
+    /// session that connecting would keep, signed in with the stand-in's token, linked to the folder.
     /// </summary>
     public class DropboxProjectFolderTests
     {
-        private sealed class LocalFolderAccounts : IDropboxService
-        {
-            public Task<ConnectedDropboxConnectionsPair> GetConnectedPairAsync(IEnumerable<string> accountIds)
-            {
-                var root = Environment.GetEnvironmentVariable("DROPBOX_STANDIN_FOLDER");
-                var pair = new ConnectedDropboxConnectionsPair();
-                var token = accountIds.FirstOrDefault();
-                if (token != null)
-                {
-                    pair.PersonalAccount = new DropboxConnection(token, "surveyor@example.test", DropboxAccountType.Personal,
-                        "Personal", root, "\\Surveys", null, false);
-                }
-                return Task.FromResult(pair);
-            }
-
-            public Task<(string, bool)> GetAccountStatusAsync(CancellationToken cancellationToken) => throw new NotSupportedException();
-            public Task<ValidationMessage> ValidateAccountAsync(DropboxAccountType accountType, string accountId, string folder, AccessPermission permission, string label, IEnumerable<Func<Task<bool>>> checks) => throw new NotSupportedException();
-            public Task<bool> CheckAccessAsync(DropboxAccountType accountType, string accountId, string folder, AccessPermission permission) => throw new NotSupportedException();
-            public Task<bool> UnshareFolderAsync(DropboxAccountType accountType, string accountId, string folder) => throw new NotSupportedException();
-            public Task<(StorageAccessRequest, string)> GetAccountTokenAsync(DropboxAccountType accountType, string accountId) => throw new NotSupportedException();
-            public AccessPermission? GetAccessPermission(DropboxAccountType accountType, string accountId) => throw new NotSupportedException();
-            public string GetRootPathForLocalPath(string path) => throw new NotSupportedException();
-            public bool IsAccountValid(DropboxAccountType accountType, string accountId) => throw new NotSupportedException();
-            public bool IsAccountActive(DropboxAccountType accountType, string accountId) => throw new NotSupportedException();
-            public string GetAccountLabel(DropboxAccountType accountType, string accountId) => throw new NotSupportedException();
-            public Task<IReadOnlyCollection<AccessRule>> GetAccountFolders(DropboxAccountType accountType, string accountId) => throw new NotSupportedException();
-            public Task ResetAccountAsync(DropboxAccountType accountType) => throw new NotSupportedException();
-            public bool HasLinkedAccount() => throw new NotSupportedException();
-            public bool IsSyncEnabled() => throw new NotSupportedException();
-        }
-
         [Fact]
-        public async Task ProjectSavedInTheDropboxFolderIsListedAndOpensAgain()
+        public async Task ProjectSavedInThePersonalDropboxIsListedAndOpensAgain()
         {
-            var root = Path.Combine(Path.GetTempPath(), "dorveto-dropbox-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(root);
+            var root = Directory.CreateTempSubdirectory("dorveto-dropbox-").FullName;
             Environment.SetEnvironmentVariable("DROPBOX_STANDIN_FOLDER", root);
             try
             {
-                var store = new DropboxConnectionStore(new LocalFolderAccounts());
-                store.AddToken("token-1");
-                await store.RefreshAsync();
-                var connection = store.GetSecondaryConnection();
-                Assert.NotNull(connection);
-                Assert.Null(store.GetPrimaryConnection());
+                var flow = new PKCEOAuthFlow();
+                var token = (await flow.ProcessCodeFlowAsync(flow.GetAuthorizeUri(OAuthResponseType.Code, "app", "http://127.0.0.1/"), "app")).RefreshToken;
+                var client = new DropboxClient(token, "app", new DropboxClientConfig("DorveTo"));
+                var session = new DropboxSession { Account = await client.Users.GetCurrentAccountAsync() };
+                session.SetClient(client);
+                session.SetAccessToken(token);
+                session.SetAccountId(root);
+                session.SetUserName(root);
+                session.SetLinked(true);
+                var service = new DropboxStorageService();
+                typeof(DropboxStorageService).GetField("_personalDropboxClient", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(service, session);
+                IDropboxService dropbox = service;
 
-                // Save: into the account's home folder, since the folder asked for doesn't exist.
-                var directory = LocalDropboxPathHelper.CreateDropboxDirectoryInfo(connection, "\\Missing");
-                Assert.Equal("\\Surveys", directory.DropboxDirectoryRelativeToRootName);
-                var folder = directory.DropboxDirectoryFullName;
+                var account = new DropboxConnection(token, session.Account.Email, DropboxAccountType.Personal, "Personal", root, "", null, false);
+                var connections = Stub<IDropboxConnectionService>.Create(("GetSecondaryConnection", _ => account));
+                IProjectStorageQuery storage = new ProjectStorageResolver(connections);
+                string kept = null;
+                IDropboxService3 projects = new DropboxProjectService(dropbox, connections,
+                    Stub<IProductCatalog>.Create(("SetCurrentPersonalProjectPath", a => { kept = (string)a[0]; return null; })), storage, null);
+
+                // Save: the new project's folder in the personal Dropbox is accepted and kept as the project
+                // path; the file goes in the synced folder (the program uploads nothing itself).
+                var folder = Path.Combine(root, "Site");
+                Assert.Null(projects.ValidatePath(folder, Product.DorveTo));
+                Assert.EndsWith("Site", kept);
                 Directory.CreateDirectory(folder);
-                File.WriteAllText(Path.Combine(folder, "site.tcpx"), "project");
+                var file = Path.Combine(folder, "Site.vs");
+                File.WriteAllText(file, "project");
 
-                // List: the saved file under its Dropbox path.
-                var listed = Directory.GetFiles(folder)
-                    .Select(file => LocalDropboxPathHelper.GetDropboxRelativeToRootPathForLocalPath(connection.DropboxRootDirectoryFullName, file))
-                    .ToList();
-                Assert.Equal(new[] { "/Surveys/site.tcpx" }, listed);
-                Assert.Null(LocalDropboxPathHelper.GetDropboxRelativeToRootPathForLocalPath(root, Path.GetTempPath()));
+                // List: the file belongs to the account, and its folder's members (the owner) are read.
+                Assert.Equal(root, dropbox.GetRootPathForLocalPath(file));
+                var members = await dropbox.GetAccountFolders(DropboxAccountType.Personal, kept);
+                Assert.Equal(session.Account.Email, ((IUserAccount)Assert.Single(members)).GetStorageUser().EmailAddress);
 
-                // Open: the Dropbox path back to the local file.
-                var opened = LocalDropboxPathHelper.GetLocalPathForRelativeToRootPath_RAW(connection.DropboxRootDirectoryFullName, listed[0]);
-                Assert.Equal("project", File.ReadAllText(opened));
-
-                store.RemoveToken("token-1");
-                await store.RefreshAsync();
-                Assert.Null(store.GetSecondaryConnection());
+                // Open: neither view-only nor locked by another, so it opens for editing.
+                var info = storage.GetStorageInfo(file);
+                Assert.Equal(ProjectStorageType.DropboxPersonal, info.ProjectStorageType);
+                Assert.False(dropbox.IsAccountValid(DropboxAccountType.Personal, info.LocalFileFullName));
+                Assert.False(dropbox.IsAccountActive(DropboxAccountType.Personal, info.StorageFileRelativeToRootName));
+                Assert.Equal("project", File.ReadAllText(info.LocalFileFullName));
             }
             finally
             {
