@@ -18,6 +18,19 @@ internal sealed class SurveyorViewModel : IGraphicsSettingsStore
     private readonly IAsyncCommands2 _commands;
     private readonly IObservable<GraphicsSetting> _graphicsSetting;
 
+    public SurveyorViewModel(IColorMatrixSink colorMatrixSink, IGraphicsState graphicsState, EventBus eventBus,
+        IFileDialogService fileDialogService, INameProvider nameProvider, IAsyncCommands2 commands)
+    {
+        _colorMatrixSink = colorMatrixSink;
+        _graphicsState = graphicsState;
+        _eventBus = eventBus;
+        _fileDialogService = fileDialogService;
+        _nameProvider = nameProvider;
+        _commands = commands;
+        // The stored setting, under the key SaveSetting writes; Normal until one is saved.
+        _graphicsSetting = eventBus.Cache(DrawingSettingKey.GraphicsSetting, GraphicsSetting.Normal);
+    }
+
     #region task lifetime
 
     [AutoPerfCallback]

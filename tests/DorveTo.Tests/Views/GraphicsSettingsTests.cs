@@ -31,6 +31,19 @@ namespace DorveTo.Tests.Views
             Assert.Equal(new[] { GraphicsSetting.Low }, store.Saved);
         }
 
+        /// <summary>The program's store keeps the chosen quality under the settings key and reports it back.</summary>
+        [Fact]
+        public async Task TheStoreReportsNormalUntilAQualityIsSavedThenTheSavedOne()
+        {
+            IGraphicsSettingsStore store = new SurveyorViewModel(null, null, new DorveTo.Tests.ModelB.SettingsInMemory(), null, null, null);
+            var seen = new List<GraphicsSetting>();
+            store.SettingChanges().Subscribe(seen.Add);
+
+            await store.SaveSetting(GraphicsSetting.High);
+
+            Assert.Equal(new[] { GraphicsSetting.Normal, GraphicsSetting.High }, seen);
+        }
+
         private sealed class Store : IGraphicsSettingsStore
         {
             public readonly Subject<GraphicsSetting> Setting = new Subject<GraphicsSetting>();
