@@ -1,3 +1,4 @@
+using System;
 using DorveTo.Core.Common.Domain.Export;
 
 /// <summary>
@@ -24,6 +25,17 @@ internal sealed class ExportFormatSink : IExportFormatSelector
     private StockpileExportFormat stockpileFormat;
     private CutFillMapExportFormat cutFillMapFormat;
     private ProfileExportFormat profileFormat;
+
+    /// <summary>Each stored format follows its setting key on the bus, starting from its default.</summary>
+    public ExportFormatSink(EventBus eventBus)
+    {
+        this.eventBus = eventBus;
+        eventBus.Cache(DrawingSettingKey.SurveyExportFormat, DefaultSurveyFormat).Subscribe(OnSurveyFormatChanged);
+        eventBus.Cache(DrawingSettingKey.TerrainImageExportFormat, DefaultTerrainImageFormat).Subscribe(OnTerrainImageFormatChanged);
+        eventBus.Cache(DrawingSettingKey.StockpileExportFormat, DefaultStockpileFormat).Subscribe(OnStockpileFormatChanged);
+        eventBus.Cache(DrawingSettingKey.CutFillMapExportFormat, DefaultCutFillMapFormat).Subscribe(OnCutFillMapFormatChanged);
+        eventBus.Cache(DrawingSettingKey.ProfileExportFormat, DefaultProfileFormat).Subscribe(OnProfileFormatChanged);
+    }
 
     public SurveyExportFormat GetSurveyFormat()
     {
