@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reactive.Linq;
+using System.Reactive.Subjects;
 using System.Threading.Tasks;
 using DorveTo.Core.Common.Domain.Export;
 using DorveTo.Core.WPF.ViewModel.ViewModel;
@@ -48,12 +48,23 @@ namespace DorveTo.Tests.Views
             Assert.Empty(_exports.Sent);
         }
 
+        [Fact]
+        public void TheProfilesExportIsOfferedWhileTheProfileExporterAllowsIt()
+        {
+            _exports.Exportable.OnNext(true);
+            Assert.True(_tab.AllowsExportProfiles);
+            _exports.Exportable.OnNext(false);
+            Assert.False(_tab.AllowsExportProfiles);
+        }
+
         private sealed class Exports : IExportService, IExportService2, IExportService3, IExportService4, IExportService5, IAsyncSession
         {
             public readonly List<string> Sent = new List<string>();
             public readonly ExportFormatSettings Settings = new ExportFormatSettings();
 
-            public IObservable<bool> ObserveExportable() => Observable.Return(true);
+            public readonly Subject<bool> Exportable = new Subject<bool>();
+
+            public IObservable<bool> ObserveExportable() => Exportable;
             public Task ExportProfileAsync(ProfileExportFormat format) => Send("profiles " + format);
             public Task ExportImage(TerrainImageExportFormat format) => Send("image " + format);
             public Task ExportElevation(TerrainElevationExportFormat format) => Send("elevation " + format);

@@ -61,6 +61,7 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
       this._terrainImageExportFormats = EnumL10NDescriptionFacade.GetAllValuesAndL10NDescriptions<TerrainImageExportFormat>(culture);
       this._stockpilesExportFormats = EnumL10NDescriptionFacade.GetAllValuesAndL10NDescriptions<StockpileExportFormat>(culture);
       this._profilesExportFormats = EnumL10NDescriptionFacade.GetAllValuesAndL10NDescriptions<ProfileExportFormat>(culture);
+      exportProfilesFeatureService.ObserveExportable().Subscribe(this.OnProfilesExportAllowedChanged);
       this.InitializeViewModelAsync();
     }
 
