@@ -1,5 +1,4 @@
 using System.Reflection;
-using PostSharp.Aspects;
 
 /// <summary>
 /// The aspect instance and intercepted method that the woven ExecuteWithResultAsync of
@@ -9,9 +8,5 @@ internal static class AspectHolder
 {
     internal static readonly MethodBase CurrentMethod = typeof(ITaskRunner).GetMethod(nameof(ITaskRunner.ExecuteWithResultAsync));
 
-    internal static readonly ResultAspect PropertyAspect = new ResultAspect();
-
-    internal sealed class ResultAspect : MethodInterceptionAspect
-    {
-    }
+    internal static readonly ProceedingAspect PropertyAspect = new ProceedingAspect();
 }

@@ -1,5 +1,4 @@
 using System.Reflection;
-using PostSharp.Aspects;
 
 /// <summary>
 /// The intercepted command methods and the aspect instances that ProjectInputController's woven
@@ -29,28 +28,24 @@ internal static class AspectHolderF
     internal static readonly MethodBase MethodAW = typeof(ITaskCommandSet).GetMethod(nameof(ITaskCommandSet.ArchiveProject));
     internal static readonly MethodBase MethodAX = typeof(ITaskCommandSet).GetMethod(nameof(ITaskCommandSet.DiscardChanges));
 
-    internal static readonly CommandAspect LocationV = new CommandAspect();
-    internal static readonly CommandAspect LocationW = new CommandAspect();
-    internal static readonly CommandAspect LocationX = new CommandAspect();
-    internal static readonly CommandAspect LocationY = new CommandAspect();
-    internal static readonly CommandAspect LocationZ = new CommandAspect();
-    internal static readonly CommandAspect LocationAA = new CommandAspect();
-    internal static readonly CommandAspect LocationAB = new CommandAspect();
-    internal static readonly CommandAspect LocationAC = new CommandAspect();
-    internal static readonly CommandAspect LocationAD = new CommandAspect();
-    internal static readonly CommandAspect LocationAE = new CommandAspect();
-    internal static readonly CommandAspect LocationAF = new CommandAspect();
-    internal static readonly CommandAspect LocationAG = new CommandAspect();
-    internal static readonly CommandAspect LocationAH = new CommandAspect();
-    internal static readonly CommandAspect LocationAI = new CommandAspect();
-    internal static readonly CommandAspect LocationAJ = new CommandAspect();
-    internal static readonly CommandAspect LocationAK = new CommandAspect();
-    internal static readonly CommandAspect LocationAL = new CommandAspect();
-    internal static readonly CommandAspect LocationAM = new CommandAspect();
-    internal static readonly CommandAspect LocationAN = new CommandAspect();
-    internal static readonly CommandAspect LocationAO = new CommandAspect();
-
-    internal sealed class CommandAspect : MethodInterceptionAspect
-    {
-    }
+    internal static readonly ProceedingAspect LocationV = new ProceedingAspect();
+    internal static readonly ProceedingAspect LocationW = new ProceedingAspect();
+    internal static readonly ProceedingAspect LocationX = new ProceedingAspect();
+    internal static readonly ProceedingAspect LocationY = new ProceedingAspect();
+    internal static readonly ProceedingAspect LocationZ = new ProceedingAspect();
+    internal static readonly ProceedingAspect LocationAA = new ProceedingAspect();
+    internal static readonly ProceedingAspect LocationAB = new ProceedingAspect();
+    internal static readonly ProceedingAspect LocationAC = new ProceedingAspect();
+    internal static readonly ProceedingAspect LocationAD = new ProceedingAspect();
+    internal static readonly ProceedingAspect LocationAE = new ProceedingAspect();
+    internal static readonly ProceedingAspect LocationAF = new ProceedingAspect();
+    internal static readonly ProceedingAspect LocationAG = new ProceedingAspect();
+    internal static readonly ProceedingAspect LocationAH = new ProceedingAspect();
+    internal static readonly ProceedingAspect LocationAI = new ProceedingAspect();
+    internal static readonly ProceedingAspect LocationAJ = new ProceedingAspect();
+    internal static readonly ProceedingAspect LocationAK = new ProceedingAspect();
+    internal static readonly ProceedingAspect LocationAL = new ProceedingAspect();
+    internal static readonly ProceedingAspect LocationAM = new ProceedingAspect();
+    internal static readonly ProceedingAspect LocationAN = new ProceedingAspect();
+    internal static readonly ProceedingAspect LocationAO = new ProceedingAspect();
 }

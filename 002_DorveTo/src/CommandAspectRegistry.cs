@@ -1,5 +1,4 @@
 using System.Reflection;
-using PostSharp.Aspects;
 
 /// <summary>
 /// The aspect instances and intercepted methods that the woven commands of
@@ -7,15 +6,11 @@ using PostSharp.Aspects;
 /// </summary>
 internal static class CommandAspectRegistry
 {
-    internal static readonly CommandAspect CommandAspect01 = new CommandAspect();
-    internal static readonly CommandAspect CommandAspect02 = new CommandAspect();
-    internal static readonly CommandAspect CommandAspect03 = new CommandAspect();
+    internal static readonly ProceedingAspect CommandAspect01 = new ProceedingAspect();
+    internal static readonly ProceedingAspect CommandAspect02 = new ProceedingAspect();
+    internal static readonly ProceedingAspect CommandAspect03 = new ProceedingAspect();
 
     internal static readonly MethodBase CommandMethodHandle01 = typeof(IDropboxService2).GetMethod(nameof(IDropboxService2.ConnectStorageToDorveTo));
     internal static readonly MethodBase CommandMethodHandle02 = typeof(IDropboxService2).GetMethod(nameof(IDropboxService2.ConnectAsync));
     internal static readonly MethodBase CommandMethodHandle03 = typeof(IDropboxService2).GetMethod(nameof(IDropboxService2.ReportErrorAsync));
-
-    internal sealed class CommandAspect : MethodInterceptionAspect
-    {
-    }
 }

@@ -1,5 +1,4 @@
 using System.Reflection;
-using PostSharp.Aspects;
 
 /// <summary>
 /// The intercepted methods and the aspect instances that InterceptedService2's woven IAsyncCounter
@@ -12,11 +11,7 @@ internal static class ComponentAspectHolder
     internal static readonly MethodBase MethodB = typeof(IAsyncCounter).GetMethod(nameof(IAsyncCounter.DecrementAsync));
     internal static readonly MethodBase MethodC = typeof(IAsyncCounter).GetMethod(nameof(IAsyncCounter.SetAsync));
 
-    internal static readonly CounterAspect LocationA = new CounterAspect();
-    internal static readonly CounterAspect LocationB = new CounterAspect();
-    internal static readonly CounterAspect LocationC = new CounterAspect();
-
-    internal sealed class CounterAspect : MethodInterceptionAspect
-    {
-    }
+    internal static readonly ProceedingAspect LocationA = new ProceedingAspect();
+    internal static readonly ProceedingAspect LocationB = new ProceedingAspect();
+    internal static readonly ProceedingAspect LocationC = new ProceedingAspect();
 }
