@@ -15,7 +15,7 @@ namespace DorveTo.Tests.Geometry
     /// <summary>
     /// Job 45 (terrain elevation export) through TerrainExportService on the program's raster
     /// factory (RasterCache, GDAL stand-in over LibTiff). The step after writing, RasterValidator's
-    /// check of the file, runs gdalinfo, which this machine lacks; it alone is left to a stub.
+    /// check of the file, starts gdalinfo (the stubs/gdalinfo stand-in) beside the program.
     /// </summary>
     public class TerrainExportTests : IDisposable
     {
@@ -48,18 +48,19 @@ namespace DorveTo.Tests.Geometry
                 ("GetGroups", _ => new List<IScalableItem>()),
                 ("GetLayers", _ => new List<IAttachable2> { model }));
             string path = Path.Combine(folder, "slope.tif");
-            var validated = new List<string>();
-            var reporter = Stub<IProgressReporter>.Create(("OnStartAsync", _ => (Func<double, Task>)(p => Task.CompletedTask)));
+            var reported = new List<double>();
+            var reporter = Stub<IProgressReporter>.Create(("OnStartAsync", _ => (Func<double, Task>)(p => { reported.Add(p); return Task.CompletedTask; })));
+            var rasters = new RasterCache(new CoordinateSystemCatalog2(null));
             IExportService2 service = new TerrainExportService(
                 Stub<IUnitSettings2>.Create(("GetUnitSetOrDefault", _ => MeasurementSystemFacade.GetDefaultUnitSet(MeasurementSystem.Metric))),
                 Stub<IExportFormatSelector>.Create(),
                 Stub<IInputModeGuard>.Create(("CanEnterMode", _ => Task.FromResult(true))),
                 Stub<IDrawingStateSource>.Create(),
-                Stub<IValidationRules>.Create(("ValidateValue", args => { validated.Add((string)args[0]); return null; })),
+                new RasterValidator(Stub<ITextSetting>.Create(), rasters),
                 Stub<ITextService>.Create(("Apply", _ => Task.FromResult(path))),
                 states,
                 Stub<IJobSource>.Create(),
-                new RasterCache(new CoordinateSystemCatalog2(null)),
+                rasters,
                 Stub<IBrowserInfo>.Create(),
                 data,
                 Stub<ICollectionQuery>.Create(),
@@ -71,7 +72,9 @@ namespace DorveTo.Tests.Geometry
 
             await service.ExportElevation(TerrainElevationExportFormat.Tif);
 
-            Assert.Equal(new[] { path }, validated);
+            // The tiles fill the bar to 0.9; the check's last tenth follows gdalinfo's progress marks,
+            // the last one read being "90..." (97.5%).
+            Assert.Equal(0.9975, reported.Max(), 9);
             using (Dataset dataset = Gdal.Open(path, Access.GA_ReadOnly))
             {
                 // 6 x 6 cells of 1 m, north up from (2, 8).

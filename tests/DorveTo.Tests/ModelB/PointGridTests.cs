@@ -11,6 +11,7 @@ namespace DorveTo.Tests.ModelB
     /// Point grids (PointGridRunner): a grid is made inside the selected boundaries; with none
     /// selected the user is told so and no progress dialog opens.
     /// </summary>
+    [Collection("SchedulerBridge")]
     public class PointGridTests
     {
         [Fact]

@@ -42,7 +42,7 @@ namespace DorveTo.Tests.Wiring
         }
 
         /// <summary>A LAS 1.2 file of point format 2 (with colour): scale 0.5/0.5/0.01, offset 10/20/0.</summary>
-        private static byte[] Las((string software, (int x, int y, int z, byte cls, ushort red)[] points) file)
+        internal static byte[] Las((string software, (int x, int y, int z, byte cls, ushort red)[] points) file)
         {
             var stream = new MemoryStream();
             var w = new BinaryWriter(stream);
