@@ -97,7 +97,13 @@ namespace DorveTo.Startup
             }
 
             mainView.DataContext = registry.Resolve<VsMainViewModel>();
-            mainView.SetViewPort3D(registry.Resolve<Viewport3D>());
+            var viewport = registry.Resolve<Viewport3D>();
+            // The input settings box sits over the viewport, on the input settings view model.
+            viewport.SetInputSettingsView(new DorveTo.Vs.WPF.View.InputSettingsBox.InputSettingsBox
+            {
+                DataContext = registry.Resolve<DorveTo.Vs.WPF.ViewModel.InputMode.InputSettingsViewModel>(),
+            });
+            mainView.SetViewPort3D(viewport);
             mainView.Show();
 
             // The ribbon of the licence's tier, shown again whenever the tier changes.
