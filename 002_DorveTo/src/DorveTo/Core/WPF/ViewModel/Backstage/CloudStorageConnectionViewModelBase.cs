@@ -39,8 +39,7 @@ namespace DorveTo.Core.WPF.ViewModel.Backstage
         public ObservableCollection<TabMenuListItem> TabMenuItems { get; }
 
         /// <summary>
-        /// The tab menu is composed again at each change of the Dropbox connections; the connect
-        /// entry follows whether Dropbox can be signed in to.
+        /// Creates the menu items; the page composes its tab menu with FollowConnections.
         /// </summary>
         protected CloudStorageConnectionViewModelBase(Contract.IViewModelObservables viewModelObservables, IDropboxService2 cloudStorageConnectionFeatureService)
             : base(viewModelObservables)
@@ -49,8 +48,17 @@ namespace DorveTo.Core.WPF.ViewModel.Backstage
             TabMenuItems = new ObservableCollection<TabMenuListItem>();
             CreateCloudMenuItems();
             CreateNonCloudMenuItems();
-            cloudStorageConnectionFeatureService.ObserveConnections().Subscribe(connections =>
-                SetupTabPageAtConnectionChange(connections, cloudStorageConnectionFeatureService.ObserveAuthorized()));
+        }
+
+        /// <summary>
+        /// The tab menu is composed now and again at each change of the Dropbox connections; the
+        /// connect entry follows whether Dropbox can be signed in to. The page calls it last in its
+        /// constructor, as composing selects a tab whose handler uses the page's services.
+        /// </summary>
+        protected void FollowConnections()
+        {
+            _cloudStorageConnectionFeatureService.ObserveConnections().Subscribe(connections =>
+                SetupTabPageAtConnectionChange(connections, _cloudStorageConnectionFeatureService.ObserveAuthorized()));
         }
         public IEnumerable<ConnectedCloudStorageConnectionViewModel> ConnectedConnections { get; private set; }
         public bool IsConnectionsSubViewVisible { get; set; }

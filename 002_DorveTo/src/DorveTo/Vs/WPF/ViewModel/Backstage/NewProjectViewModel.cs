@@ -20,7 +20,6 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage
 
         private readonly IProjectService5 _projectFeatureService;
         private readonly IProjectOperations _vsProjectFeatureService;
-        private readonly ITextService _folderBrowseService;
 
         private TabMenuListItem _thisPcTabMenuItem;
         private TabMenuListItem _browseTabMenuItem;
@@ -53,20 +52,22 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage
         #endregion Private fields
 
         /// <summary>
-        /// Follows the project templates and the active one; the Dropbox tabs follow the cloud
-        /// storage connections (the base class).
+        /// Follows the project templates and the active one; the This PC tab starts at the
+        /// documents folder, as the file dialogs do, and the Dropbox tabs follow the cloud storage
+        /// connections (the base class).
         /// </summary>
         public NewProjectViewModel(DorveTo.Core.WPF.ViewModel.Contract.IViewModelObservables viewModelObservables,
             IDropboxService2 cloudStorageConnectionFeatureService, IProjectService5 projectFeatureService,
-            IProjectOperations vsProjectFeatureService, IProjectService projectTemplateFeatureService, ITextService folderBrowseService)
+            IProjectOperations vsProjectFeatureService, IProjectService projectTemplateFeatureService)
             : base(viewModelObservables, cloudStorageConnectionFeatureService)
         {
             _projectFeatureService = projectFeatureService;
             _vsProjectFeatureService = vsProjectFeatureService;
-            _folderBrowseService = folderBrowseService;
 
             projectTemplateFeatureService.ProjectNamesStream().Subscribe(UpdateSortedProjectTemplates);
             projectTemplateFeatureService.ActiveProjectChanges().Subscribe(SetActiveProjectTemplateId);
+            SetLocalProjectLocation(Environment.GetFolderPath(Environment.SpecialFolder.Personal));
+            FollowConnections();
         }
 
         #region Public properties
@@ -373,16 +374,12 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage
         [IgnoreAutoChangeNotification]
         public ICommand PickBreadcrumbCommand => new RelayCommand2<string>(HandlePickedPath);
 
-        /// <summary>The browse tab's command: the folder chosen in the folder dialog becomes the location.</summary>
+        /// <summary>
+        /// The browse tab's command: the folder chosen in the folder dialog becomes the location,
+        /// under the tab of the storage that holds it.
+        /// </summary>
         [IgnoreAutoChangeNotification]
-        public ICommand BrowseForNewProjectLocationCommand => new RelayCommand(async () =>
-        {
-            var pickedFolder = await _folderBrowseService.GetDefault();
-            if (!string.IsNullOrEmpty(pickedFolder))
-            {
-                HandlePickedPath(pickedFolder);
-            }
-        });
+        public ICommand BrowseForNewProjectLocationCommand => new RelayCommand(AdjustWindowForInvalidProjectLocation);
 
         #endregion Commands
 

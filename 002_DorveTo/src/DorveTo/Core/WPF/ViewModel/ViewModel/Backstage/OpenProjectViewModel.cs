@@ -59,7 +59,8 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
 
         /// <summary>
         /// Follows the recent and the Dropbox projects; there are openable projects while the recent
-        /// list holds one, and the cloud storage is ready at its first list of connections.
+        /// list holds one, and the cloud storage is ready at its first list of connections. This PC
+        /// starts at the documents folder, as the file dialogs do.
         /// </summary>
         public OpenProjectViewModel(Contract.IViewModelObservables viewModelObservables, IDropboxService2 cloudStorageConnectionFeatureService,
             IDropboxBrowser projectBrowseDirectoryFeatureService, IProjectService5 projectFeatureService, IProjectSource recentProjectSource)
@@ -77,6 +78,8 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
             openableProjectsObservable = recentProjectSource.ObserveProjects().Select(projects => projects.Count > 0);
             _cloudStorageConnectionInitializedObservable = cloudStorageConnectionFeatureService.ObserveConnections()
                 .Select(connections => ObservableBoolean.Changed);
+            SetLocalProjectBrowseDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Personal));
+            FollowConnections();
         }
 
         public PathStorageInfo ProjectLocationStorageInfo { get; private set; }
@@ -103,6 +106,10 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
         /// <summary>Lists the folders and projects of the picked breadcrumb path (the drives for none).</summary>
         [IgnoreAutoChangeNotification]
         public ICommand PickBreadcrumbCommand => new RelayCommand2<string>(OnPathPicked);
+
+        /// <summary>Opens the recent project that is picked.</summary>
+        [IgnoreAutoChangeNotification]
+        public ICommand OpenProjectCommand => new RelayCommand2<ProjectInfo>(OpenProject2, CanOpenProject);
 
         public bool IsAllRecentProjectsSubViewVisible { get; private set; }
 
