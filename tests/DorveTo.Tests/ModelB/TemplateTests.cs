@@ -6,13 +6,16 @@ using System.Reactive.Subjects;
 using System.Threading.Tasks;
 using DorveTo.Core.Common.Domain.Material;
 using DorveTo.Core.Common.Toolkit.Color;
+using DorveTo.Tests.Views;
+using DorveTo.Vs.WPF.ViewModel.Backstage;
 using Xunit;
 
 namespace DorveTo.Tests.ModelB
 {
     /// <summary>
-    /// Templates (job 5): saving the project as a template lists it; the catalog renames and deletes
-    /// it; templates and the selected one are kept as settings and come back from them.
+    /// Templates (job 5): saving the project as a template lists it; the settings page's template
+    /// items rename it and, once the user confirms, delete it through the catalog; templates and the
+    /// selected one are kept as settings and come back from them.
     /// </summary>
     public class TemplateTests
     {
@@ -21,9 +24,10 @@ namespace DorveTo.Tests.ModelB
         {
             var settings = new SettingsInMemory();
             IItemRepository store = new TemplateStore(settings);
-            IProjectService catalog = new TemplateCatalog(null, store);
+            IProjectService catalog = new TemplateCatalog(Stub<IFileDialogService>.Create(("ConfirmOverwriteAsync", _ => Task.FromResult(true))), store);
             IReadOnlyList<Tuple<Guid, string>> names = null;
             catalog.ProjectNamesStream().Subscribe(list => names = list);
+            var page = new SettingsViewModel(new AppState(), catalog, Stub<IValidationSession>.Create(), null, null);
 
             var template = store.CreateItem("Site", new[] { "Layer 1" }, Colors.White, "EUR", true, new List<Material> { new Material("Sand", true, 1.6, false, 0, Colors.Yellow) });
 
@@ -31,10 +35,13 @@ namespace DorveTo.Tests.ModelB
             Assert.Equal("Site", names[1].Item2);
             Assert.Equal(new[] { "Layer 1" }, store.GetItem(template.GetId()).Layers);
 
-            catalog.RenameProject(template.GetId(), "Quarry").Wait();
+            var item = page.ProjectTemplates[1];
+            item.StartRenamingCommand.Execute(null);
+            item.SuggestedProjectTemplateName = "Quarry";
+            item.StopRenaming();
             Assert.Equal("Quarry", names[1].Item2);
 
-            catalog.SetProjectFlag(template.GetId(), false).Wait();
+            page.ProjectTemplates[1].EditDeleteCommand.Execute(null);
             Assert.Equal(new[] { Guid.Empty }, names.Select(name => name.Item1));
             Assert.Null(store.GetItem(template.GetId()));
         }

@@ -1,6 +1,7 @@
 using PostSharp.Patterns.Model;
 using System;
 using System.Threading.Tasks;
+using System.Windows.Input;
 
 namespace DorveTo.Core.WPF.ViewModel.ListItem
 {
@@ -52,6 +53,14 @@ namespace DorveTo.Core.WPF.ViewModel.ListItem
         /// </summary>
         public bool ShowCrudControls =>
             IsMouseOver && IsNotRenaming && !OtherItemIsBusyRenaming;
+
+        /// <summary>The item's rename control.</summary>
+        [IgnoreAutoChangeNotification]
+        public ICommand StartRenamingCommand => new RelayCommand(StartRenaming);
+
+        /// <summary>The item's remove control.</summary>
+        [IgnoreAutoChangeNotification]
+        public ICommand EditDeleteCommand => new RelayCommand(EditDelete);
 
         /// <summary>
         /// <para>Resets the fields modified in the edit view.</para>
