@@ -36,7 +36,7 @@ internal interface IProjectService5
     ValidationDetails CreateProjectFromTemplate(string initialFolderFullName);
     ValidationDetails CreateProjectFromTemplate(string initialFolderFullName, Product product);
     /// <summary>
-    /// Clears the recent projects list.
+    /// Has the recent projects lists read again.
     /// </summary>
     Task ResetProjectAsync();
 }

@@ -75,7 +75,8 @@ internal sealed class RecentProjectStore : AccountEvents, IProjectSource
     /// <summary>
     /// The recent local projects of each product are kept as settings; the recent and
     /// shared-with-me Dropbox projects come from the product catalog and are resolved against the
-    /// connected Dropbox accounts. Clearing the recent list empties and stores the local lists.
+    /// connected Dropbox accounts. An invalidation of the recent list hands the stored local lists
+    /// on again.
     /// </summary>
     public RecentProjectStore(IProductCatalog productCatalog, IDropboxService dropboxService, IDropboxConnectionService connectionService, EventBus eventBus)
     {
@@ -104,9 +105,7 @@ internal sealed class RecentProjectStore : AccountEvents, IProjectSource
         {
             foreach (var product in new[] { Product.DorveTo, Product.TerrainCreator })
             {
-                var recentLocalProjects = GetRecentLocalProjects(product);
-                recentLocalProjects.Clear();
-                eventBus.SetCache(GetRecentProjectInfoListKind(product), recentLocalProjects);
+                eventBus.SetCache(GetRecentProjectInfoListKind(product), GetRecentLocalProjects(product));
             }
         });
 

@@ -10,7 +10,7 @@ namespace DorveTo.Tests.ModelB
 {
     /// <summary>
     /// Recent projects (job 2): each open puts the project at the top of the product's list, which
-    /// is kept as a setting; clearing empties it.
+    /// is kept as a setting; a project can be dropped from it.
     /// </summary>
     public class RecentProjectsTests
     {
@@ -36,7 +36,7 @@ namespace DorveTo.Tests.ModelB
         }
 
         [Fact]
-        public void ReopeningMovesTheOneEntryUpAndClearingEmptiesTheList()
+        public void ReopeningMovesTheOneEntryUpAndUnregisteringDropsIt()
         {
             var recent = Create(new SettingsInMemory());
             IReadOnlyList<ProjectInfo> listed = null;
@@ -49,9 +49,6 @@ namespace DorveTo.Tests.ModelB
 
             recent.UnregisterProject(South, Product.DorveTo);
             Assert.Single(listed);
-
-            recent.ClearRecent();
-            Assert.Empty(listed);
         }
 
         private static AccountEvents Create(SettingsInMemory settings)
