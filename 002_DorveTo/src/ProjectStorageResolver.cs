@@ -62,11 +62,8 @@ internal sealed class ProjectStorageResolver : IProjectStorageQuery
     ValidationMessage IProjectStorageQuery.ValidateStorage(string localPath)
     {
         var requiredExt = ProductSettings.ProductKeyword();
-        // Path.GetExtension includes the leading dot, so a match requires ProductKeyword to
-        // include it too. The comparison ignores case. A path without an extension yields an empty
-        // string and fails.
-        var ext = Path.GetExtension(localPath);
-        if (String.Equals(ext, requiredExt, StringComparison.OrdinalIgnoreCase) == false)
+        // The product name ends the path, as opening checks it; the comparison ignores case.
+        if (localPath.EndsWith(requiredExt, StringComparison.OrdinalIgnoreCase) == false)
         {
             // The argument order follows the resource's placeholders: line break first, then the
             // extension.

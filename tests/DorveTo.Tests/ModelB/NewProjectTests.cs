@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Threading.Tasks;
 using DorveTo.Core.Common.Domain.Material;
 using DorveTo.Core.Common.Domain.Project;
@@ -55,6 +56,24 @@ namespace DorveTo.Tests.ModelB
             var saved = Assert.Single(_saved);
             Assert.Equal((file, quarry.GetId()), (saved.Info.LocalFileFullName, saved.Template.GetId()));
             Assert.Equal(quarry.GetId(), _selected.GetId());
+        }
+
+        [Fact]
+        public async Task TheNewProjectFilePassesTheStorageCheckOfTheStoreThatSavesIt()
+        {
+            typeof(AppPaths).GetField("entryAssembly", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, typeof(AppPaths).Assembly);
+            var connections = Stub<IDropboxConnectionService>.Create();
+            var storage = new ProjectStorageResolver(connections);
+            var cache = Stub<Cache2>.Create(("SaveProjectWithValidation", a => { _saved.Add(((ProjectStorageInfo)a[0], null)); return new SaveResponse(); }));
+            var store = new TerrainProjectStore(null, null, null, Stub<IFileDialogService>.Create(), cache, Stub<IProjectStorageState>.Create(), null,
+                Stub<ISettingsStore>.Create(), storage, null, null, null, null);
+            IProjectOperations service = new ProjectSharingService2(Stub<IDropboxService3>.Create(), connections, null, null, Stub<IProjectStorageState>.Create(), null,
+                store, cache, storage, _templates, null, null);
+
+            var (_, response) = await service.OpenStorageProject("Site", _folder, Template("Quarry").GetId());
+
+            Assert.False(response.HasWarnings() || response.HasErrors());
+            Assert.Equal(Path.Combine(_folder, "Site", "Site_VS"), Assert.Single(_saved).Info.LocalFileFullName);
         }
 
         [Fact]
