@@ -55,6 +55,7 @@ public partial class VsMainView : RibbonWindow, IMainView, IMainViewComponentSer
     private readonly Subject<ObservableBoolean> _interactingWithAppEmitter = new();
     private Viewport3D? _viewPort3D;
     private RibbonViewBase? _activeRibbonView;
+    private bool _isExitConfirmed;
     private readonly IObservable<KeyEventArgs> _keyDownEventSource;
     private readonly IObservable<KeyEventArgs> _keyUpEventSource;
 
@@ -204,10 +205,17 @@ public partial class VsMainView : RibbonWindow, IMainView, IMainViewComponentSer
 
     /// <summary>
     /// The close is always cancelled first, because the handler returns at the first await and WPF
-    /// reads e.Cancel then.
+    /// reads e.Cancel then. Once the exit is confirmed the application shuts down, which closes the
+    /// window again; that close goes through.
     /// </summary>
     protected override async void OnClosing(CancelEventArgs e)
     {
+        if (_isExitConfirmed)
+        {
+            base.OnClosing(e);
+            return;
+        }
+
         // Firstly, check exit conditions.
         e.Cancel = true;
         // Throws if DataContext is not a VsMainViewModel.
@@ -218,9 +226,8 @@ public partial class VsMainView : RibbonWindow, IMainView, IMainViewComponentSer
             return;
         }
 
-        // By the time this runs the close has already been cancelled, so this call does not close
-        // the window.
-        base.OnClosing(e);
+        _isExitConfirmed = true;
+        await ((VsMainViewModel)DataContext).BackstageViewModel.ShutdownApplication();
     }
 
     protected override void OnSourceInitialized(EventArgs e)

@@ -25,6 +25,7 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage
     internal class VsBackstageViewModel : ViewModelBase, Core.WPF.ViewModel.Backstage.IBackstageViewModelService
     {
         private readonly IAsyncCheck _applicationService;
+        private readonly IAsyncInitializer2 _shutdownService;
         private readonly IStartStop _layoutService;
 
         private readonly IProjectService5 _projectFeatureService;
@@ -177,6 +178,7 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage
         public VsBackstageViewModel(
             IViewModelObservables viewModelObservables,
             IAsyncCheck applicationService,
+            IAsyncInitializer2 shutdownService,
             IStartStop layoutService,
             IProjectService5 projectFeatureService,
             IViewModelFactory viewModelFactory,
@@ -186,6 +188,7 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage
             : base(viewModelObservables, true)
         {
             _applicationService = applicationService;
+            _shutdownService = shutdownService;
             _layoutService = layoutService;
 
             _projectFeatureService = projectFeatureService;
@@ -394,9 +397,26 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage
             ShowActivatePane();
         }
 
+        /// <summary>
+        /// The open project's close checks (its unsaved changes among them) run first, as closing
+        /// it does; one that cancels keeps the application open.
+        /// </summary>
         public async Task<bool> ExitApplication()
         {
+            if ((await _projectFeatureService.LoadSettingsAsync()).GetFlag())
+            {
+                return false;
+            }
+
             return await _applicationService.CheckAsync();
+        }
+
+        /// <summary>
+        /// Unloads the 3D view, then shuts the application down.
+        /// </summary>
+        public Task ShutdownApplication()
+        {
+            return _shutdownService.InitializeAsync();
         }
 
         private void CloseBackstage()
