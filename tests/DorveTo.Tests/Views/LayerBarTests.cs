@@ -3,14 +3,19 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Subjects;
 using System.Threading.Tasks;
+using DorveTo.Core.Resources.L10N.Common;
+using DorveTo.Core.WPF.ViewModel.Contract;
+using DorveTo.Tests.ModelB;
 using DorveTo.Vs.WPF.ViewModel.Layer;
+using DorveTo.Vs.WPF.ViewModel.ProjectContent;
 using Xunit;
 
 namespace DorveTo.Tests.Views
 {
     /// <summary>
     /// Job 9 (layers add/rename/delete/move-to): the layer bar sends the user's choices to the layer
-    /// service and follows the layers and the active layer that the service reports.
+    /// service and follows the layers and the active layer that the service reports; a new layer
+    /// that the project content commits is put into rename.
     /// </summary>
     public class LayerBarTests
     {
@@ -59,6 +64,22 @@ namespace DorveTo.Tests.Views
             _ready.OnNext(true);
             _layers.Items.OnNext(new KeyValuePair<int, string>[0]);
             Assert.False(_bar.AllowsMoveToLayer);
+        }
+
+        [Fact]
+        public void TheNewLayerThatTheProjectContentCommitsIsPutIntoRename()
+        {
+            var names = Stub<IListSelection>.Create(("IndexOfName", a => (string)a[0] == StringResources.NewLayer ? 7 : -1));
+            var content = new ProjectContentPresenter(Stub<ICurrentValueSource>.Create(), names, null, Stub<IObservableList>.Create(),
+                Stub<IProjectStorageState>.Create(), null, null, null, Stub<IItemCollection3>.Create(), Stub<EventSourceHub>.Create(), null,
+                Stub<IEventStreamProvider>.Create());
+            var list = new ProjectContentViewModel(new AppState(), content, content, null, null, null);
+            var renamed = new List<int>();
+            ((IProjectContentViewModelService)list).LayerRenameRequestObservable.Subscribe(renamed.Add);
+
+            list.CommitProjectContentCommand.Execute(null);
+
+            Assert.Equal(new[] { 7 }, renamed);
         }
 
         private static KeyValuePair<int, string> Pair(int id, string name) => new KeyValuePair<int, string>(id, name);

@@ -45,7 +45,7 @@ namespace DorveTo.Vs.WPF.ViewModel.ProjectContent
 
         /// <summary>
         /// Follows the operations of the project content service and resets the list when the service
-        /// reports a new state. No part of the program asks for a layer to be renamed from here.
+        /// reports a new state; the layer that the service reports after a commit is put into rename.
         /// </summary>
         public ProjectContentViewModel(IViewModelObservables viewModelObservables, IBatchOperations projectContentFeatureService,
             IProjectContentChanges projectContentChanges, IAsyncControl cutCopyPasteFeatureService, IOptionCatalog layerFeatureService,
@@ -60,7 +60,7 @@ namespace DorveTo.Vs.WPF.ViewModel.ProjectContent
             _layerViewModelLookup = new Dictionary<int, ProjectLayerViewModel>();
             _itemViewModelLookup = new Dictionary<int, ProjectItemViewModel>();
             _layers = new ObservableCollection<ProjectLayerViewModel>();
-            _layerRenameRequestObservable = Observable.Never<int>();
+            _layerRenameRequestObservable = projectContentChanges.OperationCountChanges();
 
             projectContentChanges.OperationsChanges().Subscribe(HandleProjectContentChanged);
             projectContentChanges.StatusChanges().Subscribe(HandleAppBusyChanged);
