@@ -442,7 +442,7 @@ internal sealed class ImportPreprocessor2 : IGroupProcessor
             settings.GetMagneticEnabled(),
             settings.GetTiltCorrected(),
             settings.GetShowGrid(),
-            settings.GetTiltCorrected(),
+            settings.GetShowLabels(),
             settings.GetHorizontalSystem(),
             settings.SortedAvailableCoordinateSystems.ToList(),
             classes,
