@@ -105,14 +105,15 @@ internal sealed class ProjectSharingService : IAccessPermissionValidator
   }
 
   /// <summary>
-  /// Adds one entry for every AccessPermission value, None included, in declaration order. The
-  /// single visitor is reused, so its Result has to be read straight after each Visit.
+  /// Adds one entry for every AccessPermission value but None, which grants nothing, in
+  /// declaration order. The single visitor is reused, so its Result has to be read straight after
+  /// each Visit.
   /// </summary>
   private static IReadOnlyCollection<EnumValueDescription<AccessPermission>> GetAccessPermissionsInternal()
   {
     List<EnumValueDescription<AccessPermission>> permissionsInternal = new List<EnumValueDescription<AccessPermission>>();
     GetDescriptionAccessPermissionVisitor permissionVisitor = new GetDescriptionAccessPermissionVisitor();
-    foreach (AccessPermission accessPermission in Enum.GetValues(typeof (AccessPermission)).Cast<AccessPermission>())
+    foreach (AccessPermission accessPermission in Enum.GetValues(typeof (AccessPermission)).Cast<AccessPermission>().Where(permission => permission != AccessPermission.None))
     {
       permissionVisitor.Visit(accessPermission);
       permissionsInternal.Add(new EnumValueDescription<AccessPermission>(accessPermission, permissionVisitor.Result));

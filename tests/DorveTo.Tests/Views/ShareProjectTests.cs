@@ -12,7 +12,8 @@ namespace DorveTo.Tests.Views
 {
     /// <summary>
     /// Sharing a project (job 49): the share dialog's view model offers the permissions that the
-    /// project's sharing state allows, lists the members, and changes a member's permission.
+    /// project's sharing state allows, from those that the sharing service describes, lists the
+    /// members, and changes a member's permission.
     /// </summary>
     public class ShareProjectTests
     {
@@ -40,6 +41,18 @@ namespace DorveTo.Tests.Views
             Assert.Equal(new[] { AccessPermission.View, AccessPermission.Edit }, row.AvailablePermissions.Select(p => p.Value));
             Assert.True(row.IsPermissionsComboBoxVisible);
             Assert.False(row.IsSingleUser);
+        }
+
+        [Fact]
+        public void TheSharingServiceOffersThePermissionsThatAProjectGrants()
+        {
+            _sharing.Project.SetIsHidden(true);
+            _sharing.Project.SetIsLocked(true);
+
+            var viewModel = new ShareProjectViewModel(_sharing, new ProjectSharingService(null, null, null, null, null));
+
+            Assert.True(viewModel.CanShare);
+            Assert.Equal(new[] { StringResources.CanEdit, StringResources.CanView }, viewModel.AvailableProjectSharePermissions.Select(p => p.Description));
         }
 
         [Fact]
