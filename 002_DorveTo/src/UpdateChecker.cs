@@ -28,8 +28,7 @@ internal sealed class UpdateChecker : IRetryRunner, IRetryPolicy
 
     async Task IRetryRunner.RunWithRetry(Func<Func<bool>, Task<bool>> runUpdate)
     {
-        // IsUpdateAvailable is set only in ConfirmAsync. Until that has run it stays false, and
-        // this returns without asking.
+        this.IsUpdateAvailable = await this.updateCheck;
         if (!this.IsUpdateAvailable)
             return;
 
