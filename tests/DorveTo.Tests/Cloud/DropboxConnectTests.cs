@@ -2,7 +2,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using DorveTo.Core.Common.Domain.Storage;
+using DorveTo.Core.WPF.ViewModel.ViewModel.Dropbox;
 using DorveTo.Tests.ModelB;
+using DorveTo.Tests.Views;
 using Xunit;
 
 namespace DorveTo.Tests.Cloud
@@ -11,7 +13,8 @@ namespace DorveTo.Tests.Cloud
     /// Connect and disconnect Dropbox (job 47): DropboxConnectionService signs in through the
     /// Dropbox service (the sign-in is a stand-in here) and keeps the account's token in the
     /// connection store, which then holds the account; disconnecting drops the token and the
-    /// account's project list is read again.
+    /// account's project list is read again. The ribbon's "connect your Dropbox" button shows while no
+    /// account is connected.
     /// </summary>
     public class DropboxConnectTests
     {
@@ -39,6 +42,24 @@ namespace DorveTo.Tests.Cloud
             await connections.ConnectAsync(account);
             Assert.Null(store.GetSecondaryConnection());
             Assert.Equal(new[] { "signed in", "projects" }, signals);
+        }
+
+        [Fact]
+        public void TheConnectButtonShowsWhileNoAccountIsConnected()
+        {
+            var dropbox = Stub<IDropboxService>.Create(("GetConnectedPairAsync", a => Task.FromResult(new ConnectedDropboxConnectionsPair
+            {
+                TeamAccount = ((IEnumerable<string>)a[0]).Select(token => new DropboxConnection(token, "a@b.c", DropboxAccountType.Team, "Co", "/d", "", null, false)).FirstOrDefault(),
+            })));
+            var store = new DropboxConnectionStore(dropbox);
+            var button = new ConnectYourDropboxButtonViewModel(new AppState(), null, new DropboxConnectionService(
+                Stub<IAsyncSignal>.Create(), dropbox, store, store, Stub<AccountEvents>.Create(), Stub<IObservableNotifier>.Create()));
+
+            Assert.True(button.IsConnectYourDropboxButtonVisible);
+            store.AddToken("token-1");
+            Assert.False(button.IsConnectYourDropboxButtonVisible);
+            store.RemoveToken("token-1");
+            Assert.True(button.IsConnectYourDropboxButtonVisible);
         }
     }
 }

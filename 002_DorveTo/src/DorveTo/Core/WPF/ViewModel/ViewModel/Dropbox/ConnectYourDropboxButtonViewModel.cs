@@ -1,4 +1,5 @@
 namespace DorveTo.Core.WPF.ViewModel.ViewModel.Dropbox {
+	using System;
 	using System.Windows.Input;
 
 	using PostSharp.Patterns.Model;
@@ -12,9 +13,13 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Dropbox {
 		private bool _isConnectYourDropboxButtonVisible;
 		private readonly VsBackstageViewModel _backstageViewModel;
 
-		public ConnectYourDropboxButtonViewModel(IViewModelObservables viewModelObservables, VsBackstageViewModel backstageViewModel)
+		/// <summary>The button is shown while no Dropbox account is connected.</summary>
+		public ConnectYourDropboxButtonViewModel(IViewModelObservables viewModelObservables, VsBackstageViewModel backstageViewModel,
+			IDropboxService2 cloudStorageConnectionFeatureService)
 			: base(viewModelObservables, true) {
 			_backstageViewModel = backstageViewModel;
+			cloudStorageConnectionFeatureService.ObserveConnections().Subscribe(connections =>
+				SetConnectYourDropboxButtonVisibilityTo(connections.GetConnectionsPair()?.HasConnectedDropboxConnection != true));
 		}
 
 		public bool IsConnectYourDropboxButtonVisible {
