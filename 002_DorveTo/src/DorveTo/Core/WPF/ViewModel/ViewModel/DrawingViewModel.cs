@@ -204,7 +204,7 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
 		{
 			if (_mustPropagateIsElevationLensActiveToService)
 			{
-				await _userTerrainLensService.SetShowSlope(isActive);
+				await _userTerrainLensService.SetShowShading(isActive);
 			}
 		}
 
