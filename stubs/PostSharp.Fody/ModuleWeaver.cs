@@ -7,14 +7,15 @@
 // aspect on neither it nor a base, are marked [DoNotNotify], as the aspect leaves them alone. The
 // aspect never skips a setter: a setter that does more than store the value is marked
 // [DoNotCheckEquality], so that it runs on every set, as it did, and raises each time; a property
-// marked [IgnoreAutoChangeNotification] is marked [DoNotNotify].
+// marked [IgnoreAutoChangeNotification] is marked [DoNotNotify]. What the aspect raises from other
+// methods is woven after PropertyChanged.Fody, by PostSharpFieldWrites (FieldWrites.cs).
 using System.Collections.Generic;
 using System.Linq;
 using Fody;
 using Mono.Cecil;
 using Mono.Cecil.Cil;
 
-public class ModuleWeaver : BaseModuleWeaver
+public class PostSharp : BaseModuleWeaver
 {
     public override IEnumerable<string> GetAssembliesForScanning()
     {
@@ -27,10 +28,7 @@ public class ModuleWeaver : BaseModuleWeaver
         var doNotNotify = Attribute("PropertyChanged.DoNotNotifyAttribute");
         var doNotCheckEquality = Attribute("PropertyChanged.DoNotCheckEqualityAttribute");
         foreach (var type in ModuleDefinition.GetTypes().Where(t => t.IsClass && !(t.IsAbstract && t.IsSealed)).ToList()) {
-            var chain = new List<TypeDefinition>();
-            for (var t = type; t != null; t = t.BaseType?.Resolve()) {
-                chain.Add(t);
-            }
+            var chain = Chain(type).ToList();
             var notifies = chain.Any(t => t.Interfaces.Any(i => i.InterfaceType.FullName == "System.ComponentModel.INotifyPropertyChanged"));
             if (!notifies && HasAspect(type) && !chain.Skip(1).Any(HasAspect)) {
                 type.CustomAttributes.Add(new CustomAttribute(addInterface));
@@ -58,7 +56,14 @@ public class ModuleWeaver : BaseModuleWeaver
             && setter.Instructions.All(i => i.OpCode == OpCodes.Nop || i.OpCode == OpCodes.Ldarg_0
                     || i.OpCode == OpCodes.Ldarg_1 || i.OpCode == OpCodes.Stfld || i.OpCode == OpCodes.Ret);
 
-    static bool HasAspect(TypeDefinition type) =>
+    internal static IEnumerable<TypeDefinition> Chain(TypeDefinition type)
+    {
+        for (var t = type; t != null; t = t.BaseType?.Resolve()) {
+            yield return t;
+        }
+    }
+
+    internal static bool HasAspect(TypeDefinition type) =>
             type.CustomAttributes.Any(a => a.AttributeType.FullName == "PostSharp.Patterns.Model.NotifyPropertyChangedAttribute");
 
     public override bool ShouldCleanReference => false;

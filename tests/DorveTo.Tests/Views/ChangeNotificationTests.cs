@@ -1,10 +1,13 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Threading.Tasks;
+using DorveTo.Core.Common.Domain.CoordinateSystem;
 using DorveTo.Core.Common.Domain.Proxy;
 using DorveTo.Core.Engine.Feature.Contract.Feature.Proxy;
 using DorveTo.Core.WPF.ViewModel;
+using DorveTo.Core.WPF.ViewModel.CoordinateSystem;
 using DorveTo.Core.WPF.ViewModel.ViewModel.Backstage;
+using DorveTo.Tests.ModelB;
 using Xunit;
 
 namespace DorveTo.Tests.Views
@@ -12,7 +15,8 @@ namespace DorveTo.Tests.Views
     /// <summary>
     /// The [NotifyPropertyChanged] aspect, woven by stubs/PostSharp.Fody and PropertyChanged.Fody:
     /// setting a plain auto-property raises its change and those of the properties that read it,
-    /// so bound views refresh; a class with the aspect that does not implement
+    /// so bound views refresh; a method that writes a field raises the properties whose getters read
+    /// it (job 54's list of systems); a class with the aspect that does not implement
     /// INotifyPropertyChanged itself gets it (job 55's proxy settings listen to their own changes).
     /// </summary>
     public class ChangeNotificationTests
@@ -31,6 +35,24 @@ namespace DorveTo.Tests.Views
             Assert.True(toast.IsAppBusy);
             Assert.Single(raised.FindAll(name => name == nameof(toast.IsAppBusy)));
             Assert.Contains(nameof(toast.IsEnabled), raised);
+        }
+
+        [Fact]
+        public async Task AMethodWritingAFieldRaisesThePropertiesWhoseGettersReadIt()
+        {
+            var systems = new TaskCompletionSource<IReadOnlyCollection<HorizontalCoordinateSystem>>();
+            var projectCs = new ProjectCoordinateSystemViewModel(new AppState(),
+                Stub<ICoordinateSource>.Create(("GetHorizontalSystemsAsync", _ => systems.Task)));
+            var raised = new List<string>();
+            projectCs.PropertyChanged += (sender, e) => raised.Add(e.PropertyName);
+
+            // Opening the list clears it while the systems load (a loaded list is a WPF collection
+            // view, which .NET 10 lacks): the list, its search text and its visibility read the field.
+            // Run off the test's context, which would wait for the load.
+            await Task.Run(() => projectCs.ChangeProjectCsCommand.Execute(null));
+
+            Assert.Equal(new[] { nameof(projectCs.IsProjectCsPopupOpen), nameof(projectCs.SearchText), nameof(projectCs.AssignableCoordinateSystems),
+                nameof(projectCs.MustShowProjectAssignableCoordinateSystems) }, raised);
         }
 
         [Fact]
