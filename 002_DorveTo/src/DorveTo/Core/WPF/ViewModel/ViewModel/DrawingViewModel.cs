@@ -196,7 +196,7 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
 		{
 			if (_mustPropagateIsTransparentLensActiveToService)
 			{
-				await _userTerrainLensService.SetShowContours(isActive);
+				await _userTerrainLensService.SetShowOverlay(isActive);
 			}
 		}
 
