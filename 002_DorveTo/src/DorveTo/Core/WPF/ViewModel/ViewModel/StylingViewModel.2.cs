@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Windows.Input;
 using DorveTo.Core.Common.Domain.Drawing;
 using DorveTo.Core.Common.Facade;
 using DorveTo.Core.Common.Toolkit.Color;
@@ -105,6 +106,12 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel {
             }
         }
 
+
+        /// <summary>The styling group's show/hide TIN button (its header is ShowTinHeader).</summary>
+        public ICommand ToggleSurfaceTinCommand => new RelayCommand(ToggleSurfaceTin);
+
+        /// <summary>The styling group's show/hide contours button (its header is ShowContoursHeader).</summary>
+        public ICommand ToggleSurfaceContoursCommand => new RelayCommand(ToggleSurfaceContours);
 
         private System.Windows.Media.Color[] GetColorPalette() {
             return PresetDrawColors;
