@@ -8,7 +8,8 @@
 // aspect never skips a setter: a setter that does more than store the value is marked
 // [DoNotCheckEquality], so that it runs on every set, as it did, and raises each time; a property
 // marked [IgnoreAutoChangeNotification] is marked [DoNotNotify]. What the aspect raises from other
-// methods is woven after PropertyChanged.Fody, by PostSharpFieldWrites (FieldWrites.cs).
+// methods is woven after PropertyChanged.Fody, by PostSharpFieldWrites (FieldWrites.cs), and what it
+// raises when a child object changes by PostSharpChildChanges (ChildChanges.cs).
 using System.Collections.Generic;
 using System.Linq;
 using Fody;

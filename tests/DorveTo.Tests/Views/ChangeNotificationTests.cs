@@ -2,12 +2,15 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Threading.Tasks;
 using DorveTo.Core.Common.Domain.CoordinateSystem;
+using DorveTo.Core.Common.Domain.Input;
 using DorveTo.Core.Common.Domain.Proxy;
 using DorveTo.Core.Engine.Feature.Contract.Feature.Proxy;
 using DorveTo.Core.WPF.ViewModel;
+using DorveTo.Core.WPF.ViewModel.Biz;
 using DorveTo.Core.WPF.ViewModel.CoordinateSystem;
 using DorveTo.Core.WPF.ViewModel.ViewModel.Backstage;
 using DorveTo.Tests.ModelB;
+using DorveTo.Vs.WPF.ViewModel.Tools;
 using Xunit;
 
 namespace DorveTo.Tests.Views
@@ -16,7 +19,8 @@ namespace DorveTo.Tests.Views
     /// The [NotifyPropertyChanged] aspect, woven by stubs/PostSharp.Fody and PropertyChanged.Fody:
     /// setting a plain auto-property raises its change and those of the properties that read it,
     /// so bound views refresh; a method that writes a field raises the properties whose getters read
-    /// it (job 54's list of systems); a class with the aspect that does not implement
+    /// it (job 54's list of systems); a property that reads a property of a child object is raised when
+    /// the child raises it (the ribbon's input mode toggles); a class with the aspect that does not implement
     /// INotifyPropertyChanged itself gets it (job 55's proxy settings listen to their own changes).
     /// </summary>
     public class ChangeNotificationTests
@@ -53,6 +57,23 @@ namespace DorveTo.Tests.Views
 
             Assert.Equal(new[] { nameof(projectCs.IsProjectCsPopupOpen), nameof(projectCs.SearchText), nameof(projectCs.AssignableCoordinateSystems),
                 nameof(projectCs.MustShowProjectAssignableCoordinateSystems) }, raised);
+        }
+
+        [Fact]
+        public void AnInputModeSetOnOneTabIsRaisedOnTheOthers()
+        {
+            // The container shares one keeper between the tabs.
+            var keeper = new ViewModelInputModeKeeper(Stub<InputModeFeatureService>.Create(("SetInputModeAsync", _ => Task.FromResult(true))));
+            var terrainTab = new DrawingToolsCreateViewModel(new AppState(), keeper);
+            var toolsTab = new ToolsViewModel(new AppState(), keeper, Stub<IAsyncControl>.Create(), Stub<IPageState>.Create(),
+                Stub<IFlushable3>.Create(), Stub<ISelectionPolicy>.Create());
+            var raised = new List<string>();
+            terrainTab.PropertyChanged += (sender, e) => raised.Add(e.PropertyName);
+
+            toolsTab.ActiveInputMode = InputMode.ItemErase;
+
+            Assert.Equal(InputMode.ItemErase, terrainTab.ActiveInputMode);
+            Assert.Contains(nameof(terrainTab.ActiveInputMode), raised);
         }
 
         [Fact]
