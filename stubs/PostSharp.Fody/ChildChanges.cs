@@ -26,8 +26,7 @@ public class PostSharpChildChanges : BaseModuleWeaver
         var dependents = new Dictionary<FieldDefinition, List<(TypeDefinition Owner, string Name, HashSet<string> Reads)>>();
         foreach (var type in types) {
             var chain = new HashSet<TypeDefinition>(PostSharp.Chain(type));
-            foreach (var property in type.Properties.Where(p => p.GetMethod?.IsStatic == false && !p.HasParameters
-                    && !p.CustomAttributes.Any(a => a.AttributeType.FullName == "PostSharp.Patterns.Model.IgnoreAutoChangeNotificationAttribute"))) {
+            foreach (var property in type.Properties.Where(p => p.GetMethod?.IsStatic == false && !p.HasParameters && !PostSharp.IsIgnored(p))) {
                 foreach (var read in ChildReads(chain, property.GetMethod, new HashSet<MethodDefinition>()).GroupBy(r => r.Field)) {
                     if (!dependents.TryGetValue(read.Key, out var list)) {
                         dependents[read.Key] = list = new List<(TypeDefinition, string, HashSet<string>)>();
@@ -39,8 +38,7 @@ public class PostSharpChildChanges : BaseModuleWeaver
         var methods = ModuleDefinition.GetTypes().SelectMany(t => t.Methods).Where(m => m.HasBody).ToList();
         foreach (var pair in dependents) {
             var field = pair.Key;
-            var invoker = PostSharp.Chain(field.DeclaringType).SelectMany(c => c.Methods.Where(m => (m.Name == "<>OnPropertyChanged" || m.Name == "OnPropertyChanged")
-                    && !m.IsStatic && m.Parameters.Count == 1 && (c == field.DeclaringType || !m.IsPrivate && !c.HasGenericParameters))).FirstOrDefault();
+            var invoker = PostSharp.Invoker(field.DeclaringType);
             var raised = pair.Value.Where(d => d.Owner == field.DeclaringType || !d.Owner.HasGenericParameters).ToList();
             if (invoker == null || raised.Count == 0) {
                 continue;
@@ -116,6 +114,7 @@ public class PostSharpChildChanges : BaseModuleWeaver
         var il = handler.Body.GetILProcessor();
         var isNullOrEmpty = ModuleDefinition.ImportReference(types.String.Resolve().Methods.First(m => m.Name == "IsNullOrEmpty"));
         var equals = ModuleDefinition.ImportReference(types.String.Resolve().Methods.First(m => m.Name == "op_Equality"));
+        var eventArguments = PostSharp.ArgumentsConstructor(ModuleDefinition, invoker);
         il.Emit(OpCodes.Ldarg_2);
         il.Emit(OpCodes.Callvirt, ModuleDefinition.ImportReference(arguments.Resolve().Methods.First(m => m.Name == "get_PropertyName")));
         il.Emit(OpCodes.Stloc, name);
@@ -139,9 +138,8 @@ public class PostSharpChildChanges : BaseModuleWeaver
             il.Emit(OpCodes.Br, next);
             il.Append(raise);
             il.Emit(OpCodes.Ldstr, property);
-            if (invoker.Parameters[0].ParameterType.FullName != "System.String") {
-                il.Emit(OpCodes.Newobj, ModuleDefinition.ImportReference(
-                        invoker.Parameters[0].ParameterType.Resolve().Methods.First(m => m.IsConstructor && m.Parameters.Count == 1)));
+            if (eventArguments != null) {
+                il.Emit(OpCodes.Newobj, eventArguments);
             }
             il.Emit(OpCodes.Callvirt, invoker.DeclaringType == type ? On(invoker, Self(type)) : ModuleDefinition.ImportReference(invoker));
             il.Append(next);

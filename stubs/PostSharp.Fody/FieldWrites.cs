@@ -22,11 +22,9 @@ public class PostSharpFieldWrites : BaseModuleWeaver
     public override void Execute()
     {
         foreach (var type in ModuleDefinition.GetTypes().Where(t => t.IsClass && !t.IsValueType && PostSharp.Chain(t).Any(PostSharp.HasAspect)).ToList()) {
-            var invoker = PostSharp.Chain(type).SelectMany(c => c.Methods.Where(m => (m.Name == "<>OnPropertyChanged" || m.Name == "OnPropertyChanged")
-                    && !m.IsStatic && m.Parameters.Count == 1 && (c == type || !m.IsPrivate && !c.HasGenericParameters))).FirstOrDefault();
+            var invoker = PostSharp.Invoker(type);
             var readers = type.Properties
-                    .Where(p => p.GetMethod?.IsStatic == false && !p.HasParameters
-                            && !p.CustomAttributes.Any(a => a.AttributeType.FullName == "PostSharp.Patterns.Model.IgnoreAutoChangeNotificationAttribute"))
+                    .Where(p => p.GetMethod?.IsStatic == false && !p.HasParameters && !PostSharp.IsIgnored(p))
                     .Select(p => (p.Name, Fields: FieldsRead(type, p.GetMethod, new HashSet<MethodDefinition>()))).Where(r => r.Fields.Count > 0).ToList();
             if (invoker == null || readers.Count == 0) {
                 continue;
@@ -97,15 +95,15 @@ public class PostSharpFieldWrites : BaseModuleWeaver
             Insert(il, write, code);
         }
         // Before the method returns, each property whose field was written is raised on its object.
+        var arguments = PostSharp.ArgumentsConstructor(ModuleDefinition, invoker);
         foreach (var exit in method.Body.Instructions.Where(i => i.OpCode == OpCodes.Ret).ToList()) {
             var code = new List<Instruction> { Instruction.Create(OpCodes.Ret) };
             foreach (var pair in written.Reverse()) {
                 var target = pair.Value;
                 var raise = new List<Instruction> { Instruction.Create(OpCodes.Ldloc, target), Instruction.Create(OpCodes.Brfalse, code[0]),
                         Instruction.Create(OpCodes.Ldloc, target), Instruction.Create(OpCodes.Ldstr, pair.Key) };
-                if (invoker.Parameters[0].ParameterType.FullName != "System.String") {
-                    raise.Add(Instruction.Create(OpCodes.Newobj, ModuleDefinition.ImportReference(
-                            invoker.Parameters[0].ParameterType.Resolve().Methods.First(m => m.IsConstructor && m.Parameters.Count == 1))));
+                if (arguments != null) {
+                    raise.Add(Instruction.Create(OpCodes.Newobj, arguments));
                 }
                 raise.Add(Instruction.Create(OpCodes.Callvirt, invoker.DeclaringType == type && target.VariableType is GenericInstanceType instance
                         ? new MethodReference(invoker.Name, invoker.ReturnType, instance) { HasThis = true, Parameters = { new ParameterDefinition(invoker.Parameters[0].ParameterType) } }

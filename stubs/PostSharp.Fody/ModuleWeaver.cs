@@ -38,7 +38,7 @@ public class PostSharp : BaseModuleWeaver
                 foreach (var property in type.Properties.Where(p => p.SetMethod?.HasBody == true && !StoresOnly(p.SetMethod.Body))) {
                     property.CustomAttributes.Add(new CustomAttribute(doNotCheckEquality));
                 }
-                foreach (var property in type.Properties.Where(p => p.CustomAttributes.Any(a => a.AttributeType.FullName == "PostSharp.Patterns.Model.IgnoreAutoChangeNotificationAttribute"))) {
+                foreach (var property in type.Properties.Where(IsIgnored)) {
                     property.CustomAttributes.Add(new CustomAttribute(doNotNotify));
                 }
             } else if (notifies) {
@@ -66,6 +66,20 @@ public class PostSharp : BaseModuleWeaver
 
     internal static bool HasAspect(TypeDefinition type) =>
             type.CustomAttributes.Any(a => a.AttributeType.FullName == "PostSharp.Patterns.Model.NotifyPropertyChangedAttribute");
+
+    // A property that the aspect leaves alone.
+    internal static bool IsIgnored(PropertyDefinition property) =>
+            property.CustomAttributes.Any(a => a.AttributeType.FullName == "PostSharp.Patterns.Model.IgnoreAutoChangeNotificationAttribute");
+
+    // The method that the woven setters of the type call to raise PropertyChanged (its own, or a base's that it can call).
+    internal static MethodDefinition Invoker(TypeDefinition type) =>
+            Chain(type).SelectMany(c => c.Methods.Where(m => (m.Name == "<>OnPropertyChanged" || m.Name == "OnPropertyChanged")
+                    && !m.IsStatic && m.Parameters.Count == 1 && (c == type || !m.IsPrivate && !c.HasGenericParameters))).FirstOrDefault();
+
+    // The constructor of the invoker's event arguments, where it takes them rather than the property's name.
+    internal static MethodReference ArgumentsConstructor(ModuleDefinition module, MethodDefinition invoker) =>
+            invoker.Parameters[0].ParameterType.FullName == "System.String" ? null : module.ImportReference(
+                    invoker.Parameters[0].ParameterType.Resolve().Methods.First(m => m.IsConstructor && m.Parameters.Count == 1));
 
     public override bool ShouldCleanReference => false;
 }
