@@ -1,5 +1,6 @@
 // Stand-in for the Fluent.Ribbon library, which no registry serves: the editors that DorveTo's
-// views and code name (TextBox, CheckBox, ComboBox, Spinner), as plain WPF controls with a header.
+// views and code name (TextBox, CheckBox, ComboBox, Spinner), as plain WPF controls with a header
+// (TextBox, ComboBox and Spinner show it left of the editor: Themes/Generic.xaml).
 using System;
 using System.Globalization;
 using System.Windows;
@@ -11,6 +12,11 @@ namespace Fluent
     {
         public static readonly DependencyProperty HeaderProperty =
             DependencyProperty.Register(nameof(Header), typeof(object), typeof(TextBox));
+
+        static TextBox()
+        {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(TextBox), new FrameworkPropertyMetadata(typeof(TextBox)));
+        }
 
         public object Header
         {
@@ -38,6 +44,11 @@ namespace Fluent
         public static readonly DependencyProperty HeaderProperty =
             DependencyProperty.Register(nameof(Header), typeof(object), typeof(ComboBox));
 
+        static ComboBox()
+        {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(ComboBox), new FrameworkPropertyMetadata(typeof(ComboBox)));
+        }
+
         public object Header
         {
             get => GetValue(HeaderProperty);
@@ -47,7 +58,8 @@ namespace Fluent
 
     /// <summary>
     /// A number box: Value is shown with Format and read back from the text when the box loses
-    /// focus or Enter is pressed, held between Minimum and Maximum.
+    /// focus or Enter is pressed, held between Minimum and Maximum. InputWidth is the box's width,
+    /// the header beside it left out.
     /// </summary>
     public class Spinner : System.Windows.Controls.TextBox
     {
@@ -73,7 +85,12 @@ namespace Fluent
 
         public static readonly DependencyProperty InputWidthProperty =
             DependencyProperty.Register(nameof(InputWidth), typeof(double), typeof(Spinner),
-                new PropertyMetadata(double.NaN, (d, e) => ((Spinner)d).Width = (double)e.NewValue));
+                new PropertyMetadata(double.NaN));
+
+        static Spinner()
+        {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(Spinner), new FrameworkPropertyMetadata(typeof(Spinner)));
+        }
 
         public Spinner()
         {
