@@ -29,7 +29,13 @@ namespace Fluent
     public class CheckBox : System.Windows.Controls.CheckBox
     {
         public static readonly DependencyProperty HeaderProperty =
-            DependencyProperty.Register(nameof(Header), typeof(object), typeof(CheckBox));
+            DependencyProperty.Register(nameof(Header), typeof(object), typeof(CheckBox),
+                new PropertyMetadata(null, (d, e) =>
+                {
+                    // A ribbon check box shows its Header as its label.
+                    var checkBox = (CheckBox)d;
+                    if (checkBox.Content == null || Equals(checkBox.Content, e.OldValue)) checkBox.Content = e.NewValue;
+                }));
 
         public object Header
         {
