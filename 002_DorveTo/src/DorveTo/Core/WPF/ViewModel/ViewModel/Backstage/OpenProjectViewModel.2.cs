@@ -190,12 +190,15 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
         private void SetRecentLocalProjectInfos(IReadOnlyList<ProjectInfo> recentLocalProjectInfos)
         {
             RecentLocalProjectInfos = recentLocalProjectInfos;
+            AllRecentProjects = CreateRecentProjectListViewModel();
         }
 
         private void SetDropboxProjectInfos(OpenableDropboxProjectsDto dropboxProjectDto)
         {
             RecentDropboxProjectInfos = dropboxProjectDto.RecentDropboxProjects;
             SharedWithMeProjectInfos = dropboxProjectDto.SharedWithMeProjects;
+            AllRecentProjects = CreateRecentProjectListViewModel();
+            SharedWithMeProjects = CreateSharedWithMeProjectListViewModel();
         }
 
         private void SetLocalProjectBrowseDirectory(string localProjectDirectoryFullName)
@@ -263,8 +266,13 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
             // cannot start another open while the first is in flight.
             CanOpenProjectFileFlag.SetState(false);
 
-            // The open runs only after the backstage has closed, through the callback.
-            CloseBackstageAndDo(() => { _projectFeatureService.OpenFromStorage(Convert(projectInfo)); });
+            // The open runs only after the backstage has closed, through the callback; the flag is
+            // set again when the open ends.
+            CloseBackstageAndDo(async () =>
+            {
+                await _projectFeatureService.OpenFromStorage(Convert(projectInfo));
+                CanOpenProjectFileFlag.SetState(true);
+            });
         }
         private bool CanOpenProject(ProjectInfo projectInfo)
         {
@@ -349,7 +357,7 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
             var projectStorageInfo = new ProjectStorageInfo(pathInfo.LocalPathFullName, pathInfo.PathRelativeToStorageRootName, pathInfo.ProjectStorageType);
 
             // The storage info is built before this check, but nothing is opened unless the flag
-            // is still set; the flag is then cleared to block a repeated open.
+            // is still set; the flag is then cleared to block a repeated open until the open ends.
             if (!CanOpenProjectFileFlag)
             {
                 return;
@@ -357,7 +365,11 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
 
             CanOpenProjectFileFlag.SetState(false);
 
-            CloseBackstageAndDo(() => { _projectFeatureService.OpenFromStorage(projectStorageInfo); });
+            CloseBackstageAndDo(async () =>
+            {
+                await _projectFeatureService.OpenFromStorage(projectStorageInfo);
+                CanOpenProjectFileFlag.SetState(true);
+            });
         }
         private bool CanNavigatePath(PathStorageInfo pathInfo)
         {
@@ -458,7 +470,7 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
 
         private ProjectListViewModel CreateRecentProjectListViewModel()
         {
-            return new ProjectListViewModel(AllRecentProjectInfos.Select(ConvertProjectInfoToProjectsListItem)); 
+            return new ProjectListViewModel(GetAllRecentProjectInfos().Select(ConvertProjectInfoToProjectsListItem)); 
         }
 
         private ProjectListViewModel CreateSharedWithMeProjectListViewModel()

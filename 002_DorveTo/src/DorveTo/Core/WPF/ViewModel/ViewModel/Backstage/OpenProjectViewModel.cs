@@ -84,14 +84,14 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
 
         public PathStorageInfo ProjectLocationStorageInfo { get; private set; }
 
-        public ProjectListViewModel AllRecentProjects { get; }
+        public ProjectListViewModel AllRecentProjects { get; private set; }
 
-        public ProjectListViewModel SharedWithMeProjects { get; }
+        public ProjectListViewModel SharedWithMeProjects { get; private set; }
 
 
-        public IReadOnlyList<ProjectInfo> RecentLocalProjectInfos { get; private set; }
+        public IReadOnlyList<ProjectInfo> RecentLocalProjectInfos { get; private set; } = Array.Empty<ProjectInfo>();
 
-        public IReadOnlyList<ProjectInfo> RecentDropboxProjectInfos { get; private set; }
+        public IReadOnlyList<ProjectInfo> RecentDropboxProjectInfos { get; private set; } = Array.Empty<ProjectInfo>();
 
         public IReadOnlyList<ProjectInfo> SharedWithMeProjectInfos
         {
@@ -99,9 +99,12 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
             private set => backingSharedWithMeProjectInfos = value;
         }
 
-        /// <summary>The browse tab's command: opens the project file chosen in the file dialog.</summary>
+        /// <summary>
+        /// The browse tab's command: opens the project file chosen in the file dialog. The base
+        /// constructor makes it, before the services are set, so the service is read at each run.
+        /// </summary>
         [IgnoreAutoChangeNotification]
-        public ICommand BrowseAndOpenProjectFileCommand => GetBrowseAndOpenProjectFileCommand(_projectFeatureService.ReadProjectDescription);
+        public ICommand BrowseAndOpenProjectFileCommand => GetBrowseAndOpenProjectFileCommand(() => _projectFeatureService.ReadProjectDescription());
 
         /// <summary>Lists the folders and projects of the picked breadcrumb path (the drives for none).</summary>
         [IgnoreAutoChangeNotification]
@@ -110,6 +113,10 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
         /// <summary>Opens the recent project that is picked.</summary>
         [IgnoreAutoChangeNotification]
         public ICommand OpenProjectCommand => new RelayCommand2<ProjectInfo>(OpenProject2, CanOpenProject);
+
+        /// <summary>Goes into the picked folder, or opens the picked project, of the folder list.</summary>
+        [IgnoreAutoChangeNotification]
+        public ICommand OpenPathStorageItemCommand => new RelayCommand2<PathStorageInfo>(OpenPathStorageItem, CanNavigatePath);
 
         public bool IsAllRecentProjectsSubViewVisible { get; private set; }
 
