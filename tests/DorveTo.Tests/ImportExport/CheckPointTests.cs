@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using DorveTo.Core.WPF.ViewModel.TerrainCheckPoints;
 using Xunit;
 
 namespace DorveTo.Tests.ImportExport
@@ -53,6 +55,24 @@ namespace DorveTo.Tests.ImportExport
             Assert.Equal(3, rows.Length);
             Assert.Equal("CP1,1,100.000,500.000,101.020,101.000,0.020", rows[1]);
             Assert.Equal("CP2,2,200.000,500.000,101.960,102.000,-0.040", rows[2]);
+        }
+
+        [Fact]
+        public void OkAndCancelCloseTheStatisticsDialogWithTheirResult()
+        {
+            // PopupWindow's DialogCloser.DialogResult binding reads DialogResult when it is raised, and
+            // StatisticsDialogService lets the CSV be written only for true. (That service and the
+            // view are WPF types.)
+            var dialog = new TerrainCheckPointsStatisticsViewModel("2", "0.020", "0.040", "0.010", "0.030");
+            var raised = new List<string>();
+            ((INotifyPropertyChanged)dialog).PropertyChanged += (sender, e) => raised.Add(e.PropertyName);
+
+            dialog.OkCommand.Execute(null);
+            Assert.Equal(true, dialog.DialogResult);
+            Assert.Equal(new[] { nameof(dialog.DialogResult) }, raised);
+
+            dialog.CancelCommand.Execute(null);
+            Assert.Equal(false, dialog.DialogResult);
         }
 
         [Fact]

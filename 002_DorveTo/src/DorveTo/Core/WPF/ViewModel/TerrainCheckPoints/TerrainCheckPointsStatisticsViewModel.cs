@@ -1,5 +1,6 @@
 #region
 
+using System.Windows.Input;
 using PostSharp.Patterns.Model;
 
 #endregion
@@ -22,13 +23,19 @@ namespace DorveTo.Core.WPF.ViewModel.TerrainCheckPoints
         /// <summary>
         /// Null until the user accepts or rejects; true means accepted and false means rejected.
         /// </summary>
-        private bool? DialogResult;
+        public bool? DialogResult { get; private set; }
 
         public string NumberOfPoints => TerrainCheckPointNumberOfPointsText;
         public string MinError => TerrainCheckPointMinErrorText;
         public string MaxError => TerrainCheckPointMaxErrorText;
         public string AverageError => TerrainCheckPointAverageErrorText;
         public string Rmse => TerrainCheckPointRmseText;
+
+        [IgnoreAutoChangeNotification]
+        public ICommand OkCommand => new RelayCommand(InformAccepted);
+
+        [IgnoreAutoChangeNotification]
+        public ICommand CancelCommand => new RelayCommand(InformNotAccepted);
 
         /// <summary>
         /// Values arrive already formatted as text and are shown unchanged.
