@@ -1,14 +1,17 @@
+using DorveTo.Core.WPF.ViewModel;
+
 /// <summary>
 /// The compass that MappingBootstrap maps to IFlagSetter4: ReloadCoordinator2 shows or hides it
 /// (the navigation tab's show/hide compass commands) and turns it to the camera's heading.
 /// </summary>
 internal sealed class hya : IFlagSetter4
 {
-    // No view in the build shows the compass (CompassView is placed nowhere): its state is kept here.
-    private bool enabled;
-    private double headingDegrees;
+    // The viewport's view model, whose compass Viewport3D shows over the viewport.
+    private readonly Viewport3DViewModel viewModel;
 
-    void IFlagSetter4.SetEnabled(bool enabled) => this.enabled = enabled;
+    public hya(Viewport3DViewModel viewModel) => this.viewModel = viewModel;
 
-    void IFlagSetter4.SetValue(double value) => headingDegrees = value;
+    void IFlagSetter4.SetEnabled(bool enabled) => viewModel.IsCompassVisible = enabled;
+
+    void IFlagSetter4.SetValue(double value) => viewModel.CompassAngleDegrees = value;
 }

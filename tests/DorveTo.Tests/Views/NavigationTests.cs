@@ -6,6 +6,7 @@ using DorveTo.Core.Common.Domain.ApplicationMode;
 using DorveTo.Core.Common.Domain.Navigation;
 using DorveTo.Core.Common.Domain.ViewportMode;
 using DorveTo.Core.WPF.ViewModel;
+using DorveTo.Tests.ModelB;
 using DorveTo.Vs.WPF.ViewModel.Navigation;
 using Xunit;
 
@@ -43,6 +44,23 @@ namespace DorveTo.Tests.Views
 
             Assert.Equal(new[] { "mode Mode3D", "stop", "pattern Circle", "loop True", "speed 20", "seek 20 True", "compass True" },
                 _navigation.Sent);
+        }
+
+        [Fact]
+        public void TheCompassShownFromTheTabTurnsToTheCameraHeading()
+        {
+            // The tab's show compass reaches ReloadCoordinator2 (above); Viewport3D shows the compass
+            // from its view model.
+            var rotations = new Subject<Quaternion>();
+            var viewport = new Viewport3DViewModel(_navigation, new ViewportTooltipViewModel());
+            IAsyncToggle compass = new ReloadCoordinator2(new hya(viewport), Stub<IRecordingStatus>.Create(),
+                Stub<IFlightController>.Create(("ObserveItems", _ => rotations), ("GetHeading", _ => Angle.FromDegrees(30))));
+
+            compass.SetEnabledAsync(true);
+            rotations.OnNext(default(Quaternion));
+
+            Assert.True(viewport.IsCompassVisible);
+            Assert.Equal(30, viewport.CompassAngleDegrees, 9);
         }
 
         [Fact]

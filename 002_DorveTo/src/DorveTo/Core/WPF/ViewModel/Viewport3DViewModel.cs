@@ -42,6 +42,12 @@ namespace DorveTo.Core.WPF.ViewModel
 
         public bool IsWatermarkVisible { get; set; }
 
+        /// <summary>The compass over the viewport is shown while this is true.</summary>
+        public bool IsCompassVisible { get; set; }
+
+        /// <summary>The camera heading the compass is turned to.</summary>
+        public double CompassAngleDegrees { get; set; }
+
         public Viewport3DViewModel(IFlightCommands navigationService, ViewportTooltipViewModel viewportTooltipViewModel)
         {
             ViewportTooltipViewModel = viewportTooltipViewModel;
