@@ -1,6 +1,6 @@
 // Stand-in for the Fluent.Ribbon library, which no registry serves: the editors that DorveTo's
 // views and code name (TextBox, CheckBox, ComboBox, Spinner), as plain WPF controls with a header
-// (TextBox, ComboBox and Spinner show it left of the editor: Themes/Generic.xaml).
+// (TextBox, ComboBox and Spinner show it left of the editor: Themes/Generic.xaml; CheckBox as its label).
 using System;
 using System.Globalization;
 using System.Windows;
