@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using DorveTo.Core.Common.Domain.MeasurementSystem;
 using DorveTo.Core.Common.Domain.Material;
 using DorveTo.Core.Common.Domain.Property;
@@ -51,6 +52,27 @@ namespace DorveTo.Tests.Geometry
             selection.Clear();
             selection.AddRange(new IPropertyProvider[] { pile, Stub<IPropertyProvider>.Create() });
             Assert.Null(box.ItemInfoPairsForDisplay);
+        }
+
+        [Fact]
+        public async Task TheRefreshRecalculatesTheVolumes()
+        {
+            // A box two high on the 10 x 10 base, against terrain state 1; its record is stale.
+            var stale = new MeasurementRecord2(0, 1, 30, 250, 0, 0, 0, 0, true, Guid.NewGuid());
+            var pile = new LayerNode(
+                new ItemProperty<IList<MeasurementRecord2>>(PropertyType.VolumeHistory, new List<MeasurementRecord2> { stale }),
+                new ItemProperty<ReadOnlyPointList>(PropertyType.ClipPolygon, VolumeTests.Square),
+                new ItemProperty<Surface2>(PropertyType.ReferenceTin, null), new ItemProperty<int?>(PropertyType.ReferenceStateId, 1));
+            var written = new TaskCompletionSource<MeasurementRecord2>(TaskCreationOptions.RunContinuationsAsynchronously);
+            var writer = Stub<IStyleWriter>.Create(("SetLayerSource", args => { written.TrySetResult((MeasurementRecord2)args[1]); return null; }));
+            var scheduler = VolumeTests.Scheduler(VolumeTests.States(VolumeTests.Tin(2d, 2d), VolumeTests.Tin(0d, 0d)), pile, writer, null);
+            var box = new ItemInfoDisplayViewModel(new SelectionEvaluator(), null, scheduler);
+
+            box.RefreshVolumeCommand.Execute(null);
+
+            var record = await written.Task.WaitAsync(TimeSpan.FromSeconds(30));
+            Assert.Equal(stale.GetKey(), record.GetKey());
+            Assert.Equal(200d, record.GetY(), 6);
         }
     }
 }

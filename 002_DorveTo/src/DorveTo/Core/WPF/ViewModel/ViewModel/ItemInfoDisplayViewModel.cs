@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reactive.Subjects;
 using System.Runtime.CompilerServices;
 using System.Windows.Controls;
+using System.Windows.Input;
 using PostSharp.Patterns.Model;
 using DorveTo.Core.Common.Domain.SelectionInfo;
 
@@ -60,6 +61,9 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
             get => _refreshButtonIsVisible;
             private set => _refreshButtonIsVisible = value;
         }
+
+        /// <summary>The refresh button's command: recalculates the volumes (RefreshVolume).</summary>
+        public ICommand RefreshVolumeCommand => new RelayCommand(RefreshVolume);
 
         private const string PointInfoDisplayTextFormat = "{0}: {1}; {2}: {3}; {4}: {5}";
         private readonly ISelectionService _itemInfoFeatureService;
