@@ -12,10 +12,9 @@ namespace DorveTo.Core.WPF.View.View.Viewport3D
         #region Properties and fields
 
         /// <summary>
-        /// Rotation of the compass in degrees. The metadata default is null, so the type default of
-        /// 0 applies.
+        /// Rotation of the compass in degrees; 0 by default.
         /// </summary>
-        public static readonly DependencyProperty CompassAngleDegreesProperty = DependencyProperty.Register(nameof(CompassAngleDegrees), typeof(double), typeof(CompassView), new UIPropertyMetadata(null));
+        public static readonly DependencyProperty CompassAngleDegreesProperty = DependencyProperty.Register(nameof(CompassAngleDegrees), typeof(double), typeof(CompassView), new UIPropertyMetadata(0.0));
         /// <summary>
         /// Command run when the user rotates through the compass; null means no command is bound.
         /// </summary>
