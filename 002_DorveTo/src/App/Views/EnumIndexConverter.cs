@@ -22,9 +22,9 @@ namespace App.Views
           object parameter,
           System.Globalization.CultureInfo culture)
         {
-            // Expects a nullable enum target type; position in the declared value list is used, so
-            // this assumes values run from zero without gaps.
-            Array values = Enum.GetValues(Nullable.GetUnderlyingType(targetType));
+            // Takes an enum or nullable enum target type; position in the declared value list is
+            // used, so this assumes values run from zero without gaps.
+            Array values = Enum.GetValues(Nullable.GetUnderlyingType(targetType) ?? targetType);
             if (!(value is int))
                 return values.GetValue(0);
             try

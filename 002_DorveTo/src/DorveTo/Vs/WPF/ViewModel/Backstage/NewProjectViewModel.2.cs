@@ -289,6 +289,8 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage
                 LocalPathFullName = string.Empty,
                 IsDirectory = true
             };
+            SelectedBreadcrumbPath = string.Empty;
+            SelectedBreadcrumbRootPath = string.Empty;
         }
 
         private void CreateFolder(string newFolderName)

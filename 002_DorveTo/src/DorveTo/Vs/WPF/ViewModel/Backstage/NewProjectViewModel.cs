@@ -109,8 +109,11 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage
             }
 
             // Stored in both branches, so the location is kept even when its subfolders could not
-            // be listed. The create button only checks that LocalPathFullName is non-empty.
+            // be listed; the breadcrumb shows it. The create button only checks that
+            // LocalPathFullName is non-empty.
             ProjectLocationStorageInfo = selectedPathStorageInfo;
+            SelectedBreadcrumbPath = selectedPathStorageInfo.LocalPathFullName;
+            SelectedBreadcrumbRootPath = selectedPathStorageInfo.StorageRootDirectoryFullName;
         }
 
         private IEnumerable<PathListViewItem> GetSelectableFoldersForDirectory(string directoryFullName, ProjectStorageType projectStorageType)
@@ -373,6 +376,14 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage
         /// <summary>Lists the folders of the picked breadcrumb path (the drives for none).</summary>
         [IgnoreAutoChangeNotification]
         public ICommand PickBreadcrumbCommand => new RelayCommand2<string>(HandlePickedPath);
+
+        /// <summary>Makes the named folder in the breadcrumb's folder and lists it.</summary>
+        [IgnoreAutoChangeNotification]
+        public ICommand CreateNewFolderCommand => new RelayCommand2<string>(CreateFolder);
+
+        /// <summary>Lists the breadcrumb's parent folder (the drives above a drive).</summary>
+        [IgnoreAutoChangeNotification]
+        public ICommand BrowseUpCommand => new RelayCommand(PickParentBreadcrumb);
 
         /// <summary>
         /// The browse tab's command: the folder chosen in the folder dialog becomes the location,

@@ -399,6 +399,8 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
                     LocalPathFullName = string.Empty,
                     IsDirectory = true
                 };
+                SelectedBreadcrumbPath = string.Empty;
+                SelectedBreadcrumbRootPath = string.Empty;
             }
         }
 

@@ -110,6 +110,14 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
         [IgnoreAutoChangeNotification]
         public ICommand PickBreadcrumbCommand => new RelayCommand2<string>(OnPathPicked);
 
+        /// <summary>Makes the named folder in the breadcrumb's folder and lists it.</summary>
+        [IgnoreAutoChangeNotification]
+        public ICommand CreateNewFolderCommand => new RelayCommand2<string>(CreateFolder);
+
+        /// <summary>Lists the breadcrumb's parent folder (the drives above a drive).</summary>
+        [IgnoreAutoChangeNotification]
+        public ICommand BrowseUpCommand => new RelayCommand(NavigateToParentBreadcrumbPath);
+
         /// <summary>Opens the recent project that is picked.</summary>
         [IgnoreAutoChangeNotification]
         public ICommand OpenProjectCommand => new RelayCommand2<ProjectInfo>(OpenProject2, CanOpenProject);
@@ -453,9 +461,9 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
             new ProjectStorageInfo(projectInfo.LocalFileFullName, projectInfo.StorageFileRelativeToRootName, projectInfo.ProjectStorageType);
         
         /// <summary>
-        /// ProjectLocationStorageInfo is set even when the directory cannot be listed. The view
-        /// then shows an empty list with the breadcrumb warning, not the previous location's
-        /// contents.
+        /// ProjectLocationStorageInfo and the breadcrumb's path are set even when the directory
+        /// cannot be listed. The view then shows an empty list with the breadcrumb warning, not the
+        /// previous location's contents.
         /// </summary>
         private void SetSelectablePathsForSelectedDirectory(PathStorageInfo selectedPathStorageInfo)
         {
@@ -480,6 +488,8 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
             }
 
             ProjectLocationStorageInfo = selectedPathStorageInfo;
+            SelectedBreadcrumbPath = selectedPathStorageInfo.LocalPathFullName;
+            SelectedBreadcrumbRootPath = selectedPathStorageInfo.StorageRootDirectoryFullName;
         }
 
         /// <summary>
