@@ -1,8 +1,10 @@
 // Stand-in for the Fluent.Ribbon library, which no registry serves: the editors that DorveTo's
 // views and code name (TextBox, CheckBox, ComboBox, Spinner), as plain WPF controls with a header
 // (TextBox, ComboBox and Spinner show it left of the editor: Themes/Generic.xaml; CheckBox as its label).
+// The Spinner reads back the number in text written in its Format, the unit and other literal text left out.
 using System;
 using System.Globalization;
+using System.Text.RegularExpressions;
 using System.Windows;
 
 namespace Fluent
@@ -64,8 +66,10 @@ namespace Fluent
 
     /// <summary>
     /// A number box: Value is shown with Format and read back from the text when the box loses
-    /// focus or Enter is pressed, held between Minimum and Maximum. InputWidth is the box's width,
-    /// the header beside it left out.
+    /// focus or Enter is pressed, held between Minimum and Maximum. What is read back is the first
+    /// number in the text (digits, sign and the culture's decimal separator), so a unit that Format
+    /// writes ("15.00 m") is left out; text with no number leaves Value as it was. InputWidth is the
+    /// box's width, the header beside it left out.
     /// </summary>
     public class Spinner : System.Windows.Controls.TextBox
     {
@@ -121,7 +125,9 @@ namespace Fluent
 
         private void ReadValue()
         {
-            if (double.TryParse(Text, NumberStyles.Float, CultureInfo.CurrentCulture, out var value))
+            var separator = Regex.Escape(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
+            var number = Regex.Match(Text ?? string.Empty, $@"[-+]?(\d+({separator}\d*)?|{separator}\d+)");
+            if (number.Success && double.TryParse(number.Value, NumberStyles.Float, CultureInfo.CurrentCulture, out var value))
                 Value = value;
             ShowValue();
         }
