@@ -94,7 +94,7 @@ internal sealed class AnnotationStyler : IAnnotationStyler
             {
                 // The filter above admits only nodes whose SelectedItem is an IPointSymbol.
                 var polyline = (IPointSymbol)node.SelectedItem;
-                m_styleWriter.SetPolylineClosed(polyline, visible);
+                m_styleWriter.SetPolylineVisible(polyline, visible);
                 if (polyline.IsBold())
                 {
                     ApplyDefaultTextStyle(polyline, textSize, textColor);
