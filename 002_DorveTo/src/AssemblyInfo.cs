@@ -184,10 +184,10 @@ internal sealed class AssemblyInfo : IEquatable<AssemblyInfo>
 
     public bool Equals(AssemblyInfo obj)
     {
-        // An instance without a handle is never equal to another instance.
-        if (!GetHandle().HasValue)
+        // An instance is always equal to itself.
+        if (ReferenceEquals(this, obj))
         {
-            return false;
+            return true;
         }
 
         if (obj == null)
