@@ -250,9 +250,9 @@ internal sealed class AudioCapture : IDisposable
             case ChannelFormat.Multi61Chn8Ext:
                 return 7;
             case ChannelFormat.Multi71Chn16Ext:
-                return 14;
+                return 16;
             case ChannelFormat.Multi71Chn32Ext:
-                return 28;
+                return 32;
             default:
                 return 1;
         }
