@@ -95,11 +95,11 @@ internal sealed class AuthorityKey : IEquatable<AuthorityKey>
         return string.Concat(
             GetAuthority(),
             separator,
-            GetAudience(),
+            GetAudience()?.ToUpperInvariant(),
             separator,
             GetClient(),
             separator,
-            GetScope(),
+            GetScope()?.ToUpperInvariant(),
             separator,
             ((int)GetKind()).ToString()).GetHashCode();
     }
