@@ -175,9 +175,10 @@ internal abstract partial class BackgroundJob
             }
             catch
             {
-                // On failure the job is marked signalled; since _isAsync is true, this does not
-                // call Finish.
+                // On failure the job is marked signalled; since _isAsync is true, SignalReady does
+                // not call Finish, so it is called here.
                 SignalReady();
+                this.Finish();
                 throw;
             }
         }
