@@ -150,7 +150,7 @@ internal sealed class BandwidthOrderer
                         {
                             int previous = seed[offset + position - 1];
 
-                            if (degrees[previous - 1] <= degrees[nbr - 1])
+                            if (degrees[previous] <= degrees[nbr])
                             {
                                 break;
                             }
@@ -201,8 +201,8 @@ internal sealed class BandwidthOrderer
                     int node = seed[offset + i - 1];
                     int degree = 0;
 
-                    int start = xadj[node - 1];
-                    int end = xadj[node] - 1;
+                    int start = xadj[node];
+                    int end = xadj[node + 1] - 1;
 
                     for (int j = start; j <= end; j++)
                     {
