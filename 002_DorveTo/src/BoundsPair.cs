@@ -64,8 +64,8 @@ internal struct BoundsPair : System.Runtime.Serialization.ISerializable, System.
         Max = new Half16(vector.Y, flag);
     }
     public BoundsPair(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context) {
-        Min = (Half16)info.GetValue(StringResolver.ResolveString(-1973331365), typeof(Half16));
-        Max = (Half16)info.GetValue(StringResolver.ResolveString(-1973204360), typeof(Half16));
+        Min = new Half16(info.GetSingle(StringResolver.ResolveString(-1973331365)));
+        Max = new Half16(info.GetSingle(StringResolver.ResolveString(-1973204360)));
     }
     public static readonly int ByteCount = 4;
     /// <summary>
