@@ -261,7 +261,7 @@ internal sealed partial class CacheFileWatcher : IIndexedLookup
 
     private void CloseDevice(ProjectRecord item)
     {
-        this.devices.RemoveKey(item.Descriptor);
+        this.devices.RemoveKey(item.DeviceIndex);
         MessageLoop.Close(item.Descriptor);
         item.Descriptor = -1;
         item.Owner = default;
