@@ -141,7 +141,7 @@ internal sealed class CaptureController : IVisibility, IFlagSource3, IResettable
 
     void IWindowController.SetTopmost(bool topmost) {
         _isTopmost = topmost;
-        _formSection.SetVisible(topmost);
+        UpdateVisibility();
     }
 
     void IWindowController.MoveWindow(nint handle, int width, int height) {
