@@ -252,11 +252,17 @@ internal sealed class ChangeTracker : IObservableList, IUndoManager
         {
             // Flush comes before reopening, so commands raised by subscribers during this flush
             // are buffered rather than flushed recursively.
-            this.ProcessBufferedCommands();
-            this._isApplyingCommands.Open();
-            // The throttle batch closes last, after observers have seen the commands, and only if
-            // this deferral opened one.
-            throttleHandle?.Dispose();
+            try
+            {
+                this.ProcessBufferedCommands();
+            }
+            finally
+            {
+                this._isApplyingCommands.Open();
+                // The throttle batch closes last, after observers have seen the commands, and only
+                // if this deferral opened one.
+                throttleHandle?.Dispose();
+            }
         });
     }
 
