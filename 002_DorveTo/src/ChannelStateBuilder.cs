@@ -59,7 +59,7 @@ internal sealed class ChannelStateBuilder : ILookupTable
                                 // An axis drives a button once its magnitude reaches half the
                                 // range: short.MaxValue >> 1 is 16383, so -16383 and 16383 both
                                 // press it.
-                                first.SetButton(state.GetFlags(), Math.Abs(short0) >= short.MaxValue >> 1);
+                                first.SetButton(state.GetFlags(), Math.Abs((int)short0) >= short.MaxValue >> 1);
                                 break;
                         }
 
