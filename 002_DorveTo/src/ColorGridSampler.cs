@@ -16,7 +16,7 @@ static class ColorGridSampler {
 		Color[,] rgbs = GetNeighborColors(grid, xAdjustedToTile, yAdjustedToTile, 2, 2);
 		double fractionalPortionOfWidth = xCenter - xAdjustedToTile;
 		double inverseFractionalPortionOfWidth = 1.0 - fractionalPortionOfWidth;
-		double fractionalPortionOfHeightFlipped = yCenter - yAdjustedToTile;
+		double fractionalPortionOfHeightFlipped = 1.0 - (yCenter - yAdjustedToTile);
 		double inverseFractionalPortionOfHeightFlipped = 1.0 - fractionalPortionOfHeightFlipped;
 		// The four weights always sum to 1. For fx=0.25 and fy=0.5 they are 0.3125, 0.1875, 0.3125
 		// and 0.1875.
