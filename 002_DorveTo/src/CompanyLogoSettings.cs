@@ -280,7 +280,7 @@ internal sealed partial class CompanyLogoSettings : IValidationSession, ILogoPat
 
         var warning = ValidateCompatibility(inputFilePath);
 
-        if ((warning is null))
+        if ((warning is null) && !string.IsNullOrWhiteSpace(inputFilePath))
         {
             // Any current logo is removed without a prompt, but only after the new file has passed
             // every compatibility check.
