@@ -15,5 +15,5 @@ internal static class CompletedTasks2
     public static Task<int> GetDefaultIntTask() => CompletedTasks<int>.GetCompleted();
     public static Task<int> GetMinusOneTask() => mMinusOneTask;
     public static Task GetCompletedTask() => Task.CompletedTask;
-    public static Task GetDefaultObjectTask() => CompletedTasks<object>.GetCanceled();
+    public static Task GetDefaultObjectTask() => CompletedTasks<object>.GetCompleted();
 }
