@@ -435,6 +435,7 @@ internal sealed class ContourFinder : IMovementRunner
                     MarkPairChecked(checkedPairs, firstFace.Key, secondFace.Key);
                     LegalizeFace(vertices, facesByKey, facesByVertex, checkedPairs, firstFace);
                     LegalizeFace(vertices, facesByKey, facesByVertex, checkedPairs, secondFace);
+                    return;
                 }
                 else
                 {
