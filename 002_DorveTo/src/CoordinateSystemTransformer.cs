@@ -164,7 +164,7 @@ internal sealed class CoordinateSystemTransformer : IMeasurementSession, IDispos
                 // kept and only converted to the target unit.
                 if (CoordinateSystemFacade.Use3dReprojections)
                 {
-                    return new Vector32(x, y, z * _lengthScale);
+                    return new Vector32(x, y, z);
                 }
 
                 return new Vector32(x, y, point.Z * _lengthScale);
