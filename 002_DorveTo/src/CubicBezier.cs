@@ -83,11 +83,12 @@ internal struct CubicBezier
         // shrinks.
         float length = 0f;
         Point22 previous = this.PointAt(0f);
-        // The bound 1 + step lets the last sample land at or just past t = 1 despite float drift;
-        // with step 0.25 the samples are 0.25, 0.5, 0.75 and 1. A step of zero or less never ends.
+        // The bound 1 + step lets t reach or just pass 1 despite float drift, and each sample is
+        // clamped to 1; with step 0.25 the samples are 0.25, 0.5, 0.75 and 1. A step of zero or
+        // less never ends.
         for (float t = step; t < 1f + step; t += step)
         {
-            Point22 current = this.PointAt(t);
+            Point22 current = this.PointAt(Math.Min(t, 1f));
             length += (current - previous).Length();
             previous = current;
         }

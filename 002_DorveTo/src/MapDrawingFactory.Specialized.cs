@@ -79,8 +79,8 @@ internal struct BezierCurve
 
     /// <summary>
     /// Sums chord lengths between samples taken every step along t; a smaller step gives a closer
-    /// estimate. The loop runs while t &lt; 1 + step, so the last sample can land just past 1 to
-    /// allow for float drift.
+    /// estimate. The loop runs while t &lt; 1 + step, so a last sample is taken despite float
+    /// drift; samples past 1 are clamped to 1.
     /// </summary>
     public static float ArcLength(IList<Point22> points, float step, float overshoot)
     {
@@ -88,7 +88,7 @@ internal struct BezierCurve
         Point22 previous = PointAt(points, 0f, overshoot);
         for (float t = step; t < 1f + step; t += step)
         {
-            Point22 current = PointAt(points, t, overshoot);
+            Point22 current = PointAt(points, Math.Min(t, 1f), overshoot);
             length += (current - previous).Length();
             previous = current;
         }

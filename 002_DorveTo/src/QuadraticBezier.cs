@@ -58,8 +58,8 @@ internal struct QuadraticBezier
     }
 
     /// <summary>
-    /// Sums chord lengths over samples spaced by step; the loop bound takes in a last sample past t
-    /// = 1. Step must be positive or the loop never ends.
+    /// Sums chord lengths over samples spaced by step; the loop bound takes in a last sample at or
+    /// past t = 1, which is clamped to 1. Step must be positive or the loop never ends.
     /// </summary>
     public float EstimateLength(float step)
     {
@@ -67,7 +67,7 @@ internal struct QuadraticBezier
         Point22 previous = Evaluate(0f);
         for (float t = step; t < 1f + step; t += step)
         {
-            Point22 current = Evaluate(t);
+            Point22 current = Evaluate(Math.Min(t, 1f));
             length += (current - previous).Length();
             previous = current;
         }
