@@ -115,7 +115,7 @@ internal sealed partial class CubicSpline2
         var tri = new TridiagonalMatrix(n);
         double h;
 
-        var d = 4.0d;
+        var d = 2.0d;
         var const1 = 1.0d;
         if (double.IsNaN(leftVal))
         {
@@ -136,7 +136,7 @@ internal sealed partial class CubicSpline2
             var hp = u[i + 1] - u[i];
             tri.Lower[i] = const1 / h;
             tri.Upper[i] = const1 / hp;
-            // The 4 here, and the factor 3 in r, keep second-derivative continuity at interior
+            // The 2 here, and the factor 3 in r, keep second-derivative continuity at interior
             // nodes, scaled by 1/h.
             tri.Diagonal[i] = d * (tri.Lower[i] + tri.Upper[i]);
             var v0 = v[i] - v[i - 1];
