@@ -463,7 +463,7 @@ internal sealed class SurveyReportRenderer : ToolBase
         // Percent grade is tan(slope) × 100, so a 45° slope gives 100.
         var percMatch = slope.Tangent() * 100d;
         var magneticInclination = slope.ToDegrees();
-        var deviation = host.ToMillimeters(GeometryHelper.GetBearing(line.First(), line.Last()).ToDegrees());
+        var deviation = GeometryHelper.GetBearing(line.First(), line.Last()).ToDegrees();
         var units = host.GetUnitSet();
         var unitsDesc = units.HasValue
             ? MeasurementSystemFacade.GetDescription(units.Value.MeasurementSystem)
