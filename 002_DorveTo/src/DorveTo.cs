@@ -131,6 +131,7 @@ sealed class JsonSettingsStore : ISettingsStore2
     void ISettingsStore2.Remove(string key)
     {
         SettingsStorage.Value.Remove(key);
+        SaveStorage();
     }
 
     #endregion
@@ -289,7 +290,7 @@ struct BoundingBox : IEquatable<BoundingBox>
 
     public static BoundingBox FromPoints(Vector22 d, Vector22 e)
     {
-        BoundingBox result = FromOriginAndSize(d.X, d.Y, e.X, e.Y);
+        BoundingBox result = new BoundingBox(d, e);
         return result;
     }
 
