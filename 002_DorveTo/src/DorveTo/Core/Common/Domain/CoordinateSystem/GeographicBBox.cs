@@ -41,7 +41,7 @@ namespace DorveTo.Core.Common.Domain.CoordinateSystem
         {
             if ((latitude >= SouthLatitude) && (latitude <= NorthLatitude))
             {
-                if (WestLongitude > EastLongitude) //we cross the 180 degree meridian
+                if (WestLongitude >= EastLongitude) //we cross the 180 degree meridian
                 {
                     //two cases - either the location is in the east or west of our bbox longitudes
                     return (longitude >= WestLongitude || longitude <= EastLongitude);
@@ -174,7 +174,12 @@ namespace DorveTo.Core.Common.Domain.CoordinateSystem
 
                 var otherLongRange2 = GetRange(otherBBox.WestLongitude, otherBBox.EastLongitude);
                 Angle finalWest;
-                if ((otherLongRange - otherLongRange2) <= ourLongRange)
+                if ((otherLongRange - otherLongRange2) < Angle.FromDegrees(0.0))
+                {
+                    otherLongCovers = true;
+                    finalWest = WestLongitude;
+                }
+                else if ((otherLongRange - otherLongRange2) <= ourLongRange)
                 {
                     otherLongCovers = true;
                     finalWest = otherBBox.WestLongitude;
