@@ -62,9 +62,8 @@ internal class VerticalCoordinateSystem : IEquatable<VerticalCoordinateSystem>{
         }
 
         /// <summary>
-        /// Equality is decided by comparing hash codes alone. Distinct systems whose hashes happen
-        /// to collide compare as equal, and every field in the hash, including usage area and
-        /// description, takes part in the comparison.
+        /// Equality is decided by comparing each field value. Every field in the hash, including
+        /// usage area and description, takes part in the comparison.
         /// </summary>
         public bool Equals(VerticalCoordinateSystem other) {
             if (ReferenceEquals(null, other)) {
@@ -75,7 +74,13 @@ internal class VerticalCoordinateSystem : IEquatable<VerticalCoordinateSystem>{
                 return true;
             }
 
-            return GetHashCode() == other.GetHashCode();
+            return string.Equals(Description, other.Description)
+                && Equals(MeasurementSystem, other.MeasurementSystem)
+                && string.Equals(Wkt, other.Wkt)
+                && Epsg == other.Epsg
+                && string.Equals(VerticalDatumName, other.VerticalDatumName)
+                && Equals(UsageArea, other.UsageArea)
+                && string.Equals(UsageDescription, other.UsageDescription);
         }
 
         public override bool Equals(object obj) {
