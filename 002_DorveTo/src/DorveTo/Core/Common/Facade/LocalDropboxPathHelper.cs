@@ -123,8 +123,12 @@ namespace DorveTo.Core.Common.Facade
             if (dropboxRootDirectory != null)
             {
                 // The match is a case-insensitive prefix test on the raw strings under the current
-                // culture. It does not normalise or compare whole path segments.
-                return localPath.StartsWith(dropboxRootDirectory, StringComparison.CurrentCultureIgnoreCase);
+                // culture that must end at a path separator or the end of the path. It does not normalise.
+                return localPath.StartsWith(dropboxRootDirectory, StringComparison.CurrentCultureIgnoreCase)
+                       && (localPath.Length <= dropboxRootDirectory.Length
+                           || dropboxRootDirectory.EndsWith("\\") || dropboxRootDirectory.EndsWith("/")
+                           || localPath[dropboxRootDirectory.Length] == '\\'
+                           || localPath[dropboxRootDirectory.Length] == '/');
             }
 
             return false;
