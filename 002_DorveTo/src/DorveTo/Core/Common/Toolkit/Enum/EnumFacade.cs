@@ -68,7 +68,7 @@ namespace DorveTo.Core.Common.Toolkit.Enum
 
                 // The resource named by the attribute must be non-empty too. Otherwise the lookup
                 // ends in the exception below.
-                description = rm.GetString(key);
+                description = rm.GetString(key, appCulture);
 
                 if (string.IsNullOrEmpty(description))
                 {
