@@ -116,14 +116,14 @@ namespace DorveTo.Core.Common.Toolkit.Serialization
         public static void JsonSerializeObjectToFile<T>(this T objectToSerialize, string fileName) where T : class
         {
             var json = Newtonsoft.Json.JsonConvert.SerializeObject(objectToSerialize, Newtonsoft.Json.Formatting.Indented);
-            // Only IOException from the write is swallowed, so a failed write leaves the caller
-            // with no signal; serialization errors and access-denied errors still propagate.
+            // IOException from the write is rethrown, so a failed write reaches the caller;
+            // serialization errors and access-denied errors also propagate.
             try
             {
                 File.WriteAllText(fileName, json);
             }
             catch (IOException)
-            { }
+            { throw; }
         }
 
         /// <summary>
