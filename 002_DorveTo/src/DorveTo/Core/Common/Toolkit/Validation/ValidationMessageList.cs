@@ -215,10 +215,16 @@ namespace DorveTo.Core.Common.Toolkit.Validation
             foreach (var validationMessage in this)
             {
                 var messageText = validationMessage.ToString();
-                // Only Info messages are written to the source; every other level falls through
-                // the switch and is not traced.
+                // Info, Warning and Error messages are written to the source at the matching
+                // trace event type.
                 switch (validationMessage.Level)
                 {
+                    case Validationlevel.Error:
+                        source.TraceEvent(TraceEventType.Error, 0, messageText);
+                        break;
+                    case Validationlevel.Warning:
+                        source.TraceEvent(TraceEventType.Warning, 0, messageText);
+                        break;
                     case Validationlevel.Info:
                         source.TraceInformation(messageText);
                         break;
