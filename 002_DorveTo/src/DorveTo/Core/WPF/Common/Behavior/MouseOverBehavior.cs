@@ -4,6 +4,7 @@ namespace DorveTo.Core.WPF.Common.Behavior
 {
     using System.Windows;
     using System.Windows.Controls;
+    using System.Windows.Input;
 
     /// <summary>
     /// Two-way attached property that writes the element's DataContext back to its binding when the
@@ -34,8 +35,8 @@ namespace DorveTo.Core.WPF.Common.Behavior
             var element = depObj as FrameworkElement;
             if (element == null) return;
 
-            // Elements are registered once and are never removed from the static list. This keeps
-            // every registered element alive.
+            // Elements are removed from the static list when they unload and are registered again
+            // when they load.
             if (registeredElements.Contains(element)) return;
 
             lock (LockObject)
@@ -46,13 +47,36 @@ namespace DorveTo.Core.WPF.Common.Behavior
 
                 registeredElements.Add(element);
 
-                element.MouseEnter += (sndr, e) =>
-                {
-                    // Setting the property here fires OnMouseOverChanged again. The registration
-                    // check makes that call return straight away.
-                    SetMouseOver((FrameworkElement)sndr, ((FrameworkElement)sndr).DataContext);
-                };
+                element.MouseEnter += OnElementMouseEnter;
+                element.Unloaded += OnElementUnloaded;
             }
+        }
+
+        private static void OnElementMouseEnter(object sndr, MouseEventArgs e)
+        {
+            // Setting the property here fires OnMouseOverChanged again. The registration
+            // check makes that call return straight away.
+            SetMouseOver((FrameworkElement)sndr, ((FrameworkElement)sndr).DataContext);
+        }
+
+        private static void OnElementUnloaded(object sender, RoutedEventArgs e)
+        {
+            var element = (FrameworkElement)sender;
+            lock (LockObject)
+            {
+                registeredElements.Remove(element);
+                element.MouseEnter -= OnElementMouseEnter;
+                element.Unloaded -= OnElementUnloaded;
+                element.Loaded -= OnElementLoaded;
+                element.Loaded += OnElementLoaded;
+            }
+        }
+
+        private static void OnElementLoaded(object sender, RoutedEventArgs e)
+        {
+            var element = (FrameworkElement)sender;
+            element.Loaded -= OnElementLoaded;
+            OnMouseOverChanged(element, default(DependencyPropertyChangedEventArgs));
         }
     }
 }
