@@ -1,5 +1,6 @@
 namespace DorveTo.Core.WPF.Common.Behavior
 {
+    using System;
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Input;
@@ -15,6 +16,13 @@ namespace DorveTo.Core.WPF.Common.Behavior
                 typeof(bool),
                 typeof(TextBoxBehavior),
                 new UIPropertyMetadata(false, OnSelectAllTextOnFocusChanged));
+
+        private static readonly DependencyProperty DeactivatedHandlerProperty =
+            DependencyProperty.RegisterAttached(
+                "DeactivatedHandler",
+                typeof(EventHandler),
+                typeof(TextBoxBehavior),
+                new PropertyMetadata(null));
 
         public static bool GetSelectAllTextOnFocus(TextBox textBox)
         {
@@ -45,16 +53,42 @@ namespace DorveTo.Core.WPF.Common.Behavior
                 textBox.PreviewMouseDown += IgnoreMouseButton;
 
                 // Register for MainWindow.Deactivated
-                Application.Current.MainWindow.Deactivated += (s, e) =>
-                {
-                    SeizeKeyboardFocus(textBox);
-                };
+                textBox.Loaded += AttachDeactivated;
+                textBox.Unloaded += DetachDeactivated;
+                AttachDeactivated(textBox, null);
             }
             else
             {
                 textBox.GotFocus -= SelectAll;
 
                 textBox.PreviewMouseDown -= IgnoreMouseButton;
+
+                textBox.Loaded -= AttachDeactivated;
+                textBox.Unloaded -= DetachDeactivated;
+                DetachDeactivated(textBox, null);
+            }
+        }
+
+        private static void AttachDeactivated(object sender, RoutedEventArgs e)
+        {
+            var textBox = (TextBox)sender;
+            var handler = (EventHandler)textBox.GetValue(DeactivatedHandlerProperty);
+            if (handler == null)
+            {
+                handler = (s, a) => SeizeKeyboardFocus(textBox);
+                textBox.SetValue(DeactivatedHandlerProperty, handler);
+            }
+
+            Application.Current.MainWindow.Deactivated -= handler;
+            Application.Current.MainWindow.Deactivated += handler;
+        }
+
+        private static void DetachDeactivated(object sender, RoutedEventArgs e)
+        {
+            var handler = (EventHandler)((TextBox)sender).GetValue(DeactivatedHandlerProperty);
+            if (handler != null)
+            {
+                Application.Current.MainWindow.Deactivated -= handler;
             }
         }
 
