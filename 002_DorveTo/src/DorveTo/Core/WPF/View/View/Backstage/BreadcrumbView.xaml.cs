@@ -390,10 +390,13 @@ namespace DorveTo.Core.WPF.View.View.Backstage
             UpdateSetDefaultButtonImage();
         }
 
+        private bool suppressNextReturnKeyUp;
+
         private void NewFolderButton_OnClick(object sender, RoutedEventArgs e)
         {
             // The button and the editor swap places, and the text is cleared so an earlier name is
             // not reused.
+            this.suppressNextReturnKeyUp = Keyboard.IsKeyDown(Key.Return);
             this.NewFolderButton.Visibility = Visibility.Collapsed;
             this.NewFolderControls.Visibility = Visibility.Visible;
             this.NewFolderTextBox.Text = string.Empty;
@@ -421,6 +424,12 @@ namespace DorveTo.Core.WPF.View.View.Backstage
         {
             if (e.Key == Key.Return)
             {
+                if (this.suppressNextReturnKeyUp)
+                {
+                    this.suppressNextReturnKeyUp = false;
+                    return;
+                }
+
                 CreateNewFolderCommand.Execute(NewFolderTextBox.Text);
                 HideCreateFolderControls();
             }
