@@ -232,6 +232,7 @@ namespace DorveTo.Core.WPF.View.View.Viewport3D
 			// Sampled every 25 ms and only emitted on change, so subscribers see enter and leave
 			// transitions. It is not gated on load or activation.
 			_mouseDirectlyOverObservable = Observable.Interval(TimeSpan.FromMilliseconds(25f))
+				.ObserveOnDispatcher()
 				.Select(signal => IsMouseOver)
 				.DistinctUntilChanged();
 		}
