@@ -43,10 +43,12 @@ namespace DorveTo.Core.WPF.View.View.ViewportTooltip
             ViewportTooltip cc = d as DorveTo.Core.WPF.View.View.ViewportTooltip.ViewportTooltip;
             string[,] tooltipTexts = cc.TooltipTexts;
 
-            // Only the children are cleared. Row and column definitions from earlier values stay,
-            // so each new array adds more Auto rows and columns. A null array throws when
+            // The children and the row and column definitions from earlier values are cleared,
+            // so each new array starts from an empty grid. A null array throws when
             // GetLength is called.
             cc.TextGrid.Children.Clear();
+            cc.TextGrid.RowDefinitions.Clear();
+            cc.TextGrid.ColumnDefinitions.Clear();
 
             for (int i = 0; i < tooltipTexts.GetLength(0); i++)
             {
