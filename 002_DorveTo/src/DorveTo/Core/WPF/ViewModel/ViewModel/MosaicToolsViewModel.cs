@@ -291,8 +291,8 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
 
         private async void ClipImage()
         {
-            // With unclip available the button unclips. In every other state it calls Refresh.
-            if (_canUnclip)
+            // With only unclip available the button unclips. In every other state it calls Refresh.
+            if ((!_canClip) && (_canUnclip))
             {
                 await _mosaicService.Reload();
             }
