@@ -31,7 +31,7 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
         public virtual async void Initialize()
         {
             // Fill the collections.
-            ContourIntervalDistancesForDisplay = new Dictionary<double, string>();
+            var contourIntervalDistancesForDisplay = new Dictionary<double, string>();
             // The label format combines the distance symbol with the abbreviation of the default
             // length unit. Each distance is formatted into it as the display text.
             string distFormat = GlobalResource.SymbolForDistance
@@ -41,7 +41,8 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
             // Dictionary.Add throws if the converter returns the same distance twice, so the
             // converted distances must be distinct.
             foreach (double distance in contourIntervalDistances)
-                ContourIntervalDistancesForDisplay.Add(distance, string.Format(distFormat, distance));
+                contourIntervalDistancesForDisplay.Add(distance, string.Format(distFormat, distance));
+            ContourIntervalDistancesForDisplay = contourIntervalDistancesForDisplay;
 
             // Fill in the View Model.
             using (NoPropertyChangedPropagationScope.Activate(_mustPropagateChangesToService, this))
