@@ -23,7 +23,7 @@ namespace DorveTo.Vs.WPF.View.Backstage
 		{
 			if (e.Data.GetDataPresent(DataFormats.FileDrop))
 			{
-				DragDropBorder.Background = (Brush)FindResource("HighlightBrush");
+				DragDropBorder.Background = DataFileDropZoneHighlightBrush;
 			}
 		}
 
