@@ -73,20 +73,21 @@ partial class RibbonViewModel:ICollapsibleTabChangeViewModelObservables
 
 	/// <summary>
 	/// Built once on first read via the field keyword, so every caller shares the same chain rather
-	/// than building a new subscription graph each time. For each tab change, SelectMany yields
+	/// than building a new subscription graph each time. For each tab change, Switch yields
 	/// True each time a map texture is selected while the change was to Tools, and a single False
-	/// for any other tab. Earlier inner sequences are not cancelled by a later tab change, so a
-	/// texture selected after leaving Tools can still emit True.
+	/// for any other tab. Each tab change cancels the previous inner sequence, so a texture
+	/// selected after leaving Tools does not emit True.
 	/// </summary>
 	IObservable<ObservableBoolean> ToolsTabMightHaveChangedObservable=>field is null ?
 		field=RibbonToolBarViewModel
 .RibbonToolBarChangedObservable
-.SelectMany(x=>x==RibbonToolBarViewModel.RibbonToolBarItem.Tools?
+.Select(x=>x==RibbonToolBarViewModel.RibbonToolBarItem.Tools?
 				  from t in VsVertexBoxHost
 					   .mapSelectedTextureSubject
 .Select(ObservableBoolean.True)
 				  select t 
 				  :ObservableBoolean.FalseObservable)
+.Switch()
 		: field;
 
 	/// <summary>
