@@ -197,13 +197,18 @@ namespace DorveTo.Vs.WPF.ViewModel.Main
 
             IReadOnlyCollection<string> properties = await _importService.GetPropertiesToImportBySelection();
 
-            // The busy flag covers only the selection step and is cleared before the import itself
-            // runs, so the drop zone opens again once selection ends.
-            IsBusyImporting = false;
-
-            // An empty selection skips the import, so nothing is imported when the user picks no
-            // properties.
-            if (properties.Any()) await _importService.ImportAsync(properties);
+            try
+            {
+                // An empty selection skips the import, so nothing is imported when the user picks no
+                // properties.
+                if (properties.Any()) await _importService.ImportAsync(properties);
+            }
+            finally
+            {
+                // The busy flag covers both the selection step and the import itself, so the drop
+                // zone opens again once the import ends.
+                IsBusyImporting = false;
+            }
         }
 
         /// <summary>
