@@ -56,24 +56,23 @@ internal sealed class DrawingToolsViewModel : IToggleSource, ElevationGrid2, IDr
     {
         this.currentValueSource = currentValueSource;
         this.unitSettings = unitSettings;
-        // StartWith makes every subscriber first receive the fixed start value, then later
-        // changes. A plain Subject keeps no history, so someone who subscribes after a change
-        // still gets this start value first, not the current field.
-        EnabledChanged = enabledSubject.StartWith(false);
-        LineDrawingModeChanged = lineDrawingModeSubject.StartWith(default(LineDrawingMode));
-        SnappingChanged = snappingSubject.StartWith(false);
-        GridVisibleChanged = gridVisibleSubject.StartWith(false);
-        ScaledValueChanged = scaledValueSubject.StartWith(0D);
-        ToleranceChanged = toleranceSubject.StartWith(Angle.FromDegrees(0D));
-        ProfileChanged = profileSubject.StartWith(default(AnalysisProfile));
-        OffsetZMethodChanged = offsetZMethodSubject.StartWith(default(OffsetZMethod));
+        // Defer with StartWith makes every subscriber first receive the field's value at the time
+        // of subscription, then later changes. A plain Subject keeps no history, so the current
+        // field is read when someone subscribes.
+        EnabledChanged = Observable.Defer(() => enabledSubject.StartWith(this.isEnabled));
+        LineDrawingModeChanged = Observable.Defer(() => lineDrawingModeSubject.StartWith(this.lineDrawingMode));
+        SnappingChanged = Observable.Defer(() => snappingSubject.StartWith(this.isSnapping));
+        GridVisibleChanged = Observable.Defer(() => gridVisibleSubject.StartWith(this.isGridVisible));
+        ScaledValueChanged = Observable.Defer(() => scaledValueSubject.StartWith(this.unitSettings.ToMillimeters(this.scaledValue)));
+        ToleranceChanged = Observable.Defer(() => toleranceSubject.StartWith(this.tolerance));
+        ProfileChanged = Observable.Defer(() => profileSubject.StartWith(this.profile));
+        OffsetZMethodChanged = Observable.Defer(() => offsetZMethodSubject.StartWith(this.offsetZMethod));
 
-        // The field must be set before the stream is built, because StartWith captures its value
-        // at this point.
+        // The start value is the field's value when someone subscribes.
         this.editTinMode = EditTinMode.RemoveEdge;
         // DistinctUntilChanged is applied to each subscription separately, so a subscriber never
         // sees the start value twice in a row when the first change repeats it.
-        EditTinModeChanged = editTinModeSubject.StartWith(this.editTinMode).DistinctUntilChanged();
+        EditTinModeChanged = Observable.Defer(() => editTinModeSubject.StartWith(this.editTinMode)).DistinctUntilChanged();
 
         this.profile = AnalysisProfile.Miter;
         this.lineDrawingMode = LineDrawingMode.Free;
