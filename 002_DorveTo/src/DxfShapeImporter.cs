@@ -240,9 +240,10 @@ internal sealed class DxfShapeImporter : IShapeSource, ICoordinateSystemResolver
             if (entityObject is Mesh m)
             {
                 var vs = m.Vertexes.Select(v => ModelMappings.ToPoint3(v)).ToList();
-                // Only the first three indexes of each mesh face are used, unlike the polyface
-                // case above.
-                var fs = m.Faces.Select(pt => new LineRecord(pt[0], pt[1], pt[2])).ToList();
+                // Each mesh face is split into a fan of triangles around its first index, unlike
+                // the polyface case above.
+                var fs = m.Faces.SelectMany(pt => Enumerable.Range(1, pt.Count() - 2)
+                    .Select(k => new LineRecord(pt[0], pt[k], pt[k + 1]))).ToList();
                 if (MeshExtensions.CreateMesh(vs, fs) is var s)
                     if (s != null)
                         ret.Add(
