@@ -378,7 +378,7 @@ sealed class FeatureTarget : ISelectionState, IGeometryEditor {
       ISelectableItem second = b [i];
 
       if (first.GetConverter () != second.GetConverter () ||
-          !ReferenceEquals (first.GetStore (), second.GetStore ()) ||
+          !Equals (first.GetStore (), second.GetStore ()) ||
           first.GetValidator () != second.GetValidator ()) {
         return false;
       }
