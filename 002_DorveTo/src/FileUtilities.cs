@@ -208,9 +208,8 @@ internal static class FileUtilities
         // Rewinds the source so the whole stream is copied however much was read before.
         source.Position = 0L;
 
-        // OpenOrCreate does not truncate, so a longer existing target keeps its trailing bytes
-        // past the copied data.
-        using (var target = new FileStream(targetPath, FileMode.OpenOrCreate, FileAccess.Write))
+        // Create truncates an existing target, so no old bytes remain past the copied data.
+        using (var target = new FileStream(targetPath, FileMode.Create, FileAccess.Write))
         {
             source.CopyTo(target);
         }
@@ -220,7 +219,7 @@ internal static class FileUtilities
     {
         source.Position = 0L;
 
-        using (var target = new FileStream(targetPath, FileMode.OpenOrCreate, FileAccess.Write))
+        using (var target = new FileStream(targetPath, FileMode.Create, FileAccess.Write))
         {
             await source.CopyToAsync(target);
         }
