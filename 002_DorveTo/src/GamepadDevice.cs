@@ -33,6 +33,11 @@ internal sealed partial class GamepadDevice : IIndexedLookup, IDisposable
     {
         StateReport rawState;
 
+        if ( yfj.GetStateFunction == null )
+        {
+            return default( DeviceState );
+        }
+
         var res = yfj.GetStateFunction( (ControllerIndex)user, out rawState );
         // Left as the default when the read fails, so a failed read returns a state with no
         // gamepad flag and no input set.
@@ -141,6 +146,11 @@ internal sealed partial class GamepadDevice : IIndexedLookup, IDisposable
     public DeviceInfo2 GetItem( int user )
     {
         DeviceCapabilities raw;
+        if ( yfj.GetStateExFunction == null )
+        {
+            return default( DeviceInfo2 );
+        }
+
         var res = yfj.GetStateExFunction( (ControllerIndex)user, ReservedFlags.None, out raw );
 
         if ( res == ResultCode.Success )
@@ -188,6 +198,11 @@ internal sealed partial class GamepadDevice : IIndexedLookup, IDisposable
 
         // Scaling truncates. For example, 1.0 gives 65535, 0.5 gives 32767 and 0.0 gives 0.
         VibrationData rawVibration = new VibrationData( (ushort)(leftMotor * ushort.MaxValue), (ushort)(rightMotor * ushort.MaxValue) );
+        if ( yfj.SetVibrationFunction == null )
+        {
+            return false;
+        }
+
         // Only a Success result counts as applied; every other code returns false.
         return yfj.SetVibrationFunction( (ControllerIndex)user, ref rawVibration ) == ResultCode.Success;
     }
