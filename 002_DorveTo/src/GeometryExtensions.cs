@@ -137,7 +137,7 @@ internal static class GeometryExtensions
             return false; // 平行でボックスの外
         }
         // 交点が有効なら true
-        return tmax >= tmin;
+        return tmax >= tmin && tmax >= 0;
     }
 
 
@@ -211,7 +211,7 @@ internal static class GeometryExtensions
         var p1 = GeometryHelper.ToVector(triangle.GetVertex1());
         var p2 = GeometryHelper.ToVector(triangle.GetVertex2());
 
-        var center = GeometryHelper.ToVector(triangleBounds.GetCenter());
+        var center = GeometryHelper.ToVector(bounds.GetCenter());
 
         // Half sizes of the tested box, used as its projected radius on every separating axis.
         var radius = new Vector33(bounds.GetSizeX() * 0.5, bounds.GetSizeY() * 0.5, bounds.GetSizeZ() * 0.5);
@@ -987,7 +987,7 @@ internal static class GeometryExtensions
         }
 
         // 交点が有効かどうか
-        if (tmax2 >= tmin2)
+        if (tmax2 >= tmin2 && tmax2 >= 0)
         {
             var enter = start + VectorExtensions2.Scale(dir, tmin2);
             var leave = start + VectorExtensions2.Scale(dir, tmax2);
