@@ -544,6 +544,9 @@ internal static class GeometryExtensions4
                 index.Add2(restart);
                 part.Add(vertices[i - 1]);
                 part.Add(vertices[i]);
+
+                if (i == vertices.Count - 1)
+                    AddPart(part, false);
             }
         }
 
