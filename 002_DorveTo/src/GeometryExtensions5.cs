@@ -354,13 +354,13 @@ internal static class GeometryExtensions5
 
     public static bool IsSimple(this ReadOnlyPointList a)
     {
-        // The result is passed straight through from HasIntersections.
-        return GeometryExtensions4.HasIntersections(a.ToClosedPolygon());
+        // The result is the negation of HasIntersections.
+        return !GeometryExtensions4.HasIntersections(a.ToClosedPolygon());
     }
 
     public static bool IsSimple(this ItemSequence a)
     {
-        return GeometryExtensions4.HasIntersections(a.ToPolygon().ToClosedPolygon());
+        return !GeometryExtensions4.HasIntersections(a.ToPolygon().ToClosedPolygon());
     }
 
     public static List<ReadOnlyPointList> Subtract(this ReadOnlyPointList a, ReadOnlyPointList b)

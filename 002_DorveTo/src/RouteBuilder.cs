@@ -108,8 +108,8 @@ internal static class RouteBuilder
             return null;
         }
 
-        // A polygon for which IsSimple is true is discarded and null returned.
-        if (GeometryExtensions5.IsSimple(polygon))
+        // A polygon for which IsSimple is false is discarded and null returned.
+        if (!GeometryExtensions5.IsSimple(polygon))
         {
             polygon = null;
         }
