@@ -131,8 +131,21 @@ internal sealed class GlxInterop : NativeLoaderBase
 
     internal static bool HasExtension(string extension)
     {
-        int index = Array.IndexOf(s_entryPointNames, extension);
-        return index >= 0 && s_entryPoints[index] != IntPtr.Zero;
+        int nameStart = 0;
+        int index = 0;
+        for (int position = 0; position < s_entryPointNames.Length; position++)
+        {
+            if (s_entryPointNames[position] != 0)
+                continue;
+
+            if (System.Text.Encoding.ASCII.GetString(s_entryPointNames, nameStart, position - nameStart) == extension)
+                return s_entryPoints[index] != IntPtr.Zero;
+
+            index++;
+            nameStart = position + 1;
+        }
+
+        return false;
     }
 
     public static string GetExtensionsString(IntPtr dpy, int screen)
