@@ -274,11 +274,18 @@ internal sealed class SelectionStore
                 }
             }
 
-            // This throws if the existing entry is whole and not a point symbol, or if the
-            // incoming item has null children.
-            var children = existingChildren.Union( item.GetItems() );
+            // An incoming whole item replaces the entry whole. Otherwise this throws if the
+            // existing entry is whole and not a point symbol.
+            if( item.GetItems() == null )
+            {
+                selectedItems[ item.SelectedItem ] = item;
+            }
+            else
+            {
+                var children = existingChildren.Union( item.GetItems() );
 
-            selectedItems[ item.SelectedItem ] = new ItemSelection( item.SelectedItem, children );
+                selectedItems[ item.SelectedItem ] = new ItemSelection( item.SelectedItem, children );
+            }
         }
         else
         {
