@@ -821,6 +821,11 @@ internal sealed class GroupLayerRegistry : IEventStreamProvider, IIndexedSource,
 
             Tuple<List<IVisibleElement>, IVisibleColorItem> parts = featureLookup.CreateLayerShapes(node);
             node.SetParts(parts.Item1);
+            foreach (IVisibleElement part in node.GetParts())
+            {
+                shapeOwners.Add(part, node);
+            }
+
             node.SetHighlight(parts.Item2);
             if (node.GetHighlight() != null)
             {
