@@ -239,8 +239,16 @@ internal struct Half16 : ISerializable, IComparable<Half16>, IFormattable, IEqua
         float value;
         bool parsed = float.TryParse(s, out value);
         // On failure float.TryParse yields 0, so the result is zero. A parsed value beyond the
-        // half range throws instead of returning false.
-        result = (Half16)value;
+        // half range also gives zero and returns false.
+        try
+        {
+            result = (Half16)value;
+        }
+        catch (ArithmeticException)
+        {
+            result = default(Half16);
+            return false;
+        }
         return parsed;
     }
 
@@ -248,7 +256,15 @@ internal struct Half16 : ISerializable, IComparable<Half16>, IFormattable, IEqua
     {
         float value;
         bool parsed = float.TryParse(s, style, provider, out value);
-        result = (Half16)value;
+        try
+        {
+            result = (Half16)value;
+        }
+        catch (ArithmeticException)
+        {
+            result = default(Half16);
+            return false;
+        }
         return parsed;
     }
 
