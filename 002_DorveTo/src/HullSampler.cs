@@ -84,7 +84,7 @@ internal static class HullSampler
                         };
                     // Points at or past the edge length are dropped, so the end corner is not
                     // repeated; it is added as the next edge's start.
-                    if (distanceToOrigin < edge.Length())
+                    if (distanceToOrigin > 0 && distanceToOrigin < edge.Length())
                     {
                         var inserted = false;
                         // Insertion keeps each edge's points ordered by distance from its start,
