@@ -257,7 +257,7 @@ internal sealed class ImportCoordinator : IStringBatchProcessor
                 }
 
                 return Task.CompletedTask;
-            }).Result;
+            }).GetAwaiter().GetResult();
         }
         catch (OperationCanceledException)
         {
