@@ -20,6 +20,7 @@ internal sealed class ImportPreprocessor : IStepController
     private readonly IFileDialogService _dialog;
     private readonly IBrowserInfo _undetectableNotifier;
     private readonly IDictionary<int, ImportStep> _process;
+    private readonly object _processLock = new object();
     private int _newId;
 
     public ImportPreprocessor(
@@ -84,7 +85,8 @@ internal sealed class ImportPreprocessor : IStepController
     async Task IStepController.LoadPageAsync(int id)
     {
         // Throws if the job was already removed, for example after an error or cancellation.
-        ImportStep process = _process[id];
+        ImportStep process;
+        lock (_processLock) { process = _process[id]; }
         var reacquired = await process.GetTransform().Invoke(process.GetCurrent());
         if (reacquired != null)
         {
@@ -100,7 +102,8 @@ internal sealed class ImportPreprocessor : IStepController
 
     async Task IStepController.SaveAsync(int id)
     {
-        ImportStep process = _process[id];
+        ImportStep process;
+        lock (_processLock) { process = _process[id]; }
         var reacquired = await process.GetTransform().Invoke(process.GetCurrent());
         if (reacquired != null)
         {
@@ -132,10 +135,11 @@ internal sealed class ImportPreprocessor : IStepController
     }
     private void NotifyPreprocessProgress(int preprocessId, double progress)
     {
+        ImportStep importPreprocess;
+        lock (_processLock) { _process.TryGetValue(preprocessId, out importPreprocess); }
         // Progress can arrive after the job was removed, so a missing or null entry is ignored.
-        if (_process.ContainsKey(preprocessId) && _process[preprocessId] != null)
+        if (importPreprocess != null)
         {
-            var importPreprocess = _process[preprocessId];
             if (!importPreprocess.IsCompleted())
             {
                 // Throttles repository updates to at most one per second per job. Each update
@@ -151,9 +155,10 @@ internal sealed class ImportPreprocessor : IStepController
     }
     private void NotifyPreprocessResult(int preprocessId, ValidationMessage vm)
     {
-        if (_process.ContainsKey(preprocessId) && _process[preprocessId] != null)
+        ImportStep importPreprocess;
+        lock (_processLock) { _process.TryGetValue(preprocessId, out importPreprocess); }
+        if (importPreprocess != null)
         {
-            var importPreprocess = _process[preprocessId];
             // A null message means the validator succeeded. A skippable job is removed and its
             // continuation is posted instead of being shown as finished.
             if (vm == null)
@@ -175,34 +180,40 @@ internal sealed class ImportPreprocessor : IStepController
                 _repository.SetDisplayName(preprocessId, vm.DisplayCaption, vm.DisplayMessage);
                 // Errored jobs leave the dictionary, but their repository entry stays so the error
                 // text remains displayed.
-                _process.Remove(preprocessId);
+                lock (_processLock) { _process.Remove(preprocessId); }
             }
         }
     }
     private void RemoveCancelledPreprocess(int preprocessId)
     {
-        if (_process.ContainsKey(preprocessId))
+        ImportStep preprocess;
+        lock (_processLock)
         {
-            var preprocess = _process[preprocessId];
-            // The current data and continuation are read before removal because the entry is gone
-            // once Remove runs.
-            var current = preprocess.GetCurrent();
-            var continuation = preprocess.GetAsyncAction();
-
-            // The repository state is cleared before the continuation is posted, so the
-            // continuation never sees this job.
-            _repository.ClearPreprocessState(preprocessId);
+            if (!_process.TryGetValue(preprocessId, out preprocess))
+            {
+                return;
+            }
             _process.Remove(preprocessId);
-
-            SchedulerBridge.PostTaskFunc(() => continuation(current));
         }
+
+        // The current data and continuation are read from the entry taken out above.
+        var current = preprocess.GetCurrent();
+        var continuation = preprocess.GetAsyncAction();
+
+        // The repository state is cleared before the continuation is posted, so the
+        // continuation never sees this job.
+        _repository.ClearPreprocessState(preprocessId);
+
+        SchedulerBridge.PostTaskFunc(() => continuation(current));
     }
 
     private async Task<bool> BackgroundTask()
     {
         // The return value is the negation of the dialog result while any job is still registered.
         // With no jobs it returns false and shows no dialog.
-        if (_process.Any())
+        bool hasJobs;
+        lock (_processLock) { hasJobs = _process.Any(); }
+        if (hasJobs)
         {
             var title = ImportExportResources.TerrainCreationInProgressWarningCaption;
             var message = string.Format(ImportExportResources.TerrainCreationInProgressWarningMessage, Environment.NewLine);
@@ -215,12 +226,15 @@ internal sealed class ImportPreprocessor : IStepController
     }
     private void RemovePreprocessInternal(int id)
     {
-        if (_process.ContainsKey(id) && _process[id] != null)
+        lock (_processLock)
         {
-            // Marking the job completed makes the status callback return true, which is the only
-            // cancellation signal a running validator receives.
-            _process[id].SetCompleted(true);
-            _process.Remove(id);
+            if (_process.ContainsKey(id) && _process[id] != null)
+            {
+                // Marking the job completed makes the status callback return true, which is the only
+                // cancellation signal a running validator receives.
+                _process[id].SetCompleted(true);
+                _process.Remove(id);
+            }
         }
 
         // Runs even when the id is unknown, so repository state is cleared for ids already dropped
@@ -231,7 +245,9 @@ internal sealed class ImportPreprocessor : IStepController
     {
         // Keys are copied first because RemovePreprocessInternal mutates the dictionary during the
         // loop.
-        foreach (var id in _process.Keys.ToArray())
+        int[] ids;
+        lock (_processLock) { ids = _process.Keys.ToArray(); }
+        foreach (var id in ids)
         {
             RemovePreprocessInternal(id);
         }
@@ -262,7 +278,7 @@ internal sealed class ImportPreprocessor : IStepController
         var process = new ImportStep(newId, reacquire, isRestrictionEnable, filePathCollection, getMatchedFileList, preprocess, initState, originalDTMElevation, reAcquireDTMElevation);
         // The job is registered before its state is published and before it starts, so progress
         // and result callbacks can find it.
-        _process.Add(newId, process);
+        lock (_processLock) { _process.Add(newId, process); }
 
         _repository.SetPreprocessState(newId, stateTexts, FormatImportFilePathString(filePathCollection),
             process.GetState(), firstFilePath);
