@@ -96,7 +96,7 @@ internal sealed class LayerStyleCoordinator
             _selectionEditor.RemoveItem(CreateGridLayout(index));
         }
 
-        regions = regions.Where(region => region != null).ToList();
+        regions = regions.Where(region => region != null && region.Item1 != null).ToList();
         if (regions.Any())
         {
             _selectionEditor.RemoveWeightedItems(regions);
@@ -214,7 +214,7 @@ internal sealed class LayerStyleCoordinator
             _selectionEditor.AddItem(CreateItemEntry(index));
         }
 
-        regions = regions.Where(region => region != null).ToList();
+        regions = regions.Where(region => region != null && region.Item1 != null).ToList();
         if (regions.Any())
         {
             _selectionEditor.AddWeightedItems(regions);
