@@ -309,13 +309,13 @@ abstract partial class LineDrawingTool : SurveyMapViewModelBase
 		{
 			var path = GeometryExtensions5.BuildRing(_Coordinates);
 
-			if (path != null && GeometryExtensions5.IsSimple(path))
+			if (path != null && !GeometryExtensions5.IsSimple(path))
 			{
 				var message = MessageResources.CannotCompleteBoundary + StringResolver.ResolveString(-1973307195) + MessageResources.BoundaryCannotIntersect;
 				toastPresenter.ShowToastAsync(ToastNotificationType.Failure, message);
 			}
 
-			return path != null && !GeometryExtensions5.IsSimple(path);
+			return path != null && GeometryExtensions5.IsSimple(path);
 		}
 
 		var figure = GeometryExtensions4.MakeValidRing(_Coordinates);
@@ -859,8 +859,12 @@ abstract partial class LineDrawingTool : SurveyMapViewModelBase
 			return;
 		}
 
+		var countBefore = _Coordinates.Count;
 		_ = _TryAddCoordinateAsync(newCoordinate, true);
-		++_PointsTotal;
+		if (_Coordinates.Count > countBefore)
+		{
+			++_PointsTotal;
+		}
 	}
 
 	Task _TryAddCoordinateAsync(Vector32 newCoordinate, bool createNewPath)
@@ -883,7 +887,7 @@ abstract partial class LineDrawingTool : SurveyMapViewModelBase
 			else
 			{
 				// This requires an existing entry; the batch inserter always passes createNewPath
-				// = true for its first point, so the list is never empty here.
+				// = true until its first point is accepted, so the list is never empty here.
 				++_PointCountAccumulator[_PointCountAccumulator.Count - 1];
 			}
 
@@ -945,11 +949,15 @@ abstract partial class LineDrawingTool : SurveyMapViewModelBase
 
 				foreach (var point in owner.pathPlanner.PlanRoute(segment, start, tolerance))
 				{
+					var countBefore = owner._Coordinates.Count;
 					await owner._TryAddCoordinateAsync(point, createNewPath);
-					// Only the first planned point opens a new undo entry, so a whole route undoes
+					// Only the first accepted point opens a new undo entry, so a whole route undoes
 					// as one step in ShowCoreAsync.
-					createNewPath = false;
-					++owner._PointsTotal;
+					if (owner._Coordinates.Count > countBefore)
+					{
+						createNewPath = false;
+						++owner._PointsTotal;
+					}
 				}
 			}
 		}
