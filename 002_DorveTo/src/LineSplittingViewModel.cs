@@ -556,6 +556,9 @@ internal sealed class LineSplittingViewModel : SurveyMapViewModelBase
         }
 
         // Reset the list
+        selectedVertexIndex = -1;
+        splitPosition = null;
+        UpdateSplitMarker(null);
         RebuildSplitState();
     }
 
