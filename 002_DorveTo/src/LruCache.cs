@@ -62,7 +62,14 @@ internal sealed class LruCache<T> : ICache<T>, IDisposable
         var oldHead = head;
         head = key;
 
-        cache[oldHead.Value].Next = key;
+        if (oldHead != null)
+        {
+            cache[oldHead.Value].Next = key;
+        }
+        else
+        {
+            tail = key;
+        }
 
         // Dictionary.Add throws on a key already present, so callers must add only missing keys.
         cache.Add(key, new ValueHolder2<T>(val, null, oldHead));
