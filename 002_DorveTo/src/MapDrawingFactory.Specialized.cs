@@ -141,8 +141,7 @@ internal struct BezierCurve
     }
 
     /// <summary>
-    /// Weights use degree Count - 2 while iterating all points, so the last point gets weight
-    /// C(n-2, n-1) * t^(n-1) * (1-t)^(-1).
+    /// Weights use degree Count - 2 over all points but the last.
     /// </summary>
     private static Point22 ReducedPointAt(IList<Point22> points, float t)
     {
@@ -151,6 +150,10 @@ internal struct BezierCurve
         int index = 0;
         foreach (Point22 controlPoint in points)
         {
+            if (index > points.Count - 2)
+            {
+                break;
+            }
             float weight = CombinatoricsHelper.Binomial(points.Count - 2, index) * (float)(Math.Pow(t, index) * Math.Pow(inverse, points.Count - 2 - index));
             point.X += weight * controlPoint.X;
             point.Y += weight * controlPoint.Y;
