@@ -97,7 +97,7 @@ internal sealed class MapRenderer : IEditSession, CalibrationModel
 
         _gridTexture = GlApi.GenTexture();
         GlApi.BindTexture(TextureTarget.Texture2D, _gridTexture);
-        GlApi.TexImage2D(TextureTarget.Texture2D, 0, InternalFormat.Rgba, InitialWidth, InitialHeight, 0,
+        GlApi.TexImage2D(TextureTarget.Texture2D, 0, InternalFormat.Rgba32f, InitialWidth, InitialHeight, 0,
             PixelFormat2.Rgba, PixelType.Float, IntPtr.Zero);
         // Nearest filtering keeps the offscreen values unblended between texels.
         int filter = NearestFilter;
@@ -206,7 +206,7 @@ internal sealed class MapRenderer : IEditSession, CalibrationModel
 
     /// <summary>
     /// Ends the session by moving all batches into _tempQRenderers. Rollback disposes them; the
-    /// next Commit replaces that list.
+    /// next Commit adds to that list.
     /// </summary>
     void IEditSession.Commit()
     {
@@ -625,7 +625,7 @@ internal sealed class MapRenderer : IEditSession, CalibrationModel
     /// </summary>
     private void ResetGroups()
     {
-        _tempQRenderers = new List<IItemCollection2>();
+        _tempQRenderers = _tempQRenderers ?? new List<IItemCollection2>();
         foreach (var group in _qRenderers.Values)
         {
             _tempQRenderers.AddRange(group.Values);
