@@ -249,6 +249,7 @@ internal sealed class VertexBatch : IItemCollection2, IDisposable
         // Throws when the batch is empty.
         var next = _calculations.First().Key;
         _calculations.Remove(next);
+        MarkAllDirty();
         return next;
     }
 
