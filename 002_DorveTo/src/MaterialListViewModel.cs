@@ -96,7 +96,9 @@ internal sealed class MaterialListViewModel : IMaterialStore, IStyleStreams
             return items2;
         });
         _comboBoxItemsSubject = new Subject<IReadOnlyList<KeyValuePair<int, Material>>>();
-        _comboBoxItemsSubscriptor = _comboBoxItemsSubject;
+        var replayedItems = _comboBoxItemsSubject.Replay(1);
+        replayedItems.Connect();
+        _comboBoxItemsSubscriptor = replayedItems;
         // Every material change rebuilds and re-emits the converted list. RemoveMaterial and
         // CreateMaterial also call RefreshAggregate directly, so one command can produce two
         // emissions.
@@ -133,8 +135,8 @@ internal sealed class MaterialListViewModel : IMaterialStore, IStyleStreams
         // Unlike the label list, this list has no default entry at the front. Consumers pairing it
         // with LabelsStream must allow for that one-item offset.
         materials.Sort((a, b) => VersionStringComparer.GetInstance().Compare(a.Value.Name, b.Value.Name));
-        // Pushes through a plain Subject, so a subscriber only receives lists emitted after it
-        // subscribes. A refresh during construction reaches no one who subscribes later.
+        // Pushes through a Subject whose latest list is replayed, so a subscriber that joins
+        // later still receives the most recent list, including one emitted during construction.
         _comboBoxItemsSubject.OnNext(materials);
     }
 
