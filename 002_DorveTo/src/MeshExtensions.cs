@@ -414,11 +414,11 @@ internal static class MeshExtensions
         var outline = surface.TraceOutline();
         if (outline == null)
             return false;
-        // Returns false when the leader or any member is reported as simple by
+        // Returns false when the leader or any member is not reported as simple by
         // GeometryExtensions5.IsSimple.
-        if (outline.GetLeader() == null || GeometryExtensions5.IsSimple(outline.GetLeader()))
+        if (outline.GetLeader() == null || !GeometryExtensions5.IsSimple(outline.GetLeader()))
             return false;
-        if (outline.GetMembers().Any(member => member is null || GeometryExtensions5.IsSimple(member)))
+        if (outline.GetMembers().Any(member => member is null || !GeometryExtensions5.IsSimple(member)))
             return false;
         return true;
     }
