@@ -55,9 +55,11 @@ internal sealed class MessageLog3 : ITraceWriter
 
     public IEnumerable<string> GetMessages()
     {
-        // Returns the live queue without the lock, so enumerating while another thread writes can
-        // throw.
-        return _messages;
+        // Returns a copy taken under the lock, so enumerating while another thread writes is safe.
+        lock (_sync)
+        {
+            return _messages.ToArray();
+        }
     }
 
     public override string ToString()
