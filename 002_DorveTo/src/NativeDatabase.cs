@@ -349,9 +349,12 @@ internal sealed partial class NativeDatabase : IDisposable
 
 			if (handle != NativeHandle4.Zero)
 			{
-				// Removal happens without syncRoot, unlike registration, and before the native
+				// Removal happens under syncRoot, like registration, and before the native
 				// context is destroyed.
-				instances.Remove(handle);
+				lock (syncRoot)
+				{
+					instances.Remove(handle);
+				}
 				NativeApi3.DestroyContext(handle);
 			}
 
