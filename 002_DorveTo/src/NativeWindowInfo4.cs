@@ -16,12 +16,11 @@ internal struct NativeWindowInfo4
     internal NativeHeader bounds;
 
     /// <summary>
-    /// handle, data and ownerHandle go through ToInt32, which throws on a 64-bit process once a
-    /// pointer value exceeds the Int32 range.
+    /// handle, data and ownerHandle go through ToInt64, so pointer values of any width are formatted.
     /// </summary>
     public override string ToString()
     {
         return string.Format(StringResolver.ResolveString(-1973085430),
-            (int)flags, flags.ToString(), handle.ToInt32(), data.ToInt32(), ownerHandle.ToInt32(), bounds);
+            (int)flags, flags.ToString(), handle.ToInt64(), data.ToInt64(), ownerHandle.ToInt64(), bounds);
     }
 }
