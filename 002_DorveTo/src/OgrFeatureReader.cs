@@ -172,8 +172,8 @@ internal static class OgrFeatureReader
                     Geometry geometry = feature.GetGeometryRef();
                     GetAllFeatures(layer, compoundCoordinateSystem, feature, geometry, allFeatures);
 
-                    // Only advancing to the next feature is guarded. If the read throws, feature
-                    // keeps its previous value and the loop runs again with that same feature.
+                    // Only advancing to the next feature is guarded. If the read throws, the rest
+                    // of the layer is skipped.
                     try
                     {
                         feature = layer.GetNextFeature();
@@ -187,6 +187,8 @@ internal static class OgrFeatureReader
                             ExceptionReporter.LogException(e, false);
                             dumpWriteErrorLogged = true;
                         }
+
+                        feature = null;
                     }
                 }
             }
@@ -500,7 +502,13 @@ internal static class OgrFeatureReader
             // Filling in the authority where possible lets GetAuthorityCode return a code even for
             // definitions that carry none. A non-numeric or missing code leaves epsgCode null
             // while the WKT is still exported.
-            crs.AutoIdentifyEPSG();
+            try
+            {
+                crs.AutoIdentifyEPSG();
+            }
+            catch (Exception)
+            {
+            }
 
             if (int.TryParse(crs.GetAuthorityCode(null) ?? string.Empty, out int code))
             {
@@ -629,9 +637,13 @@ internal static class OgrFeatureReader
 
         setBeginIndex += c.Length;
         var colorLength = 6;
-        // This expects exactly six hex digits after the marker. A shorter remainder makes
-        // Substring throw, and a non-hex pair makes Convert.ToByte throw. Nothing in this method
-        // catches either exception.
+        // This expects exactly six hex digits after the marker. A shorter remainder or a non-hex
+        // pair gives no colour.
+        if (style.Length < setBeginIndex + colorLength)
+        {
+            return null;
+        }
+
         var rgbString = style.Substring(setBeginIndex, colorLength);
         string r = rgbString.Substring(0, 2);
         string g = rgbString.Substring(2, 2);
@@ -639,7 +651,14 @@ internal static class OgrFeatureReader
         // Alpha is always fully opaque because only the red, green and blue pairs are read. For
         // example, "FF8000" gives A=255, R=255, G=128, B=0.
         byte a = 0xff;
-        return Color.FromArgb(a, Convert.ToByte(r, 16), Convert.ToByte(g, 16), Convert.ToByte(b, 16));
+        if (!byte.TryParse(r, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out byte rb)
+            || !byte.TryParse(g, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out byte gb)
+            || !byte.TryParse(b, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out byte bb))
+        {
+            return null;
+        }
+
+        return Color.FromArgb(a, rb, gb, bb);
     }
 
     private static void AddGeometryCollectionFeatures(Layer layer, CompoundCoordinateSystem compoundCoordinateSystem,
