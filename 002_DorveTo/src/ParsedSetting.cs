@@ -146,8 +146,8 @@ internal sealed class ParsedSetting
                                     StringResolver.ResolveString(-1973390351) : nameValDict.Keys.First();
 
         var extractor = new ParsedSetting();
-        extractor.SetValue(styleSheetName);
-        extractor.SetName(nameValDict[styleSheetName]);
+        extractor.SetName(styleSheetName);
+        extractor.SetValue(nameValDict[styleSheetName]);
 
         return extractor;
     }
