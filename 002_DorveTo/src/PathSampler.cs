@@ -106,6 +106,7 @@ internal sealed class PathSampler : IGridCalculator
                 row--;
             }
             double y = bounds.GetMinY() + yAt(column, row);
+            x = bounds.GetMinX() + xAt(column, row);
             while (y < bounds.GetMaxY())
             {
                 // The outer loop test reads this x, so it ends on the last point computed in the
