@@ -385,6 +385,7 @@ internal sealed class PdfReportGenerator : IReportBuilder
         // in step.
         bool anyDensity = unique.Any(x => x.Value.Item4.HasValue);
         bool anyValue = unique.Any(x => x.Value.Item6.HasValue);
+        var valueIndex = anyDensity ? 5 : 3;
 
         var orderedUnique = unique
             .OrderBy(x => x.Key, VersionStringComparer.GetInstance())
@@ -459,8 +460,8 @@ internal sealed class PdfReportGenerator : IReportBuilder
             var valuePerTonHeader = unitSet.HasValue ?
                 StringResources.ValuePerTon + ", " + currency + "/" + MeasurementSystemHelper.Abbreviation(unitSet.Value.MassUnit) + StringResolver.ResolveString(-1973322067) :
                 StringResources.ValuePerTon + ", " + currency + StringResolver.ResolveString(-1973127555);
-            headerRow.Cells[5].AddParagraph(valuePerTonHeader).Format.Alignment = ParagraphAlignment.Right;
-            headerRow.Cells[6].AddParagraph(StringResources.Value + ", " + currency + StringResolver.ResolveString(-1973322067)).Format.Alignment = ParagraphAlignment.Right;
+            headerRow.Cells[valueIndex].AddParagraph(valuePerTonHeader).Format.Alignment = ParagraphAlignment.Right;
+            headerRow.Cells[valueIndex + 1].AddParagraph(StringResources.Value + ", " + currency + StringResolver.ResolveString(-1973322067)).Format.Alignment = ParagraphAlignment.Right;
         }
         foreach (var nameValuePair in orderedUnique)
         {
@@ -494,9 +495,9 @@ internal sealed class PdfReportGenerator : IReportBuilder
             if(anyValue)
             {
                 // Value / per ton
-                row.Cells[5].AddParagraph(nameValuePair.Value.Item5?.ToString(StringResolver.ResolveString(-1973035297)) ?? StringResolver.ResolveString(-1973303491)).Format.Alignment = ParagraphAlignment.Right;
+                row.Cells[valueIndex].AddParagraph(nameValuePair.Value.Item5?.ToString(StringResolver.ResolveString(-1973035297)) ?? StringResolver.ResolveString(-1973303491)).Format.Alignment = ParagraphAlignment.Right;
                 var value = GetPriceString(nameValuePair.Value.Item6);
-                row.Cells[6].AddParagraph(value).Format.Alignment = ParagraphAlignment.Right;
+                row.Cells[valueIndex + 1].AddParagraph(value).Format.Alignment = ParagraphAlignment.Right;
             }
         }
     }
@@ -513,6 +514,7 @@ internal sealed class PdfReportGenerator : IReportBuilder
         // on the merged totals.
         var anyDensity = itemBillArray.Any(entity => entity.GetTop().HasValue);
         var anyValue = itemBillArray.Any(entity => entity.GetBottom().HasValue);
+        var valueColumn = anyDensity ? 5 : 4;
         // The 25 mm of each omitted column goes to the name column, keeping the total at 167 mm.
         // For example, 25 + 12 + 55 + 25 + 25 + 25 = 167.
         var nameWidth = 55.0;
@@ -557,7 +559,7 @@ internal sealed class PdfReportGenerator : IReportBuilder
         if(anyValue)
         {
             var valueHeader = StringResources.Value + ", " + currency + StringResolver.ResolveString(-1973322067);
-            headerRow.Cells[5].AddParagraph(valueHeader).Format.Alignment = ParagraphAlignment.Right;
+            headerRow.Cells[valueColumn].AddParagraph(valueHeader).Format.Alignment = ParagraphAlignment.Right;
         }
 
         foreach (var itemBill in itemBillArray)
@@ -584,7 +586,7 @@ internal sealed class PdfReportGenerator : IReportBuilder
             }
             if(anyValue)
             {
-                row.Cells[5].AddParagraph(GetPriceString(itemBill.GetBottom())).Format.Alignment = ParagraphAlignment.Right;
+                row.Cells[valueColumn].AddParagraph(GetPriceString(itemBill.GetBottom())).Format.Alignment = ParagraphAlignment.Right;
             }
         }
     }
