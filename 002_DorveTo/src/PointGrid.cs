@@ -118,14 +118,14 @@ internal sealed class PointGrid
             }
 
             // Search below the covered rows.
-            Point2D pt = new Point2D(queryCell.GetMinX(), queryCell.GetMinY());
+            Point2D pt = new Point2D(_extent.GetMinX() + h * _cellSideLength, queryCell.GetMinY());
             Func<Rectangle2, Point2D> getEdgePoint = (cell) => new Point2D(cell.GetMinX(), cell.GetMaxY());
-            // The walk stops once the nearest corner of the next cell is farther from the
-            // segment's bounding corner than the best match so far.
+            // The walk stops once the nearest edge of the next cell is farther from the
+            // segment's bounding box than the best match so far.
             Interrogate(segment, pt, minVertIndex, h, ref nearestPoint, ref nearestDistance, getEdgePoint, false);
 
             // Search above the covered rows.
-            pt = new Point2D(queryCell.GetMinX(), queryCell.GetMaxY());
+            pt = new Point2D(_extent.GetMinX() + h * _cellSideLength, queryCell.GetMaxY());
             getEdgePoint = (cell) => new Point2D(cell.GetMinX(), cell.GetMinY());
             Interrogate(segment, pt, maxVertIndex, h, ref nearestPoint, ref nearestDistance, getEdgePoint, true);
         }
