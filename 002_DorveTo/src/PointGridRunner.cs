@@ -230,7 +230,7 @@ internal sealed class PointGridRunner : IEnumValueProvider
                             });
                         };
 
-                        // The result keeps only the features whose geometry is in the given set,
+                        // The result keeps only the features whose geometry is not in the given set,
                         // and it replaces the symbol's features with those. If no symbol exists
                         // yet, the call does nothing.
                         Func<IEnumerable<Vector32>, Task> removePoints = points =>
@@ -244,7 +244,7 @@ internal sealed class PointGridRunner : IEnumValueProvider
                                 if (symbol != null)
                                 {
                                     var remainingFeatures = symbol.GetFeatures()
-                                        .Where(feature => pointSet.Contains(feature.GetGeometry()))
+                                        .Where(feature => !pointSet.Contains(feature.GetGeometry()))
                                         .ToList();
                                     _styleWriter.SetPolylineSegments(symbol, remainingFeatures);
                                 }
