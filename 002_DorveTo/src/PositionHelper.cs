@@ -45,7 +45,7 @@ internal static class PositionHelper
         double offset = DorveTo.Core.Common.Facade.MeasurementSystemHelper.ConvertTo(DorveTo.Core.Common.Domain.MeasurementSystem.LengthUnit.Meter, unit, 3);
         double centerX = (envelope.GetMinX() + envelope.GetMaxX()) * 0.5;
         double centerY = (envelope.GetMinY() + envelope.GetMaxY()) * 0.5;
-        double elevation = (source != null) ? offset + source.ComputeRangeValue(centerX, centerY) : ((envelope.GetMinY() + envelope.GetMaxY()) * 0.5);
+        double elevation = (source != null) ? offset + source.ComputeRangeValue(centerX, centerY) : offset + (envelope.GetMinZ() + envelope.GetMaxZ()) * 0.5;
         return new Vector32(centerX, centerY, elevation);
     }
 
