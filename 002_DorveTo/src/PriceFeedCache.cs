@@ -191,10 +191,17 @@ internal sealed class PriceFeedCache : IAnimationPlayer, IDisposable
     }
 
     /// <summary>
-    /// async void: an exception thrown by the delegate here is not observed by any caller.
+    /// async void: an exception thrown by the delegate here is caught, so it does not end the process.
     /// </summary>
     async void OnTimerTick(long _)
     {
-        await PublishAsync();
+        try
+        {
+            await PublishAsync();
+        }
+        catch (Exception)
+        {
+            // A failed tick is dropped; the next tick publishes again.
+        }
     }
 }
