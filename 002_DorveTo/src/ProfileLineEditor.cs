@@ -251,6 +251,10 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
                     {
                         indices.Remove(hoveredIndex);
                     }
+                    else
+                    {
+                        indices.Add(hoveredIndex);
+                    }
 
                     SetSelection(indices, hoveredIndex);
                     return;
@@ -860,11 +864,14 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
                 SetSelection(new List<int>(), -1);
             }
         }
+        else if (vertices.Count == 1)
+        {
+            // With one vertex, index 0 is selected.
+            SetSelection(new List<int> { 0 }, 0);
+        }
         else
         {
-            // With zero or one vertex, index 0 is selected. SetSelection reads vertices[0], so an
-            // empty layer would fail here.
-            SetSelection(new List<int> { 0 }, 0);
+            SetSelection(new List<int>(), -1);
         }
 
         PublishSingleSelection();
@@ -986,6 +993,10 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
                 pendingVertex = null;
                 UpdateInsertionMarker(pendingVertex);
                 selectionOrigins[dragIndex] = moved;
+                foreach (int index in selectedIndices)
+                {
+                    selectionOrigins[index] = vertices[index];
+                }
                 PublishSingleSelection();
             }
 
