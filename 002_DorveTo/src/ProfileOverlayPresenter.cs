@@ -669,8 +669,8 @@ internal sealed partial class ProfileOverlayPresenter : IDrawingCommands, IFeedS
 
             if (operation.GetOperationType() == 0)
             {
-                // Dictionary.Add throws if two operations in one batch carry the same index.
-                changedItems.Add(operation.GetIndex(), item);
+                // A later operation in the same batch with the same index replaces the earlier one.
+                changedItems[operation.GetIndex()] = item;
                 continue;
             }
 
@@ -680,7 +680,7 @@ internal sealed partial class ProfileOverlayPresenter : IDrawingCommands, IFeedS
             {
                 if (property.GetPropertyType() == PropertyType.ProfileLine)
                 {
-                    changedItems.Add(property.GetIndex(), item);
+                    changedItems[property.GetIndex()] = item;
                 }
                 else if (property.GetPropertyType() == PropertyType.IsVisible)
                 {
