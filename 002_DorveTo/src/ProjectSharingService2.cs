@@ -337,6 +337,7 @@ internal sealed class ProjectSharingService2 : IProjectOperations, ISharingStatu
         // only removes files, so the folder and the project folder made above stay behind.
         var createdFiles = new List<string>();
         createdFiles.Add(targetFolder);
+        var repointedSources = new List<(IInputStatus Source, TextFlag Original)>();
 
         try
         {
@@ -347,14 +348,21 @@ internal sealed class ProjectSharingService2 : IProjectOperations, ISharingStatu
                 string sourcePath = source.GetValidatedFile().GetText();
                 string copyName = Path.GetFileName(sourcePath);
                 string copyPath = Path.Combine(projectFolder, copyName);
-                // Overwrite is allowed, so a file of the same name already in the new folder is
-                // replaced.
+                int suffix = 1;
+                while (File.Exists(copyPath))
+                {
+                    copyPath = Path.Combine(projectFolder, Path.GetFileNameWithoutExtension(copyName) + "_" + suffix++ + Path.GetExtension(copyName));
+                }
+
+                // A name already taken in the new folder gets a numbered suffix, so no copy
+                // replaces another file.
                 File.Copy(sourcePath, copyPath, true);
                 createdFiles.Add(copyPath);
+                repointedSources.Add((source, source.GetValidatedFile()));
                 _styleWriter.SetStyleSource(source, new TextFlag(copyPath, source.GetValidatedFile().GetFlag()));
             }
         }
-        catch (IOException ex)
+        catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
         {
             // Rollback deletes each created copy on its own and ignores failures, so one locked
             // file does not stop the rest from being removed or hide the original error.
@@ -367,6 +375,12 @@ internal sealed class ProjectSharingService2 : IProjectOperations, ISharingStatu
                 catch (Exception)
                 {
                 }
+            }
+
+            // Sources already repointed at a copy go back to their original files.
+            foreach (var repointed in repointedSources)
+            {
+                _styleWriter.SetStyleSource(repointed.Source, repointed.Original);
             }
 
             string message = MessageResources.MoveProjectFailed_WarningMessage + StringResolver.ResolveString(-1973052241) + ex.Message;
