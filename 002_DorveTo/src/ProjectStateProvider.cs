@@ -659,10 +659,10 @@ internal sealed class ProjectStateProvider
 
     async Task ReportProgressAsync( Func<double, string, Task> progress_, long bytesCurrent_, long bytesTotal_, bool isItemStep_, int itemsDone_, int itemsTotal_, bool isDropbox_ )
     {
-        // Fraction of the file transfer done. A zero bytesTotal_ yields NaN or infinity here
-        // rather than an exception, because this is double division.
-        var progressA = ( double )bytesCurrent_ / bytesTotal_;
-        var progressB = ( double )itemsDone_ / itemsTotal_;
+        // Fraction of the file transfer done. A zero total counts as complete, so the fraction
+        // stays a number.
+        var progressA = bytesTotal_ > 0 ? ( double )bytesCurrent_ / bytesTotal_ : 1.0;
+        var progressB = itemsTotal_ > 0 ? ( double )itemsDone_ / itemsTotal_ : 1.0;
         // During the transfer, bytes count for 75% of the bar and items for 25%. Once the item
         // steps start, only items count. Example: 30 of 60 MB moved with 0 of 10 items gives
         // 0.5*0.75 + 0*0.25 = 0.375.
