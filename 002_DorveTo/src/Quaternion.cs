@@ -267,7 +267,7 @@ internal struct Quaternion : IEquatable<Quaternion>, IFormattable
     {
         if (this == Default2)
         {
-            return Default2;
+            return QuaternionZero;
         }
 
         // log q = ln|q| + (unit imaginary) · angle. The real part is set separately because the
@@ -331,7 +331,7 @@ internal struct Quaternion : IEquatable<Quaternion>, IFormattable
     public Quaternion Pow(int exponent)
     {
         // Works on a copy of the components, and each step multiplies on the left. The recursion
-        // depth equals the exponent, and a negative exponent never reaches the 0 or 1 base cases.
+        // depth equals the magnitude of the exponent, and a negative exponent recurses on the inverse.
         var q = new Quaternion(this.ComponentW(), this.ComponentX(), this.ComponentY(), this.ComponentZ());
         if (exponent == 0)
         {
@@ -348,6 +348,12 @@ internal struct Quaternion : IEquatable<Quaternion>, IFormattable
         if (this == QuaternionZero || this == Default2)
         {
             return this;
+        }
+
+        if (exponent < 0)
+        {
+            var inverse = this.Inverse();
+            return inverse * inverse.Pow(-(exponent + 1));
         }
 
         return q * q.Pow(exponent - 1);
@@ -378,7 +384,7 @@ internal struct Quaternion : IEquatable<Quaternion>, IFormattable
     public Quaternion Sqrt()
     {
         var halfAngle = this.Angle() * 0.5;
-        return this.UnitImaginary() * (Math.Sin(halfAngle) + (Math.Cos(halfAngle) * Math.Sqrt(this.mw)));
+        return Math.Sqrt(this.Norm()) * (Math.Cos(halfAngle) + (this.UnitImaginary() * Math.Sin(halfAngle)));
     }
 
     /// <summmary>Returns a string that represents the current quaternion.</summmary>
@@ -585,7 +591,7 @@ internal struct Quaternion : IEquatable<Quaternion>, IFormattable
     /// <param name="a">The subtractee real.</param>
     /// <param name="b">The subtractor quaternion.</param>
     /// <returns>The difference quaternion.</returns>
-    public static Quaternion operator -(double a, Quaternion b) => new Quaternion(a - b.ComponentW(), b.mx, b.my, b.mz);
+    public static Quaternion operator -(double a, Quaternion b) => new Quaternion(a - b.ComponentW(), -b.mx, -b.my, -b.mz);
 
     /// <summary>
     /// Returns the difference of a quaternion and a real.
