@@ -300,8 +300,7 @@ internal sealed partial class RasterCache : ICoordinateSystemFactory2, ILifecycl
             return null;
         }
 
-        // This dataset is disposed only on the reprojection branch; on the other path it is left
-        // open.
+        // This dataset is disposed on both the reprojection branch and the direct-read path.
         var dataset = Gdal.Open(fileName, Access.GA_ReadOnly);
         var projectionWkt = DatasetExtensions.GetProjectionWkt(dataset);
         var localHorizontal = this._horizontalCsConverter.FindHorizontalSystem(projectionWkt);
@@ -327,6 +326,7 @@ internal sealed partial class RasterCache : ICoordinateSystemFactory2, ILifecycl
             return converted;
         }
 
+        dataset.Dispose();
         var result = new RasterColorReader(fileName, this._globalProgressParallel);
 
         return result;
@@ -420,6 +420,10 @@ internal sealed partial class RasterCache : ICoordinateSystemFactory2, ILifecycl
         {
             validationMessage = "The specified file uses an unsupported raster driver or contains an unexpected RGB band.";
             return false;
+        }
+        finally
+        {
+            dataset?.Dispose();
         }
     }
 
