@@ -152,7 +152,9 @@ internal sealed class RasterValidator : IValidationRules
             StringResolver.ResolveString(-1973049226), StringResolver.ResolveString(-1973048698),
             StringResolver.ResolveString(-1973049226), StringResolver.ResolveString(-1973048685),
         };
-        TranslateRaster(inputFile, outputFile, translateParameters, progress);
+        var result = TranslateRaster(inputFile, outputFile, translateParameters, progress);
+        if (result != null)
+            return result;
 
         var worldFileName = Path.GetFileNameWithoutExtension(outputFile) + StringResolver.ResolveString(-1973048671);
         var worldFilePath = Path.Combine(Path.GetDirectoryName(outputFile), worldFileName);
