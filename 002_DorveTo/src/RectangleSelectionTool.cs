@@ -61,6 +61,11 @@ internal sealed class RectangleSelectionTool : IToggleSetting
         _selection = null;
         Rectangle2 rectangle = null;
 
+        if (!_enabled || !_camera.Intersects(InputAction.SelectionModifier))
+        {
+            _dragStart = null;
+        }
+
         if (_enabled)
         {
             Point2D position = GetClampedPointerPosition();
