@@ -11,8 +11,8 @@ internal sealed class RedirectUriValidator
       throw new MsalClientException(MsalError.NoRedirectUri, "url is null");
     }
 
-    // Any URL that has a fragment is rejected here, whatever allowFragment is set to.
-    if (!string.IsNullOrWhiteSpace(url.Fragment))
+    // Any URL that has a fragment is rejected here, unless allowFragment is true.
+    if (!allowFragment && !string.IsNullOrWhiteSpace(url.Fragment))
     {
       throw new ArgumentException("Urls cannot have fragments unless called with allowFragment == true", nameof(url));
     }
@@ -21,7 +21,7 @@ internal sealed class RedirectUriValidator
     if (!allowFragment)
     {
       {
-        if (Uri.UriSchemeHttp.Equals(url.AbsoluteUri, StringComparison.OrdinalIgnoreCase))
+        if (Uri.UriSchemeHttp.Equals(url.Scheme, StringComparison.OrdinalIgnoreCase))
         {
           throw new MsalClientException(
             MsalError.NonHttpsRedirectNotSupported,
