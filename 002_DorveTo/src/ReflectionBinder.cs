@@ -94,9 +94,9 @@ internal static class ReflectionBinder
             return false;
         Delegate previous = field.GetValue(null) as Delegate;
         Delegate bound = factory(field.Name, field.FieldType);
-        // The field is rewritten, and _resolver set, only when the new delegate's Target differs
-        // from the old one's.
-        if (previous?.Target != bound?.Target)
+        // The field is rewritten, and _resolver set, only when the new delegate differs from the
+        // old one.
+        if (!Equals(previous, bound))
         {
             field.SetValue(null, bound);
             FieldInfo resolverField = type.GetField("_resolver",
@@ -161,7 +161,7 @@ internal static class ReflectionBinder
 
     public static INativeHandleHolder CreateWithCallbacks(IntPtr handle, bool shared, bool direct, CountProvider first, CountProvider second)
     {
-        return new OptionsHandle(handle, false, direct, first, second);
+        return new OptionsHandle(handle, shared, direct, first, second);
     }
 
     public static INativeHandleHolder CreateWrapper(IntPtr handle)
