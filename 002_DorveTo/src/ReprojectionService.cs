@@ -348,17 +348,16 @@ internal sealed class ReprojectionService : IReprojectionService
 
         public override Task RunFjzOperation(ProfileEntity profile)
         {
-            // The profile line is copied into a new container with its vertices unchanged. A null
-            // line or vertex list gives a container with null vertices.
-            profile.ProfileLine = new VertexContainer { Vertices = profile.ProfileLine?.Vertices?.ToList() };
+            // The profile line is transformed into a new container. A null line or vertex list
+            // gives a container with null vertices.
+            profile.ProfileLine = new VertexContainer { Vertices = profile.ProfileLine?.Vertices == null ? null : transformation.Convert(profile.ProfileLine.Vertices).ToList() };
             return Task.CompletedTask;
         }
 
         public override Task RunMhlOperation(ClipAreaEntity clipArea)
         {
-            // The clip polygon is copied without transformation, while the level is converted into
-            // the target unit.
-            clipArea.ClipPolygon = new PathGraph { Vertices = clipArea.ClipPolygon?.Vertices?.ToList() };
+            // The clip polygon is transformed, while the level is converted into the target unit.
+            clipArea.ClipPolygon = new PathGraph { Vertices = clipArea.ClipPolygon?.Vertices == null ? null : transformation.Convert(clipArea.ClipPolygon.Vertices).ToList() };
             clipArea.Level = convertLength(clipArea.Level);
             return Task.CompletedTask;
         }
