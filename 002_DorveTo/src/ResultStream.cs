@@ -13,11 +13,15 @@ internal sealed class ResultStream : IProgressDialogService, IChangeFeed
 
     private readonly ISubject<ObserverState> _states = new Subject<ObserverState>();
 
+    private readonly IConnectableObservable<ObserverState> _changes;
+
     public ResultStream(IStatusMonitor monitor, IProgressOperations operations, ILocalSource source)
     {
         _monitor = monitor;
         _operations = operations;
         _source = source;
+        _changes = _states.Replay(1);
+        _changes.Connect();
     }
 
     /// <summary>
@@ -26,9 +30,9 @@ internal sealed class ResultStream : IProgressDialogService, IChangeFeed
     /// <returns>As indicated</returns>
     IObservable<ObserverState> IChangeFeed.ChangesStream()
     {
-        // RefCount connects on the first subscriber and disconnects when the last one leaves.
-        // States are only replayed if they were pushed while it was connected.
-        return _states.Replay(1).RefCount();
+        // The replay is connected once at construction and shared by every subscriber.
+        // The latest state is replayed even if it was pushed before anyone subscribed.
+        return _changes;
     }
 
     async Task<IProgressReporter> IProgressDialogService.LoadAdditionalContent(string fileId, string revisionId)
