@@ -147,7 +147,7 @@ internal sealed class RouteTracker : IMapViewState
         {
             if (!_loop)
             {
-                _distance = _lastSegmentStart;
+                _distance = Math.Min(target, _totalLength);
                 return;
             }
 
