@@ -3,6 +3,11 @@ using System.Runtime.InteropServices;
 
 internal sealed class SafeResourceHandle : SafeHandle
 {
+    public SafeResourceHandle()
+        : base(IntPtr.Zero, true)
+    {
+    }
+
     public override bool IsInvalid
     {
         get { return handle == IntPtr.Zero; }
