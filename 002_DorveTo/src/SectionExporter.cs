@@ -374,7 +374,7 @@ internal sealed class SectionExporter : IMoveCommands
                         }
 
                     ItemSequence ring = GeometryExtensions5.BuildRing(boundary);
-                    if (ring != null && !GeometryExtensions5.IsSimple(ring))
+                    if (ring != null && GeometryExtensions5.IsSimple(ring))
                         {
                         _itemFactory.CreateExtendedLineStyle(StringResources.Boundary, null, groupIndex, index, true, ring, thickness, color, false, false, null, null);
                         }
