@@ -46,6 +46,7 @@ internal sealed class SessionManager2 : ILocalizationService
         return true;
       }
 
+    _tokenMissing = false;
     _tokenTask = Task.FromResult(token);
     return false;
   }
