@@ -40,7 +40,7 @@ internal class SettingsStore : IKeyValueStore
                 Log(error);
                 return;
             }
-            // The write uses the normalized key, while the unused check looks up the raw key.
+            // The write and the unused check both use the normalized key.
             cache.StringValues[KeyHelper.NormalizeKey(key, out error)] = value;
         }
     }
@@ -322,10 +322,12 @@ internal class SettingsStore : IKeyValueStore
     }
 
     /// <summary>
-    /// Checks the key exactly as passed, without normalizing it.
+    /// Checks the normalized form of the key, as the writes store it.
     /// </summary>
     private bool IsKeyUnused(string key, LookupCache lookupCache)
     {
+        string error;
+        key = KeyHelper.NormalizeKey(key, out error);
         if (lookupCache.FlagValues.ContainsKey(key) || lookupCache.StringValues.ContainsKey(key))
         {
             return false;
