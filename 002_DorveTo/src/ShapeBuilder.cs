@@ -222,8 +222,8 @@ internal sealed class ShapeBuilder : FeatureLookup, ILabelBuilder
         if (node.HasSurface())
         {
             var outline = MeshExtensions.TraceOutline(node.GetSurface());
-            // A missing outline leaves fieldPath and endPoints null. The Select below then needs a
-            // non-null endPoints to run.
+            // A missing outline leaves fieldPath and endPoints null. The Select below then treats a
+            // null endPoints as empty.
             fieldPath = outline == null
                 ? null
                 : SurveyItemFactory.ToItemGroup(outline);
@@ -244,7 +244,7 @@ internal sealed class ShapeBuilder : FeatureLookup, ILabelBuilder
 
         // 点位到画面对象的转换
         var pointDrawings =
-             endPoints
+             (endPoints ?? new List<ReadOnlyPointList>())
                  .Select(
                      t => drawingFactory.CreateArea(
                          GeometryExtensions5.ToClosedPolygon(t),
