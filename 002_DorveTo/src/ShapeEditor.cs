@@ -87,18 +87,17 @@ internal sealed class ShapeEditor : ISurfaceSimplifier
     {
         ResourceLoader.CreateReader().Log(ResourceLoader.GetResourceStream(), ",9e;s-RONo", new object[] { LogCategory2.Drawing, LogCategory2.Editing, LogCategory2.Shapes, StringResolver.ResolveString(-1973156124) });
 
-        // The tolerance is converted to yards, while the other commands convert their values to
-        // meters.
-        var yards = _unitSettings.ToYards(tolerance);
+        // The tolerance is converted to meters, like the values of the other commands.
+        var meters = _unitSettings.ToMeters(tolerance);
         if (simplifyType == SimplifyType.SimplifyIn2D)
         {
-            // The simplify task is not awaited, so SimplifyAsync returns before the progress
+            // The simplify task is returned, so callers see completion only after the progress
             // dialog work finishes.
-            SimplifyIn2DAsync(yards);
+            return SimplifyIn2DAsync(meters);
         }
         else if (simplifyType == SimplifyType.SimplifyIn3D)
         {
-            SimplifyIn3DAsync(yards);
+            return SimplifyIn3DAsync(meters);
         }
         else
         {
