@@ -29,8 +29,7 @@ internal static class ContourBuilder
 
     public static Surface2 BuildShape(IEnumerable<Vector32> points)
     {
-        SurveyCollections collections = new SurveyCollections();
-        collections.AddFirstItems(points);
+        SurveyCollections collections = PrepareCollections(points, new List<LineSegment>(), null, new List<ItemSequence>());
         return BuildSurface(collections);
     }
 
@@ -247,7 +246,7 @@ internal static class ContourBuilder
         {
             return false;
         }
-        if (GeometryExtensions5.IsSimple(ring))
+        if (!GeometryExtensions5.IsSimple(ring))
         {
             return false;
         }
@@ -261,10 +260,14 @@ internal static class ContourBuilder
     /// </summary>
     private static IDictionary<PointPair2, Tuple<LineSegment, bool>> RemoveOverlappingEdges(IDictionary<PointPair2, Tuple<LineSegment, bool>> edges)
     {
+        // Loose points alone give no edges, and no edges give no bounds to size the grid from.
+        if (edges.Count == 0)
+        {
+            return edges;
+        }
         Rectangle2[] source = edges.Keys.Select(e => GeometryExtensions4.ToSegmentGeometry(e)).ToArray();
         Rectangle2 bounds = GeometryExtensions.UnionAll(source);
         double size = Math.Max(bounds.GetWidth(), bounds.GetHeight());
-        // With no edges, the Count of zero gives an infinite cell size.
         double dist = 3.0 * (size / Math.Sqrt(edges.Count));
         NodeIndex<HashSet<PointPair2>> index = new NodeIndex<HashSet<PointPair2>>(dist);
         foreach (PointPair2 edge in edges.Keys)
