@@ -300,8 +300,14 @@ internal sealed class StaThreadHost : IUnhandledExceptionRelay, IUnhandledExcept
         if (!sessionStepRunning)
         {
             sessionStepRunning = true;
-            await SessionManager.CloseAsync();
-            sessionStepRunning = false;
+            try
+            {
+                await SessionManager.CloseAsync();
+            }
+            finally
+            {
+                sessionStepRunning = false;
+            }
         }
     }
 
