@@ -10,7 +10,7 @@ using System.Linq;
 internal sealed class SubscriptionTracker : IStatusMonitor
 {
     private readonly IObservable<bool> _topIsXAxis;
-    private readonly ISubject<bool> _topIsXAxisSubject = new Subject<bool>();
+    private readonly ISubject<bool> _topIsXAxisSubject = new BehaviorSubject<bool>(false);
     private readonly ISet<Subscription> _disposables = new HashSet<Subscription>();
     private readonly object _disposableLock = new object();
     
@@ -18,7 +18,7 @@ internal sealed class SubscriptionTracker : IStatusMonitor
     {
         // Starts at false and repeats no value, so observers see only changes between active and
         // idle.
-        _topIsXAxis = _topIsXAxisSubject.StartWith(false).DistinctUntilChanged();
+        _topIsXAxis = _topIsXAxisSubject.DistinctUntilChanged();
     }
 
     IObservable<bool> IStatusMonitor.ObserveStatus()
