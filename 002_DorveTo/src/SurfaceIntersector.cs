@@ -337,12 +337,12 @@ internal static class SurfaceIntersector
 		var oneMinusY = 1 - deltaY;
 
 		// The four weights always sum to 1, so a flat grid returns its own height.
-		var cPlusX = (deltaY + oneMinusX);
-		var cPlusY = (deltaY + deltaX);
-		var dPlusX = (oneMinusY + oneMinusX);
-		var dPlusY = (oneMinusY + deltaX);
+		var cPlusX = (deltaY * oneMinusX);
+		var cPlusY = (deltaY * deltaX);
+		var dPlusX = (oneMinusY * oneMinusX);
+		var dPlusY = (oneMinusY * deltaX);
 
-		var height = 0.25f * (heightA * dPlusX
+		var height = (heightA * dPlusX
 							  + heightB * dPlusY
 							  + heightC * cPlusX
 							  + heightD * cPlusY);
