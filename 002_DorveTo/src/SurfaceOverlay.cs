@@ -113,9 +113,9 @@ internal sealed class SurfaceOverlay : NativeResolver
         if (wrapper == null)
             throw new InvalidOperationException();
 
-        DrmNative.PageFlip(this.cardFd, wrapper.GetContext2().GetCrtcId(), framebufferId, OverlayFlag.Event, IntPtr.Zero);
         // OnPageFlip clears this flag when the event requested by OverlayFlag.Event is dispatched.
-        this.flipPending = true;
+        if (DrmNative.PageFlip(this.cardFd, wrapper.GetContext2().GetCrtcId(), framebufferId, OverlayFlag.Event, IntPtr.Zero) == 0)
+            this.flipPending = true;
     }
 
     private unsafe void SetMode(int framebufferId)
