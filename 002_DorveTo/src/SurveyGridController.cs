@@ -80,6 +80,8 @@ internal sealed class SurveyGridController : IBoundsProvider, ICoordinateSystemT
         _tiles = new List<VersionTriple>();
         _tileBounds = new Rectangle2(0d, 0d, 0d, 0d);
 
+        UpdateScale();
+
         _hasExtent = _extentChanged
                      .Select(extent => extent != null)
                      .DistinctUntilChanged();
@@ -296,8 +298,7 @@ internal sealed class SurveyGridController : IBoundsProvider, ICoordinateSystemT
 
     Vector33 IBoundsProvider.GetPatternC() {
 
-        // Valid only after UpdateScale has run, that is after a coordinate system was set or a
-        // reset happened. Before that the nullable has no value.
+        // UpdateScale already runs in the constructor, so the nullable always has a value here.
         return _scale.Value;
     }
 
