@@ -973,15 +973,27 @@ internal sealed class SurveyMapBuilder
     // 0.01, and points read from earlier files are included through processedCount.
     Func<long, bool> reportProgress = count =>
       progressChangedCallback((processedCount + count) * 100L / points.NumberOfPoints * 0.01);
-    foreach (var path in points.GetTags())
+    try
     {
-      using (IDataReader reader = itemLookup.FindByName(path))
+      foreach (var path in points.GetTags())
       {
-        var count = reader.GetRecordId();
-        RasterizePoints(reader, tiles, bounds, height, width, chunkSize, qualities,
-          generatePrimary, generateSecondary, reportProgress);
-        processedCount += count;
+        using (IDataReader reader = itemLookup.FindByName(path))
+        {
+          var count = reader.GetRecordId();
+          RasterizePoints(reader, tiles, bounds, height, width, chunkSize, qualities,
+            generatePrimary, generateSecondary, reportProgress);
+          processedCount += count;
+        }
       }
+    }
+    catch
+    {
+      foreach (var tile in tiles.Values)
+      {
+        tile.Dispose();
+      }
+
+      throw;
     }
 
     var result = tiles.Values.ToList();
