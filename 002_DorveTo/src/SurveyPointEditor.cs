@@ -347,7 +347,10 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
                 _edgeColorizer.SetBoundaryPoints(_outline, BuildOutlinePath());
             }
             SetValidity(IsValidShape(_vertices));
-            WriteGeometry();
+            using (_updateFlag.CloseScope())
+            {
+                WriteGeometry();
+            }
         }
     }
 
@@ -433,7 +436,7 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
             // own location, but may not move onto a position already held by one of the symbol's
             // layers.
             Vector32 first = ((IPlottedItem)_editedNode.GetItems().First()).GetGeometry();
-            Vector32 current = _vertices[0];
+            Vector32 current = vertices[0];
             bool isValid = current == first || !symbol.GetLayers().Contains(current);
             result = VertexCheckResult.SymbolPoint;
             return isValid;
@@ -1000,9 +1003,12 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
                 }
                 _insertionPoint = null;
                 UpdateInsertionMarker(_insertionPoint);
-                // The new position becomes the baseline, so a later invalid drag rolls back only
+                // The new positions become the baseline, so a later invalid drag rolls back only
                 // to here.
-                _originalVertices[_dragIndex] = dragged;
+                foreach (int index in selectedIndices)
+                {
+                    _originalVertices[index] = _vertices[index];
+                }
                 PublishAnchor();
             }
             _canUpdate = true;
