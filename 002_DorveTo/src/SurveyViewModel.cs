@@ -107,6 +107,7 @@ internal sealed partial class SurveyViewModel : IRefreshable5, IRefreshable3
             // every face uploaded is square.
             if (bitmap.Width != bitmap.Height || bitmap.Width > 256 || bitmap.Height > 256)
             {
+                stream.Position = 0;
                 bitmap = _imageLoader.Load(stream, 256, 256);
                 size = 256;
             }
