@@ -107,8 +107,9 @@ internal sealed class SyncedValueStore : EventBus
                             }
                         }));
 
-        // Nothing is emitted until the first set or refresh, so a new subscriber gets no value,
-        // not even the default, until then.
+        // The stored value, or the default when none is stored, is emitted at once so a new
+        // subscriber receives a value without waiting for a set or refresh.
+        this._cache[SettingLabels.PrimaryLabels[key]].UpdateCache(false, null);
         return subject;
     }
 
@@ -159,6 +160,7 @@ internal sealed class SyncedValueStore : EventBus
                                     }
                                 }));
 
+        this._physicalCache[SettingLabels.SecondaryLabels[key]].UpdateCache(false, null);
         return subject;
     }
 
