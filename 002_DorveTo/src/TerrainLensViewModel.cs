@@ -613,11 +613,10 @@ internal sealed partial class TerrainLensViewModel : ITerrainLensSettings
                 var lowest = accumulator.GetAzimuth();
                 if (lowest.HasValue && lowest.Value < minimum)
                 {
-                    // The stored minimum is 0.01 above the lowest value. The next comparison is
-                    // made against this raised value, so a later source lowers it only if it goes
-                    // below the stored value. For example, a lowest value of 100 is stored as
-                    // 100.01.
-                    minimum = lowest.Value + 0.01;
+                    // The stored minimum is the lowest value. The next comparison is made against
+                    // this value, so a later source lowers it only if it goes below the stored
+                    // value.
+                    minimum = lowest.Value;
                     foundMinimum = true;
                 }
                 var highest = accumulator.GetElevation();

@@ -56,8 +56,7 @@ namespace DorveTo.Tests.Geometry
             counts.OnNext(new List<Tuple<Rectangle2, int>>());
 
             Assert.Equal(new[] { "dem.tif" }, opened);
-            // The minimum is stored 0.01 above the lowest height.
-            Assert.Equal(12.51, low.Single(), 6);
+            Assert.Equal(12.5, low.Single(), 6);
             Assert.Equal(40.0, high.Single(), 6);
         }
     }
