@@ -254,7 +254,7 @@ internal sealed class TextLayout : IStreamSerializer
             switch (xAlign)
             {
                 case FontStyle.Left:
-                    lineWidthOffset = 1.0f;
+                    lineWidthOffset = 0.0f;
                     break;
                 case FontStyle.Center:
                     // For a line 4 units wide the start is -1.5, so the line is centred with a
