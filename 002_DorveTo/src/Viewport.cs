@@ -83,8 +83,8 @@ internal sealed class Viewport {
         return false;
     }
     public override int GetHashCode() {
-        // The hash mixes the whole rectangle, including X and Y, while Equals ignores them.
-        return ((GetBounds().GetHashCode() ^ GetScale()) ^ GetTolerance().GetHashCode());
+        // The hash mixes only the size, scale and tolerance, the same values that Equals compares.
+        return ((((Width * 31) ^ Height) ^ GetScale()) ^ GetTolerance().GetHashCode());
     }
     /// <summary>
     /// The casts to object make the null tests reference comparisons and keep this operator from
