@@ -324,7 +324,10 @@ internal sealed partial class WindowHost : WindowBase
 			{
 				// The state before minimizing is saved so that Restored can return to maximized or
 				// fullscreen instead of always going to normal.
-				window.previousWindowState = window.windowState;
+				if (window.windowState != WindowStateKind.Minimized)
+				{
+					window.previousWindowState = window.windowState;
+				}
 				window.windowState = WindowStateKind.Minimized;
 				window.OnWindowStateChanged(EventArgs.Empty);
 				break;
@@ -613,6 +616,7 @@ internal sealed partial class WindowHost : WindowBase
 					{
 						NativeApi2.MinimizeWindow(handle.GetHandle());
 
+						previousWindowState = windowState;
 						windowState = WindowStateKind.Minimized;
 						break;
 					}
