@@ -207,10 +207,10 @@ internal static partial class DatasetExtensions
     /// <returns>A new instance with the expanded bounds.</returns>
     public static Rectangle2 PadExtent(Rectangle2 coordArea, int width, int height)
     {
-        // Width is divided by height and height by width, so each half-pixel uses the opposite
-        // image dimension; for a 100 × 50 box at 200 × 100 px this gives 0.5 × 100 / 100 = 0.5.
-        var halfPixelWidthCoordinate = 0.5 * (coordArea.GetWidth() / height);
-        var halfPixelHeightCoordinate = 0.5 * (coordArea.GetHeight() / width);
+        // Width is divided by the pixel width and height by the pixel height, so each half-pixel
+        // uses its own image dimension; for a 100 × 50 box at 200 × 100 px this gives 0.5 × 100 / 200 = 0.25.
+        var halfPixelWidthCoordinate = 0.5 * (coordArea.GetWidth() / width);
+        var halfPixelHeightCoordinate = 0.5 * (coordArea.GetHeight() / height);
 
         var lat2 = coordArea.GetMinY() - halfPixelHeightCoordinate;
         var lat1 = coordArea.GetMinX() - halfPixelWidthCoordinate;
