@@ -304,11 +304,11 @@ internal sealed class ThresholdColorizer:
         global::System.Func<int, double> columnToX = FunctionFactory.MakeDistanceLinearFunction(area, columnStep);
         global::System.Func<int, double> rowToY = FunctionFactory.MakeHeightLinearFunction(area, rowStep);
         double left = columnToX.Invoke(cells.GetFirst());
-        // The right and bottom edges are taken at index + 1, so the returned area runs to the far
-        // edge of the last cell in the range.
-        double right = columnToX.Invoke(cells.GetSecond() + 1);
+        // The right and bottom edges are taken at the last index, so the returned area ends on the
+        // last cell in the range.
+        double right = columnToX.Invoke(cells.GetSecond());
         double top = rowToY.Invoke(cells.GetThird());
-        double bottom = rowToY.Invoke(cells.GetFourth() + 1);
+        double bottom = rowToY.Invoke(cells.GetFourth());
         Rectangle2 cellArea = new Rectangle2(left, top, right, bottom);
         return new global::System.Tuple<GridRange, Rectangle2>(cells, cellArea);
     }
