@@ -58,5 +58,19 @@ namespace DorveTo.Tests.Geometry
             Assert.Null(catalog.LookupHorizontalSystem(2056));
             Assert.Null(catalog.FindHorizontalSystem("PROJCS[\"nowhere\"]"));
         }
+
+        [Fact]
+        public void AnAreaOfUseReachingPastOurWestEdgeOverlapsOnlyUpToIt()
+        {
+            // Ours spans 0 to 10 E, the other 5 W to 5 E on the same band: half of ours is shared.
+            var ours = new GeographicBBox(Angle.FromDegrees(0d), Angle.FromDegrees(40d), Angle.FromDegrees(10d), Angle.FromDegrees(50d));
+            var other = new GeographicBBox(Angle.FromDegrees(-5d), Angle.FromDegrees(40d), Angle.FromDegrees(5d), Angle.FromDegrees(50d));
+
+            GeographicBBox shared = ours.OverlappingBbox(other);
+
+            Assert.Equal(0d, shared.WestLongitude.ToDegrees(), 9);
+            Assert.Equal(5d, shared.EastLongitude.ToDegrees(), 9);
+            Assert.Equal(0.5d, ours.GetOverlapPercentage(other, false), 9);
+        }
     }
 }
