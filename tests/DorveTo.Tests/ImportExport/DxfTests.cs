@@ -52,6 +52,22 @@ namespace DorveTo.Tests.ImportExport
         }
 
         [Fact]
+        public void AFourCornerMeshFaceIsReadAsTwoTriangles()
+        {
+            string path = Path.Combine(folder, "mesh.dxf");
+            var document = new netDxf.DxfDocument(DxfVersion.AutoCad2013);
+            document.AddEntity(new netDxf.Entities.Mesh(
+                new[] { new netDxf.Vector3(0, 0, 1), new netDxf.Vector3(10, 0, 2), new netDxf.Vector3(10, 10, 3), new netDxf.Vector3(0, 10, 4) },
+                new[] { new[] { 0, 1, 2, 3 } }));
+            document.Save(path);
+
+            ImportResult result = Import(path);
+
+            MeshShape surface = Assert.Single(result.GetItems().OfType<MeshShape>());
+            Assert.Equal(2, surface.GetMesh().Triangles.Count);
+        }
+
+        [Fact]
         public void EmptyDrawingIsNotSaved()
         {
             IDrawingSurface drawing = new DxfExporter(DxfVersion.AutoCad2013, LengthUnit.Meter);
