@@ -50,6 +50,23 @@ namespace DorveTo.Tests.Views
             Assert.False(lines.IsSnapping());
         }
 
+        [Fact]
+        public void ALateSubscriberFirstSeesTheCurrentSnappingAndEditMode()
+        {
+            var tools = new DrawingToolsViewModel(new GuiModes(), new CurrentState(LogCategory2.General), null);
+            IDrawingController controller = tools;
+            controller.ToggleSnap(true).Wait();
+            tools.SetEditMode(EditTinMode.FlipEdge);
+
+            bool? snapping = null;
+            EditTinMode? editMode = null;
+            controller.SnapChanges().Subscribe(value => snapping ??= value);
+            ((IEditModeStore)tools).ObserveEditMode().Subscribe(mode => editMode ??= mode);
+
+            Assert.True(snapping);
+            Assert.Equal(EditTinMode.FlipEdge, editMode);
+        }
+
         private sealed class CurrentState : ICurrentValueSource
         {
             private readonly LogCategory2 _state;
