@@ -35,5 +35,21 @@ namespace DorveTo.Tests.ModelB
             await store.RemoveMaterial(listed[1].Key);
             Assert.Equal(new[] { "Gravel" }, listed.Select(material => material.Value.Name));
         }
+
+        [Fact]
+        public async Task AListThatSubscribesAfterAnAddStillSeesTheMaterials()
+        {
+            var history = new ChangeTracker(Stub<IOrderResolver>.Create());
+            var units = new UnitSetTracker(Stub<IDocumentModel>.Create());
+            IMaterialStore store = new MaterialListViewModel(units, units, new MaterialCatalog(history, Stub<IFlushable>.Create()),
+                history, Stub<IStyleWriter>.Create(), Stub<IItemCollection3>.Create(), Stub<IDataProvider>.Create());
+            Assert.True(await store.SaveMaterial(new Material("Sand", true, 1.6, true, 12, Colors.Yellow)));
+
+            IReadOnlyList<KeyValuePair<int, Material>> listed = null;
+            ((IStyleStreams)store).MaterialsStream().Subscribe(list => listed = list);
+
+            Assert.NotNull(listed);
+            Assert.Equal(new[] { "Sand" }, listed.Select(material => material.Value.Name));
+        }
     }
 }
