@@ -40,6 +40,28 @@ namespace DorveTo.Tests.ModelB
             Assert.Equal(line[0], points[0]);
         }
 
+        [Fact]
+        public async Task TwoOpenLinesAreBridgedIntoOneBoundary()
+        {
+            var south = new ItemList(new[] { new Vector32(0, 0, 1), new Vector32(10, 0, 1) });
+            var north = new ItemList(new[] { new Vector32(10, 10, 1), new Vector32(0, 10, 1) });
+            IReadOnlyCollection<IPropertyProvider> lines = new List<IPropertyProvider>
+            {
+                Stub<IStyledItem>.Create(("GetStyle", args => south)),
+                Stub<IStyledItem>.Create(("GetStyle", args => north)),
+            };
+            ItemSequence boundary = null;
+            var factory = Stub<IItemFactory>.Create(("CreateExtendedLineStyle", args => { boundary = (ItemSequence)args[5]; return null; }));
+            var selection = Stub<IItemCollection3>.Create(("GetBaseItems", args => lines));
+            var editor = new ShapeEditor(null, null, null, Stub<IFileDialogService>.Create(), null, Stub<IObservableList>.Create(), null, factory, null,
+                Stub<IEntityVisitor>.Create(), selection, null, Stub<IDocumentModel>.Create(), null);
+
+            await editor.ConvertToBoundaryAsync();
+
+            Assert.NotNull(boundary);
+            Assert.Equal(4, boundary.Select(point => (point.X, point.Y)).Distinct().Count());
+        }
+
         private ISurfaceSimplifier Editor(ItemList line)
         {
             var polyline = Stub<IStyledItem>.Create(("GetStyle", args => line));
