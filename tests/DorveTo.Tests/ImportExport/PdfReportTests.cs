@@ -93,6 +93,22 @@ namespace DorveTo.Tests.ImportExport
         }
 
         [Fact]
+        public void ValuesWithoutTonnagesFollowTheVolume()
+        {
+            // No density or tonnage, but a price per ton and a value: the value columns come right
+            // after the volume in both tables.
+            string output = Path.Combine(folder, "values.pdf");
+            IReportBuilder report = new PdfReportGenerator(new PngLoader());
+            string error = report.BuildReport(folder, output, "Surveyor", "surveyor@example.org", "Company", "Stockpiles", null,
+                true, true, false, false, Png("overview.png"), 100, null, "EUR",
+                new[] { new ShapeLabel("Pile A", "Gravel", null, null, 12.0, 3000.0, Color.FromRgb(200, 120, 40), 1.0, "Arial", 250.0, 3.5,
+                    "Pile A", Png("Pile A.png"), 0) });
+
+            Assert.Null(error);
+            Assert.Matches("Pile A Gravel 250.00 3000.00", Text(output));
+        }
+
+        [Fact]
         public void DetailPagesOnlyWhenAsked()
         {
             using (var summary = PdfReader.Open(Build(false), PdfDocumentOpenMode.Import))
