@@ -50,5 +50,27 @@ namespace DorveTo.Tests.Geometry
             Assert.Equal(utm33.Wkt, project.DataWkt);
             Assert.Same(project, Assert.Single(runs));
         }
+
+        [Fact]
+        public async Task AWaterAreaOutlineMovesWithTheProject()
+        {
+            ICoordinateSystemService catalog = new CoordinateSystemCatalog2(Stub<ILinearSolver>.Create());
+            var wgs84 = System(4326, HorizontalCoordinateSystemType.Geographic);
+            var utm33 = System(32633, HorizontalCoordinateSystemType.Projected);
+            var water = new ClipAreaEntity { ClipPolygon = new PathGraph { Vertices = new List<Point2D> { new Point2D(15d, 45d) } }, Level = 100d };
+            var project = new SurveyProject { WaterItems = new List<ClipAreaEntity> { water } };
+            IReprojectionService service = new ReprojectionService(Stub<IVisibility>.Create(), Stub<IDocumentModel>.Create(), null,
+                Stub<IObservableList>.Create(), null, null, Stub<IProjectStorageState>.Create(), catalog,
+                Stub<IWorkflowRunner>.Create(("GetSession", _ => project), ("TryRunStepAsync", _ => Task.FromResult(true))),
+                Stub<IResettable3>.Create(), Stub<IHorizontalSystemProvider>.Create(("GetHorizontalSystem", _ => wgs84)));
+
+            await service.ReprojectAsync(utm33);
+
+            // The outline's corner goes where a point at the same place goes; the level stays in metres.
+            Point2D corner = Assert.Single(water.ClipPolygon.Vertices);
+            Assert.Equal(500000d, corner.X, 3);
+            Assert.Equal(4982950.400d, corner.Y, 2);
+            Assert.Equal(100d, water.Level);
+        }
     }
 }
