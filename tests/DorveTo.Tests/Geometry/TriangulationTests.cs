@@ -32,6 +32,35 @@ namespace DorveTo.Tests.Geometry
         }
 
         [Fact]
+        public void APointSurveyedTwiceIsTriangulatedOnce()
+        {
+            var points = new List<Vector32>
+            {
+                new Vector32(0d, 0d, 5d), new Vector32(10d, 0d, 5d), new Vector32(10d, 10d, 5d), new Vector32(0d, 10d, 5d),
+                new Vector32(10d, 10d, 5d)
+            };
+
+            Surface2 tin = ContourBuilder.BuildShape(points);
+
+            Assert.Equal(2, tin.GetFaceTriangles().Count);
+            Assert.Equal(4, tin.GetPoints().Count);
+        }
+
+        [Fact]
+        public void AHoleInsideTheOutlineIsLeftUncovered()
+        {
+            ItemSequence Square(double min, double max) => GeometryExtensions5.BuildRing(new List<Vector32>
+            {
+                new Vector32(min, min, 0d), new Vector32(max, min, 0d), new Vector32(max, max, 0d), new Vector32(min, max, 0d)
+            });
+
+            Surface2 tin = ContourBuilder.BuildShape(new List<Vector32>(), new List<LineSegment>(), Square(0d, 10d),
+                new List<ItemSequence> { Square(4d, 6d) });
+
+            Assert.Equal(96d, tin.ComputeSurfaceArea(), 6);
+        }
+
+        [Fact]
         public void PointsOnOneLineGiveNoTriangles()
         {
             var points = new List<Vector32> { new Vector32(0d, 0d, 0d), new Vector32(1d, 1d, 1d), new Vector32(2d, 2d, 2d) };
