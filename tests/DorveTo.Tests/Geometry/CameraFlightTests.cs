@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using DorveTo.Core.Common.Domain.Navigation;
 using DorveTo.Core.Engine.Domain.Navigation;
 using DorveTo.Tests.ModelB;
@@ -42,6 +43,37 @@ namespace DorveTo.Tests.Geometry
 
             Assert.Equal(-100d, pose.Location.X, 6);
             Assert.Equal(0d, pose.Location.Y, 6);
+        }
+
+        [Fact]
+        public void AFlightAlongATwoPointRouteMovesToItsEndAndStopsThere()
+        {
+            var pose = new Position(new Vector32(0d, 0d, 0d), Quaternion.Default2);
+            var camera = Stub<Brush3>.Create(("GetPosition", _ => pose), ("GetLocation", _ => pose.Location),
+                ("GetRotation", _ => pose.Rotation));
+            var map = Stub<IMapController>.Create(("CreatePerspectiveCamera", _ => camera),
+                ("SetCameraPosition", a => pose = (Position)a[1]), ("Slerp", a => a[0]));
+            var controller = new CameraController(Stub<IValueConverter2>.Create(("Convert", a => a[0])), new IContourService(),
+                Stub<IItemLookup>.Create(), Stub<ICameraState>.Create(("GetZoom", _ => 1d)), Stub<IToggleSetting>.Create(),
+                Stub<IBoundsProvider>.Create(), Stub<IItemSelectionState>.Create(),
+                Stub<GizmoFactory>.Create(), Stub<IVisitor>.Create(), map,
+                Stub<IStateFactory>.Create(("CreateState", _ => new object())), Stub<IPagedSource>.Create());
+            var route = new List<Position>
+            {
+                new Position(new Vector32(0d, 0d, 10d), Quaternion.Default2),
+                new Position(new Vector32(100d, 0d, 10d), Quaternion.Default2)
+            };
+
+            // 40 units a tick along a 100-unit route that does not loop.
+            ((IFlightController)controller).SetPath(route, 0, false, 40d);
+            var xs = new List<double>();
+            for (int tick = 0; tick < 4; tick++)
+            {
+                ((IBatchControl)controller).BeginBatch();
+                xs.Add(pose.Location.X);
+            }
+
+            Assert.Equal(new[] { 40d, 80d, 100d, 100d }, xs.Select(x => Math.Round(x, 6)));
         }
     }
 }
