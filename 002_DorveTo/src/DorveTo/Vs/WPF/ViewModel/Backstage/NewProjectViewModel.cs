@@ -287,7 +287,7 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage
             set { _selectedBreadcrumbPath = value; }
         }
 
-        /// <summary>Set with the team directory (NewProjectViewModel.2.cs): its root folder's name.</summary>
+        /// <summary>Set with the team directory (NewProjectViewModel.TabsAndLocation.cs): its root folder's name.</summary>
         public string TeamDropboxProjectLocationPrefix { get; private set; }
 
         public string PersonalDropboxProjectLocationPrefix { get; private set; }
