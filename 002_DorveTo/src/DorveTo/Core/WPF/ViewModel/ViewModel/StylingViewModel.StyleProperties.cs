@@ -92,7 +92,7 @@ internal partial class StylingViewModel : ViewModelBase
         }
     }
 
-    // The toggles (StylingViewModel.2.cs) pass these on themselves.
+    // The toggles (StylingViewModel.SelectionAndToggles.cs) pass these on themselves.
     public bool SelectionShowSurfaceTin { get => isGridVisible; set => isGridVisible = value; }
 
     public bool SelectionShowSurfaceContours { get => isDashed; set => isDashed = value; }

@@ -11,7 +11,7 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
     internal partial class StylingViewModel : ViewModelBase
     {
         // The fields under the Active*/Selection* and contextual-visibility properties
-        // (StylingViewModel.5.cs), which the properties below read under their other names.
+        // (StylingViewModel.StyleProperties.cs), which the properties below read under their other names.
         private LineThickness primaryLineThickness, secondaryLineThickness;
         private LineThickness? optionalPrimaryLineThickness;
         private bool isOutlineVisible, isLabelVisible, isGridVisible, isDashed, isRounded, isShadowed, isSmoothed, isInteractive;
