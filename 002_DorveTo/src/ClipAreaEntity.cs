@@ -12,8 +12,7 @@ internal sealed class ClipAreaEntity : TerrainLayerBase
     {
         get
         {
-            PathGraph result = _clipPolygon;
-            return result;
+            return _clipPolygon;
         }
         set
         {
@@ -25,8 +24,7 @@ internal sealed class ClipAreaEntity : TerrainLayerBase
     {
         get
         {
-            double result = _level;
-            return result;
+            return _level;
         }
         set
         {

@@ -27,14 +27,12 @@ internal sealed class FomArgs : Dimension
 
     public IObservable<bool> Changes()
     {
-        var result = changes;
-        return result;
+        return changes;
     }
 
     public Point22 GetPrimary()
     {
-        var result = primary;
-        return result;
+        return primary;
     }
 
     private void SetPrimary(Point22 primary)
@@ -44,8 +42,7 @@ internal sealed class FomArgs : Dimension
 
     public Point22 GetSecondary()
     {
-        var result = secondary;
-        return result;
+        return secondary;
     }
 
     private void SetSecondary(Point22 secondary)

@@ -19,8 +19,7 @@ internal sealed class IntTriple : IValueSource
 
     public int GetCount()
     {
-        var returnValue = this.count;
-        return returnValue;
+        return this.count;
     }
 
     private void SetCount(int value)
@@ -30,8 +29,7 @@ internal sealed class IntTriple : IValueSource
 
     public int GetCapacity()
     {
-        var returnValue = this.capacity;
-        return returnValue;
+        return this.capacity;
     }
 
     private void SetCapacity(int value)
@@ -41,8 +39,7 @@ internal sealed class IntTriple : IValueSource
 
     public int GetLimit()
     {
-        var returnValue = this.limit;
-        return returnValue;
+        return this.limit;
     }
 
     private void SetLimit(int value)

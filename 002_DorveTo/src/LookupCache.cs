@@ -24,7 +24,6 @@ internal sealed class LookupCache
     /// </summary>
     public AppSettings GetSource()
     {
-        var returnValue = this.source;
-        return returnValue;
+        return this.source;
     }
 }

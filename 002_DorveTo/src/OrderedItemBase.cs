@@ -15,14 +15,12 @@ internal abstract class OrderedItemBase : IVersionedItem, IPayloadReceiver
 
     public int GetVersion()
     {
-        int result = this.version;
-        return result;
+        return this.version;
     }
 
     public string GetCode()
     {
-        string result = this.code;
-        return result;
+        return this.code;
     }
 
     protected abstract void Accept(MessageHandlerBase2 handler);

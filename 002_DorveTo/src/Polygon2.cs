@@ -20,8 +20,7 @@ internal sealed class Polygon2
 
     public List<ScaledPoint> GetVertices()
     {
-        var returnValue = _polyline;
-        return returnValue;
+        return _polyline;
     }
 
     /// <summary>

@@ -30,8 +30,7 @@ internal sealed class PriorityQueue
     {
         get
         {
-            var returnValue = this.count;
-            return returnValue;
+            return this.count;
         }
     }
 

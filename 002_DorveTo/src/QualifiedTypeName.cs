@@ -22,20 +22,17 @@ public sealed partial class QualifiedTypeName
 
     public string GetFullName()
     {
-        string a = this.fullName;
-        return a;
+        return this.fullName;
     }
 
     public string GetNamespaceName()
     {
-        string a = this.namespaceName;
-        return a;
+        return this.namespaceName;
     }
 
     public string GetShortName()
     {
-        string a = this.shortName;
-        return a;
+        return this.shortName;
     }
 
     internal static QualifiedTypeName Parse(string key)

@@ -16,8 +16,7 @@ internal sealed class ReportRequest : ReportBase
 
     public string GetName()
     {
-        var returnValue = this.name;
-        return returnValue;
+        return this.name;
     }
 
     public void SetName(string value)
@@ -29,8 +28,7 @@ internal sealed class ReportRequest : ReportBase
     {
         get
         {
-            var returnValue = this.account;
-            return returnValue;
+            return this.account;
         }
 
         set
@@ -41,8 +39,7 @@ internal sealed class ReportRequest : ReportBase
 
     public IEnumerable<string> GetTags()
     {
-        var returnValue = this.tags;
-        return returnValue;
+        return this.tags;
     }
 
     public void SetTags(IEnumerable<string> value)
@@ -52,8 +49,7 @@ internal sealed class ReportRequest : ReportBase
 
     public string GetTitle()
     {
-        var returnValue = this.title;
-        return returnValue;
+        return this.title;
     }
 
     public void SetTitle(string value)
@@ -63,8 +59,7 @@ internal sealed class ReportRequest : ReportBase
 
     public string GetSubtitle()
     {
-        var returnValue = this.subtitle;
-        return returnValue;
+        return this.subtitle;
     }
 
     public void SetSubtitle(string value)
@@ -74,8 +69,7 @@ internal sealed class ReportRequest : ReportBase
 
     public KeyValuePair<string, string>? GetHeader()
     {
-        var returnValue = this.header;
-        return returnValue;
+        return this.header;
     }
 
     public void SetHeader(KeyValuePair<string, string>? value)

@@ -13,8 +13,7 @@ internal abstract class SessionFactoryBase
 
     public ClientOptions Context()
     {
-        ClientOptions result = this.context;
-        return result;
+        return this.context;
     }
 
     /// <summary>
