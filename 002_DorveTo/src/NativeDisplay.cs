@@ -50,7 +50,7 @@ internal static class NativeDisplay
     private const uint RawInputCommand = 0x10000003;
 
     [DllImport("user32.dll", CharSet = CharSet.Auto, EntryPoint = "RegisterDeviceNotification", SetLastError = true)]
-    internal static extern IntPtr apmm(IntPtr recipient, IntPtr filter, apa flags);
+    internal static extern IntPtr apmm(IntPtr recipient, IntPtr filter, DeviceNotifyFlags flags);
 
     [DllImport("user32.dll", EntryPoint = "UnregisterDeviceNotification", SetLastError = true)]
     [return: MarshalAs(UnmanagedType.Bool)]

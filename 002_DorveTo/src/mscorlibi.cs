@@ -569,11 +569,11 @@ internal sealed class DeviceMonitor : hrb {
     /// unregistered.
     /// </summary>
     private static unsafe IntPtr RegisterNotification(gvw window) {
-        hrt filter = default(hrt);
-        filter.apjt = hwe.aqvw<hrt>(filter);
-        filter.apju = bt.DeviceInterface;
+        BroadcastDeviceInterface filter = default(BroadcastDeviceInterface);
+        filter.apjt = NativeStructSize.aqvw<BroadcastDeviceInterface>(filter);
+        filter.apju = DeviceBroadcastType.DeviceInterface;
         filter.apjw = deviceInterfaceGuid;
-        return NativeDisplay.apmm(window.GetHandle(), new IntPtr(&filter), apa.WindowHandle);
+        return NativeDisplay.apmm(window.GetHandle(), new IntPtr(&filter), DeviceNotifyFlags.WindowHandle);
     }
 
     /// <summary>

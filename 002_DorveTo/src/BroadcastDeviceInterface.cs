@@ -7,10 +7,10 @@ using System.Runtime.InteropServices;
 /// native layout.
 /// </summary>
 [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
-internal struct hrt
+internal struct BroadcastDeviceInterface
 {
     internal int apjt;
-    internal bt apju;
+    internal DeviceBroadcastType apju;
     private int reserved;
     internal Guid apjw;
     private char name;

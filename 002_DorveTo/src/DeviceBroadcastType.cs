@@ -1,7 +1,7 @@
 /// <summary>
 /// The kind of a device-change notification filter (DBT_DEVTYP_*), with the Win32 number.
 /// </summary>
-internal enum bt
+internal enum DeviceBroadcastType
 {
     DeviceInterface = 5
 }

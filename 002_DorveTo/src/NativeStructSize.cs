@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 /// <summary>
 /// Native sizes of the structs handed to Win32.
 /// </summary>
-internal static class hwe
+internal static class NativeStructSize
 {
     internal static int aqvw<T>(T value) where T : struct
     {
