@@ -11,7 +11,7 @@ internal struct OverlayUnion
 	internal LayoutCell secondView;
 
 	[System.Runtime.InteropServices.FieldOffset(0)]
-	internal grs thirdView;
+	internal RawHid thirdView;
 	/// <summary>
 	/// The size is computed once, when the type is first used.
 	/// </summary>

@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 /// first byte of the report data.
 /// </summary>
 [StructLayout(LayoutKind.Sequential)]
-internal struct grs
+internal struct RawHid
 {
     internal int SizeHid;
     internal int Count;
