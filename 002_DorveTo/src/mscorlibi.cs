@@ -556,10 +556,10 @@ internal sealed class MessageLog : ILogSink<LogEntry> {
         }
     }
 }
-internal sealed class DeviceMonitor : hrb {
-    private ice keyboard;
+internal sealed class DeviceMonitor : RawInputDriverBase {
+    private RawKeyboardDriver keyboard;
     private HidDeviceEnumerator mouse;
-    private ltt hid;
+    private RawHidDriver hid;
     private IntPtr notificationHandle;
     private static readonly Guid deviceInterfaceGuid = new Guid(StringResolver.ResolveString(-1973087562));
 
@@ -568,7 +568,7 @@ internal sealed class DeviceMonitor : hrb {
     /// filter size field is filled from the struct itself. The returned handle is kept so it can be
     /// unregistered.
     /// </summary>
-    private static unsafe IntPtr RegisterNotification(gvw window) {
+    private static unsafe IntPtr RegisterNotification(MessageOnlyWindow window) {
         BroadcastDeviceInterface filter = default(BroadcastDeviceInterface);
         filter.apjt = NativeStructSize.aqvw<BroadcastDeviceInterface>(filter);
         filter.apju = DeviceBroadcastType.DeviceInterface;
@@ -590,7 +590,7 @@ internal sealed class DeviceMonitor : hrb {
                 if (NativeDisplay.apnq(lParam, out header) == MemoryRegion.NativeSize) {
                     switch (header.Block) {
                     case NativeBlock.KEYBOARD:
-                        if (((ice)GetKeyboard()).askh(lParam)) {
+                        if (((RawKeyboardDriver)GetKeyboard()).askh(lParam)) {
                             return IntPtr.Zero;
                         }
                         break;
@@ -600,7 +600,7 @@ internal sealed class DeviceMonitor : hrb {
                         }
                         break;
                     case NativeBlock.HID:
-                        if (((ltt)GetHid()).brfs(lParam)) {
+                        if (((RawHidDriver)GetHid()).brfs(lParam)) {
                             return IntPtr.Zero;
                         }
                         break;
@@ -610,9 +610,9 @@ internal sealed class DeviceMonitor : hrb {
             // Any device change refreshes the keyboard, mouse and HID handlers in turn, then still
             // goes on to the base handler.
             case Handle.DEVICECHANGE:
-                ((ice)GetKeyboard()).askg();
+                ((RawKeyboardDriver)GetKeyboard()).askg();
                 ((HidDeviceEnumerator)GetMouse()).Refresh();
-                ((ltt)GetHid()).brfr();
+                ((RawHidDriver)GetHid()).brfr();
                 break;
             }
             return base.HandleMessage(window, message, wParam, lParam);
@@ -626,9 +626,9 @@ internal sealed class DeviceMonitor : hrb {
     /// that arrives right after registration finds them in place.
     /// </summary>
     protected override void __nc069ab6fedc908c54af5f378() {
-        keyboard = new ice(apdp().GetHandle());
+        keyboard = new RawKeyboardDriver(apdp().GetHandle());
         mouse = new HidDeviceEnumerator(apdp().GetHandle());
-        hid = new ltt(apdp().GetHandle());
+        hid = new RawHidDriver(apdp().GetHandle());
         notificationHandle = RegisterNotification(apdp());
     }
 

@@ -4,19 +4,19 @@ using System;
 /// Stand-in for the windowing layer's input-driver base: owns a message-only window, passes its
 /// messages to HandleMessage, and hands out the keyboard, mouse and HID drivers. Windows only.
 /// </summary>
-internal abstract class hrb : IDisposable
+internal abstract class RawInputDriverBase : IDisposable
 {
-    private readonly gvw window;
+    private readonly MessageOnlyWindow window;
 
     protected bool apdm;
 
-    protected hrb()
+    protected RawInputDriverBase()
     {
-        window = new gvw(HandleMessage);
+        window = new MessageOnlyWindow(HandleMessage);
         __nc069ab6fedc908c54af5f378();
     }
 
-    protected gvw apdp()
+    protected MessageOnlyWindow apdp()
     {
         return window;
     }

@@ -4,9 +4,9 @@ using System;
 /// Stand-in for the Windows raw-input HID (joystick and gamepad) driver: it consumes no raw input
 /// and reports no device at any index.
 /// </summary>
-internal sealed class ltt : IIndexedLookup
+internal sealed class RawHidDriver : IIndexedLookup
 {
-    internal ltt(IntPtr window)
+    internal RawHidDriver(IntPtr window)
     {
     }
 

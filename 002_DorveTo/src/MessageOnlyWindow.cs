@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 /// Stand-in for the windowing layer's hidden window: a message-only window whose messages go to a
 /// handler before the window's own procedure. Windows only.
 /// </summary>
-internal sealed class gvw : IDisposable
+internal sealed class MessageOnlyWindow : IDisposable
 {
     private delegate IntPtr WindowProcedure(IntPtr window, uint message, IntPtr wParam, IntPtr lParam);
 
@@ -20,7 +20,7 @@ internal sealed class gvw : IDisposable
     // Kept in a field so the collector does not free the delegate that Windows calls.
     private readonly WindowProcedure procedure;
 
-    internal gvw(Func<IntPtr, Handle, IntPtr, IntPtr, IntPtr> handler)
+    internal MessageOnlyWindow(Func<IntPtr, Handle, IntPtr, IntPtr, IntPtr> handler)
     {
         handle = CreateWindowEx(0, "Message", string.Empty, 0, 0, 0, 0, 0, MessageOnlyParent, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero);
         if (handle == IntPtr.Zero)

@@ -4,11 +4,11 @@ using System;
 /// Stand-in for the Windows raw-input keyboard driver: it consumes no raw input, so key messages go
 /// on to the window, and its key state stays as the keyboard state starts.
 /// </summary>
-internal sealed class ice : IReader
+internal sealed class RawKeyboardDriver : IReader
 {
     private readonly UnitPreferences keys = new UnitPreferences();
 
-    internal ice(IntPtr window)
+    internal RawKeyboardDriver(IntPtr window)
     {
     }
 
