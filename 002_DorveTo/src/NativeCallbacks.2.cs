@@ -14,7 +14,7 @@ internal delegate void NativeEnumCallback2(NativeImage image, nint context);
 internal delegate void NativeProcCallback(NativeDispatchHandle handle, NativeCursor cursor, int code, NativeSizeInfo size, int flags, nint wParam, nint lParam);
 
 [UnmanagedFunctionPointer(CallingConvention.Winapi)]
-internal delegate void NativeDrawCallback2(bwt handle, ti target, int code, bef info, int flags, nint wParam, nint lParam);
+internal delegate void NativeDrawCallback2(NativeDrawHook handle, NativeDrawEvent target, int code, NativeDrawObjectId info, int flags, nint wParam, nint lParam);
 
 [UnmanagedFunctionPointer(CallingConvention.Winapi)]
-internal delegate void NativeNotifyCallback(bwt handle, ti target, int code, bef info, int flags, nint wParam, nint lParam);
+internal delegate void NativeNotifyCallback(NativeDrawHook handle, NativeDrawEvent target, int code, NativeDrawObjectId info, int flags, nint wParam, nint lParam);

@@ -2,6 +2,6 @@
 /// The object id of a drawing event as native code passes it to a callback: a 32-bit code that is
 /// handed on as it comes.
 /// </summary>
-internal enum bef
+internal enum NativeDrawObjectId
 {
 }

@@ -2,6 +2,6 @@
 /// The drawing event as native code passes it to a callback: a 32-bit code that is handed on as it
 /// comes.
 /// </summary>
-internal enum ti : uint
+internal enum NativeDrawEvent : uint
 {
 }
