@@ -5,9 +5,9 @@ using System.Collections.Generic;
 /// </summary>
 internal sealed class CommandHandler : IMessageSender
 {
-    private readonly fnv textStore;
+    private readonly ICursorSource textStore;
 
-    public CommandHandler(fnv store)
+    public CommandHandler(ICursorSource store)
     {
         textStore = store;
         textStore.SaveTexts(CreateTexts());

@@ -63,7 +63,7 @@ internal static class MappingBootstrap
     registry.RegisterMapping<IToastPresenter, ToastPresenter>();
     registry.RegisterMapping<IFlagSetter4, hya>();
     registry.RegisterMapping<IFlagSetter3, ViewportWatermarkBinder>();
-    registry.RegisterMapping<fnv, ViewportCursorSource>();
+    registry.RegisterMapping<ICursorSource, ViewportCursorSource>();
     registry.RegisterMapping<IClipboardService, TooltipPresenter>();
     registry.RegisterMapping<IColorMatrixProvider, ViewportColorSampler>();
     registry.RegisterMapping<IDateRangeSource, BusyPeriodRecorder>();

@@ -4,7 +4,7 @@ using System.Windows.Input;
 using DorveTo.Core.Common.Facade;
 using DorveTo.Core.WPF.ViewModel;
 
-internal sealed class ViewportCursorSource : fnv
+internal sealed class ViewportCursorSource : ICursorSource
 {
 	private readonly System.Func<Viewport3DViewModel> viewModelFactory;
 
@@ -23,7 +23,7 @@ internal sealed class ViewportCursorSource : fnv
 		return viewModel ?? (viewModel = viewModelFactory());
 	}
 
-	Task fnv.SaveTexts(IDictionary<int, string> a)
+	Task ICursorSource.SaveTexts(IDictionary<int, string> a)
 	{
 		// Replaces the whole cursor table; keys from an earlier call are dropped.
 		cursors.Clear();
@@ -37,7 +37,7 @@ internal sealed class ViewportCursorSource : fnv
 		return Task.CompletedTask;
 	}
 
-	Task fnv.DeleteText(int a)
+	Task ICursorSource.DeleteText(int a)
 	{
 		// Throws KeyNotFoundException for a key not loaded by the last SaveTexts call.
 		GetViewModel().ActiveCursor = cursors[a];

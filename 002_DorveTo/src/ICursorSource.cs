@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 /// The viewport's cursors by tool kind: SaveTexts loads the table of cursor resource names,
 /// DeleteText shows the cursor of one kind.
 /// </summary>
-internal interface fnv
+internal interface ICursorSource
 {
     Task SaveTexts(IDictionary<int, string> texts);
 
