@@ -688,7 +688,7 @@ internal static class AuthProviderFactory {
         case AuthorityType.Adfs:
             return new HeaderFilter(session);
         case AuthorityType.Aad:
-            return new ftg(session);
+            return new AadAuthorityValidator(session);
         // Unlike the other two providers, the B2C one is built without the session.
         case AuthorityType.B2C:
             return new CompletionAction();

@@ -6,9 +6,9 @@ using Microsoft.Identity.Client;
 /// on, an authority whose host is none of the known cloud hosts is refused: no discovery service is
 /// asked here. Without validation every authority passes.
 /// </summary>
-internal sealed class ftg : ICommandRunner
+internal sealed class AadAuthorityValidator : ICommandRunner
 {
-    public ftg(RenderSession session)
+    public AadAuthorityValidator(RenderSession session)
     {
     }
 
