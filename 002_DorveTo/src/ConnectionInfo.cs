@@ -38,7 +38,7 @@ ConnectionInfo
   private IDictionary<string, string>
   metadata;
 
-  private fwq
+  private ConnectionResolver
   resolver;
 
   /// <summary>
@@ -141,12 +141,12 @@ ConnectionInfo
   SetMetadata(IDictionary<string, string> value) =>
   metadata = value;
 
-  public fwq
+  public ConnectionResolver
   GetResolver() =>
   resolver;
 
   public void
-  SetResolver(fwq value) =>
+  SetResolver(ConnectionResolver value) =>
   resolver = value;
 
   /// <summary>

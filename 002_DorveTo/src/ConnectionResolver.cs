@@ -2,6 +2,6 @@
 /// What the connection settings hold as their resolver. Nothing sets, reads or calls it yet, so it
 /// has no members.
 /// </summary>
-internal sealed class fwq
+internal sealed class ConnectionResolver
 {
 }
