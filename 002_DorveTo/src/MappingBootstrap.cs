@@ -61,7 +61,7 @@ internal static class MappingBootstrap
     registry.RegisterMapping<ISessionService2, BackstageCommands>();
     registry.RegisterMapping<IFormSubmitter, StatisticsDialogService>();
     registry.RegisterMapping<IToastPresenter, ToastPresenter>();
-    registry.RegisterMapping<IFlagSetter4, hya>();
+    registry.RegisterMapping<IFlagSetter4, ViewportCompassBinder>();
     registry.RegisterMapping<IFlagSetter3, ViewportWatermarkBinder>();
     registry.RegisterMapping<ICursorSource, ViewportCursorSource>();
     registry.RegisterMapping<IClipboardService, TooltipPresenter>();

@@ -53,7 +53,7 @@ namespace DorveTo.Tests.Views
             // from its view model.
             var rotations = new Subject<Quaternion>();
             var viewport = new Viewport3DViewModel(_navigation, new ViewportTooltipViewModel());
-            IAsyncToggle compass = new ReloadCoordinator2(new hya(viewport), Stub<IRecordingStatus>.Create(),
+            IAsyncToggle compass = new ReloadCoordinator2(new ViewportCompassBinder(viewport), Stub<IRecordingStatus>.Create(),
                 Stub<IFlightController>.Create(("ObserveItems", _ => rotations), ("GetHeading", _ => Angle.FromDegrees(30))));
 
             compass.SetEnabledAsync(true);
