@@ -39,7 +39,7 @@ internal static class MappingBootstrap
     registry.RegisterMapping<IStateStreams, SelectionEvaluator>();
     registry.RegisterMapping<IStateNotifier, SelectionEvaluator>();
     registry.RegisterMapping<IDialogService2, DialogService2>();
-    registry.RegisterMapping<IBusyScope, jyu>();
+    registry.RegisterMapping<IBusyScope, BusyScopeCounter>();
     registry.RegisterMapping<gby, kuq>();
     registry.RegisterMapping<IAsyncSignal, RibbonController>();
     registry.RegisterMapping<IAsyncInitializer2, RibbonController>();

@@ -5,7 +5,7 @@ using System.Threading;
 /// The busy scope that MappingBootstrap maps to IBusyScope: counts the scopes still open, so the
 /// application stays busy until the last of nested scopes is disposed.
 /// </summary>
-internal sealed class jyu : IBusyScope
+internal sealed class BusyScopeCounter : IBusyScope
 {
     private int _openScopes;
 
