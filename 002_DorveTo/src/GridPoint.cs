@@ -4,12 +4,12 @@
 /// </summary>
 internal struct GridPoint
 {
-	public kgs x;
+	public CGFloat x;
 
-	public kgs y;
+	public CGFloat y;
 	public static implicit operator GridPoint(System.Drawing.PointF a)
 	{
-		GridPoint c = new GridPoint() { x = (kgs)a.X, y = (kgs)a.Y };
+		GridPoint c = new GridPoint() { x = (CGFloat)a.X, y = (CGFloat)a.Y };
 		return c;
 	}
 

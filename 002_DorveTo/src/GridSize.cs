@@ -4,13 +4,13 @@
 /// </summary>
 internal struct GridSize
 {
-	public kgs width;
+	public CGFloat width;
 
-	public kgs height;
+	public CGFloat height;
 
 	public static implicit operator GridSize(System.Drawing.SizeF a)
 	{
-		return new GridSize { width = (kgs)a.Width, height = (kgs)a.Height };
+		return new GridSize { width = (CGFloat)a.Width, height = (CGFloat)a.Height };
 	}
 
 	public static implicit operator System.Drawing.SizeF(GridSize a)

@@ -5,22 +5,22 @@ internal struct RectangleAdapter
     public GridPoint position;
     public GridSize size;
 
-    public kgs Width
+    public CGFloat Width
     {
         get { return size.width; }
     }
 
-    public kgs Height
+    public CGFloat Height
     {
         get { return size.height; }
     }
 
-    public kgs GetX()
+    public CGFloat GetX()
     {
         return position.x;
     }
 
-    public kgs GetY()
+    public CGFloat GetY()
     {
         return position.y;
     }

@@ -4,13 +4,13 @@ using System;
 /// A native floating point value as macOS passes it (CGFloat): a double on 64-bit processes, a float
 /// on 32-bit ones, held in its raw bits.
 /// </summary>
-internal struct kgs
+internal struct CGFloat
 {
     public IntPtr Value;
 
-    public static explicit operator kgs(double value)
+    public static explicit operator CGFloat(double value)
     {
-        kgs result;
+        CGFloat result;
         if (IntPtr.Size == 8)
         {
             result.Value = new IntPtr(BitConverter.DoubleToInt64Bits(value));
@@ -22,7 +22,7 @@ internal struct kgs
         return result;
     }
 
-    public static explicit operator double(kgs value)
+    public static explicit operator double(CGFloat value)
     {
         if (IntPtr.Size == 8)
         {
