@@ -8,7 +8,7 @@ internal sealed class OrientedBoundingBoxSolver {
 	/// with some hull edge, so each edge angle is tried. Returns null when the hull cannot be
 	/// built.
 	/// </summary>
-	public static kvi ComputeMinimumAreaBox(IEnumerable<Point2D> points) {
+	public static RotatedRectangle ComputeMinimumAreaBox(IEnumerable<Point2D> points) {
 		ReadOnlyPointList hull = HullSampler.SimplifyNearHull(points.ToList());
 		if (hull == null) {
 			return null;
@@ -44,7 +44,7 @@ internal sealed class OrientedBoundingBoxSolver {
 		// before the centre is taken.
 		Point2D center = GeometryExtensions5.ToShape(new ReadOnlyPointList(GeometryExtensions.Corners(best).Select(corner => Rotate(corner, -bestAngle)).ToList())).GetCenter();
 		var size = new Vector2D(best.GetWidth(), best.GetHeight());
-		return new kvi(center, size, -bestAngle);
+		return new RotatedRectangle(center, size, -bestAngle);
 	}
 	private static Angle GetEdgeAngle(PointPair2 edge) {
 		Vector2D delta = edge.Start - edge.End;
