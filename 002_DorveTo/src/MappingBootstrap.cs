@@ -11,7 +11,7 @@ internal static class MappingBootstrap
     registry.RegisterMapping<IErrorReporter, ErrorReporter2>();
     registry.RegisterMapping<ErrorSink, RaygunErrorReporter>();
     registry.RegisterMapping<IAsyncCheck, ShutdownService>();
-    registry.RegisterMapping<IStartStop, ltv>();
+    registry.RegisterMapping<IStartStop, BackstageLayoutService>();
     registry.RegisterMapping<ICommandBinder, ShortcutBindings>();
     registry.RegisterMapping<ILabelSetter, ErrorReporter2>();
     registry.RegisterMapping<IWindowAttacher, miz>();

@@ -2,7 +2,7 @@
 /// The backstage's layout service that MappingBootstrap maps to IStartStop: VsBackstageViewModel
 /// starts it when the backstage opens and stops it once the backstage has closed.
 /// </summary>
-internal sealed class ltv : IStartStop
+internal sealed class BackstageLayoutService : IStartStop
 {
     // Nothing in the build shows what runs while the backstage is open: only the state is kept.
     private bool running;
