@@ -14,7 +14,7 @@ internal static class MappingBootstrap
     registry.RegisterMapping<IStartStop, BackstageLayoutService>();
     registry.RegisterMapping<ICommandBinder, ShortcutBindings>();
     registry.RegisterMapping<ILabelSetter, ErrorReporter2>();
-    registry.RegisterMapping<IWindowAttacher, miz>();
+    registry.RegisterMapping<IWindowAttacher, WindowAttacher>();
     // SelectionEvaluator backs this and every following interface through IStateNotifier, plus
     // ISelectionSink. Whether they share one instance depends on the registry's lifetime rules,
     // not on this list.
