@@ -3,16 +3,16 @@ using DorveTo.Core.Common.Toolkit.Validation;
 
 internal sealed class ValidationResult
 {
-    private readonly List<zj> items;
+    private readonly List<ValidationResultItem> items;
     private readonly ValidationMessage validationMessage;
 
-    public ValidationResult(List<zj> items, ValidationMessage validationMessage)
+    public ValidationResult(List<ValidationResultItem> items, ValidationMessage validationMessage)
     {
         this.items = items;
         this.validationMessage = validationMessage;
     }
 
-    public List<zj> GetItems() => items;
+    public List<ValidationResultItem> GetItems() => items;
 
     public ValidationMessage ValidationMessage => validationMessage;
 }

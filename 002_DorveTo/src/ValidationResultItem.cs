@@ -1,6 +1,6 @@
 /// <summary>
 /// One item that a validation result lists.
 /// </summary>
-internal sealed class zj
+internal sealed class ValidationResultItem
 {
 }
