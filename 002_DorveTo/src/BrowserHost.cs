@@ -151,7 +151,7 @@ BrowserHost : FormBase
   {
     var
     commandTarget =
-    ((jis.ActiveXWrapper)rot().ActiveXInstance).cjfk as jis.CommandTarget;
+    ((ActiveXWrapper)rot().ActiveXInstance).cjfk as CommandTarget;
 
     // Without a command target the zoom is silently skipped.
     if (commandTarget == null)

@@ -28,7 +28,7 @@ internal static class BrowserInterop
         int GetHostInfo([In, Out] DocHostInfo info);
 
         [PreserveSig]
-        int HandleTranslateAccelerator(int id, UiCommandGroup group, jis.CommandTarget target, HostInfoHandle hostInfo, DocumentWindowRef window);
+        int HandleTranslateAccelerator(int id, UiCommandGroup group, CommandTarget target, HostInfoHandle hostInfo, DocumentWindowRef window);
 
         [PreserveSig]
         int HideUi();

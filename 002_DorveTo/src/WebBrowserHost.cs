@@ -245,7 +245,7 @@ internal sealed class WebBrowserHost: WebBrowser {
       }
     }
 
-    public int HandleTranslateAccelerator(int id, BrowserInterop.UiCommandGroup group, jis.CommandTarget target, BrowserInterop.HostInfoHandle hostInfo, BrowserInterop.DocumentWindowRef window){
+    public int HandleTranslateAccelerator(int id, BrowserInterop.UiCommandGroup group, CommandTarget target, BrowserInterop.HostInfoHandle hostInfo, BrowserInterop.DocumentWindowRef window){
       return S_FALSE;
     }
 
