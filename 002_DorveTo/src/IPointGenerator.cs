@@ -7,5 +7,5 @@ using System.Collections.Generic;
 /// </summary>
 internal interface IPointGenerator
 {
-    IEnumerable<Tuple<Vector32, bool, double>> __n0de07469e050073f255164bb(ReadOnlyPointList inputPoints, double inputTolerance);
+    IEnumerable<Tuple<Vector32, bool, double>> GeneratePoints(ReadOnlyPointList inputPoints, double inputTolerance);
 }

@@ -14,7 +14,7 @@ internal sealed class NeighborSearch : IPointGenerator
 		this.pagedSource = pagedSource;
 	}
 
-	System.Collections.Generic.IEnumerable<System.Tuple<Vector32, bool, double>> IPointGenerator.__n0de07469e050073f255164bb(ReadOnlyPointList inputPoints, double inputTolerance)
+	System.Collections.Generic.IEnumerable<System.Tuple<Vector32, bool, double>> IPointGenerator.GeneratePoints(ReadOnlyPointList inputPoints, double inputTolerance)
 	{
 		SpatialBucketIndex bucketIndex = new SpatialBucketIndex(inputPoints);
 		DorveTo.Core.Common.Domain.MeasurementSystem.UnitSet unitSet = unitSettings.GetUnitSetOrDefault();

@@ -322,7 +322,7 @@ internal sealed class PointGridRunner : IEnumValueProvider
         var squareMeterBoundary = GeometryExtensions5.ToPolygon(boundary.GetStrokeStyle());
         // Each item carries the point (Item1), whether it is added or removed (Item2), and a
         // progress fraction (Item3).
-        var boundaryItems = _pointGenerator.__n0de07469e050073f255164bb(squareMeterBoundary, distanceMetersBetweenPoints);
+        var boundaryItems = _pointGenerator.GeneratePoints(squareMeterBoundary, distanceMetersBetweenPoints);
         var selectedItems = new List<Vector32>();
         var pendingItems = new List<Vector32>();
 
