@@ -237,7 +237,7 @@ internal sealed class VoronoiSweep : DiagramBuilderBase
             p3 = edgeA.GetVertex();
             // Only a positive result schedules an event. The same value is the divisor in
             // CirclePriority, so zero must not get through.
-            double area = _calculator.__nace4fa3ba0cf95d7288228dd(p1, p2, p3);
+            double area = _calculator.ComputeArea(p1, p2, p3);
             CircleEvent circleEvent;
             if (area > 0.0)
             {
@@ -252,7 +252,7 @@ internal sealed class VoronoiSweep : DiagramBuilderBase
             p1 = edgeB.GetVertex();
             p2 = edgeB.GetNextVertex();
             p3 = outerB.GetVertex();
-            double area2 = _calculator.__nace4fa3ba0cf95d7288228dd(p1, p2, p3);
+            double area2 = _calculator.ComputeArea(p1, p2, p3);
             if (area2 > 0.0)
             {
                 circleEvent = new CircleEvent();
@@ -589,7 +589,7 @@ internal sealed class VoronoiSweep : DiagramBuilderBase
     {
         Point2D4 point = new Point2D4();
         Cursor2 located = default(Cursor2);
-        double area = _calculator.__nace4fa3ba0cf95d7288228dd(a, b, c);
+        double area = _calculator.ComputeArea(a, b, c);
         double dx1 = a.X - c.X;
         double dy1 = a.Y - c.Y;
         double dx2 = b.X - c.X;
