@@ -625,19 +625,19 @@ internal sealed class DeviceMonitor : RawInputDriverBase {
     /// The three handlers are created before the notification is registered, so a device change
     /// that arrives right after registration finds them in place.
     /// </summary>
-    protected override void __nc069ab6fedc908c54af5f378() {
-        keyboard = new RawKeyboardDriver(apdp().GetHandle());
-        mouse = new HidDeviceEnumerator(apdp().GetHandle());
-        hid = new RawHidDriver(apdp().GetHandle());
-        notificationHandle = RegisterNotification(apdp());
+    protected override void CreateDrivers() {
+        keyboard = new RawKeyboardDriver(GetWindow().GetHandle());
+        mouse = new HidDeviceEnumerator(GetWindow().GetHandle());
+        hid = new RawHidDriver(GetWindow().GetHandle());
+        notificationHandle = RegisterNotification(GetWindow());
     }
 
     protected override void DisposeNotifications(bool disposing) {
-        // apdm guards this, so the notification is unregistered and the base cleanup runs at most
+        // disposed guards this, so the notification is unregistered and the base cleanup runs at most
         // while it is false.
-        if (!apdm) {
+        if (!disposed) {
             NativeDisplay.apmn(notificationHandle);
-            base.apdt(disposing);
+            base.DisposeWindow(disposing);
         }
     }
 

@@ -8,15 +8,15 @@ internal abstract class RawInputDriverBase : IDisposable
 {
     private readonly MessageOnlyWindow window;
 
-    protected bool apdm;
+    protected bool disposed;
 
     protected RawInputDriverBase()
     {
         window = new MessageOnlyWindow(HandleMessage);
-        __nc069ab6fedc908c54af5f378();
+        CreateDrivers();
     }
 
-    protected MessageOnlyWindow apdp()
+    protected MessageOnlyWindow GetWindow()
     {
         return window;
     }
@@ -24,7 +24,7 @@ internal abstract class RawInputDriverBase : IDisposable
     /// <summary>
     /// Called once the window exists, to create the drivers.
     /// </summary>
-    protected abstract void __nc069ab6fedc908c54af5f378();
+    protected abstract void CreateDrivers();
 
     protected virtual IntPtr HandleMessage(IntPtr window, Handle message, IntPtr wParam, IntPtr lParam)
     {
@@ -39,16 +39,16 @@ internal abstract class RawInputDriverBase : IDisposable
 
     protected virtual void DisposeNotifications(bool disposing)
     {
-        if (!apdm)
+        if (!disposed)
         {
-            apdt(disposing);
+            DisposeWindow(disposing);
         }
     }
 
     /// <summary>
     /// The base cleanup: destroys the window.
     /// </summary>
-    protected void apdt(bool disposing)
+    protected void DisposeWindow(bool disposing)
     {
         window.Dispose();
     }
@@ -56,7 +56,7 @@ internal abstract class RawInputDriverBase : IDisposable
     public void Dispose()
     {
         DisposeNotifications(true);
-        apdm = true;
+        disposed = true;
         GC.SuppressFinalize(this);
     }
 }
