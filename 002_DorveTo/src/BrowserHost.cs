@@ -164,7 +164,7 @@ BrowserHost : FormBase
     new object[] { zoom };
 
     Marshal.ThrowExceptionForHR(
-      commandTarget.__na6e18d000d549576aea1b130(
+      commandTarget.Exec(
         IntPtr.Zero,
         OpticalZoomCommandId,
         DontPromptUserOption,

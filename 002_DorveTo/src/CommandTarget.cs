@@ -15,5 +15,5 @@ internal interface CommandTarget
     int QueryStatus(IntPtr commandGroup, int commandCount, IntPtr commands, IntPtr commandText);
 
     [PreserveSig]
-    int __na6e18d000d549576aea1b130(IntPtr commandGroup, int commandId, int options, [In, MarshalAs(UnmanagedType.LPArray)] object[] input, IntPtr output);
+    int Exec(IntPtr commandGroup, int commandId, int options, [In, MarshalAs(UnmanagedType.LPArray)] object[] input, IntPtr output);
 }
