@@ -23,12 +23,12 @@ internal struct CallSequenceGuard : IDisposable
     [Conditional("DEBUG")]
     internal void DrainPending()
     {
-        if (m_object.__n85489486d34fc0a0ff107a6e())
+        if (m_object.IsTracing())
         {
             do
             {
             }
-            while (CallSource.biub() != default(RecordedCall));
+            while (CallSource.NextCall() != default(RecordedCall));
         }
     }
 
@@ -38,7 +38,7 @@ internal struct CallSequenceGuard : IDisposable
     [Conditional("DEBUG")]
     internal void AssertSingleCall()
     {
-        if (m_object.__n85489486d34fc0a0ff107a6e())
+        if (m_object.IsTracing())
         {
             // This list is reused on every check, so it is cleared before refilling.
             var stackTraces = s_methods[m_object];
@@ -49,7 +49,7 @@ internal struct CallSequenceGuard : IDisposable
             {
                 // The default RecordedCall marks an empty source. It is still added to the list,
                 // so exactly one real pending call gives a count of two.
-                stackTrace = CallSource.biub();
+                stackTrace = CallSource.NextCall();
                 stackTraces.Add(stackTrace);
             }
             while (stackTrace != default(RecordedCall));
