@@ -56,7 +56,7 @@ internal sealed class GeometryFactory
 	/// Builds a terrain tile from an origin and extent, with its bottom and top scaled by the
 	/// sample height factors, and hands it to the tile display service.
 	/// </summary>
-	IdleMessage GizmoFactory.__n7fcd88f43275d64ac52b1fdd(Vector32 origin, Vector33 extent, int frameId, ElevationResult elevation, BlobContentBase content)
+	IdleMessage GizmoFactory.CreateTerrainTile(Vector32 origin, Vector33 extent, int frameId, ElevationResult elevation, BlobContentBase content)
 	{
 		// Every factory method creates and registers its piece under this one lock, so display
 		// services never see a half-registered piece.

@@ -5,7 +5,7 @@
 /// </summary>
 internal interface GizmoFactory
 {
-	IdleMessage __n7fcd88f43275d64ac52b1fdd(Vector32 origin, Vector33 extent, int frameId, ElevationResult elevation, BlobContentBase content);
+	IdleMessage CreateTerrainTile(Vector32 origin, Vector33 extent, int frameId, ElevationResult elevation, BlobContentBase content);
 
 	IPolygonShape CreateLine(ItemList pointList, bool addFace, DorveTo.Core.Common.Toolkit.Color.Color tint, DorveTo.Core.Common.Domain.Drawing.LineThickness lineThickness);
 
