@@ -863,7 +863,7 @@ internal sealed partial class HidInputManager : ISessionScope, IDisposable, IPoi
 		return default(FlagSet);
 	}
 
-	private string __na0905707eda6cd0c71846d9b(int index)
+	private string GetKeyboardName(int index)
 	{
 		if (keyboardDevices.TryGetAt(index, out ButtonRecord keyboard))
 		{
