@@ -288,7 +288,7 @@ internal sealed class NativeDeviceSession : INativeSession
 
     public override bool IsActive()
     {
-        return Factories.aarm() == __n2e0e0bf91a64aef57580f9e6();
+        return Factories.aarm() == GetContextHandle();
     }
 
     public override int Count()
@@ -304,7 +304,7 @@ internal sealed class NativeDeviceSession : INativeSession
 
     protected override void Dispose2(bool a)
     {
-        if (!__nd0ea85644c667f3ac8e32ccf())
+        if (!IsDisposed())
         {
             if (a)
             {
