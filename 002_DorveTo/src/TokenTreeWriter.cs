@@ -27,14 +27,14 @@ internal sealed class TokenTreeWriter : JsonWriter
 
 	internal override Task WriteTokenAsync(JsonReader reader, bool writeChildren, bool writeDateConstructorAsDate, bool writeComments, CancellationToken cancellationToken)
 	{
-		// Only a TokenReader is copied synchronously. Other readers go through rcn with the
+		// Only a TokenReader is copied synchronously. Other readers go through WriteTokenSyncReadingAsync with the
 		// cancellation token.
 		if (reader is TokenReader)
 		{
 			WriteCurrentToken(reader, writeChildren, writeDateConstructorAsDate, writeComments);
 			return TaskExtensions2.CompletedTask;
 		}
-		return rcn(reader, cancellationToken);
+		return WriteTokenSyncReadingAsync(reader, cancellationToken);
 	}
 
 	public Item GetCurrentNode()
@@ -85,7 +85,7 @@ internal sealed class TokenTreeWriter : JsonWriter
 		}
 		else
 		{
-			parent.zth(container);
+			parent.AddAndSkipParentCheck(container);
 		}
 		parent = container;
 		current = container;
@@ -98,10 +98,10 @@ internal sealed class TokenTreeWriter : JsonWriter
 	private void RemoveParent()
 	{
 		current = parent;
-		parent = parent.bcpg();
+		parent = parent.GetParent();
 		if (parent != null && parent.Type == NodeKind2.Property)
 		{
-			parent = parent.bcpg();
+			parent = parent.GetParent();
 		}
 	}
 
@@ -145,20 +145,20 @@ internal sealed class TokenTreeWriter : JsonWriter
 	{
 		if (parent != null)
 		{
-			parent.__nf0bf42f5dd628888f84bae6d(item);
-			current = parent.__n37213cc61e9e3d60c58acc9d();
+			parent.Add(item);
+			current = parent.GetLast();
 			// A property holds one value, so once its value is added the parent moves back to the
 			// owning object.
 			if (parent.Type == NodeKind2.Property)
 			{
-				parent = parent.bcpg();
+				parent = parent.GetParent();
 			}
 		}
 		else
 		{
 			// With no container open, the writer holds a single top-level value. A null item is
-			// replaced by DocumentBase.bibp().
-			value = item ?? DocumentBase.bibp();
+			// replaced by DocumentBase.CreateNull().
+			value = item ?? DocumentBase.CreateNull();
 			current = value;
 		}
 	}
@@ -168,7 +168,7 @@ internal sealed class TokenTreeWriter : JsonWriter
 		// BigInteger bypasses base.WriteValue(object) and is stored as an Integer value.
 		if (item is BigInteger)
 		{
-			rej(JsonToken.Integer);
+			InternalWriteValue(JsonToken.Integer);
 			AddValue(item, JsonToken.Integer);
 			return;
 		}
@@ -196,7 +196,7 @@ internal sealed class TokenTreeWriter : JsonWriter
 	public override void WriteComment(string text)
 	{
 		base.WriteComment(text);
-		AddValue(DocumentBase.bibn(text), JsonToken.Comment);
+		AddValue(DocumentBase.CreateComment(text), JsonToken.Comment);
 	}
 
 	public override void WriteValue(string item)
@@ -288,9 +288,9 @@ internal sealed class TokenTreeWriter : JsonWriter
 	public override void WriteValue(DateTime item)
 	{
 		base.WriteValue(item);
-		// The tree holds the value after conversion by DateConverter.beax with rdd(), not the raw
+		// The tree holds the value after conversion by DateConverter.EnsureDateTime with GetDateTimeZoneHandling(), not the raw
 		// argument.
-		item = DateConverter.beax(item, rdd());
+		item = DateConverter.EnsureDateTime(item, GetDateTimeZoneHandling());
 		AddValue((object)item, JsonToken.Date);
 	}
 
@@ -332,19 +332,19 @@ internal sealed class TokenTreeWriter : JsonWriter
 		if (tokenReader != null && writeChildren && writeDateConstructorAsDate && writeComments)
 		{
 			// A reader with no current token that cannot advance has nothing to copy.
-			if (tokenReader.__n75763ad10139bcfca4769adf() == JsonToken.None && !tokenReader.__n94473c2854997974873105a4())
+			if (tokenReader.GetTokenType() == JsonToken.None && !tokenReader.Read())
 			{
 				return;
 			}
-			Item token = tokenReader.bmze().__nf15022bacf90f99d2653f7a3();
+			Item token = tokenReader.GetCurrentToken().CloneToken();
 			if (parent != null)
 			{
-				parent.__nf0bf42f5dd628888f84bae6d(token);
-				current = parent.__n37213cc61e9e3d60c58acc9d();
+				parent.Add(token);
+				current = parent.GetLast();
 				if (parent.Type == NodeKind2.Property)
 				{
-					parent = parent.bcpg();
-					rej(JsonToken.Null);
+					parent = parent.GetParent();
+					InternalWriteValue(JsonToken.Null);
 				}
 			}
 			else
@@ -358,7 +358,7 @@ internal sealed class TokenTreeWriter : JsonWriter
 					value = token as DocumentBase;
 				}
 			}
-			tokenReader.rzc();
+			tokenReader.Skip();
 			return;
 		}
 		base.WriteCurrentToken(reader, writeChildren, writeDateConstructorAsDate, writeComments);
