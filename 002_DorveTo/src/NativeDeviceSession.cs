@@ -12,32 +12,32 @@ internal sealed class NativeDeviceSession : INativeSession
             return;
         }
 
-        SetHandleHolder(new NativeWindowHandle2(NativeApi2.agye(window.GetHandle()), (NativeWindowHandle2)null));
+        SetHandleHolder(new NativeWindowHandle2(NativeApi2.CreateWindowFrom(window.GetHandle()), (NativeWindowHandle2)null));
     }
 
     public NativeDeviceSession(AssemblyInfo mode, INativeHandleHolder window, IBinding sharedContext, int major, int minor, CommandOptions flags)
         : this(window)
     {
-        lock (NativeApi2.agxt)
+        lock (NativeApi2.Sync)
         {
             bool retry;
             do
             {
                 Configure(mode, sharedContext, major, minor, flags);
-                SetContextHandle(new NativeHandle4(NativeApi2.Gl.ahbb(GetHandleHolder().GetHandle())));
+                SetContextHandle(new NativeHandle4(NativeApi2.ghx.CreateContext(GetHandleHolder().GetHandle())));
                 retry = GetContextHandle() == NativeHandle4.Zero && ReflectionBinder.TryAdvance(ref mode);
             } while (retry);
 
             if (GetContextHandle() == NativeHandle4.Zero)
             {
-                string errorMessage = NativeApi2.agyw();
+                string errorMessage = NativeApi2.GetError();
                 throw new EglException(errorMessage);
             }
 
-            ahbn = ReadMode(GetContextHandle(), out flags);
+            info = ReadMode(GetContextHandle(), out flags);
         }
 
-        ahbm = Factories.aarm();
+        key = Factories.CurrentKey();
     }
 
     private INativeHandleHolder GetHandleHolder()
@@ -64,60 +64,60 @@ internal sealed class NativeDeviceSession : INativeSession
     {
         flags = default(CommandOptions);
         int accumRed;
-        NativeApi2.Gl.ahbd(ConfigKey.AccumRedSize, out accumRed);
+        NativeApi2.ghx.GetAttribute(ConfigKey.AccumRedSize, out accumRed);
 
         int accumGreen;
-        NativeApi2.Gl.ahbd(ConfigKey.AccumGreenSize, out accumGreen);
+        NativeApi2.ghx.GetAttribute(ConfigKey.AccumGreenSize, out accumGreen);
 
         int accumBlue;
-        NativeApi2.Gl.ahbd(ConfigKey.AccumBlueSize, out accumBlue);
+        NativeApi2.ghx.GetAttribute(ConfigKey.AccumBlueSize, out accumBlue);
 
         int accumAlpha;
-        NativeApi2.Gl.ahbd(ConfigKey.AccumAlphaSize, out accumAlpha);
+        NativeApi2.ghx.GetAttribute(ConfigKey.AccumAlphaSize, out accumAlpha);
 
         int buffers;
-        NativeApi2.Gl.ahbd(ConfigKey.DoubleBuffer, out buffers);
+        NativeApi2.ghx.GetAttribute(ConfigKey.DoubleBuffer, out buffers);
 
         buffers++;
 
         int red;
-        NativeApi2.Gl.ahbd(ConfigKey.RedSize, out red);
+        NativeApi2.ghx.GetAttribute(ConfigKey.RedSize, out red);
 
         int green;
-        NativeApi2.Gl.ahbd(ConfigKey.GreenSize, out green);
+        NativeApi2.ghx.GetAttribute(ConfigKey.GreenSize, out green);
 
         int blue;
-        NativeApi2.Gl.ahbd(ConfigKey.BlueSize, out blue);
+        NativeApi2.ghx.GetAttribute(ConfigKey.BlueSize, out blue);
 
         int alpha;
-        NativeApi2.Gl.ahbd(ConfigKey.AlphaSize, out alpha);
+        NativeApi2.ghx.GetAttribute(ConfigKey.AlphaSize, out alpha);
 
         int depth;
-        NativeApi2.Gl.ahbd(ConfigKey.DepthSize, out depth);
+        NativeApi2.ghx.GetAttribute(ConfigKey.DepthSize, out depth);
 
         int stencil;
-        NativeApi2.Gl.ahbd(ConfigKey.StencilSize, out stencil);
+        NativeApi2.ghx.GetAttribute(ConfigKey.StencilSize, out stencil);
 
         int samples;
-        NativeApi2.Gl.ahbd(ConfigKey.MultisampleSamples, out samples);
+        NativeApi2.ghx.GetAttribute(ConfigKey.MultisampleSamples, out samples);
 
         int stereo;
-        NativeApi2.Gl.ahbd(ConfigKey.Stereo, out stereo);
+        NativeApi2.ghx.GetAttribute(ConfigKey.Stereo, out stereo);
 
         int majorVersion;
-        NativeApi2.Gl.ahbd(ConfigKey.MajorVersion, out majorVersion);
+        NativeApi2.ghx.GetAttribute(ConfigKey.MajorVersion, out majorVersion);
 
         int minorVersion;
-        NativeApi2.Gl.ahbd(ConfigKey.MinorVersion, out minorVersion);
+        NativeApi2.ghx.GetAttribute(ConfigKey.MinorVersion, out minorVersion);
 
         int contextFlags;
-        NativeApi2.Gl.ahbd(ConfigKey.ContextFlags, out contextFlags);
+        NativeApi2.ghx.GetAttribute(ConfigKey.ContextFlags, out contextFlags);
 
         int embedded;
-        NativeApi2.Gl.ahbd(ConfigKey.EmbeddedContext, out embedded);
+        NativeApi2.ghx.GetAttribute(ConfigKey.EmbeddedContext, out embedded);
 
         int profile;
-        NativeApi2.Gl.ahbd(ConfigKey.ProfileMask, out profile);
+        NativeApi2.ghx.GetAttribute(ConfigKey.ProfileMask, out profile);
 
         if (embedded != 0)
         {
@@ -139,26 +139,26 @@ internal sealed class NativeDeviceSession : INativeSession
 
     private static void ResetAttributes()
     {
-        NativeApi2.Gl.ahbj(ConfigKey.AccumAlphaSize, 0);
-        NativeApi2.Gl.ahbj(ConfigKey.AccumRedSize, 0);
-        NativeApi2.Gl.ahbj(ConfigKey.AccumGreenSize, 0);
-        NativeApi2.Gl.ahbj(ConfigKey.AccumBlueSize, 0);
-        NativeApi2.Gl.ahbj(ConfigKey.DoubleBuffer, 0);
-        NativeApi2.Gl.ahbj(ConfigKey.AlphaSize, 0);
-        NativeApi2.Gl.ahbj(ConfigKey.RedSize, 0);
-        NativeApi2.Gl.ahbj(ConfigKey.GreenSize, 0);
-        NativeApi2.Gl.ahbj(ConfigKey.BlueSize, 0);
-        NativeApi2.Gl.ahbj(ConfigKey.DepthSize, 0);
-        NativeApi2.Gl.ahbj(ConfigKey.MultisampleBuffers, 0);
-        NativeApi2.Gl.ahbj(ConfigKey.MultisampleSamples, 0);
-        NativeApi2.Gl.ahbj(ConfigKey.StencilSize, 0);
-        NativeApi2.Gl.ahbj(ConfigKey.Stereo, 0);
-        NativeApi2.Gl.ahbj(ConfigKey.MajorVersion, 1);
-        NativeApi2.Gl.ahbj(ConfigKey.MinorVersion, 0);
-        NativeApi2.Gl.ahbj(ConfigKey.ContextFlags, 0);
-        NativeApi2.Gl.ahbj(ConfigKey.EmbeddedContext, 0);
-        NativeApi2.Gl.ahbj(ConfigKey.ProfileMask, 0);
-        NativeApi2.Gl.ahbj(ConfigKey.ShareWithCurrent, 0);
+        NativeApi2.ghx.SetAttribute(ConfigKey.AccumAlphaSize, 0);
+        NativeApi2.ghx.SetAttribute(ConfigKey.AccumRedSize, 0);
+        NativeApi2.ghx.SetAttribute(ConfigKey.AccumGreenSize, 0);
+        NativeApi2.ghx.SetAttribute(ConfigKey.AccumBlueSize, 0);
+        NativeApi2.ghx.SetAttribute(ConfigKey.DoubleBuffer, 0);
+        NativeApi2.ghx.SetAttribute(ConfigKey.AlphaSize, 0);
+        NativeApi2.ghx.SetAttribute(ConfigKey.RedSize, 0);
+        NativeApi2.ghx.SetAttribute(ConfigKey.GreenSize, 0);
+        NativeApi2.ghx.SetAttribute(ConfigKey.BlueSize, 0);
+        NativeApi2.ghx.SetAttribute(ConfigKey.DepthSize, 0);
+        NativeApi2.ghx.SetAttribute(ConfigKey.MultisampleBuffers, 0);
+        NativeApi2.ghx.SetAttribute(ConfigKey.MultisampleSamples, 0);
+        NativeApi2.ghx.SetAttribute(ConfigKey.StencilSize, 0);
+        NativeApi2.ghx.SetAttribute(ConfigKey.Stereo, 0);
+        NativeApi2.ghx.SetAttribute(ConfigKey.MajorVersion, 1);
+        NativeApi2.ghx.SetAttribute(ConfigKey.MinorVersion, 0);
+        NativeApi2.ghx.SetAttribute(ConfigKey.ContextFlags, 0);
+        NativeApi2.ghx.SetAttribute(ConfigKey.EmbeddedContext, 0);
+        NativeApi2.ghx.SetAttribute(ConfigKey.ProfileMask, 0);
+        NativeApi2.ghx.SetAttribute(ConfigKey.ShareWithCurrent, 0);
     }
 
     private static void Configure(AssemblyInfo mode, IBinding sharedContext, int major, int minor, CommandOptions flags)
@@ -170,47 +170,47 @@ internal sealed class NativeDeviceSession : INativeSession
         ColorChannels channels = mode.aini();
         if (channels.arxj() > 0)
         {
-            NativeApi2.Gl.ahbj(ConfigKey.AccumAlphaSize, channels.arxf());
+            NativeApi2.ghx.SetAttribute(ConfigKey.AccumAlphaSize, channels.arxf());
 
-            NativeApi2.Gl.ahbj(ConfigKey.AccumRedSize, channels.arwz());
+            NativeApi2.ghx.SetAttribute(ConfigKey.AccumRedSize, channels.arwz());
 
-            NativeApi2.Gl.ahbj(ConfigKey.AccumGreenSize, channels.arxb());
+            NativeApi2.ghx.SetAttribute(ConfigKey.AccumGreenSize, channels.arxb());
 
-            NativeApi2.Gl.ahbj(ConfigKey.AccumBlueSize, channels.arxd());
+            NativeApi2.ghx.SetAttribute(ConfigKey.AccumBlueSize, channels.arxd());
         }
 
         if (mode.ains() > 0)
-            NativeApi2.Gl.ahbj(ConfigKey.DoubleBuffer, mode.ains() > 1 ? 1 : 0);
+            NativeApi2.ghx.SetAttribute(ConfigKey.DoubleBuffer, mode.ains() > 1 ? 1 : 0);
 
         if (mode.aing() > (ColorChannels)0)
         {
             channels = mode.aing();
-            NativeApi2.Gl.ahbj(ConfigKey.AlphaSize, channels.arxf());
+            NativeApi2.ghx.SetAttribute(ConfigKey.AlphaSize, channels.arxf());
 
             channels = mode.aing();
-            NativeApi2.Gl.ahbj(ConfigKey.RedSize, channels.arwz());
+            NativeApi2.ghx.SetAttribute(ConfigKey.RedSize, channels.arwz());
 
             channels = mode.aing();
-            NativeApi2.Gl.ahbj(ConfigKey.GreenSize, channels.arxb());
+            NativeApi2.ghx.SetAttribute(ConfigKey.GreenSize, channels.arxb());
 
             channels = mode.aing();
-            NativeApi2.Gl.ahbj(ConfigKey.BlueSize, channels.arxd());
+            NativeApi2.ghx.SetAttribute(ConfigKey.BlueSize, channels.arxd());
         }
 
         if (mode.aink() > 0)
-            NativeApi2.Gl.ahbj(ConfigKey.DepthSize, mode.aink());
+            NativeApi2.ghx.SetAttribute(ConfigKey.DepthSize, mode.aink());
 
         if (mode.aino() > 0)
         {
-            NativeApi2.Gl.ahbj(ConfigKey.MultisampleBuffers, 1);
-            NativeApi2.Gl.ahbj(ConfigKey.MultisampleSamples, mode.aino());
+            NativeApi2.ghx.SetAttribute(ConfigKey.MultisampleBuffers, 1);
+            NativeApi2.ghx.SetAttribute(ConfigKey.MultisampleSamples, mode.aino());
         }
 
         if (mode.ainm() > 0)
-            NativeApi2.Gl.ahbj(ConfigKey.StencilSize, 1);
+            NativeApi2.ghx.SetAttribute(ConfigKey.StencilSize, 1);
 
         if (mode.ainq())
-            NativeApi2.Gl.ahbj(ConfigKey.Stereo, 1);
+            NativeApi2.ghx.SetAttribute(ConfigKey.Stereo, 1);
 
         if (major > 0)
         {
@@ -222,32 +222,32 @@ internal sealed class NativeDeviceSession : INativeSession
                     minor = 2;
             }
 
-            NativeApi2.Gl.ahbj(ConfigKey.MajorVersion, major);
+            NativeApi2.ghx.SetAttribute(ConfigKey.MajorVersion, major);
 
-            NativeApi2.Gl.ahbj(ConfigKey.MinorVersion, minor);
+            NativeApi2.ghx.SetAttribute(ConfigKey.MinorVersion, minor);
         }
 
         if ((flags & CommandOptions.Debug) != 0)
-            NativeApi2.Gl.ahbj(ConfigKey.ContextFlags, ConfigValue.Debug);
+            NativeApi2.ghx.SetAttribute(ConfigKey.ContextFlags, ConfigValue.Debug);
 
         if ((flags & CommandOptions.Embedded) != 0)
         {
             profile |= SurfaceFlags.Embedded;
 
-            NativeApi2.Gl.ahbj(ConfigKey.EmbeddedContext, 1);
+            NativeApi2.ghx.SetAttribute(ConfigKey.EmbeddedContext, 1);
         }
 
         if ((flags & CommandOptions.ForwardCompatible) != 0)
             profile |= SurfaceFlags.Core;
 
         if (profile != 0)
-            NativeApi2.Gl.ahbj(ConfigKey.ProfileMask, profile);
+            NativeApi2.ghx.SetAttribute(ConfigKey.ProfileMask, profile);
 
         if (sharedContext != null)
         {
             if (sharedContext.GetInnerReady())
             {
-                NativeApi2.Gl.ahbj(ConfigKey.ShareWithCurrent, 1);
+                NativeApi2.ghx.SetAttribute(ConfigKey.ShareWithCurrent, 1);
                 return;
             }
 
@@ -259,12 +259,12 @@ internal sealed class NativeDeviceSession : INativeSession
     #region Public
     public static NativeHandle4 QueryStatus()
     {
-        return new NativeHandle4(NativeApi2.Gl.ahbe());
+        return new NativeHandle4(NativeApi2.ghx.GetCurrentContext());
     }
 
     public override void Reset3()
     {
-        NativeApi2.Gl.ahbl(GetHandleHolder().GetHandle());
+        NativeApi2.ghx.SwapWindow(GetHandleHolder().GetHandle());
     }
 
     public override void Attach(INativeHandleHolder window)
@@ -275,30 +275,30 @@ internal sealed class NativeDeviceSession : INativeSession
             global::System.IntPtr windowPointer = window.GetHandle();
 
             NativeHandle4 lockstate = GetContextHandle();
-            status = NativeApi2.Gl.ahbi(windowPointer, lockstate.GetHandle());
+            status = NativeApi2.ghx.MakeCurrent(windowPointer, lockstate.GetHandle());
         }
         else
-            status = NativeApi2.Gl.ahbi(global::System.IntPtr.Zero, global::System.IntPtr.Zero);
+            status = NativeApi2.ghx.MakeCurrent(global::System.IntPtr.Zero, global::System.IntPtr.Zero);
     }
 
     public override global::System.IntPtr Resolve(global::System.IntPtr a)
     {
-        return NativeApi2.Gl.ahbg(a);
+        return NativeApi2.ghx.GetProcAddress(a);
     }
 
     public override bool IsActive()
     {
-        return Factories.aarm() == GetContextHandle();
+        return Factories.CurrentKey() == GetContextHandle();
     }
 
     public override int Count()
     {
-        return NativeApi2.Gl.ahbh();
+        return NativeApi2.ghx.GetSwapInterval();
     }
 
     public override void SetCount(int value)
     {
-        NativeApi2.Gl.ahbk(value);
+        NativeApi2.ghx.SetSwapInterval(value);
     }
     #endregion // Public
 
@@ -308,15 +308,15 @@ internal sealed class NativeDeviceSession : INativeSession
         {
             if (a)
             {
-                lock (NativeApi2.agxt)
+                lock (NativeApi2.Sync)
                 {
                     NativeHandle4 lockstate = GetContextHandle();
 
-                    NativeApi2.Gl.ahbc(lockstate.GetHandle());
+                    NativeApi2.ghx.DeleteContext(lockstate.GetHandle());
                 }
             }
 
-            ahbp(true);
+            SetDisposed(true);
         }
     }
 }
