@@ -14,7 +14,7 @@ internal static class ArcGeometry
     //
     public static ItemList SampleArcWithElevation(this FrameSample arc, Vector32 start, Vector32 end, bool clockwise, int segmentsPerTurn)
     {
-        ReadOnlyFrameList path = SampleArc(arc, GeometryHelper.abxh(start), GeometryHelper.abxh(end), clockwise, segmentsPerTurn);
+        ReadOnlyFrameList path = SampleArc(arc, GeometryHelper.ToPoint2D(start), GeometryHelper.ToPoint2D(end), clockwise, segmentsPerTurn);
         if (path == null)
         {
             return null;
@@ -31,7 +31,7 @@ internal static class ArcGeometry
         {
             Point2D previous = path[i - 1];
             Point2D current = path[i];
-            double distance = GeometryHelper.abxb(previous, current);
+            double distance = GeometryHelper.PlanDistance(previous, current);
             travelled += distance;
             // Clamped to 1 so rounding in the running sum never carries the height past the end
             // height.
@@ -39,7 +39,7 @@ internal static class ArcGeometry
             // Example: start height 10, end height 20, half the path travelled gives 10 + 0.5 * 10
             // = 15.
             double z = start.Z + ratio * heightDelta;
-            points.Add(GeometryHelper.abxg(current, z));
+            points.Add(GeometryHelper.ToVector(current, z));
         }
 
         points.Add(end);
@@ -123,9 +123,9 @@ internal static class ArcGeometry
             return null;
         }
 
-        Vector2D toFirst = GeometryHelper.abwy(circle.Value.GetFrame(), first);
-        Vector2D toMiddle = GeometryHelper.abwy(circle.Value.GetFrame(), middle);
-        Vector2D toLast = GeometryHelper.abwy(circle.Value.GetFrame(), last);
+        Vector2D toFirst = GeometryHelper.VectorBetween(circle.Value.GetFrame(), first);
+        Vector2D toMiddle = GeometryHelper.VectorBetween(circle.Value.GetFrame(), middle);
+        Vector2D toLast = GeometryHelper.VectorBetween(circle.Value.GetFrame(), last);
         Angle middleSweep = VectorMath.abqa(toFirst, toMiddle, true);
         Angle lastSweep = VectorMath.abqa(toFirst, toLast, true);
         // Measured clockwise from the first point, the middle point comes before the last point
@@ -141,7 +141,7 @@ internal static class ArcGeometry
     //
     public static FrameSample? CircumCircle(Point2D first, Point2D second, Point2D third)
     {
-        if (GeometryHelper.abxm(first, second, third))
+        if (GeometryHelper.AreCollinear(first, second, third))
         {
             return null;
         }
@@ -158,7 +158,7 @@ internal static class ArcGeometry
         double centerX = (slope1 * slope2 * (first.Y - third.Y) + slope2 * (first.X + second.X) - slope1 * (second.X + third.X)) / (2.0 * (slope2 - slope1));
         double centerY = -1.0 * (centerX - (first.X + second.X) / 2.0) / slope1 + (first.Y + second.Y) / 2.0;
         Point2D center = new Point2D(centerX, centerY);
-        double radius = GeometryHelper.abxb(center, first);
+        double radius = GeometryHelper.PlanDistance(center, first);
         return new FrameSample(center, radius);
     }
 
@@ -172,14 +172,14 @@ internal static class ArcGeometry
         // the line at its origin.
         line = new PlanePoint(line.Origin, new Vector2D(line.Direction.GetScaleY(), -line.Direction.GetScaleX()));
         Point2D foot = RayGeometryExtensions.ProjectOntoVector(line, point);
-        double pointDistance = GeometryHelper.abxb(foot, point);
-        double originDistance = GeometryHelper.abxb(line.Origin, foot);
+        double pointDistance = GeometryHelper.PlanDistance(foot, point);
+        double originDistance = GeometryHelper.PlanDistance(line.Origin, foot);
         // Centre at distance r on the normal must be r away from the point: r squared = (r - a)
         // squared + b squared gives r = (a squared + b squared) / 2a, with a the origin distance
         // and b the point distance. Example: a = 2, b = 2 gives r = 2. A point on the line itself
         // gives a = 0 and a division by zero.
         double radius = (Math.Pow(originDistance, 2.0) + Math.Pow(pointDistance, 2.0)) / (2.0 * originDistance);
-        Vector2D toPoint = GeometryHelper.abwy(line.Origin, point);
+        Vector2D toPoint = GeometryHelper.VectorBetween(line.Origin, point);
         Angle angle = VectorMath.abqb(line.Direction, toPoint);
         // A point on the far side of the line puts the centre on the negative normal.
         double signedRadius = angle.ToDegrees() > 90.0 ? -radius : radius;

@@ -60,10 +60,10 @@ internal static class CutFillRegionBuilder
                 {
                     list3.AddRange(dictionary[key]);
                 }
-                // Inserted points are ordered by their abxb value from the edge start so they stay
+                // Inserted points are ordered by their PlanDistance value from the edge start so they stay
                 // in order along the edge.
                 List<Tuple<double, Point2D>> list4 = (from v in list3
-                                                  select new Tuple<double, Point2D>(GeometryHelper.abxb(v, extraEdge), v)).ToList();
+                                                  select new Tuple<double, Point2D>(GeometryHelper.PlanDistance(v, extraEdge), v)).ToList();
                 list4.Sort(CompareByDistance);
                 foreach (Tuple<double, Point2D> item2 in list4)
                 {
@@ -132,8 +132,8 @@ internal static class CutFillRegionBuilder
     /// </summary>
     private static Tuple<PointPair2, Point2D> FindNearestCrossing(SegmentIndex2 grid, Point2D v0, Point2D v1, Point2D v2, double hb)
     {
-        UnitVector2 o = GeometryHelper.abwz(v0, v1);
-        UnitVector2 o2 = GeometryHelper.abwz(v1, v2);
+        UnitVector2 o = GeometryHelper.Direction(v0, v1);
+        UnitVector2 o2 = GeometryHelper.Direction(v1, v2);
         Vector2D offset = VectorMath.abqh(VectorMath.abqf(o.Right + o2.Right), hb * 1.1);
         PointPair2 ray = new PointPair2(v1, v1 + offset);
         List<Tuple<PointPair2, Point2D>> list = grid.FindCandidates(ray, true);
@@ -143,7 +143,7 @@ internal static class CutFillRegionBuilder
         {
             PointPair2 item2 = item.Item1;
             Point2D item3 = item.Item2;
-            double num2 = GeometryHelper.abxb(item3, v1);
+            double num2 = GeometryHelper.PlanDistance(item3, v1);
             // Hits that land exactly on an edge end are ignored, since inserting an existing
             // vertex would not split the edge.
             if (num2 < num && item3 != item2.Start && item3 != item2.End)
@@ -154,12 +154,12 @@ internal static class CutFillRegionBuilder
         }
         if (result != null)
         {
-            double value = GeometryHelper.abxb(v0, v1);
+            double value = GeometryHelper.PlanDistance(v0, v1);
             // The rejection margin is a tenth of the two adjacent segment lengths; with lengths 4
             // and 6, eps is 1.
-            double eps = (GeometryHelper.abxb(v2, v1) + value) * 0.1;
+            double eps = (GeometryHelper.PlanDistance(v2, v1) + value) * 0.1;
             double num3 = result.Item1.Length();
-            double value2 = GeometryHelper.abxb(result.Item1.Start, result.Item2);
+            double value2 = GeometryHelper.PlanDistance(result.Item1.Start, result.Item2);
             // A crossing closer than eps to either end of the hit edge is discarded, which keeps
             // very short slivers out of the rebuilt polygon.
             if (Math.Min(value2, num3 - value2) < eps)

@@ -187,14 +187,14 @@ internal sealed class DxfExporter : IDrawingSurface
             if (points2D.Any())
             {
                 double z = bounds.GetCenter().Z;
-                var planarBounds = GeometryExtensions.BoundsOf(points2D.Select(pf => GeometryHelper.abxg(pf, z)).ToList());
+                var planarBounds = GeometryExtensions.BoundsOf(points2D.Select(pf => GeometryHelper.ToVector(pf, z)).ToList());
                 bounds = GeometryExtensions.UnionWith(bounds, new[] { planarBounds });
             }
 
             return bounds;
         }
 
-        return points2D.Any() ? GeometryExtensions.BoundsOf(points2D.Select(pf => GeometryHelper.abxg(pf, 0.0)).ToList()) : null;
+        return points2D.Any() ? GeometryExtensions.BoundsOf(points2D.Select(pf => GeometryHelper.ToVector(pf, 0.0)).ToList()) : null;
     }
 
     private readonly DxfDocument document;

@@ -14,11 +14,6 @@ internal static class GeometryHelper
 
     public static Point2D ToPoint2D(Vector2D vector) => new Point2D(vector.X, vector.Y);
 
-    /// <summary>
-    /// The plan position of a point: the key under which points at one place meet.
-    /// </summary>
-    public static Point2D abxh(Vector32 point) => ToPoint2D(point);
-
     public static Point2D To2D(Vector32 point) => ToPoint2D(point);
 
     public static Point2D ToPlanarPoint(Vector32 point) => ToPoint2D(point);
@@ -30,8 +25,6 @@ internal static class GeometryHelper
     public static Vector32 ToVector(Point2D point, double z) => new Vector32(point.X, point.Y, z);
 
     public static Vector33 ToVector(Vector32 point) => new Vector33(point.X, point.Y, point.Z);
-
-    public static Vector32 abxg(Point2D point, double z) => ToVector(point, z);
 
     public static Vector32 To3D(Point2D point, double z) => ToVector(point, z);
 
@@ -69,9 +62,9 @@ internal static class GeometryHelper
     /// <summary>
     /// The plan distance between two points, their heights left out.
     /// </summary>
-    public static double abxb(Vector32 a, Vector32 b) => Distance(ToPoint2D(a), ToPoint2D(b));
+    public static double PlanDistance(Vector32 a, Vector32 b) => Distance(ToPoint2D(a), ToPoint2D(b));
 
-    public static double abxb(Point2D a, Point2D b) => Distance(a, b);
+    public static double PlanDistance(Point2D a, Point2D b) => Distance(a, b);
 
     public static bool AreClose(Point2D a, Point2D b, double tolerance) => Distance(a, b) <= tolerance;
 
@@ -91,10 +84,6 @@ internal static class GeometryHelper
     public static Vector33 VectorBetween(Vector32 from, Vector32 to) => new Vector33(to.X - from.X, to.Y - from.Y, to.Z - from.Z);
 
     public static Vector2D VectorBetween(Point2D from, Point2D to) => new Vector2D(to.X - from.X, to.Y - from.Y);
-
-    public static Vector33 abwy(Vector32 from, Vector32 to) => VectorBetween(from, to);
-
-    public static Vector2D abwy(Point2D from, Point2D to) => VectorBetween(from, to);
 
     public static Vector33 Vector(Vector32 from, Vector32 to) => VectorBetween(from, to);
 
@@ -119,14 +108,7 @@ internal static class GeometryHelper
     /// <summary>
     /// The plan direction from the first point to the second; throws when they meet.
     /// </summary>
-    public static UnitVector2 abwz(Point2D from, Point2D to) => UnitVector2.Normalized(to.X - from.X, to.Y - from.Y);
-
-    public static UnitVector2 Direction(Point2D from, Point2D to) => abwz(from, to);
-
-    /// <summary>
-    /// The plan direction from the first point to the second; null when they meet.
-    /// </summary>
-    public static UnitVector2? abxa(Point2D from, Point2D to) => UnitVector2.TryNormalize(to.X - from.X, to.Y - from.Y);
+    public static UnitVector2 Direction(Point2D from, Point2D to) => UnitVector2.Normalized(to.X - from.X, to.Y - from.Y);
 
     /// <summary>
     /// The plan direction from the first point to the second, or null when they meet.
@@ -138,14 +120,14 @@ internal static class GeometryHelper
     /// <summary>
     /// The angle of the line from the first point to the second above the horizontal.
     /// </summary>
-    public static Angle GetInclination(Vector32 from, Vector32 to) => Angle.FromRadians(Math.Atan2(to.Z - from.Z, abxb(from, to)));
+    public static Angle GetInclination(Vector32 from, Vector32 to) => Angle.FromRadians(Math.Atan2(to.Z - from.Z, PlanDistance(from, to)));
 
     public static Angle GetSlopeAngle(Vector32 from, Vector32 to) => GetInclination(from, to);
 
     /// <summary>
     /// Height change per plan distance from the first point to the second.
     /// </summary>
-    public static double GetSlope(Vector32 from, Vector32 to) => (to.Z - from.Z) / abxb(from, to);
+    public static double GetSlope(Vector32 from, Vector32 to) => (to.Z - from.Z) / PlanDistance(from, to);
 
     /// <summary>
     /// The bearing of the second point from the first, clockwise from north (the Y axis).
@@ -162,8 +144,6 @@ internal static class GeometryHelper
     /// True when three plan points lie on one line.
     /// </summary>
     public static bool AreCollinear(Point2D a, Point2D b, Point2D c) => (b.X - a.X) * (c.Y - a.Y) - (b.Y - a.Y) * (c.X - a.X) == 0d;
-
-    public static bool abxm(Point2D a, Point2D b, Point2D c) => AreCollinear(a, b, c);
 
     /// <summary>
     /// The plan position rounded to four decimals, so nearby points share one key.

@@ -27,7 +27,7 @@ internal class GeometryPointAdapter : ISpatialIndex<Vector32>
 
 	public Point2D GetNearest(Vector32 a)
 	{
-		return GeometryHelper.abxh(a);
+		return GeometryHelper.ToPoint2D(a);
 	}
 
 	public virtual double ComputeArea(Vector32 a, Vector32 b, Vector32 c)

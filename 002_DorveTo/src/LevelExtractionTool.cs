@@ -173,7 +173,7 @@ internal sealed class LevelExtractionTool : SurveyMapViewModelBase
         {
             // The snapped level is converted to meters before it is used as the tolerance.
             double tolerance = _unitSettings.ToMeters(_snappedLevel.Value);
-            if (_tolerancePolicy.IsWithinTolerance(GeometryHelper.abxh(location.Value), tolerance))
+            if (_tolerancePolicy.IsWithinTolerance(GeometryHelper.ToPoint2D(location.Value), tolerance))
             {
                 _captureCount++;
             }

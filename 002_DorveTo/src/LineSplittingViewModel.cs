@@ -266,7 +266,7 @@ internal sealed class LineSplittingViewModel : SurveyMapViewModelBase
             {
                 Vector32 projected = GeometryExtensions3.ProjectPoint3D(new LineSegment(splitLinePoints[previous], splitLinePoints[current]), position, true);
 
-                double xyDistSq = GeometryHelper.abxb(position, projected);
+                double xyDistSq = GeometryHelper.PlanDistance(position, projected);
 
                 if (xyDistSq < closestDist)
                 {

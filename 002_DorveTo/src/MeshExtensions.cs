@@ -139,7 +139,7 @@ internal static class MeshExtensions
         var positions = new Dictionary<Point2D, List<int>>();
         for (int i = 0; i < mesh.Vertices.Count; i++)
         {
-            var key = GeometryHelper.abxh(mesh.Vertices[i]);
+            var key = GeometryHelper.ToPoint2D(mesh.Vertices[i]);
             if (positions.ContainsKey(key))
                 positions[key].Add(i);
             else
@@ -489,7 +489,7 @@ internal static class MeshExtensions
         //now check that the other components are inside the biggest one
         var outer = GeometryExtensions5.ToPolygon(loops[largest]);
         foreach (var loop in loops)
-            if (!GeometryExtensions5.ContainsPointWithTolerance(outer, GeometryHelper.abxh(loop[0]))) //just check the first point
+            if (!GeometryExtensions5.ContainsPointWithTolerance(outer, GeometryHelper.ToPoint2D(loop[0]))) //just check the first point
                 return null;
 
         //construct new face
@@ -544,7 +544,7 @@ internal static class MeshExtensions
             var found = false;
             foreach (var projection in projections)
                 if (TriangleGeometry.InterpolateZInclusive(projection, point) is double interpolated) //interpolate the height on the triangle if it exists
-                { boundaryPoints.Add(GeometryHelper.abxg(point, interpolated)); found = true; break; }
+                { boundaryPoints.Add(GeometryHelper.ToVector(point, interpolated)); found = true; break; }
 
             //the point is not on the surface, take the height from the closest outline edge
             if (!found)
@@ -558,12 +558,12 @@ internal static class MeshExtensions
                 {
                     var segment3D = segment; var segment2D = GeometryExtensions3.ProjectTo2D(segment3D);
                     var projected = GeometryExtensions3.ProjectPoint(segment2D, point, true);
-                    var distance = GeometryHelper.abxb(projected, point);
+                    var distance = GeometryHelper.PlanDistance(projected, point);
                     if (distance < bestDistance)
                     {
-                        var ratio = GeometryHelper.abxb(segment2D.Start, projected) / segment2D.Length();
+                        var ratio = GeometryHelper.PlanDistance(segment2D.Start, projected) / segment2D.Length();
                         var height = segment3D.start.Z + ratio * (segment3D.end.Z - segment3D.start.Z);
-                        best = GeometryHelper.abxg(point, height);
+                        best = GeometryHelper.ToVector(point, height);
                         bestDistance = distance;
                     }
                 }
@@ -599,10 +599,10 @@ internal static class MeshExtensions
                 foreach (var hit in hits)
                 {
                     var hitPoint = hit.Item2;
-                    var distance = GeometryHelper.abxb(edge2D.Start, hitPoint);
+                    var distance = GeometryHelper.PlanDistance(edge2D.Start, hitPoint);
                     var ratio = distance / length;
                     var height = ratio * edge3D.end.Z + (1 - ratio) * edge3D.start.Z;
-                    var cut = GeometryHelper.abxg(hitPoint, height);
+                    var cut = GeometryHelper.ToVector(hitPoint, height);
 
                     cutPoints.Add(cut);
 
@@ -628,14 +628,14 @@ internal static class MeshExtensions
             var boundary = ring.ToList();
             foreach (var cutPoint in cutPoints)
             {
-                var cut2D = GeometryHelper.abxh(cutPoint);
+                var cut2D = GeometryHelper.ToPoint2D(cutPoint);
                 //search for the closest boundary edge
                 var closest = -1;
                 var closestDistance = double.MaxValue;
                 for (var k = 0; k < boundary.Count; k++)
                 {
                     var next = (k + 1) % boundary.Count;
-                    var distance = GeometryHelper.abxb(GeometryExtensions3.ProjectPoint(new PointPair2(GeometryHelper.abxh(boundary[k]), GeometryHelper.abxh(boundary[next])), cut2D, true), cut2D);
+                    var distance = GeometryHelper.PlanDistance(GeometryExtensions3.ProjectPoint(new PointPair2(GeometryHelper.ToPoint2D(boundary[k]), GeometryHelper.ToPoint2D(boundary[next])), cut2D, true), cut2D);
                     if (distance < closestDistance)
                     {
                         closest = k;
@@ -645,7 +645,7 @@ internal static class MeshExtensions
 
                 //check that its a new point - if its at the end of a line thats already there, then we dont want to insert it
                 var after = (closest + 1) % boundary.Count;
-                if (cut2D != GeometryHelper.abxh(boundary[closest]) && cut2D != GeometryHelper.abxh(boundary[after])) //not inserted already at the other end of the line
+                if (cut2D != GeometryHelper.ToPoint2D(boundary[closest]) && cut2D != GeometryHelper.ToPoint2D(boundary[after])) //not inserted already at the other end of the line
                     boundary.Insert(closest + 1, cutPoint);
             }
             var result = GeometryExtensions5.BuildRing(boundary);
@@ -1005,7 +1005,7 @@ internal static class MeshExtensions
     {
         //interpolate between the two values
         var ratio = (level - start.Z) / (end.Z - start.Z);
-        var offset = VectorExtensions2.Scale(GeometryHelper.abwy(start, end), ratio);
+        var offset = VectorExtensions2.Scale(GeometryHelper.VectorBetween(start, end), ratio);
         return start + offset;
     }
 
@@ -1078,7 +1078,7 @@ internal static class MeshExtensions
 
         if (!height.HasValue)
             return null;
-        vertex = GeometryHelper.abxg(point, (double)height);
+        vertex = GeometryHelper.ToVector(point, (double)height);
         return vertex;
     }
 
@@ -1123,12 +1123,12 @@ internal static class MeshExtensions
                 foreach (var hit in hits)
                 {
                     var hitPoint = hit.Item2;
-                    var distance = GeometryHelper.abxb(segment2D.Start, hitPoint);
+                    var distance = GeometryHelper.PlanDistance(segment2D.Start, hitPoint);
                     var ratio = distance / length;
                     // Height is interpolated by the 2D distance along the segment. A zero-length
                     // segment divides by zero.
                     var height = ratio * segment3D.end.Z + (1 - ratio) * segment3D.start.Z;
-                    var cut = GeometryHelper.abxg(hitPoint, height);
+                    var cut = GeometryHelper.ToVector(hitPoint, height);
 
                     cutPoints.Add(cut);
 
@@ -1160,12 +1160,12 @@ internal static class MeshExtensions
             var boundary = loop.ToList();
             foreach (var cutPoint in cutPoints)
             {
-                var cut2D = GeometryHelper.abxh(cutPoint);
+                var cut2D = GeometryHelper.ToPoint2D(cutPoint);
                 var closest = -1; double closestDistance = double.MaxValue;//search for the closest boundary edge
                 for (var k = 0; k < boundary.Count; k++)
                 {
                     var next = (k + 1) % boundary.Count;
-                    var distance = GeometryHelper.abxb(GeometryExtensions3.ProjectPoint(new PointPair2(GeometryHelper.abxh(boundary[k]), GeometryHelper.abxh(boundary[next])), cut2D, true), cut2D);
+                    var distance = GeometryHelper.PlanDistance(GeometryExtensions3.ProjectPoint(new PointPair2(GeometryHelper.ToPoint2D(boundary[k]), GeometryHelper.ToPoint2D(boundary[next])), cut2D, true), cut2D);
                     if (distance < closestDistance)
                     {
                         closest = k;
@@ -1174,7 +1174,7 @@ internal static class MeshExtensions
                 }
                 //check that its a new point - if its at the end of a line thats already there, then we dont want to insert it
                 var after = (closest + 1) % boundary.Count;
-                if (cut2D != GeometryHelper.abxh(boundary[closest]) && cut2D != GeometryHelper.abxh(boundary[after])) //not inserted already at the other end of the line
+                if (cut2D != GeometryHelper.ToPoint2D(boundary[closest]) && cut2D != GeometryHelper.ToPoint2D(boundary[after])) //not inserted already at the other end of the line
                     boundary.Insert(closest + 1, cutPoint);
             }
             var ring = GeometryExtensions5.BuildRing(boundary);

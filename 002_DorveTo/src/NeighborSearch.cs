@@ -81,7 +81,7 @@ internal sealed class NeighborSearch : IPointGenerator
 				}
 				// Skips a minimum already reported for its cell, and any that falls outside the
 				// input polygon.
-				if (!lowest.HasValue || found.ContainsKey(lowestCell) || !bucketIndex.Contains(GeometryHelper.abxh(lowest.Value)))
+				if (!lowest.HasValue || found.ContainsKey(lowestCell) || !bucketIndex.Contains(GeometryHelper.ToPoint2D(lowest.Value)))
 				{
 					continue;
 				}
@@ -115,7 +115,7 @@ internal sealed class NeighborSearch : IPointGenerator
 					if (found.ContainsKey(neighborCell))
 					{
 						Vector32 neighbor = found[neighborCell];
-						if (GeometryHelper.abxb(neighbor, point) < distance)
+						if (GeometryHelper.PlanDistance(neighbor, point) < distance)
 						{
 							if (point.Z < neighbor.Z)
 							{
@@ -159,7 +159,7 @@ internal sealed class NeighborSearch : IPointGenerator
 		}
 		// The final point comes from the source at the refined XY, so Z is the source's value
 		// there.
-		return new System.Nullable<Vector32>(source.GetCoordinateWithValue(GeometryHelper.abxh(fine.Value)));
+		return new System.Nullable<Vector32>(source.GetCoordinateWithValue(GeometryHelper.ToPoint2D(fine.Value)));
 	}
 
 	private static System.Nullable<Vector32> FindLowestSample(ElevationGrid grid)
@@ -180,7 +180,7 @@ internal sealed class NeighborSearch : IPointGenerator
 					double lowestZ = lowest.HasValue ? lowest.GetValueOrDefault().Z : double.MaxValue;
 					if (value < lowestZ)
 					{
-						lowest = new System.Nullable<Vector32>(GeometryHelper.abxg(GridExtensions.ToGridPoint(grid, row, column), value));
+						lowest = new System.Nullable<Vector32>(GeometryHelper.ToVector(GridExtensions.ToGridPoint(grid, row, column), value));
 					}
 				}
 			}

@@ -92,6 +92,6 @@ internal static class PathSimplifier
         {
             return false;
         }
-        return GeometryHelper.abxb(GeometryExtensions3.PointAt(segment, position), nearest) < tolerance;
+        return GeometryHelper.PlanDistance(GeometryExtensions3.PointAt(segment, position), nearest) < tolerance;
     }
 }

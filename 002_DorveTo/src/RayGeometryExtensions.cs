@@ -36,7 +36,7 @@ internal static class RayGeometryExtensions {
 			onSegment = segmentStart + VectorExtensions2.Scale(segmentDirection, segmentParam);
 			// When the unclamped point lies farther from the start than the segment length, it is
 			// past the end and gets clamped there instead.
-			if (GeometryHelper.abxb(onSegment, segment.start) > segment.ComputeDistance()) {
+			if (GeometryHelper.PlanDistance(onSegment, segment.start) > segment.ComputeDistance()) {
 				onSegment = segment.end;
 				onRay = ProjectOntoLine(ray, segment.end);
 			}
@@ -77,11 +77,11 @@ internal static class RayGeometryExtensions {
 	public static Vector32 ProjectOntoLine(this Measurement2 line, Vector32 point) {
 		// Projecting the offset onto the direction gives the foot of the perpendicular, so the
 		// result always lies on the infinite line, even behind the origin.
-		Vector33 projection = VectorExtensions2.ProjectOnto(GeometryHelper.abwy(line.Origin, point), line.Bounds);
+		Vector33 projection = VectorExtensions2.ProjectOnto(GeometryHelper.VectorBetween(line.Origin, point), line.Bounds);
 		return line.Origin + projection;
 	}
 	public static Point2D ProjectOntoVector(this PlanePoint line, Point2D point) {
-		Vector2D projection = VectorMath.abqj(GeometryHelper.abwy(line.Origin, point), line.Direction);
+		Vector2D projection = VectorMath.abqj(GeometryHelper.VectorBetween(line.Origin, point), line.Direction);
 		return line.Origin + projection;
 	}
 	public static Point2D PointAtDistance(this PlanePoint line, double distance) {
@@ -115,8 +115,8 @@ internal static class RayGeometryExtensions {
 	/// as it fails.
 	/// </summary>
 	public static Vector32? IntersectTriangle(this Measurement2 ray, Triangle triangle) {
-		Vector33 edge1 = GeometryHelper.abwy(triangle.First(), triangle.Second());
-		Vector33 edge2 = GeometryHelper.abwy(triangle.First(), triangle.Third());
+		Vector33 edge1 = GeometryHelper.VectorBetween(triangle.First(), triangle.Second());
+		Vector33 edge2 = GeometryHelper.VectorBetween(triangle.First(), triangle.Third());
 		Vector33 p = VectorExtensions2.Cross(ray.Bounds, edge2);
 		double determinant = VectorExtensions2.Dot(edge1, p);
 		// A determinant near zero means the ray is parallel to the triangle's plane, and dividing

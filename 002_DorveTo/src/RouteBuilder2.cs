@@ -21,7 +21,7 @@ internal static class RouteBuilder2
         // seen stays.
         Action<Vector32> addPoint = candidate =>
         {
-            var key = GeometryHelper.abxh(candidate);
+            var key = GeometryHelper.ToPoint2D(candidate);
 
             if(lowestPoints.ContainsKey(key))
             {
@@ -47,7 +47,7 @@ internal static class RouteBuilder2
         {
             // Segments whose ends fall on the same 2D key are dropped, so they add neither points
             // nor constraints.
-            if (GeometryHelper.abxh(segment.start) != GeometryHelper.abxh(segment.end))
+            if (GeometryHelper.ToPoint2D(segment.start) != GeometryHelper.ToPoint2D(segment.end))
             {
                 addPoint(segment.start);
                 addPoint(segment.end);
@@ -178,8 +178,8 @@ internal static class RouteBuilder2
             var inserted = bestPoint;
             var to = tour[(bestIndex + 1) % tour.Count];
 
-            var towardsFrom = GeometryHelper.abwy(inserted, from);
-            var towardsTo = GeometryHelper.abwy(inserted, to);
+            var towardsFrom = GeometryHelper.VectorBetween(inserted, from);
+            var towardsTo = GeometryHelper.VectorBetween(inserted, to);
 
             // The angle at the inserted point between its two new edges is compared with the
             // option; smaller means too sharp.

@@ -37,10 +37,10 @@ internal sealed class SegmentIndex {
         double tolerance = Precision.SmallTolerance;
         foreach (PointPair2 candidate in _buckets[key]) {
             Point2D start = GeometryExtensions3.ProjectPoint(segment, candidate.Start, false);
-            if (GeometryHelper.abxb(start, candidate.Start) > tolerance)
+            if (GeometryHelper.PlanDistance(start, candidate.Start) > tolerance)
                 continue;
             Point2D end = GeometryExtensions3.ProjectPoint(segment, candidate.End, false);
-            if (GeometryHelper.abxb(end, candidate.End) > tolerance)
+            if (GeometryHelper.PlanDistance(end, candidate.End) > tolerance)
                 continue;
 
             double length = segment.Length();
@@ -49,7 +49,7 @@ internal sealed class SegmentIndex {
             // Clamps a point to the query segment by its signed distance along the bearing, e.g.
             // with length 5, -2 maps to Start and 7 maps to End.
             Point2D Clip(Point2D point) {
-                Vector2D offset = GeometryHelper.abwy(segment.Start, point);
+                Vector2D offset = GeometryHelper.VectorBetween(segment.Start, point);
                 double distance = offset.GetScaleZ();
                 double along = VectorMath.abqd(direction, offset) < 0d ? -distance : distance;
                 if (along <= 0d)
@@ -81,7 +81,7 @@ internal sealed class SegmentIndex {
     /// </summary>
     static Vector2D GetKey(PointPair2 segment) {
         segment = GeometryExtensions3.NormalizeSegment(segment);
-        UnitVector2 direction = GeometryHelper.abwz(segment.Start, segment.End);
+        UnitVector2 direction = GeometryHelper.Direction(segment.Start, segment.End);
         return new Vector2D(RoundComponent(direction.GetScaleX()), RoundComponent(direction.GetScaleY()));
     }
 

@@ -40,7 +40,7 @@ internal sealed class SegmentIndex2
     }
 
     /// <summary>
-    /// Returns Start, then the hits, then End, sorted by the GeometryHelper.abxb value from Start. A hit whose
+    /// Returns Start, then the hits, then End, sorted by the GeometryHelper.PlanDistance value from Start. A hit whose
     /// value is not below length is dropped, and ties go after earlier entries. For length 10 with
     /// hits at 4, 2 and 12, the result is Start, 2, 4, End.
     /// </summary>
@@ -60,7 +60,7 @@ internal sealed class SegmentIndex2
             while (enumerator.MoveNext())
             {
                 var current = enumerator.Current;
-                double num = GeometryHelper.abxb(segment.Start, current);
+                double num = GeometryHelper.PlanDistance(segment.Start, current);
                 for (int i = 1; i < points.Count; i++)
                 {
                     if (num < distances[i])
@@ -95,7 +95,7 @@ internal sealed class SegmentIndex2
         foreach (PointPair2 current in hashSet)
         {
             Point2D projected = GeometryExtensions3.ProjectPoint(current, point, true);
-            double num2 = GeometryHelper.abxb(projected, point);
+            double num2 = GeometryHelper.PlanDistance(projected, point);
             if (num2 < num)
             {
                 num = num2;

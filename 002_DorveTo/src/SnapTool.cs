@@ -70,7 +70,7 @@ internal sealed class SnapTool : SurveyPointEditor
         }
         // Offset from the anchor to the target is applied to every other selected vertex, so the
         // selection moves as a rigid group.
-        Vector2D offset = VectorExtensions2.ToPoint2(GeometryHelper.abwy(anchor, target.Value));
+        Vector2D offset = VectorExtensions2.ToPoint2(GeometryHelper.VectorBetween(anchor, target.Value));
         Dictionary<int, Vector32> updates = new Dictionary<int, Vector32>();
         for (int i = 0; i < selectedIndices.Count; i++)
         {
@@ -83,7 +83,7 @@ internal sealed class SnapTool : SurveyPointEditor
             }
             else
             {
-                Point2D moved = GeometryHelper.abxh(vertices[index]) + offset;
+                Point2D moved = GeometryHelper.ToPoint2D(vertices[index]) + offset;
                 Vector32 snapped = _selectionState.FindSelectedItem(moved);
                 updates.Add(index, snapped);
             }

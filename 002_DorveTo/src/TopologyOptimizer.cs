@@ -80,11 +80,11 @@ internal static class TopologyOptimizer {
         var secondApex = secondTriangle.GetCorners().Single(v => v != convertedSegment.start && v != convertedSegment.end);
 
         //the edge can only be flipped if its end points lie on both sides of the other diagonal
-        var diagonal = new PointPair2(GeometryHelper.abxh(firstApex), GeometryHelper.abxh(secondApex));
+        var diagonal = new PointPair2(GeometryHelper.ToPoint2D(firstApex), GeometryHelper.ToPoint2D(secondApex));
 
-        double y1 = GeometryExtensions3.SignedDistanceTo(diagonal, GeometryHelper.abxh(start));
+        double y1 = GeometryExtensions3.SignedDistanceTo(diagonal, GeometryHelper.ToPoint2D(start));
 
-        double y2 = GeometryExtensions3.SignedDistanceTo(diagonal, GeometryHelper.abxh(end));
+        double y2 = GeometryExtensions3.SignedDistanceTo(diagonal, GeometryHelper.ToPoint2D(end));
 
         double tol = 0.01;
 
@@ -243,8 +243,8 @@ internal static class TopologyOptimizer {
 
         Candidate CreateCandidate(LineSegment current, LineSegment alternative, int edgeIndex) {
             var diagonal = GeometryExtensions3.ProjectTo2D(alternative);
-            double startDistance = GeometryExtensions3.SignedDistanceTo(diagonal, GeometryHelper.abxh(current.start));
-            double endDistance = GeometryExtensions3.SignedDistanceTo(diagonal, GeometryHelper.abxh(current.end));
+            double startDistance = GeometryExtensions3.SignedDistanceTo(diagonal, GeometryHelper.ToPoint2D(current.start));
+            double endDistance = GeometryExtensions3.SignedDistanceTo(diagonal, GeometryHelper.ToPoint2D(current.end));
             double tol = 0.01;
 
             // Same convexity test as TryFlipEdge. Both ends of the current edge must lie on
@@ -256,9 +256,9 @@ internal static class TopologyOptimizer {
             var currentMiddle = GeometryExtensions3.Midpoint3D(current);
             // The error is the vertical gap between the height source and the straight edge at its
             // midpoint. The flip is only offered when it lowers that gap.
-            double currentError = Math.Abs(valueAt(GeometryHelper.abxh(currentMiddle)).Z - currentMiddle.Z);
+            double currentError = Math.Abs(valueAt(GeometryHelper.ToPoint2D(currentMiddle)).Z - currentMiddle.Z);
             var alternativeMiddle = GeometryExtensions3.Midpoint3D(alternative);
-            double alternativeError = Math.Abs(valueAt(GeometryHelper.abxh(alternativeMiddle)).Z - alternativeMiddle.Z);
+            double alternativeError = Math.Abs(valueAt(GeometryHelper.ToPoint2D(alternativeMiddle)).Z - alternativeMiddle.Z);
 
             if (alternativeError < currentError) {
                 double gain = currentError - alternativeError;

@@ -73,7 +73,7 @@ namespace DorveTo.Tests.Geometry
             var to = new Vector32(3d, 4d, 15d);
 
             // Plan distance 5, space distance sqrt(50).
-            Assert.Equal(5d, GeometryHelper.abxb(from, to), 12);
+            Assert.Equal(5d, GeometryHelper.PlanDistance(from, to), 12);
             Assert.Equal(Math.Sqrt(50d), GeometryHelper.Distance(from, to), 12);
             // Rise 5 over a run of 5: slope 1, 45 degrees above the horizontal.
             Assert.Equal(1d, GeometryHelper.GetSlope(from, to), 12);
