@@ -26,16 +26,14 @@ internal readonly struct Direction3D : IPoint3D, IEquatable<Direction3D>, IForma
 
     public static Direction3D UnitZ() => new Direction3D(0d, 0d, 1d);
 
-    public static Direction3D Create(double x, double y, double z) => balb(x, y, z);
-
-    public static Direction3D FromComponents(double x, double y, double z) => balb(x, y, z);
+    public static Direction3D FromComponents(double x, double y, double z) => Create(x, y, z);
 
     /// <summary>
     /// The unit vector along (x, y, z); a zero or non-finite vector has no direction and throws.
     /// </summary>
-    public static Direction3D balb(double x, double y, double z)
+    public static Direction3D Create(double x, double y, double z)
     {
-        Direction3D? result = balc(x, y, z);
+        Direction3D? result = TryCreate(x, y, z);
         if (result == null)
         {
             throw new ArgumentException("A zero-length vector has no direction.");
@@ -46,7 +44,7 @@ internal readonly struct Direction3D : IPoint3D, IEquatable<Direction3D>, IForma
     /// <summary>
     /// The unit vector along (x, y, z), or null when the vector has no length.
     /// </summary>
-    public static Direction3D? balc(double x, double y, double z)
+    public static Direction3D? TryCreate(double x, double y, double z)
     {
         double length = Math.Sqrt(x * x + y * y + z * z);
         if (length <= 0d || double.IsNaN(length) || double.IsInfinity(length))

@@ -13,7 +13,7 @@ internal static class FacetFactory
     {
         double ax = p1.X - p0.X, ay = p1.Y - p0.Y, az = p1.Z - p0.Z;
         double bx = p2.X - p0.X, by = p2.Y - p0.Y, bz = p2.Z - p0.Z;
-        Direction3D normal = Direction3D.balb(ay * bz - az * by, az * bx - ax * bz, ax * by - ay * bx);
+        Direction3D normal = Direction3D.Create(ay * bz - az * by, az * bx - ax * bz, ax * by - ay * bx);
         return new Facet(p0, normal);
     }
 
@@ -79,7 +79,7 @@ internal static class FacetFactory
     public static Measurement2 asia(Facet facet, IPoint3D direction)
     {
         double along = direction.X * facet.Normal.X + direction.Y * facet.Normal.Y + direction.Z * facet.Normal.Z;
-        Direction3D inPlane = Direction3D.balb(
+        Direction3D inPlane = Direction3D.Create(
             direction.X - along * facet.Normal.X,
             direction.Y - along * facet.Normal.Y,
             direction.Z - along * facet.Normal.Z);

@@ -115,7 +115,7 @@ internal static class GeometryHelper
     /// </summary>
     public static UnitVector2? GetDirection(Point2D from, Point2D to) => UnitVector2.TryNormalize(to.X - from.X, to.Y - from.Y);
 
-    public static Direction3D DirectionBetween(Vector32 from, Vector32 to) => Direction3D.balb(to.X - from.X, to.Y - from.Y, to.Z - from.Z);
+    public static Direction3D DirectionBetween(Vector32 from, Vector32 to) => Direction3D.Create(to.X - from.X, to.Y - from.Y, to.Z - from.Z);
 
     /// <summary>
     /// The angle of the line from the first point to the second above the horizontal.

@@ -30,7 +30,7 @@ internal readonly struct LineSegment : IEquatable<LineSegment>
 	public Direction3D ComputeBearing()
 	{
 		Vector33 d = end - start;
-		return Direction3D.balb(d.X, d.Y, d.Z);
+		return Direction3D.Create(d.X, d.Y, d.Z);
 	}
 
 	public static bool operator ==(LineSegment a, LineSegment b)

@@ -66,7 +66,7 @@ internal sealed class Projection : IEquatable<Projection>
         Vector32 c = triangle.Third();
         double ux = b.X - a.X, uy = b.Y - a.Y, uz = b.Z - a.Z;
         double vx = c.X - a.X, vy = c.Y - a.Y, vz = c.Z - a.Z;
-        return Direction3D.balb(uy * vz - uz * vy, uz * vx - ux * vz, ux * vy - uy * vx);
+        return Direction3D.Create(uy * vz - uz * vy, uz * vx - ux * vz, ux * vy - uy * vx);
     }
 
     /// <summary>

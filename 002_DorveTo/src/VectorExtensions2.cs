@@ -53,7 +53,7 @@ internal static class VectorExtensions2
     }
     else
     {
-      result = Direction3D.balb(me.X, me.Y, me.Z);
+      result = Direction3D.Create(me.X, me.Y, me.Z);
     }
 
     return result;
@@ -71,7 +71,7 @@ internal static class VectorExtensions2
     }
     else
     {
-      result = Direction3D.balc(me.X, me.Y, me.Z);
+      result = Direction3D.TryCreate(me.X, me.Y, me.Z);
     }
 
     return result;

@@ -40,8 +40,8 @@ namespace DorveTo.Tests.Geometry
         {
             // Three corners on one line span no plane.
             Assert.ThrowsAny<ArgumentException>(() => FacetFactory.Create(new Vector32(0d, 0d, 0d), new Vector32(1d, 1d, 1d), new Vector32(2d, 2d, 2d)));
-            Assert.Null(Direction3D.balc(0d, 0d, 0d));
-            Assert.ThrowsAny<ArgumentException>(() => Direction3D.balb(0d, 0d, 0d));
+            Assert.Null(Direction3D.TryCreate(0d, 0d, 0d));
+            Assert.ThrowsAny<ArgumentException>(() => Direction3D.Create(0d, 0d, 0d));
 
             Direction3D up = Direction3D.Create(0d, 0d, 7d);
             Assert.Equal(Direction3D.UnitZ(), up);
