@@ -10,8 +10,8 @@ internal sealed class OverlayWindow : IPointSource
 
     public OverlayWindow()
     {
-        currentState.ylz(true);
-        absoluteState.ylz(true);
+        currentState.SetHighlighted(true);
+        absoluteState.SetHighlighted(true);
         display = NativeDisplayFactory.zvc();
         rootWindow = NativeLibrary2.bomz(display, NativeLibrary2.booy(display));
     }
@@ -63,20 +63,20 @@ internal sealed class OverlayWindow : IPointSource
             int k;
             NativeLibrary2.booi(display, rootWindow, out root, out child, out x, out y, out windowX, out windowY, out k);
 
-            absoluteState.ylo(x);
-            absoluteState.ylq(y);
+            absoluteState.SetLocationX(x);
+            absoluteState.SetLocationY(y);
 
             if (warped)
             {
-                currentState.ylo(currentState.yln() + (x - lastX));
-                currentState.ylq(currentState.ylp() + (y - lastY));
+                currentState.SetLocationX(currentState.LocationX() + (x - lastX));
+                currentState.SetLocationY(currentState.LocationY() + (y - lastY));
                 lastX = x;
                 lastY = y;
             }
             else
             {
-                currentState.ylo(x);
-                currentState.ylq(y);
+                currentState.SetLocationX(x);
+                currentState.SetLocationY(y);
             }
 
             absoluteState[GamepadButton.Left] = currentState[GamepadButton.Left] = (k & 256) != 0;

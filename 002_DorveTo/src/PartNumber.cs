@@ -14,7 +14,7 @@ internal struct PartNumber
 internal sealed class SurveyorCanvas : IPointSource
 {
 	private DrawingSurface surface;
-	public SurveyorCanvas() => surface.ylz(true);
+	public SurveyorCanvas() => surface.SetHighlighted(true);
 	internal static float Scale = 1f;
 	/// <summary>
 	/// Any line kind not listed falls back to Button1.
@@ -30,14 +30,14 @@ internal sealed class SurveyorCanvas : IPointSource
 	};
 	private void SetButtonState(GamepadButton button, bool pressed)
 	{
-		if (pressed) surface.ymd((int)button);
-		else surface.yme((int)button);
+		if (pressed) surface.SetFlag((int)button);
+		else surface.ClearFlag((int)button);
 	}
-	public void ApplyOrigin(GridRecord record) => surface.ymi(record.rhk, record.rhl);
+	public void ApplyOrigin(GridRecord record) => surface.Grow(record.rhk, record.rhl);
 	public void OffsetBounds(PaddingInfo padding)
 	{
-		surface.ylo(surface.yln() + padding.bqpn);
-		surface.ylq(surface.ylp() + padding.bqpo);
+		surface.SetLocationX(surface.LocationX() + padding.bqpn);
+		surface.SetLocationY(surface.LocationY() + padding.bqpo);
 	}
 	public void ApplyStyle(RecordHeader2 header)
 	{
@@ -49,8 +49,8 @@ internal sealed class SurveyorCanvas : IPointSource
 		var point = surface;
 		if (ContextRegistrar.IsMacOS())
 		{
-			point.ylo((int)System.Math.Round(point.yln() * Scale));
-			point.ylq((int)System.Math.Round(point.ylp() * Scale));
+			point.SetLocationX((int)System.Math.Round(point.LocationX() * Scale));
+			point.SetLocationY((int)System.Math.Round(point.LocationY() * Scale));
 		}
 		return(point);
 	}
@@ -81,10 +81,10 @@ internal sealed class SurveyorCanvas : IPointSource
 			y = (int)System.Math.Round(y*Scale);
 		}
 		var origin = default(DrawingSurface);
-		origin.ymg(true);
-		origin.ylo(x);
-		origin.ylq(y);
-		origin.ymh(surface.ylm().axhf(), surface.ylm().axhh());
+		origin.SetHighlighted(true);
+		origin.SetLocationX(x);
+		origin.SetLocationY(y);
+		origin.SetSize(surface.GetSize().GetX(), surface.GetSize().GetY());
 		origin[GamepadButton.Button1] = (flags & DisplayFlags.Button1) != 0;
 		origin[GamepadButton.Button2] = (flags & DisplayFlags.Button2) != 0;
 		origin[GamepadButton.Button3] = (flags & DisplayFlags.Button3) != 0;
