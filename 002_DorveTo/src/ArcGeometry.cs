@@ -84,7 +84,7 @@ internal static class ArcGeometry
     //
     public static List<Point2D> SampleArcPoints(this FrameSample arc, IScaleProvider startDirection, IScaleProvider endDirection, bool clockwise, int segmentsPerTurn, int? minimumSegments)
     {
-        Angle sweep = VectorMath.abqa(startDirection, endDirection, clockwise);
+        Angle sweep = VectorMath.DirectedAngleTo(startDirection, endDirection, clockwise);
         // Example: a 90 degree sweep at 36 segments per turn gives ceil(90 * 36 / 360) = 9
         // segments.
         int segmentCount = (int)Math.Ceiling(sweep.ToDegrees() * segmentsPerTurn / 360.0);
@@ -96,14 +96,14 @@ internal static class ArcGeometry
         }
 
         Angle step = sweep / segmentCount;
-        Vector2D radiusVector = VectorMath.abqh(VectorMath.abqf(startDirection), arc.GetElevation());
+        Vector2D radiusVector = VectorMath.Scale(VectorMath.Normalize(startDirection), arc.GetElevation());
         List<Point2D> points = new List<Point2D>();
         // The bound is inclusive, so segmentCount + 1 points are returned, the first on the start
         // direction and the last on the end direction.
         for (int i = 0; i <= segmentCount; i++)
         {
             Angle angle = step * i;
-            Vector2D offset = VectorMath.abqi(radiusVector, angle, clockwise);
+            Vector2D offset = VectorMath.Rotate(radiusVector, angle, clockwise);
             Point2D point = arc.GetFrame() + offset;
             points.Add(point);
         }
@@ -126,8 +126,8 @@ internal static class ArcGeometry
         Vector2D toFirst = GeometryHelper.VectorBetween(circle.Value.GetFrame(), first);
         Vector2D toMiddle = GeometryHelper.VectorBetween(circle.Value.GetFrame(), middle);
         Vector2D toLast = GeometryHelper.VectorBetween(circle.Value.GetFrame(), last);
-        Angle middleSweep = VectorMath.abqa(toFirst, toMiddle, true);
-        Angle lastSweep = VectorMath.abqa(toFirst, toLast, true);
+        Angle middleSweep = VectorMath.DirectedAngleTo(toFirst, toMiddle, true);
+        Angle lastSweep = VectorMath.DirectedAngleTo(toFirst, toLast, true);
         // Measured clockwise from the first point, the middle point comes before the last point
         // only when the arc runs clockwise, so this picks the direction that passes the middle
         // point.
@@ -180,7 +180,7 @@ internal static class ArcGeometry
         // gives a = 0 and a division by zero.
         double radius = (Math.Pow(originDistance, 2.0) + Math.Pow(pointDistance, 2.0)) / (2.0 * originDistance);
         Vector2D toPoint = GeometryHelper.VectorBetween(line.Origin, point);
-        Angle angle = VectorMath.abqb(line.Direction, toPoint);
+        Angle angle = VectorMath.AngleBetween(line.Direction, toPoint);
         // A point on the far side of the line puts the centre on the negative normal.
         double signedRadius = angle.ToDegrees() > 90.0 ? -radius : radius;
         return new FrameSample(RayGeometryExtensions.PointAtDistance(line, signedRadius), radius);

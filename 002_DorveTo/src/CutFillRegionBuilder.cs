@@ -134,7 +134,7 @@ internal static class CutFillRegionBuilder
     {
         UnitVector2 o = GeometryHelper.Direction(v0, v1);
         UnitVector2 o2 = GeometryHelper.Direction(v1, v2);
-        Vector2D offset = VectorMath.abqh(VectorMath.abqf(o.Right + o2.Right), hb * 1.1);
+        Vector2D offset = VectorMath.Scale(VectorMath.Normalize(o.Right + o2.Right), hb * 1.1);
         PointPair2 ray = new PointPair2(v1, v1 + offset);
         List<Tuple<PointPair2, Point2D>> list = grid.FindCandidates(ray, true);
         double num = double.MaxValue;

@@ -81,11 +81,11 @@ internal static class RayGeometryExtensions {
 		return line.Origin + projection;
 	}
 	public static Point2D ProjectOntoVector(this PlanePoint line, Point2D point) {
-		Vector2D projection = VectorMath.abqj(GeometryHelper.VectorBetween(line.Origin, point), line.Direction);
+		Vector2D projection = VectorMath.Project(GeometryHelper.VectorBetween(line.Origin, point), line.Direction);
 		return line.Origin + projection;
 	}
 	public static Point2D PointAtDistance(this PlanePoint line, double distance) {
-		return line.Origin + VectorMath.abqh(line.Direction, distance);
+		return line.Origin + VectorMath.Scale(line.Direction, distance);
 	}
 	public static bool IsParallelToRay(this Measurement2 ray, LineSegment segment) {
 		return VectorExtensions2.AreCoincident(ray.Bounds, segment.ComputeBearing(), 1e-10);

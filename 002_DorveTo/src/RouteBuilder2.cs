@@ -183,7 +183,7 @@ internal static class RouteBuilder2
 
             // The angle at the inserted point between its two new edges is compared with the
             // option; smaller means too sharp.
-            var tooSharp = VectorMath.abqb(towardsFrom, towardsTo) < options;
+            var tooSharp = VectorMath.AngleBetween(towardsFrom, towardsTo) < options;
             var crosses = false;
 
             var firstEdge = GeometryExtensions3.NormalizeSegment(new PointPair2(from, inserted));

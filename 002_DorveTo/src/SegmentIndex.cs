@@ -51,12 +51,12 @@ internal sealed class SegmentIndex {
             Point2D Clip(Point2D point) {
                 Vector2D offset = GeometryHelper.VectorBetween(segment.Start, point);
                 double distance = offset.GetScaleZ();
-                double along = VectorMath.abqd(direction, offset) < 0d ? -distance : distance;
+                double along = VectorMath.Dot(direction, offset) < 0d ? -distance : distance;
                 if (along <= 0d)
                     return segment.Start;
                 if (along >= length)
                     return segment.End;
-                return segment.Start + VectorMath.abqh(direction, along);
+                return segment.Start + VectorMath.Scale(direction, along);
             }
 
             Point2D clippedStart = Clip(start);

@@ -15,8 +15,6 @@ internal static class VectorMath
 
     public static double DotProduct(IScaleProvider a, IScaleProvider b) => Dot(a, b);
 
-    public static double abqd(IScaleProvider a, IScaleProvider b) => Dot(a, b);
-
     /// <summary>
     /// Z of the cross product a×b: positive when b turns counter-clockwise from a, negative when
     /// clockwise, zero when they are parallel.
@@ -31,12 +29,8 @@ internal static class VectorMath
 
     public static Vector2D Multiply(IScaleProvider v, double factor) => Scale(v, factor);
 
-    public static Vector2D abqh(IScaleProvider v, double factor) => Scale(v, factor);
-
     /// <summary>The part of v along the direction: (v·d) d.</summary>
     public static Vector2D Project(IScaleProvider v, UnitVector2 direction) => Scale(direction, Dot(v, direction));
-
-    public static Vector2D abqj(IScaleProvider v, UnitVector2 direction) => Project(v, direction);
 
     /// <summary>How far v ends from the line through its start along the direction.</summary>
     public static double PerpendicularDistance(IScaleProvider v, UnitVector2 direction) => Math.Abs(Cross(direction, v));
@@ -52,8 +46,6 @@ internal static class VectorMath
     public static UnitVector2 Normalize(IScaleProvider v) => UnitVector2.Normalized(v.GetScaleX(), v.GetScaleY());
 
     public static UnitVector2 ToCoordinate(IScaleProvider v) => Normalize(v);
-
-    public static UnitVector2 abqf(IScaleProvider v) => Normalize(v);
 
     /// <summary>The direction halfway between two directions: their normalized sum.</summary>
     public static UnitVector2 Average(UnitVector2 a, UnitVector2 b) => Normalize(a + b);
@@ -77,16 +69,12 @@ internal static class VectorMath
         return new Vector2D(v.GetScaleX() * cos - v.GetScaleY() * sin, v.GetScaleX() * sin + v.GetScaleY() * cos);
     }
 
-    public static Vector2D abqi(IScaleProvider v, Angle angle, bool clockwise) => Rotate(v, angle, clockwise);
-
     // Angles
 
     /// <summary>The angle between two vectors, from 0 to 180 degrees.</summary>
     public static Angle AngleBetween(IScaleProvider a, IScaleProvider b) => Angle.FromRadians(Math.Abs(Math.Atan2(Cross(a, b), Dot(a, b))));
 
     public static Angle GetAngle(IScaleProvider a, IScaleProvider b) => AngleBetween(a, b);
-
-    public static Angle abqb(IScaleProvider a, IScaleProvider b) => AngleBetween(a, b);
 
     /// <summary>
     /// The turn from a to b in the given sense (clockwise when clockwise is true), from 0 up to
@@ -102,6 +90,4 @@ internal static class VectorMath
         }
         return Angle.FromRadians(turn);
     }
-
-    public static Angle abqa(IScaleProvider from, IScaleProvider to, bool clockwise) => DirectedAngleTo(from, to, clockwise);
 }
