@@ -45,15 +45,13 @@ internal sealed class Bounds
     /// <summary>
     /// Grows to take in the points.
     /// </summary>
-    public void init(IEnumerable<Point2D4> points)
+    public void Include(IEnumerable<Point2D4> points)
     {
         foreach (Point2D4 point in points)
         {
             Include(point.X, point.Y);
         }
     }
-
-    public void apak(IEnumerable<Point2D4> points) => init(points);
 
     /// <summary>
     /// Grows to take in the other rectangle.

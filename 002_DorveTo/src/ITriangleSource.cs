@@ -225,7 +225,7 @@ internal sealed class ITriangleSource : IEntityCatalog
     public Bounds GetSummary()
     {
         Bounds bounds = new Bounds();
-        bounds.init(vertices);
+        bounds.Include(vertices);
         return bounds;
     }
 

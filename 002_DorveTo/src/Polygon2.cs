@@ -87,7 +87,7 @@ internal sealed class Polygon2
     static Point2D4 _findDedicatedCenterPoint(List<ScaledPoint> polygon, int maxIterations, double tolerance)
     {
         var predicates = new Bounds();
-        predicates.init(polygon.Cast<Point2D4>());
+        predicates.Include(polygon.Cast<Point2D4>());
 
         var polySize = polygon.Count;
         var centerPoint = new Point2D4();

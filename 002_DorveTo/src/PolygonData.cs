@@ -96,7 +96,7 @@ internal sealed class PolygonData
 	{
 		Bounds bounds = new Bounds();
 		// Casting vertices to Point2D4 throws InvalidCastException if any element is not one.
-		bounds.apak(System.Linq.Enumerable.Cast<Point2D4>(vertices));
+		bounds.Include(System.Linq.Enumerable.Cast<Point2D4>(vertices));
 		return bounds;
 	}
 
