@@ -29,8 +29,6 @@ internal static class FacetFactory
             + (point.Z - facet.Origin.Z) * facet.Normal.Z;
     }
 
-    public static double ashy(Facet facet, Vector32 point) => DistanceTo(facet, point);
-
     /// <summary>
     /// Where a segment crosses the plane; null when both ends lie on one side, and an exception
     /// when the segment runs along the plane.

@@ -12,6 +12,4 @@ internal static class IndexWrap
 		int wrapped = index % count;
 		return wrapped < 0 ? wrapped + count : wrapped;
 	}
-
-	public static int bzwf(int index, int count) => Wrap(index, count);
 }

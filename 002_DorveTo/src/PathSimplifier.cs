@@ -79,7 +79,7 @@ internal static class PathSimplifier
         foreach (var step in runs.Select(run => run.Count - 1))
         {
             position += step;
-            result.Add(IndexWrap.bzwf(position, count));
+            result.Add(IndexWrap.Wrap(position, count));
         }
         return result;
     }

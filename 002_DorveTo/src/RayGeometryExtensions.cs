@@ -101,7 +101,7 @@ internal static class RayGeometryExtensions {
 		if (VectorExtensions2.IsPerpendicular(facet.anjp, ray.Bounds, tolerance)) {
 			return null;
 		}
-		double distance = FacetFactory.ashy(facet, ray.Origin);
+		double distance = FacetFactory.DistanceTo(facet, ray.Origin);
 		// Solves origin + t*direction onto the plane: t = -signedDistance / (direction · normal);
 		// the perpendicularity check above keeps the divisor away from zero.
 		double rayParam = -1d * distance / VectorExtensions2.Dot(ray.Bounds, facet.anjp);
