@@ -24,10 +24,5 @@ internal sealed class CacheEntry2
     /// <summary>
     /// The store the record belongs to.
     /// </summary>
-    public string bqnz() => _store;
-
-    /// <summary>
-    /// The key the record is kept under.
-    /// </summary>
-    public ResourceKey bqpd() => _key;
+    public string GetStore() => _store;
 }

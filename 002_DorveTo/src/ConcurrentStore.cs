@@ -20,10 +20,10 @@ internal sealed class ConcurrentStore : CacheStoreBase
 
     public override void Store(CacheEntry2 symbol)
     {
-        string key = symbol.bqpd().ToString();
+        string key = symbol.GetId().ToString();
         // The inner dictionary passed to GetOrAdd is created on every call even when the namespace
         // exists; a second Store with the same key replaces the entry.
-        this.Entries.GetOrAdd(symbol.bqnz(), new ConcurrentDictionary<string, CacheEntry2>())[key] = symbol;
+        this.Entries.GetOrAdd(symbol.GetStore(), new ConcurrentDictionary<string, CacheEntry2>())[key] = symbol;
     }
 
     public override CacheEntry2 Find(ResourceKey id)
