@@ -16,16 +16,16 @@ internal sealed class Contour3
         this.third = third;
     }
 
-    public int bjfv() => first;
+    public int GetFirst() => first;
 
-    public int bjfw() => second;
+    public int GetSecond() => second;
 
-    public int bjfx() => third;
+    public int GetThird() => third;
 
     /// <summary>
     /// All three edges, first to third.
     /// </summary>
-    public IEnumerable<int> bjfy()
+    public IEnumerable<int> GetEdges()
     {
         yield return first;
         yield return second;

@@ -964,7 +964,7 @@ internal static class MeshExtensions
         //one of the edges of the triangle must still be in the candidate set
 
         edge = -1;
-        var first = triangleEdges.bjfv(); var second = triangleEdges.bjfw(); var third = triangleEdges.bjfx();
+        var first = triangleEdges.GetFirst(); var second = triangleEdges.GetSecond(); var third = triangleEdges.GetThird();
         if (candidates.Contains(first))
             edge = first;
         else if (candidates.Contains(second))

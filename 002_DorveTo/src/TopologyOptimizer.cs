@@ -26,7 +26,7 @@ internal static class TopologyOptimizer {
         for (int i = 0; i < triangles.GetLines().Count; i++) {
             var face = triangles.GetTexts()[i];
 
-            if (edgesInBoundary[face.bjfv()] && edgesInBoundary[face.bjfw()] && edgesInBoundary[face.bjfx()])
+            if (edgesInBoundary[face.GetFirst()] && edgesInBoundary[face.GetSecond()] && edgesInBoundary[face.GetThird()])
                 facesInBoundary[i] = true;
 
             else { facesInBoundary[i] = false; }
@@ -158,7 +158,7 @@ internal static class TopologyOptimizer {
         // cleared from that group's open set.
         for (int i = numTriangles, k = 0; k < i; k++) {
 
-            var edges = triangles.GetTexts()[k].bjfy().ToList();
+            var edges = triangles.GetTexts()[k].GetEdges().ToList();
             var none = new List<int>();
 
             FaceGroup found = null;
@@ -497,7 +497,7 @@ internal static class TopologyOptimizer {
 
     //The edges of both triangles, except the shared edge itself
     private static List<int> CollectNeighbours(Contour3 first, Contour3 second, int sharedEdge) {
-        return first.bjfy().Concat(second.bjfy()).Where(e => e != sharedEdge).ToList();
+        return first.GetEdges().Concat(second.GetEdges()).Where(e => e != sharedEdge).ToList();
     }
 
     //The other diagonal of the quadrilateral formed by the two triangles sharing the edge
