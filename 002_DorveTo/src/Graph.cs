@@ -55,12 +55,12 @@ internal class Graph {
                 return false;
         }
 
-        foreach (Ring edge in Edges) {
-            if (edge.botv() < 0)
+        foreach (Ring face in Edges) {
+            if (face.GetId() < 0)
                 continue;
-            if (edge.bott == null)
+            if (face.edge == null)
                 return false;
-            if (edge.botq != edge.bott.owner.botq)
+            if (face.id != face.edge.owner.id)
                 return false;
         }
 
@@ -99,9 +99,9 @@ internal class Graph {
         // Walks each live edge's sibling chain and fails if it does not return to the start within
         // maxSteps; a maxSteps of zero or less skips this check.
         if (checkSiblings && maxSteps > 0) {
-            foreach (Ring edge in Edges) {
-                if (edge.botq >= 0) {
-                    LayoutNode start   = edge.bott;
+            foreach (Ring face in Edges) {
+                if (face.id >= 0) {
+                    LayoutNode start   = face.edge;
                     LayoutNode current = start.sibling;
                     int depth = start.depth;
                     for (int step = 0; current.depth != depth && step < maxSteps; current = current.sibling, step++) {
@@ -124,7 +124,7 @@ internal class Graph {
             if (node.parent != null)
                 continue;
             LayoutNode mirror;
-            node.parent = mirror = new LayoutNode(node.sibling.item, Ring.botp);
+            node.parent = mirror = new LayoutNode(node.sibling.item, Ring.Empty);
             mirror.parent = node;
             // Add throws if two mirrors share the same item id.
             mirrors.Add(mirror.item.bqdl, mirror);

@@ -11,15 +11,15 @@ internal sealed class LayoutNode {
     }
 
     /// <summary>
-    /// Only the first node created for an owner becomes its bott. Later nodes leave it unchanged,
+    /// Only the first node created for an owner becomes its edge. Later nodes leave it unchanged,
     /// and a null owner registers nothing.
     /// </summary>
     public LayoutNode(SegmentNode item, Ring owner) {
         this.item = item;
         this.owner = owner;
         if (owner != null) {
-            if (owner.bott == null) {
-                owner.bott = this;
+            if (owner.edge == null) {
+                owner.edge = this;
             }
         }
     }

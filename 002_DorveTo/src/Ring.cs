@@ -1,13 +1,13 @@
 /// <summary>
 /// A face of the diagram built over a mesh: the vertex it grows around, one of the edge nodes that
-/// bound it, and its number; the shared empty face (botp) has number -1.
+/// bound it, and its number; the shared empty face (Empty) has number -1.
 /// </summary>
 internal sealed class Ring
 {
-    internal static readonly Ring botp = new Ring(null) { botq = -1 };
+    internal static readonly Ring Empty = new Ring(null) { id = -1 };
 
-    internal int botq;
-    internal LayoutNode bott;
+    internal int id;
+    internal LayoutNode edge;
 
     public Ring(Point2D4 anchor)
     {
@@ -20,17 +20,17 @@ internal sealed class Ring
 
     public int Scale
     {
-        get { return botq; }
-        set { botq = value; }
+        get { return id; }
+        set { id = value; }
     }
 
     public LayoutNode Edge
     {
-        get { return bott; }
-        set { bott = value; }
+        get { return edge; }
+        set { edge = value; }
     }
 
-    public int botv() => botq;
+    public int GetId() => id;
 
-    public LayoutNode GetEdge() => bott;
+    public LayoutNode GetEdge() => edge;
 }
