@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 
 /// <summary>
-/// Debug-only check that a read-only owner leaves no pending step results behind.
+/// Debug-only check that an owner with error checking on leaves no pending step results behind.
 /// </summary>
 internal struct ActionScope : IDisposable
 {
@@ -41,7 +41,7 @@ internal struct ActionScope : IDisposable
     {
         // Pulls and discards results until the source reports None, so a later VerifyCompleted
         // only sees results produced after this point.
-        if (owner.IsReadOnly())
+        if (owner.IsErrorChecking())
         {
             while (StepSource.Next() != StepResult2.None)
             {
@@ -52,7 +52,7 @@ internal struct ActionScope : IDisposable
     [Conditional("DEBUG")]
     internal void VerifyCompleted()
     {
-        if (owner.IsReadOnly())
+        if (owner.IsErrorChecking())
         {
             // The key was added by the constructor, so the lookup cannot miss for a scope built
             // that way.

@@ -23,7 +23,7 @@ internal struct CallSequenceGuard : IDisposable
     [Conditional("DEBUG")]
     internal void DrainPending()
     {
-        if (m_object.IsTracing())
+        if (m_object.IsErrorChecking())
         {
             do
             {
@@ -38,7 +38,7 @@ internal struct CallSequenceGuard : IDisposable
     [Conditional("DEBUG")]
     internal void AssertSingleCall()
     {
-        if (m_object.IsTracing())
+        if (m_object.IsErrorChecking())
         {
             // This list is reused on every check, so it is cleared before refilling.
             var stackTraces = s_methods[m_object];

@@ -35,7 +35,7 @@ internal struct DebugScope : IDisposable
     [System.Diagnostics.Conditional("DEBUG")]
     internal void Drain()
     {
-        if (!streamControl.IsTraceEnabled())
+        if (!streamControl.IsErrorChecking())
         {
             return;
         }
@@ -52,7 +52,7 @@ internal struct DebugScope : IDisposable
     {
         // The list is cleared and refilled; the terminating None is stored too, so a count of one
         // means no events were pending.
-        if (streamControl.IsTraceEnabled())
+        if (streamControl.IsErrorChecking())
         {
             var calls = accessControls[streamControl];
 

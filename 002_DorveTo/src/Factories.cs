@@ -16,7 +16,7 @@ internal sealed class Factories : IBinding, IDisposable, IHandleResolver
     /// CurrentKey depends on it.
     /// </summary>
     internal static ObservationSet currentKeySource;
-    private bool visible = true;
+    private bool errorChecking = true;
 
     private static readonly object SyncRoot = new object();
     /// <summary>
@@ -259,14 +259,14 @@ internal sealed class Factories : IBinding, IDisposable, IHandleResolver
         wrapDefault = value;
     }
 
-    public bool GetVisible()
+    public bool IsErrorChecking()
     {
-        return visible;
+        return errorChecking;
     }
 
-    public void SetVisible(bool value)
+    public void SetErrorChecking(bool value)
     {
-        visible = value;
+        errorChecking = value;
     }
 
     public void Refresh()

@@ -16,7 +16,7 @@ internal struct ScopedTrace : System.IDisposable
     [Conditional("DEBUG")]
     internal void Reset()
     {
-        if (_owner.GetVisible())
+        if (_owner.IsErrorChecking())
         {
             do
             {
@@ -28,7 +28,7 @@ internal struct ScopedTrace : System.IDisposable
     [Conditional("DEBUG")]
     internal void Verify()
     {
-        if (!_owner.GetVisible())
+        if (!_owner.IsErrorChecking())
         {
             return;
         }

@@ -34,7 +34,7 @@ internal struct TraceScope : IDisposable
     [Conditional("DEBUG")]
     internal void DrainTrace()
     {
-        if (!m_factories.IsTracing())
+        if (!m_factories.IsErrorChecking())
         {
             return;
         }
@@ -47,7 +47,7 @@ internal struct TraceScope : IDisposable
     [Conditional("DEBUG")]
     internal void VerifyTrace()
     {
-        if (!m_factories.IsTracing())
+        if (!m_factories.IsErrorChecking())
         {
             return;
         }
