@@ -44,13 +44,13 @@ BrowserHost : FormBase
       }
     };
 
-    rot().DocumentTitleChanged +=
+    GetBrowser().DocumentTitleChanged +=
     (sender, e) =>
     {
-      this.Text = rot().DocumentTitle;
+      this.Text = GetBrowser().DocumentTitle;
     };
 
-    rot().ObjectForScripting = this;
+    GetBrowser().ObjectForScripting = this;
   }
 
   protected override void
@@ -75,7 +75,7 @@ BrowserHost : FormBase
     roz(
       () =>
       {
-        dialogResult = ShowDialog(rop());
+        dialogResult = ShowDialog(GetOwnerWindow());
       });
 
     // OK means the page accepted; Cancel is reported as a cancelled result; anything else becomes
@@ -151,7 +151,7 @@ BrowserHost : FormBase
   {
     var
     commandTarget =
-    ((ActiveXWrapper)rot().ActiveXInstance).cjfk as CommandTarget;
+    ((ActiveXWrapper)GetBrowser().ActiveXInstance).cjfk as CommandTarget;
 
     // Without a command target the zoom is silently skipped.
     if (commandTarget == null)

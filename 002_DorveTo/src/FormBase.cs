@@ -36,9 +36,9 @@ public abstract class FormBase : Form
         Load += (sender, e) => browser.Navigate(requestUri);
     }
 
-    protected WebBrowser rot() => browser;
+    protected WebBrowser GetBrowser() => browser;
 
-    protected IWin32Window rop() => ownerWindow as IWin32Window;
+    protected IWin32Window GetOwnerWindow() => ownerWindow as IWin32Window;
 
     /// <summary>
     /// Runs the action on the owner window's thread when the owner is a control of another thread.
