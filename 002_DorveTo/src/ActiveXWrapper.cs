@@ -10,5 +10,5 @@ using System.Runtime.InteropServices;
 internal interface ActiveXWrapper
 {
     [DispId(203)]
-    object cjfk { get; }
+    object Document { get; }
 }

@@ -151,7 +151,7 @@ BrowserHost : FormBase
   {
     var
     commandTarget =
-    ((ActiveXWrapper)GetBrowser().ActiveXInstance).cjfk as CommandTarget;
+    ((ActiveXWrapper)GetBrowser().ActiveXInstance).Document as CommandTarget;
 
     // Without a command target the zoom is silently skipped.
     if (commandTarget == null)
