@@ -4,7 +4,7 @@ using System.Threading;
 /// <summary>
 /// A plain stand-in for the OpenGL binding that the renderers call. No GL context exists here, so
 /// the calls draw nothing and do nothing: Gen*/Create* hand out increasing ids, GetUniformLocation
-/// hands out an id too, and the status queries report success (GetError and bxgw report no error,
+/// hands out an id too, and the status queries report success (GetError reports no error,
 /// CheckFramebufferStatus reports a complete framebuffer, GetShader/GetProgram report a compiled or
 /// linked status); the info logs are empty. The enums it takes are in GlApiEnums.cs. A GL context
 /// also makes one and loads its entry points (INativeSession.Reset): Execute loads none.
@@ -35,7 +35,6 @@ internal sealed class GlApi
     public static int GetUniformLocation(int program, string name) => NextId();
 
     public static ResultCode3 GetError() => ResultCode3.NoError;
-    public static ResultCode3 bxgw() => ResultCode3.NoError;
     public static int CheckFramebufferStatus(FramebufferTarget target) => FramebufferComplete;
 
     public static void GetShader(int shader, ShaderParameter name, out int value)

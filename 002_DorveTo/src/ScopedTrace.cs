@@ -10,7 +10,7 @@ internal struct ScopedTrace : System.IDisposable
     private readonly Factories _owner;
 
     /// <summary>
-    /// Drains GlApi.bxgw until it returns 0, so Verify sees only codes raised afterwards. Calls
+    /// Drains GlApi.GetError until it returns 0, so Verify sees only codes raised afterwards. Calls
     /// vanish outside DEBUG builds.
     /// </summary>
     [Conditional("DEBUG")]
@@ -21,7 +21,7 @@ internal struct ScopedTrace : System.IDisposable
             do
             {
 
-            } while (GlApi.bxgw() != 0);
+            } while (GlApi.GetError() != 0);
         }
     }
 
@@ -37,7 +37,7 @@ internal struct ScopedTrace : System.IDisposable
         ResultCode3 item;
         do
         {
-            item = GlApi.bxgw();
+            item = GlApi.GetError();
             list.Add(item);
         } while (item != 0);
         // The trailing 0 is always added, so a count of 1 means no errors.
