@@ -17,7 +17,7 @@ internal struct AffineMatrix2 : IEquatable<AffineMatrix2>
 	/// <summary>
 	/// Static mutable field, not readonly: a write to Zero changes it for every later reader.
 	/// </summary>
-	public static AffineMatrix2 Zero = new AffineMatrix2(AngleAxis.afxo, AngleAxis.afxo, AngleAxis.afxo);
+	public static AffineMatrix2 Zero = new AffineMatrix2(AngleAxis.Zero, AngleAxis.Zero, AngleAxis.Zero);
 
 	public AffineMatrix2(AngleAxis row0, AngleAxis row1, AngleAxis row2)
 	{
@@ -35,159 +35,159 @@ internal struct AffineMatrix2 : IEquatable<AffineMatrix2>
 
 	public Vector34 GetColumn0()
 	{
-		return new Vector34(Row0.afxg, Row1.afxg, Row2.afxg);
+		return new Vector34(Row0.X, Row1.X, Row2.X);
 	}
 
 	public Vector34 GetColumn1()
 	{
-		return new Vector34(Row0.afxh, Row1.afxh, Row2.afxh);
+		return new Vector34(Row0.Y, Row1.Y, Row2.Y);
 	}
 
 	public Vector34 GetColumn2()
 	{
-		return new Vector34(Row0.afxi, Row1.afxi, Row2.afxi);
+		return new Vector34(Row0.Z, Row1.Z, Row2.Z);
 	}
 
 	public Vector34 GetColumn3()
 	{
-		return new Vector34(Row0.afxj, Row1.afxj, Row2.afxj);
+		return new Vector34(Row0.W, Row1.W, Row2.W);
 	}
 
 	public float GetRow0X()
 	{
-		return Row0.afxg;
+		return Row0.X;
 	}
 
 	public void SetRow0X(float value)
 	{
-		Row0.afxg = value;
+		Row0.X = value;
 	}
 
 	public float GetRow0Y()
 	{
-		return Row0.afxh;
+		return Row0.Y;
 	}
 
 	public void SetRow0Y(float value)
 	{
-		Row0.afxh = value;
+		Row0.Y = value;
 	}
 
 	public float GetRow0Z()
 	{
-		return Row0.afxi;
+		return Row0.Z;
 	}
 
 	public void SetRow0Z(float value)
 	{
-		Row0.afxi = value;
+		Row0.Z = value;
 	}
 
 	public float GetRow0W()
 	{
-		return Row0.afxj;
+		return Row0.W;
 	}
 
 	public void SetRow0W(float value)
 	{
-		Row0.afxj = value;
+		Row0.W = value;
 	}
 
 	public float GetRow1X()
 	{
-		return Row1.afxg;
+		return Row1.X;
 	}
 
 	public void SetRow1X(float value)
 	{
-		Row1.afxg = value;
+		Row1.X = value;
 	}
 
 	public float GetRow1Y()
 	{
-		return Row1.afxh;
+		return Row1.Y;
 	}
 
 	public void SetRow1Y(float value)
 	{
-		Row1.afxh = value;
+		Row1.Y = value;
 	}
 
 	public float GetRow1Z()
 	{
-		return Row1.afxi;
+		return Row1.Z;
 	}
 
 	public void SetRow1Z(float value)
 	{
-		Row1.afxi = value;
+		Row1.Z = value;
 	}
 
 	public float GetRow1W()
 	{
-		return Row1.afxj;
+		return Row1.W;
 	}
 
 	public void SetRow1W(float value)
 	{
-		Row1.afxj = value;
+		Row1.W = value;
 	}
 
 	public float GetRow2X()
 	{
-		return Row2.afxg;
+		return Row2.X;
 	}
 
 	public void SetRow2X(float value)
 	{
-		Row2.afxg = value;
+		Row2.X = value;
 	}
 
 	public float GetRow2Y()
 	{
-		return Row2.afxh;
+		return Row2.Y;
 	}
 
 	public void SetRow2Y(float value)
 	{
-		Row2.afxh = value;
+		Row2.Y = value;
 	}
 
 	public float GetRow2Z()
 	{
-		return Row2.afxi;
+		return Row2.Z;
 	}
 
 	public void SetRow2Z(float value)
 	{
-		Row2.afxi = value;
+		Row2.Z = value;
 	}
 
 	public float GetRow2W()
 	{
-		return Row2.afxj;
+		return Row2.W;
 	}
 
 	public void SetRow2W(float value)
 	{
-		Row2.afxj = value;
+		Row2.W = value;
 	}
 
 	public Vector34 GetDiagonalVector()
 	{
-		return new Vector34(Row0.afxg, Row1.afxh, Row2.afxi);
+		return new Vector34(Row0.X, Row1.Y, Row2.Z);
 	}
 
 	public void SetDiagonal(Vector34 diagonal)
 	{
-		Row0.afxg = diagonal.X;
-		Row1.afxh = diagonal.Y;
-		Row2.afxi = diagonal.Z;
+		Row0.X = diagonal.X;
+		Row1.Y = diagonal.Y;
+		Row2.Z = diagonal.Z;
 	}
 
 	public float Trace()
 	{
-		return Row0.afxg + Row1.afxh + Row2.afxi;
+		return Row0.X + Row1.Y + Row2.Z;
 	}
 
 	/// <summary>
@@ -265,18 +265,18 @@ internal struct AffineMatrix2 : IEquatable<AffineMatrix2>
 		float xSin = sin * x;
 		float ySin = sin * y;
 		float zSin = sin * z;
-		result.Row0.afxg = xx + cos;
-		result.Row0.afxh = xy - zSin;
-		result.Row0.afxi = xz + ySin;
-		result.Row0.afxj = 0f;
-		result.Row1.afxg = xy + zSin;
-		result.Row1.afxh = yy + cos;
-		result.Row1.afxi = yz - xSin;
-		result.Row1.afxj = 0f;
-		result.Row2.afxg = xz - ySin;
-		result.Row2.afxh = yz + xSin;
-		result.Row2.afxi = zz + cos;
-		result.Row2.afxj = 0f;
+		result.Row0.X = xx + cos;
+		result.Row0.Y = xy - zSin;
+		result.Row0.Z = xz + ySin;
+		result.Row0.W = 0f;
+		result.Row1.X = xy + zSin;
+		result.Row1.Y = yy + cos;
+		result.Row1.Z = yz - xSin;
+		result.Row1.W = 0f;
+		result.Row2.X = xz - ySin;
+		result.Row2.Y = yz + xSin;
+		result.Row2.Z = zz + cos;
+		result.Row2.W = 0f;
 	}
 
 	public static AffineMatrix2 CreateRotationAxis(Vector34 axis, float angle)
@@ -310,18 +310,18 @@ internal struct AffineMatrix2 : IEquatable<AffineMatrix2>
 		float wz = z2 * w;
 		// Identity quaternion (0,0,0,1) gives all products zero, so the diagonal is 1 and the
 		// result is the identity.
-		result.Row0.afxg = 1f - (yy + zz);
-		result.Row0.afxh = xy + wz;
-		result.Row0.afxi = xz - wy;
-		result.Row0.afxj = 0f;
-		result.Row1.afxg = xy - wz;
-		result.Row1.afxh = 1f - (xx + zz);
-		result.Row1.afxi = yz + wx;
-		result.Row1.afxj = 0f;
-		result.Row2.afxg = xz + wy;
-		result.Row2.afxh = yz - wx;
-		result.Row2.afxi = 1f - (xx + yy);
-		result.Row2.afxj = 0f;
+		result.Row0.X = 1f - (yy + zz);
+		result.Row0.Y = xy + wz;
+		result.Row0.Z = xz - wy;
+		result.Row0.W = 0f;
+		result.Row1.X = xy - wz;
+		result.Row1.Y = 1f - (xx + zz);
+		result.Row1.Z = yz + wx;
+		result.Row1.W = 0f;
+		result.Row2.X = xz + wy;
+		result.Row2.Y = yz - wx;
+		result.Row2.Z = 1f - (xx + yy);
+		result.Row2.W = 0f;
 	}
 
 	public static AffineMatrix2 CreateFromQuaternion(Quaternion2 rotation)
@@ -338,18 +338,18 @@ internal struct AffineMatrix2 : IEquatable<AffineMatrix2>
 	{
 		float cos = (float)Math.Cos(angle);
 		float sin = (float)Math.Sin(angle);
-		result.Row0.afxg = 1f;
-		result.Row0.afxh = 0f;
-		result.Row0.afxi = 0f;
-		result.Row0.afxj = 0f;
-		result.Row1.afxg = 0f;
-		result.Row1.afxh = cos;
-		result.Row1.afxi = sin;
-		result.Row1.afxj = 0f;
-		result.Row2.afxg = 0f;
-		result.Row2.afxh = 0f - sin;
-		result.Row2.afxi = cos;
-		result.Row2.afxj = 0f;
+		result.Row0.X = 1f;
+		result.Row0.Y = 0f;
+		result.Row0.Z = 0f;
+		result.Row0.W = 0f;
+		result.Row1.X = 0f;
+		result.Row1.Y = cos;
+		result.Row1.Z = sin;
+		result.Row1.W = 0f;
+		result.Row2.X = 0f;
+		result.Row2.Y = 0f - sin;
+		result.Row2.Z = cos;
+		result.Row2.W = 0f;
 	}
 
 	public static AffineMatrix2 CreateRotationX(float angle)
@@ -362,18 +362,18 @@ internal struct AffineMatrix2 : IEquatable<AffineMatrix2>
 	{
 		float cos = (float)Math.Cos(angle);
 		float sin = (float)Math.Sin(angle);
-		result.Row0.afxg = cos;
-		result.Row0.afxh = 0f;
-		result.Row0.afxi = 0f - sin;
-		result.Row0.afxj = 0f;
-		result.Row1.afxg = 0f;
-		result.Row1.afxh = 1f;
-		result.Row1.afxi = 0f;
-		result.Row1.afxj = 0f;
-		result.Row2.afxg = sin;
-		result.Row2.afxh = 0f;
-		result.Row2.afxi = cos;
-		result.Row2.afxj = 0f;
+		result.Row0.X = cos;
+		result.Row0.Y = 0f;
+		result.Row0.Z = 0f - sin;
+		result.Row0.W = 0f;
+		result.Row1.X = 0f;
+		result.Row1.Y = 1f;
+		result.Row1.Z = 0f;
+		result.Row1.W = 0f;
+		result.Row2.X = sin;
+		result.Row2.Y = 0f;
+		result.Row2.Z = cos;
+		result.Row2.W = 0f;
 	}
 
 	public static AffineMatrix2 CreateRotationY(float angle)
@@ -389,18 +389,18 @@ internal struct AffineMatrix2 : IEquatable<AffineMatrix2>
 	{
 		float cos = (float)Math.Cos(angle);
 		float sin = (float)Math.Sin(angle);
-		result.Row0.afxg = cos;
-		result.Row0.afxh = sin;
-		result.Row0.afxi = 0f;
-		result.Row0.afxj = 0f;
-		result.Row1.afxg = 0f - sin;
-		result.Row1.afxh = cos;
-		result.Row1.afxi = 0f;
-		result.Row1.afxj = 0f;
-		result.Row2.afxg = 0f;
-		result.Row2.afxh = 0f;
-		result.Row2.afxi = 1f;
-		result.Row2.afxj = 0f;
+		result.Row0.X = cos;
+		result.Row0.Y = sin;
+		result.Row0.Z = 0f;
+		result.Row0.W = 0f;
+		result.Row1.X = 0f - sin;
+		result.Row1.Y = cos;
+		result.Row1.Z = 0f;
+		result.Row1.W = 0f;
+		result.Row2.X = 0f;
+		result.Row2.Y = 0f;
+		result.Row2.Z = 1f;
+		result.Row2.W = 0f;
 	}
 
 	public static AffineMatrix2 CreateRotationZ(float angle)
@@ -411,18 +411,18 @@ internal struct AffineMatrix2 : IEquatable<AffineMatrix2>
 
 	public static void CreateTranslation(float x, float y, float z, out AffineMatrix2 result)
 	{
-		result.Row0.afxg = 1f;
-		result.Row0.afxh = 0f;
-		result.Row0.afxi = 0f;
-		result.Row0.afxj = x;
-		result.Row1.afxg = 0f;
-		result.Row1.afxh = 1f;
-		result.Row1.afxi = 0f;
-		result.Row1.afxj = y;
-		result.Row2.afxg = 0f;
-		result.Row2.afxh = 0f;
-		result.Row2.afxi = 1f;
-		result.Row2.afxj = z;
+		result.Row0.X = 1f;
+		result.Row0.Y = 0f;
+		result.Row0.Z = 0f;
+		result.Row0.W = x;
+		result.Row1.X = 0f;
+		result.Row1.Y = 1f;
+		result.Row1.Z = 0f;
+		result.Row1.W = y;
+		result.Row2.X = 0f;
+		result.Row2.Y = 0f;
+		result.Row2.Z = 1f;
+		result.Row2.W = z;
 	}
 
 	/// <summary>
@@ -431,18 +431,18 @@ internal struct AffineMatrix2 : IEquatable<AffineMatrix2>
 	/// </summary>
 	public static void CreateTranslation(ref Vector34 position, out AffineMatrix2 result)
 	{
-		result.Row0.afxg = 1f;
-		result.Row0.afxh = 0f;
-		result.Row0.afxi = 0f;
-		result.Row0.afxj = position.X;
-		result.Row1.afxg = 0f;
-		result.Row1.afxh = 1f;
-		result.Row1.afxi = 0f;
-		result.Row1.afxj = position.Y;
-		result.Row2.afxg = 0f;
-		result.Row2.afxh = 0f;
-		result.Row2.afxi = 1f;
-		result.Row2.afxj = position.Z;
+		result.Row0.X = 1f;
+		result.Row0.Y = 0f;
+		result.Row0.Z = 0f;
+		result.Row0.W = position.X;
+		result.Row1.X = 0f;
+		result.Row1.Y = 1f;
+		result.Row1.Z = 0f;
+		result.Row1.W = position.Y;
+		result.Row2.X = 0f;
+		result.Row2.Y = 0f;
+		result.Row2.Z = 1f;
+		result.Row2.W = position.Z;
 	}
 
 	public static AffineMatrix2 CreateTranslation(float x, float y, float z)
@@ -474,18 +474,18 @@ internal struct AffineMatrix2 : IEquatable<AffineMatrix2>
 	public static AffineMatrix2 CreateScale(float x, float y, float z)
 	{
 		AffineMatrix2 result = default(AffineMatrix2);
-		result.Row0.afxg = x;
-		result.Row0.afxh = 0f;
-		result.Row0.afxi = 0f;
-		result.Row0.afxj = 0f;
-		result.Row1.afxg = 0f;
-		result.Row1.afxh = y;
-		result.Row1.afxi = 0f;
-		result.Row1.afxj = 0f;
-		result.Row2.afxg = 0f;
-		result.Row2.afxh = 0f;
-		result.Row2.afxi = z;
-		result.Row2.afxj = 0f;
+		result.Row0.X = x;
+		result.Row0.Y = 0f;
+		result.Row0.Z = 0f;
+		result.Row0.W = 0f;
+		result.Row1.X = 0f;
+		result.Row1.Y = y;
+		result.Row1.Z = 0f;
+		result.Row1.W = 0f;
+		result.Row2.X = 0f;
+		result.Row2.Y = 0f;
+		result.Row2.Z = z;
+		result.Row2.W = 0f;
 		return result;
 	}
 
@@ -502,18 +502,18 @@ internal struct AffineMatrix2 : IEquatable<AffineMatrix2>
 	/// </summary>
 	public static void Transform(ref AffineMatrix2 matrix, ref Matrix3x4 vectors, out Matrix3x3 result)
 	{
-		float m00 = matrix.Row0.afxg;
-		float m01 = matrix.Row0.afxh;
-		float m02 = matrix.Row0.afxi;
-		float m03 = matrix.Row0.afxj;
-		float m10 = matrix.Row1.afxg;
-		float m11 = matrix.Row1.afxh;
-		float m12 = matrix.Row1.afxi;
-		float m13 = matrix.Row1.afxj;
-		float m20 = matrix.Row2.afxg;
-		float m21 = matrix.Row2.afxh;
-		float m22 = matrix.Row2.afxi;
-		float m23 = matrix.Row2.afxj;
+		float m00 = matrix.Row0.X;
+		float m01 = matrix.Row0.Y;
+		float m02 = matrix.Row0.Z;
+		float m03 = matrix.Row0.W;
+		float m10 = matrix.Row1.X;
+		float m11 = matrix.Row1.Y;
+		float m12 = matrix.Row1.Z;
+		float m13 = matrix.Row1.W;
+		float m20 = matrix.Row2.X;
+		float m21 = matrix.Row2.Y;
+		float m22 = matrix.Row2.Z;
+		float m23 = matrix.Row2.W;
 		float v0x = vectors.asie.X;
 		float v0y = vectors.asie.Y;
 		float v0z = vectors.asie.Z;
@@ -550,44 +550,44 @@ internal struct AffineMatrix2 : IEquatable<AffineMatrix2>
 	/// </summary>
 	public static void Multiply(ref AffineMatrix2 left, ref AffineMatrix2 right, out AffineMatrix2 result)
 	{
-		float l00 = left.Row0.afxg;
-		float l01 = left.Row0.afxh;
-		float l02 = left.Row0.afxi;
-		float l03 = left.Row0.afxj;
-		float l10 = left.Row1.afxg;
-		float l11 = left.Row1.afxh;
-		float l12 = left.Row1.afxi;
-		float l13 = left.Row1.afxj;
-		float l20 = left.Row2.afxg;
-		float l21 = left.Row2.afxh;
-		float l22 = left.Row2.afxi;
-		float l23 = left.Row2.afxj;
-		float r00 = right.Row0.afxg;
-		float r01 = right.Row0.afxh;
-		float r02 = right.Row0.afxi;
-		float r03 = right.Row0.afxj;
-		float r10 = right.Row1.afxg;
-		float r11 = right.Row1.afxh;
-		float r12 = right.Row1.afxi;
-		float r13 = right.Row1.afxj;
-		float r20 = right.Row2.afxg;
-		float r21 = right.Row2.afxh;
-		float r22 = right.Row2.afxi;
-		float r23 = right.Row2.afxj;
-		result.Row0.afxg = l00 * r00 + l01 * r10 + l02 * r20;
-		result.Row0.afxh = l00 * r01 + l01 * r11 + l02 * r21;
-		result.Row0.afxi = l00 * r02 + l01 * r12 + l02 * r22;
+		float l00 = left.Row0.X;
+		float l01 = left.Row0.Y;
+		float l02 = left.Row0.Z;
+		float l03 = left.Row0.W;
+		float l10 = left.Row1.X;
+		float l11 = left.Row1.Y;
+		float l12 = left.Row1.Z;
+		float l13 = left.Row1.W;
+		float l20 = left.Row2.X;
+		float l21 = left.Row2.Y;
+		float l22 = left.Row2.Z;
+		float l23 = left.Row2.W;
+		float r00 = right.Row0.X;
+		float r01 = right.Row0.Y;
+		float r02 = right.Row0.Z;
+		float r03 = right.Row0.W;
+		float r10 = right.Row1.X;
+		float r11 = right.Row1.Y;
+		float r12 = right.Row1.Z;
+		float r13 = right.Row1.W;
+		float r20 = right.Row2.X;
+		float r21 = right.Row2.Y;
+		float r22 = right.Row2.Z;
+		float r23 = right.Row2.W;
+		result.Row0.X = l00 * r00 + l01 * r10 + l02 * r20;
+		result.Row0.Y = l00 * r01 + l01 * r11 + l02 * r21;
+		result.Row0.Z = l00 * r02 + l01 * r12 + l02 * r22;
 		// Example: left = translate(1,0,0), right = scale 2 gives a translation of 1; reversing
 		// the order also gives 1 here, but with a rotation on the left the offset would turn.
-		result.Row0.afxj = l00 * r03 + l01 * r13 + l02 * r23 + l03;
-		result.Row1.afxg = l10 * r00 + l11 * r10 + l12 * r20;
-		result.Row1.afxh = l10 * r01 + l11 * r11 + l12 * r21;
-		result.Row1.afxi = l10 * r02 + l11 * r12 + l12 * r22;
-		result.Row1.afxj = l10 * r03 + l11 * r13 + l12 * r23 + l13;
-		result.Row2.afxg = l20 * r00 + l21 * r10 + l22 * r20;
-		result.Row2.afxh = l20 * r01 + l21 * r11 + l22 * r21;
-		result.Row2.afxi = l20 * r02 + l21 * r12 + l22 * r22;
-		result.Row2.afxj = l20 * r03 + l21 * r13 + l22 * r23 + l23;
+		result.Row0.W = l00 * r03 + l01 * r13 + l02 * r23 + l03;
+		result.Row1.X = l10 * r00 + l11 * r10 + l12 * r20;
+		result.Row1.Y = l10 * r01 + l11 * r11 + l12 * r21;
+		result.Row1.Z = l10 * r02 + l11 * r12 + l12 * r22;
+		result.Row1.W = l10 * r03 + l11 * r13 + l12 * r23 + l13;
+		result.Row2.X = l20 * r00 + l21 * r10 + l22 * r20;
+		result.Row2.Y = l20 * r01 + l21 * r11 + l22 * r21;
+		result.Row2.Z = l20 * r02 + l21 * r12 + l22 * r22;
+		result.Row2.W = l20 * r03 + l21 * r13 + l22 * r23 + l23;
 	}
 
 	public static AffineMatrix2 Multiply(AffineMatrix2 matrix, float scale)
@@ -658,7 +658,7 @@ internal struct AffineMatrix2 : IEquatable<AffineMatrix2>
 		rotation.awly /= rotation.awly.LengthSquared();
 		rotation.awlz /= rotation.awlz.LengthSquared();
 		rotation.awma /= rotation.awma.LengthSquared();
-		Vector34 translation = new Vector34(matrix.Row0.afxj, matrix.Row1.afxj, matrix.Row2.afxj);
+		Vector34 translation = new Vector34(matrix.Row0.W, matrix.Row1.W, matrix.Row2.W);
 		// New translation is −R⁻¹·t, one dot product per inverse row.
 		result.Row0 = new AngleAxis(rotation.awly, 0f - Vector34.Dot(rotation.awly, translation));
 		result.Row1 = new AngleAxis(rotation.awlz, 0f - Vector34.Dot(rotation.awlz, translation));
