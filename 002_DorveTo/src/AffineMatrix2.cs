@@ -514,27 +514,27 @@ internal struct AffineMatrix2 : IEquatable<AffineMatrix2>
 		float m21 = matrix.Row2.Y;
 		float m22 = matrix.Row2.Z;
 		float m23 = matrix.Row2.W;
-		float v0x = vectors.asie.X;
-		float v0y = vectors.asie.Y;
-		float v0z = vectors.asie.Z;
-		float v1x = vectors.asif.X;
-		float v1y = vectors.asif.Y;
-		float v1z = vectors.asif.Z;
-		float v2x = vectors.asig.X;
-		float v2y = vectors.asig.Y;
-		float v2z = vectors.asig.Z;
-		float v3x = vectors.asih.X;
-		float v3y = vectors.asih.Y;
-		float v3z = vectors.asih.Z;
-		result.awly.X = m00 * v0x + m01 * v1x + m02 * v2x + m03 * v3x;
-		result.awly.Y = m00 * v0y + m01 * v1y + m02 * v2y + m03 * v3y;
-		result.awly.Z = m00 * v0z + m01 * v1z + m02 * v2z + m03 * v3z;
-		result.awlz.X = m10 * v0x + m11 * v1x + m12 * v2x + m13 * v3x;
-		result.awlz.Y = m10 * v0y + m11 * v1y + m12 * v2y + m13 * v3y;
-		result.awlz.Z = m10 * v0z + m11 * v1z + m12 * v2z + m13 * v3z;
-		result.awma.X = m20 * v0x + m21 * v1x + m22 * v2x + m23 * v3x;
-		result.awma.Y = m20 * v0y + m21 * v1y + m22 * v2y + m23 * v3y;
-		result.awma.Z = m20 * v0z + m21 * v1z + m22 * v2z + m23 * v3z;
+		float v0x = vectors.Row0.X;
+		float v0y = vectors.Row0.Y;
+		float v0z = vectors.Row0.Z;
+		float v1x = vectors.Row1.X;
+		float v1y = vectors.Row1.Y;
+		float v1z = vectors.Row1.Z;
+		float v2x = vectors.Row2.X;
+		float v2y = vectors.Row2.Y;
+		float v2z = vectors.Row2.Z;
+		float v3x = vectors.Row3.X;
+		float v3y = vectors.Row3.Y;
+		float v3z = vectors.Row3.Z;
+		result.Row0.X = m00 * v0x + m01 * v1x + m02 * v2x + m03 * v3x;
+		result.Row0.Y = m00 * v0y + m01 * v1y + m02 * v2y + m03 * v3y;
+		result.Row0.Z = m00 * v0z + m01 * v1z + m02 * v2z + m03 * v3z;
+		result.Row1.X = m10 * v0x + m11 * v1x + m12 * v2x + m13 * v3x;
+		result.Row1.Y = m10 * v0y + m11 * v1y + m12 * v2y + m13 * v3y;
+		result.Row1.Z = m10 * v0z + m11 * v1z + m12 * v2z + m13 * v3z;
+		result.Row2.X = m20 * v0x + m21 * v1x + m22 * v2x + m23 * v3x;
+		result.Row2.Y = m20 * v0y + m21 * v1y + m22 * v2y + m23 * v3y;
+		result.Row2.Z = m20 * v0z + m21 * v1z + m22 * v2z + m23 * v3z;
 	}
 
 	public static AffineMatrix2 Multiply(AffineMatrix2 left, AffineMatrix2 right)
@@ -655,14 +655,14 @@ internal struct AffineMatrix2 : IEquatable<AffineMatrix2>
 		// transpose.
 		Matrix3x3 rotation = new Matrix3x3(matrix.GetColumn0(), matrix.GetColumn1(), matrix.GetColumn2());
 		// Example: a uniform scale of 2 gives a column length² of 4, so the entry 2 becomes 0.5.
-		rotation.awly /= rotation.awly.LengthSquared();
-		rotation.awlz /= rotation.awlz.LengthSquared();
-		rotation.awma /= rotation.awma.LengthSquared();
+		rotation.Row0 /= rotation.Row0.LengthSquared();
+		rotation.Row1 /= rotation.Row1.LengthSquared();
+		rotation.Row2 /= rotation.Row2.LengthSquared();
 		Vector34 translation = new Vector34(matrix.Row0.W, matrix.Row1.W, matrix.Row2.W);
 		// New translation is −R⁻¹·t, one dot product per inverse row.
-		result.Row0 = new AngleAxis(rotation.awly, 0f - Vector34.Dot(rotation.awly, translation));
-		result.Row1 = new AngleAxis(rotation.awlz, 0f - Vector34.Dot(rotation.awlz, translation));
-		result.Row2 = new AngleAxis(rotation.awma, 0f - Vector34.Dot(rotation.awma, translation));
+		result.Row0 = new AngleAxis(rotation.Row0, 0f - Vector34.Dot(rotation.Row0, translation));
+		result.Row1 = new AngleAxis(rotation.Row1, 0f - Vector34.Dot(rotation.Row1, translation));
+		result.Row2 = new AngleAxis(rotation.Row2, 0f - Vector34.Dot(rotation.Row2, translation));
 	}
 
 	public static Matrix3x4 ToColumnVectors(AffineMatrix2 matrix)
@@ -672,10 +672,10 @@ internal struct AffineMatrix2 : IEquatable<AffineMatrix2>
 
 	public static void ToColumnVectors(ref AffineMatrix2 matrix, out Matrix3x4 result)
 	{
-		result.asie = matrix.GetColumn0();
-		result.asif = matrix.GetColumn1();
-		result.asig = matrix.GetColumn2();
-		result.asih = matrix.GetColumn3();
+		result.Row0 = matrix.GetColumn0();
+		result.Row1 = matrix.GetColumn1();
+		result.Row2 = matrix.GetColumn2();
+		result.Row3 = matrix.GetColumn3();
 	}
 
 	public static Matrix3x3 operator *(AffineMatrix2 left, Matrix3x4 right)
