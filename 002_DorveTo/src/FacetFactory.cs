@@ -56,7 +56,7 @@ internal static class FacetFactory
     /// Where the line of a ray meets the plane, on either side of its origin; null when the ray
     /// runs along the plane (within the tolerance).
     /// </summary>
-    public static Vector32? asib(Facet facet, Measurement2 ray, double tolerance)
+    public static Vector32? IntersectRay(Facet facet, Measurement2 ray, double tolerance)
     {
         double along = ray.Bounds.X * facet.Normal.X + ray.Bounds.Y * facet.Normal.Y + ray.Bounds.Z * facet.Normal.Z;
         if (Math.Abs(along) <= tolerance)
@@ -74,7 +74,7 @@ internal static class FacetFactory
     /// A direction projected into the plane, as a ray from the plane's origin; throws when the
     /// direction is the plane's normal, which leaves nothing in the plane.
     /// </summary>
-    public static Measurement2 asia(Facet facet, IPoint3D direction)
+    public static Measurement2 ProjectDirection(Facet facet, IPoint3D direction)
     {
         double along = direction.X * facet.Normal.X + direction.Y * facet.Normal.Y + direction.Z * facet.Normal.Z;
         Direction3D inPlane = Direction3D.Create(

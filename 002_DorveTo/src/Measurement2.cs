@@ -64,7 +64,7 @@ internal struct Measurement2 : IEquatable<Measurement2>, IFormattable
     /// </returns>
     public Vector32? FindOrigin(Facet facet)
     {
-        return FacetFactory.asib(facet, this, 1.401298464324817E-45);
+        return FacetFactory.IntersectRay(facet, this, 1.401298464324817E-45);
     }
 
     /// <summary>

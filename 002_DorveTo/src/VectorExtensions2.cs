@@ -96,7 +96,7 @@ internal static class VectorExtensions2
   public static Measurement2 Intersect(this IPoint3D me, Facet other)
   {
     var planonly = other;
-    var result = FacetFactory.asia(planonly, me);
+    var result = FacetFactory.ProjectDirection(planonly, me);
     return result;
   }
 
