@@ -3,25 +3,25 @@
 /// </summary>
 internal sealed class Edge2
 {
-    public readonly int cjgj;
+    public readonly int startIndex;
 
-    public readonly int cjgk;
+    public readonly int endIndex;
 
     public Edge2(int start, int end)
     {
-        cjgj = start;
-        cjgk = end;
+        startIndex = start;
+        endIndex = end;
     }
 
-    public int StartIndex => cjgj;
+    public int StartIndex => startIndex;
 
-    public int EndIndex => cjgk;
+    public int EndIndex => endIndex;
 
-    public int Start => cjgj;
+    public int Start => startIndex;
 
-    public int End => cjgk;
+    public int End => endIndex;
 
-    public int First => cjgj;
+    public int First => startIndex;
 
-    public int Second => cjgk;
+    public int Second => endIndex;
 }

@@ -112,7 +112,7 @@ internal static class MeshExtensions
     {
         var segments = new List<LineSegment>();
         foreach (var arc in surface.GetArcs())
-            segments.Add(new LineSegment(surface.GetPoints()[arc.cjgj], surface.GetPoints()[arc.cjgk]));
+            segments.Add(new LineSegment(surface.GetPoints()[arc.Start], surface.GetPoints()[arc.End]));
         return segments;
     }
 
@@ -441,7 +441,7 @@ internal static class MeshExtensions
             return null; //needs at least one boundary edge
         var loops = new List<ItemSequence>();
         var chain = new List<int>();
-        var start = boundary[0]; chain.Add(surface.GetArcs()[start].cjgj); chain.Add(surface.GetArcs()[start].cjgk); boundary.RemoveAt(0);
+        var start = boundary[0]; chain.Add(surface.GetArcs()[start].Start); chain.Add(surface.GetArcs()[start].End); boundary.RemoveAt(0);
         //keep track of the current endpoint
         var current = chain.Last();
         while (boundary.Count > 0)
@@ -458,7 +458,7 @@ internal static class MeshExtensions
                 loops.AddRange(TraceLoops(chain, surface));
                 chain.Clear();
 
-                start = boundary[0]; chain.Add(surface.GetArcs()[start].cjgj); chain.Add(surface.GetArcs()[start].cjgk); boundary.RemoveAt(0);
+                start = boundary[0]; chain.Add(surface.GetArcs()[start].Start); chain.Add(surface.GetArcs()[start].End); boundary.RemoveAt(0);
                 current = chain.Last();
             }
             else
@@ -467,7 +467,7 @@ internal static class MeshExtensions
                 var next = touching.First();
                 var edge = surface.GetArcs()[next]; boundary.Remove(next);
                 //find the other end
-                var other = current == edge.cjgj ? edge.cjgk : edge.cjgj;
+                var other = current == edge.Start ? edge.End : edge.Start;
                 chain.Add(other); current = other;
             }
         }
@@ -671,18 +671,18 @@ internal static class MeshExtensions
 
     public static Vector32 GetEdgeStart(this Surface2 surface, int index)
     {
-        return surface.GetPoints()[surface.GetArcs()[index].cjgj];
+        return surface.GetPoints()[surface.GetArcs()[index].Start];
     }
 
     public static Vector32 GetEdgeEnd(this Surface2 surface, int index)
     {
-        return surface.GetPoints()[surface.GetArcs()[index].cjgk];
+        return surface.GetPoints()[surface.GetArcs()[index].End];
     }
 
     public static LineSegment GetEdgeSegment(this Surface2 surface, int index)
     {
         var arc = surface.GetArcs()[index];
-        return new LineSegment(surface.GetPoints()[arc.cjgj], surface.GetPoints()[arc.cjgk]);
+        return new LineSegment(surface.GetPoints()[arc.Start], surface.GetPoints()[arc.End]);
     }
 
     /// <summary>
@@ -758,8 +758,8 @@ internal static class MeshExtensions
         //Create the edges per vertex
         for (var i = 0; i < edges.Count; i++)
         {
-            vertexEdges[edges[i].cjgj].AddValue(i);
-            vertexEdges[edges[i].cjgk].AddValue(i);
+            vertexEdges[edges[i].Start].AddValue(i);
+            vertexEdges[edges[i].End].AddValue(i);
         }
 
         //Find the edges of each triangle and the triangles around each edge
@@ -796,15 +796,15 @@ internal static class MeshExtensions
     private static bool TryAddEdge(Dictionary<int, List<int>> edgeLookup, Edge2 edge)
     {
         int low, high;
-        if (edge.cjgj < edge.cjgk)
+        if (edge.Start < edge.End)
         {
-            low = edge.cjgj;
-            high = edge.cjgk;
+            low = edge.Start;
+            high = edge.End;
         }
         else
         {
-            low = edge.cjgk;
-            high = edge.cjgj;
+            low = edge.End;
+            high = edge.Start;
         }
 
         if (!edgeLookup.ContainsKey(low))

@@ -281,8 +281,8 @@ internal static class TopologyOptimizer {
 
             var edge = triangles.GetArcs()[j];
 
-            var v1 = triangles.GetPoints()[edge.cjgj];
-            var v2 = triangles.GetPoints()[edge.cjgk];
+            var v1 = triangles.GetPoints()[edge.Start];
+            var v2 = triangles.GetPoints()[edge.End];
 
             var facesOfEdge = triangles.GetSurfaces()[j].Values().ToList();
 
@@ -310,7 +310,7 @@ internal static class TopologyOptimizer {
             flippedEdges.Add(x);
 
             var firstPointVector = new LineSegment(v1, v2);
-            var secondPointVector = new LineSegment(triangles.GetPoints()[x.cjgj], triangles.GetPoints()[x.cjgk]);
+            var secondPointVector = new LineSegment(triangles.GetPoints()[x.Start], triangles.GetPoints()[x.End]);
 
             var candidate = CreateCandidate(firstPointVector, secondPointVector, j);
 
@@ -386,7 +386,7 @@ internal static class TopologyOptimizer {
                         else {
                             var ok = currentEdges[nonupdated];
 
-                            if (changedEdge.cjgj == ok.cjgj || changedEdge.cjgj == ok.cjgk || changedEdge.cjgk == ok.cjgj || changedEdge.cjgk == ok.cjgk) {
+                            if (changedEdge.Start == ok.Start || changedEdge.Start == ok.End || changedEdge.End == ok.Start || changedEdge.End == ok.End) {
                                 if (adjacent.HasValue)
                                     throw new Exception("Two adjacent");
                                 adjacent = nonupdated;
@@ -409,11 +409,11 @@ internal static class TopologyOptimizer {
                     neighbours[changedOne] = newNeighbours.ToList();
 
                     var quadVertices = new HashSet<int>(4);
-                    quadVertices.Add(oldEdge.cjgj);
-                    quadVertices.Add(oldEdge.cjgk);
+                    quadVertices.Add(oldEdge.Start);
+                    quadVertices.Add(oldEdge.End);
 
-                    quadVertices.Add(newEdge.cjgj);
-                    quadVertices.Add(newEdge.cjgk);
+                    quadVertices.Add(newEdge.Start);
+                    quadVertices.Add(newEdge.End);
 
                     int sharedVertex;
                     int nonConnected;
@@ -421,20 +421,20 @@ internal static class TopologyOptimizer {
                     // The old opposite diagonal has one end inside the flipped quad. That end is
                     // replaced by the quad vertex that is not on this edge and not that shared
                     // end.
-                    if (quadVertices.Contains(last.cjgj)) {
-                        sharedVertex = last.cjgj;
-                        nonConnected = last.cjgk;
+                    if (quadVertices.Contains(last.Start)) {
+                        sharedVertex = last.Start;
+                        nonConnected = last.End;
                     }
 
-                    else if (quadVertices.Contains(last.cjgk)) {
-                        sharedVertex = last.cjgk;
-                        nonConnected = last.cjgj;
+                    else if (quadVertices.Contains(last.End)) {
+                        sharedVertex = last.End;
+                        nonConnected = last.Start;
                     }
 
                     else
                         throw new Exception("Last not connected");
 
-                    var unUpdated = quadVertices.First(i => i != changedEdge.cjgj && i != changedEdge.cjgk && i != sharedVertex);
+                    var unUpdated = quadVertices.First(i => i != changedEdge.Start && i != changedEdge.End && i != sharedVertex);
 
                     flippedEdges[changedOne] = new Edge2(unUpdated, nonConnected);
                 }
@@ -453,8 +453,8 @@ internal static class TopologyOptimizer {
                 var s2 = flippedEdges[changedOne];
 
                 if (s2 != null) {
-                    var newFirstPointVector = new LineSegment(triangles.GetPoints()[s1.cjgj], triangles.GetPoints()[s1.cjgk]);
-                    var newSecondPointVector = new LineSegment(triangles.GetPoints()[s2.cjgj], triangles.GetPoints()[s2.cjgk]);
+                    var newFirstPointVector = new LineSegment(triangles.GetPoints()[s1.Start], triangles.GetPoints()[s1.End]);
+                    var newSecondPointVector = new LineSegment(triangles.GetPoints()[s2.Start], triangles.GetPoints()[s2.End]);
 
                     var newCandidate = CreateCandidate(newFirstPointVector, newSecondPointVector, changedOne);
                     if (newCandidate != null) {
@@ -474,8 +474,8 @@ internal static class TopologyOptimizer {
             var to = flippedEdges[j];
 
             if (to != null) {
-                faces.Add(new SortedTriple(dic.cjgj, dic.cjgk, to.cjgj));
-                faces.Add(new SortedTriple(dic.cjgj, dic.cjgk, to.cjgk));
+                faces.Add(new SortedTriple(dic.Start, dic.End, to.Start));
+                faces.Add(new SortedTriple(dic.Start, dic.End, to.End));
             }
         }
 
@@ -503,8 +503,8 @@ internal static class TopologyOptimizer {
     //The other diagonal of the quadrilateral formed by the two triangles sharing the edge
     private static Edge2 FindOppositeEdge(LineRecord index, LineRecord predifined, Edge2 triangleToUpdate) {
         var tri = new HashSet<int>(); //helper set
-        tri.Add(triangleToUpdate.cjgj);
-        tri.Add(triangleToUpdate.cjgk);
+        tri.Add(triangleToUpdate.Start);
+        tri.Add(triangleToUpdate.End);
 
         return new Edge2(FindOppositeVertex(index, ref tri), FindOppositeVertex(predifined, ref tri));
     }
