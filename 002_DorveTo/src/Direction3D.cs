@@ -59,7 +59,7 @@ internal readonly struct Direction3D : IPoint3D, IEquatable<Direction3D>, IForma
     /// <summary>
     /// True when the other direction is this one, each component within the tolerance.
     /// </summary>
-    public bool bale(Direction3D other, double tolerance)
+    public bool IsWithin(Direction3D other, double tolerance)
     {
         return Math.Abs(X - other.X) <= tolerance && Math.Abs(Y - other.Y) <= tolerance && Math.Abs(Z - other.Z) <= tolerance;
     }

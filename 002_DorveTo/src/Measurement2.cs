@@ -98,7 +98,7 @@ internal struct Measurement2 : IEquatable<Measurement2>, IFormattable
     /// </returns>
     public bool IsWithin(Measurement2 other, double tolerance)
     {
-        if (Bounds.bale(other.Bounds, tolerance)) {
+        if (Bounds.IsWithin(other.Bounds, tolerance)) {
             return Origin.IsNear(other.Origin, tolerance);
         }
 
