@@ -20,8 +20,8 @@ namespace DorveTo.Vs.WPF.ViewModel.TerrainLens
 		private	bool
 			ShowContours2
 		{
-			get	{ return	this.cijk; }
-			set	{ this.cijk = value; }
+			get	{ return	this.isContourMapLensActive; }
+			set	{ this.isContourMapLensActive = value; }
 		}
 		
 		
@@ -52,8 +52,8 @@ namespace DorveTo.Vs.WPF.ViewModel.TerrainLens
 		private	string
 			LegendTitle
 		{
-			get	{ return	this.cijo; }
-			set	{ this.cijo = value; }
+			get	{ return	this.legendTitle; }
+			set	{ this.legendTitle = value; }
 		}
 		
 		
@@ -89,10 +89,10 @@ namespace DorveTo.Vs.WPF.ViewModel.TerrainLens
 			SlopeLowColor
 		{
 			get {
-				return this.cijs;
+				return this.slopeDirectionArrowColor;
 				}
 			set {
-				this.cijs = value;
+				this.slopeDirectionArrowColor = value;
 				}
 		}
 		

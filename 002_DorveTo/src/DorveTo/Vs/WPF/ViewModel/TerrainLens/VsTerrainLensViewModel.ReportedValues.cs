@@ -43,8 +43,8 @@ namespace DorveTo.Vs.WPF.ViewModel.TerrainLens
     /// </summary>
     private bool IsCustomMaximumEnabled
     {
-      get { return cija; }
-      set { cija = value; }
+      get { return useUserContourInterval; }
+      set { useUserContourInterval = value; }
     }
     private bool ShowGraticule
     {
@@ -58,13 +58,13 @@ namespace DorveTo.Vs.WPF.ViewModel.TerrainLens
     }
     private bool ShowHeightMap
     {
-      get { return cijd; }
-      set { cijd = value; }
+      get { return isHeightMapLensActive; }
+      set { isHeightMapLensActive = value; }
     }
     private bool ShowSlopeDirectionArrows
     {
-      get { return cije; }
-      set { cije = value; }
+      get { return isSlopeMapLensActive; }
+      set { isSlopeMapLensActive = value; }
     }
     private bool ShowTransparentLens
     {

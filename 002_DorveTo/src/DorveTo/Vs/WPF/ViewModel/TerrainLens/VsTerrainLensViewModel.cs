@@ -87,14 +87,14 @@ namespace DorveTo.Vs.WPF.ViewModel.TerrainLens
         // flag is down because the value came from the service (the Set… methods of the pieces).
         public bool IsHeightMapLensActive
         {
-            get => cijd;
-            set { cijd = value; if (_mustPropagateIsHeightMapLensActiveToService) SetIsHeightMapLensActive(value); }
+            get => isHeightMapLensActive;
+            set { isHeightMapLensActive = value; if (_mustPropagateIsHeightMapLensActiveToService) SetIsHeightMapLensActive(value); }
         }
 
         public bool IsSlopeMapLensActive
         {
-            get => cije;
-            set { cije = value; if (_mustPropagateIsSlopeMapLensActiveToService) SetIsSlopeMapLensActive(value); }
+            get => isSlopeMapLensActive;
+            set { isSlopeMapLensActive = value; if (_mustPropagateIsSlopeMapLensActiveToService) SetIsSlopeMapLensActive(value); }
         }
 
         public bool IsSlopeDirectionLensActive
@@ -105,8 +105,8 @@ namespace DorveTo.Vs.WPF.ViewModel.TerrainLens
 
         public bool IsContourMapLensActive
         {
-            get => cijk;
-            set { cijk = value; if (_mustPropagateIsContourMapLensActiveToService) SetIsContourMapLensActive(value); }
+            get => isContourMapLensActive;
+            set { isContourMapLensActive = value; if (_mustPropagateIsContourMapLensActiveToService) SetIsContourMapLensActive(value); }
         }
 
         public bool IsGraticuleLensActive
@@ -153,8 +153,8 @@ namespace DorveTo.Vs.WPF.ViewModel.TerrainLens
 
         public bool UseUserContourInterval
         {
-            get => cija;
-            set { cija = value; HandleTargetOfLocalCopyOfDisplayedUseDynamicContourIntervalChanged(value); }
+            get => useUserContourInterval;
+            set { useUserContourInterval = value; HandleTargetOfLocalCopyOfDisplayedUseDynamicContourIntervalChanged(value); }
         }
 
         public bool EnableCustomMinimum
@@ -171,8 +171,8 @@ namespace DorveTo.Vs.WPF.ViewModel.TerrainLens
 
         public Color SlopeDirectionArrowColor
         {
-            get => cijs;
-            set { cijs = value; HandleTargetOfLocalCopyOfDisplayedSlopeDirectionArrowColorChanged(value); }
+            get => slopeDirectionArrowColor;
+            set { slopeDirectionArrowColor = value; HandleTargetOfLocalCopyOfDisplayedSlopeDirectionArrowColorChanged(value); }
         }
 
         public Color MajorContourColor
@@ -239,11 +239,11 @@ namespace DorveTo.Vs.WPF.ViewModel.TerrainLens
         // Backing state of the properties above and of the pass-through properties of the pieces.
         private UnitSet? localCopyOfDisplayedMeasurementSystem;
         private Color[] elevationPaletteColors;
-        private string elevationColorPalette, selectedSlopeSteepnessColorPaletteName, contourIntervalFormat, cijo, elevationUnitLabel;
-        private bool cija, cijd, cije, cijk, isTransparentLensActive, isSlopeDirectionLensActive, showSlopeBands;
+        private string elevationColorPalette, selectedSlopeSteepnessColorPaletteName, contourIntervalFormat, legendTitle, elevationUnitLabel;
+        private bool useUserContourInterval, isHeightMapLensActive, isSlopeMapLensActive, isContourMapLensActive, isTransparentLensActive, isSlopeDirectionLensActive, showSlopeBands;
         private bool isCustomMinimumEnabled, isAutoUpdateMinimumEnabled, isHeightMapMinMaxVisible, isDisplayedInFoot;
         private double contourIntervalValue, contourInterval2, contourInterval3, contourOpacity, contourLineWidth;
-        private Color cijs, majorContourColor, minorContourColor, flatColor;
+        private Color slopeDirectionArrowColor, majorContourColor, minorContourColor, flatColor;
 
         /// <summary>
         /// Follows the terrain lens service: each value it reports is shown without being sent back
