@@ -10,7 +10,7 @@ internal sealed class CycleWalker
 
 	public CycleWalker(ITriangleSource includePolys)
 	{
-		includePolys.xsw();
+		includePolys.MakeVertexMap();
 	}
 
 	public IEnumerable<ScaledPoint> EnumerateVertices(ScaledPoint source)
@@ -18,7 +18,7 @@ internal sealed class CycleWalker
 		this.CollectCursors(source, true);
 		foreach (Cursor2 item in this.cursors)
 		{
-			yield return item.bhni();
+			yield return item.GetPrevVertex();
 		}
 	}
 
@@ -27,45 +27,45 @@ internal sealed class CycleWalker
 		this.CollectCursors(source, false);
 		foreach (Cursor2 item in this.cursors)
 		{
-			yield return item.bhms;
+			yield return item.Mesh;
 		}
 	}
 
 	private void CollectCursors(ScaledPoint source, bool includeBtmIntersect)
 	{
 		this.cursors.Clear();
-		Cursor2 atml = source.atml;
+		Cursor2 start = source.Cursor;
 		Cursor2 k = default(Cursor2);
 		Cursor2 k2 = default(Cursor2);
-		atml.bhnk(ref k);
-		// Walks forward until it returns to the start cursor or reaches one whose ynv is -1.
-		while (k.bhms.ynv != -1)
+		start.CopyTo(ref k);
+		// Walks forward until it returns to the start cursor or reaches one whose Id is -1.
+		while (k.Mesh.Id != -1)
 		{
 			this.cursors.Add(k);
-			k.bhnk(ref k2);
-			k.bhnb();
-			if (k.bhnl(atml))
+			k.CopyTo(ref k2);
+			k.MovePrevOpposite();
+			if (k.IsSameEdge(start))
 			{
 				break;
 			}
 		}
 		// Reaching -1 means the walk did not close a loop, so it walks backward from the start.
 		// Inserting at index 0 keeps the collected cursors in walking order.
-		if (k.bhms.ynv == -1)
+		if (k.Mesh.Id == -1)
 		{
-			atml.bhnk(ref k);
+			start.CopyTo(ref k);
 			// Only the vertex walk adds the cursor found at the edge.
 			if (includeBtmIntersect)
 			{
-				k2.bhmz();
+				k2.MoveNext();
 				this.cursors.Add(k2);
 			}
-			k.bhnc();
-			while (k.bhms.ynv != -1)
+			k.MoveOppositeNext();
+			while (k.Mesh.Id != -1)
 			{
 				this.cursors.Insert(0, k);
-				k.bhnc();
-				if (k.bhnl(atml))
+				k.MoveOppositeNext();
+				if (k.IsSameEdge(start))
 				{
 					break;
 				}

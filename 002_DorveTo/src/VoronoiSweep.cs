@@ -669,7 +669,7 @@ internal sealed class VoronoiSweep : DiagramBuilderBase
     /// <summary>
     /// Walks once around the hull from hull back to itself, links each boundary edge to a new edge
     /// from xsk, and returns the step count, which is at least 1. When xsi.wea() is false, a bqdm
-    /// of 0 becomes 1 where ynv is not -1; other bqdm values are kept.
+    /// of 0 becomes 1 where Id is not -1; other bqdm values are kept.
     /// </summary>
     private int CloseHull(ref Cursor2 hull)
     {
@@ -689,7 +689,7 @@ internal sealed class VoronoiSweep : DiagramBuilderBase
             current.ReadNext(ref next);
             current.MovePrev();
             current.MoveToOpposite();
-            if (markBoundary && current.Mesh.ynv != -1)
+            if (markBoundary && current.Mesh.Id != -1)
             {
                 ScaledPoint vertex = current.GetNextVertex();
                 if (vertex.bqdm == 0)
