@@ -47,11 +47,11 @@ internal class Graph {
     /// </summary>
     public virtual bool IsValid(bool checkSiblings, int maxSteps) {
         foreach (SegmentNode vertex in Vertices) {
-            if (vertex.bqdl < 0)
+            if (vertex.id < 0)
                 continue;
             if (vertex.link == null)
                 return false;
-            if (vertex.GetLink().GetItem().bqdl != vertex.bqdl)
+            if (vertex.GetLink().GetItem().id != vertex.id)
                 return false;
         }
 
@@ -88,9 +88,9 @@ internal class Graph {
                 if (node.depth != parent.parent.depth)
                     return false;
                 if (checkSiblings) {
-                    if (sibling.item.bqdl != parent.item.bqdl)
+                    if (sibling.item.id != parent.item.id)
                         return false;
-                    if (sibling.parent.sibling.item.bqdl != node.parent.item.bqdl)
+                    if (sibling.parent.sibling.item.id != node.parent.item.id)
                         return false;
                 }
             }
@@ -127,7 +127,7 @@ internal class Graph {
             node.parent = mirror = new LayoutNode(node.sibling.item, Ring.Empty);
             mirror.parent = node;
             // Add throws if two mirrors share the same item id.
-            mirrors.Add(mirror.item.bqdl, mirror);
+            mirrors.Add(mirror.item.id, mirror);
         }
 
         // The mirrors get depths continuing from the current count, e.g. 10 nodes give the mirrors
@@ -137,7 +137,7 @@ internal class Graph {
             mirror.depth   = index++;
             // Assumes each parent's item id has a mirror in the map; a missing one throws
             // KeyNotFoundException.
-            mirror.sibling = mirrors[mirror.parent.item.bqdl];
+            mirror.sibling = mirrors[mirror.parent.item.id];
             Nodes.Add(mirror);
         }
     }
@@ -156,7 +156,7 @@ internal class Graph {
             LayoutNode parent = node.parent;
             if (node.depth >= parent.depth)
                 continue;
-            pairs.Add(new IntTriple(node.item.bqdl, parent.item.bqdl, 0));
+            pairs.Add(new IntTriple(node.item.id, parent.item.id, 0));
         }
         return pairs;
     }

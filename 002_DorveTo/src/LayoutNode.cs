@@ -73,6 +73,6 @@ internal sealed class LayoutNode {
     }
 
     public override string ToString() {
-        return string.Format(StringResolver.ResolveString(-1973034156), depth, item.bqdl);
+        return string.Format(StringResolver.ResolveString(-1973034156), depth, item.id);
     }
 }

@@ -5,7 +5,7 @@ internal sealed class SegmentNode : Point2D4
 	internal LayoutNode link;
 
 	// The node's number, which the graph's checks and mirror lookup key on.
-	internal int bqdl;
+	internal int id;
 
 	public SegmentNode(double x, double y, LayoutNode node)
 		: base(x, y)
@@ -42,6 +42,6 @@ internal sealed class SegmentNode : Point2D4
 
 	public override string ToString()
 	{
-		return string.Format(StringResolver.ResolveString(-1973034125), bqdl);
+		return string.Format(StringResolver.ResolveString(-1973034125), id);
 	}
 }
