@@ -216,7 +216,7 @@ internal sealed partial class HidInputManager : ISessionScope, IDisposable, IPoi
 	private void StartEventTap()
 	{
 		eventTapCallback = new NativeBridge.RunLoopCallback(HandleEventTap);
-		eventTap = NativeBridge.bsaw(default(AllocatorRef), default(CreateOptions), SchedulingPriority.ListenOnly,
+		eventTap = NativeBridge.EventTapCreate(default(AllocatorRef), default(CreateOptions), SchedulingPriority.ListenOnly,
 			(RunLoopContextId)mouseEventMask, eventTapCallback, IntPtr.Zero);
 		if (eventTap != IntPtr.Zero)
 		{
@@ -236,27 +236,27 @@ internal sealed partial class HidInputManager : ISessionScope, IDisposable, IPoi
 				case RunLoopEventKind.LeftMouseDown:
 				case RunLoopEventKind.RightMouseDown:
 				case RunLoopEventKind.OtherMouseDown:
-					currentMouse[(GamepadButton)TranslateButton(NativeBridge.bsay(cgEvent, AxisCode.MouseButtonNumber))] = true;
+					currentMouse[(GamepadButton)TranslateButton(NativeBridge.EventGetIntegerValueField(cgEvent, AxisCode.MouseButtonNumber))] = true;
 					break;
 
 				case RunLoopEventKind.LeftMouseUp:
 				case RunLoopEventKind.RightMouseUp:
 				case RunLoopEventKind.OtherMouseUp:
-					currentMouse[(GamepadButton)TranslateButton(NativeBridge.bsay(cgEvent, AxisCode.MouseButtonNumber))] = false;
+					currentMouse[(GamepadButton)TranslateButton(NativeBridge.EventGetIntegerValueField(cgEvent, AxisCode.MouseButtonNumber))] = false;
 					break;
 
 				case RunLoopEventKind.MouseMoved:
 				case RunLoopEventKind.LeftMouseDragged:
 				case RunLoopEventKind.RightMouseDragged:
 				case RunLoopEventKind.OtherMouseDragged:
-					GridPoint location = NativeBridge.bsbb(cgEvent);
+					GridPoint location = NativeBridge.EventGetLocation(cgEvent);
 					currentMouse.SetLocationX((int)Math.Round((double)location.x));
 					currentMouse.SetLocationY((int)Math.Round((double)location.y));
 					break;
 
 				case RunLoopEventKind.ScrollWheel:
-					double horizontal = NativeBridge.bsax(cgEvent, AxisCode.ScrollWheelPointDeltaAxis2) * scale;
-					double vertical = NativeBridge.bsax(cgEvent, AxisCode.ScrollWheelPointDeltaAxis1) * scale;
+					double horizontal = NativeBridge.EventGetDoubleValueField(cgEvent, AxisCode.ScrollWheelPointDeltaAxis2) * scale;
+					double vertical = NativeBridge.EventGetDoubleValueField(cgEvent, AxisCode.ScrollWheelPointDeltaAxis1) * scale;
 					currentMouse.Grow((float)(-horizontal), (float)vertical);
 					break;
 			}
@@ -824,7 +824,7 @@ internal sealed partial class HidInputManager : ISessionScope, IDisposable, IPoi
 
 	unsafe void IPointSource.SetPoint(double x, double y)
 	{
-		NativeBridge.bsbu(0d);
+		NativeBridge.SetLocalEventsSuppressionInterval(0d);
 		GridPoint location = default(GridPoint);
 		if (IntPtr.Size == 8)
 		{
@@ -838,7 +838,7 @@ internal sealed partial class HidInputManager : ISessionScope, IDisposable, IPoi
 			location.x.Value = *(IntPtr*)(&singleX);
 			location.y.Value = *(IntPtr*)(&singleY);
 		}
-		NativeBridge.bsbx(IntPtr.Zero, location);
+		NativeBridge.DisplayMoveCursorToPoint(IntPtr.Zero, location);
 	}
 
 	FlagSet IReader.GetPoint()

@@ -18,20 +18,20 @@ internal static class NativeBridge
     /// Creates an event tap (CGEventTapCreate); IntPtr.Zero when it can't be had.
     /// </summary>
     [DllImport(Library, EntryPoint = "CGEventTapCreate")]
-    public static extern IntPtr bsaw(AllocatorRef location, CreateOptions placement, SchedulingPriority options, RunLoopContextId eventsOfInterest, RunLoopCallback callback, IntPtr userInfo);
+    public static extern IntPtr EventTapCreate(AllocatorRef location, CreateOptions placement, SchedulingPriority options, RunLoopContextId eventsOfInterest, RunLoopCallback callback, IntPtr userInfo);
 
     [DllImport(Library, EntryPoint = "CGEventGetDoubleValueField")]
-    public static extern double bsax(IntPtr cgEvent, AxisCode field);
+    public static extern double EventGetDoubleValueField(IntPtr cgEvent, AxisCode field);
 
     [DllImport(Library, EntryPoint = "CGEventGetIntegerValueField")]
-    public static extern int bsay(IntPtr cgEvent, AxisCode field);
+    public static extern int EventGetIntegerValueField(IntPtr cgEvent, AxisCode field);
 
     [DllImport(Library, EntryPoint = "CGEventGetLocation")]
-    public static extern GridPoint bsbb(IntPtr cgEvent);
+    public static extern GridPoint EventGetLocation(IntPtr cgEvent);
 
     [DllImport(Library, EntryPoint = "CGSetLocalEventsSuppressionInterval")]
-    public static extern int bsbu(double seconds);
+    public static extern int SetLocalEventsSuppressionInterval(double seconds);
 
     [DllImport(Library, EntryPoint = "CGDisplayMoveCursorToPoint")]
-    public static extern int bsbx(IntPtr display, GridPoint point);
+    public static extern int DisplayMoveCursorToPoint(IntPtr display, GridPoint point);
 }
