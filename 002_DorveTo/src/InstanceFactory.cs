@@ -573,7 +573,7 @@ internal sealed class DeviceMonitor : RawInputDriverBase {
         filter.apjt = NativeStructSize.aqvw<BroadcastDeviceInterface>(filter);
         filter.apju = DeviceBroadcastType.DeviceInterface;
         filter.apjw = deviceInterfaceGuid;
-        return NativeDisplay.apmm(window.GetHandle(), new IntPtr(&filter), DeviceNotifyFlags.WindowHandle);
+        return NativeDisplay.RegisterDeviceNotification(window.GetHandle(), new IntPtr(&filter), DeviceNotifyFlags.WindowHandle);
     }
 
     /// <summary>
@@ -636,7 +636,7 @@ internal sealed class DeviceMonitor : RawInputDriverBase {
         // disposed guards this, so the notification is unregistered and the base cleanup runs at most
         // while it is false.
         if (!disposed) {
-            NativeDisplay.apmn(notificationHandle);
+            NativeDisplay.UnregisterDeviceNotification(notificationHandle);
             base.DisposeWindow(disposing);
         }
     }
@@ -646,7 +646,7 @@ internal sealed class DeviceMonitor : RawInputDriverBase {
     /// </summary>
     public static int GetDeviceCount() {
         int count = 0;
-        NativeDisplay.apno((HandleInfo[])null, ref count, NativeStructSizes.FifthStructSize);
+        NativeDisplay.GetRawInputDeviceList((HandleInfo[])null, ref count, NativeStructSizes.FifthStructSize);
         return count;
     }
 
@@ -660,7 +660,7 @@ internal sealed class DeviceMonitor : RawInputDriverBase {
         for (int i = 0; i < count; i++) {
             devices[i] = default(HandleInfo);
         }
-        NativeDisplay.apno(devices, ref count, NativeStructSizes.FifthStructSize);
+        NativeDisplay.GetRawInputDeviceList(devices, ref count, NativeStructSizes.FifthStructSize);
         return devices;
     }
 

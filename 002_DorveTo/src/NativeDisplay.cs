@@ -50,14 +50,14 @@ internal static class NativeDisplay
     private const uint RawInputCommand = 0x10000003;
 
     [DllImport("user32.dll", CharSet = CharSet.Auto, EntryPoint = "RegisterDeviceNotification", SetLastError = true)]
-    internal static extern IntPtr apmm(IntPtr recipient, IntPtr filter, DeviceNotifyFlags flags);
+    internal static extern IntPtr RegisterDeviceNotification(IntPtr recipient, IntPtr filter, DeviceNotifyFlags flags);
 
     [DllImport("user32.dll", EntryPoint = "UnregisterDeviceNotification", SetLastError = true)]
     [return: MarshalAs(UnmanagedType.Bool)]
-    internal static extern bool apmn(IntPtr notification);
+    internal static extern bool UnregisterDeviceNotification(IntPtr notification);
 
     [DllImport("user32.dll", EntryPoint = "GetRawInputDeviceList", SetLastError = true)]
-    internal static extern int apno([In, Out] HandleInfo[] devices, ref int count, int entrySize);
+    internal static extern int GetRawInputDeviceList([In, Out] HandleInfo[] devices, ref int count, int entrySize);
 
     [DllImport("user32.dll", CharSet = CharSet.Ansi, SetLastError = true)]
     internal static extern int GetRawInputDeviceInfo(IntPtr device, RawInputDeviceInfoCommand command, [In, Out] NativeHeader2 data, ref int size);
