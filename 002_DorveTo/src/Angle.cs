@@ -279,6 +279,6 @@ public struct Angle : IComparable<Angle>, IEquatable<Angle>, IFormattable
   /// <summary>Get a hashcode for me.</summary>
   public override int GetHashCode()
   {
-    return HashCombiner.anje(Ordinate);
+    return HashCombiner.Combine(Ordinate);
   }
 }

@@ -19,8 +19,4 @@ internal static class HashCombiner
     public static int Combine<T1, T2, T3>(T1 a, T2 b, T3 c) => Mix(Combine(a, b), c);
 
     public static int Combine<T1, T2, T3, T4>(T1 a, T2 b, T3 c, T4 d) => Mix(Combine(a, b, c), d);
-
-    public static int anje<T1>(T1 a) => Combine(a);
-
-    public static int anje<T1, T2>(T1 a, T2 b) => Combine(a, b);
 }

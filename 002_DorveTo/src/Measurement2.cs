@@ -147,7 +147,7 @@ internal struct Measurement2 : IEquatable<Measurement2>, IFormattable
     /// <returns>
     /// The hash code.
     /// </returns>
-    public override int GetHashCode() => HashCombiner.anje(Origin, Bounds);
+    public override int GetHashCode() => HashCombiner.Combine(Origin, Bounds);
 
     /// <summary>
     /// Gets the measurement as a string.
