@@ -72,7 +72,7 @@ BrowserHost : FormBase
     dialogResult =
     DialogResult.None;
 
-    roz(
+    InvokeOnOwnerThread(
       () =>
       {
         dialogResult = ShowDialog(GetOwnerWindow());
@@ -87,12 +87,12 @@ BrowserHost : FormBase
 
     if (dialogResult == DialogResult.Cancel)
     {
-      ros(AuthResult.Create(ResultCode2.Cancelled));
+      SetResult(AuthResult.Create(ResultCode2.Cancelled));
 
       return;
     }
 
-    throw rpb(resultCode);
+    throw CreateUiFailedException(resultCode);
   }
 
   protected override void

@@ -43,7 +43,7 @@ public abstract class FormBase : Form
     /// <summary>
     /// Runs the action on the owner window's thread when the owner is a control of another thread.
     /// </summary>
-    protected void roz(Action action)
+    protected void InvokeOnOwnerThread(Action action)
     {
         Control owner = ownerWindow as Control;
         if (owner != null && owner.InvokeRequired)
@@ -56,17 +56,17 @@ public abstract class FormBase : Form
         }
     }
 
-    internal void ros(AuthResult value)
+    internal void SetResult(AuthResult value)
     {
         result = value;
     }
 
-    protected Exception rpb(int code)
+    protected Exception CreateUiFailedException(int code)
     {
         return new MsalClientException(MsalError.AuthenticationUiFailedError, "The sign-in dialog ended with code " + code + ".");
     }
 
-    internal void roo(RenderSession value)
+    internal void SetSession(RenderSession value)
     {
         session = value;
     }
@@ -75,7 +75,7 @@ public abstract class FormBase : Form
     /// Loads the request address in the dialog and returns the result of the redirect, or the
     /// result set while the dialog ran (a cancel).
     /// </summary>
-    internal AuthResult roy(Uri request, Uri redirect)
+    internal AuthResult Authenticate(Uri request, Uri redirect)
     {
         session?.GetCancellationToken().ThrowIfCancellationRequested();
         requestUri = request;

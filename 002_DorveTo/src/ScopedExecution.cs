@@ -15,12 +15,12 @@ internal sealed class ScopedExecution : UriLoaderBase
 	protected override AuthResult LoadCore()
 	{
 		BrowserHost host = new BrowserHost(GetUserState());
-		host.roo(GetSession());
+		host.SetSession(GetSession());
 		browser = host;
-		// The host is disposed when this block ends, including when roy throws.
+		// The host is disposed when this block ends, including when Authenticate throws.
 		using (host)
 		{
-			return browser.roy(GetRequestUri(), GetBaseUri());
+			return browser.Authenticate(GetRequestUri(), GetBaseUri());
 		}
 	}
 }
