@@ -587,10 +587,10 @@ internal sealed class DeviceMonitor : RawInputDriverBase {
                 MemoryRegion header;
                 // Only headers read with the bofy result are dispatched. Any other result falls
                 // through to the base handler.
-                if (NativeDisplay.apnq(lParam, out header) == MemoryRegion.NativeSize) {
+                if (NativeDisplay.GetRawInputHeader(lParam, out header) == MemoryRegion.NativeSize) {
                     switch (header.Block) {
                     case NativeBlock.KEYBOARD:
-                        if (((RawKeyboardDriver)GetKeyboard()).askh(lParam)) {
+                        if (((RawKeyboardDriver)GetKeyboard()).ProcessKeyboardEvent(lParam)) {
                             return IntPtr.Zero;
                         }
                         break;
@@ -600,7 +600,7 @@ internal sealed class DeviceMonitor : RawInputDriverBase {
                         }
                         break;
                     case NativeBlock.HID:
-                        if (((RawHidDriver)GetHid()).brfs(lParam)) {
+                        if (((RawHidDriver)GetHid()).ProcessEvent(lParam)) {
                             return IntPtr.Zero;
                         }
                         break;
@@ -610,9 +610,9 @@ internal sealed class DeviceMonitor : RawInputDriverBase {
             // Any device change refreshes the keyboard, mouse and HID handlers in turn, then still
             // goes on to the base handler.
             case Handle.DEVICECHANGE:
-                ((RawKeyboardDriver)GetKeyboard()).askg();
+                ((RawKeyboardDriver)GetKeyboard()).RefreshDevices();
                 ((HidDeviceEnumerator)GetMouse()).Refresh();
-                ((RawHidDriver)GetHid()).brfr();
+                ((RawHidDriver)GetHid()).RefreshDevices();
                 break;
             }
             return base.HandleMessage(window, message, wParam, lParam);

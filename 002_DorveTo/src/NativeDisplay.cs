@@ -74,7 +74,7 @@ internal static class NativeDisplay
     /// <summary>
     /// Reads only the header of a raw input report; the result is the number of bytes copied.
     /// </summary>
-    internal static int apnq(IntPtr rawInput, out MemoryRegion header)
+    internal static int GetRawInputHeader(IntPtr rawInput, out MemoryRegion header)
     {
         int size = MemoryRegion.NativeSize;
         return GetRawInputHeader(rawInput, RawInputHeaderCommand, out header, ref size, MemoryRegion.NativeSize);

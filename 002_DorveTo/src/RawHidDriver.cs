@@ -13,7 +13,7 @@ internal sealed class RawHidDriver : IIndexedLookup
     /// <summary>
     /// Returns true when the raw input was consumed.
     /// </summary>
-    internal bool brfs(IntPtr rawInput)
+    internal bool ProcessEvent(IntPtr rawInput)
     {
         return false;
     }
@@ -21,7 +21,7 @@ internal sealed class RawHidDriver : IIndexedLookup
     /// <summary>
     /// Re-reads the attached devices after a device change.
     /// </summary>
-    internal void brfr()
+    internal void RefreshDevices()
     {
     }
 

@@ -15,7 +15,7 @@ internal sealed class RawKeyboardDriver : IReader
     /// <summary>
     /// Returns true when the raw input was consumed.
     /// </summary>
-    internal bool askh(IntPtr rawInput)
+    internal bool ProcessKeyboardEvent(IntPtr rawInput)
     {
         return false;
     }
@@ -23,7 +23,7 @@ internal sealed class RawKeyboardDriver : IReader
     /// <summary>
     /// Re-reads the attached keyboards after a device change.
     /// </summary>
-    internal void askg()
+    internal void RefreshDevices()
     {
     }
 
