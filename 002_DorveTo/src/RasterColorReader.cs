@@ -15,7 +15,7 @@ internal partial class RasterColorReader : RasterDatasetBase, IRasterSource, IPr
 
 	Color[,] IRasterSource.ReadPixels(Rectangle2 a, int b, int c)
 	{
-		return btyd(a, b, c);
+		return ReadPixels(a, b, c);
 	}
 
 	/// <summary>
@@ -30,7 +30,7 @@ internal partial class RasterColorReader : RasterDatasetBase, IRasterSource, IPr
 	/// Reads the region into a c by b grid of colours, its first row at the region's minimum Y; cells
 	/// outside the raster stay transparent.
 	/// </summary>
-	private Color[,] btyd(Rectangle2 a, int b, int c)
+	private Color[,] ReadPixels(Rectangle2 a, int b, int c)
 	{
 		Rectangle2 extent = GetCachedExtent(string.Empty);
 		DecodedWindow window = CallWithRetry(() => ReadWindow(a, b, c, extent), true, nameof(IRasterSource.ReadPixels));

@@ -59,14 +59,14 @@ internal sealed partial class TileLoader : ISelectionModel
 
     private ChangeSet BuildTable(TemplateItemsHolder item, global::System.Threading.CancellationToken token)
     {
-        return PointTableBuilder.BuildPointTable(item, bbzo, bbzp, token);
+        return PointTableBuilder.BuildPointTable(item, LoadElevationAsync, LoadContentAsync, token);
     }
 
     /// <summary>
     /// Samples the tile's heights, size by size cells, on the load thread and turns them into the
     /// surface's height samples between the two heights.
     /// </summary>
-    private global::System.Threading.Tasks.Task<ElevationResult> bbzo(Rectangle2 bounds, int size, float minimumHeight, float maximumHeight)
+    private global::System.Threading.Tasks.Task<ElevationResult> LoadElevationAsync(Rectangle2 bounds, int size, float minimumHeight, float maximumHeight)
     {
         return loadScheduler.StartTaskWithResult(() =>
             geometryFactory.CreateElevation(measurementSource.GetSampleAt(bounds, size), minimumHeight, maximumHeight));
@@ -75,7 +75,7 @@ internal sealed partial class TileLoader : ISelectionModel
     /// <summary>
     /// Reads the tile's image cells, size by size, on the fetch thread.
     /// </summary>
-    private global::System.Threading.Tasks.Task<BlobContentBase> bbzp(Rectangle2 bounds, int size)
+    private global::System.Threading.Tasks.Task<BlobContentBase> LoadContentAsync(Rectangle2 bounds, int size)
     {
         return fetchScheduler.StartTaskWithResult(() => geometryFactory.CreateContent(rasterGrid.GetCell(bounds, size)));
     }
