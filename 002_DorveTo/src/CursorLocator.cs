@@ -44,7 +44,7 @@ internal static class CursorLocator
     public static void Attach(PresentationSource source) => ((HwndSource)source).AddHook(WndProc);
 
     /// <summary>Asks every top-level window of the program to show itself.</summary>
-    public static void uuy() => PostMessage(new IntPtr(0xffff), ShowMeMessage, IntPtr.Zero, IntPtr.Zero);
+    public static void BroadcastShowMe() => PostMessage(new IntPtr(0xffff), ShowMeMessage, IntPtr.Zero, IntPtr.Zero);
 
     private static IntPtr WndProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
     {

@@ -10,7 +10,7 @@ internal static class PlatformCheck
     /// <summary>
     /// Starts the macOS application layer; called once by ProviderFactory before anything else.
     /// </summary>
-    internal static void aanm()
+    internal static void Initialize()
     {
         throw new PlatformNotSupportedException("The macOS application layer is not part of this build.");
     }

@@ -8,7 +8,7 @@ internal class ProviderFactory : FallbackServiceBase
 
     public ProviderFactory()
     {
-        PlatformCheck.aanm();
+        PlatformCheck.Initialize();
         _scope = new HidInputManager();
     }
 

@@ -19,7 +19,7 @@ internal sealed class ShutdownService : IAsyncCheck
 
     void IAsyncCheck.End()
     {
-        CursorLocator.uuy();
+        CursorLocator.BroadcastShowMe();
     }
 
     private static void Shutdown()
