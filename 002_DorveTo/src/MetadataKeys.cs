@@ -16,9 +16,4 @@ internal static class MetadataKeys
     public const string Units = "UNITS";
 
     public const string Projection = "PROJECTION";
-
-    // The colour reader's two metadata reads, which the elevation band makes as Units and Projection.
-    public const string bcku = Units;
-
-    public const string bckt = Projection;
 }

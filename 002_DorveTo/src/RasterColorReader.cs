@@ -125,12 +125,12 @@ internal partial class RasterColorReader : RasterDatasetBase, IRasterSource, IPr
 
 	private string GetFirstMetadataValue()
 	{
-		return DatasetExtensions.GetMetadataItem2(GetDataset(), MetadataKeys.bcku);
+		return DatasetExtensions.GetMetadataItem2(GetDataset(), MetadataKeys.Units);
 	}
 
 	private string GetSecondMetadataValue()
 	{
-		return DatasetExtensions.GetMetadataItem2(GetDataset(), MetadataKeys.bckt);
+		return DatasetExtensions.GetMetadataItem2(GetDataset(), MetadataKeys.Projection);
 	}
 
 	private sealed class DecodedWindow
