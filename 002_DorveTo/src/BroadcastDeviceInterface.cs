@@ -9,9 +9,9 @@ using System.Runtime.InteropServices;
 [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
 internal struct BroadcastDeviceInterface
 {
-    internal int apjt;
-    internal DeviceBroadcastType apju;
+    internal int size;
+    internal DeviceBroadcastType deviceType;
     private int reserved;
-    internal Guid apjw;
+    internal Guid classGuid;
     private char name;
 }

@@ -570,9 +570,9 @@ internal sealed class DeviceMonitor : RawInputDriverBase {
     /// </summary>
     private static unsafe IntPtr RegisterNotification(MessageOnlyWindow window) {
         BroadcastDeviceInterface filter = default(BroadcastDeviceInterface);
-        filter.apjt = NativeStructSize.aqvw<BroadcastDeviceInterface>(filter);
-        filter.apju = DeviceBroadcastType.DeviceInterface;
-        filter.apjw = deviceInterfaceGuid;
+        filter.size = NativeStructSize.SizeOf<BroadcastDeviceInterface>(filter);
+        filter.deviceType = DeviceBroadcastType.DeviceInterface;
+        filter.classGuid = deviceInterfaceGuid;
         return NativeDisplay.RegisterDeviceNotification(window.GetHandle(), new IntPtr(&filter), DeviceNotifyFlags.WindowHandle);
     }
 

@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 /// </summary>
 internal static class NativeStructSize
 {
-    internal static int aqvw<T>(T value) where T : struct
+    internal static int SizeOf<T>(T value) where T : struct
     {
         return Marshal.SizeOf(value);
     }
