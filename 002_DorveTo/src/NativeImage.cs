@@ -18,28 +18,28 @@ internal struct NativeImage : IEquatable<NativeImage> {
     #region Public methods
 
     public void Write(IntPtr target, NativeEnumCallback2 callback) {
-        DesktopApi.bnnx(_handle, target, callback);
+        DesktopApi.SetUserData(_handle, target, callback);
     }
 
     public IntPtr Duplicate() {
-        return DesktopApi.bnns(_handle);
+        return DesktopApi.GetUserData(_handle);
     }
 
     public int GetIdValue() {
         // ToInt32 throws on a 64-bit process if the returned pointer does not fit in 32 bits.
-        return ((IntPtr)DesktopApi.bnnt(_handle)).ToInt32();
+        return ((IntPtr)DesktopApi.GetHandle(_handle)).ToInt32();
     }
 
     public int Width {
-        get { return DesktopApi.bnnv(_handle); }
+        get { return DesktopApi.GetWidth(_handle); }
     }
 
     public int Height {
-        get { return DesktopApi.bnnu(_handle); }
+        get { return DesktopApi.GetHeight(_handle); }
     }
 
     public int GetFlags() {
-        return DesktopApi.bnnw(_handle);
+        return DesktopApi.GetStride(_handle);
     }
 
     /// <summary>
@@ -47,7 +47,7 @@ internal struct NativeImage : IEquatable<NativeImage> {
     /// of the struct still hold the old handle.
     /// </summary>
     public void Release() {
-        DesktopApi.bnnq(this);
+        DesktopApi.DestroyBuffer(this);
         _handle = IntPtr.Zero;
     }
 
