@@ -34,7 +34,7 @@ internal sealed class ScopedResultProvider : ElementFilterBase
                 if (strict)
                 {
                     string quote = StringResolver.ResolveString(-1973322246);
-                    throw new ProcessingException2(MessageFormatter.qzp(
+                    throw new ProcessingException2(MessageFormatter.FormatWith(
                         StringResolver.ResolveString(-1973378279),
                         CultureInfo.InvariantCulture,
                         string.Join(StringResolver.ResolveString(-1973322092), this.GetScopes().Select(scope => quote + scope + StringResolver.ResolveString(-1973322246))),
@@ -53,7 +53,7 @@ internal sealed class ScopedResultProvider : ElementFilterBase
                 }
                 else if (strict)
                 {
-                    throw new ProcessingException2(MessageFormatter.qzp(StringResolver.ResolveString(-1973378226), CultureInfo.InvariantCulture, scope));
+                    throw new ProcessingException2(MessageFormatter.FormatWith(StringResolver.ResolveString(-1973378226), CultureInfo.InvariantCulture, scope));
                 }
             }
         }
