@@ -72,7 +72,7 @@ internal sealed class SurveyorCanvas : IPointSource
 	}
 	public DrawingSurface GetOrigin()
 	{
-		DisplayFlags flags = NativeApi2.agyz(out var x, out int y);
+		DisplayFlags flags = NativeApi2.GetGlobalMouseState(out var x, out int y);
 		if (ContextRegistrar.IsMacOS())
 		{
 			// Math.Round rounds halves to even. With Scale 1.5, x of 7 becomes 10.5, which rounds
@@ -95,6 +95,6 @@ internal sealed class SurveyorCanvas : IPointSource
 	public void SetPoint(double x, double y)
 	{
 		// The int casts truncate toward zero, so 3.9 becomes 3 and -3.9 becomes -3.
-		NativeApi2.ahay((int)x, (int)y);
+		NativeApi2.WarpMouseGlobal((int)x, (int)y);
 	}
 }
