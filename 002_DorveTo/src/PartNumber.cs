@@ -33,11 +33,11 @@ internal sealed class SurveyorCanvas : IPointSource
 		if (pressed) surface.SetFlag((int)button);
 		else surface.ClearFlag((int)button);
 	}
-	public void ApplyOrigin(GridRecord record) => surface.Grow(record.rhk, record.rhl);
+	public void ApplyOrigin(GridRecord record) => surface.Grow(record.X, record.Y);
 	public void OffsetBounds(PaddingInfo padding)
 	{
-		surface.SetLocationX(surface.LocationX() + padding.bqpn);
-		surface.SetLocationY(surface.LocationY() + padding.bqpo);
+		surface.SetLocationX(surface.LocationX() + padding.Xrel);
+		surface.SetLocationY(surface.LocationY() + padding.Yrel);
 	}
 	public void ApplyStyle(RecordHeader2 header)
 	{
