@@ -12,8 +12,8 @@ internal sealed class OverlayWindow : IPointSource
     {
         currentState.SetHighlighted(true);
         absoluteState.SetHighlighted(true);
-        display = NativeDisplayFactory.zvc();
-        rootWindow = NativeLibrary2.bomz(display, NativeLibrary2.booy(display));
+        display = NativeDisplayFactory.DefaultDisplay();
+        rootWindow = NativeLibrary2.XRootWindow(display, NativeLibrary2.XDefaultScreen(display));
     }
 
     public DrawingSurface GetPoint()
@@ -46,7 +46,7 @@ internal sealed class OverlayWindow : IPointSource
             warped = true;
             lastX = (int)a;
             lastY = (int)b;
-            NativeLibrary2.boor(display, global::System.IntPtr.Zero, rootWindow, 0, 0, 0u, 0u, (int)a, (int)b);
+            NativeLibrary2.XWarpPointer(display, global::System.IntPtr.Zero, rootWindow, 0, 0, 0u, 0u, (int)a, (int)b);
         }
     }
 
@@ -61,7 +61,7 @@ internal sealed class OverlayWindow : IPointSource
             int windowX;
             int windowY;
             int k;
-            NativeLibrary2.booi(display, rootWindow, out root, out child, out x, out y, out windowX, out windowY, out k);
+            NativeLibrary2.XQueryPointer(display, rootWindow, out root, out child, out x, out y, out windowX, out windowY, out k);
 
             absoluteState.SetLocationX(x);
             absoluteState.SetLocationY(y);
