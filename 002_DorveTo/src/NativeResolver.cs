@@ -5,9 +5,9 @@ internal class NativeResolver : ResolverBase {
   /// Loaded per instance in global mode; a Zero handle counts as not loaded and is skipped
   /// everywhere.
   /// </summary>
-  private IntPtr primaryLibrary = NativeLibrary3.bpvp(StringResolver.ResolveString(-1973078245), ResolveMode.Global);
-  private IntPtr secondaryLibrary = NativeLibrary3.bpvp(StringResolver.ResolveString(-1973078218), ResolveMode.Global);
-  private IntPtr fallbackLibrary = NativeLibrary3.bpvp(StringResolver.ResolveString(-1973081914), ResolveMode.Global);
+  private IntPtr primaryLibrary = NativeLibrary3.dlopen(StringResolver.ResolveString(-1973078245), ResolveMode.Global);
+  private IntPtr secondaryLibrary = NativeLibrary3.dlopen(StringResolver.ResolveString(-1973078218), ResolveMode.Global);
+  private IntPtr fallbackLibrary = NativeLibrary3.dlopen(StringResolver.ResolveString(-1973081914), ResolveMode.Global);
 
   public NativeResolver(AssemblyInfo info, EglSurface surface, IBinding binding, int width, int height, CommandOptions options) : base(info, surface, binding, width, height, options) {
   }
@@ -30,13 +30,13 @@ internal class NativeResolver : ResolverBase {
   /// </summary>
   protected override IntPtr ResolveAddress(IntPtr name, ResolveFlags flags) {
     if ((flags & (ResolveFlags.OpenGLES2 | ResolveFlags.OpenGLES3)) != 0 && this.secondaryLibrary != IntPtr.Zero) {
-      return NativeLibrary3.bpvr(this.secondaryLibrary, name);
+      return NativeLibrary3.dlsym(this.secondaryLibrary, name);
     }
     if ((flags & ResolveFlags.OpenGLES) != 0 && this.primaryLibrary != IntPtr.Zero) {
-      return NativeLibrary3.bpvr(this.primaryLibrary, name);
+      return NativeLibrary3.dlsym(this.primaryLibrary, name);
     }
     if ((flags & ResolveFlags.OpenGL) != 0 && this.fallbackLibrary != IntPtr.Zero) {
-      return NativeLibrary3.bpvr(this.fallbackLibrary, name);
+      return NativeLibrary3.dlsym(this.fallbackLibrary, name);
     }
     return System.IntPtr.Zero;
   }
@@ -46,9 +46,9 @@ internal class NativeResolver : ResolverBase {
   /// lookups return Zero. Base cleanup runs last.
   /// </summary>
   protected override void Dispose2(bool preconditionSucceeded) {
-    if (primaryLibrary != IntPtr.Zero) { NativeLibrary3.bpvq(primaryLibrary); }
-    if (secondaryLibrary != IntPtr.Zero) { NativeLibrary3.bpvq(secondaryLibrary); }
-    if (fallbackLibrary != IntPtr.Zero) { NativeLibrary3.bpvq(fallbackLibrary); }
+    if (primaryLibrary != IntPtr.Zero) { NativeLibrary3.dlclose(primaryLibrary); }
+    if (secondaryLibrary != IntPtr.Zero) { NativeLibrary3.dlclose(secondaryLibrary); }
+    if (fallbackLibrary != IntPtr.Zero) { NativeLibrary3.dlclose(fallbackLibrary); }
     System.IntPtr handle = System.IntPtr.Zero;
     this.secondaryLibrary = handle;
     System.IntPtr handle_ = System.IntPtr.Zero;
