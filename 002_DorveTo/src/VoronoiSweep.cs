@@ -175,7 +175,7 @@ internal sealed class VoronoiSweep : DiagramBuilderBase
             else
             {
                 ScaledPoint site = current.Site;
-                // Sites leave the heap sorted by bqdo, then bqdn, so an exact duplicate always
+                // Sites leave the heap sorted by Y, then X, so an exact duplicate always
                 // comes right after its twin among sites, and comparing with lastSite catches it.
                 if (site.X == lastSite.X && site.Y == lastSite.Y)
                 {
@@ -372,8 +372,8 @@ internal sealed class VoronoiSweep : DiagramBuilderBase
     }
 
     /// <summary>
-    /// These are site events only, with Position bqdn and Priority bqdo, so the sweep advances by
-    /// bqdo and bqdn breaks ties.
+    /// These are site events only, with Position X and Priority Y, so the sweep advances by
+    /// Y and X breaks ties.
     /// </summary>
     private void BuildEventQueue(out CircleEvent[] heap, int count)
     {
@@ -582,8 +582,8 @@ internal sealed class VoronoiSweep : DiagramBuilderBase
     }
 
     /// <summary>
-    /// The bqdn of point is the bqdn of the circle through a, b and c. With c=(0,0), a=(2,0),
-    /// b=(0,2) and area 4 this gives 0 - (0*4 - 2*4)/8 = 1. Its bqdo is the event's Priority.
+    /// The X of point is the X of the circle through a, b and c. With c=(0,0), a=(2,0),
+    /// b=(0,2) and area 4 this gives 0 - (0*4 - 2*4)/8 = 1. Its Y is the event's Priority.
     /// </summary>
     private BeachNode InsertAtCircleEvent(BeachNode root, Cursor2 cursor, ScaledPoint a, ScaledPoint b, ScaledPoint c, double priority)
     {
@@ -603,12 +603,12 @@ internal sealed class VoronoiSweep : DiagramBuilderBase
     }
 
     /// <summary>
-    /// Cheap bqdn tests settle most cases. The rest is decided by cross-multiplying, with no
+    /// Cheap X tests settle most cases. The rest is decided by cross-multiplying, with no
     /// division or square root.
     /// </summary>
     private bool IsRightOf(ref Cursor2 cursor, Point2D4 point)
     {
-        Counters.akjo++;
+        Counters.HyperbolaCount++;
         ScaledPoint from = cursor.GetPrevVertex();
         ScaledPoint to = cursor.GetVertex();
         if (from.Y < to.Y || (from.Y == to.Y && from.X < to.X))
@@ -630,13 +630,13 @@ internal sealed class VoronoiSweep : DiagramBuilderBase
     }
 
     /// <summary>
-    /// Returns the circle centre's bqdo plus its radius, both taken over 2*area. With c=(0,0),
-    /// a=(2,0), b=(0,2) and area 4, the centre bqdo is 1 and the radius is sqrt(128)/8 = 1.414,
+    /// Returns the circle centre's Y plus its radius, both taken over 2*area. With c=(0,0),
+    /// a=(2,0), b=(0,2) and area 4, the centre Y is 1 and the radius is sqrt(128)/8 = 1.414,
     /// giving 2.414.
     /// </summary>
     private double CirclePriority(ScaledPoint a, ScaledPoint b, ScaledPoint c, double area)
     {
-        Counters.akjq++;
+        Counters.CircleTopCount++;
         double num = a.X - c.X;
         double num2 = a.Y - c.Y;
         double num3 = b.X - c.X;
@@ -668,8 +668,8 @@ internal sealed class VoronoiSweep : DiagramBuilderBase
 
     /// <summary>
     /// Walks once around the hull from hull back to itself, links each boundary edge to a new edge
-    /// from xsk, and returns the step count, which is at least 1. When xsi.wea() is false, a bqdm
-    /// of 0 becomes 1 where Id is not -1; other bqdm values are kept.
+    /// from xsk, and returns the step count, which is at least 1. When xsi.wea() is false, a Label
+    /// of 0 becomes 1 where Id is not -1; other Label values are kept.
     /// </summary>
     private int CloseHull(ref Cursor2 hull)
     {
@@ -692,9 +692,9 @@ internal sealed class VoronoiSweep : DiagramBuilderBase
             if (markBoundary && current.Mesh.Id != -1)
             {
                 ScaledPoint vertex = current.GetNextVertex();
-                if (vertex.bqdm == 0)
+                if (vertex.Label == 0)
                 {
-                    vertex.bqdm = 1;
+                    vertex.Label = 1;
                 }
             }
             current.LinkToNewEdge(info);
