@@ -72,11 +72,11 @@ internal sealed class VoronoiSweep : DiagramBuilderBase
     {
         _calculator = providers.GetFirstProvider().Invoke();
         _triangulation = new ITriangleSource(providers);
-        _triangulation.xsv(sites);
-        // Circle events get this Position, which is below xru.Left whenever Left < Right (Left 0,
-        // Right 100 gives -900). The Position < xru.Left test in the loop relies on this to tell
+        _triangulation.TransferNodes(sites);
+        // Circle events get this Position, which is below bounds.Left whenever Left < Right (Left 0,
+        // Right 100 gives -900). The Position < bounds.Left test in the loop relies on this to tell
         // circle events from site events.
-        _circleEventPosition = 10.0 * _triangulation.xru.Left - 9.0 * _triangulation.xru.Right;
+        _circleEventPosition = 10.0 * _triangulation.bounds.Left - 9.0 * _triangulation.bounds.Right;
         Cursor2 hull = default(Cursor2);
         Cursor2 found = default(Cursor2);
         Cursor2 edgeA = default(Cursor2);
@@ -93,8 +93,8 @@ internal sealed class VoronoiSweep : DiagramBuilderBase
         BuildEventQueue(out queue, count);
         // Two new elements are glued along all three sides. edgeA walks forward and edgeB walks
         // backward, so each pair is linked in opposite directions.
-        _triangulation.xsx(ref edgeA);
-        _triangulation.xsx(ref edgeB);
+        _triangulation.MakeTriangle(ref edgeA);
+        _triangulation.MakeTriangle(ref edgeB);
         edgeA.LinkTwin(ref edgeB);
         edgeA.MoveNext();
         edgeB.MovePrev();
@@ -108,7 +108,7 @@ internal sealed class VoronoiSweep : DiagramBuilderBase
         ScaledPoint second;
         // There must be a second site with different coordinates. If the sites run out first, this
         // is logged and an exception is thrown. Sites equal to the first are marked Duplicate and
-        // counted in xrx.
+        // counted in undeads.
         do
         {
             if (count == 0)
@@ -126,7 +126,7 @@ internal sealed class VoronoiSweep : DiagramBuilderBase
                     MessageLog.GetInstance().WriteWithContext(StringResolver.ResolveString(-1973032387) + second.bqdl.ToString() + StringResolver.ResolveString(-1973031948), StringResolver.ResolveString(-1973031939));
                 }
                 second.Kind = SiteKind.Duplicate;
-                _triangulation.xrx++;
+                _triangulation.undeads++;
             }
         }
         while (first.X == second.X && first.Y == second.Y);
@@ -145,7 +145,7 @@ internal sealed class VoronoiSweep : DiagramBuilderBase
             ScaledPoint p1;
             ScaledPoint p2;
             ScaledPoint p3;
-            if (current.Position < _triangulation.xru.Left)
+            if (current.Position < _triangulation.bounds.Left)
             {
                 Cursor2 edge = current.Edge;
                 edge.ReadOppositeNext(ref outerA);
@@ -156,7 +156,7 @@ internal sealed class VoronoiSweep : DiagramBuilderBase
                 {
                     edge.ReadPrev(ref hull);
                 }
-                _triangulation.xtb(ref edge);
+                _triangulation.Flip(ref edge);
                 edge.SetVertex(null);
                 edge.ReadPrev(ref edgeA);
                 edge.ReadNext(ref edgeB);
@@ -184,7 +184,7 @@ internal sealed class VoronoiSweep : DiagramBuilderBase
                         MessageLog.GetInstance().WriteWithContext(StringResolver.ResolveString(-1973032387) + site.bqdl.ToString() + StringResolver.ResolveString(-1973031948), StringResolver.ResolveString(-1973032035));
                     }
                     site.Kind = SiteKind.Duplicate;
-                    _triangulation.xrx++;
+                    _triangulation.undeads++;
                     addCircleEvents = false;
                 }
                 else
@@ -194,8 +194,8 @@ internal sealed class VoronoiSweep : DiagramBuilderBase
                     RemoveCircleEvent(ref found, queue, ref count);
                     found.CopyTo(ref outerB);
                     found.ReadOpposite(ref outerA);
-                    _triangulation.xsx(ref edgeA);
-                    _triangulation.xsx(ref edgeB);
+                    _triangulation.MakeTriangle(ref edgeA);
+                    _triangulation.MakeTriangle(ref edgeB);
                     ScaledPoint previous = outerB.GetPrevVertex();
                     edgeA.SetNextVertex(previous);
                     edgeA.SetPrevVertex(site);
@@ -266,7 +266,7 @@ internal sealed class VoronoiSweep : DiagramBuilderBase
         }
         _beachNodes.Clear();
         hull.MovePrev();
-        _triangulation.xsa = CloseHull(ref hull);
+        _triangulation.hullsize = CloseHull(ref hull);
         return _triangulation;
     }
 
@@ -380,7 +380,7 @@ internal sealed class VoronoiSweep : DiagramBuilderBase
         int capacity = 3 * count / 2;
         heap = new CircleEvent[capacity];
         int index = 0;
-        foreach (ScaledPoint value in _triangulation.xro.Values)
+        foreach (ScaledPoint value in _triangulation.vertices.Values)
         {
             CircleEvent siteEvent = new CircleEvent();
             siteEvent.Site = value;
@@ -668,7 +668,7 @@ internal sealed class VoronoiSweep : DiagramBuilderBase
 
     /// <summary>
     /// Walks once around the hull from hull back to itself, links each boundary edge to a new edge
-    /// from xsk, and returns the step count, which is at least 1. When xsi.wea() is false, a Label
+    /// from dummytri, and returns the step count, which is at least 1. When behavior.IsPoly() is false, a Label
     /// of 0 becomes 1 where Id is not -1; other Label values are kept.
     /// </summary>
     private int CloseHull(ref Cursor2 hull)
@@ -676,11 +676,11 @@ internal sealed class VoronoiSweep : DiagramBuilderBase
         Cursor2 outer = default(Cursor2);
         Cursor2 current = default(Cursor2);
         Cursor2 next = default(Cursor2);
-        bool markBoundary = !_triangulation.xsi.wea();
-        DataInfo info = _triangulation.xsk;
+        bool markBoundary = !_triangulation.behavior.IsPoly();
+        DataInfo info = _triangulation.dummytri;
         hull.ReadPrev(ref outer);
         outer.MoveToOpposite();
-        info.ynw[0] = outer;
+        info.Neighbors[0] = outer;
         hull.CopyTo(ref current);
         int count = 0;
         do
@@ -699,7 +699,7 @@ internal sealed class VoronoiSweep : DiagramBuilderBase
             }
             current.LinkToNewEdge(info);
             next.ReadOpposite(ref current);
-            _triangulation.xtg(next.Mesh);
+            _triangulation.TriangleDealloc(next.Mesh);
         }
         while (!current.IsSameEdge(hull));
         return count;
