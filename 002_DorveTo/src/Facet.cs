@@ -16,10 +16,5 @@ internal readonly struct Facet
         Normal = VectorExtensions2.ToUnitVector(normal);
     }
 
-    /// <summary>
-    /// The plane's normal, as the callers that take it as a direction name it.
-    /// </summary>
-    public Direction3D anjp => Normal;
-
     public override string ToString() => $"Facet({Origin}, {Normal})";
 }

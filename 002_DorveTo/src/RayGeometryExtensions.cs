@@ -98,13 +98,13 @@ internal static class RayGeometryExtensions {
 	/// (negative parameter), so only forward hits are reported.
 	/// </summary>
 	public static Vector32? IntersectPlane(this Measurement2 ray, Facet facet, float tolerance) {
-		if (VectorExtensions2.IsPerpendicular(facet.anjp, ray.Bounds, tolerance)) {
+		if (VectorExtensions2.IsPerpendicular(facet.Normal, ray.Bounds, tolerance)) {
 			return null;
 		}
 		double distance = FacetFactory.DistanceTo(facet, ray.Origin);
 		// Solves origin + t*direction onto the plane: t = -signedDistance / (direction · normal);
 		// the perpendicularity check above keeps the divisor away from zero.
-		double rayParam = -1d * distance / VectorExtensions2.Dot(ray.Bounds, facet.anjp);
+		double rayParam = -1d * distance / VectorExtensions2.Dot(ray.Bounds, facet.Normal);
 		if (rayParam < 0d) {
 			return null;
 		}

@@ -203,7 +203,7 @@ internal static class VectorExtensions2
     var cw = Math.Acos(dot);
     // The sign comes from which way the cross product points relative to the plane's axis, which
     // makes the result signed.
-    return Angle.FromRadians(Math.Sign(me2.anjp.Dot(me3.Cross(so3))) * cw);
+    return Angle.FromRadians(Math.Sign(me2.Normal.Dot(me3.Cross(so3))) * cw);
   }
 
   /// <summary>
