@@ -167,49 +167,49 @@ internal sealed class NativeDeviceSession : INativeSession
 
         ResetAttributes();
 
-        ColorChannels channels = mode.aini();
-        if (channels.arxj() > 0)
+        ColorChannels channels = mode.GetSecondaryFormat();
+        if (channels.GetBitsPerPixel() > 0)
         {
-            NativeApi2.ghx.SetAttribute(ConfigKey.AccumAlphaSize, channels.arxf());
+            NativeApi2.ghx.SetAttribute(ConfigKey.AccumAlphaSize, channels.GetAlpha());
 
-            NativeApi2.ghx.SetAttribute(ConfigKey.AccumRedSize, channels.arwz());
+            NativeApi2.ghx.SetAttribute(ConfigKey.AccumRedSize, channels.GetRed());
 
-            NativeApi2.ghx.SetAttribute(ConfigKey.AccumGreenSize, channels.arxb());
+            NativeApi2.ghx.SetAttribute(ConfigKey.AccumGreenSize, channels.GetGreen());
 
-            NativeApi2.ghx.SetAttribute(ConfigKey.AccumBlueSize, channels.arxd());
+            NativeApi2.ghx.SetAttribute(ConfigKey.AccumBlueSize, channels.GetBlue());
         }
 
-        if (mode.ains() > 0)
-            NativeApi2.ghx.SetAttribute(ConfigKey.DoubleBuffer, mode.ains() > 1 ? 1 : 0);
+        if (mode.GetLayers() > 0)
+            NativeApi2.ghx.SetAttribute(ConfigKey.DoubleBuffer, mode.GetLayers() > 1 ? 1 : 0);
 
-        if (mode.aing() > (ColorChannels)0)
+        if (mode.GetPrimaryFormat() > (ColorChannels)0)
         {
-            channels = mode.aing();
-            NativeApi2.ghx.SetAttribute(ConfigKey.AlphaSize, channels.arxf());
+            channels = mode.GetPrimaryFormat();
+            NativeApi2.ghx.SetAttribute(ConfigKey.AlphaSize, channels.GetAlpha());
 
-            channels = mode.aing();
-            NativeApi2.ghx.SetAttribute(ConfigKey.RedSize, channels.arwz());
+            channels = mode.GetPrimaryFormat();
+            NativeApi2.ghx.SetAttribute(ConfigKey.RedSize, channels.GetRed());
 
-            channels = mode.aing();
-            NativeApi2.ghx.SetAttribute(ConfigKey.GreenSize, channels.arxb());
+            channels = mode.GetPrimaryFormat();
+            NativeApi2.ghx.SetAttribute(ConfigKey.GreenSize, channels.GetGreen());
 
-            channels = mode.aing();
-            NativeApi2.ghx.SetAttribute(ConfigKey.BlueSize, channels.arxd());
+            channels = mode.GetPrimaryFormat();
+            NativeApi2.ghx.SetAttribute(ConfigKey.BlueSize, channels.GetBlue());
         }
 
-        if (mode.aink() > 0)
-            NativeApi2.ghx.SetAttribute(ConfigKey.DepthSize, mode.aink());
+        if (mode.GetWidth() > 0)
+            NativeApi2.ghx.SetAttribute(ConfigKey.DepthSize, mode.GetWidth());
 
-        if (mode.aino() > 0)
+        if (mode.GetBitCount() > 0)
         {
             NativeApi2.ghx.SetAttribute(ConfigKey.MultisampleBuffers, 1);
-            NativeApi2.ghx.SetAttribute(ConfigKey.MultisampleSamples, mode.aino());
+            NativeApi2.ghx.SetAttribute(ConfigKey.MultisampleSamples, mode.GetBitCount());
         }
 
-        if (mode.ainm() > 0)
+        if (mode.GetHeight() > 0)
             NativeApi2.ghx.SetAttribute(ConfigKey.StencilSize, 1);
 
-        if (mode.ainq())
+        if (mode.IsSrgb())
             NativeApi2.ghx.SetAttribute(ConfigKey.Stereo, 1);
 
         if (major > 0)
