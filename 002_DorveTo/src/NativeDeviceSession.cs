@@ -24,7 +24,7 @@ internal sealed class NativeDeviceSession : INativeSession
             do
             {
                 Configure(mode, sharedContext, major, minor, flags);
-                SetContextHandle(new NativeHandle4(NativeApi2.ghx.CreateContext(GetHandleHolder().GetHandle())));
+                SetContextHandle(new NativeHandle4(NativeApi2.Gl.CreateContext(GetHandleHolder().GetHandle())));
                 retry = GetContextHandle() == NativeHandle4.Zero && ReflectionBinder.TryAdvance(ref mode);
             } while (retry);
 
@@ -64,60 +64,60 @@ internal sealed class NativeDeviceSession : INativeSession
     {
         flags = default(CommandOptions);
         int accumRed;
-        NativeApi2.ghx.GetAttribute(ConfigKey.AccumRedSize, out accumRed);
+        NativeApi2.Gl.GetAttribute(ConfigKey.AccumRedSize, out accumRed);
 
         int accumGreen;
-        NativeApi2.ghx.GetAttribute(ConfigKey.AccumGreenSize, out accumGreen);
+        NativeApi2.Gl.GetAttribute(ConfigKey.AccumGreenSize, out accumGreen);
 
         int accumBlue;
-        NativeApi2.ghx.GetAttribute(ConfigKey.AccumBlueSize, out accumBlue);
+        NativeApi2.Gl.GetAttribute(ConfigKey.AccumBlueSize, out accumBlue);
 
         int accumAlpha;
-        NativeApi2.ghx.GetAttribute(ConfigKey.AccumAlphaSize, out accumAlpha);
+        NativeApi2.Gl.GetAttribute(ConfigKey.AccumAlphaSize, out accumAlpha);
 
         int buffers;
-        NativeApi2.ghx.GetAttribute(ConfigKey.DoubleBuffer, out buffers);
+        NativeApi2.Gl.GetAttribute(ConfigKey.DoubleBuffer, out buffers);
 
         buffers++;
 
         int red;
-        NativeApi2.ghx.GetAttribute(ConfigKey.RedSize, out red);
+        NativeApi2.Gl.GetAttribute(ConfigKey.RedSize, out red);
 
         int green;
-        NativeApi2.ghx.GetAttribute(ConfigKey.GreenSize, out green);
+        NativeApi2.Gl.GetAttribute(ConfigKey.GreenSize, out green);
 
         int blue;
-        NativeApi2.ghx.GetAttribute(ConfigKey.BlueSize, out blue);
+        NativeApi2.Gl.GetAttribute(ConfigKey.BlueSize, out blue);
 
         int alpha;
-        NativeApi2.ghx.GetAttribute(ConfigKey.AlphaSize, out alpha);
+        NativeApi2.Gl.GetAttribute(ConfigKey.AlphaSize, out alpha);
 
         int depth;
-        NativeApi2.ghx.GetAttribute(ConfigKey.DepthSize, out depth);
+        NativeApi2.Gl.GetAttribute(ConfigKey.DepthSize, out depth);
 
         int stencil;
-        NativeApi2.ghx.GetAttribute(ConfigKey.StencilSize, out stencil);
+        NativeApi2.Gl.GetAttribute(ConfigKey.StencilSize, out stencil);
 
         int samples;
-        NativeApi2.ghx.GetAttribute(ConfigKey.MultisampleSamples, out samples);
+        NativeApi2.Gl.GetAttribute(ConfigKey.MultisampleSamples, out samples);
 
         int stereo;
-        NativeApi2.ghx.GetAttribute(ConfigKey.Stereo, out stereo);
+        NativeApi2.Gl.GetAttribute(ConfigKey.Stereo, out stereo);
 
         int majorVersion;
-        NativeApi2.ghx.GetAttribute(ConfigKey.MajorVersion, out majorVersion);
+        NativeApi2.Gl.GetAttribute(ConfigKey.MajorVersion, out majorVersion);
 
         int minorVersion;
-        NativeApi2.ghx.GetAttribute(ConfigKey.MinorVersion, out minorVersion);
+        NativeApi2.Gl.GetAttribute(ConfigKey.MinorVersion, out minorVersion);
 
         int contextFlags;
-        NativeApi2.ghx.GetAttribute(ConfigKey.ContextFlags, out contextFlags);
+        NativeApi2.Gl.GetAttribute(ConfigKey.ContextFlags, out contextFlags);
 
         int embedded;
-        NativeApi2.ghx.GetAttribute(ConfigKey.EmbeddedContext, out embedded);
+        NativeApi2.Gl.GetAttribute(ConfigKey.EmbeddedContext, out embedded);
 
         int profile;
-        NativeApi2.ghx.GetAttribute(ConfigKey.ProfileMask, out profile);
+        NativeApi2.Gl.GetAttribute(ConfigKey.ProfileMask, out profile);
 
         if (embedded != 0)
         {
@@ -139,26 +139,26 @@ internal sealed class NativeDeviceSession : INativeSession
 
     private static void ResetAttributes()
     {
-        NativeApi2.ghx.SetAttribute(ConfigKey.AccumAlphaSize, 0);
-        NativeApi2.ghx.SetAttribute(ConfigKey.AccumRedSize, 0);
-        NativeApi2.ghx.SetAttribute(ConfigKey.AccumGreenSize, 0);
-        NativeApi2.ghx.SetAttribute(ConfigKey.AccumBlueSize, 0);
-        NativeApi2.ghx.SetAttribute(ConfigKey.DoubleBuffer, 0);
-        NativeApi2.ghx.SetAttribute(ConfigKey.AlphaSize, 0);
-        NativeApi2.ghx.SetAttribute(ConfigKey.RedSize, 0);
-        NativeApi2.ghx.SetAttribute(ConfigKey.GreenSize, 0);
-        NativeApi2.ghx.SetAttribute(ConfigKey.BlueSize, 0);
-        NativeApi2.ghx.SetAttribute(ConfigKey.DepthSize, 0);
-        NativeApi2.ghx.SetAttribute(ConfigKey.MultisampleBuffers, 0);
-        NativeApi2.ghx.SetAttribute(ConfigKey.MultisampleSamples, 0);
-        NativeApi2.ghx.SetAttribute(ConfigKey.StencilSize, 0);
-        NativeApi2.ghx.SetAttribute(ConfigKey.Stereo, 0);
-        NativeApi2.ghx.SetAttribute(ConfigKey.MajorVersion, 1);
-        NativeApi2.ghx.SetAttribute(ConfigKey.MinorVersion, 0);
-        NativeApi2.ghx.SetAttribute(ConfigKey.ContextFlags, 0);
-        NativeApi2.ghx.SetAttribute(ConfigKey.EmbeddedContext, 0);
-        NativeApi2.ghx.SetAttribute(ConfigKey.ProfileMask, 0);
-        NativeApi2.ghx.SetAttribute(ConfigKey.ShareWithCurrent, 0);
+        NativeApi2.Gl.SetAttribute(ConfigKey.AccumAlphaSize, 0);
+        NativeApi2.Gl.SetAttribute(ConfigKey.AccumRedSize, 0);
+        NativeApi2.Gl.SetAttribute(ConfigKey.AccumGreenSize, 0);
+        NativeApi2.Gl.SetAttribute(ConfigKey.AccumBlueSize, 0);
+        NativeApi2.Gl.SetAttribute(ConfigKey.DoubleBuffer, 0);
+        NativeApi2.Gl.SetAttribute(ConfigKey.AlphaSize, 0);
+        NativeApi2.Gl.SetAttribute(ConfigKey.RedSize, 0);
+        NativeApi2.Gl.SetAttribute(ConfigKey.GreenSize, 0);
+        NativeApi2.Gl.SetAttribute(ConfigKey.BlueSize, 0);
+        NativeApi2.Gl.SetAttribute(ConfigKey.DepthSize, 0);
+        NativeApi2.Gl.SetAttribute(ConfigKey.MultisampleBuffers, 0);
+        NativeApi2.Gl.SetAttribute(ConfigKey.MultisampleSamples, 0);
+        NativeApi2.Gl.SetAttribute(ConfigKey.StencilSize, 0);
+        NativeApi2.Gl.SetAttribute(ConfigKey.Stereo, 0);
+        NativeApi2.Gl.SetAttribute(ConfigKey.MajorVersion, 1);
+        NativeApi2.Gl.SetAttribute(ConfigKey.MinorVersion, 0);
+        NativeApi2.Gl.SetAttribute(ConfigKey.ContextFlags, 0);
+        NativeApi2.Gl.SetAttribute(ConfigKey.EmbeddedContext, 0);
+        NativeApi2.Gl.SetAttribute(ConfigKey.ProfileMask, 0);
+        NativeApi2.Gl.SetAttribute(ConfigKey.ShareWithCurrent, 0);
     }
 
     private static void Configure(AssemblyInfo mode, IBinding sharedContext, int major, int minor, CommandOptions flags)
@@ -170,47 +170,47 @@ internal sealed class NativeDeviceSession : INativeSession
         ColorChannels channels = mode.GetSecondaryFormat();
         if (channels.GetBitsPerPixel() > 0)
         {
-            NativeApi2.ghx.SetAttribute(ConfigKey.AccumAlphaSize, channels.GetAlpha());
+            NativeApi2.Gl.SetAttribute(ConfigKey.AccumAlphaSize, channels.GetAlpha());
 
-            NativeApi2.ghx.SetAttribute(ConfigKey.AccumRedSize, channels.GetRed());
+            NativeApi2.Gl.SetAttribute(ConfigKey.AccumRedSize, channels.GetRed());
 
-            NativeApi2.ghx.SetAttribute(ConfigKey.AccumGreenSize, channels.GetGreen());
+            NativeApi2.Gl.SetAttribute(ConfigKey.AccumGreenSize, channels.GetGreen());
 
-            NativeApi2.ghx.SetAttribute(ConfigKey.AccumBlueSize, channels.GetBlue());
+            NativeApi2.Gl.SetAttribute(ConfigKey.AccumBlueSize, channels.GetBlue());
         }
 
         if (mode.GetLayers() > 0)
-            NativeApi2.ghx.SetAttribute(ConfigKey.DoubleBuffer, mode.GetLayers() > 1 ? 1 : 0);
+            NativeApi2.Gl.SetAttribute(ConfigKey.DoubleBuffer, mode.GetLayers() > 1 ? 1 : 0);
 
         if (mode.GetPrimaryFormat() > (ColorChannels)0)
         {
             channels = mode.GetPrimaryFormat();
-            NativeApi2.ghx.SetAttribute(ConfigKey.AlphaSize, channels.GetAlpha());
+            NativeApi2.Gl.SetAttribute(ConfigKey.AlphaSize, channels.GetAlpha());
 
             channels = mode.GetPrimaryFormat();
-            NativeApi2.ghx.SetAttribute(ConfigKey.RedSize, channels.GetRed());
+            NativeApi2.Gl.SetAttribute(ConfigKey.RedSize, channels.GetRed());
 
             channels = mode.GetPrimaryFormat();
-            NativeApi2.ghx.SetAttribute(ConfigKey.GreenSize, channels.GetGreen());
+            NativeApi2.Gl.SetAttribute(ConfigKey.GreenSize, channels.GetGreen());
 
             channels = mode.GetPrimaryFormat();
-            NativeApi2.ghx.SetAttribute(ConfigKey.BlueSize, channels.GetBlue());
+            NativeApi2.Gl.SetAttribute(ConfigKey.BlueSize, channels.GetBlue());
         }
 
         if (mode.GetWidth() > 0)
-            NativeApi2.ghx.SetAttribute(ConfigKey.DepthSize, mode.GetWidth());
+            NativeApi2.Gl.SetAttribute(ConfigKey.DepthSize, mode.GetWidth());
 
         if (mode.GetBitCount() > 0)
         {
-            NativeApi2.ghx.SetAttribute(ConfigKey.MultisampleBuffers, 1);
-            NativeApi2.ghx.SetAttribute(ConfigKey.MultisampleSamples, mode.GetBitCount());
+            NativeApi2.Gl.SetAttribute(ConfigKey.MultisampleBuffers, 1);
+            NativeApi2.Gl.SetAttribute(ConfigKey.MultisampleSamples, mode.GetBitCount());
         }
 
         if (mode.GetHeight() > 0)
-            NativeApi2.ghx.SetAttribute(ConfigKey.StencilSize, 1);
+            NativeApi2.Gl.SetAttribute(ConfigKey.StencilSize, 1);
 
         if (mode.IsSrgb())
-            NativeApi2.ghx.SetAttribute(ConfigKey.Stereo, 1);
+            NativeApi2.Gl.SetAttribute(ConfigKey.Stereo, 1);
 
         if (major > 0)
         {
@@ -222,32 +222,32 @@ internal sealed class NativeDeviceSession : INativeSession
                     minor = 2;
             }
 
-            NativeApi2.ghx.SetAttribute(ConfigKey.MajorVersion, major);
+            NativeApi2.Gl.SetAttribute(ConfigKey.MajorVersion, major);
 
-            NativeApi2.ghx.SetAttribute(ConfigKey.MinorVersion, minor);
+            NativeApi2.Gl.SetAttribute(ConfigKey.MinorVersion, minor);
         }
 
         if ((flags & CommandOptions.Debug) != 0)
-            NativeApi2.ghx.SetAttribute(ConfigKey.ContextFlags, ConfigValue.Debug);
+            NativeApi2.Gl.SetAttribute(ConfigKey.ContextFlags, ConfigValue.Debug);
 
         if ((flags & CommandOptions.Embedded) != 0)
         {
             profile |= SurfaceFlags.Embedded;
 
-            NativeApi2.ghx.SetAttribute(ConfigKey.EmbeddedContext, 1);
+            NativeApi2.Gl.SetAttribute(ConfigKey.EmbeddedContext, 1);
         }
 
         if ((flags & CommandOptions.ForwardCompatible) != 0)
             profile |= SurfaceFlags.Core;
 
         if (profile != 0)
-            NativeApi2.ghx.SetAttribute(ConfigKey.ProfileMask, profile);
+            NativeApi2.Gl.SetAttribute(ConfigKey.ProfileMask, profile);
 
         if (sharedContext != null)
         {
             if (sharedContext.GetInnerReady())
             {
-                NativeApi2.ghx.SetAttribute(ConfigKey.ShareWithCurrent, 1);
+                NativeApi2.Gl.SetAttribute(ConfigKey.ShareWithCurrent, 1);
                 return;
             }
 
@@ -259,12 +259,12 @@ internal sealed class NativeDeviceSession : INativeSession
     #region Public
     public static NativeHandle4 QueryStatus()
     {
-        return new NativeHandle4(NativeApi2.ghx.GetCurrentContext());
+        return new NativeHandle4(NativeApi2.Gl.GetCurrentContext());
     }
 
     public override void Reset3()
     {
-        NativeApi2.ghx.SwapWindow(GetHandleHolder().GetHandle());
+        NativeApi2.Gl.SwapWindow(GetHandleHolder().GetHandle());
     }
 
     public override void Attach(INativeHandleHolder window)
@@ -275,15 +275,15 @@ internal sealed class NativeDeviceSession : INativeSession
             global::System.IntPtr windowPointer = window.GetHandle();
 
             NativeHandle4 lockstate = GetContextHandle();
-            status = NativeApi2.ghx.MakeCurrent(windowPointer, lockstate.GetHandle());
+            status = NativeApi2.Gl.MakeCurrent(windowPointer, lockstate.GetHandle());
         }
         else
-            status = NativeApi2.ghx.MakeCurrent(global::System.IntPtr.Zero, global::System.IntPtr.Zero);
+            status = NativeApi2.Gl.MakeCurrent(global::System.IntPtr.Zero, global::System.IntPtr.Zero);
     }
 
     public override global::System.IntPtr Resolve(global::System.IntPtr a)
     {
-        return NativeApi2.ghx.GetProcAddress(a);
+        return NativeApi2.Gl.GetProcAddress(a);
     }
 
     public override bool IsActive()
@@ -293,12 +293,12 @@ internal sealed class NativeDeviceSession : INativeSession
 
     public override int Count()
     {
-        return NativeApi2.ghx.GetSwapInterval();
+        return NativeApi2.Gl.GetSwapInterval();
     }
 
     public override void SetCount(int value)
     {
-        NativeApi2.ghx.SetSwapInterval(value);
+        NativeApi2.Gl.SetSwapInterval(value);
     }
     #endregion // Public
 
@@ -312,7 +312,7 @@ internal sealed class NativeDeviceSession : INativeSession
                 {
                     NativeHandle4 lockstate = GetContextHandle();
 
-                    NativeApi2.ghx.DeleteContext(lockstate.GetHandle());
+                    NativeApi2.Gl.DeleteContext(lockstate.GetHandle());
                 }
             }
 
