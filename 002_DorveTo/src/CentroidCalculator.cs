@@ -24,7 +24,7 @@ static class CentroidCalculator
     public static Point2D ComputeLabelPoint( ReadOnlyPointList polygon )
     {
         // Each vertex is weighted by the lengths of its two adjacent edges, scaled by one over
-        // twice the area.
+        // twice the perimeter.
         static Point2D ComputeWeightedCentroid( ReadOnlyPointList polygon )
         {
             var padded = new List<Point2D>();
@@ -35,7 +35,7 @@ static class CentroidCalculator
             padded.AddRange( polygon );
             padded.Add( polygon.First() );
 
-            var dist = 1.0 / (GeometryExtensions5.GetArea( polygon ) * 2.0);
+            var dist = 1.0 / (GeometryExtensions5.GetPerimeter( polygon ) * 2.0);
 
             double centroidX = 0;
             double centroidY = 0;

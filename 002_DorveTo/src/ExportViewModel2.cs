@@ -606,7 +606,7 @@ internal sealed partial class ExportViewModel2 : IExportService4, IStatusStreams
         var units = this.GetUnitsLabel();
         var selectionName = this.listSelection.GetNameAt(feature.GetSelectionKey());
         var elevation = this.unitSettings.ToCentimeters(GridFilterFactory.GetArea(feature));
-        var area = this.unitSettings.ToMillimeters(GeometryExtensions5.GetArea(feature.GetOutline()));
+        var area = this.unitSettings.ToMillimeters(GeometryExtensions5.GetPerimeter(feature.GetOutline()));
         var zRange = this.GetZRange(surface);
         var minZ = zRange.Item1;
         var maxZ = zRange.Item2;

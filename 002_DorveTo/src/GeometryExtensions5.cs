@@ -246,12 +246,12 @@ internal static class GeometryExtensions5
         return GeometryExtensions.BoundsOf(a.ToPointList());
     }
 
-    public static double GetArea(this ReadOnlyPointList a)
+    public static double GetPerimeter(this ReadOnlyPointList a)
     {
         return GeometryExtensions4.GetLength(a.ToClosedPolygon());
     }
 
-    public static double GetArea(this ItemSequence a)
+    public static double GetPerimeter(this ItemSequence a)
     {
         return GeometryExtensions4.GetLength(a.ToClosedRing());
     }

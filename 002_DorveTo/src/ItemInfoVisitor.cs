@@ -153,8 +153,8 @@ internal sealed class ItemInfoVisitor : ItemVisitor2
     public override void Visit(IStrokeStyleProvider strokeStyleProvider)
     {
         var sequence = strokeStyleProvider.GetStrokeStyle();
-        var perimeter2d = GeometryExtensions5.GetArea(GeometryExtensions5.ToPolygon(sequence));
-        var perimeter3d = GeometryExtensions5.GetArea(sequence);
+        var perimeter2d = GeometryExtensions5.GetPerimeter(GeometryExtensions5.ToPolygon(sequence));
+        var perimeter3d = GeometryExtensions5.GetPerimeter(sequence);
         var area2d = GeometryExtensions5.ComputeArea(GeometryExtensions5.ToPolygon(sequence));
         SetSelectionInfo(new List<ItemInfoRecord>
         {

@@ -525,8 +525,8 @@ internal sealed class SurveyReportRenderer : ToolBase
         // plan area of the outline's leader ring.
         var area = host.ToCentimeters(MeshExtensions.GetFaceTriangles(style.Tin)
             .Sum(tri => TriangleGeometry.Area(TriangleGeometry.ToTriangle2D(tri))));
-        var planArea = host.ToMillimeters(GeometryExtensions5.GetArea(GeometryExtensions5.ToPolygon(outline.GetLeader())));
-        var ringArea = host.ToMillimeters(GeometryExtensions5.GetArea(outline.GetLeader()));
+        var planArea = host.ToMillimeters(GeometryExtensions5.GetPerimeter(GeometryExtensions5.ToPolygon(outline.GetLeader())));
+        var ringArea = host.ToMillimeters(GeometryExtensions5.GetPerimeter(outline.GetLeader()));
         writers[ExportKind.Surface].WriteCircles(perimeter,
             style.GetName(), style.GetOrder(), area, volume, planArea, ringArea, layerName, unitsDesc);
 
