@@ -284,13 +284,13 @@ internal sealed class Factories : IBinding, IDisposable, IHandleResolver
         return inner.GetInnerReady();
     }
 
-    public bool IsAlive()
+    public bool IsDisposed()
     {
         if (!disposed)
         {
             return false;
         }
-        return inner.IsAlive();
+        return inner.IsDisposed();
     }
 
     private void SetDisposed(bool value)
@@ -375,7 +375,7 @@ internal sealed class Factories : IBinding, IDisposable, IHandleResolver
 
     private void Dispose(bool disposing)
     {
-        if (!IsAlive())
+        if (!IsDisposed())
         {
             // Unregistering takes the registry lock; the inner binding is disposed outside it.
             lock (SyncRoot)

@@ -11,7 +11,7 @@ internal interface IBinding : IDisposable
 
     bool GetInnerReady();
 
-    bool IsAlive();
+    bool IsDisposed();
 
     int GetInnerCount();
 

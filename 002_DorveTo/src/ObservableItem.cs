@@ -39,7 +39,7 @@ internal abstract partial class ObservableItem : IBinding, IDisposable, IHandleR
 
     bool IBinding.GetInnerReady() => IsActive();
 
-    bool IBinding.IsAlive() => IsDisposed();
+    bool IBinding.IsDisposed() => IsDisposed();
 
     int IBinding.GetInnerCount() => Count();
 

@@ -36,7 +36,7 @@ internal sealed class PlaceholderBinding : IBinding, IHandleResolver
 
     public bool GetInnerReady() => !disposed;
 
-    public bool IsAlive() => disposed;
+    public bool IsDisposed() => disposed;
 
     public int GetInnerCount() => count;
 
