@@ -84,9 +84,9 @@ internal sealed class ProgressService : IProgressOperations, IAsyncCommands3
 	[Dispatched]
 	Task<bool> IAsyncCommands3.CheckAsync(double percentage, string message)
 	{
-		// RunAsync must have run first, or the view model is null. While IsActive is true, the
+		// RunAsync must have run first, or the view model is null. While IsCancelled is true, the
 		// call returns true without changing the display.
-		if (this._progressViewModel.IsActive()) return Task.FromResult(true);
+		if (this._progressViewModel.IsCancelled()) return Task.FromResult(true);
 
 		// The input is a fraction, scaled to a percent: 0.25 becomes 25.
 		this._progressViewModel.SetLevel(percentage * 100);

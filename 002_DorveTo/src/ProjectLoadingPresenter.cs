@@ -53,8 +53,8 @@ internal sealed class ProjectLoadingPresenter : ILocalSource, IAsyncCommands3, I
 
     Task<bool> IAsyncCommands3.CheckAsync(double progress, string note)
     {
-        // When the view model reports active, the update is skipped and true is returned.
-        if (viewModel.IsActive())
+        // When the view model reports cancelled, the update is skipped and true is returned.
+        if (viewModel.IsCancelled())
         {
             return Task.FromResult(true);
         }

@@ -158,7 +158,7 @@ internal interface ITitleSetter
 
 public interface IStatusReporter
 {
-    bool IsActive();
+    bool IsCancelled();
 
     void SetLevel(double level);
 

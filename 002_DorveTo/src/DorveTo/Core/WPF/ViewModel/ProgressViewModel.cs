@@ -44,7 +44,7 @@ namespace DorveTo.Core.WPF.ViewModel
         }
 
         /// <summary>True once the user cancelled: the work then stops reporting and ends.</summary>
-        bool IStatusReporter.IsActive() => IsCancelled;
+        bool IStatusReporter.IsCancelled() => IsCancelled;
 
         void IStatusReporter.SetLevel(double level) => Value = level;
 
