@@ -90,8 +90,8 @@ internal sealed class AsyncDelegateStep : BackgroundJob
     }
 
     /// <summary>
-    /// Waits only if not yet finished. Returns the default while still pending, otherwise the given
-    /// value.
+    /// Waits only if not yet finished. Returns the default once the step has completed successfully
+    /// (stopped without being signalled), otherwise the given value.
     /// </summary>
     public override TResult WaitForValue<TResult>(float timeout, TResult value)
     {
@@ -99,7 +99,7 @@ internal sealed class AsyncDelegateStep : BackgroundJob
         {
             WaitFor(timeout);
         }
-        if (IsPending())
+        if (IsCompletedSuccessfully())
         {
             return default(TResult);
         }

@@ -91,7 +91,7 @@ internal abstract partial class BackgroundJob
     {
         return ManualResetEventExtensions.WaitForSignal(this._stoppedEvent, 0);
     }
-    public bool IsPending()
+    public bool IsCompletedSuccessfully()
     {
         return (ManualResetEventExtensions.WaitForSignal(this._stoppedEvent, 0) && !ManualResetEventExtensions.WaitForSignal(this._signalledEvent, 0));
     }

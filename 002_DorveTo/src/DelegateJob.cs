@@ -99,7 +99,7 @@ internal sealed class DelegateJob<T> : BackgroundJob
         {
             WaitFor(timeout);
         }
-        if (IsPending())
+        if (IsCompletedSuccessfully())
         {
             return (TResult)(object)result;
         }
