@@ -498,13 +498,13 @@ internal sealed class FeatureEditTool : SurveyMapViewModelBase
                 if (HasClosedShape())
                 {
                     // On a closed shape the two picked vertices split the ring into two paths; the
-                    // range is flipped so the walk goes the other way round, depending on the
-                    // active state. With 10 points and picks 2 and 5, the gap 3 is at most 10 / 2,
-                    // so an active tool walks 2..5 while an inactive one walks 5, 6, ..., 9, 0, 1,
-                    // 2.
+                    // range is flipped so the walk goes the other way round, depending on whether
+                    // Shift is held. With 10 points and picks 2 and 5, the gap 3 is at most 10 / 2,
+                    // so without Shift the walk is 2..5 while with Shift held it is 5, 6, ..., 9, 0,
+                    // 1, 2.
                     var flipRange = otherIndex - targetIndex <= mPoints.Count / 2;
 
-                    if (GetIsActive() == flipRange)
+                    if (GetIsShiftHeld() == flipRange)
                     {
                         var temp = targetIndex;
                         targetIndex = otherIndex;

@@ -436,7 +436,7 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
             target = Math.Min(vertices.Count - 1, Math.Max(0, target));
         }
 
-        if (GetIsActive())
+        if (GetIsShiftHeld())
         {
             // When extending, stepping back onto an already selected vertex shrinks the selection
             // by dropping the old anchor. Otherwise the target is added.
@@ -735,7 +735,7 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
             // drag begins.
             TryEndDrag();
             canNavigate = false;
-            if (GetIsVisible() && !GetIsActive())
+            if (GetIsVisible() && !GetIsShiftHeld())
             {
                 if (!selectedIndices.Contains(hoveredIndex))
                 {
@@ -745,7 +745,7 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
                     lastClickedIndex = hoveredIndex;
                 }
             }
-            else if (GetIsActive() && selectedIndices.Any())
+            else if (GetIsShiftHeld() && selectedIndices.Any())
             {
                 if (!selectedIndices.Contains(hoveredIndex))
                 {

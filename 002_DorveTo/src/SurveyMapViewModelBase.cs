@@ -103,7 +103,7 @@ internal abstract class SurveyMapViewModelBase : IAsyncWorkflow, IInputControlle
 	private ContextPair _currentLocation;
 	private ContextPair _previousLocation;
 	private readonly IObservable<Vector32?> _itemIdChanges;
-	private bool _isActive;
+	private bool _isShiftHeld;
 	private bool _isVisible;
 	private readonly IObservable<bool> _exitChanges;
 
@@ -129,9 +129,9 @@ internal abstract class SurveyMapViewModelBase : IAsyncWorkflow, IInputControlle
 
 	protected IObservable<Vector32?> GetItemIdChanges() => _itemIdChanges;
 
-	protected bool GetIsActive() => _isActive;
+	protected bool GetIsShiftHeld() => _isShiftHeld;
 
-	private void SetIsActive(bool isActive) => _isActive = isActive;
+	private void SetIsShiftHeld(bool isShiftHeld) => _isShiftHeld = isShiftHeld;
 
 	protected bool GetIsVisible() => _isVisible;
 
@@ -194,8 +194,9 @@ internal abstract class SurveyMapViewModelBase : IAsyncWorkflow, IInputControlle
 	Task IAsyncWorkflow.RefreshAsync() => HideCoreAsync();
 
 	/// <summary>
-	/// The enabled flag is stored in the visible field, and the visible flag below in the active
-	/// field. PublishSelection reads the visible field to decide on grouping.
+	/// The enabled flag is stored in the visible field, and the visible flag below (ShortcutBindings
+	/// drives it from the Shift key) in the shift-held field. PublishSelection reads the visible field
+	/// to decide on grouping.
 	/// </summary>
 	Task IAsyncWorkflow.SetEnabledAsync(bool isEnabled)
 	{
@@ -205,7 +206,7 @@ internal abstract class SurveyMapViewModelBase : IAsyncWorkflow, IInputControlle
 
 	Task IAsyncWorkflow.SetVisibleAsync(bool isVisible)
 	{
-		SetIsActive(isVisible);
+		SetIsShiftHeld(isVisible);
 		return ActiveChangedCoreAsync(isVisible);
 	}
 

@@ -739,9 +739,9 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
                 index = IsClosed() ? 0 : _vertices.Count - 1;
             }
         }
-        // When active, stepping onto a vertex that is already selected drops the current one from
-        // the selection; stepping onto an unselected vertex adds it.
-        if (GetIsActive())
+        // With Shift held, stepping onto a vertex that is already selected drops the current one
+        // from the selection; stepping onto an unselected vertex adds it.
+        if (GetIsShiftHeld())
         {
             if (selectedIndices.Contains(index))
             {
@@ -877,7 +877,7 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
         {
             EndDrag(false);
             _canUpdate = false;
-            if (GetIsVisible() && !GetIsActive())
+            if (GetIsVisible() && !GetIsShiftHeld())
             {
                 if (!selectedIndices.Contains(_hoveredIndex))
                 {
@@ -887,9 +887,9 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
                     _suppressedClickIndex = _hoveredIndex;
                 }
             }
-            else if (GetIsActive() && selectedIndices.Any())
+            else if (GetIsShiftHeld() && selectedIndices.Any())
             {
-                // A press while active extends the selection as a run of consecutive indices,
+                // A press with Shift held extends the selection as a run of consecutive indices,
                 // wrapping at the end for closed shapes. On a boundary, the shorter way round is
                 // taken unless visibility flips the choice.
                 if (!selectedIndices.Contains(_hoveredIndex))

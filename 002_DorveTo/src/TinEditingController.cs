@@ -498,9 +498,9 @@ internal sealed class TinEditingController : SurveyMapViewModelBase
             _edgeColorizer.SetBoundaryColor(_selectedEdgeObject, DefaultEdgeColor);
         }
 
-        // A new selection is only taken and highlighted while the tool is not active; otherwise
+        // A new selection is only taken and highlighted while Shift is not held; otherwise
         // the selection simply ends up cleared.
-        if (!GetIsActive())
+        if (!GetIsShiftHeld())
         {
             _selectedEdgeObject = selected;
 
