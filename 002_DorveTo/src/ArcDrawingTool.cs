@@ -135,7 +135,7 @@ internal sealed class ArcDrawingTool : SurveyMapViewModelBase
 
     protected override bool CanCopyLabels() => true;
 
-    protected override void OnDeactivated()
+    protected override void OnListeningStarted()
     {
     }
 

@@ -110,7 +110,7 @@ internal sealed class BoundaryCircleDrawingTool : SurveyMapViewModelBase
         return true;
     }
 
-    protected override void OnDeactivated()
+    protected override void OnListeningStarted()
     {
     }
 

@@ -151,7 +151,7 @@ internal sealed class CutFillExtractionTask : SurveyMapViewModelBase
     };
   }
 
-  protected override void OnDeactivated()
+  protected override void OnListeningStarted()
   {
     this.drawnCount = 0;
   }

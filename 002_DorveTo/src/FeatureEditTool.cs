@@ -95,7 +95,7 @@ internal sealed class FeatureEditTool : SurveyMapViewModelBase
 
     protected override bool CanCopyLabels() => true;
 
-    protected override void OnDeactivated()
+    protected override void OnListeningStarted()
     {
         // Restores the target's own drawing and rebuilds the points so the tool's state matches
         // the stored geometry.

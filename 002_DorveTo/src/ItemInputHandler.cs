@@ -72,7 +72,7 @@ internal sealed class ItemInputHandler : SurveyMapViewModelBase
 	return true;
     }
 
-    protected override void OnDeactivated()
+    protected override void OnListeningStarted()
     {
     }
 

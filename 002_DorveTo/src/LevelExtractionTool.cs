@@ -81,9 +81,9 @@ internal sealed class LevelExtractionTool : SurveyMapViewModelBase
         return new[] { LogCategory2.Tools, LogCategory2.Level };
     }
 
-    protected override void OnDeactivated()
+    protected override void OnListeningStarted()
     {
-        // Deactivation starts a new session and resets the count to zero.
+        // Each start begins a new session and resets the count to zero.
         _sessionStart = DateTime.UtcNow;
         _captureCount = 0;
     }
@@ -95,7 +95,7 @@ internal sealed class LevelExtractionTool : SurveyMapViewModelBase
         _clipboard.Clear();
         if (_captureCount > 0)
         {
-            // Elapsed time runs from the last deactivation, e.g. a reset 2.5 s later reports 2500
+            // Elapsed time runs from the last start, e.g. a reset 2.5 s later reports 2500
             // ms.
             double elapsedMilliseconds = (DateTime.UtcNow - _sessionStart).TotalMilliseconds;
             List<IReportEntry> metrics = new List<IReportEntry>();

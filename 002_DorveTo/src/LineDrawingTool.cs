@@ -111,7 +111,7 @@ abstract partial class LineDrawingTool : SurveyMapViewModelBase
 	protected override bool	GetCurrentInputState() => false;
 	protected override bool	CanCopyLabels() => true;
 
-	protected override void OnDeactivated()
+	protected override void OnListeningStarted()
 	{
 		lineDrawingState.SetLineMode(LineDrawingMode.Free);
 	}

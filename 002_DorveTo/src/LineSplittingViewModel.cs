@@ -163,7 +163,7 @@ internal sealed class LineSplittingViewModel : SurveyMapViewModelBase
         return null;
     }
 
-    protected override void OnDeactivated()
+    protected override void OnListeningStarted()
     {
         RebuildSplitState();
     }

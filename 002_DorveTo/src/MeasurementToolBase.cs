@@ -85,7 +85,7 @@ internal abstract class MeasurementToolBase : SurveyMapViewModelBase
     [System.Runtime.CompilerServices.SpecialName]
     protected override bool CanCopyLabels() => true;
 
-    protected override void OnDeactivated() { }
+    protected override void OnListeningStarted() { }
 
     /// <summary>
     /// An empty list both clears the preview and sets the tool back to Idle.

@@ -118,7 +118,7 @@ internal sealed class OffsetLineMode : SurveyMapViewModelBase
         return true;
     }
 
-    protected override void OnDeactivated()
+    protected override void OnListeningStarted()
     {
     }
 

@@ -78,7 +78,7 @@ internal sealed class PointDrawingTool : SurveyMapViewModelBase
     {
         return ProjectItemType.SurveyPoint;
     }
-    protected override void OnDeactivated()
+    protected override void OnListeningStarted()
     {
     }
     protected override void ResetDrawingState()

@@ -122,7 +122,7 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
     protected override bool CanCopyLabels() => true;
 
     /// <inheritdoc/>
-    protected override void OnDeactivated()
+    protected override void OnListeningStarted()
     {
         SetLayerVisibility(false);
         Rebuild();

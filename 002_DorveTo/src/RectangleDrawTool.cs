@@ -163,7 +163,7 @@ internal sealed class RectangleDrawTool : SurveyMapViewModelBase
         return true;
     }
 
-    protected override void OnDeactivated()
+    protected override void OnListeningStarted()
     {
     }
 

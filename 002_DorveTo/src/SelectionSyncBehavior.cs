@@ -87,7 +87,7 @@ internal sealed class SelectionSyncBehavior
         return true;
     }
 
-    protected override void OnDeactivated()
+    protected override void OnListeningStarted()
     {
     }
 

@@ -122,7 +122,7 @@ internal abstract class PolylineEditor : SurveyMapViewModelBase
 
     protected override bool GetCurrentInputState() => false;
 
-    protected override void OnDeactivated()
+    protected override void OnListeningStarted()
     {
     }
 

@@ -153,7 +153,7 @@ internal abstract class SurveyMapViewModelBase : IAsyncWorkflow, IInputControlle
 	protected abstract bool GetCurrentInputState();
 	protected abstract bool CanCopyLabels();
 	protected virtual LogCategory2[] CreateStyleEntries() => new LogCategory2[0];
-	protected abstract void OnDeactivated();
+	protected abstract void OnListeningStarted();
 	protected abstract void ResetDrawingState();
 	protected abstract ToolKind GetPageKey();
 	protected abstract void OnExitDrawingMode();
@@ -634,7 +634,7 @@ internal abstract class SurveyMapViewModelBase : IAsyncWorkflow, IInputControlle
 	{
 		ConfigureServices();
 		Subscribe();
-		OnDeactivated();
+		OnListeningStarted();
 	}
 
 	/// <summary>

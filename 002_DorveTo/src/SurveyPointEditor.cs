@@ -178,7 +178,7 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
         return selectedIndices;
     }
 
-    protected sealed override void OnDeactivated()
+    protected sealed override void OnListeningStarted()
     {
         SetItemVisibility(false);
         Reload();

@@ -139,7 +139,7 @@ internal sealed class TinEditingController : SurveyMapViewModelBase
     }
 
     /// <inheritdoc/>
-    protected override void OnDeactivated()
+    protected override void OnListeningStarted()
     {
         LoadSurface();
     }

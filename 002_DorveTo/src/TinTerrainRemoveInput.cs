@@ -109,7 +109,7 @@ internal sealed class TinTerrainRemoveInput : SurveyMapViewModelBase
     /// Starts a fresh session. The counters are zeroed here so the next report covers only attempts
     /// made after this point.
     /// </summary>
-    protected override void OnDeactivated()
+    protected override void OnListeningStarted()
     {
         this.sessionStart = DateTime.UtcNow;
         this.failedCount = 0;
@@ -118,7 +118,7 @@ internal sealed class TinTerrainRemoveInput : SurveyMapViewModelBase
 
     /// <summary>
     /// Reports the session only if at least one attempt happened, so an idle session sends nothing.
-    /// Elapsed time runs from the last deactivation, in UTC, to now.
+    /// Elapsed time runs from the last start (OnListeningStarted), in UTC, to now.
     /// </summary>
     protected override void ResetDrawingState()
     {

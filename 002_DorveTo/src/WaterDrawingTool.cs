@@ -71,7 +71,7 @@ internal sealed class WaterDrawingTool : SurveyMapViewModelBase
 
     protected override bool CanCopyLabels() => false;
 
-    protected override void OnDeactivated()
+    protected override void OnListeningStarted()
     {
         // no op
     }

@@ -36,7 +36,7 @@ namespace DorveTo.Tests.Views
                 Stub<IItemFactory>.Create(("CreateLineStyle", a => { var piece = StyledLine(((ItemList)a[5]).ToArray()); pieces.Add(piece); return piece; })),
                 Stub<IItemCollection3>.Create(), Stub<IObservableList>.Create(), line);
 
-            Call(tool, "OnDeactivated");
+            Call(tool, "OnListeningStarted");
             Assert.Equal(4, markers.Count);
             picked = new[] { new ISelectableItem(markers[1], points[1], ColorScheme.Point) };
             Call(tool, "OnSelectionChanged");
