@@ -126,7 +126,7 @@ internal sealed class ArcDrawingTool : SurveyMapViewModelBase
         if (state == ArcSurveyLineState.SettingArcPoint)
             return false;
 
-        return dirtyState.IsDirty();
+        return dirtyState.IsSnappingEnabled();
     }
 
     protected override bool GetDefaultInputState() => true;
@@ -224,8 +224,8 @@ internal sealed class ArcDrawingTool : SurveyMapViewModelBase
 
     protected override Task DisposeCoreAsync()
     {
-        // Flips the dirty flag instead of clearing it, so two disposals leave it as it was.
-        dirtyState.SetDirty(!dirtyState.IsDirty());
+        // Flips the snapping switch instead of clearing it, so two disposals leave it as it was.
+        dirtyState.SetSnappingEnabled(!dirtyState.IsSnappingEnabled());
         RefreshLocation();
 
         return base.DisposeCoreAsync();

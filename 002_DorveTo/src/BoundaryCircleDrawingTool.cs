@@ -92,7 +92,7 @@ internal sealed class BoundaryCircleDrawingTool : SurveyMapViewModelBase
 
     protected override bool IsSelectionEnabled()
     {
-        return dirtyState.IsDirty();
+        return dirtyState.IsSnappingEnabled();
     }
 
     protected override bool GetDefaultInputState()
@@ -200,8 +200,8 @@ internal sealed class BoundaryCircleDrawingTool : SurveyMapViewModelBase
 
     protected override Task DisposeCoreAsync()
     {
-        // This toggles the dirty flag rather than clearing it.
-        dirtyState.SetDirty(!dirtyState.IsDirty());
+        // This toggles the geometry-snapping switch rather than clearing it.
+        dirtyState.SetSnappingEnabled(!dirtyState.IsSnappingEnabled());
         RefreshLocation();
         return base.DisposeCoreAsync();
     }

@@ -12,19 +12,19 @@ internal sealed class DirtyStateTracker : IDirtyState, IBooleanSignal
 {
     private readonly BehaviorSubject<bool> state = new BehaviorSubject<bool>(false);
 
-    public bool IsDirty()
+    public bool IsSnappingEnabled()
     {
         return state.Value;
     }
 
-    public void SetDirty(bool dirty)
+    public void SetSnappingEnabled(bool enabled)
     {
-        state.OnNext(dirty);
+        state.OnNext(enabled);
     }
 
     Task IBooleanSignal.SetAsync(bool value)
     {
-        SetDirty(value);
+        SetSnappingEnabled(value);
         return Task.CompletedTask;
     }
 

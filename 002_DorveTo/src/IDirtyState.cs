@@ -1,8 +1,8 @@
 internal interface IDirtyState
 {
     /// <summary>
-    /// Tracks unsaved changes; SetDirty(false) marks them as saved.
+    /// The geometry-snapping switch; SetSnappingEnabled(false) turns snapping off.
     /// </summary>
-    bool IsDirty();
-    void SetDirty(bool dirty);
+    bool IsSnappingEnabled();
+    void SetSnappingEnabled(bool enabled);
 }

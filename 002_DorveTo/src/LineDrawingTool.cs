@@ -106,7 +106,7 @@ abstract partial class LineDrawingTool : SurveyMapViewModelBase
 	protected override bool	CanPublishSelection() => false;
 	protected override bool	GetInitialSelection() => false;
 	protected override bool	CanUpdateSelectionGroup() => false;
-	protected override bool	IsSelectionEnabled() => dirtyState.IsDirty();
+	protected override bool	IsSelectionEnabled() => dirtyState.IsSnappingEnabled();
 	protected override bool	GetDefaultInputState() => true;
 	protected override bool	GetCurrentInputState() => false;
 	protected override bool	CanCopyLabels() => true;
@@ -260,8 +260,8 @@ abstract partial class LineDrawingTool : SurveyMapViewModelBase
 
 	protected override Task DisposeCoreAsync()
 	{
-		// This inverts the current dirty flag.
-		dirtyState.SetDirty(!dirtyState.IsDirty());
+		// This inverts the current geometry-snapping switch.
+		dirtyState.SetSnappingEnabled(!dirtyState.IsSnappingEnabled());
 		RefreshLocation();
 		return base.DisposeCoreAsync();
 	}

@@ -74,7 +74,7 @@ internal abstract class MeasurementToolBase : SurveyMapViewModelBase
     protected override bool CanUpdateSelectionGroup() => false;
 
     [System.Runtime.CompilerServices.SpecialName]
-    protected override bool IsSelectionEnabled() => dirtyState.IsDirty();
+    protected override bool IsSelectionEnabled() => dirtyState.IsSnappingEnabled();
 
     [System.Runtime.CompilerServices.SpecialName]
     protected override bool GetDefaultInputState() => true;
@@ -181,8 +181,8 @@ internal abstract class MeasurementToolBase : SurveyMapViewModelBase
 
     protected override Task DisposeCoreAsync()
     {
-        // Toggles the dirty flag on disposal.
-        dirtyState.SetDirty(!dirtyState.IsDirty());
+        // Toggles the geometry-snapping switch on disposal.
+        dirtyState.SetSnappingEnabled(!dirtyState.IsSnappingEnabled());
 
         RefreshLocation();
 

@@ -60,7 +60,7 @@ internal sealed class PointDrawingTool : SurveyMapViewModelBase
     }
     protected override bool IsSelectionEnabled()
     {
-        return _dirtyState.IsDirty();
+        return _dirtyState.IsSnappingEnabled();
     }
     protected override bool GetDefaultInputState()
     {
@@ -104,8 +104,8 @@ internal sealed class PointDrawingTool : SurveyMapViewModelBase
     }
     protected override Task DisposeCoreAsync()
     {
-        // Disposing flips the dirty flag rather than setting it.
-        this._dirtyState.SetDirty(!this._dirtyState.IsDirty());
+        // Disposing flips the geometry-snapping switch rather than setting it.
+        this._dirtyState.SetSnappingEnabled(!this._dirtyState.IsSnappingEnabled());
         RefreshLocation();
         return base.DisposeCoreAsync();
     }

@@ -145,7 +145,7 @@ internal sealed class RectangleDrawTool : SurveyMapViewModelBase
 
     protected override bool IsSelectionEnabled()
     {
-        return this.dirtyState.IsDirty();
+        return this.dirtyState.IsSnappingEnabled();
     }
 
     protected override bool GetDefaultInputState()
@@ -262,9 +262,9 @@ internal sealed class RectangleDrawTool : SurveyMapViewModelBase
 
     protected override Task DisposeCoreAsync()
     {
-        // This flips the dirty flag rather than setting it, and selection being enabled depends on
-        // that flag.
-        this.dirtyState.SetDirty(!this.dirtyState.IsDirty());
+        // This flips the snapping switch rather than setting it, and selection being enabled depends on
+        // that switch.
+        this.dirtyState.SetSnappingEnabled(!this.dirtyState.IsSnappingEnabled());
         this.RefreshLocation();
         return base.DisposeCoreAsync();
     }

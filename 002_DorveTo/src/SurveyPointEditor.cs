@@ -165,7 +165,7 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
 
     protected override bool IsSelectionEnabled()
     {
-        return _dirtyState.IsDirty();
+        return _dirtyState.IsSnappingEnabled();
     }
 
     protected IReadOnlyList<Vector32> GetVertices()
@@ -356,8 +356,8 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
 
     protected override Task DisposeCoreAsync()
     {
-        // Flips the dirty flag rather than clearing it.
-        _dirtyState.SetDirty(!_dirtyState.IsDirty());
+        // Flips the geometry-snapping switch rather than clearing it.
+        _dirtyState.SetSnappingEnabled(!_dirtyState.IsSnappingEnabled());
         RefreshLocation();
         return base.DisposeCoreAsync();
     }
