@@ -75,7 +75,7 @@ internal sealed class CoordinateEventHandler : ItemVisitor2
     {
         // The grid is disposed once its bounds are read; the horizontal system is given an
         // ellipsoidal height and the weight is narrowed to float.
-        using (IElevationGrid grid = coordinateSystemFactory.CreateCoordinateSystem(item.GetValidatedFileText(), CoordinateSystemFacade.WithEllipsoidalHeight(horizontalCoordinateSystem), (float)item.GetWeight()))
+        using (IElevationGrid grid = coordinateSystemFactory.CreateCoordinateSystem(item.GetValidatedFileText(), CoordinateSystemFacade.WithEllipsoidalHeight(horizontalCoordinateSystem), (float)item.GetOffsetZ()))
         {
             flightController.SetOptions(grid.GetBounds());
         }

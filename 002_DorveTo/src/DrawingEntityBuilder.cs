@@ -169,7 +169,7 @@ internal sealed class DrawingEntityBuilder : ItemVisitor2
             ReadOrder = image.GetReadOrder(),
             FileFullName = image.GetValidatedFileText(),
             ClipPolygon = GetGeometry(image.GetClipPolygon()),
-            OffsetZ = image.GetWeight()
+            OffsetZ = image.GetOffsetZ()
         };
 
         theObjects.Add(serializable);

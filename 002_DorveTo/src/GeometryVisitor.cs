@@ -61,7 +61,7 @@ internal sealed class GeometryVisitor : RenderBase
         // applied.
         SetResultFactory(() =>
         {
-            var coordinateSystem = _coordinateSystemFactory.CreateCoordinateSystem(input.GetValidatedFileText(), _coordinateSystem, (float)input.GetWeight());
+            var coordinateSystem = _coordinateSystemFactory.CreateCoordinateSystem(input.GetValidatedFileText(), _coordinateSystem, (float)input.GetOffsetZ());
 
             return new ElevationGridInterpolator(coordinateSystem, index);
         });

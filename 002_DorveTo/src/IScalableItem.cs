@@ -1,7 +1,7 @@
 /// <summary>
-/// Combines many item roles and adds a numeric weight.
+/// Combines many item roles and adds the Z offset (GetOffsetZ).
 /// </summary>
 internal interface IScalableItem : IAttachable2, IDocumentPart, IDescribable, IInputStatus, IVisibleItem, IPropertyProvider, AnchorSource
 {
-    double GetWeight();
+    double GetOffsetZ();
 }

@@ -21,9 +21,9 @@ internal sealed partial class ItemFactory
         var closure = new OffsetZClosure();
         closure.Owner = this;
         closure.Source = item;
-        // The value kept for restore is read through GetWeight rather than an offset getter, and
+        // The value kept for restore is read through GetOffsetZ, and
         // it must be captured before SetOffsetZ below overwrites the item.
-        closure.Ratio = closure.Source.GetWeight();
+        closure.Ratio = closure.Source.GetOffsetZ();
         closure.Source.SetOffsetZ(offsetZ);
         // Listeners hear about the change only after the value is stored, so they read the new
         // value.
@@ -207,7 +207,7 @@ internal sealed partial class ItemFactory
         {
             // A coordinate system is created only to get the grid's footprint for the zoom request
             // and is disposed right after; the request is pushed before the item is registered.
-            using (var grid = coordinateSystemFactory.CreateCoordinateSystem(item.GetName(), documentModel.GetCoordinateSystem(), (float)item.GetWeight()))
+            using (var grid = coordinateSystemFactory.CreateCoordinateSystem(item.GetName(), documentModel.GetCoordinateSystem(), (float)item.GetOffsetZ()))
             {
                 // Each zoom request pairs a bounding rectangle with the item's height.
                 itemChangesSubject.OnNext(new Tuple<Rectangle2, int>(GeometryExtensions.Footprint(grid.GetBounds()), item.GetHeight()));

@@ -407,7 +407,7 @@ internal sealed partial class ItemFactory
 
         public override void ApplyInput(IScalableItem item)
         {
-            using (var grid = this.coordinateSystemFactory.CreateCoordinateSystem(item.GetName(), this.coordinateSystem, (float)item.GetWeight()))
+            using (var grid = this.coordinateSystemFactory.CreateCoordinateSystem(item.GetName(), this.coordinateSystem, (float)item.GetOffsetZ()))
             {
                 this.changedBounds = GeometryExtensions.Footprint(grid.GetBounds());
             }

@@ -413,7 +413,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
             // The footprint comes from a coordinate system built from the item's current WKT and
             // weight before the offset is changed; the using block disposes it once the bounds
             // have been read.
-            using (var grid = this.coordinateSystemFactory.CreateCoordinateSystem(item.GetName(), this.documentModel.GetCoordinateSystem(), (float)item.GetWeight()))
+            using (var grid = this.coordinateSystemFactory.CreateCoordinateSystem(item.GetName(), this.documentModel.GetCoordinateSystem(), (float)item.GetOffsetZ()))
             {
                 this.itemChangesSubject.OnNext(new Tuple<Rectangle2, int>(GeometryExtensions.Footprint(grid.GetBounds()), item.GetHeight()));
             }

@@ -241,7 +241,7 @@ internal sealed class ItemInfoVisitor : ItemVisitor2
             // The report is disposed when the block ends. It can be null, so the placeholders stay
             // in place unless line 225 finds a report.
             using (var report = _tinContainerSpatialFacade.CreateCoordinateSystem(pc.GetValidatedFileText(),
-                CoordinateSystemFacade.WithEllipsoidalHeight(_horizontalCoordinateSystem), (float)pc.GetWeight()))
+                CoordinateSystemFacade.WithEllipsoidalHeight(_horizontalCoordinateSystem), (float)pc.GetOffsetZ()))
             {
                 var minHeightString = StringResolver.ResolveString(-1973157820);
                 var maxHeightString = StringResolver.ResolveString(-1973157820);
@@ -276,7 +276,7 @@ internal sealed class ItemInfoVisitor : ItemVisitor2
 
                 // The offset row uses the item's weight, the same value passed to the report as a
                 // float above.
-                var offsetZ = GetDistanceString(pc.GetWeight());
+                var offsetZ = GetDistanceString(pc.GetOffsetZ());
                 itemInfoRecords = new List<ItemInfoRecord>
                 {
                     new ItemInfoRecord(StringResources.Layer,

@@ -199,7 +199,7 @@ internal sealed class LayerItemBuilder : ItemVisitor2
         // A missing clip polygon still gives a PathGraph, but one with null Vertices, so consumers
         // must check Vertices rather than ClipPolygon.
         item.ClipPolygon = new PathGraph { Vertices = clipPolygon == null ? null : GeometryExtensions5.ToPointList(clipPolygon).ToList() };
-        item.OffsetZ = entity.GetWeight();
+        item.OffsetZ = entity.GetOffsetZ();
         GetImageLayers().Add(item);
     }
 

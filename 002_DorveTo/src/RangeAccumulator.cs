@@ -60,7 +60,7 @@ internal sealed class RangeAccumulator : RenderBase
 		if (block.GetValidatedFileFlag())
 		{
 			// Both values are read before the grid is disposed at the end of the using block.
-			using (IElevationGrid elevationGrid = coordinateSystemFactory.CreateCoordinateSystem(block.GetValidatedFileText(), CoordinateSystemFacade.WithEllipsoidalHeight(coordinateSystem), (float)block.GetWeight()))
+			using (IElevationGrid elevationGrid = coordinateSystemFactory.CreateCoordinateSystem(block.GetValidatedFileText(), CoordinateSystemFacade.WithEllipsoidalHeight(coordinateSystem), (float)block.GetOffsetZ()))
 			{
 				SetAzimuth(elevationGrid.GetMinimum2());
 				SetElevation(elevationGrid.GetMaximum2());

@@ -26,7 +26,7 @@ internal sealed class SurveyItem2 : VisibilityItem, IScalableItem, IAttachable2,
 
     public void SetValidatedFile(TextFlag value) => GetProperties()[PropertyType.ValidatedFileName].Value = value;
 
-    public double GetWeight() => (double)GetProperties()[PropertyType.OffsetZ].Value;
+    public double GetOffsetZ() => (double)GetProperties()[PropertyType.OffsetZ].Value;
 
     public void SetOffsetZ(double value) => GetProperties()[PropertyType.OffsetZ].Value = value;
 

@@ -27,7 +27,7 @@ internal sealed class SurveyResultHandler : RenderBase {
 	/// ellipsoidal height, and disposed once the shape is read.
 	/// </summary>
 	public override void ApplyInput(IScalableItem item) {
-		using (IElevationGrid grid = coordinateSystemFactory.CreateCoordinateSystem(item.GetName(), DorveTo.Core.Common.Domain.CoordinateSystem.CoordinateSystemFacade.WithEllipsoidalHeight(horizontalSystemProvider.GetHorizontalSystem()), (float)item.GetWeight())) {
+		using (IElevationGrid grid = coordinateSystemFactory.CreateCoordinateSystem(item.GetName(), DorveTo.Core.Common.Domain.CoordinateSystem.CoordinateSystemFacade.WithEllipsoidalHeight(horizontalSystemProvider.GetHorizontalSystem()), (float)item.GetOffsetZ())) {
 			// When no grid is produced the result is cleared to null rather than left from an
 			// earlier call.
 			if (grid == null) {

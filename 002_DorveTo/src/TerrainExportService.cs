@@ -500,7 +500,7 @@ internal sealed partial class TerrainExportService : IExportService2, IStatusStr
         using (var elevationGrid = _coordinateSystemFactory.CreateCoordinateSystem(
             item.GetValidatedFileText(),
             CoordinateSystemFacade.WithEllipsoidalHeight(_horizontalSystemProvider.GetHorizontalSystem()),
-            (float)item.GetWeight()))
+            (float)item.GetOffsetZ()))
         {
             return elevationGrid.GetMinimum();
         }
