@@ -37,7 +37,7 @@ internal sealed class BorderNode : VisibilityItem, IColorLayer
     /// <summary>
     /// The no-data tolerance.
     /// </summary>
-    public byte GetAlpha() => (byte)GetProperties()[PropertyType.ImageNoDataTolerance].Value;
+    public byte GetNoDataTolerance() => (byte)GetProperties()[PropertyType.ImageNoDataTolerance].Value;
 
     public void SetNoDataTolerance(byte value) => GetProperties()[PropertyType.ImageNoDataTolerance].Value = value;
 

@@ -188,7 +188,7 @@ internal sealed class DrawingEntityBuilder : ItemVisitor2
             FileFullName = raster.GetValidatedFileText(),
             Transparency = raster.GetImageTransparency(),
             NoDataColor = raster.NoDataColor,
-            NoDataTolerance = raster.GetAlpha(),
+            NoDataTolerance = raster.GetNoDataTolerance(),
             ClipPolygon = GetGeometry(raster.GetClipPolygon()),
         };
 

@@ -1,13 +1,13 @@
 using DorveTo.Core.Common.Toolkit.Color;
 
 /// <summary>
-/// Colour layer exposing the colour used where no data exists and an alpha byte.
+/// Colour layer exposing the colour used where no data exists and the no-data tolerance byte.
 /// </summary>
 internal interface IColorLayer : ILabelSource, IDocumentPart, IDescribable, IInputStatus, IVisibleItem, IPropertyProvider, AnchorSource
 {
     Color NoDataColor { get; }
 
-    byte GetAlpha();
+    byte GetNoDataTolerance();
 
     float GetImageTransparency();
 }

@@ -71,9 +71,9 @@ internal sealed partial class ItemFactory
         var closure = new FlagsCommand();
         closure.Owner = this;
         closure.Source = layer;
-        // The value kept for restore is read through GetAlpha, not a tolerance getter; the
+        // The value kept for restore is read through GetNoDataTolerance; the
         // closure's Tolerance field holds whatever that returns.
-        closure.Tolerance = closure.Source.GetAlpha();
+        closure.Tolerance = closure.Source.GetNoDataTolerance();
         closure.Source.SetNoDataTolerance(tolerance);
         undoManager.PropertyEdited(closure.Source, PropertyType.ImageNoDataTolerance);
         flushable.Flush();

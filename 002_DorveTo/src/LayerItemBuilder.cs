@@ -215,8 +215,8 @@ internal sealed class LayerItemBuilder : ItemVisitor2
         item.FileFullName = entity.GetValidatedFileText();
         item.Transparency = entity.GetImageTransparency();
         item.NoDataColor = entity.NoDataColor;
-        // The no-data tolerance is taken from GetAlpha.
-        item.NoDataTolerance = entity.GetAlpha();
+        // The no-data tolerance is taken from GetNoDataTolerance.
+        item.NoDataTolerance = entity.GetNoDataTolerance();
         var clipPolygon = entity.GetClipPolygon();
         // Same as the image entry: no clip polygon leaves a PathGraph with null Vertices, not a
         // null ClipPolygon.

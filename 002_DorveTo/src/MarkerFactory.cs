@@ -59,7 +59,7 @@
                         bound,
                         contourInterval.GetImageTransparency(),
                         contourInterval.NoDataColor,
-                        contourInterval.GetAlpha(),
+                        contourInterval.GetNoDataTolerance(),
                         intervalInterval);
                 }
 

@@ -72,13 +72,13 @@ internal sealed class SurfaceStyleViewModel : IDisplaySettingsWriter, IPaletteOb
 
                                _valueRatioSubject.OnNext( mode is IColorLayer layer ? layer.GetImageTransparency() : (float?)( mode as ICompositeItem )?.GetOpacity() );
 
-                               // If that item is not an IColorLayer, the no-data colour and alpha
+                               // If that item is not an IColorLayer, the no-data colour and tolerance
                                // keep their previous values. Only the value ratio is updated.
                                if( mode is IColorLayer colorLayer )
                                {
                                    _noDataColorSubject.OnNext( colorLayer.NoDataColor );
 
-                                   _noDataAlphaSubject.OnNext( colorLayer.GetAlpha() );
+                                   _noDataAlphaSubject.OnNext( colorLayer.GetNoDataTolerance() );
                                }
                            }
                            else
