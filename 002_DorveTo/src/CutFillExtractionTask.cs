@@ -283,12 +283,12 @@ internal sealed class CutFillExtractionTask : SurveyMapViewModelBase
     {
       double value = difference.ComputeValue(point);
       IReadOnlyList<ReadOnlyPointList> contours;
-      // Positive values use the shadow offset and upper contours; zero and negative values use the
+      // Positive values use the minimum fill difference and upper contours; zero and negative values use the
       // lower threshold and lower contours. A value that does not pass its threshold has no
       // region, so nothing is added.
       if (value > 0.0)
       {
-        if (value < this.compositeItem.GetShadowOffset())
+        if (value < this.compositeItem.GetMinFillDifference())
           return;
         contours = this.upperContours;
       }
@@ -323,7 +323,7 @@ internal sealed class CutFillExtractionTask : SurveyMapViewModelBase
       if (GeometryExtensions5.BuildRing(area.Select(areaPoint => baseSource.GetCoordinateWithValue(areaPoint))) == null)
         return;
       SampleStatistics statistics = await this.fileDownloader.DownloadFile(area, difference, reporter);
-      MeasurementRecord2 record = new MeasurementRecord2(this.eventStreamProvider.GetIndex(), this.compositeItem.GetReferenceStateId(), statistics.GetTolerance(), statistics.GetMinimum(), this.compositeItem.GetMinCutDifference(), statistics.GetAverage(), this.compositeItem.GetShadowOffset(), statistics.GetScale(), false, Guid.NewGuid());
+      MeasurementRecord2 record = new MeasurementRecord2(this.eventStreamProvider.GetIndex(), this.compositeItem.GetReferenceStateId(), statistics.GetTolerance(), statistics.GetMinimum(), this.compositeItem.GetMinCutDifference(), statistics.GetAverage(), this.compositeItem.GetMinFillDifference(), statistics.GetScale(), false, Guid.NewGuid());
       // Ranges come from the record's Z, height, width and depth; the label receives them both
       // negated and as they are.
       double lowerRange = Math.Min(Math.Abs(record.GetZ()), record.GetHeight());
@@ -372,7 +372,7 @@ internal sealed class CutFillExtractionTask : SurveyMapViewModelBase
     {
       // When both thresholds are equal, one contour set serves both cut and fill, and its build
       // uses the whole progress range instead of half.
-      bool separateThresholds = this.compositeItem.GetMinCutDifference() != this.compositeItem.GetShadowOffset();
+      bool separateThresholds = this.compositeItem.GetMinCutDifference() != this.compositeItem.GetMinFillDifference();
       Func<double, Task> firstReporter = reporter;
       if (separateThresholds)
         firstReporter = toBeReported => reporter(toBeReported * 0.5);
@@ -380,7 +380,7 @@ internal sealed class CutFillExtractionTask : SurveyMapViewModelBase
       double smoothing = interval * 0.7;
       this.lowerContours = await ContourBuilder2.LoadContoursAsync((float) this.compositeItem.GetMinCutDifference(), interval, smoothing, MaxContourPoints, this.compositeItem.GetOutline(), difference, firstReporter);
       if (separateThresholds)
-        this.upperContours = await ContourBuilder2.LoadContoursAsync((float) this.compositeItem.GetShadowOffset(), interval, smoothing, MaxContourPoints, this.compositeItem.GetOutline(), difference, toBeReported => reporter(0.5 + toBeReported * 0.5));
+        this.upperContours = await ContourBuilder2.LoadContoursAsync((float) this.compositeItem.GetMinFillDifference(), interval, smoothing, MaxContourPoints, this.compositeItem.GetOutline(), difference, toBeReported => reporter(0.5 + toBeReported * 0.5));
       else
         this.upperContours = this.lowerContours;
     }

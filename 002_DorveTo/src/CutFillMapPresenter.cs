@@ -203,8 +203,8 @@ internal sealed class CutFillMapPresenter : CutFillMapFeatureService, IStatusNot
             // Equal stroke and fill colours mean the uniform scheme, because GetColors hands the
             // same colour to both slots of each pair for Discrete.
             var cutFillColors = first.GetStrokeColor() == first.GetFillColor() ? CutFillColors.Discrete : CutFillColors.Gradient;
-            var minDif = _unitSettings.ToMillimeters(first.GetShadowOffset());
-            var opacity = _unitSettings.ToMillimeters(first.GetBlur());
+            var minDif = _unitSettings.ToMillimeters(first.GetMinFillDifference());
+            var opacity = _unitSettings.ToMillimeters(first.GetMaxFillDifference());
             // A missing excluded value is reported as -1.
             var excludedValue = first.GetReferenceStateId() ?? -1;
             // ExcludeNull must hold for every selected item, while all other settings come from
@@ -283,12 +283,12 @@ internal sealed class CutFillMapPresenter : CutFillMapFeatureService, IStatusNot
                 {
                     maxMin = this.GetMaxMinRaster(cellMap);
                     var minValue = maxMin.Item1;
-                    // The shadow offset replaces the computed minimum only when the maximum
-                    // exceeds it by at least 0.1, e.g. offset 3 and max 3.05 keep the computed
+                    // The minimum fill difference replaces the computed minimum only when the maximum
+                    // exceeds it by at least 0.1, e.g. difference 3 and max 3.05 keep the computed
                     // minimum.
-                    if (maxMin.Item2 >= cellMap.GetShadowOffset() + 0.1)
+                    if (maxMin.Item2 >= cellMap.GetMinFillDifference() + 0.1)
                     {
-                        minValue = cellMap.GetShadowOffset();
+                        minValue = cellMap.GetMinFillDifference();
                     }
 
                     _styleWriter.SetBounds(cellMap, -minValue, -maxMin.Item2, minValue, maxMin.Item2);

@@ -52,7 +52,7 @@ internal sealed class CutFillStyleSettings : FillElement, ICompositeItem, Highli
     /// <summary>
     /// Reads the value stored under MaxCutDifference, the key SetMaxCutDifference writes.
     /// </summary>
-    public double GetStrokeWidth() => (double)GetProperties()[PropertyType.MaxCutDifference].Value;
+    public double GetMaxCutDifference() => (double)GetProperties()[PropertyType.MaxCutDifference].Value;
 
     public void SetMaxCutDifference(double value) => GetProperties()[PropertyType.MaxCutDifference].Value = value;
 
@@ -73,14 +73,14 @@ internal sealed class CutFillStyleSettings : FillElement, ICompositeItem, Highli
     /// <summary>
     /// Reads the value stored under MinFillDifference.
     /// </summary>
-    public double GetShadowOffset() => (double)GetProperties()[PropertyType.MinFillDifference].Value;
+    public double GetMinFillDifference() => (double)GetProperties()[PropertyType.MinFillDifference].Value;
 
     public void SetMinFillDifference(double value) => GetProperties()[PropertyType.MinFillDifference].Value = value;
 
     /// <summary>
     /// Reads the value stored under MaxFillDifference.
     /// </summary>
-    public double GetBlur() => (double)GetProperties()[PropertyType.MaxFillDifference].Value;
+    public double GetMaxFillDifference() => (double)GetProperties()[PropertyType.MaxFillDifference].Value;
 
     public void SetMaxFillDifference(double value) => GetProperties()[PropertyType.MaxFillDifference].Value = value;
 

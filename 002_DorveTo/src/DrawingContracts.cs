@@ -32,11 +32,11 @@ internal interface ICompositeItem : HighlightFeature, IVisibleItem, IPropertyPro
     Color GetFillColor();
     Color GetStrokeColor();
     double GetOpacity();
-    double GetStrokeWidth();
+    double GetMaxCutDifference();
     Color GetHighlightColor();
     Color GetShadowColor();
-    double GetShadowOffset();
-    double GetBlur();
+    double GetMinFillDifference();
+    double GetMaxFillDifference();
     bool HasShadow();
     double GetRotation();
     double GetMinCutDifference();

@@ -234,9 +234,9 @@ internal sealed class DrawingEntityBuilder : ItemVisitor2
 
     public override void Visit(ICompositeItem cutFill)
     {
-        // The stored min/max cut and fill settings are taken from the item's generic style getters
-        // (fill, stroke, highlight, shadow, blur, rotation), so changing any of those getters
-        // changes what is saved for the cut/fill ranges and spot height spacing.
+        // The stored min/max cut and fill colours and the spot height spacing are taken from the
+        // item's generic style getters (fill, stroke, highlight, shadow, rotation), so changing
+        // any of those getters changes what is saved for them.
         var serializable = new CutFillEntity
         {
             IsVisible = cutFill.IsVisible,
@@ -249,11 +249,11 @@ internal sealed class DrawingEntityBuilder : ItemVisitor2
             MinCutColor = cutFill.GetFillColor(),
             MaxCutColor = cutFill.GetStrokeColor(),
             MinCutDifference = cutFill.GetMinCutDifference(),
-            MaxCutDifference = cutFill.GetStrokeWidth(),
+            MaxCutDifference = cutFill.GetMaxCutDifference(),
             MinFillColor = cutFill.GetHighlightColor(),
             MaxFillColor = cutFill.GetShadowColor(),
-            MinFillDifference = cutFill.GetShadowOffset(),
-            MaxFillDifference = cutFill.GetBlur(),
+            MinFillDifference = cutFill.GetMinFillDifference(),
+            MaxFillDifference = cutFill.GetMaxFillDifference(),
             ReferenceStateId = cutFill.GetReferenceStateId(),
             Volumes = cutFill.GetRecords().Select(eachResult => SurfaceExtensions.ToVolumeDto(eachResult)).ToList(),
             ShowNameAnnotation = cutFill.IsActive(),

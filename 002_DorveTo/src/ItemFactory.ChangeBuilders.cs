@@ -116,13 +116,13 @@ internal sealed partial class ItemFactory
         var closure = new BoundsCommand();
         closure.Owner = this;
         closure.Target = settings;
-        // Only the min-cut value is read by a matching getter; the other three snapshots come from
-        // GetStrokeWidth, GetShadowOffset and GetBlur, and the command restores from these four
+        // The four snapshots come from GetMinCutDifference, GetMaxCutDifference,
+        // GetMinFillDifference and GetMaxFillDifference, and the command restores from these four
         // fields.
         closure.Left = closure.Target.GetMinCutDifference();
-        closure.Top = closure.Target.GetStrokeWidth();
-        closure.Right = closure.Target.GetShadowOffset();
-        closure.Bottom = closure.Target.GetBlur();
+        closure.Top = closure.Target.GetMaxCutDifference();
+        closure.Right = closure.Target.GetMinFillDifference();
+        closure.Bottom = closure.Target.GetMaxFillDifference();
         closure.Target.SetMinCutDifference(minCutDifference);
         closure.Target.SetMaxCutDifference(maxCutDifference);
         closure.Target.SetMinFillDifference(minFillDifference);

@@ -277,16 +277,16 @@ internal sealed class LayerItemBuilder : ItemVisitor2
         item.TerrainStateId = MapTerrainState(entity.GetHeight());
         item.ReadOrder = entity.GetReadOrder();
         item.Transparency = (float)entity.GetOpacity();
-        // Min/max cut and fill settings are read from the colour, stroke, highlight, shadow and
-        // blur getters in this order; keep the pairs matched if either side changes.
+        // Min/max cut and fill colours are read from the fill, stroke, highlight and shadow
+        // colour getters in this order; keep the pairs matched if either side changes.
         item.MinCutColor = entity.GetFillColor();
         item.MaxCutColor = entity.GetStrokeColor();
         item.MinCutDifference = entity.GetMinCutDifference();
-        item.MaxCutDifference = entity.GetStrokeWidth();
+        item.MaxCutDifference = entity.GetMaxCutDifference();
         item.MinFillColor = entity.GetHighlightColor();
         item.MaxFillColor = entity.GetShadowColor();
-        item.MinFillDifference = entity.GetShadowOffset();
-        item.MaxFillDifference = entity.GetBlur();
+        item.MinFillDifference = entity.GetMinFillDifference();
+        item.MaxFillDifference = entity.GetMaxFillDifference();
         item.ReferenceStateId = referenceStateId;
         item.Volumes = volumes.Select(volume => SurfaceExtensions.ToVolumeDto(volume)).ToList();
         item.ShowNameAnnotation = entity.IsActive();

@@ -107,9 +107,9 @@
                             elevationColorRangeTable.GetFillColor(),
                             elevationColorRangeTable.GetHighlightColor(),
                             elevationColorRangeTable.GetMinCutDifference(),
-                            elevationColorRangeTable.GetShadowOffset(),
-                            elevationColorRangeTable.GetStrokeWidth(),
-                            elevationColorRangeTable.GetBlur(),
+                            elevationColorRangeTable.GetMinFillDifference(),
+                            elevationColorRangeTable.GetMaxCutDifference(),
+                            elevationColorRangeTable.GetMaxFillDifference(),
                             intervalInterval,
                             pagedSource.GetItemAt(
                                 eventStreamProvider.GetIndex(),
