@@ -29,17 +29,17 @@ internal sealed class HullCalculator : ITimedOperation
         _converterFactory = converterFactory;
     }
 
-    async Task ITimedOperation.Prepare()
+    async Task ITimedOperation.CreateConvexHull()
     {
-        await PrepareCore();
+        await CreateConvexHullCore();
     }
 
-    async Task ITimedOperation.Advance(double degrees)
+    async Task ITimedOperation.CreateConcaveHull(double degrees)
     {
-        await AdvanceCore(degrees);
+        await CreateConcaveHullCore(degrees);
     }
 
-    private Task PrepareCore()
+    private Task CreateConvexHullCore()
     {
         // A selected point item switches to the secondary result; otherwise the primary one is
         // used.
@@ -56,7 +56,7 @@ internal sealed class HullCalculator : ITimedOperation
         return Task.CompletedTask;
     }
 
-    private async Task AdvanceCore(double degrees)
+    private async Task CreateConcaveHullCore(double degrees)
     {
         // Read before the progress dialog opens, so the selection state chosen here decides the
         // solver path.

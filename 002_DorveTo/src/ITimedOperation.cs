@@ -2,9 +2,9 @@ using System.Threading.Tasks;
 
 internal interface ITimedOperation
 {
-    Task Prepare();
+    Task CreateConvexHull();
     /// <summary>
-    /// Elapsed is passed to each step; Prepare comes before the first Advance.
+    /// Builds the concave hull; the concavity angle is given in degrees.
     /// </summary>
-    Task Advance(double elapsed);
+    Task CreateConcaveHull(double angleInDegrees);
 }

@@ -35,8 +35,8 @@ namespace DorveTo.Tests.Views
         {
             public readonly List<string> Sent = new List<string>();
 
-            public Task Prepare() => Send("convex");
-            public Task Advance(double elapsed) => Send("concave " + System.Math.Round(elapsed, 6));
+            public Task CreateConvexHull() => Send("convex");
+            public Task CreateConcaveHull(double angleInDegrees) => Send("concave " + System.Math.Round(angleInDegrees, 6));
 
             private Task Send(string text)
             {

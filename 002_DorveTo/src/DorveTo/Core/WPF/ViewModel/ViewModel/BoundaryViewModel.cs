@@ -123,16 +123,16 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
         private void OnIsSelectionChanged(bool value) => HullAll = !value;
 
         private async void OnSelectionChanged() {
-            // Only the concave method uses the concavity angle. Other methods call Prepare without
+            // Only the concave method uses the concavity angle. Other methods call CreateConvexHull without
             // one, so changing the threshold has no effect on them.
             if (SelectedHullCreationMethod == HullCreationMethod.Concave)
             {
                 // The angle is worked out again from the current threshold on every change, so the
                 // service always gets the latest value.
                 var angleInDegrees = GetAngleInDegreesForThresholdValue(ConcaveThreshold);
-                await _hullService.Advance(angleInDegrees);
+                await _hullService.CreateConcaveHull(angleInDegrees);
             }
-            else await _hullService.Prepare();
+            else await _hullService.CreateConvexHull();
         }
     }
 }
