@@ -263,7 +263,7 @@ internal sealed class AnnotationStyler : IAnnotationStyler
     {
         // Converts from the user's unit to metres once. Every measured composite then gets the
         // same size.
-        var meters = m_unitSettings.ToMeters(size);
+        var meters = m_unitSettings.LengthToCore(size);
 
         var items = m_items.GetBaseItems()
             .OfType<ICompositeItem>()

@@ -131,8 +131,8 @@ internal sealed class CutFillMapPresenter : CutFillMapFeatureService, IStatusNot
         {
             // Inputs are in display units and are converted to meters before being written as
             // symmetric bounds.
-            var xMeters = _unitSettings.ToMeters(x);
-            var yMeters = _unitSettings.ToMeters(y);
+            var xMeters = _unitSettings.LengthToCore(x);
+            var yMeters = _unitSettings.LengthToCore(y);
             using (_isSettingSubject.CloseScope())
             using (_observableList.DeferChanges())
             {

@@ -414,9 +414,9 @@ internal sealed class DrawingToolsViewModel : IToggleSource, ElevationGrid2, IDr
 
     private Task OnCommandScaledValue(double value)
     {
-        // The incoming value goes through ToMeters before it is compared and stored, so the stored
+        // The incoming value goes through LengthToCore before it is compared and stored, so the stored
         // field and the equality check use the converted unit rather than the caller's unit.
-        var rawVal = this.unitSettings.ToMeters(value);
+        var rawVal = this.unitSettings.LengthToCore(value);
         this.SetScaledValue(rawVal);
         return Task.CompletedTask;
     }

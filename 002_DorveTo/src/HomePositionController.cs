@@ -170,7 +170,7 @@ internal sealed partial class HomePositionController : IPlaybackController
 
         int startIndex = Math.Max(0, items.FindIndex(item => _itemCollection.ContainsBaseItem(item)));
         _viewportService.SetViewportMode(DorveTo.Core.Common.Domain.ViewportMode.ViewportMode.Mode3D);
-        _flightController.SetPath(items.Select(item => item.Position).ToList(), startIndex, loop, _unitSettings.ToFeet(speed));
+        _flightController.SetPath(items.Select(item => item.Position).ToList(), startIndex, loop, _unitSettings.VelocityToCore(speed));
         return System.Threading.Tasks.Task.CompletedTask;
     }
 
@@ -178,7 +178,7 @@ internal sealed partial class HomePositionController : IPlaybackController
     {
         // Speed is converted to feet before it reaches the flight controller, so callers pass it
         // in the unit-settings unit.
-        double b = _unitSettings.ToFeet(a);
+        double b = _unitSettings.VelocityToCore(a);
         _flightController.SetSpeed(b);
         return System.Threading.Tasks.Task.CompletedTask;
     }

@@ -14,11 +14,11 @@ internal interface IUnitSettings2
 	/// <summary>
 	/// Each conversion takes a plain double; the interface itself does not state the source unit.
 	/// </summary>
-	double ToMeters(double value);
+	double LengthToCore(double value);
 
-	double ToFeet(double value);
+	double VelocityToCore(double value);
 
-	double ToYards(double value);
+	double AreaToCore(double value);
 
 	double ToMillimeters(double value);
 
@@ -28,7 +28,7 @@ internal interface IUnitSettings2
 
 	double ToKilometers(double value);
 
-	double ToMiles(double value);
+	double DensityToCore(double value);
 
 	string FormatMeters(double value);
 

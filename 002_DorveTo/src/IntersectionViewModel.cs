@@ -117,7 +117,7 @@ internal sealed class IntersectionViewModel : IProgressReporter2 {
 
         // The incoming value is converted to metres before it is written to every area result;
         // when there are none, nothing happens.
-        var rl = unitSettings.ToMeters(distance);
+        var rl = unitSettings.LengthToCore(distance);
         using (observableList.DeferChanges()) {
             foreach (var tri in triangles) {
                 styleWriter.SetDimensionOffset(tri, rl);

@@ -172,7 +172,7 @@ internal sealed class LevelExtractionTool : SurveyMapViewModelBase
         if (location.HasValue && _snappedLevel.HasValue)
         {
             // The snapped level is converted to meters before it is used as the tolerance.
-            double tolerance = _unitSettings.ToMeters(_snappedLevel.Value);
+            double tolerance = _unitSettings.LengthToCore(_snappedLevel.Value);
             if (_tolerancePolicy.IsWithinTolerance(GeometryHelper.ToPoint2D(location.Value), tolerance))
             {
                 _captureCount++;

@@ -157,7 +157,7 @@ internal sealed class MaterialListViewModel : IMaterialStore, IStyleStreams
         }
 
         // Density uses ToKilometers on the way to display; CalculateDisplayDensityAndPrice2 uses
-        // ToMiles on the way back, so a value edited in the UI is converted with that opposite
+        // DensityToCore on the way back, so a value edited in the UI is converted with that opposite
         // call before it is stored.
         var displayDensity = _unitSettings.ToKilometers(material.Density);
         // Price is divided by the factor for one backend mass unit expressed in display units. If
@@ -180,7 +180,7 @@ internal sealed class MaterialListViewModel : IMaterialStore, IStyleStreams
             return material;
         }
 
-        var displayDensity = _unitSettings.ToMiles(material.Density);
+        var displayDensity = _unitSettings.DensityToCore(material.Density);
         // This divides by the display-to-backend factor, which undoes the display conversion. With
         // 1000 display units per backend unit the factor is 0.001, so a displayed price of 5 is
         // stored as 5000.

@@ -808,7 +808,7 @@ internal sealed class ModeOptionsViewModel : IJobScheduler,
             materialPalette.SetIndex(index);
             // Passing true for narrowStrip means this path reports no per-item timing.
             // ComputeProfileAsync passes false, so it does report timing.
-            await BuildSurfacesAsync(measurementUnitSet, algorithm, unitSettings.ToMeters(precision), index, true);
+            await BuildSurfacesAsync(measurementUnitSet, algorithm, unitSettings.LengthToCore(precision), index, true);
         }
     }
 
@@ -832,7 +832,7 @@ internal sealed class ModeOptionsViewModel : IJobScheduler,
             await BuildSurfacesAsync(
                 measurementUnitSet,
                 algorithm,
-                unitSettings.ToMeters(precision),
+                unitSettings.LengthToCore(precision),
                 null,
                 false);
         }

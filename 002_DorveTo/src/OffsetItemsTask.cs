@@ -23,7 +23,7 @@ internal sealed class OffsetItemsTask : RasterOffsetFeatureService
     Task RasterOffsetFeatureService.ApplyOffsetAsync(double offset)
     {
         // The user offset is converted to meters before being applied to every scalable item.
-        double offsetInMeters = unitSettings.ToMeters(offset);
+        double offsetInMeters = unitSettings.LengthToCore(offset);
         List<IScalableItem> items = itemCollection.GetBaseItems().OfType<IScalableItem>().ToList();
 
         if (!items.Any())

@@ -123,9 +123,9 @@ internal sealed class PointGridRunner : IEnumValueProvider
 
         // Horizontal, low-pass and data point spacings are converted to meters here. The vertical
         // interval is passed on in the units it was entered in.
-        var horizontalIntervalMeters = _unitSettings.ToMeters(horizontalInterval);
-        var lowPassIntervalMeters = _unitSettings.ToMeters(lowPassInterval);
-        var qPointIntervalMeters = _unitSettings.ToMeters(qPointInterval);
+        var horizontalIntervalMeters = _unitSettings.LengthToCore(horizontalInterval);
+        var lowPassIntervalMeters = _unitSettings.LengthToCore(lowPassInterval);
+        var qPointIntervalMeters = _unitSettings.LengthToCore(qPointInterval);
 
         // The boundaries are materialized once, so the count used for progress shares matches the
         // loop.

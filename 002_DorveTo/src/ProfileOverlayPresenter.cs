@@ -276,8 +276,8 @@ internal sealed partial class ProfileOverlayPresenter : IDrawingCommands, IFeedS
     {
         // Positions arrive in display units and are converted to metres before being located on
         // the path.
-        var fromInMeters = m_UnitSettings.ToMeters(from);
-        var toInMeters = m_UnitSettings.ToMeters(to);
+        var fromInMeters = m_UnitSettings.LengthToCore(from);
+        var toInMeters = m_UnitSettings.LengthToCore(to);
 
         var item = GetSelectedItem();
 
@@ -421,9 +421,9 @@ internal sealed partial class ProfileOverlayPresenter : IDrawingCommands, IFeedS
 
     private void ShowProfileMarker(double position, double from, double to, bool moveCamera)
     {
-        var positionInMeters = m_UnitSettings.ToMeters(position);
-        var fromInMeters = m_UnitSettings.ToMeters(from);
-        var toInMeters = m_UnitSettings.ToMeters(to);
+        var positionInMeters = m_UnitSettings.LengthToCore(position);
+        var fromInMeters = m_UnitSettings.LengthToCore(from);
+        var toInMeters = m_UnitSettings.LengthToCore(to);
 
         var item = GetSelectedItem();
 

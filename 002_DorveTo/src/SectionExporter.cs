@@ -54,8 +54,8 @@ internal sealed class SectionExporter : IMoveCommands
 
     Task IMoveCommands.MoveByOffset(double spacing, double width)
         {
-        double spacingInMeters = _unitSettings.ToMeters(spacing);
-        double widthInMeters = _unitSettings.ToMeters(width);
+        double spacingInMeters = _unitSettings.LengthToCore(spacing);
+        double widthInMeters = _unitSettings.LengthToCore(width);
         // Offset commands build plain cross-section lines with sections on both sides of each
         // path; spacing and width are converted to meters first.
         BuildSections(false, spacingInMeters, widthInMeters, true);
@@ -64,8 +64,8 @@ internal sealed class SectionExporter : IMoveCommands
 
     Task IMoveCommands.MoveTo(double spacing, double width)
         {
-        double spacingInMeters = _unitSettings.ToMeters(spacing);
-        double widthInMeters = _unitSettings.ToMeters(width);
+        double spacingInMeters = _unitSettings.LengthToCore(spacing);
+        double widthInMeters = _unitSettings.LengthToCore(width);
         // Profile commands build elevation profiles with the both-sides flag off, again in meters.
         BuildSections(true, spacingInMeters, widthInMeters, false);
         return Task.CompletedTask;
@@ -73,8 +73,8 @@ internal sealed class SectionExporter : IMoveCommands
 
     async Task IMoveCommands.ScaleBy(double distance, double elevation)
         {
-        double offset = _unitSettings.ToMeters(distance);
-        double zOffset = _unitSettings.ToMeters(elevation);
+        double offset = _unitSettings.LengthToCore(distance);
+        double zOffset = _unitSettings.LengthToCore(elevation);
         List<IStyledItem> styledItems = _items.GetBaseItems().OfType<IStyledItem>().ToList();
         List<IStrokeStyleProvider> strokeItems = _items.GetBaseItems().OfType<IStrokeStyleProvider>().ToList();
         var failedNames = new List<string>();

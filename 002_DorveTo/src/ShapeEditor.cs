@@ -52,7 +52,7 @@ internal sealed class ShapeEditor : ISurfaceSimplifier
         // inside it.
         using (var surface = _surfaceSource.GetItemAt(null, 100))
         {
-            var meters = _unitSettings.ToMeters(value);
+            var meters = _unitSettings.LengthToCore(value);
             ForEachSelectedShape(line => ResampleLine(surface, line, meters), boundary => ResampleBoundary(surface, boundary, meters));
         }
 
@@ -61,7 +61,7 @@ internal sealed class ShapeEditor : ISurfaceSimplifier
 
     public Task SetBottomAsync(double value)
     {
-        var meters = _unitSettings.ToMeters(value);
+        var meters = _unitSettings.LengthToCore(value);
         using (var surface = _surfaceSource.GetItemAt(null, 100))
         {
             var tolerance = _documentModel.ToleranceMeters();
@@ -76,7 +76,7 @@ internal sealed class ShapeEditor : ISurfaceSimplifier
         using (var surface = _surfaceSource.GetItemAt(null, 100))
         {
             var tolerance = _documentModel.ToleranceMeters();
-            var meters = _unitSettings.ToMeters(value);
+            var meters = _unitSettings.LengthToCore(value);
             ForEachSelectedShape(line => OffsetLine(surface, line, tolerance, meters), boundary => OffsetBoundary(surface, boundary, tolerance, meters));
         }
 
@@ -88,7 +88,7 @@ internal sealed class ShapeEditor : ISurfaceSimplifier
         ResourceLoader.CreateReader().Log(ResourceLoader.GetResourceStream(), ",9e;s-RONo", new object[] { LogCategory2.Drawing, LogCategory2.Editing, LogCategory2.Shapes, StringResolver.ResolveString(-1973156124) });
 
         // The tolerance is converted to meters, like the values of the other commands.
-        var meters = _unitSettings.ToMeters(tolerance);
+        var meters = _unitSettings.LengthToCore(tolerance);
         if (simplifyType == SimplifyType.SimplifyIn2D)
         {
             // The simplify task is returned, so callers see completion only after the progress

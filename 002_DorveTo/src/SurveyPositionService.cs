@@ -42,9 +42,9 @@ sealed class SurveyPositionService : IPointSelector, ISelectionFilterSource
     {
         // Incoming points are converted to metres before publishing, the reverse of SetSelection,
         // which converts to millimetres.
-        var x = unitSettings.ToMeters( point.X );
-        var y = unitSettings.ToMeters( point.Y );
-        var z = unitSettings.ToMeters( point.Z );
+        var x = unitSettings.LengthToCore( point.X );
+        var y = unitSettings.LengthToCore( point.Y );
+        var z = unitSettings.LengthToCore( point.Z );
 
         positionSubject.OnNext( new Vector32( x, y, z ) );
 

@@ -259,7 +259,7 @@ internal sealed class SymbolStyleSynchronizer : IDrawingStyleEditor
     {
         // The interval arrives in the current display units and is stored and applied in meters,
         // so both the selection and the default share one unit whatever the user's unit choice.
-        var intervalInMeters = unitSettings.ToMeters(interval);
+        var intervalInMeters = unitSettings.LengthToCore(interval);
         ForEachSelectedMarker(m => styleWriter.SetContourInterval(m, intervalInMeters));
 
         // The default is written after the selection is updated; if a marker update throws, the

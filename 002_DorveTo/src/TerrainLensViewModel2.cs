@@ -256,7 +256,7 @@ internal sealed partial class TerrainLensViewModel2 : ILensSettings, ITerrainLen
     {
         // Input is in display units and the settings store meters. Convert before storing, or the
         // streams, which convert back on the way out, would scale the value twice.
-        double metric = _UnitSettings.ToMeters( value );
+        double metric = _UnitSettings.LengthToCore( value );
         _TerrainLensSettings.SetOpacity( metric );
         return Task.CompletedTask;
     }
@@ -271,7 +271,7 @@ internal sealed partial class TerrainLensViewModel2 : ILensSettings, ITerrainLen
     [Writable, Safe]
     Task ILensSettings.SetScale( double value )
     {
-        double metric = _UnitSettings.ToMeters( value );
+        double metric = _UnitSettings.LengthToCore( value );
         // Wrapped in a nullable because the settings accept an absent value. This path always
         // sends a number, so it cannot clear the value.
         _TerrainLensSettings.SetMinimumValue( new double?( metric ) );
@@ -281,7 +281,7 @@ internal sealed partial class TerrainLensViewModel2 : ILensSettings, ITerrainLen
     [Writable, Safe]
     Task ILensSettings.SetOpacity( double value )
     {
-        double metric = _UnitSettings.ToMeters( value );
+        double metric = _UnitSettings.LengthToCore( value );
         // Converted to meters like the other lengths. It comes back out through the Maximum stream
         // in display units.
         _TerrainLensSettings.SetMaximumValue( new double?( metric ) );
@@ -291,7 +291,7 @@ internal sealed partial class TerrainLensViewModel2 : ILensSettings, ITerrainLen
     [Writable, Safe]
     Task ILensSettings.SetBrightness( double value )
     {
-        double metric = _UnitSettings.ToMeters( value );
+        double metric = _UnitSettings.LengthToCore( value );
         _TerrainLensSettings.SetStepSize( metric );
         return Task.CompletedTask;
     }

@@ -72,7 +72,7 @@ internal sealed class TickStepCalculator : ISnapCalculator
         }
         if (snapped.HasValue & autoDecimal)
         {
-            snapped = this.positioningHelper.ToMeters(snapped.Value);
+            snapped = this.positioningHelper.LengthToCore(snapped.Value);
         }
         return snapped;
     }

@@ -68,7 +68,7 @@ internal sealed class UnitSetTracker : IUnitSettings2, IMeasurementSystemSource,
     /// 3.048.
     /// </summary>
     double IUnitSettings2.
-        ToMeters(double displayUnitValue) => GetUnitSet2() == null ||
+        LengthToCore(double displayUnitValue) => GetUnitSet2() == null ||
                                              GetUnitSet() == null
             ? displayUnitValue
             : MeasurementSystemHelper.ConvertTo(
@@ -77,7 +77,7 @@ internal sealed class UnitSetTracker : IUnitSettings2, IMeasurementSystemSource,
                 displayUnitValue);
 
     double IUnitSettings2.
-        ToFeet(double displayUnitValue) => GetUnitSet2() == null ||
+        VelocityToCore(double displayUnitValue) => GetUnitSet2() == null ||
                                            GetUnitSet() == null
             ? displayUnitValue
             : MeasurementSystemHelper.ConvertTo(
@@ -108,7 +108,7 @@ internal sealed class UnitSetTracker : IUnitSettings2, IMeasurementSystemSource,
                 coreUnitValue);
 
     double IUnitSettings2.
-        ToYards(double displayUnitValue) => GetUnitSet2() == null ||
+        AreaToCore(double displayUnitValue) => GetUnitSet2() == null ||
                                             GetUnitSet() == null
             ? displayUnitValue
             : MeasurementSystemHelper.ConvertTo(
@@ -135,7 +135,7 @@ internal sealed class UnitSetTracker : IUnitSettings2, IMeasurementSystemSource,
                 coreUnitValue);
 
     double IUnitSettings2.
-        ToMiles(double displayUnitValue) => GetUnitSet2() == null ||
+        DensityToCore(double displayUnitValue) => GetUnitSet2() == null ||
                                             GetUnitSet() == null
             ? displayUnitValue
             : MeasurementSystemHelper.ConvertTo(

@@ -141,7 +141,7 @@ internal sealed class WaterDrawingTool : SurveyMapViewModelBase
         if (_filterThreshold != null)
         {
             // The threshold is held in millimetres and is turned back to metres for the item.
-            var filterHeight = _unitSettings.ToMeters(_filterThreshold.Value);
+            var filterHeight = _unitSettings.LengthToCore(_filterThreshold.Value);
 
             var heightRange = _documentModel.GetOptions();
 

@@ -23,7 +23,7 @@ namespace DorveTo.Tests.Geometry
             })));
             var made = new List<(ReadOnlyPointList Polygon, double Offset)>();
             IScaleAnimator job = new DorveTo.Lib.Rendering.DrawTasks.TerrainModifierSync(
-                Stub<IUnitSettings2>.Create(("ToMeters", args => args[0])),
+                Stub<IUnitSettings2>.Create(("LengthToCore", args => args[0])),
                 Stub<IListSelection>.Create(), null,
                 Stub<IItemFactory>.Create(("CreateDocumentModel", args => { made.Add(((ReadOnlyPointList)args[5], (double)args[7])); return null; })),
                 Stub<IDataProvider>.Create(("GetPoints2", _ => new[] { boundary })),

@@ -26,7 +26,7 @@ namespace DorveTo.Tests.ModelB
             var terrain = Stub<IMeasurementSource>.Create(("GetCoordinateWithValue", args => new Vector32((double)args[0], (double)args[1], 7)));
             var progress = Stub<IProgressReporter>.Create(("OnStartAsync", args => (Func<double, Task>)(share => Task.CompletedTask)));
             IEnumValueProvider grids = new PointGridRunner(
-                Stub<ICurrentValueSource>.Create(), Stub<IUnitSettings2>.Create(("ToMeters", args => args[0])), Stub<IInputModeGuard>.Create(("CanEnterMode", args => Task.FromResult(true))),
+                Stub<ICurrentValueSource>.Create(), Stub<IUnitSettings2>.Create(("LengthToCore", args => args[0])), Stub<IInputModeGuard>.Create(("CanEnterMode", args => Task.FromResult(true))),
                 Stub<IPagedSource>.Create(("GetItemAt", args => terrain)), Stub<IListSelection>.Create(), null, null, Stub<IProjectItemNamer>.Create(), null, Stub<IObservableList>.Create(), null,
                 Stub<IProgressDialogService>.Create(("LoadAdditionalContent", args => Task.FromResult(progress))),
                 Stub<IDataProvider>.Create(("GetPoints2", args => new[] { Stub<IStrokeStyleProvider>.Create(("GetStrokeStyle", args2 => square)) })), null,

@@ -67,7 +67,7 @@ namespace DorveTo.Tests.ModelB
             var polyline = Stub<IStyledItem>.Create(("GetStyle", args => line));
             var selection = Stub<IItemCollection3>.Create(
                 ("GetItems", args => new List<ITreeNode> { Stub<ITreeNode>.Create(("get_SelectedItem", a => polyline)) }));
-            var units = Stub<IUnitSettings2>.Create(("ToMeters", args => args[0]), ("ToYards", args => args[0]));
+            var units = Stub<IUnitSettings2>.Create(("LengthToCore", args => args[0]), ("AreaToCore", args => args[0]));
             var terrain = Stub<IMeasurementSource>.Create(("ComputeRangeValue", args => 3d));
             var surfaces = Stub<IPagedSource>.Create(("GetItemAt", args => terrain));
             var progress = Stub<IProgressReporter>.Create(("OnStartAsync", args => (Func<double, Task>)(p => Task.CompletedTask)));

@@ -25,7 +25,7 @@ namespace DorveTo.Tests.Views
             var modes = new List<ViewportMode>();
 
             IPlaybackController service = new HomePositionController(
-                Stub<IUnitSettings2>.Create(("ToFeet", a => (double)a[0] * 3d)), Stub<IItemReceiver>.Create(),
+                Stub<IUnitSettings2>.Create(("VelocityToCore", a => (double)a[0] * 3d)), Stub<IItemReceiver>.Create(),
                 Stub<IFlightController>.Create(("SetPath", a => path = a)), Stub<IFlagSource3>.Create(),
                 Stub<IDocumentModel>.Create(), Stub<IListSelection>.Create(), Stub<IFileDialogService>.Create(),
                 Stub<IProjectItemNamer>.Create(), Stub<IPositionProvider>.Create(), Stub<IItemFactory>.Create(),

@@ -68,7 +68,7 @@ namespace DorveTo.Lib.Rendering.DrawTasks
                 return Task.CompletedTask;
             // The offset is converted once to meters and the same value is passed to every created
             // item.
-            double num = this.unitSettings.ToMeters(offset);
+            double num = this.unitSettings.LengthToCore(offset);
             List<IStrokeStyleProvider> list = Enumerable.ToList<IStrokeStyleProvider>((IEnumerable<IStrokeStyleProvider>)this.dataProvider.GetPoints2());
             // With no strokes there is nothing to create, so notifications are never suspended.
             if (!list.Any())
@@ -91,7 +91,7 @@ namespace DorveTo.Lib.Rendering.DrawTasks
         private Task CreateExtentModifier(double offset)
         {
             ResourceLoader.CreateReader().Write(ResourceLoader.GetResourceStream(), ",9e;s-RONo", new object[] { LogCategory2.Rendering, LogCategory2.DrawTasks, LogCategory2.TerrainModifiers, StringResolver.ResolveString(-1973154984) });
-            double num1 = this.unitSettings.ToMeters(offset);
+            double num1 = this.unitSettings.LengthToCore(offset);
             // The extent modifier takes the default name and order for its item type, while stroke
             // modifiers reuse each stroke's own name and order.
             string name = this.itemNamer.GetTypeName(ProjectItemType.OffsetTerrainModifier);
