@@ -203,8 +203,8 @@ internal sealed class CutFillMapPresenter : CutFillMapFeatureService, IStatusNot
             // Equal stroke and fill colours mean the uniform scheme, because GetColors hands the
             // same colour to both slots of each pair for Discrete.
             var cutFillColors = first.GetStrokeColor() == first.GetFillColor() ? CutFillColors.Discrete : CutFillColors.Gradient;
-            var minDif = _unitSettings.ToMillimeters(first.GetMinFillDifference());
-            var opacity = _unitSettings.ToMillimeters(first.GetMaxFillDifference());
+            var minDif = _unitSettings.LengthToDisplay(first.GetMinFillDifference());
+            var opacity = _unitSettings.LengthToDisplay(first.GetMaxFillDifference());
             // A missing excluded value is reported as -1.
             var excludedValue = first.GetReferenceStateId() ?? -1;
             // ExcludeNull must hold for every selected item, while all other settings come from
@@ -220,7 +220,7 @@ internal sealed class CutFillMapPresenter : CutFillMapFeatureService, IStatusNot
             var differ = minValue + ((maxValue - minValue) * 0.95);
 
             var maxValueForMinDifferenceForDisplay =
-                _unitSettings.ToMillimeters(differ);
+                _unitSettings.LengthToDisplay(differ);
 
             return new CutFillLegend
             {

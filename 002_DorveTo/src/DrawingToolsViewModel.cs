@@ -63,7 +63,7 @@ internal sealed class DrawingToolsViewModel : IToggleSource, ElevationGrid2, IDr
         LineDrawingModeChanged = Observable.Defer(() => lineDrawingModeSubject.StartWith(this.lineDrawingMode));
         SnappingChanged = Observable.Defer(() => snappingSubject.StartWith(this.isSnapping));
         GridVisibleChanged = Observable.Defer(() => gridVisibleSubject.StartWith(this.isGridVisible));
-        ScaledValueChanged = Observable.Defer(() => scaledValueSubject.StartWith(this.unitSettings.ToMillimeters(this.scaledValue)));
+        ScaledValueChanged = Observable.Defer(() => scaledValueSubject.StartWith(this.unitSettings.LengthToDisplay(this.scaledValue)));
         ToleranceChanged = Observable.Defer(() => toleranceSubject.StartWith(this.tolerance));
         ProfileChanged = Observable.Defer(() => profileSubject.StartWith(this.profile));
         OffsetZMethodChanged = Observable.Defer(() => offsetZMethodSubject.StartWith(this.offsetZMethod));
@@ -354,10 +354,10 @@ internal sealed class DrawingToolsViewModel : IToggleSource, ElevationGrid2, IDr
         if (this.scaledValue != value)
         {
             this.scaledValue = value;
-            // Subscribers receive the value passed back through ToMillimeters, not the stored
+            // Subscribers receive the value passed back through LengthToDisplay, not the stored
             // field. The stream and CurrentScaledValue can therefore report different numbers for
             // the same setting.
-            double displayedVal = this.unitSettings.ToMillimeters(value);
+            double displayedVal = this.unitSettings.LengthToDisplay(value);
             this.scaledValueSubject.OnNext(displayedVal);
         }
     }

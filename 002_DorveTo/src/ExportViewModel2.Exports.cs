@@ -242,6 +242,6 @@ internal sealed partial class ExportViewModel2
             }
         }
 
-        return this.unitSettings.ToMillimeters(edge);
+        return this.unitSettings.LengthToDisplay(edge);
     }
 }

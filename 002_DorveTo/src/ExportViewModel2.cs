@@ -194,7 +194,7 @@ internal sealed partial class ExportViewModel2 : IExportService4, IStatusStreams
             var density = StringResolver.ResolveString(-1973150215);
             if (material.EnableDensity)
             {
-                density = this.numberFormatter.Format(this.unitSettings.ToKilometers(material.Density));
+                density = this.numberFormatter.Format(this.unitSettings.DensityToDisplay(material.Density));
             }
 
             var row = this.CreateCutFillRow(item);
@@ -218,7 +218,7 @@ internal sealed partial class ExportViewModel2 : IExportService4, IStatusStreams
                 // before display conversion. The price below is applied to this value.
                 var rawMass = material.Density * -row.GetRawDifference();
                 // The mass column is the converted density times the already converted volume.
-                mass = this.numberFormatter.Format(this.unitSettings.ToKilometers(material.Density) * volume);
+                mass = this.numberFormatter.Format(this.unitSettings.DensityToDisplay(material.Density) * volume);
                 if (material.EnablePrice)
                 {
                     cost = this.numberFormatter.Format(material.Price * rawMass);
@@ -379,9 +379,9 @@ internal sealed partial class ExportViewModel2 : IExportService4, IStatusStreams
 
             if (material.EnableDensity)
             {
-                density = this.unitSettings.ToKilometers(material.Density);
+                density = this.unitSettings.DensityToDisplay(material.Density);
                 rawMass = material.Density * -row.GetRawDifference();
-                mass = this.unitSettings.ToKilometers(material.Density) * volume;
+                mass = this.unitSettings.DensityToDisplay(material.Density) * volume;
                 if (material.EnablePrice)
                 {
                     cost = material.Price * rawMass;
@@ -507,7 +507,7 @@ internal sealed partial class ExportViewModel2 : IExportService4, IStatusStreams
         var surface = item.GetSurface();
         var label = LabelHelper.GetDisplayName(item);
         var selectionName = this.listSelection.GetNameAt(item.GetSelectionKey());
-        var elevation = this.unitSettings.ToCentimeters(GridFilterFactory.GetArea(item));
+        var elevation = this.unitSettings.AreaToDisplay(GridFilterFactory.GetArea(item));
         var material = this.materialPalette.GetMaterial(item.GetOptionalIndex());
         var baseUnits = this.unitSettings.GetUnitSetOrDefault();
         var unitSet = this.unitSettings.GetUnitSet();
@@ -542,7 +542,7 @@ internal sealed partial class ExportViewModel2 : IExportService4, IStatusStreams
         // The difference is kept in base units for the mass conversion and converted separately
         // for display.
         var difference = upper - lower;
-        var convertedDifference = this.unitSettings.ToInches(difference);
+        var convertedDifference = this.unitSettings.VolumeToDisplay(difference);
         double? density = null;
         double? mass = null;
         double? unitPrice = null;
@@ -588,7 +588,7 @@ internal sealed partial class ExportViewModel2 : IExportService4, IStatusStreams
 
         // The absolute value is used, so the width is never negative whatever order the record
         // stores.
-        var width = this.unitSettings.ToMillimeters(Math.Abs(record.GetWidth()));
+        var width = this.unitSettings.LengthToDisplay(Math.Abs(record.GetWidth()));
         return new ShapeLabel(label, material.Name, density, mass, unitPrice, totalPrice, material.Color, elevation,
             selectionName, convertedDifference, width, referenceName, caption, labelValue);
     }
@@ -605,8 +605,8 @@ internal sealed partial class ExportViewModel2 : IExportService4, IStatusStreams
         var order = feature.GetOrder();
         var units = this.GetUnitsLabel();
         var selectionName = this.listSelection.GetNameAt(feature.GetSelectionKey());
-        var elevation = this.unitSettings.ToCentimeters(GridFilterFactory.GetArea(feature));
-        var area = this.unitSettings.ToMillimeters(GeometryExtensions5.GetPerimeter(feature.GetOutline()));
+        var elevation = this.unitSettings.AreaToDisplay(GridFilterFactory.GetArea(feature));
+        var area = this.unitSettings.LengthToDisplay(GeometryExtensions5.GetPerimeter(feature.GetOutline()));
         var zRange = this.GetZRange(surface);
         var minZ = zRange.Item1;
         var maxZ = zRange.Item2;
@@ -638,8 +638,8 @@ internal sealed partial class ExportViewModel2 : IExportService4, IStatusStreams
             throw new InvalidOperationException(StringResolver.ResolveString(-1973150006));
         }
 
-        var upperLevel = this.unitSettings.ToInches(second);
-        var lowerLevel = this.unitSettings.ToInches(first);
+        var upperLevel = this.unitSettings.VolumeToDisplay(second);
+        var lowerLevel = this.unitSettings.VolumeToDisplay(first);
         // The difference is taken after unit conversion for display. rawDifference keeps the
         // unconverted value that mass and price need.
         var difference = upperLevel - lowerLevel;
@@ -660,8 +660,8 @@ internal sealed partial class ExportViewModel2 : IExportService4, IStatusStreams
 
         var minZ = MeshExtensions.GetMinZ(surface);
         var maxZ = MeshExtensions.GetMaxZ(surface);
-        return new Tuple<double?, double?>(this.unitSettings.ToMillimeters(minZ),
-            this.unitSettings.ToMillimeters(maxZ));
+        return new Tuple<double?, double?>(this.unitSettings.LengthToDisplay(minZ),
+            this.unitSettings.LengthToDisplay(maxZ));
     }
 
     /// <summary>
@@ -679,7 +679,7 @@ internal sealed partial class ExportViewModel2 : IExportService4, IStatusStreams
             var maxZ = MeshExtensions.GetMaxZ(surface);
             if (minZ == maxZ)
             {
-                var level = this.unitSettings.ToMillimeters(minZ);
+                var level = this.unitSettings.LengthToDisplay(minZ);
                 referenceName = level.ToString(StringResolver.ResolveString(-1973035297));
                 if (this.unitSettings.GetUnitSet().HasValue)
                 {

@@ -20,13 +20,13 @@ internal interface IUnitSettings2
 
 	double AreaToCore(double value);
 
-	double ToMillimeters(double value);
+	double LengthToDisplay(double value);
 
-	double ToCentimeters(double value);
+	double AreaToDisplay(double value);
 
-	double ToInches(double value);
+	double VolumeToDisplay(double value);
 
-	double ToKilometers(double value);
+	double DensityToDisplay(double value);
 
 	double DensityToCore(double value);
 

@@ -49,7 +49,7 @@ internal sealed class IntersectionViewModel : IProgressReporter2 {
         itemCollection.GetItemChanges().Subscribe(nodes => {
             var selectedItem = nodes.Select(node => node.SelectedItem).OfType<AreaResult>().FirstOrDefault();
             if (selectedItem != null) {
-                var distance = this.unitSettings.ToMillimeters(selectedItem.GetWaterLevel());
+                var distance = this.unitSettings.LengthToDisplay(selectedItem.GetWaterLevel());
                 progressSubject.OnNext(distance);
             }
         });

@@ -142,7 +142,7 @@ internal sealed class LevelExtractionTool : SurveyMapViewModelBase
             _clipboard.Clear();
             return;
         }
-        double level = _unitSettings.ToMillimeters(location.Value.Z);
+        double level = _unitSettings.LengthToDisplay(location.Value.Z);
         double step = _tolerancePolicy.GetTolerance();
         // Rounds half up to the nearest step: level 1234 mm with step 5 gives (1234+2.5)/5 =
         // 247.3, cast to 247, so 1235. The int cast truncates toward zero, so a negative level

@@ -156,10 +156,10 @@ internal sealed class MaterialListViewModel : IMaterialStore, IStyleStreams
             return material;
         }
 
-        // Density uses ToKilometers on the way to display; CalculateDisplayDensityAndPrice2 uses
+        // Density uses DensityToDisplay on the way to display; CalculateDisplayDensityAndPrice2 uses
         // DensityToCore on the way back, so a value edited in the UI is converted with that opposite
         // call before it is stored.
-        var displayDensity = _unitSettings.ToKilometers(material.Density);
+        var displayDensity = _unitSettings.DensityToDisplay(material.Density);
         // Price is divided by the factor for one backend mass unit expressed in display units. If
         // one backend unit equals 1000 display units, a stored price of 5000 shows as 5.
         var displayPrice = (material.Price /

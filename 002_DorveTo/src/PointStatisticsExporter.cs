@@ -172,17 +172,17 @@ internal sealed class PointStatisticsExporter : IPointImporter
     }
 
     /// <summary>
-    /// The statistics are converted with ToMillimeters before formatting. The unit abbreviation is
+    /// The statistics are converted with LengthToDisplay before formatting. The unit abbreviation is
     /// appended only when a unit set is available; otherwise the texts are bare numbers.
     /// </summary>
     private Tuple<string, string, string, string> FormatStatistics(IEnumerable<MeasurementRecord> records)
     {
         (double minimum, double maximum, double average, double rootMeanSquare) = ComputeStatistics(records);
 
-        double minimumLength = unitSettings.ToMillimeters(minimum);
-        double maximumLength = unitSettings.ToMillimeters(maximum);
-        double averageLength = unitSettings.ToMillimeters(average);
-        double rootMeanSquareLength = unitSettings.ToMillimeters(rootMeanSquare);
+        double minimumLength = unitSettings.LengthToDisplay(minimum);
+        double maximumLength = unitSettings.LengthToDisplay(maximum);
+        double averageLength = unitSettings.LengthToDisplay(average);
+        double rootMeanSquareLength = unitSettings.LengthToDisplay(rootMeanSquare);
 
         string format = StringResolver.ResolveString(-1973035297);
         string minimumText = minimumLength.ToString(format);

@@ -27,9 +27,9 @@ internal sealed class PositionSyncer
     {
         if (cursorValue.HasValue)
         {
-            var x = _unitSettings.ToMillimeters(cursorValue.Value.X);
-            var y = _unitSettings.ToMillimeters(cursorValue.Value.Y);
-            var z = _unitSettings.ToMillimeters(cursorValue.Value.Z);
+            var x = _unitSettings.LengthToDisplay(cursorValue.Value.X);
+            var y = _unitSettings.LengthToDisplay(cursorValue.Value.Y);
+            var z = _unitSettings.LengthToDisplay(cursorValue.Value.Z);
 
             _boundsSetter.SetBounds(x, y, z);
             return;

@@ -1042,7 +1042,7 @@ internal sealed partial class ProfileOverlayPresenter : IDrawingCommands, IFeedS
 
     private Point2D ToMillimeterPoint(Point2D point)
     {
-        return new Point2D(m_UnitSettings.ToMillimeters(point.X), m_UnitSettings.ToMillimeters(point.Y));
+        return new Point2D(m_UnitSettings.LengthToDisplay(point.X), m_UnitSettings.LengthToDisplay(point.Y));
     }
 
     internal static int CompareByName(LayerDescriptor first, LayerDescriptor second)

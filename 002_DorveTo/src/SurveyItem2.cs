@@ -458,8 +458,8 @@ internal sealed class SurveyReportRenderer : ToolBase
         // The slope and bearing use only the first and last points of the line, ignoring any
         // vertices in between.
         var slope = GeometryHelper.GetSlopeAngle(line.First(), line.Last());
-        var distOnGrid = host.ToMillimeters(GeometryExtensions4.GetLength(GeometryExtensions4.ToPath(line)));
-        var dist = host.ToMillimeters(GeometryExtensions4.GetLength(line));
+        var distOnGrid = host.LengthToDisplay(GeometryExtensions4.GetLength(GeometryExtensions4.ToPath(line)));
+        var dist = host.LengthToDisplay(GeometryExtensions4.GetLength(line));
         // Percent grade is tan(slope) × 100, so a 45° slope gives 100.
         var percMatch = slope.Tangent() * 100d;
         var magneticInclination = slope.ToDegrees();
@@ -476,9 +476,9 @@ internal sealed class SurveyReportRenderer : ToolBase
     protected override void ApplyFjp(IStrokeStyleProvider provider, string layerName)
     {
         var ring = provider.GetStrokeStyle();
-        var area = host.ToCentimeters(GeometryExtensions5.ComputeArea(GeometryExtensions5.ToPolygon(ring)));
-        var perimeter = host.ToMillimeters(GeometryExtensions4.GetLength(GeometryExtensions5.ToClosedPolygon(GeometryExtensions5.ToPolygon(ring))));
-        var outlineLength = host.ToMillimeters(GeometryExtensions4.GetLength(GeometryExtensions5.ToClosedRing(ring)));
+        var area = host.AreaToDisplay(GeometryExtensions5.ComputeArea(GeometryExtensions5.ToPolygon(ring)));
+        var perimeter = host.LengthToDisplay(GeometryExtensions4.GetLength(GeometryExtensions5.ToClosedPolygon(GeometryExtensions5.ToPolygon(ring))));
+        var outlineLength = host.LengthToDisplay(GeometryExtensions4.GetLength(GeometryExtensions5.ToClosedRing(ring)));
         var units = host.GetUnitSet();
         var unitsDesc = units.HasValue
             ? MeasurementSystemFacade.GetDescription(units.Value.MeasurementSystem)
@@ -520,13 +520,13 @@ internal sealed class SurveyReportRenderer : ToolBase
             perimeter = rings;
         }
 
-        var volume = host.ToCentimeters(MeshExtensions.ComputeVolume(style.Tin));
+        var volume = host.AreaToDisplay(MeshExtensions.ComputeVolume(style.Tin));
         // This is the summed surface area of the triangles, which is distinct from planArea, the
         // plan area of the outline's leader ring.
-        var area = host.ToCentimeters(MeshExtensions.GetFaceTriangles(style.Tin)
+        var area = host.AreaToDisplay(MeshExtensions.GetFaceTriangles(style.Tin)
             .Sum(tri => TriangleGeometry.Area(TriangleGeometry.ToTriangle2D(tri))));
-        var planArea = host.ToMillimeters(GeometryExtensions5.GetPerimeter(GeometryExtensions5.ToPolygon(outline.GetLeader())));
-        var ringArea = host.ToMillimeters(GeometryExtensions5.GetPerimeter(outline.GetLeader()));
+        var planArea = host.LengthToDisplay(GeometryExtensions5.GetPerimeter(GeometryExtensions5.ToPolygon(outline.GetLeader())));
+        var ringArea = host.LengthToDisplay(GeometryExtensions5.GetPerimeter(outline.GetLeader()));
         writers[ExportKind.Surface].WriteCircles(perimeter,
             style.GetName(), style.GetOrder(), area, volume, planArea, ringArea, layerName, unitsDesc);
 
@@ -535,7 +535,7 @@ internal sealed class SurveyReportRenderer : ToolBase
         if (style.ShowSurfaceContours)
             foreach (var group in MeshExtensions.ContourGroups(style.Tin, style.ContourInterval))
             {
-                var elevation = host.ToMillimeters(group.Key);
+                var elevation = host.LengthToDisplay(group.Key);
                 foreach (var contour in group)
                     writers[ExportKind.Line].WritePolyline(contour,
                         style.GetName(), style.GetOrder(), elevation, unitsDesc, layerName);

@@ -65,9 +65,9 @@ sealed class SurveyPositionService : IPointSelector, ISelectionFilterSource
         // A null point stays null and is published as a cleared selection rather than being
         // converted.
         var converted = point.HasValue
-            ? new Vector32( unitSettings.ToMillimeters( point.Value.X ), 
-                            unitSettings.ToMillimeters( point.Value.Y ), 
-                            unitSettings.ToMillimeters( point.Value.Z ) )
+            ? new Vector32( unitSettings.LengthToDisplay( point.Value.X ), 
+                            unitSettings.LengthToDisplay( point.Value.Y ), 
+                            unitSettings.LengthToDisplay( point.Value.Z ) )
             : ( Vector32? ) null;
 
         selectionSubject.OnNext( converted );

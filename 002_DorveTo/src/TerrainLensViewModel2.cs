@@ -9,8 +9,8 @@ using DorveTo.Core.Common.Toolkit.Color;
 internal sealed partial class TerrainLensViewModel2 : ILensSettings, ITerrainLensChanges
 {
     /// <summary>
-    /// Used in both directions: display units are converted to meters on the way into the settings
-    /// and back through ToMillimeters on the way out.
+    /// Used in both directions: display units are converted to core units through LengthToCore on
+    /// the way into the settings and back through LengthToDisplay on the way out.
     /// </summary>
     private readonly IUnitSettings2 _UnitSettings;
     private readonly IStyleWriter _StyleWriter;
@@ -31,12 +31,12 @@ internal sealed partial class TerrainLensViewModel2 : ILensSettings, ITerrainLen
         // The converted streams are built once here and the same instances are returned on every
         // request, so each subscriber gets its own Select over the settings' change stream.
         _Opacity = Observable.Select( _TerrainLensSettings.OpacityChanges(),
-            value => _UnitSettings.ToMillimeters( value ) );
-        _Scale = Observable.Select( _TerrainLensSettings.ScaleChanges(), ToMillimeters );
+            value => _UnitSettings.LengthToDisplay( value ) );
+        _Scale = Observable.Select( _TerrainLensSettings.ScaleChanges(), LengthToDisplay );
         _Minimum = Observable.Select( _TerrainLensSettings.MinimumChanges(),
-            value => _UnitSettings.ToMillimeters( value ) );
+            value => _UnitSettings.LengthToDisplay( value ) );
         _Maximum = Observable.Select( _TerrainLensSettings.MaximumChanges(),
-            value => _UnitSettings.ToMillimeters( value ) );
+            value => _UnitSettings.LengthToDisplay( value ) );
         // Runs after every field is assigned, so the defaults go through the same settings object
         // that the streams above observe. Subscribers that attach later may or may not see these
         // values, depending on how the settings streams replay.
@@ -393,9 +393,9 @@ internal sealed partial class TerrainLensViewModel2 : ILensSettings, ITerrainLen
     /// Method group form of the conversion used by the Scale stream. It behaves the same as the
     /// lambdas used for the other lengths.
     /// </summary>
-    private double ToMillimeters( double value )
+    private double LengthToDisplay( double value )
     {
-        return _UnitSettings.ToMillimeters( value );
+        return _UnitSettings.LengthToDisplay( value );
     }
 
     #endregion Helper Functions

@@ -23,7 +23,7 @@ internal sealed class TickStepCalculator : ISnapCalculator
         }
         if (autoDecimal)
         {
-            lengthInCurrentUnit = this.positioningHelper.ToMillimeters(lengthInCurrentUnit);
+            lengthInCurrentUnit = this.positioningHelper.LengthToDisplay(lengthInCurrentUnit);
         }
         double step;
         if (lengthInCurrentUnit > 1000.0)

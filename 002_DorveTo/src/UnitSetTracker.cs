@@ -90,7 +90,7 @@ internal sealed class UnitSetTracker : IUnitSettings2, IMeasurementSystemSource,
     /// through when either set is null.
     /// </summary>
     double IUnitSettings2.
-        ToMillimeters(double coreUnitValue) => GetUnitSet2() == null ||
+        LengthToDisplay(double coreUnitValue) => GetUnitSet2() == null ||
                                                GetUnitSet() == null
             ? coreUnitValue
             : MeasurementSystemHelper.ConvertTo(
@@ -99,7 +99,7 @@ internal sealed class UnitSetTracker : IUnitSettings2, IMeasurementSystemSource,
                 coreUnitValue);
 
     double IUnitSettings2.
-        ToCentimeters(double coreUnitValue) => GetUnitSet2() == null ||
+        AreaToDisplay(double coreUnitValue) => GetUnitSet2() == null ||
                                                GetUnitSet() == null
             ? coreUnitValue
             : MeasurementSystemHelper.ConvertTo(
@@ -117,7 +117,7 @@ internal sealed class UnitSetTracker : IUnitSettings2, IMeasurementSystemSource,
                 displayUnitValue);
 
     double IUnitSettings2.
-        ToInches(double coreUnitValue) => GetUnitSet2() == null ||
+        VolumeToDisplay(double coreUnitValue) => GetUnitSet2() == null ||
                                           GetUnitSet() == null
             ? coreUnitValue
             : MeasurementSystemHelper.ConvertTo(
@@ -126,7 +126,7 @@ internal sealed class UnitSetTracker : IUnitSettings2, IMeasurementSystemSource,
                 coreUnitValue);
 
     double IUnitSettings2.
-        ToKilometers(double coreUnitValue) => GetUnitSet2() == null ||
+        DensityToDisplay(double coreUnitValue) => GetUnitSet2() == null ||
                                               GetUnitSet() == null
             ? coreUnitValue
             : MeasurementSystemHelper.ConvertTo(
@@ -149,7 +149,7 @@ internal sealed class UnitSetTracker : IUnitSettings2, IMeasurementSystemSource,
     /// </summary>
     string IUnitSettings2.
         FormatMeters(double coreUnitValue) => ((IUnitSettings2) this).
-                                              ToMillimeters(coreUnitValue).
+                                              LengthToDisplay(coreUnitValue).
                                               ToString(
                                                   GetNumberFormat(),
                                                   CultureService.GetUiCulture()) +
@@ -158,7 +158,7 @@ internal sealed class UnitSetTracker : IUnitSettings2, IMeasurementSystemSource,
 
     string IUnitSettings2.
         FormatFeet(double coreUnitValue) => ((IUnitSettings2) this).
-                                            ToCentimeters(coreUnitValue).
+                                            AreaToDisplay(coreUnitValue).
                                             ToString(
                                                 GetNumberFormat(),
                                                 CultureService.GetUiCulture()) +
@@ -167,7 +167,7 @@ internal sealed class UnitSetTracker : IUnitSettings2, IMeasurementSystemSource,
 
     string IUnitSettings2.
         FormatInches(double coreUnitValue) => ((IUnitSettings2) this).
-                                              ToInches(coreUnitValue).
+                                              VolumeToDisplay(coreUnitValue).
                                               ToString(
                                                   GetNumberFormat(),
                                                   CultureService.GetUiCulture()) +

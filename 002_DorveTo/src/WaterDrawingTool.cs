@@ -106,7 +106,7 @@ internal sealed class WaterDrawingTool : SurveyMapViewModelBase
             return;
         }
 
-        var heightWorld = _unitSettings.ToMillimeters(positionWorld.Value.Z);
+        var heightWorld = _unitSettings.LengthToDisplay(positionWorld.Value.Z);
         var stepSize = _tolerancePolicy.GetTolerance();
 
         // Make sure _filterThreshold is always an increment of stepSize

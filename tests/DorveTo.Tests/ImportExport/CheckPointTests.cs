@@ -35,7 +35,7 @@ namespace DorveTo.Tests.ImportExport
             object[] shown = null;
             IPointImporter exporter = new PointStatisticsExporter(
                 Fake<ITextService>.Make(("Apply", a => Task.FromResult(path))),
-                Fake<IUnitSettings2>.Make(("ToMillimeters", a => (double)a[0] * 1000)),
+                Fake<IUnitSettings2>.Make(("LengthToDisplay", a => (double)a[0] * 1000)),
                 Fake<IFileDialogService>.Make(),
                 Fake<INumberFormatter>.Make(("GetDefaultFormat", a => ","), ("Format", a => ((double)a[0]).ToString("F3", CultureInfo.InvariantCulture))),
                 Fake<IFormSubmitter>.Make(("TrySubmitFormAsync", a => { shown = a; return Task.FromResult(true); })));

@@ -22,7 +22,7 @@ namespace DorveTo.Tests.Views
 
         public WaterAreaTests()
         {
-            _water = new IntersectionViewModel(Stub<IUnitSettings2>.Create(("ToMillimeters", a => (double)a[0] * 1000d)),
+            _water = new IntersectionViewModel(Stub<IUnitSettings2>.Create(("LengthToDisplay", a => (double)a[0] * 1000d)),
                 Stub<IConverterFactory>.Create(), Stub<IInputModeGuard>.Create(("CanEnterMode", _ => Task.FromResult(true))),
                 Stub<IListSelection>.Create(), Stub<IProjectItemNamer>.Create(), Stub<IAsyncNameChecker>.Create(),
                 Stub<IObservableList>.Create(), Stub<IProgressDialogService>.Create(),
