@@ -339,7 +339,7 @@ internal sealed class BoundaryCircleDrawingTool : SurveyMapViewModelBase
         {
             Color color = drawingStyle.TemporaryLineSegmentColor;
             double length = GeometryExtensions4.GetLength(radius);
-            string text = unitSettings.FormatMeters(length);
+            string text = unitSettings.FormatLength(length);
             // The label sits at the midpoint of the radius line and shows its length formatted as
             // metres.
             Vector32 labelPosition = GeometryExtensions4.GetPointAtFraction(radius, 0.5);

@@ -134,8 +134,8 @@ internal sealed class CutFillReportProvider : IMeshBuilder
             // 12.5 gives -0.5, labelled cut with the text for 0.5. A zero difference counts as
             // fill.
             var difference = comparedElevation.Value - referenceElevation.Value;
-            var referenceText = _unitSettings.FormatMeters(referenceElevation.Value);
-            var comparedText = _unitSettings.FormatMeters(comparedElevation.Value);
+            var referenceText = _unitSettings.FormatLength(referenceElevation.Value);
+            var comparedText = _unitSettings.FormatLength(comparedElevation.Value);
             var referenceName = _eventStreamProvider.GetNameAt(_eventStreamProvider.GetIndex());
             var comparedName = isSurface
                 ? Common.StringResources.Surface
@@ -143,7 +143,7 @@ internal sealed class CutFillReportProvider : IMeshBuilder
             var differenceName = difference < 0d
                 ? Common.StringResources.Cut_VolumeContext
                 : Common.StringResources.Fill_VolumeContext;
-            var differenceText = _unitSettings.FormatMeters(Math.Abs(difference));
+            var differenceText = _unitSettings.FormatLength(Math.Abs(difference));
 
             return new string[,]
             {

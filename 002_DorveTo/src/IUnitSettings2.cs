@@ -12,7 +12,8 @@ internal interface IUnitSettings2
 	UnitSet GetUnitSetOrDefault();
 
 	/// <summary>
-	/// Each conversion takes a plain double; the interface itself does not state the source unit.
+	/// Each conversion takes a plain double; ...ToCore converts from the display set to the core set,
+	/// ...ToDisplay from the core set to the display set. The Format methods take core values.
 	/// </summary>
 	double LengthToCore(double value);
 
@@ -30,9 +31,9 @@ internal interface IUnitSettings2
 
 	double DensityToCore(double value);
 
-	string FormatMeters(double value);
+	string FormatLength(double value);
 
-	string FormatFeet(double value);
+	string FormatArea(double value);
 
-	string FormatInches(double value);
+	string FormatVolume(double value);
 }

@@ -724,7 +724,7 @@ abstract partial class LineDrawingTool : SurveyMapViewModelBase
 	{
 		var coordinate1 = GeometryHelper.GetMidpoint(coordinate2, measurement3);
 		var distance = GeometryHelper.GetDistance(GeometryHelper.ToPoint2D(coordinate2), GeometryHelper.ToPoint2D(measurement3));
-		var text = unitSettings.FormatMeters(distance);
+		var text = unitSettings.FormatLength(distance);
 		var color = Colors.White;
 		var info = drawingFactory.CreateText(coordinate1, text, color, TextSize.Normal, FontStyle.Center, ITextStyle.Bottom, true);
 		drawingLayer.SetLocked(info, true);

@@ -490,7 +490,7 @@ internal sealed class RectangleDrawTool : SurveyMapViewModelBase
             position = GeometryHelper.Midpoint(baseLine.start, baseLine.end) + VectorExtensions2.Scale(offset, 0.5);
         }
 
-        string text = this.unitSettings.FormatMeters(length);
+        string text = this.unitSettings.FormatLength(length);
         return new Tuple<Vector32, string>(position, text);
     }
 

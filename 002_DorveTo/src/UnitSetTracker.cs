@@ -148,7 +148,7 @@ internal sealed class UnitSetTracker : IUnitSettings2, IMeasurementSystemSource,
     /// in a trailing space.
     /// </summary>
     string IUnitSettings2.
-        FormatMeters(double coreUnitValue) => ((IUnitSettings2) this).
+        FormatLength(double coreUnitValue) => ((IUnitSettings2) this).
                                               LengthToDisplay(coreUnitValue).
                                               ToString(
                                                   GetNumberFormat(),
@@ -157,7 +157,7 @@ internal sealed class UnitSetTracker : IUnitSettings2, IMeasurementSystemSource,
                                               GetUnitSet()?.LengthUnit.Abbreviation();
 
     string IUnitSettings2.
-        FormatFeet(double coreUnitValue) => ((IUnitSettings2) this).
+        FormatArea(double coreUnitValue) => ((IUnitSettings2) this).
                                             AreaToDisplay(coreUnitValue).
                                             ToString(
                                                 GetNumberFormat(),
@@ -166,7 +166,7 @@ internal sealed class UnitSetTracker : IUnitSettings2, IMeasurementSystemSource,
                                             GetUnitSet()?.AreaUnit.Abbreviation();
 
     string IUnitSettings2.
-        FormatInches(double coreUnitValue) => ((IUnitSettings2) this).
+        FormatVolume(double coreUnitValue) => ((IUnitSettings2) this).
                                               VolumeToDisplay(coreUnitValue).
                                               ToString(
                                                   GetNumberFormat(),
