@@ -1,61 +1,62 @@
 using System;
 
 /// <summary>
-/// Describes an image surface: handle, channel formats, size, bit count and layers.
+/// Describes a graphics mode: handle, colour and accumulator formats, depth, stencil, samples,
+/// buffers and stereo.
 /// </summary>
 internal sealed class AssemblyInfo : IEquatable<AssemblyInfo>
 {
     /// <summary>
     /// Equality and hash code depend only on the handle; the other fields are ignored.
     /// </summary>
-    private int bitCount;
+    private int samples;
     private static AssemblyInfo instance;
     private static readonly object syncObject;
     private IntPtr? pointer;
-    private ColorChannels primaryFormat;
-    private ColorChannels secondaryFormat;
-    private int width;
-    private int height;
-    private bool isSrgb;
-    private int layers;
+    private ColorChannels color;
+    private ColorChannels accumulator;
+    private int depth;
+    private int stencil;
+    private bool stereo;
+    private int buffers;
 
     static AssemblyInfo()
     {
         syncObject = new object();
     }
 
-    internal AssemblyInfo(IntPtr? pointer, ColorChannels primaryFormat, int width, int height, int bitCount, ColorChannels secondaryFormat, int layers, bool isSrgb)
+    internal AssemblyInfo(IntPtr? pointer, ColorChannels color, int depth, int stencil, int samples, ColorChannels accumulator, int buffers, bool stereo)
     {
         // All checks run before any field is set; each rejects negatives only, so zero is
         // accepted.
-        if (width < 0)
+        if (depth < 0)
         {
             throw new ArgumentOutOfRangeException(StringResolver.ResolveString(-1973204516), StringResolver.ResolveString(-1973201331));
         }
 
-        if (height < 0)
+        if (stencil < 0)
         {
             throw new ArgumentOutOfRangeException(StringResolver.ResolveString(-1973204509), StringResolver.ResolveString(-1973201331));
         }
 
-        if (layers < 0)
+        if (buffers < 0)
         {
             throw new ArgumentOutOfRangeException(StringResolver.ResolveString(-1973204490), StringResolver.ResolveString(-1973201331));
         }
 
-        if (bitCount < 0)
+        if (samples < 0)
         {
             throw new ArgumentOutOfRangeException(StringResolver.ResolveString(-1973204483), StringResolver.ResolveString(-1973201331));
         }
 
         SetHandle(pointer);
-        SetPrimaryFormat(primaryFormat);
-        SetWidth(width);
-        SetHeight(height);
-        SetBitCount(bitCount);
-        SetSecondaryFormat(secondaryFormat);
-        SetLayers(layers);
-        SetSrgb(isSrgb);
+        SetColor(color);
+        SetDepth(depth);
+        SetStencil(stencil);
+        SetSamples(samples);
+        SetAccumulator(accumulator);
+        SetBuffers(buffers);
+        SetStereo(stereo);
     }
 
     /// <summary>
@@ -74,75 +75,75 @@ internal sealed class AssemblyInfo : IEquatable<AssemblyInfo>
         pointer = value;
     }
 
-    public ColorChannels GetPrimaryFormat()
+    public ColorChannels GetColor()
     {
-        return primaryFormat;
+        return color;
     }
 
-    private void SetPrimaryFormat(ColorChannels value)
+    private void SetColor(ColorChannels value)
     {
-        primaryFormat = value;
+        color = value;
     }
 
-    public ColorChannels GetSecondaryFormat()
+    public ColorChannels GetAccumulator()
     {
-        return secondaryFormat;
+        return accumulator;
     }
 
-    private void SetSecondaryFormat(ColorChannels value)
+    private void SetAccumulator(ColorChannels value)
     {
-        secondaryFormat = value;
+        accumulator = value;
     }
 
-    public int GetWidth()
+    public int GetDepth()
     {
-        return width;
+        return depth;
     }
 
-    private void SetWidth(int value)
+    private void SetDepth(int value)
     {
-        width = value;
+        depth = value;
     }
 
-    public int GetHeight()
+    public int GetStencil()
     {
-        return height;
+        return stencil;
     }
 
-    private void SetHeight(int value)
+    private void SetStencil(int value)
     {
-        height = value;
+        stencil = value;
     }
 
-    public int GetBitCount()
+    public int GetSamples()
     {
-        return bitCount;
+        return samples;
     }
 
-    private void SetBitCount(int value)
+    private void SetSamples(int value)
     {
         // Clamped to 0..64; for example, 96 is stored as 64.
-        bitCount = CombinatoricsHelper.Clamp(value, 0, 64);
+        samples = CombinatoricsHelper.Clamp(value, 0, 64);
     }
 
-    public bool IsSrgb()
+    public bool GetStereo()
     {
-        return isSrgb;
+        return stereo;
     }
 
-    private void SetSrgb(bool value)
+    private void SetStereo(bool value)
     {
-        isSrgb = value;
+        stereo = value;
     }
 
-    public int GetLayers()
+    public int GetBuffers()
     {
-        return layers;
+        return buffers;
     }
 
-    private void SetLayers(int value)
+    private void SetBuffers(int value)
     {
-        layers = value;
+        buffers = value;
     }
 
     /// <summary>
@@ -164,7 +165,7 @@ internal sealed class AssemblyInfo : IEquatable<AssemblyInfo>
 
     public override string ToString()
     {
-        return string.Format(StringResolver.ResolveString(-1973204608), GetHandle(), GetPrimaryFormat(), GetWidth(), GetHeight(), GetBitCount(), GetSecondaryFormat(), GetLayers(), IsSrgb());
+        return string.Format(StringResolver.ResolveString(-1973204608), GetHandle(), GetColor(), GetDepth(), GetStencil(), GetSamples(), GetAccumulator(), GetBuffers(), GetStereo());
     }
 
     public override int GetHashCode()

@@ -53,81 +53,81 @@ internal sealed partial class FontMatcher : IChannelMapper
                     attributes.Add(8193);
                     attributes.Add(1);
 
-                    if (current.GetPrimaryFormat().GetRed() > 0)
+                    if (current.GetColor().GetRed() > 0)
                     {
                         attributes.Add(8213);
-                        attributes.Add(current.GetPrimaryFormat().GetRed());
+                        attributes.Add(current.GetColor().GetRed());
                     }
 
-                    if (current.GetPrimaryFormat().GetGreen() > 0)
+                    if (current.GetColor().GetGreen() > 0)
                     {
                         attributes.Add(8215);
-                        attributes.Add(current.GetPrimaryFormat().GetGreen());
+                        attributes.Add(current.GetColor().GetGreen());
                     }
 
-                    if (current.GetPrimaryFormat().GetBlue() > 0)
+                    if (current.GetColor().GetBlue() > 0)
                     {
                         attributes.Add(8217);
-                        attributes.Add(current.GetPrimaryFormat().GetBlue());
+                        attributes.Add(current.GetColor().GetBlue());
                     }
 
-                    if (current.GetPrimaryFormat().GetAlpha() > 0)
+                    if (current.GetColor().GetAlpha() > 0)
                     {
                         attributes.Add(8219);
-                        attributes.Add(current.GetPrimaryFormat().GetAlpha());
+                        attributes.Add(current.GetColor().GetAlpha());
                     }
 
-                    if (current.GetWidth() > 0)
+                    if (current.GetDepth() > 0)
                     {
                         attributes.Add(8226);
-                        attributes.Add(current.GetWidth());
+                        attributes.Add(current.GetDepth());
                     }
 
-                    if (current.GetHeight() > 0)
+                    if (current.GetStencil() > 0)
                     {
                         attributes.Add(8227);
-                        attributes.Add(current.GetHeight());
+                        attributes.Add(current.GetStencil());
                     }
 
-                    if (current.GetSecondaryFormat().GetRed() > 0)
+                    if (current.GetAccumulator().GetRed() > 0)
                     {
                         attributes.Add(8222);
-                        attributes.Add(current.GetSecondaryFormat().GetRed());
+                        attributes.Add(current.GetAccumulator().GetRed());
                     }
 
-                    if (current.GetSecondaryFormat().GetGreen() > 0)
+                    if (current.GetAccumulator().GetGreen() > 0)
                     {
                         attributes.Add(8223);
-                        attributes.Add(current.GetSecondaryFormat().GetGreen());
+                        attributes.Add(current.GetAccumulator().GetGreen());
                     }
 
-                    if (current.GetSecondaryFormat().GetBlue() > 0)
+                    if (current.GetAccumulator().GetBlue() > 0)
                     {
                         attributes.Add(8224);
-                        attributes.Add(current.GetSecondaryFormat().GetBlue());
+                        attributes.Add(current.GetAccumulator().GetBlue());
                     }
 
-                    if (current.GetSecondaryFormat().GetAlpha() > 0)
+                    if (current.GetAccumulator().GetAlpha() > 0)
                     {
                         attributes.Add(8225);
-                        attributes.Add(current.GetSecondaryFormat().GetAlpha());
+                        attributes.Add(current.GetAccumulator().GetAlpha());
                     }
 
-                    if (current.GetBitCount() > 0 && WglInterop.SupportsExtension(StringResolver.ResolveString(-1973087551)))
+                    if (current.GetSamples() > 0 && WglInterop.SupportsExtension(StringResolver.ResolveString(-1973087551)))
                     {
                         attributes.Add(8257);
                         attributes.Add(1);
                         attributes.Add(8258);
-                        attributes.Add(current.GetBitCount());
+                        attributes.Add(current.GetSamples());
                     }
 
-                    if (current.GetLayers() > 0)
+                    if (current.GetBuffers() > 0)
                     {
                         attributes.Add(8209);
-                        attributes.Add(current.GetLayers() > 1 ? 1 : 0);
+                        attributes.Add(current.GetBuffers() > 1 ? 1 : 0);
                     }
 
-                    if (current.IsSrgb())
+                    if (current.GetStereo())
                     {
                         attributes.Add(8210);
                         attributes.Add(1);
@@ -200,7 +200,7 @@ internal sealed partial class FontMatcher : IChannelMapper
 
         var required = PixelFormatFlags.DrawToWindow | PixelFormatFlags.SupportOpenGl;
 
-        if (requested.IsSrgb())
+        if (requested.GetStereo())
         {
             required |= PixelFormatFlags.Stereo;
         }
@@ -222,23 +222,23 @@ internal sealed partial class FontMatcher : IChannelMapper
             valid &= (descriptor.Font & required) == required;
             valid &= descriptor.PixelType == PixelKind.Rgba;
 
-            if ((descriptor.Font & PixelFormatFlags.DoubleBuffer) == 0 && requested.GetLayers() > 1)
+            if ((descriptor.Font & PixelFormatFlags.DoubleBuffer) == 0 && requested.GetBuffers() > 1)
             {
                 distance += 1000;
             }
 
-            valid &= Compare(descriptor.Alpha, requested.GetPrimaryFormat().GetBitsPerPixel(), ref distance);
-            valid &= Compare(descriptor.RedBits, requested.GetPrimaryFormat().GetRed(), ref distance);
-            valid &= Compare(descriptor.Blue, requested.GetPrimaryFormat().GetGreen(), ref distance);
-            valid &= Compare(descriptor.BlueBits, requested.GetPrimaryFormat().GetBlue(), ref distance);
-            valid &= Compare(descriptor.AlphaBits, requested.GetPrimaryFormat().GetAlpha(), ref distance);
-            valid &= Compare(descriptor.AccumBits, requested.GetSecondaryFormat().GetBitsPerPixel(), ref distance);
-            valid &= Compare(descriptor.Scale, requested.GetSecondaryFormat().GetRed(), ref distance);
-            valid &= Compare(descriptor.AccumGreenBits, requested.GetSecondaryFormat().GetGreen(), ref distance);
-            valid &= Compare(descriptor.AccumBlueBits, requested.GetSecondaryFormat().GetBlue(), ref distance);
-            valid &= Compare(descriptor.Level, requested.GetSecondaryFormat().GetAlpha(), ref distance);
-            valid &= Compare(descriptor.Depth, requested.GetWidth(), ref distance);
-            valid &= Compare(descriptor.StencilBits, requested.GetHeight(), ref distance);
+            valid &= Compare(descriptor.Alpha, requested.GetColor().GetBitsPerPixel(), ref distance);
+            valid &= Compare(descriptor.RedBits, requested.GetColor().GetRed(), ref distance);
+            valid &= Compare(descriptor.Blue, requested.GetColor().GetGreen(), ref distance);
+            valid &= Compare(descriptor.BlueBits, requested.GetColor().GetBlue(), ref distance);
+            valid &= Compare(descriptor.AlphaBits, requested.GetColor().GetAlpha(), ref distance);
+            valid &= Compare(descriptor.AccumBits, requested.GetAccumulator().GetBitsPerPixel(), ref distance);
+            valid &= Compare(descriptor.Scale, requested.GetAccumulator().GetRed(), ref distance);
+            valid &= Compare(descriptor.AccumGreenBits, requested.GetAccumulator().GetGreen(), ref distance);
+            valid &= Compare(descriptor.AccumBlueBits, requested.GetAccumulator().GetBlue(), ref distance);
+            valid &= Compare(descriptor.Level, requested.GetAccumulator().GetAlpha(), ref distance);
+            valid &= Compare(descriptor.Depth, requested.GetDepth(), ref distance);
+            valid &= Compare(descriptor.StencilBits, requested.GetStencil(), ref distance);
 
             if (valid && distance < bestDistance)
             {

@@ -167,7 +167,7 @@ internal sealed class NativeDeviceSession : INativeSession
 
         ResetAttributes();
 
-        ColorChannels channels = mode.GetSecondaryFormat();
+        ColorChannels channels = mode.GetAccumulator();
         if (channels.GetBitsPerPixel() > 0)
         {
             NativeApi2.Gl.SetAttribute(ConfigKey.AccumAlphaSize, channels.GetAlpha());
@@ -179,37 +179,37 @@ internal sealed class NativeDeviceSession : INativeSession
             NativeApi2.Gl.SetAttribute(ConfigKey.AccumBlueSize, channels.GetBlue());
         }
 
-        if (mode.GetLayers() > 0)
-            NativeApi2.Gl.SetAttribute(ConfigKey.DoubleBuffer, mode.GetLayers() > 1 ? 1 : 0);
+        if (mode.GetBuffers() > 0)
+            NativeApi2.Gl.SetAttribute(ConfigKey.DoubleBuffer, mode.GetBuffers() > 1 ? 1 : 0);
 
-        if (mode.GetPrimaryFormat() > (ColorChannels)0)
+        if (mode.GetColor() > (ColorChannels)0)
         {
-            channels = mode.GetPrimaryFormat();
+            channels = mode.GetColor();
             NativeApi2.Gl.SetAttribute(ConfigKey.AlphaSize, channels.GetAlpha());
 
-            channels = mode.GetPrimaryFormat();
+            channels = mode.GetColor();
             NativeApi2.Gl.SetAttribute(ConfigKey.RedSize, channels.GetRed());
 
-            channels = mode.GetPrimaryFormat();
+            channels = mode.GetColor();
             NativeApi2.Gl.SetAttribute(ConfigKey.GreenSize, channels.GetGreen());
 
-            channels = mode.GetPrimaryFormat();
+            channels = mode.GetColor();
             NativeApi2.Gl.SetAttribute(ConfigKey.BlueSize, channels.GetBlue());
         }
 
-        if (mode.GetWidth() > 0)
-            NativeApi2.Gl.SetAttribute(ConfigKey.DepthSize, mode.GetWidth());
+        if (mode.GetDepth() > 0)
+            NativeApi2.Gl.SetAttribute(ConfigKey.DepthSize, mode.GetDepth());
 
-        if (mode.GetBitCount() > 0)
+        if (mode.GetSamples() > 0)
         {
             NativeApi2.Gl.SetAttribute(ConfigKey.MultisampleBuffers, 1);
-            NativeApi2.Gl.SetAttribute(ConfigKey.MultisampleSamples, mode.GetBitCount());
+            NativeApi2.Gl.SetAttribute(ConfigKey.MultisampleSamples, mode.GetSamples());
         }
 
-        if (mode.GetHeight() > 0)
+        if (mode.GetStencil() > 0)
             NativeApi2.Gl.SetAttribute(ConfigKey.StencilSize, 1);
 
-        if (mode.IsSrgb())
+        if (mode.GetStereo())
             NativeApi2.Gl.SetAttribute(ConfigKey.Stereo, 1);
 
         if (major > 0)

@@ -195,13 +195,13 @@ internal static class ReflectionBinder
     /// </summary>
     internal static bool TryAdvance(ref AssemblyInfo info)
     {
-        ColorChannels color = info.GetPrimaryFormat();
-        int depth = info.GetWidth();
-        int stencil = info.GetHeight();
-        int samples = info.GetBitCount();
-        ColorChannels accumulator = info.GetSecondaryFormat();
-        int buffers = info.GetLayers();
-        bool stereo = info.IsSrgb();
+        ColorChannels color = info.GetColor();
+        int depth = info.GetDepth();
+        int stencil = info.GetStencil();
+        int samples = info.GetSamples();
+        ColorChannels accumulator = info.GetAccumulator();
+        int buffers = info.GetBuffers();
+        bool stereo = info.GetStereo();
         bool result = TryAdvanceState(ref color, ref depth, ref stencil, ref samples, ref accumulator, ref buffers, ref stereo);
         info = new AssemblyInfo(null, color, depth, stencil, samples, accumulator, buffers, stereo);
         return result;

@@ -59,9 +59,9 @@ abstract class ResolverBase : StartupSequence
 
         var renderableType = offscreen ? RenderableType.Pbuffer : RenderableType.Window;
 
-        info = new SurfaceBuilder2().Build( renderableType, glContext.GetContext(), display.GetPrimaryFormat(),
-            display.GetWidth(), display.GetHeight(), display.GetBitCount(), display.GetSecondaryFormat(),
-            display.GetLayers(), display.IsSrgb(), ConfigFlags );
+        info = new SurfaceBuilder2().Build( renderableType, glContext.GetContext(), display.GetColor(),
+            display.GetDepth(), display.GetStencil(), display.GetSamples(), display.GetAccumulator(),
+            display.GetBuffers(), display.GetStereo(), ConfigFlags );
 
         if( !info.GetHandle().HasValue )
             throw new ItemException( "No configuration data was available for the specified EGL display." );

@@ -125,32 +125,32 @@ internal sealed partial class SafeNativeHandle : INativeSession
         {
             AddAttribute(attributes, ListItem2.OpenGLProfile, 0x3200);
         }
-        if ((int)mode.GetPrimaryFormat() > 0)
+        if ((int)mode.GetColor() > 0)
         {
-            AddAttribute(attributes, ListItem2.ColorSize, (int)mode.GetPrimaryFormat());
+            AddAttribute(attributes, ListItem2.ColorSize, (int)mode.GetColor());
         }
-        if (mode.GetWidth() > 0)
+        if (mode.GetDepth() > 0)
         {
-            AddAttribute(attributes, ListItem2.DepthSize, mode.GetWidth());
+            AddAttribute(attributes, ListItem2.DepthSize, mode.GetDepth());
         }
-        if (mode.GetHeight() > 0)
+        if (mode.GetStencil() > 0)
         {
-            AddAttribute(attributes, ListItem2.StencilSize, mode.GetHeight());
+            AddAttribute(attributes, ListItem2.StencilSize, mode.GetStencil());
         }
-        if (mode.GetBitCount() > 1)
+        if (mode.GetSamples() > 1)
         {
             AddAttribute(attributes, ListItem2.SampleBuffers, 1);
-            AddAttribute(attributes, ListItem2.Samples, mode.GetBitCount());
+            AddAttribute(attributes, ListItem2.Samples, mode.GetSamples());
         }
-        if ((int)mode.GetSecondaryFormat() > 0)
+        if ((int)mode.GetAccumulator() > 0)
         {
-            AddAttribute(attributes, ListItem2.AccumSize, (int)mode.GetSecondaryFormat());
+            AddAttribute(attributes, ListItem2.AccumSize, (int)mode.GetAccumulator());
         }
-        if (mode.GetLayers() > 1)
+        if (mode.GetBuffers() > 1)
         {
             AddAttribute(attributes, ListItem2.DoubleBuffer);
         }
-        if (mode.IsSrgb())
+        if (mode.GetStereo())
         {
             AddAttribute(attributes, ListItem2.Stereo);
         }

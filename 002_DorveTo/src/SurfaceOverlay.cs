@@ -27,7 +27,7 @@ internal sealed class SurfaceOverlay : NativeResolver
     public SurfaceOverlay(AssemblyInfo card, NativeHandleWrapper surface, IBinding binding, int width, int height, CommandOptions options)
         : base(card, (EglSurface)surface, binding, width, height, options)
     {
-        if (card.GetLayers() < 1)
+        if (card.GetBuffers() < 1)
             throw new ArgumentException();
 
         this.cardFd = surface.GetCount();
@@ -150,9 +150,9 @@ internal sealed class SurfaceOverlay : NativeResolver
 
         var width = image.Width;
         var height = image.Height;
-        ColorChannels format = DisplayProvider.GetPrimaryFormat();
+        ColorChannels format = DisplayProvider.GetColor();
         var bitsPerPixel = format.GetBitsPerPixel();
-        var depth = DisplayProvider.GetWidth();
+        var depth = DisplayProvider.GetDepth();
         var stride = image.GetFlags();
 
         if (width != 0 && height != 0 && bitsPerPixel != 0)
