@@ -1,8 +1,8 @@
 using System;
 
 /// <summary>
-/// Value record of position, size, a 16-bit flag set and a highlight mark. Equality and hashing use
-/// the flags, the rounded location and the size, and ignore the highlight.
+/// Value record of position, size, a 16-bit flag set and a connected mark. Equality and hashing use
+/// the flags, the rounded location and the size, and ignore the connected mark.
 /// </summary>
 internal struct DrawingSurface : IEquatable<DrawingSurface>
 {
@@ -15,7 +15,7 @@ internal struct DrawingSurface : IEquatable<DrawingSurface>
     /// index.
     /// </summary>
     private ushort flags;
-    private bool highlighted;
+    private bool connected;
 
     public bool this[GamepadButton key]
     {
@@ -88,11 +88,11 @@ internal struct DrawingSurface : IEquatable<DrawingSurface>
     public int GetRoundedHeight() =>
         this.RoundedHeight();
 
-    public bool IsHighlighted() =>
-        this.highlighted;
+    public bool IsConnected() =>
+        this.connected;
 
-    internal void SetHighlighted(bool value) =>
-        this.highlighted = value;
+    internal void SetConnected(bool value) =>
+        this.connected = value;
 
     public static bool operator ==(DrawingSurface left, DrawingSurface right) =>
         left.Equals(right);
@@ -131,7 +131,7 @@ internal struct DrawingSurface : IEquatable<DrawingSurface>
                 PadLeft(10, '0');
 
         return
-            $"(MinX={this.LocationX()}, MinY={this.LocationY()}, {this.GetSize()}, Bin={bin}, Sqm={this.IsHighlighted()})";
+            $"(MinX={this.LocationX()}, MinY={this.LocationY()}, {this.GetSize()}, Bin={bin}, Sqm={this.IsConnected()})";
     }
 
     internal Point22 GetLocation()
@@ -143,7 +143,7 @@ internal struct DrawingSurface : IEquatable<DrawingSurface>
         this.location = value;
 
     /// <summary>
-    /// Combines field by field: flags are ORed, sizes and locations are added, and highlight is
+    /// Combines field by field: flags are ORed, sizes and locations are added, and connected is
     /// ORed.
     /// </summary>
     internal void Merge(DrawingSurface other)
@@ -153,11 +153,11 @@ internal struct DrawingSurface : IEquatable<DrawingSurface>
         // Both locations are rounded before they are added: 1.4 + 1.4 becomes 1 + 1 = 2.
         this.SetLocationX(this.LocationX() + other.LocationX());
         this.SetLocationY(this.LocationY() + other.LocationY());
-        this.SetHighlighted(this.IsHighlighted() || other.IsHighlighted());
+        this.SetConnected(this.IsConnected() || other.IsConnected());
     }
 
-    internal void ApplyHighlight(bool value) =>
-        this.SetHighlighted(value);
+    internal void SetIsConnected(bool value) =>
+        this.SetConnected(value);
 
     internal void SetSize(float x, float y)
     {

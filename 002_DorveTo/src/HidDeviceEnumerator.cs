@@ -42,7 +42,7 @@ internal sealed class HidDeviceEnumerator : IPointSource
             for (Int32 i = 0; i < this._surfaces.Count; i++)
             {
                 var surface = this._surfaces[i];
-                surface.SetHighlighted(false);
+                surface.SetConnected(false);
                 // DrawingSurface is copied out of the list, so the modified copy must be written
                 // back.
                 this._surfaces[i] = surface;
@@ -54,7 +54,7 @@ internal sealed class HidDeviceEnumerator : IPointSource
                 if (this._deviceIndices.ContainsKey(handle))
                 {
                     var known = this._surfaces[this._deviceIndices[handle]];
-                    known.SetHighlighted(true);
+                    known.SetConnected(true);
                     this._surfaces[this._deviceIndices[handle]] = known;
                     continue;
                 }
@@ -108,7 +108,7 @@ internal sealed class HidDeviceEnumerator : IPointSource
                     RegisterDevice(this._windowHandle, name);
 
                     var surface = default(DrawingSurface);
-                    surface.SetHighlighted(true);
+                    surface.SetConnected(true);
                     this._surfaces.Add(surface);
                     this._deviceNames.Add(name);
                     this._deviceIndices.Add(new NativeHandle4(device.Handle), this._surfaces.Count - 1);

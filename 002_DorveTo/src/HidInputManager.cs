@@ -229,7 +229,7 @@ internal sealed partial class HidInputManager : ISessionScope, IDisposable, IPoi
 	{
 		try
 		{
-			currentMouse.SetHighlighted(true);
+			currentMouse.SetConnected(true);
 
 			switch (type)
 			{
@@ -401,7 +401,7 @@ internal sealed partial class HidInputManager : ISessionScope, IDisposable, IPoi
 	private void RecogniseMouseDevice(IntPtr sender, IntPtr device)
 	{
 		DeviceRecord mouse = new DeviceRecord(device);
-		mouse.State.SetHighlighted(true);
+		mouse.State.SetConnected(true);
 		mouseDevices.SetItem(device.ToInt64(), mouse);
 	}
 

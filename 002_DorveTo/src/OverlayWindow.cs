@@ -10,8 +10,8 @@ internal sealed class OverlayWindow : IPointSource
 
     public OverlayWindow()
     {
-        currentState.SetHighlighted(true);
-        absoluteState.SetHighlighted(true);
+        currentState.SetConnected(true);
+        absoluteState.SetConnected(true);
         display = NativeDisplayFactory.DefaultDisplay();
         rootWindow = NativeLibrary2.XRootWindow(display, NativeLibrary2.XDefaultScreen(display));
     }

@@ -14,7 +14,7 @@ internal struct PartNumber
 internal sealed class SurveyorCanvas : IPointSource
 {
 	private DrawingSurface surface;
-	public SurveyorCanvas() => surface.SetHighlighted(true);
+	public SurveyorCanvas() => surface.SetConnected(true);
 	internal static float Scale = 1f;
 	/// <summary>
 	/// Any line kind not listed falls back to Button1.
@@ -81,7 +81,7 @@ internal sealed class SurveyorCanvas : IPointSource
 			y = (int)System.Math.Round(y*Scale);
 		}
 		var origin = default(DrawingSurface);
-		origin.SetHighlighted(true);
+		origin.SetConnected(true);
 		origin.SetLocationX(x);
 		origin.SetLocationY(y);
 		origin.SetSize(surface.GetSize().GetX(), surface.GetSize().GetY());
