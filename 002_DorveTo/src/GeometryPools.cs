@@ -110,7 +110,7 @@ internal sealed class GeometryPools : IGeometryBuilder
   {
     if (this._cornersref.TryTake(out var s_corner))
     {
-      s_corner.Scale = point.Index;
+      s_corner.Id = point.Index;
       s_corner.Anchor = point;
       s_corner.Edge = null;
 

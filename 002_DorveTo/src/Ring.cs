@@ -18,7 +18,7 @@ internal sealed class Ring
 
     public ScaledPoint Vertex => (ScaledPoint)Anchor;
 
-    public int Scale
+    public int Id
     {
         get { return id; }
         set { id = value; }
