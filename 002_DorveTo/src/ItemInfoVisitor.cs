@@ -176,7 +176,7 @@ internal sealed class ItemInfoVisitor : ItemVisitor2
     public override void Visit(IMarkerStyle markerStyle)
     {
         var tin = markerStyle.Tin;
-        var area3d = MeshExtensions.ComputeVolume(tin);
+        var area3d = MeshExtensions.ComputeArea3D(tin);
         var area2d = MeshExtensions.GetFaceTriangles(tin)
             .Select(triangle => new TripleSet(GeometryHelper.ToVertex(triangle.GetVertex0()),
                 GeometryHelper.ToVertex(triangle.GetVertex1()),

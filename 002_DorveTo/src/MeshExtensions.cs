@@ -119,7 +119,7 @@ internal static class MeshExtensions
     /// <summary>
     /// Adds up the 3D triangle areas. No height or base is used in this sum.
     /// </summary>
-    public static double ComputeVolume(this Surface2 surface)
+    public static double ComputeArea3D(this Surface2 surface)
     {
         return surface.GetFaceTriangles().Sum(TriangleGeometry.Area);
     }

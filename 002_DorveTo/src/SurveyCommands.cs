@@ -165,8 +165,8 @@ internal sealed class SurveyCommands : SurfaceFeatureService
         }
         else if (clippedSurfaces.Count == 1)
         {
-            var clippedVolume = MeshExtensions.ComputeVolume(clippedSurfaces.First());
-            var originalVolume = MeshExtensions.ComputeVolume(surface.Tin);
+            var clippedVolume = MeshExtensions.ComputeArea3D(clippedSurfaces.First());
+            var originalVolume = MeshExtensions.ComputeArea3D(surface.Tin);
             if (clippedVolume == originalVolume)
             {
                 hasOverlap = false;
@@ -337,8 +337,8 @@ internal sealed class SurveyCommands : SurfaceFeatureService
             }
             else if (parts.Count == 1)
             {
-                var partVolume = MeshExtensions.ComputeVolume(parts.First());
-                var originalVolume = MeshExtensions.ComputeVolume(surface.Tin);
+                var partVolume = MeshExtensions.ComputeArea3D(parts.First());
+                var originalVolume = MeshExtensions.ComputeArea3D(surface.Tin);
                 // The same overlap rule as the combined clip applies, but per polygon. A polygon
                 // that leaves the volume unchanged adds no pieces.
                 if (partVolume == originalVolume)

@@ -520,7 +520,7 @@ internal sealed class SurveyReportRenderer : ToolBase
             perimeter = rings;
         }
 
-        var volume = host.AreaToDisplay(MeshExtensions.ComputeVolume(style.Tin));
+        var volume = host.AreaToDisplay(MeshExtensions.ComputeArea3D(style.Tin));
         // This is the summed surface area of the triangles, which is distinct from planArea, the
         // plan area of the outline's leader ring.
         var area = host.AreaToDisplay(MeshExtensions.GetFaceTriangles(style.Tin)
