@@ -507,8 +507,8 @@ internal sealed class ArcDrawingTool : SurveyMapViewModelBase
         arc = ArcGeometry.CircumCircle(start, apex, end);
         snappedCandidate = null;
 
-        // Snapping is skipped while GetIsVisible is true.
-        if (!arc.HasValue || GetIsVisible())
+        // Snapping is skipped while GetIsCtrlHeld is true.
+        if (!arc.HasValue || GetIsCtrlHeld())
             return;
 
         Point2D center = arc.Value.GetFrame();

@@ -284,7 +284,7 @@ internal sealed class BoundaryCircleDrawingTool : SurveyMapViewModelBase
 
         Vector32 location = current.GetFirst();
         if (lineDrawingState.IsSnapping()
-            && !GetIsVisible()
+            && !GetIsCtrlHeld()
             && current.GetSecond() == null
             && startPoint.HasValue)
         {

@@ -359,8 +359,8 @@ abstract partial class LineDrawingTool : SurveyMapViewModelBase
 		}
 
 		// Guided extension needs the Mesh or Surface category, at least two vertices and guided
-		// line mode, and must not be visible.
-		if (_Coordinates.Count < 2 || GetIsVisible())
+		// line mode, and Ctrl must not be held.
+		if (_Coordinates.Count < 2 || GetIsCtrlHeld())
 		{
 			return false;
 		}
@@ -440,9 +440,9 @@ abstract partial class LineDrawingTool : SurveyMapViewModelBase
 		_CurrentLocation		= location.GetFirst();
 		_IsUnsnappedLocation	= GetCurrentLocation().GetSecond() == null;
 
-		// A location that is already snapped to an existing item, or one taken while visible, is
+		// A location that is already snapped to an existing item, or one taken while Ctrl is held, is
 		// kept as is, with no angle or distance snapping.
-		if (location.GetSecond() != null || GetIsVisible())
+		if (location.GetSecond() != null || GetIsCtrlHeld())
 		{
 			return;
 		}

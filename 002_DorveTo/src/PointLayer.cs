@@ -58,9 +58,9 @@ internal sealed class PointLayer : PolylineEditor
 
         var matchingMembers = dataProvider.GetSelectableIn(poly);
 
-        // The visible state picks the direction: when shown, the dragged area removes items;
+        // The Ctrl key picks the direction: when held, the dragged area removes items;
         // otherwise it adds them.
-        if (GetIsVisible())
+        if (GetIsCtrlHeld())
         {
             itemCollection.RemoveItems(matchingMembers);
         }

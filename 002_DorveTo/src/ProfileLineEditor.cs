@@ -231,7 +231,7 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
                 SetSelection(new List<int>(), -1);
             }
 
-            if (GetIsVisible())
+            if (GetIsCtrlHeld())
             {
                 if (hoveredIndex != -1)
                 {
@@ -735,7 +735,7 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
             // drag begins.
             TryEndDrag();
             canNavigate = false;
-            if (GetIsVisible() && !GetIsShiftHeld())
+            if (GetIsCtrlHeld() && !GetIsShiftHeld())
             {
                 if (!selectedIndices.Contains(hoveredIndex))
                 {
@@ -753,9 +753,9 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
                     int to = hoveredIndex;
                     // The range runs upward from the lower end, wrapping past the last vertex back
                     // to 0. Whether from and to are swapped depends on both the direction and
-                    // GetIsVisible, so the same two vertices can select either the inner span or
+                    // GetIsCtrlHeld, so the same two vertices can select either the inner span or
                     // the wrapped span.
-                    if ((to < from) == !GetIsVisible())
+                    if ((to < from) == !GetIsCtrlHeld())
                     {
                         int swap = from;
                         from = to;

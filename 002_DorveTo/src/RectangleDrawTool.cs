@@ -72,7 +72,7 @@ internal sealed class RectangleDrawTool : SurveyMapViewModelBase
         {
             // No square is proposed until both base points exist, or while the cursor is over an
             // item or has no location.
-            if (!this.firstInput.HasValue || !this.secondInput.HasValue || this.GetIsVisible() ||
+            if (!this.firstInput.HasValue || !this.secondInput.HasValue || this.GetIsCtrlHeld() ||
                 this.GetCurrentLocation() == null || this.GetCurrentLocation().GetSecond() != null)
             {
                 this.squareThirdInput = null;

@@ -104,7 +104,7 @@ internal abstract class SurveyMapViewModelBase : IAsyncWorkflow, IInputControlle
 	private ContextPair _previousLocation;
 	private readonly IObservable<Vector32?> _itemIdChanges;
 	private bool _isShiftHeld;
-	private bool _isVisible;
+	private bool _isCtrlHeld;
 	private readonly IObservable<bool> _exitChanges;
 
 	#endregion
@@ -133,9 +133,9 @@ internal abstract class SurveyMapViewModelBase : IAsyncWorkflow, IInputControlle
 
 	private void SetIsShiftHeld(bool isShiftHeld) => _isShiftHeld = isShiftHeld;
 
-	protected bool GetIsVisible() => _isVisible;
+	protected bool GetIsCtrlHeld() => _isCtrlHeld;
 
-	private void SetIsVisible(bool isVisible) => _isVisible = isVisible;
+	private void SetIsCtrlHeld(bool isCtrlHeld) => _isCtrlHeld = isCtrlHeld;
 
 	private IObservable<bool> GetExitChanges() => _exitChanges;
 
@@ -194,13 +194,13 @@ internal abstract class SurveyMapViewModelBase : IAsyncWorkflow, IInputControlle
 	Task IAsyncWorkflow.RefreshAsync() => HideCoreAsync();
 
 	/// <summary>
-	/// The enabled flag is stored in the visible field, and the visible flag below (ShortcutBindings
-	/// drives it from the Shift key) in the shift-held field. PublishSelection reads the visible field
-	/// to decide on grouping.
+	/// The enabled flag (ShortcutBindings drives it from the Ctrl key) is stored in the ctrl-held
+	/// field, and the visible flag below (driven from the Shift key) in the shift-held field.
+	/// PublishSelection reads the ctrl-held field to decide on grouping.
 	/// </summary>
 	Task IAsyncWorkflow.SetEnabledAsync(bool isEnabled)
 	{
-		SetIsVisible(isEnabled);
+		SetIsCtrlHeld(isEnabled);
 		return EnabledChangedCoreAsync(isEnabled);
 	}
 
@@ -606,7 +606,7 @@ internal abstract class SurveyMapViewModelBase : IAsyncWorkflow, IInputControlle
 	{
 		// When grouping applies, the published nodes are removed from the collection instead of
 		// replacing it, and an empty publish never clears it.
-		var isGrouping = GetIsVisible() && IsGroupingEnabled();
+		var isGrouping = GetIsCtrlHeld() && IsGroupingEnabled();
 		if (CanPublishSelection() && nodes != null)
 		{
 			if (isGrouping)

@@ -266,9 +266,9 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
             {
                 SelectIndices(new List<int>(), -1);
             }
-            // When visible, a click on a vertex toggles it within the existing selection;
+            // With Ctrl held, a click on a vertex toggles it within the existing selection;
             // otherwise the click replaces the selection with that one vertex.
-            if (GetIsVisible())
+            if (GetIsCtrlHeld())
             {
                 if (_hoveredIndex != -1)
                 {
@@ -877,7 +877,7 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
         {
             EndDrag(false);
             _canUpdate = false;
-            if (GetIsVisible() && !GetIsShiftHeld())
+            if (GetIsCtrlHeld() && !GetIsShiftHeld())
             {
                 if (!selectedIndices.Contains(_hoveredIndex))
                 {
@@ -891,16 +891,16 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
             {
                 // A press with Shift held extends the selection as a run of consecutive indices,
                 // wrapping at the end for closed shapes. On a boundary, the shorter way round is
-                // taken unless visibility flips the choice.
+                // taken unless Ctrl flips the choice.
                 if (!selectedIndices.Contains(_hoveredIndex))
                 {
                     int from = selectedIndices.Min();
                     int to = _hoveredIndex;
                     if (_editedNode.SelectedItem is IStyledItem)
                     {
-                        // For a line, the visibility state decides whether the run goes from the
+                        // For a line, the Ctrl key decides whether the run goes from the
                         // lowest selected index up to the pressed vertex or the other way round.
-                        if ((to < from) == !GetIsVisible())
+                        if ((to < from) == !GetIsCtrlHeld())
                         {
                             int swap = from;
                             from = to;
@@ -916,10 +916,10 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
                             to = swap;
                         }
                         // For a boundary, the run is reversed when its length is more than half
-                        // the vertex count (or not more, when visible), so it goes the other way
+                        // the vertex count (or not more, with Ctrl held), so it goes the other way
                         // around the ring. For example, with 10 vertices, going from 1 to 8 (a gap
                         // of 7) is reversed to run 8, 9, 0, 1.
-                        if ((to - from > _vertices.Count / 2) == !GetIsVisible())
+                        if ((to - from > _vertices.Count / 2) == !GetIsCtrlHeld())
                         {
                             int swap = from;
                             from = to;
