@@ -230,10 +230,10 @@ internal sealed class FeatureEditTool : SurveyMapViewModelBase
         await mInputModeGuard.CanEnterMode(InputMode.ZEditing);
     }
 
-    protected override Task ActiveChangedCoreAsync(bool isActive)
+    protected override Task ShiftHeldChangedCoreAsync(bool isShiftHeld)
     {
         ReflectInteraction();
-        return base.ActiveChangedCoreAsync(isActive);
+        return base.ShiftHeldChangedCoreAsync(isShiftHeld);
     }
 
     private void OnItemSelectionsChanged(IEnumerable<ITreeNode> args)

@@ -207,7 +207,7 @@ internal abstract class SurveyMapViewModelBase : IAsyncWorkflow, IInputControlle
 	Task IAsyncWorkflow.SetVisibleAsync(bool isVisible)
 	{
 		SetIsShiftHeld(isVisible);
-		return ActiveChangedCoreAsync(isVisible);
+		return ShiftHeldChangedCoreAsync(isVisible);
 	}
 
 	Task IAsyncWorkflow.StartAsync() => SaveCoreAsync();
@@ -320,7 +320,7 @@ internal abstract class SurveyMapViewModelBase : IAsyncWorkflow, IInputControlle
 		return Task.CompletedTask;
 	}
 
-	protected virtual Task ActiveChangedCoreAsync(bool isActive) => Task.CompletedTask;
+	protected virtual Task ShiftHeldChangedCoreAsync(bool isShiftHeld) => Task.CompletedTask;
 
 	protected virtual Task SaveCoreAsync()
 	{
