@@ -119,9 +119,9 @@ internal sealed class ArcDrawingTool : SurveyMapViewModelBase
 
     protected override bool CanUpdateSelectionGroup() => false;
 
-    protected override bool IsSelectionEnabled()
+    protected override bool IsSnappingEnabled()
     {
-        // Selection is held off while choosing the bulge so the click is read as the arc
+        // Snapping is held off while choosing the bulge so the click is read as the arc
         // point.
         if (state == ArcSurveyLineState.SettingArcPoint)
             return false;

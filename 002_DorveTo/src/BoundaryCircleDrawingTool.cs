@@ -90,7 +90,7 @@ internal sealed class BoundaryCircleDrawingTool : SurveyMapViewModelBase
         return false;
     }
 
-    protected override bool IsSelectionEnabled()
+    protected override bool IsSnappingEnabled()
     {
         return dirtyState.IsSnappingEnabled();
     }

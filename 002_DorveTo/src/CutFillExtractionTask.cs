@@ -122,7 +122,7 @@ internal sealed class CutFillExtractionTask : SurveyMapViewModelBase
     return false;
   }
 
-  protected override bool IsSelectionEnabled()
+  protected override bool IsSnappingEnabled()
   {
     return false;
   }

@@ -87,7 +87,7 @@ internal sealed class FeatureEditTool : SurveyMapViewModelBase
 
     protected override bool CanUpdateSelectionGroup() => true;
 
-    protected override bool IsSelectionEnabled() => false;
+    protected override bool IsSnappingEnabled() => false;
 
     protected override bool GetDefaultInputState() => false;
 

@@ -3,7 +3,7 @@ using DorveTo.Core.Common.Domain.Input;
 using DorveTo.Core.Common.Domain.Project;
 
 /// <summary>
-/// A passive map mode that does no drawing: selection is off, there is no tool page, and no project
+/// A passive map mode that does no drawing: snapping is off, there is no tool page, and no project
 /// item type is set.
 /// </summary>
 internal sealed class ItemInputHandler : SurveyMapViewModelBase
@@ -51,9 +51,9 @@ internal sealed class ItemInputHandler : SurveyMapViewModelBase
 	return true;
     }
 
-    protected override bool IsSelectionEnabled()
+    protected override bool IsSnappingEnabled()
     {
-	// This mode never selects items even though grouping and selection groups are allowed.
+	// This mode never snaps to items even though grouping and selection groups are allowed.
 	return false;
     }
 

@@ -56,7 +56,7 @@ internal sealed class LevelExtractionTool : SurveyMapViewModelBase
         return false;
     }
 
-    protected override bool IsSelectionEnabled()
+    protected override bool IsSnappingEnabled()
     {
         return false;
     }

@@ -106,7 +106,7 @@ abstract partial class LineDrawingTool : SurveyMapViewModelBase
 	protected override bool	CanPublishSelection() => false;
 	protected override bool	GetInitialSelection() => false;
 	protected override bool	CanUpdateSelectionGroup() => false;
-	protected override bool	IsSelectionEnabled() => dirtyState.IsSnappingEnabled();
+	protected override bool	IsSnappingEnabled() => dirtyState.IsSnappingEnabled();
 	protected override bool	GetDefaultInputState() => true;
 	protected override bool	GetCurrentInputState() => false;
 	protected override bool	CanCopyLabels() => true;

@@ -139,7 +139,7 @@ internal sealed class LineSplittingViewModel : SurveyMapViewModelBase
         return true;
     }
 
-    protected override bool IsSelectionEnabled()
+    protected override bool IsSnappingEnabled()
     {
         return false;
     }

@@ -74,7 +74,7 @@ internal abstract class MeasurementToolBase : SurveyMapViewModelBase
     protected override bool CanUpdateSelectionGroup() => false;
 
     [System.Runtime.CompilerServices.SpecialName]
-    protected override bool IsSelectionEnabled() => dirtyState.IsSnappingEnabled();
+    protected override bool IsSnappingEnabled() => dirtyState.IsSnappingEnabled();
 
     [System.Runtime.CompilerServices.SpecialName]
     protected override bool GetDefaultInputState() => true;

@@ -98,7 +98,7 @@ internal sealed class OffsetLineMode : SurveyMapViewModelBase
         return true;
     }
 
-    protected override bool IsSelectionEnabled()
+    protected override bool IsSnappingEnabled()
     {
         return false;
     }

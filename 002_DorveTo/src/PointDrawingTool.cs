@@ -58,7 +58,7 @@ internal sealed class PointDrawingTool : SurveyMapViewModelBase
     {
         return false;
     }
-    protected override bool IsSelectionEnabled()
+    protected override bool IsSnappingEnabled()
     {
         return _dirtyState.IsSnappingEnabled();
     }

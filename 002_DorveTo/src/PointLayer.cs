@@ -30,7 +30,7 @@ internal sealed class PointLayer : PolylineEditor
         itemCollection = serviceLocator.GetMapper();
     }
 
-    protected override bool IsSelectionEnabled() => false;
+    protected override bool IsSnappingEnabled() => false;
 
     protected override Color GetPolygonColor() => Color.FromArgb(0x80, 0x00, 0xFF, 0x00);
 

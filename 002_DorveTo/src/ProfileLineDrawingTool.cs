@@ -34,7 +34,7 @@ using DorveTo.Core.Common.Toolkit.Color;
             this.volumeMathProvider = volumeMathProvider;
         }
 
-        protected override bool IsSelectionEnabled() => true;
+        protected override bool IsSnappingEnabled() => true;
 
         protected override ToolKind GetPageKey() => ToolKind.Cad;
 

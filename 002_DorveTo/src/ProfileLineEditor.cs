@@ -110,7 +110,7 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
     protected override bool CanUpdateSelectionGroup() => canNavigate;
 
     /// <inheritdoc/>
-    protected override bool IsSelectionEnabled() => true;
+    protected override bool IsSnappingEnabled() => true;
 
     /// <inheritdoc/>
     protected override bool GetDefaultInputState() => false;

@@ -143,7 +143,7 @@ internal sealed class RectangleDrawTool : SurveyMapViewModelBase
         return false;
     }
 
-    protected override bool IsSelectionEnabled()
+    protected override bool IsSnappingEnabled()
     {
         return this.dirtyState.IsSnappingEnabled();
     }

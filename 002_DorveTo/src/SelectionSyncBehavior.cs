@@ -67,7 +67,7 @@ internal sealed class SelectionSyncBehavior
         return true;
     }
 
-    protected override bool IsSelectionEnabled()
+    protected override bool IsSnappingEnabled()
     {
         return false;
     }

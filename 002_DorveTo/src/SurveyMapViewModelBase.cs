@@ -148,7 +148,7 @@ internal abstract class SurveyMapViewModelBase : IAsyncWorkflow, IInputControlle
 	protected abstract bool CanPublishSelection();
 	protected abstract bool GetInitialSelection();
 	protected abstract bool CanUpdateSelectionGroup();
-	protected abstract bool IsSelectionEnabled();
+	protected abstract bool IsSnappingEnabled();
 	protected abstract bool GetDefaultInputState();
 	protected abstract bool GetCurrentInputState();
 	protected abstract bool CanCopyLabels();
@@ -380,7 +380,7 @@ internal abstract class SurveyMapViewModelBase : IAsyncWorkflow, IInputControlle
 	{
 	}
 
-	protected virtual bool CanExport(ExportPipeline exportPipeline) => IsSelectionEnabled();
+	protected virtual bool CanExport(ExportPipeline exportPipeline) => IsSnappingEnabled();
 
 	/// <summary>
 	/// This is also the IInputController.Deactivate path. It disposes every subscription, including
@@ -471,10 +471,10 @@ internal abstract class SurveyMapViewModelBase : IAsyncWorkflow, IInputControlle
 
 	private void UpdateExportPipeline()
 	{
-		if (IsSelectionEnabled())
+		if (IsSnappingEnabled())
 		{
 			// The first selected item that resolves, can be labelled and passes CanExport wins. If
-			// none qualifies, or selection is disabled, the pipeline is reset to null.
+			// none qualifies, or snapping is disabled, the pipeline is reset to null.
 			foreach (var selectedItem in _selectionState.GetSelectedList())
 			{
 				var item = _itemResolver.ResolveItem(selectedItem.GetStore());

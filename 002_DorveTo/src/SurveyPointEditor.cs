@@ -163,7 +163,7 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
         return true;
     }
 
-    protected override bool IsSelectionEnabled()
+    protected override bool IsSnappingEnabled()
     {
         return _dirtyState.IsSnappingEnabled();
     }

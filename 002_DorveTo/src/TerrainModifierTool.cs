@@ -34,7 +34,7 @@ internal sealed class TerrainModifierTool : PolylineEditor
         this.eventStreamProvider = eventStreamProvider;
     }
 
-    protected override bool IsSelectionEnabled() => false;
+    protected override bool IsSnappingEnabled() => false;
 
     protected override Color GetDefaultLineColor() => drawingStyle.TinLineColor;
 

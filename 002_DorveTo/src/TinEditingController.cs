@@ -115,7 +115,7 @@ internal sealed class TinEditingController : SurveyMapViewModelBase
     }
 
     /// <inheritdoc/>
-    protected override bool IsSelectionEnabled()
+    protected override bool IsSnappingEnabled()
     {
         return false;
     }

@@ -80,7 +80,7 @@ internal sealed class TinTerrainRemoveInput : SurveyMapViewModelBase
         return false;
     }
 
-    protected override bool IsSelectionEnabled()
+    protected override bool IsSnappingEnabled()
     {
         return false;
     }

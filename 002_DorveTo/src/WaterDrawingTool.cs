@@ -63,7 +63,7 @@ internal sealed class WaterDrawingTool : SurveyMapViewModelBase
 
     protected override bool CanUpdateSelectionGroup() => false;
 
-    protected override bool IsSelectionEnabled() => false;
+    protected override bool IsSnappingEnabled() => false;
 
     protected override bool GetDefaultInputState() => true;
 
