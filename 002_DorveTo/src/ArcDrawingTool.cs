@@ -21,7 +21,7 @@ internal sealed class ArcDrawingTool : SurveyMapViewModelBase
     private readonly GraphicsLayer graphicsLayer;
     private readonly IStyleWriter styleWriter;
     private readonly IObservableList observableList;
-    private readonly IDirtyState dirtyState;
+    private readonly IDirtyState snappingState;
     private readonly IItemCollection3 itemCollection;
     private readonly IMeasurementSource measurementSource;
 
@@ -60,7 +60,7 @@ internal sealed class ArcDrawingTool : SurveyMapViewModelBase
         GraphicsLayer graphicsLayer,
         IStyleWriter styleWriter,
         IObservableList observableList,
-        IDirtyState dirtyState,
+        IDirtyState snappingState,
         IPagedSource pagedSource) : base(serviceLocator)
     {
         this.converterFactory = converterFactory;
@@ -71,7 +71,7 @@ internal sealed class ArcDrawingTool : SurveyMapViewModelBase
         this.graphicsLayer = graphicsLayer;
         this.styleWriter = styleWriter;
         this.observableList = observableList;
-        this.dirtyState = dirtyState;
+        this.snappingState = snappingState;
         this.itemCollection = serviceLocator.GetMapper();
 
         this.startPoint = Vector32.GetNaN();
@@ -126,7 +126,7 @@ internal sealed class ArcDrawingTool : SurveyMapViewModelBase
         if (state == ArcSurveyLineState.SettingArcPoint)
             return false;
 
-        return dirtyState.IsSnappingEnabled();
+        return snappingState.IsSnappingEnabled();
     }
 
     protected override bool GetDefaultInputState() => true;
@@ -225,7 +225,7 @@ internal sealed class ArcDrawingTool : SurveyMapViewModelBase
     protected override Task DisposeCoreAsync()
     {
         // Flips the snapping switch instead of clearing it, so two disposals leave it as it was.
-        dirtyState.SetSnappingEnabled(!dirtyState.IsSnappingEnabled());
+        snappingState.SetSnappingEnabled(!snappingState.IsSnappingEnabled());
         RefreshLocation();
 
         return base.DisposeCoreAsync();

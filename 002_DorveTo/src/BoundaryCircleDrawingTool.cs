@@ -21,7 +21,7 @@ internal sealed class BoundaryCircleDrawingTool : SurveyMapViewModelBase
     private readonly EdgeColorizer edgeColorizer;
     private readonly ISelectionState selectionState;
     private readonly ILineDrawingState lineDrawingState;
-    private readonly IDirtyState dirtyState;
+    private readonly IDirtyState snappingState;
     private readonly IConverterFactory converterFactory;
     private readonly IDrawingFactory drawingFactory;
     private readonly GraphicsLayer graphicsLayer;
@@ -42,7 +42,7 @@ internal sealed class BoundaryCircleDrawingTool : SurveyMapViewModelBase
         EdgeColorizer edgeColorizer,
         ISelectionState selectionState,
         ILineDrawingState lineDrawingState,
-        IDirtyState dirtyState,
+        IDirtyState snappingState,
         IPagedSource pagedSource)
         : base(serviceLocator)
     {
@@ -53,7 +53,7 @@ internal sealed class BoundaryCircleDrawingTool : SurveyMapViewModelBase
         this.edgeColorizer = edgeColorizer;
         this.selectionState = selectionState;
         this.lineDrawingState = lineDrawingState;
-        this.dirtyState = dirtyState;
+        this.snappingState = snappingState;
         this.converterFactory = converterFactory;
         drawingFactory = serviceLocator.GetValidator();
         graphicsLayer = serviceLocator.GetBuilder();
@@ -92,7 +92,7 @@ internal sealed class BoundaryCircleDrawingTool : SurveyMapViewModelBase
 
     protected override bool IsSnappingEnabled()
     {
-        return dirtyState.IsSnappingEnabled();
+        return snappingState.IsSnappingEnabled();
     }
 
     protected override bool GetDefaultInputState()
@@ -201,7 +201,7 @@ internal sealed class BoundaryCircleDrawingTool : SurveyMapViewModelBase
     protected override Task DisposeCoreAsync()
     {
         // This toggles the geometry-snapping switch rather than clearing it.
-        dirtyState.SetSnappingEnabled(!dirtyState.IsSnappingEnabled());
+        snappingState.SetSnappingEnabled(!snappingState.IsSnappingEnabled());
         RefreshLocation();
         return base.DisposeCoreAsync();
     }

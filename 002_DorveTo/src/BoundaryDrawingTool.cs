@@ -13,8 +13,8 @@ internal sealed class BoundaryDrawingTool : LineDrawingTool
     private readonly DrawingStyle style;
     private readonly IItemCollection3 mapper;
 
-    public BoundaryDrawingTool(ICurrentValueSource currentValueSource, IServiceLocator serviceLocator, IUnitSettings2 unitSettings, ISnapCalculator snapCalculator, IConverterFactory converterFactory, DrawingStyle style, IObjectSource objectSource, IPathPlanner pathPlanner, ILineDrawingState lineDrawingState, IObservableList observableList, IStyleWriter styleWriter, IDirtyState dirtyState, IPagedSource pagedSource, IToastPresenter toastPresenter)
-        : base(currentValueSource, serviceLocator, unitSettings, snapCalculator, style, objectSource, pathPlanner, lineDrawingState, observableList, styleWriter, dirtyState, pagedSource, toastPresenter, true)
+    public BoundaryDrawingTool(ICurrentValueSource currentValueSource, IServiceLocator serviceLocator, IUnitSettings2 unitSettings, ISnapCalculator snapCalculator, IConverterFactory converterFactory, DrawingStyle style, IObjectSource objectSource, IPathPlanner pathPlanner, ILineDrawingState lineDrawingState, IObservableList observableList, IStyleWriter styleWriter, IDirtyState snappingState, IPagedSource pagedSource, IToastPresenter toastPresenter)
+        : base(currentValueSource, serviceLocator, unitSettings, snapCalculator, style, objectSource, pathPlanner, lineDrawingState, observableList, styleWriter, snappingState, pagedSource, toastPresenter, true)
     {
         this.converterFactory = converterFactory;
         this.style = style;

@@ -5,8 +5,8 @@ using DorveTo.Core.Common.Domain.Input;
 /// </summary>
 internal sealed class HeightMeasuringMode : MeasurementToolBase
 {
-    public HeightMeasuringMode(IServiceLocator serviceLocator, IUnitSettings2 unitSettings, DrawingStyle applicationPreferences, IObjectSource userInteractionProcessor, IListSelection listSelection, IProjectItemNamer projectItemNamer, IItemFactory itemFactory, ILabelBuilder labelBuilder, IDirtyState dirtyState, IEventStreamProvider eventStreamProvider)
-        : base(serviceLocator, unitSettings, applicationPreferences, userInteractionProcessor, listSelection, projectItemNamer, itemFactory, labelBuilder, dirtyState, eventStreamProvider)
+    public HeightMeasuringMode(IServiceLocator serviceLocator, IUnitSettings2 unitSettings, DrawingStyle applicationPreferences, IObjectSource userInteractionProcessor, IListSelection listSelection, IProjectItemNamer projectItemNamer, IItemFactory itemFactory, ILabelBuilder labelBuilder, IDirtyState snappingState, IEventStreamProvider eventStreamProvider)
+        : base(serviceLocator, unitSettings, applicationPreferences, userInteractionProcessor, listSelection, projectItemNamer, itemFactory, labelBuilder, snappingState, eventStreamProvider)
     {
     }
 

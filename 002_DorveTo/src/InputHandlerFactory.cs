@@ -3,7 +3,7 @@ using System.Linq;
 internal sealed class InputHandlerFactory : IInputHandlerFactory
 {
    private readonly IListSelection _listSelection;
-   private readonly IDirtyState _dirtyState;
+   private readonly IDirtyState _snappingState;
    private readonly IPagedSource _pagedSource;
    private readonly IEventStreamProvider _eventStreamProvider;
    private readonly IFileDownloader _fileDownloader;
@@ -62,10 +62,10 @@ internal sealed class InputHandlerFactory : IInputHandlerFactory
    /// </summary>
    private IInputModeGuard _inputModeGuard;
 
-   public InputHandlerFactory(IListSelection listSelection, ICurrentValueSource currentValueSource, IServiceLocator serviceLocator, ElevationGrid2 elevationGrid, IGeometryTransformer geometryTransformer, IUnitSettings2 unitSettings, IItemResolver2 itemResolver, ISnapCalculator snapCalculator, IConverterFactory converterFactory, DrawingStyle drawingStyle, ISelectionFilterSource selectionFilterSource, ITolerancePolicy tolerancePolicy, IObjectSource objectSource, ITimedEventSource timedEventSource, IFlightController flightController, IDrawingFactory drawingFactory, EdgeColorizer edgeColorizer, GraphicsLayer graphicsLayer, DrawingLayer drawingLayer, ISelectionState selectionState, IValueResolver valueResolver, ILineDrawingState lineDrawingState, IPathPlanner pathPlanner, IFileDialogService fileDialogService, IProjectItemNamer projectItemNamer, Notifier notifier, IOffsetSettings offsetSettings, IObservableList observableList, IItemProvider itemProvider, IIndexSource indexSource, IEditModeStore editModeStore, IProgressDialogService progressDialogService, IItemFactory itemFactory, IStyleWriter styleWriter, IIdConverter idConverter, ILabelBuilder labelBuilder, IEntityVisitor entityVisitor, IChangeApplier changeApplier, IItemCollection3 itemCollection, IItemVisibility itemVisibility, IDataProvider dataProvider, IToggleState toggleState, IStatisticsProvider statisticsProvider, IDirtyState dirtyState, IPagedSource pagedSource, IEventStreamProvider eventStreamProvider, IFileDownloader fileDownloader, IToastPresenter toastPresenter, System.Func<IInputModeGuard> inputModeGuardFactory)
+   public InputHandlerFactory(IListSelection listSelection, ICurrentValueSource currentValueSource, IServiceLocator serviceLocator, ElevationGrid2 elevationGrid, IGeometryTransformer geometryTransformer, IUnitSettings2 unitSettings, IItemResolver2 itemResolver, ISnapCalculator snapCalculator, IConverterFactory converterFactory, DrawingStyle drawingStyle, ISelectionFilterSource selectionFilterSource, ITolerancePolicy tolerancePolicy, IObjectSource objectSource, ITimedEventSource timedEventSource, IFlightController flightController, IDrawingFactory drawingFactory, EdgeColorizer edgeColorizer, GraphicsLayer graphicsLayer, DrawingLayer drawingLayer, ISelectionState selectionState, IValueResolver valueResolver, ILineDrawingState lineDrawingState, IPathPlanner pathPlanner, IFileDialogService fileDialogService, IProjectItemNamer projectItemNamer, Notifier notifier, IOffsetSettings offsetSettings, IObservableList observableList, IItemProvider itemProvider, IIndexSource indexSource, IEditModeStore editModeStore, IProgressDialogService progressDialogService, IItemFactory itemFactory, IStyleWriter styleWriter, IIdConverter idConverter, ILabelBuilder labelBuilder, IEntityVisitor entityVisitor, IChangeApplier changeApplier, IItemCollection3 itemCollection, IItemVisibility itemVisibility, IDataProvider dataProvider, IToggleState toggleState, IStatisticsProvider statisticsProvider, IDirtyState snappingState, IPagedSource pagedSource, IEventStreamProvider eventStreamProvider, IFileDownloader fileDownloader, IToastPresenter toastPresenter, System.Func<IInputModeGuard> inputModeGuardFactory)
    {
       _listSelection = listSelection;
-      _dirtyState = dirtyState;
+      _snappingState = snappingState;
       _pagedSource = pagedSource;
       _eventStreamProvider = eventStreamProvider;
       _fileDownloader = fileDownloader;
@@ -218,46 +218,46 @@ internal sealed class InputHandlerFactory : IInputHandlerFactory
 
    private PointDrawingTool CreatePointDrawingTool()
    {
-      return new PointDrawingTool(_serviceLocator, _converterFactory, _observableList, _styleWriter, _itemCollection, _dirtyState, _pagedSource);
+      return new PointDrawingTool(_serviceLocator, _converterFactory, _observableList, _styleWriter, _itemCollection, _snappingState, _pagedSource);
    }
 
    private PolylineDrawingMode CreatePolylineDrawingMode()
    {
       // Polyline, boundary and surface drawing take identical arguments in identical order; keep
       // the three in step when one changes.
-      return new PolylineDrawingMode(_currentValueSource, _serviceLocator, _unitSettings, _snapCalculator, _converterFactory, _drawingStyle, _objectSource, _pathPlanner, _lineDrawingState, _observableList, _styleWriter, _dirtyState, _pagedSource, _toastPresenter);
+      return new PolylineDrawingMode(_currentValueSource, _serviceLocator, _unitSettings, _snapCalculator, _converterFactory, _drawingStyle, _objectSource, _pathPlanner, _lineDrawingState, _observableList, _styleWriter, _snappingState, _pagedSource, _toastPresenter);
    }
 
    private BoundaryDrawingTool CreateBoundaryDrawingTool()
    {
-      return new BoundaryDrawingTool(_currentValueSource, _serviceLocator, _unitSettings, _snapCalculator, _converterFactory, _drawingStyle, _objectSource, _pathPlanner, _lineDrawingState, _observableList, _styleWriter, _dirtyState, _pagedSource, _toastPresenter);
+      return new BoundaryDrawingTool(_currentValueSource, _serviceLocator, _unitSettings, _snapCalculator, _converterFactory, _drawingStyle, _objectSource, _pathPlanner, _lineDrawingState, _observableList, _styleWriter, _snappingState, _pagedSource, _toastPresenter);
    }
 
    private SurfaceDrawingTool CreateSurfaceDrawingTool()
    {
-      return new SurfaceDrawingTool(_currentValueSource, _serviceLocator, _unitSettings, _snapCalculator, _converterFactory, _drawingStyle, _objectSource, _pathPlanner, _lineDrawingState, _observableList, _styleWriter, _dirtyState, _pagedSource, _toastPresenter);
+      return new SurfaceDrawingTool(_currentValueSource, _serviceLocator, _unitSettings, _snapCalculator, _converterFactory, _drawingStyle, _objectSource, _pathPlanner, _lineDrawingState, _observableList, _styleWriter, _snappingState, _pagedSource, _toastPresenter);
    }
 
    private ArcDrawingTool CreateArcDrawingTool()
    {
-      return new ArcDrawingTool(_serviceLocator, _converterFactory, _drawingStyle, _drawingFactory, _edgeColorizer, _selectionState, _graphicsLayer, _styleWriter, _observableList, _dirtyState, _pagedSource);
+      return new ArcDrawingTool(_serviceLocator, _converterFactory, _drawingStyle, _drawingFactory, _edgeColorizer, _selectionState, _graphicsLayer, _styleWriter, _observableList, _snappingState, _pagedSource);
    }
 
    private SlopeInputHandler CreateSlopeInputHandler()
    {
       // Slope, distance and height measuring share one argument list; a change to one usually
       // belongs in all three.
-      return new SlopeInputHandler(_serviceLocator, _unitSettings, _drawingStyle, _objectSource, _listSelection, _projectItemNamer, _itemFactory, _labelBuilder, _dirtyState, _eventStreamProvider);
+      return new SlopeInputHandler(_serviceLocator, _unitSettings, _drawingStyle, _objectSource, _listSelection, _projectItemNamer, _itemFactory, _labelBuilder, _snappingState, _eventStreamProvider);
    }
 
    private DistanceMeasuringMode CreateDistanceMeasuringMode()
    {
-      return new DistanceMeasuringMode(_serviceLocator, _unitSettings, _drawingStyle, _objectSource, _listSelection, _projectItemNamer, _itemFactory, _labelBuilder, _dirtyState, _eventStreamProvider);
+      return new DistanceMeasuringMode(_serviceLocator, _unitSettings, _drawingStyle, _objectSource, _listSelection, _projectItemNamer, _itemFactory, _labelBuilder, _snappingState, _eventStreamProvider);
    }
 
    private HeightMeasuringMode CreateHeightMeasuringMode()
    {
-      return new HeightMeasuringMode(_serviceLocator, _unitSettings, _drawingStyle, _objectSource, _listSelection, _projectItemNamer, _itemFactory, _labelBuilder, _dirtyState, _eventStreamProvider);
+      return new HeightMeasuringMode(_serviceLocator, _unitSettings, _drawingStyle, _objectSource, _listSelection, _projectItemNamer, _itemFactory, _labelBuilder, _snappingState, _eventStreamProvider);
    }
 
    private PointLayer CreatePointLayer()
@@ -285,7 +285,7 @@ internal sealed class InputHandlerFactory : IInputHandlerFactory
          return null;
       }
       // Unlike the XY and Z editors built the same way, this one also receives the paged source.
-      return new SnapTool(_serviceLocator, _timedEventSource, _flightController, _drawingFactory, _edgeColorizer, _graphicsLayer, _drawingLayer, _selectionState, _selectionFilterSource, GetInputModeGuard(), _observableList, _styleWriter, _changeApplier, _itemCollection, _itemVisibility, _pagedSource, _dirtyState, _toastPresenter, a);
+      return new SnapTool(_serviceLocator, _timedEventSource, _flightController, _drawingFactory, _edgeColorizer, _graphicsLayer, _drawingLayer, _selectionState, _selectionFilterSource, GetInputModeGuard(), _observableList, _styleWriter, _changeApplier, _itemCollection, _itemVisibility, _pagedSource, _snappingState, _toastPresenter, a);
    }
 
    private XYEditingMode CreateXYEditingMode()
@@ -297,7 +297,7 @@ internal sealed class InputHandlerFactory : IInputHandlerFactory
       {
          return null;
       }
-      return new XYEditingMode(_serviceLocator, _timedEventSource, _flightController, _drawingFactory, _edgeColorizer, _graphicsLayer, _drawingLayer, _selectionState, _selectionFilterSource, GetInputModeGuard(), _observableList, _styleWriter, _changeApplier, _itemCollection, _itemVisibility, _dirtyState, _toastPresenter, a);
+      return new XYEditingMode(_serviceLocator, _timedEventSource, _flightController, _drawingFactory, _edgeColorizer, _graphicsLayer, _drawingLayer, _selectionState, _selectionFilterSource, GetInputModeGuard(), _observableList, _styleWriter, _changeApplier, _itemCollection, _itemVisibility, _snappingState, _toastPresenter, a);
    }
 
    private ZEditingMode CreateZEditingMode()
@@ -308,7 +308,7 @@ internal sealed class InputHandlerFactory : IInputHandlerFactory
       {
          return null;
       }
-      return new ZEditingMode(_serviceLocator, _timedEventSource, _flightController, _drawingFactory, _edgeColorizer, _graphicsLayer, _drawingLayer, _selectionState, _selectionFilterSource, GetInputModeGuard(), _observableList, _styleWriter, _changeApplier, _itemCollection, _itemVisibility, _dirtyState, _toastPresenter, a);
+      return new ZEditingMode(_serviceLocator, _timedEventSource, _flightController, _drawingFactory, _edgeColorizer, _graphicsLayer, _drawingLayer, _selectionState, _selectionFilterSource, GetInputModeGuard(), _observableList, _styleWriter, _changeApplier, _itemCollection, _itemVisibility, _snappingState, _toastPresenter, a);
    }
 
    /// <summary>
@@ -407,12 +407,12 @@ internal sealed class InputHandlerFactory : IInputHandlerFactory
 
    private BoundaryCircleDrawingTool CreateBoundaryCircleDrawingTool()
    {
-      return new BoundaryCircleDrawingTool(_serviceLocator, _elevationGrid, _unitSettings, _snapCalculator, _converterFactory, _drawingStyle, _edgeColorizer, _selectionState, _lineDrawingState, _dirtyState, _pagedSource);
+      return new BoundaryCircleDrawingTool(_serviceLocator, _elevationGrid, _unitSettings, _snapCalculator, _converterFactory, _drawingStyle, _edgeColorizer, _selectionState, _lineDrawingState, _snappingState, _pagedSource);
    }
 
    private RectangleDrawTool CreateRectangleDrawTool()
    {
-      return new RectangleDrawTool(_serviceLocator, _unitSettings, _snapCalculator, _drawingStyle, _edgeColorizer, _converterFactory, _lineDrawingState, _observableList, _styleWriter, _dirtyState, _pagedSource);
+      return new RectangleDrawTool(_serviceLocator, _unitSettings, _snapCalculator, _drawingStyle, _edgeColorizer, _converterFactory, _lineDrawingState, _observableList, _styleWriter, _snappingState, _pagedSource);
    }
 
    private OffsetLineMode CreateOffsetLineMode()
@@ -435,7 +435,7 @@ internal sealed class InputHandlerFactory : IInputHandlerFactory
 
    private ProfileLineDrawingTool CreateProfileLineDrawingTool()
    {
-      return new ProfileLineDrawingTool(_serviceLocator, _drawingStyle, _drawingFactory, _objectSource, _graphicsLayer, _listSelection, _projectItemNamer, _itemProvider, _itemFactory, _itemCollection, _dirtyState, _pagedSource, _eventStreamProvider);
+      return new ProfileLineDrawingTool(_serviceLocator, _drawingStyle, _drawingFactory, _objectSource, _graphicsLayer, _listSelection, _projectItemNamer, _itemProvider, _itemFactory, _itemCollection, _snappingState, _pagedSource, _eventStreamProvider);
    }
 
    private ProfileLineEditor CreateProfileLineEditor()
@@ -453,7 +453,7 @@ internal sealed class InputHandlerFactory : IInputHandlerFactory
       var a = System.Linq.Enumerable.First(b) as IStyledLayer;
       if (a != null)
       {
-         return new ProfileLineEditor(_serviceLocator, _selectionFilterSource, _timedEventSource, _flightController, _edgeColorizer, _selectionState, _valueResolver, _observableList, _itemProvider, _styleWriter, _itemCollection, _itemVisibility, _dirtyState, _toastPresenter, a);
+         return new ProfileLineEditor(_serviceLocator, _selectionFilterSource, _timedEventSource, _flightController, _edgeColorizer, _selectionState, _valueResolver, _observableList, _itemProvider, _styleWriter, _itemCollection, _itemVisibility, _snappingState, _toastPresenter, a);
       }
       return null;
    }

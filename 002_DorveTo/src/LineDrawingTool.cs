@@ -23,7 +23,7 @@ abstract partial class LineDrawingTool : SurveyMapViewModelBase
 	readonly IObservableList		observableList;
 	readonly IStyleWriter			styleWriter;
 	readonly IItemCollection3		itemCollection;
-	readonly IDirtyState			dirtyState;
+	readonly IDirtyState			snappingState;
 	readonly GraphicsLayer			graphicsLayer;
 	readonly DrawingLayer			drawingLayer;
 	readonly IToastPresenter		toastPresenter;
@@ -69,7 +69,7 @@ abstract partial class LineDrawingTool : SurveyMapViewModelBase
 		ILineDrawingState lineDrawingState,
 		IObservableList observableList,
 		IStyleWriter styleWriter,
-		IDirtyState dirtyState,
+		IDirtyState snappingState,
 		IPagedSource pagedSource,
 		IToastPresenter toastPresenter,
 		bool isClosedShape
@@ -89,7 +89,7 @@ abstract partial class LineDrawingTool : SurveyMapViewModelBase
 		this.observableList		= observableList;
 		this.styleWriter		= styleWriter;
 		this.itemCollection		= serviceLocator.GetMapper();
-		this.dirtyState			= dirtyState;
+		this.snappingState			= snappingState;
 		this.graphicsLayer		= serviceLocator.GetBuilder();
 		this.toastPresenter		= toastPresenter;
 		this.isClosedShape		= isClosedShape;
@@ -106,7 +106,7 @@ abstract partial class LineDrawingTool : SurveyMapViewModelBase
 	protected override bool	CanPublishSelection() => false;
 	protected override bool	GetInitialSelection() => false;
 	protected override bool	CanUpdateSelectionGroup() => false;
-	protected override bool	IsSnappingEnabled() => dirtyState.IsSnappingEnabled();
+	protected override bool	IsSnappingEnabled() => snappingState.IsSnappingEnabled();
 	protected override bool	GetDefaultInputState() => true;
 	protected override bool	GetCurrentInputState() => false;
 	protected override bool	CanCopyLabels() => true;
@@ -261,7 +261,7 @@ abstract partial class LineDrawingTool : SurveyMapViewModelBase
 	protected override Task DisposeCoreAsync()
 	{
 		// This inverts the current geometry-snapping switch.
-		dirtyState.SetSnappingEnabled(!dirtyState.IsSnappingEnabled());
+		snappingState.SetSnappingEnabled(!snappingState.IsSnappingEnabled());
 		RefreshLocation();
 		return base.DisposeCoreAsync();
 	}

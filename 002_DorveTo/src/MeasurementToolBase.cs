@@ -18,7 +18,7 @@ internal abstract class MeasurementToolBase : SurveyMapViewModelBase
     private readonly IItemFactory itemFactory;
     private readonly ILabelBuilder labelBuilder;
     private readonly IItemCollection3 itemCollection;
-    private readonly IDirtyState dirtyState;
+    private readonly IDirtyState snappingState;
     private readonly IEventStreamProvider eventStreamProvider;
     private readonly GraphicsLayer graphicsLayer;
     private readonly DrawingLayer drawingLayer;
@@ -27,7 +27,7 @@ internal abstract class MeasurementToolBase : SurveyMapViewModelBase
 
     private readonly List<Vector32> userInteractions = new List<Vector32>();
 
-    public MeasurementToolBase(IServiceLocator serviceLocator, IUnitSettings2 unitSettings, DrawingStyle applicationPreferences, IObjectSource userInteractionProcessor, IListSelection listSelection, IProjectItemNamer projectItemNamer, IItemFactory itemFactory, ILabelBuilder labelBuilder, IDirtyState dirtyState, IEventStreamProvider eventStreamProvider) : base(serviceLocator) {
+    public MeasurementToolBase(IServiceLocator serviceLocator, IUnitSettings2 unitSettings, DrawingStyle applicationPreferences, IObjectSource userInteractionProcessor, IListSelection listSelection, IProjectItemNamer projectItemNamer, IItemFactory itemFactory, ILabelBuilder labelBuilder, IDirtyState snappingState, IEventStreamProvider eventStreamProvider) : base(serviceLocator) {
         this.unitSettings = unitSettings;
         this.applicationPreferences = applicationPreferences;
         this.userInteractionProcessor = userInteractionProcessor;
@@ -36,7 +36,7 @@ internal abstract class MeasurementToolBase : SurveyMapViewModelBase
         this.itemFactory = itemFactory;
         this.labelBuilder = labelBuilder;
         itemCollection = serviceLocator.GetMapper();
-        this.dirtyState = dirtyState;
+        this.snappingState = snappingState;
         this.eventStreamProvider = eventStreamProvider;
         graphicsLayer = serviceLocator.GetBuilder();
         drawingLayer = serviceLocator.GetRepository();
@@ -74,7 +74,7 @@ internal abstract class MeasurementToolBase : SurveyMapViewModelBase
     protected override bool CanUpdateSelectionGroup() => false;
 
     [System.Runtime.CompilerServices.SpecialName]
-    protected override bool IsSnappingEnabled() => dirtyState.IsSnappingEnabled();
+    protected override bool IsSnappingEnabled() => snappingState.IsSnappingEnabled();
 
     [System.Runtime.CompilerServices.SpecialName]
     protected override bool GetDefaultInputState() => true;
@@ -182,7 +182,7 @@ internal abstract class MeasurementToolBase : SurveyMapViewModelBase
     protected override Task DisposeCoreAsync()
     {
         // Toggles the geometry-snapping switch on disposal.
-        dirtyState.SetSnappingEnabled(!dirtyState.IsSnappingEnabled());
+        snappingState.SetSnappingEnabled(!snappingState.IsSnappingEnabled());
 
         RefreshLocation();
 

@@ -12,18 +12,18 @@ internal sealed class PointDrawingTool : SurveyMapViewModelBase
 {
     private readonly IConverterFactory _converterFactory;
     private readonly IItemCollection3 _items;
-    private readonly IDirtyState _dirtyState;
+    private readonly IDirtyState _snappingState;
     private readonly IStyleWriter _styleWriter;
     private readonly IObservableList _observableList;
     private readonly IMeasurementSource _measurementSource;
     private readonly IList<Tuple<Vector32, IPropertyProvider>> _pendingPoints = new List<Tuple<Vector32, IPropertyProvider>>();
 
-    public PointDrawingTool(IServiceLocator serviceLocator, IConverterFactory converterFactory, IObservableList observableList, IStyleWriter styleWriter, IItemCollection3 items, IDirtyState dirtyState, IPagedSource pagedSource)
+    public PointDrawingTool(IServiceLocator serviceLocator, IConverterFactory converterFactory, IObservableList observableList, IStyleWriter styleWriter, IItemCollection3 items, IDirtyState snappingState, IPagedSource pagedSource)
         : base(serviceLocator)
     {
         _converterFactory = converterFactory;
         _items = items;
-        _dirtyState = dirtyState;
+        _snappingState = snappingState;
         _observableList = observableList;
         // The measurement source is taken once here and disposed in ResetDrawingState, so a reset
         // leaves this tool with a disposed source.
@@ -60,7 +60,7 @@ internal sealed class PointDrawingTool : SurveyMapViewModelBase
     }
     protected override bool IsSnappingEnabled()
     {
-        return _dirtyState.IsSnappingEnabled();
+        return _snappingState.IsSnappingEnabled();
     }
     protected override bool GetDefaultInputState()
     {
@@ -105,7 +105,7 @@ internal sealed class PointDrawingTool : SurveyMapViewModelBase
     protected override Task DisposeCoreAsync()
     {
         // Disposing flips the geometry-snapping switch rather than setting it.
-        this._dirtyState.SetSnappingEnabled(!this._dirtyState.IsSnappingEnabled());
+        this._snappingState.SetSnappingEnabled(!this._snappingState.IsSnappingEnabled());
         RefreshLocation();
         return base.DisposeCoreAsync();
     }

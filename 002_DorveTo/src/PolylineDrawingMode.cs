@@ -19,9 +19,9 @@ internal sealed class PolylineDrawingMode : LineDrawingTool
     public PolylineDrawingMode(ICurrentValueSource currentValue, IServiceLocator serviceLocator, IUnitSettings2 unitSettings,
         ISnapCalculator snapCalculator, IConverterFactory container, DrawingStyle settings, IObjectSource objectSource,
         IPathPlanner pathPlanner, ILineDrawingState drawingState, IObservableList observableList, IStyleWriter styleWriter,
-        IDirtyState dirtyState, IPagedSource pagedSource, IToastPresenter toastPresenter)
+        IDirtyState snappingState, IPagedSource pagedSource, IToastPresenter toastPresenter)
         : base(currentValue, serviceLocator, unitSettings, snapCalculator, settings, objectSource, pathPlanner, drawingState,
-            observableList, styleWriter, dirtyState, pagedSource, toastPresenter, false)
+            observableList, styleWriter, snappingState, pagedSource, toastPresenter, false)
     {
         this.container = container;
         this.settings = settings;

@@ -28,7 +28,7 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
     private readonly IItemProvider itemProvider;
     private readonly IStyleWriter styleWriter;
     private readonly IItemVisibility itemVisibility;
-    private readonly IDirtyState dirtyState;
+    private readonly IDirtyState snappingState;
     private readonly IToastPresenter toastPresenter;
     private readonly List<IPlottedItem> vertexPoints;
     private readonly List<Vector32> vertices;
@@ -59,7 +59,7 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
         IStyleWriter styleWriter,
         IItemCollection3 itemCollection,
         IItemVisibility itemVisibility,
-        IDirtyState dirtyState,
+        IDirtyState snappingState,
         IToastPresenter toastPresenter,
         IStyledLayer layer) : base(serviceLocator)
     {
@@ -76,7 +76,7 @@ internal sealed class ProfileLineEditor : SurveyMapViewModelBase
         this.styleWriter = styleWriter;
         this.itemVisibility = itemVisibility;
         this.toastPresenter = toastPresenter;
-        this.dirtyState = dirtyState;
+        this.snappingState = snappingState;
         this.layer = layer;
         vertexPoints = new List<IPlottedItem>();
         vertices = new List<Vector32>();

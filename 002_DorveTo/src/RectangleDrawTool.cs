@@ -20,7 +20,7 @@ internal sealed class RectangleDrawTool : SurveyMapViewModelBase
     private readonly ILineDrawingState lineDrawingState;
     private readonly IObservableList observableList;
     private readonly IStyleWriter styleWriter;
-    private readonly IDirtyState dirtyState;
+    private readonly IDirtyState snappingState;
     private readonly IDrawingFactory drawingFactory;
     private readonly GraphicsLayer graphicsLayer;
     private readonly ISelectionState selectionState;
@@ -49,7 +49,7 @@ internal sealed class RectangleDrawTool : SurveyMapViewModelBase
         ILineDrawingState lineDrawingState,
         IObservableList observableList,
         IStyleWriter styleWriter,
-        IDirtyState dirtyState,
+        IDirtyState snappingState,
         IPagedSource pagedSource)
         : base(services)
     {
@@ -61,7 +61,7 @@ internal sealed class RectangleDrawTool : SurveyMapViewModelBase
         this.lineDrawingState = lineDrawingState;
         this.observableList = observableList;
         this.styleWriter = styleWriter;
-        this.dirtyState = dirtyState;
+        this.snappingState = snappingState;
         this.drawingFactory = services.GetValidator();
         this.graphicsLayer = services.GetBuilder();
         this.selectionState = services.GetReader();
@@ -145,7 +145,7 @@ internal sealed class RectangleDrawTool : SurveyMapViewModelBase
 
     protected override bool IsSnappingEnabled()
     {
-        return this.dirtyState.IsSnappingEnabled();
+        return this.snappingState.IsSnappingEnabled();
     }
 
     protected override bool GetDefaultInputState()
@@ -264,7 +264,7 @@ internal sealed class RectangleDrawTool : SurveyMapViewModelBase
     {
         // This flips the snapping switch rather than setting it, and selection being enabled depends on
         // that switch.
-        this.dirtyState.SetSnappingEnabled(!this.dirtyState.IsSnappingEnabled());
+        this.snappingState.SetSnappingEnabled(!this.snappingState.IsSnappingEnabled());
         this.RefreshLocation();
         return base.DisposeCoreAsync();
     }

@@ -24,10 +24,10 @@ internal sealed class SnapTool : SurveyPointEditor
         IItemCollection3 itemCollection,
         IItemVisibility itemVisibility,
         IPagedSource pagedSource,
-        IDirtyState dirtyState,
+        IDirtyState snappingState,
         IToastPresenter toastPresenter,
         ITreeNode treeNode)
-        : base(serviceLocator, timedEventSource, flightController, drawingFactory, edgeColorizer, graphicsLayer, drawingLayer, selectionState, selectionFilterSource, inputModeGuard, observableList, styleWriter, changeApplier, itemCollection, itemVisibility, dirtyState, treeNode, toastPresenter)
+        : base(serviceLocator, timedEventSource, flightController, drawingFactory, edgeColorizer, graphicsLayer, drawingLayer, selectionState, selectionFilterSource, inputModeGuard, observableList, styleWriter, changeApplier, itemCollection, itemVisibility, snappingState, treeNode, toastPresenter)
     {
         _selectionState = selectionState;
         // The measurement source is taken once at construction and used for every vertex placed on

@@ -12,8 +12,8 @@ internal sealed class SurfaceDrawingTool : LineDrawingTool
 
     private readonly IItemCollection3 _items;
 
-    public SurfaceDrawingTool(ICurrentValueSource currentValueSource, IServiceLocator serviceLocator, IUnitSettings2 unitSettings, ISnapCalculator snapCalculator, IConverterFactory converterFactory, DrawingStyle drawingStyle, IObjectSource objectSource, IPathPlanner pathPlanner, ILineDrawingState drawingState, IObservableList observableList, IStyleWriter styleWriter, IDirtyState dirtyState, IPagedSource pagedSource, IToastPresenter toastPresenter)
-        : base(currentValueSource, serviceLocator, unitSettings, snapCalculator, drawingStyle, objectSource, pathPlanner, drawingState, observableList, styleWriter, dirtyState, pagedSource, toastPresenter, true)
+    public SurfaceDrawingTool(ICurrentValueSource currentValueSource, IServiceLocator serviceLocator, IUnitSettings2 unitSettings, ISnapCalculator snapCalculator, IConverterFactory converterFactory, DrawingStyle drawingStyle, IObjectSource objectSource, IPathPlanner pathPlanner, ILineDrawingState drawingState, IObservableList observableList, IStyleWriter styleWriter, IDirtyState snappingState, IPagedSource pagedSource, IToastPresenter toastPresenter)
+        : base(currentValueSource, serviceLocator, unitSettings, snapCalculator, drawingStyle, objectSource, pathPlanner, drawingState, observableList, styleWriter, snappingState, pagedSource, toastPresenter, true)
     {
         this._converterFactory = converterFactory;
         this._drawingStyle = drawingStyle;

@@ -31,7 +31,7 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
     private readonly IStyleWriter _styleWriter;
     private readonly IChangeApplier _changeApplier;
     private readonly IItemVisibility _itemVisibility;
-    private readonly IDirtyState _dirtyState;
+    private readonly IDirtyState _snappingState;
     private readonly IToastPresenter _toastPresenter;
     private readonly IDocumentModel _documentModel;
     private readonly List<IPlottedItem> _vertexMarkers;
@@ -85,7 +85,7 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
         IChangeApplier changeApplier,
         IItemCollection3 itemCollection,
         IItemVisibility itemVisibility,
-        IDirtyState dirtyState,
+        IDirtyState snappingState,
         ITreeNode editedNode,
         IToastPresenter toastPresenter) : base(serviceLocator)
     {
@@ -102,7 +102,7 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
         _styleWriter = styleWriter;
         _changeApplier = changeApplier;
         _itemVisibility = itemVisibility;
-        _dirtyState = dirtyState;
+        _snappingState = snappingState;
         _documentModel = serviceLocator.GetNotifier();
         _toastPresenter = toastPresenter;
         _editedNode = editedNode;
@@ -165,7 +165,7 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
 
     protected override bool IsSnappingEnabled()
     {
-        return _dirtyState.IsSnappingEnabled();
+        return _snappingState.IsSnappingEnabled();
     }
 
     protected IReadOnlyList<Vector32> GetVertices()
@@ -357,7 +357,7 @@ internal abstract class SurveyPointEditor : SurveyMapViewModelBase
     protected override Task DisposeCoreAsync()
     {
         // Flips the geometry-snapping switch rather than clearing it.
-        _dirtyState.SetSnappingEnabled(!_dirtyState.IsSnappingEnabled());
+        _snappingState.SetSnappingEnabled(!_snappingState.IsSnappingEnabled());
         RefreshLocation();
         return base.DisposeCoreAsync();
     }

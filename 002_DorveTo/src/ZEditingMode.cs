@@ -26,10 +26,10 @@ internal sealed class ZEditingMode : SurveyPointEditor
         IChangeApplier changeApplier,
         IItemCollection3 itemCollection,
         IItemVisibility itemVisibility,
-        IDirtyState dirtyState,
+        IDirtyState snappingState,
         IToastPresenter toastPresenter,
         ITreeNode treeNode)
-        : base(serviceLocator, timedEventSource, flightController, drawingFactory, edgeColorizer, graphicsLayer, drawingLayer, selectionState, selectionFilterSource, inputModeGuard, observableList, styleWriter, changeApplier, itemCollection, itemVisibility, dirtyState, treeNode, toastPresenter)
+        : base(serviceLocator, timedEventSource, flightController, drawingFactory, edgeColorizer, graphicsLayer, drawingLayer, selectionState, selectionFilterSource, inputModeGuard, observableList, styleWriter, changeApplier, itemCollection, itemVisibility, snappingState, treeNode, toastPresenter)
     {
     }
 
