@@ -96,7 +96,7 @@ internal sealed class CutFillStyleSettings : FillElement, ICompositeItem, Highli
     /// <summary>
     /// Reads the value stored under SpotHeightSpacing, the key SetSpotHeightSpacing writes.
     /// </summary>
-    public double GetRotation() => (double)GetProperties()[PropertyType.SpotHeightSpacing].Value;
+    public double GetSpotHeightSpacing() => (double)GetProperties()[PropertyType.SpotHeightSpacing].Value;
 
     public void SetSpotHeightSpacing(double value) => GetProperties()[PropertyType.SpotHeightSpacing].Value = value;
 

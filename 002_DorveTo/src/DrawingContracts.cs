@@ -38,7 +38,7 @@ internal interface ICompositeItem : HighlightFeature, IVisibleItem, IPropertyPro
     double GetMinFillDifference();
     double GetMaxFillDifference();
     bool HasShadow();
-    double GetRotation();
+    double GetSpotHeightSpacing();
     double GetMinCutDifference();
 }
 

@@ -259,7 +259,7 @@ internal sealed class DrawingEntityBuilder : ItemVisitor2
             ShowNameAnnotation = cutFill.IsActive(),
             ShowVolumeAnnotation = cutFill.ShowsVolume(),
             ShowSpotHeightAnnotations = cutFill.HasShadow(),
-            SpotHeightSpacing = cutFill.GetRotation(),
+            SpotHeightSpacing = cutFill.GetSpotHeightSpacing(),
             ClipPolygon = GetGeometry(cutFill.GetClipPolygon()),
             ReferenceTin = MeshExtensions.ToMesh(cutFill.GetSurface()),
             TextColor = cutFill.GetFontColor(),

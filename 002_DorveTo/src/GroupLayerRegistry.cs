@@ -494,8 +494,8 @@ internal sealed class GroupLayerRegistry : IEventStreamProvider, IIndexedSource,
             // at or above the minimum corner. For example, minX 12.3 with spacing 5 starts at 15;
             // with maxX 31, width is 16, and floor(16 / 5) + 1 = 4 columns, at 15, 20, 25 and 30.
             Rectangle2 bounds = GeometryExtensions.BoundsOf(GeometryExtensions5.ToPointList(settings.GetOutline()));
-            // GetRotation supplies the grid spacing here.
-            double spacing = settings.GetRotation();
+            // GetSpotHeightSpacing supplies the grid spacing here.
+            double spacing = settings.GetSpotHeightSpacing();
             double startX = Math.Ceiling(bounds.GetMinX() / spacing) * spacing;
             double startY = Math.Ceiling(bounds.GetMinY() / spacing) * spacing;
             double width = bounds.GetMaxX() - startX;

@@ -440,9 +440,9 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
 
     private Func<Func<object>> SetSpotHeightSpacing(CutFillStyleSettings settings, double spacing)
     {
-        // The undo state records the value returned by GetRotation as its Scale, and that captured
+        // The undo state records the value returned by GetSpotHeightSpacing as its Scale, and that captured
         // value is what the returned delegate carries.
-        var state = new ScaleClosure { Owner = this, Source = settings, Scale = settings.GetRotation() };
+        var state = new ScaleClosure { Owner = this, Source = settings, Scale = settings.GetSpotHeightSpacing() };
         settings.SetSpotHeightSpacing(spacing);
         undoManager.PropertyEdited(settings, PropertyType.SpotHeightSpacing);
         flushable.Flush();

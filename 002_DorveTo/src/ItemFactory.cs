@@ -513,7 +513,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
     void IStyleWriter.SetOpacity(ICompositeItem item, double value)
     {
         // Equal spacing records no undo step. This is an exact double comparison.
-        if (value != item.GetRotation())
+        if (value != item.GetSpotHeightSpacing())
         {
             var update = this.SetSpotHeightSpacing((CutFillStyleSettings)item, value);
             this.undoManager.Record(update);

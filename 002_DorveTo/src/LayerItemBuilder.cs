@@ -292,8 +292,8 @@ internal sealed class LayerItemBuilder : ItemVisitor2
         item.ShowNameAnnotation = entity.IsActive();
         item.ShowVolumeAnnotation = entity.ShowsVolume();
         item.ShowSpotHeightAnnotations = entity.HasShadow();
-        // Spot-height spacing is taken from GetRotation.
-        item.SpotHeightSpacing = entity.GetRotation();
+        // Spot-height spacing is taken from GetSpotHeightSpacing.
+        item.SpotHeightSpacing = entity.GetSpotHeightSpacing();
         // Unlike the material-volume visit, the clip polygon is passed to the converter without a
         // null check.
         item.ClipPolygon = SurfaceExtensions.ToPolygonDto(entity.GetClipPolygon());
