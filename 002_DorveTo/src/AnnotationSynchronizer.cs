@@ -173,7 +173,7 @@ internal sealed partial class AnnotationSynchronizer
         // The progress dialog appears only when at least one item shows spot heights, the costly
         // part of the recalculation. When it is absent,
         // progressReporter stays null and reporting becomes a no-op.
-        if(items.Any(x => x.HasShadow()))
+        if(items.Any(x => x.ShowsSpotHeightAnnotations()))
         {
             progressReporter = await _progressDialogService.LoadAdditionalContent(
                 UpdatingAnnotations,

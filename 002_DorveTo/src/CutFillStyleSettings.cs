@@ -91,7 +91,7 @@ internal sealed class CutFillStyleSettings : FillElement, ICompositeItem, Highli
     /// <summary>
     /// Reads the value stored under ShowSpotHeightAnnotations.
     /// </summary>
-    public bool HasShadow() => GetShowSpotHeightAnnotations();
+    public bool ShowsSpotHeightAnnotations() => GetShowSpotHeightAnnotations();
 
     /// <summary>
     /// Reads the value stored under SpotHeightSpacing, the key SetSpotHeightSpacing writes.

@@ -37,7 +37,7 @@ internal interface ICompositeItem : HighlightFeature, IVisibleItem, IPropertyPro
     Color GetShadowColor();
     double GetMinFillDifference();
     double GetMaxFillDifference();
-    bool HasShadow();
+    bool ShowsSpotHeightAnnotations();
     double GetSpotHeightSpacing();
     double GetMinCutDifference();
 }

@@ -258,7 +258,7 @@ internal sealed class DrawingEntityBuilder : ItemVisitor2
             Volumes = cutFill.GetRecords().Select(eachResult => SurfaceExtensions.ToVolumeDto(eachResult)).ToList(),
             ShowNameAnnotation = cutFill.IsActive(),
             ShowVolumeAnnotation = cutFill.ShowsVolume(),
-            ShowSpotHeightAnnotations = cutFill.HasShadow(),
+            ShowSpotHeightAnnotations = cutFill.ShowsSpotHeightAnnotations(),
             SpotHeightSpacing = cutFill.GetSpotHeightSpacing(),
             ClipPolygon = GetGeometry(cutFill.GetClipPolygon()),
             ReferenceTin = MeshExtensions.ToMesh(cutFill.GetSurface()),

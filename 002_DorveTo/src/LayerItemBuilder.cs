@@ -291,7 +291,7 @@ internal sealed class LayerItemBuilder : ItemVisitor2
         item.Volumes = volumes.Select(volume => SurfaceExtensions.ToVolumeDto(volume)).ToList();
         item.ShowNameAnnotation = entity.IsActive();
         item.ShowVolumeAnnotation = entity.ShowsVolume();
-        item.ShowSpotHeightAnnotations = entity.HasShadow();
+        item.ShowSpotHeightAnnotations = entity.ShowsSpotHeightAnnotations();
         // Spot-height spacing is taken from GetSpotHeightSpacing.
         item.SpotHeightSpacing = entity.GetSpotHeightSpacing();
         // Unlike the material-volume visit, the clip polygon is passed to the converter without a
