@@ -28,7 +28,7 @@ internal sealed class CutFillStyleSettings : FillElement, ICompositeItem, Highli
     /// <summary>
     /// Reads the value stored under ImageTransparency.
     /// </summary>
-    public double GetOpacity() => GetImageTransparency();
+    public double GetTransparency() => GetImageTransparency();
 
     /// <summary>
     /// The value returned here is the one stored under MinCutColor, the same key SetMinCutColor

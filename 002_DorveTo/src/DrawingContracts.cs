@@ -31,7 +31,7 @@ internal interface ICompositeItem : HighlightFeature, IVisibleItem, IPropertyPro
 {
     Color GetFillColor();
     Color GetStrokeColor();
-    double GetOpacity();
+    double GetTransparency();
     double GetMaxCutDifference();
     Color GetHighlightColor();
     Color GetShadowColor();

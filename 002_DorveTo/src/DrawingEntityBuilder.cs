@@ -245,7 +245,7 @@ internal sealed class DrawingEntityBuilder : ItemVisitor2
             LayerId = cutFill.GetLayerId(),
             TerrainStateId = cutFill.GetHeight(),
             ReadOrder = cutFill.GetReadOrder(),
-            Transparency = (float)cutFill.GetOpacity(),
+            Transparency = (float)cutFill.GetTransparency(),
             MinCutColor = cutFill.GetFillColor(),
             MaxCutColor = cutFill.GetStrokeColor(),
             MinCutDifference = cutFill.GetMinCutDifference(),

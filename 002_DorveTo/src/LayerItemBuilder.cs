@@ -276,7 +276,7 @@ internal sealed class LayerItemBuilder : ItemVisitor2
         item.LayerId = MapLayer(entity.GetLayerId());
         item.TerrainStateId = MapTerrainState(entity.GetHeight());
         item.ReadOrder = entity.GetReadOrder();
-        item.Transparency = (float)entity.GetOpacity();
+        item.Transparency = (float)entity.GetTransparency();
         // Min/max cut and fill colours are read from the fill, stroke, highlight and shadow
         // colour getters in this order; keep the pairs matched if either side changes.
         item.MinCutColor = entity.GetFillColor();

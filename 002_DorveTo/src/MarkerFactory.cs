@@ -101,7 +101,7 @@
                     if (colorComposition != null)
                     {
                         return new ThresholdColorizer(
-                            (float)elevationColorRangeTable.GetOpacity(),
+                            (float)elevationColorRangeTable.GetTransparency(),
                             elevationColorRangeTable.GetStrokeColor(),
                             elevationColorRangeTable.GetShadowColor(),
                             elevationColorRangeTable.GetFillColor(),

@@ -70,7 +70,7 @@ internal sealed class SurfaceStyleViewModel : IDisplaySettingsWriter, IPaletteOb
                            {
                                var mode = newValue[0];
 
-                               _valueRatioSubject.OnNext( mode is IColorLayer layer ? layer.GetImageTransparency() : (float?)( mode as ICompositeItem )?.GetOpacity() );
+                               _valueRatioSubject.OnNext( mode is IColorLayer layer ? layer.GetImageTransparency() : (float?)( mode as ICompositeItem )?.GetTransparency() );
 
                                // If that item is not an IColorLayer, the no-data colour and tolerance
                                // keep their previous values. Only the value ratio is updated.
