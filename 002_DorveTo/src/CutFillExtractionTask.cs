@@ -338,7 +338,7 @@ internal sealed class CutFillExtractionTask : SurveyMapViewModelBase
       {
         string typeName = this.projectItemNamer.GetTypeName(ProjectItemType.CutFillMap);
         int? typeOrder = this.projectItemNamer.GetTypeOrder(ProjectItemType.CutFillMap);
-        this.itemFactory.CreateContourLabel(typeName, typeOrder, this.listSelection.GetSelectedCount(), this.eventStreamProvider.GetIndex(), true, this.statisticsProvider.GetDistinctCount(), area, (float)this.compositeItem.GetTransparency(), this.compositeItem.GetFillColor(), this.compositeItem.GetStrokeColor(), -lowerRange, -upperRange, this.compositeItem.GetHighlightColor(), this.compositeItem.GetShadowColor(), lowerRange, upperRange, new List<MeasurementRecord2> { record }, false, false, false, this.compositeItem.GetReferenceStateId(), clippedSurface, null, null, this.compositeItem.GetSpotHeightSpacing());
+        this.itemFactory.CreateContourLabel(typeName, typeOrder, this.listSelection.GetSelectedCount(), this.eventStreamProvider.GetIndex(), true, this.statisticsProvider.GetDistinctCount(), area, (float)this.compositeItem.GetTransparency(), this.compositeItem.GetMinCutColor(), this.compositeItem.GetMaxCutColor(), -lowerRange, -upperRange, this.compositeItem.GetMinFillColor(), this.compositeItem.GetMaxFillColor(), lowerRange, upperRange, new List<MeasurementRecord2> { record }, false, false, false, this.compositeItem.GetReferenceStateId(), clippedSurface, null, null, this.compositeItem.GetSpotHeightSpacing());
         this.drawnCount = this.drawnCount + 1;
       }
     }

@@ -200,9 +200,9 @@ internal sealed class CutFillMapPresenter : CutFillMapFeatureService, IStatusNot
         if (rasterCellMaps.Count > 0 && rasterCellMaps.Count == nodeList.Count)
         {
             var first = rasterCellMaps[0];
-            // Equal stroke and fill colours mean the uniform scheme, because GetColors hands the
+            // Equal max and min cut colours mean the uniform scheme, because GetColors hands the
             // same colour to both slots of each pair for Discrete.
-            var cutFillColors = first.GetStrokeColor() == first.GetFillColor() ? CutFillColors.Discrete : CutFillColors.Gradient;
+            var cutFillColors = first.GetMaxCutColor() == first.GetMinCutColor() ? CutFillColors.Discrete : CutFillColors.Gradient;
             var minDif = _unitSettings.LengthToDisplay(first.GetMinFillDifference());
             var opacity = _unitSettings.LengthToDisplay(first.GetMaxFillDifference());
             // A missing excluded value is reported as -1.

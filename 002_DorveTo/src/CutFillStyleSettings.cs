@@ -34,14 +34,14 @@ internal sealed class CutFillStyleSettings : FillElement, ICompositeItem, Highli
     /// The value returned here is the one stored under MinCutColor, the same key SetMinCutColor
     /// writes.
     /// </summary>
-    public Color GetFillColor() => (Color)GetProperties()[PropertyType.MinCutColor].Value;
+    public Color GetMinCutColor() => (Color)GetProperties()[PropertyType.MinCutColor].Value;
 
     public void SetMinCutColor(Color value) => GetProperties()[PropertyType.MinCutColor].Value = value;
 
     /// <summary>
     /// Reads the value stored under MaxCutColor, the key SetMaxCutColor writes.
     /// </summary>
-    public Color GetStrokeColor() => (Color)GetProperties()[PropertyType.MaxCutColor].Value;
+    public Color GetMaxCutColor() => (Color)GetProperties()[PropertyType.MaxCutColor].Value;
 
     public void SetMaxCutColor(Color value) => GetProperties()[PropertyType.MaxCutColor].Value = value;
 
@@ -59,14 +59,14 @@ internal sealed class CutFillStyleSettings : FillElement, ICompositeItem, Highli
     /// <summary>
     /// Reads the value stored under MinFillColor.
     /// </summary>
-    public Color GetHighlightColor() => (Color)GetProperties()[PropertyType.MinFillColor].Value;
+    public Color GetMinFillColor() => (Color)GetProperties()[PropertyType.MinFillColor].Value;
 
     public void SetMinFillColor(Color value) => GetProperties()[PropertyType.MinFillColor].Value = value;
 
     /// <summary>
     /// Reads the value stored under MaxFillColor.
     /// </summary>
-    public Color GetShadowColor() => (Color)GetProperties()[PropertyType.MaxFillColor].Value;
+    public Color GetMaxFillColor() => (Color)GetProperties()[PropertyType.MaxFillColor].Value;
 
     public void SetMaxFillColor(Color value) => GetProperties()[PropertyType.MaxFillColor].Value = value;
 

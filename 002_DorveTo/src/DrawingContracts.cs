@@ -29,12 +29,12 @@ internal interface IStyledItem : IVisibleItem, IPropertyProvider, IStyleOverride
 
 internal interface ICompositeItem : HighlightFeature, IVisibleItem, IPropertyProvider, IStyleOverride, AnchorSource, ILabelSource, IDocumentPart
 {
-    Color GetFillColor();
-    Color GetStrokeColor();
+    Color GetMinCutColor();
+    Color GetMaxCutColor();
     double GetTransparency();
     double GetMaxCutDifference();
-    Color GetHighlightColor();
-    Color GetShadowColor();
+    Color GetMinFillColor();
+    Color GetMaxFillColor();
     double GetMinFillDifference();
     double GetMaxFillDifference();
     bool ShowsSpotHeightAnnotations();

@@ -234,9 +234,9 @@ internal sealed class DrawingEntityBuilder : ItemVisitor2
 
     public override void Visit(ICompositeItem cutFill)
     {
-        // The stored min/max cut and fill colours and the spot height spacing are taken from the
-        // item's generic style getters (fill, stroke, highlight, shadow, rotation), so changing
-        // any of those getters changes what is saved for them.
+        // The stored min/max cut and fill colours and the spot height spacing are read from the
+        // item's getters of the same names (GetMinCutColor, GetMaxCutColor, GetMinFillColor,
+        // GetMaxFillColor, GetSpotHeightSpacing), one for each saved field.
         var serializable = new CutFillEntity
         {
             IsVisible = cutFill.IsVisible,
@@ -246,12 +246,12 @@ internal sealed class DrawingEntityBuilder : ItemVisitor2
             TerrainStateId = cutFill.GetHeight(),
             ReadOrder = cutFill.GetReadOrder(),
             Transparency = (float)cutFill.GetTransparency(),
-            MinCutColor = cutFill.GetFillColor(),
-            MaxCutColor = cutFill.GetStrokeColor(),
+            MinCutColor = cutFill.GetMinCutColor(),
+            MaxCutColor = cutFill.GetMaxCutColor(),
             MinCutDifference = cutFill.GetMinCutDifference(),
             MaxCutDifference = cutFill.GetMaxCutDifference(),
-            MinFillColor = cutFill.GetHighlightColor(),
-            MaxFillColor = cutFill.GetShadowColor(),
+            MinFillColor = cutFill.GetMinFillColor(),
+            MaxFillColor = cutFill.GetMaxFillColor(),
             MinFillDifference = cutFill.GetMinFillDifference(),
             MaxFillDifference = cutFill.GetMaxFillDifference(),
             ReferenceStateId = cutFill.GetReferenceStateId(),

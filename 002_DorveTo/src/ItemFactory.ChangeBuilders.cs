@@ -144,13 +144,13 @@ internal sealed partial class ItemFactory
         var closure = new ColorizeCommand();
         closure.Owner = this;
         closure.Target = settings;
-        // The snapshot uses GetFillColor, GetStrokeColor, GetHighlightColor and GetShadowColor,
-        // while the setters below write the min/max cut and fill colours; the closure restores
-        // from these captured values.
-        closure.FillColor = closure.Target.GetFillColor();
-        closure.StrokeColor = closure.Target.GetStrokeColor();
-        closure.TextColor = closure.Target.GetHighlightColor();
-        closure.OutlineColor = closure.Target.GetShadowColor();
+        // The snapshot takes the current min/max cut and fill colours (GetMinCutColor,
+        // GetMaxCutColor, GetMinFillColor, GetMaxFillColor) before the setters below write the new
+        // ones; the closure restores from these captured values.
+        closure.FillColor = closure.Target.GetMinCutColor();
+        closure.StrokeColor = closure.Target.GetMaxCutColor();
+        closure.TextColor = closure.Target.GetMinFillColor();
+        closure.OutlineColor = closure.Target.GetMaxFillColor();
         closure.Target.SetMinCutColor(minCutColor);
         closure.Target.SetMaxCutColor(maxCutColor);
         closure.Target.SetMinFillColor(minFillColor);

@@ -277,14 +277,14 @@ internal sealed class LayerItemBuilder : ItemVisitor2
         item.TerrainStateId = MapTerrainState(entity.GetHeight());
         item.ReadOrder = entity.GetReadOrder();
         item.Transparency = (float)entity.GetTransparency();
-        // Min/max cut and fill colours are read from the fill, stroke, highlight and shadow
-        // colour getters in this order; keep the pairs matched if either side changes.
-        item.MinCutColor = entity.GetFillColor();
-        item.MaxCutColor = entity.GetStrokeColor();
+        // Min/max cut and fill colours are read from GetMinCutColor, GetMaxCutColor, GetMinFillColor
+        // and GetMaxFillColor in this order; keep the pairs matched if either side changes.
+        item.MinCutColor = entity.GetMinCutColor();
+        item.MaxCutColor = entity.GetMaxCutColor();
         item.MinCutDifference = entity.GetMinCutDifference();
         item.MaxCutDifference = entity.GetMaxCutDifference();
-        item.MinFillColor = entity.GetHighlightColor();
-        item.MaxFillColor = entity.GetShadowColor();
+        item.MinFillColor = entity.GetMinFillColor();
+        item.MaxFillColor = entity.GetMaxFillColor();
         item.MinFillDifference = entity.GetMinFillDifference();
         item.MaxFillDifference = entity.GetMaxFillDifference();
         item.ReferenceStateId = referenceStateId;

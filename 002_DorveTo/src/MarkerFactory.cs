@@ -102,10 +102,10 @@
                     {
                         return new ThresholdColorizer(
                             (float)elevationColorRangeTable.GetTransparency(),
-                            elevationColorRangeTable.GetStrokeColor(),
-                            elevationColorRangeTable.GetShadowColor(),
-                            elevationColorRangeTable.GetFillColor(),
-                            elevationColorRangeTable.GetHighlightColor(),
+                            elevationColorRangeTable.GetMaxCutColor(),
+                            elevationColorRangeTable.GetMaxFillColor(),
+                            elevationColorRangeTable.GetMinCutColor(),
+                            elevationColorRangeTable.GetMinFillColor(),
                             elevationColorRangeTable.GetMinCutDifference(),
                             elevationColorRangeTable.GetMinFillDifference(),
                             elevationColorRangeTable.GetMaxCutDifference(),
