@@ -5,7 +5,7 @@ using DorveTo.Core.Common.Domain.CoordinateSystem;
 /// </summary>
 interface ICoordinateSystemFactory2
 {
-    IElevationGrid CreateCoordinateSystem(string name, CompoundCoordinateSystem system, float noDataValue);
+    IElevationGrid CreateCoordinateSystem(string name, CompoundCoordinateSystem system, float offsetZ);
 
     IRasterSource CreateCompoundCoordinateSystem(string name, HorizontalCoordinateSystem system);
 

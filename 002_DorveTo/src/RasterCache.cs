@@ -52,8 +52,8 @@ internal sealed partial class RasterCache : ICoordinateSystemFactory2, ILifecycl
     IElevationGrid ICoordinateSystemFactory2.CreateCoordinateSystem(
         string fileName,
         CompoundCoordinateSystem compoundCs,
-        float scale)
-        => this.GetWriter(fileName, compoundCs, scale);
+        float offsetZ)
+        => this.GetWriter(fileName, compoundCs, offsetZ);
 
     IRasterSource ICoordinateSystemFactory2.CreateCompoundCoordinateSystem(
         string fileName,
@@ -196,7 +196,7 @@ internal sealed partial class RasterCache : ICoordinateSystemFactory2, ILifecycl
             && geoTransform[5] == 1d);
     }
 
-    private IElevationGrid GetWriter(string fileName, CompoundCoordinateSystem compoundCs, float scale)
+    private IElevationGrid GetWriter(string fileName, CompoundCoordinateSystem compoundCs, float offsetZ)
     {
         // Only files that pass the grid check get a writer; any other file yields null.
         var validation = this.CanRead(fileName, shouldRead: false, out _);
@@ -221,7 +221,7 @@ internal sealed partial class RasterCache : ICoordinateSystemFactory2, ILifecycl
             || compoundCs.HorizontalCs.Type == HorizontalCoordinateSystemType.Local
             || (actualCs == compoundCs?.HorizontalCs && compoundCs.VerticalCs == default))
         {
-            var result = new ScaledRasterBand(fileName, 1f, scale, this._globalProgressSequence);
+            var result = new ScaledRasterBand(fileName, 1f, offsetZ, this._globalProgressSequence);
             return result;
         }
 
@@ -231,7 +231,7 @@ internal sealed partial class RasterCache : ICoordinateSystemFactory2, ILifecycl
 
         // No scheduler is given because this reader only takes statistics and is disposed before
         // the copy is made.
-        using (IElevationGrid localReader = new ScaledRasterBand(fileName, 1f, scale, (DedicatedThreadScheduler)null))
+        using (IElevationGrid localReader = new ScaledRasterBand(fileName, 1f, offsetZ, (DedicatedThreadScheduler)null))
         {
             try
             {
@@ -283,7 +283,7 @@ internal sealed partial class RasterCache : ICoordinateSystemFactory2, ILifecycl
                 1);
         }
 
-        var resultGeoTiffWriter = new ScaledRasterBand(this._tempCompoundFiles[pair], scaleConversion, scale, this._globalProgressSequence);
+        var resultGeoTiffWriter = new ScaledRasterBand(this._tempCompoundFiles[pair], scaleConversion, offsetZ, this._globalProgressSequence);
 
         return resultGeoTiffWriter;
     }
