@@ -507,7 +507,7 @@ internal sealed partial class ExportViewModel2 : IExportService4, IStatusStreams
         var surface = item.GetSurface();
         var label = LabelHelper.GetDisplayName(item);
         var selectionName = this.listSelection.GetNameAt(item.GetSelectionKey());
-        var elevation = this.unitSettings.AreaToDisplay(GridFilterFactory.GetArea(item));
+        var area = this.unitSettings.AreaToDisplay(GridFilterFactory.GetArea(item));
         var material = this.materialPalette.GetMaterial(item.GetOptionalIndex());
         var baseUnits = this.unitSettings.GetUnitSetOrDefault();
         var unitSet = this.unitSettings.GetUnitSet();
@@ -589,7 +589,7 @@ internal sealed partial class ExportViewModel2 : IExportService4, IStatusStreams
         // The absolute value is used, so the width is never negative whatever order the record
         // stores.
         var width = this.unitSettings.LengthToDisplay(Math.Abs(record.GetWidth()));
-        return new ShapeLabel(label, material.Name, density, mass, unitPrice, totalPrice, material.Color, elevation,
+        return new ShapeLabel(label, material.Name, density, mass, unitPrice, totalPrice, material.Color, area,
             selectionName, convertedDifference, width, referenceName, caption, labelValue);
     }
 
@@ -605,8 +605,8 @@ internal sealed partial class ExportViewModel2 : IExportService4, IStatusStreams
         var order = feature.GetOrder();
         var units = this.GetUnitsLabel();
         var selectionName = this.listSelection.GetNameAt(feature.GetSelectionKey());
-        var elevation = this.unitSettings.AreaToDisplay(GridFilterFactory.GetArea(feature));
-        var area = this.unitSettings.LengthToDisplay(GeometryExtensions5.GetPerimeter(feature.GetOutline()));
+        var area = this.unitSettings.AreaToDisplay(GridFilterFactory.GetArea(feature));
+        var perimeter = this.unitSettings.LengthToDisplay(GeometryExtensions5.GetPerimeter(feature.GetOutline()));
         var zRange = this.GetZRange(surface);
         var minZ = zRange.Item1;
         var maxZ = zRange.Item2;
@@ -644,7 +644,7 @@ internal sealed partial class ExportViewModel2 : IExportService4, IStatusStreams
         // unconverted value that mass and price need.
         var difference = upperLevel - lowerLevel;
         var rawDifference = second - first;
-        return new CutFillRow(label, name, order, elevation, area, units, selectionName, referenceName, lowerLevel,
+        return new CutFillRow(label, name, order, area, perimeter, units, selectionName, referenceName, lowerLevel,
             upperLevel, difference, rawDifference, minZ, maxZ);
     }
 
