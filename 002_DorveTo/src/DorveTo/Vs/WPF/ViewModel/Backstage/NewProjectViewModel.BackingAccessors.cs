@@ -10,29 +10,29 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage
     /// </summary>
     internal partial class NewProjectViewModel : CloudStorageConnectionViewModelBase
     {
-        private string? cgus;
-        private string? cgut;
-        private string? cguu;
-        private string? cguy;
-        private DropboxDirectoryInfo cguz;
-        private DropboxDirectoryInfo cgva;
+        private string? pathTemplate;
+        private string? projectName;
+        private string? projectDescription;
+        private string? localPathTemplate;
+        private DropboxDirectoryInfo teamDropboxPathGroupTemplate;
+        private DropboxDirectoryInfo personalDropboxPathGroupTemplate;
 
         private string? PathTemplate
         {
-            get { return cgus; }
-            set { cgus = value; }
+            get { return pathTemplate; }
+            set { pathTemplate = value; }
         }
 
         private string? ProjectName
         {
-            get { return cgut; }
-            set { cgut = value; }
+            get { return projectName; }
+            set { projectName = value; }
         }
 
         private string? ProjectDescription
         {
-            get { return cguu; }
-            set { cguu = value; }
+            get { return projectDescription; }
+            set { projectDescription = value; }
         }
 
         /// <summary>
@@ -82,8 +82,8 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage
 
         private string? LocalPathTemplate
         {
-            get { return cguy; }
-            set { cguy = value; }
+            get { return localPathTemplate; }
+            set { localPathTemplate = value; }
         }
 
         /// <summary>
@@ -91,8 +91,8 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage
         /// </summary>
         private DropboxDirectoryInfo TeamDropboxPathGroupTemplate
         {
-            get { return cguz; }
-            set { cguz = value; }
+            get { return teamDropboxPathGroupTemplate; }
+            set { teamDropboxPathGroupTemplate = value; }
         }
 
         /// <summary>
@@ -100,8 +100,8 @@ namespace DorveTo.Vs.WPF.ViewModel.Backstage
         /// </summary>
         private DropboxDirectoryInfo PersonalDropboxPathGroupTemplate
         {
-            get { return cgva; }
-            set { cgva = value; }
+            get { return personalDropboxPathGroupTemplate; }
+            set { personalDropboxPathGroupTemplate = value; }
         }
     }
 }
