@@ -13,7 +13,7 @@ internal sealed partial class GamepadDevice : IIndexedLookup, IDisposable
     public GamepadDevice()
     {
         // Constructing the wrapper loads the native library immediately, and Dispose releases it.
-        yfj = new NativeGamepadLibrary();
+        nativeLibrary = new NativeGamepadLibrary();
     }
 
     /// <summary>
@@ -24,7 +24,7 @@ internal sealed partial class GamepadDevice : IIndexedLookup, IDisposable
     /// <summary>
     /// Provides access to the native library.
     /// </summary>
-    private readonly NativeGamepadLibrary yfj;
+    private readonly NativeGamepadLibrary nativeLibrary;
 
     /// <summary>
     /// Retrieves the current output state of the specified indexed controller.
@@ -33,12 +33,12 @@ internal sealed partial class GamepadDevice : IIndexedLookup, IDisposable
     {
         StateReport rawState;
 
-        if ( yfj.GetStateFunction == null )
+        if ( nativeLibrary.GetStateFunction == null )
         {
             return default( DeviceState );
         }
 
-        var res = yfj.GetStateFunction( (ControllerIndex)user, out rawState );
+        var res = nativeLibrary.GetStateFunction( (ControllerIndex)user, out rawState );
         // Left as the default when the read fails, so a failed read returns a state with no
         // gamepad flag and no input set.
         var result = default( DeviceState );
@@ -146,12 +146,12 @@ internal sealed partial class GamepadDevice : IIndexedLookup, IDisposable
     public DeviceInfo2 GetItem( int user )
     {
         DeviceCapabilities raw;
-        if ( yfj.GetStateExFunction == null )
+        if ( nativeLibrary.GetStateExFunction == null )
         {
             return default( DeviceInfo2 );
         }
 
-        var res = yfj.GetStateExFunction( (ControllerIndex)user, ReservedFlags.None, out raw );
+        var res = nativeLibrary.GetStateExFunction( (ControllerIndex)user, ReservedFlags.None, out raw );
 
         if ( res == ResultCode.Success )
         {
@@ -198,13 +198,13 @@ internal sealed partial class GamepadDevice : IIndexedLookup, IDisposable
 
         // Scaling truncates. For example, 1.0 gives 65535, 0.5 gives 32767 and 0.0 gives 0.
         VibrationData rawVibration = new VibrationData( (ushort)(leftMotor * ushort.MaxValue), (ushort)(rightMotor * ushort.MaxValue) );
-        if ( yfj.SetVibrationFunction == null )
+        if ( nativeLibrary.SetVibrationFunction == null )
         {
             return false;
         }
 
         // Only a Success result counts as applied; every other code returns false.
-        return yfj.SetVibrationFunction( (ControllerIndex)user, ref rawVibration ) == ResultCode.Success;
+        return nativeLibrary.SetVibrationFunction( (ControllerIndex)user, ref rawVibration ) == ResultCode.Success;
     }
 
     /// <summary>
@@ -259,7 +259,7 @@ internal sealed partial class GamepadDevice : IIndexedLookup, IDisposable
         {
             // The native library is released only on an explicit Dispose, not from a finalizer
             // path.
-            yfj.Dispose();
+            nativeLibrary.Dispose();
         }
     }
     #region native
