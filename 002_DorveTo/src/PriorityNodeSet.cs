@@ -11,7 +11,7 @@ internal sealed class PriorityNodeSet<T> where T : struct
 	private readonly SortedSet<LinkedNode2<T>> members;
 	private readonly HashSet<double> zs;
 	private readonly SegmentIndex2 swapper;
-	private readonly Random zzs;
+	private readonly Random random;
 	private readonly bool isCircular;
 	private readonly ISpatialIndex<T> finder;
 
@@ -24,7 +24,7 @@ internal sealed class PriorityNodeSet<T> where T : struct
 		isCircular = fms.IsEmpty();
 		members = new SortedSet<LinkedNode2<T>>(new NullLastComparer<T>());
 		// Fixed seed, so tie-breaking offsets and thus the removal order repeat across runs.
-		zzs = new Random(9846312);
+		random = new Random(9846312);
 		zs = new HashSet<double>();
 		swapper = new SegmentIndex2(50, 250);
 		var nodeList = new List<LinkedNode2<T>>();
@@ -184,7 +184,7 @@ internal sealed class PriorityNodeSet<T> where T : struct
 		// about 2.000004.
 		while (zs.Contains(rc))
 		{
-			rc += zzs.NextDouble() * 0.00001;
+			rc += random.NextDouble() * 0.00001;
 		}
 
 		return rc;
