@@ -299,7 +299,7 @@ internal sealed class ProjectInputController : IProjectModeProvider, IInputModeG
 
     /// <summary>
     /// The flag is carried as Arg0 of an Arguments&lt;bool&gt;. SetAutoSaveBinding reads it back
-    /// from there and passes it to SetEnabledAsync.
+    /// from there and passes it to CtrlHeldChangedAsync.
     /// </summary>
     Task ITaskCommandSet.SetEnabled(bool enabled)
     {
@@ -323,7 +323,7 @@ internal sealed class ProjectInputController : IProjectModeProvider, IInputModeG
 
     /// <summary>
     /// The flag is carried as Arg0 of an Arguments&lt;bool&gt;. SetLiveModeBinding reads it back
-    /// from there and passes it to SetVisibleAsync.
+    /// from there and passes it to ShiftHeldChangedAsync.
     /// </summary>
     Task ITaskCommandSet.SetVisible(bool visible)
     {
@@ -638,12 +638,12 @@ internal sealed class ProjectInputController : IProjectModeProvider, IInputModeG
 
     private Task SetAutoSaveCore(bool enabled)
     {
-        return _activeHandler?.SetEnabledAsync(enabled) ?? Task.CompletedTask;
+        return _activeHandler?.CtrlHeldChangedAsync(enabled) ?? Task.CompletedTask;
     }
 
     private Task SetLiveModeCore(bool visible)
     {
-        return _activeHandler?.SetVisibleAsync(visible) ?? Task.CompletedTask;
+        return _activeHandler?.ShiftHeldChangedAsync(visible) ?? Task.CompletedTask;
     }
 
     private Task BeginSurveyCore()

@@ -392,9 +392,9 @@ internal interface IAsyncWorkflow : IInputController
 
     Task RefreshAsync();
 
-    Task SetEnabledAsync(bool enabled);
+    Task CtrlHeldChangedAsync(bool isCtrlHeld);
 
-    Task SetVisibleAsync(bool visible);
+    Task ShiftHeldChangedAsync(bool isShiftHeld);
 
     Task StartAsync();
 

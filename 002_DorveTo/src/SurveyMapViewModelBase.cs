@@ -194,20 +194,20 @@ internal abstract class SurveyMapViewModelBase : IAsyncWorkflow, IInputControlle
 	Task IAsyncWorkflow.RefreshAsync() => HideCoreAsync();
 
 	/// <summary>
-	/// The enabled flag (ShortcutBindings drives it from the Ctrl key) is stored in the ctrl-held
-	/// field, and the visible flag below (driven from the Shift key) in the shift-held field.
+	/// The Ctrl-held flag (ShortcutBindings drives it from the Ctrl key) is stored in the ctrl-held
+	/// field, and the Shift-held flag below (driven from the Shift key) in the shift-held field.
 	/// PublishSelection reads the ctrl-held field to decide on grouping.
 	/// </summary>
-	Task IAsyncWorkflow.SetEnabledAsync(bool isEnabled)
+	Task IAsyncWorkflow.CtrlHeldChangedAsync(bool isCtrlHeld)
 	{
-		SetIsCtrlHeld(isEnabled);
-		return EnabledChangedCoreAsync(isEnabled);
+		SetIsCtrlHeld(isCtrlHeld);
+		return CtrlHeldChangedCoreAsync(isCtrlHeld);
 	}
 
-	Task IAsyncWorkflow.SetVisibleAsync(bool isVisible)
+	Task IAsyncWorkflow.ShiftHeldChangedAsync(bool isShiftHeld)
 	{
-		SetIsShiftHeld(isVisible);
-		return ShiftHeldChangedCoreAsync(isVisible);
+		SetIsShiftHeld(isShiftHeld);
+		return ShiftHeldChangedCoreAsync(isShiftHeld);
 	}
 
 	Task IAsyncWorkflow.StartAsync() => SaveCoreAsync();
@@ -314,7 +314,7 @@ internal abstract class SurveyMapViewModelBase : IAsyncWorkflow, IInputControlle
 
 	protected virtual Task HideCoreAsync() => Task.CompletedTask;
 
-	protected virtual Task EnabledChangedCoreAsync(bool isEnabled)
+	protected virtual Task CtrlHeldChangedCoreAsync(bool isCtrlHeld)
 	{
 		RefreshLocation();
 		return Task.CompletedTask;
