@@ -12,8 +12,8 @@ internal static class AspectHolderF
     internal static readonly MethodBase MethodAG = typeof(ITaskCommandSet).GetMethod(nameof(ITaskCommandSet.Pause));
     internal static readonly MethodBase MethodAH = typeof(ITaskCommandSet).GetMethod(nameof(ITaskCommandSet.Resume));
     internal static readonly MethodBase MethodAI = typeof(ITaskCommandSet).GetMethod(nameof(ITaskCommandSet.ExportProject));
-    internal static readonly MethodBase MethodAJ = typeof(ITaskCommandSet).GetMethod(nameof(ITaskCommandSet.SetEnabled));
-    internal static readonly MethodBase MethodAK = typeof(ITaskCommandSet).GetMethod(nameof(ITaskCommandSet.SetVisible));
+    internal static readonly MethodBase MethodAJ = typeof(ITaskCommandSet).GetMethod(nameof(ITaskCommandSet.CtrlHeldChanged));
+    internal static readonly MethodBase MethodAK = typeof(ITaskCommandSet).GetMethod(nameof(ITaskCommandSet.ShiftHeldChanged));
     internal static readonly MethodBase MethodAL = typeof(ITaskCommandSet).GetMethod(nameof(ITaskCommandSet.Close));
     internal static readonly MethodBase MethodAM = typeof(ITaskCommandSet).GetMethod(nameof(ITaskCommandSet.EndSurvey));
     internal static readonly MethodBase MethodAN = typeof(ITaskCommandSet).GetMethod(nameof(ITaskCommandSet.RefreshProject));

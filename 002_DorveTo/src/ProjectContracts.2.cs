@@ -75,9 +75,9 @@ internal interface ITaskCommandSet
 
     Task ExportProject();
 
-    Task SetEnabled(bool enabled);
+    Task CtrlHeldChanged(bool isCtrlHeld);
 
-    Task SetVisible(bool visible);
+    Task ShiftHeldChanged(bool isShiftHeld);
 
     Task Close();
 

@@ -301,14 +301,14 @@ internal sealed class ProjectInputController : IProjectModeProvider, IInputModeG
     /// The flag is carried as Arg0 of an Arguments&lt;bool&gt;. SetAutoSaveBinding reads it back
     /// from there and passes it to CtrlHeldChangedAsync.
     /// </summary>
-    Task ITaskCommandSet.SetEnabled(bool enabled)
+    Task ITaskCommandSet.CtrlHeldChanged(bool isCtrlHeld)
     {
         SetAutoSaveStateMachine stateMachine = new SetAutoSaveStateMachine();
         stateMachine.Builder = AsyncTaskMethodBuilder.Create();
         stateMachine.State = -1;
         ((AdviceArgs)(stateMachine.InterceptionArgs = new AsyncMethodInterceptionArgsImpl(this, new Arguments<bool>
         {
-            Arg0 = enabled
+            Arg0 = isCtrlHeld
         }))).DeclarationIdentifier = new DeclarationIdentifier(7066532880645685259L);
         AsyncMethodBinding asyncMethodBinding = null;
         ((MethodInterceptionArgs)stateMachine.InterceptionArgs).Method = AspectHolderF.MethodAJ;
@@ -325,14 +325,14 @@ internal sealed class ProjectInputController : IProjectModeProvider, IInputModeG
     /// The flag is carried as Arg0 of an Arguments&lt;bool&gt;. SetLiveModeBinding reads it back
     /// from there and passes it to ShiftHeldChangedAsync.
     /// </summary>
-    Task ITaskCommandSet.SetVisible(bool visible)
+    Task ITaskCommandSet.ShiftHeldChanged(bool isShiftHeld)
     {
         SetLiveModeStateMachine stateMachine = new SetLiveModeStateMachine();
         stateMachine.Builder = AsyncTaskMethodBuilder.Create();
         stateMachine.State = -1;
         ((AdviceArgs)(stateMachine.InterceptionArgs = new AsyncMethodInterceptionArgsImpl(this, new Arguments<bool>
         {
-            Arg0 = visible
+            Arg0 = isShiftHeld
         }))).DeclarationIdentifier = new DeclarationIdentifier(7066532880645685260L);
         AsyncMethodBinding asyncMethodBinding = null;
         ((MethodInterceptionArgs)stateMachine.InterceptionArgs).Method = AspectHolderF.MethodAK;
@@ -636,14 +636,14 @@ internal sealed class ProjectInputController : IProjectModeProvider, IInputModeG
         return _activeHandler?.RefreshAsync() ?? Task.CompletedTask;
     }
 
-    private Task SetAutoSaveCore(bool enabled)
+    private Task CtrlHeldChangedCore(bool isCtrlHeld)
     {
-        return _activeHandler?.CtrlHeldChangedAsync(enabled) ?? Task.CompletedTask;
+        return _activeHandler?.CtrlHeldChangedAsync(isCtrlHeld) ?? Task.CompletedTask;
     }
 
-    private Task SetLiveModeCore(bool visible)
+    private Task ShiftHeldChangedCore(bool isShiftHeld)
     {
-        return _activeHandler?.ShiftHeldChangedAsync(visible) ?? Task.CompletedTask;
+        return _activeHandler?.ShiftHeldChangedAsync(isShiftHeld) ?? Task.CompletedTask;
     }
 
     private Task BeginSurveyCore()
@@ -873,14 +873,14 @@ internal sealed class ProjectInputController : IProjectModeProvider, IInputModeG
 		public static SetLiveModeBinding Instance = new SetLiveModeBinding();
 
 		/// <summary>
-		/// args is expected to be an Arguments&lt;bool&gt;, as built in SetVisible. Any other shape
+		/// args is expected to be an Arguments&lt;bool&gt;, as built in ShiftHeldChanged. Any other shape
 		/// throws InvalidCastException.
 		/// </summary>
 		public override Task InvokeAsync(ref object instance, Arguments args, object input)
 		{
 			ProjectInputController controller = (ProjectInputController)instance;
 			Arguments<bool> arguments = (Arguments<bool>)args;
-			return controller.SetLiveModeCore(arguments.Arg0);
+			return controller.ShiftHeldChangedCore(arguments.Arg0);
 		}
 	}
 
@@ -1365,14 +1365,14 @@ internal sealed class ProjectInputController : IProjectModeProvider, IInputModeG
 		public static SetAutoSaveBinding Instance = new SetAutoSaveBinding();
 
 		/// <summary>
-		/// args is expected to be an Arguments&lt;bool&gt;, as built in SetEnabled. Any other shape
+		/// args is expected to be an Arguments&lt;bool&gt;, as built in CtrlHeldChanged. Any other shape
 		/// throws InvalidCastException.
 		/// </summary>
 		public override Task InvokeAsync(ref object instance, Arguments args, object input)
 		{
 			ProjectInputController controller = (ProjectInputController)instance;
 			Arguments<bool> arguments = (Arguments<bool>)args;
-			return controller.SetAutoSaveCore(arguments.Arg0);
+			return controller.CtrlHeldChangedCore(arguments.Arg0);
 		}
 	}
 
@@ -1822,7 +1822,7 @@ internal sealed class ProjectInputController : IProjectModeProvider, IInputModeG
 	}
 
 	/// <summary>
-	/// State machine for SetEnabled. The flag reaches the handler through the interception
+	/// State machine for CtrlHeldChanged. The flag reaches the handler through the interception
 	/// arguments, not through a field here.
 	/// </summary>
 	[DebuggerAspectGeneratedCode]
@@ -2020,7 +2020,7 @@ internal sealed class ProjectInputController : IProjectModeProvider, IInputModeG
 	}
 
 	/// <summary>
-	/// State machine for SetVisible. The flag reaches the handler through the interception
+	/// State machine for ShiftHeldChanged. The flag reaches the handler through the interception
 	/// arguments, not through a field here.
 	/// </summary>
 	[DebuggerAspectGeneratedCode]

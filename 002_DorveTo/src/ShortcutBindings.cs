@@ -56,13 +56,13 @@ internal sealed class ShortcutBindings : ICommandBinder
                 .DistinctUntilChanged()
                 .StartWith(false)
                 .Do(static (a) => {})
-                .SubscribeAsync(mainKE.SetEnabled, DispatcherScheduler.Current);
-        // Same pattern as the Ctrl stream, driving visibility from Shift.
+                .SubscribeAsync(mainKE.CtrlHeldChanged, DispatcherScheduler.Current);
+        // Same pattern as the Ctrl stream, reporting the Shift-held state.
         mainView.KeyDownEventSource.Merge(mainView.KeyUpEventSource)
                 .Select(static (@in) => Shift())
                 .DistinctUntilChanged()
                 .StartWith(false)
-                .SubscribeAsync(mainKE.SetVisible, DispatcherScheduler.Current);
+                .SubscribeAsync(mainKE.ShiftHeldChanged, DispatcherScheduler.Current);
 
         // These streams read KeyDownEventSource directly, so Ctrl shortcuts fire even inside a
         // text box and while the lock is closed.
