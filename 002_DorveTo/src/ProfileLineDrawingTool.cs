@@ -12,7 +12,7 @@ using DorveTo.Core.Common.Toolkit.Color;
         readonly DrawingStyle sitesDrawingTool;
         readonly IListSelection meshTriangleIndexProvider;
         readonly IProjectItemNamer profileCreator;
-        readonly IDirtyState projectProvider;
+        readonly IDirtyState snappingState;
         readonly IEventStreamProvider currentLinePointProvider;
         readonly IItemCollection3 projectModifier;
         readonly IItemProvider projectManager;
@@ -20,14 +20,14 @@ using DorveTo.Core.Common.Toolkit.Color;
 
         public ProfileLineDrawingTool(IServiceLocator presentation, DrawingStyle sitesDrawingTool, IDrawingFactory cadGellifier,
             IObjectSource objectSource, GraphicsLayer graphicsLayer, IListSelection meshTriangleIndexProvider, IProjectItemNamer profileCreator,
-            IItemProvider projectManager, IItemFactory volumeMathProvider, IItemCollection3 projectModifier, IDirtyState projectProvider,
+            IItemProvider projectManager, IItemFactory volumeMathProvider, IItemCollection3 projectModifier, IDirtyState snappingState,
             IPagedSource drawingWindowInputModeProvider, IEventStreamProvider currentLinePointProvider) : base(presentation,
             sitesDrawingTool, cadGellifier, objectSource, graphicsLayer, drawingWindowInputModeProvider, false, true, true)
         {
             this.sitesDrawingTool = sitesDrawingTool;
             this.meshTriangleIndexProvider = meshTriangleIndexProvider;
             this.profileCreator = profileCreator;
-            this.projectProvider = projectProvider;
+            this.snappingState = snappingState;
             this.currentLinePointProvider = currentLinePointProvider;
             this.projectModifier = projectModifier;
             this.projectManager = projectManager;
