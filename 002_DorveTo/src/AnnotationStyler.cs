@@ -213,7 +213,7 @@ internal sealed class AnnotationStyler : IAnnotationStyler
         {
             foreach (var item in items)
             {
-                m_styleWriter.SetStrokeVisible(item, visible);
+                m_styleWriter.SetSpotHeightAnnotationsVisible(item, visible);
                 if (item.IsBold() | visible)
                 {
                     ApplyDefaultTextStyle(item, textSize, textColor);
@@ -274,7 +274,7 @@ internal sealed class AnnotationStyler : IAnnotationStyler
         {
             foreach (var item in items)
             {
-                m_styleWriter.SetOpacity(item, meters);
+                m_styleWriter.SetSpotHeightSpacing(item, meters);
             }
         }
 

@@ -230,7 +230,7 @@ internal sealed partial class AnnotationSynchronizer
                         {
                             for(int i = reallocatedCounter; i < items.Count; i++)
                             {
-                                _styleWriter.SetStrokeVisible(items[i], false);
+                                _styleWriter.SetSpotHeightAnnotationsVisible(items[i], false);
                             }
                         }
                         break;
@@ -244,7 +244,7 @@ internal sealed partial class AnnotationSynchronizer
                     {
                         foreach(var item in failedToAny)
                         {
-                            _styleWriter.SetStrokeVisible(item, false);
+                            _styleWriter.SetSpotHeightAnnotationsVisible(item, false);
                         }
                     }
                 }

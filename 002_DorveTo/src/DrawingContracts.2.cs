@@ -56,7 +56,7 @@ internal interface IDrawingFactory
     IActiveSelectionView CreateLine(ItemList points, bool closed, Color color, LineThickness thickness, bool visible);
 
     /// <summary>
-    /// Opacity is a float here, a double in IStyleWriter.SetOpacity and a byte in SetMarkerOpacity.
+    /// Opacity is a float here and a byte in SetMarkerOpacity.
     /// Callers converting between them must do it themselves.
     /// </summary>
     IVisibleElement CreateArea(ReadOnlyFrameList frames, float opacity, Color color, LineThickness thickness, bool filled, bool visible);
@@ -206,9 +206,9 @@ internal interface IStyleWriter
 
     void SetCompositeVisible(ICompositeItem item, bool value);
 
-    void SetStrokeVisible(ICompositeItem item, bool value);
+    void SetSpotHeightAnnotationsVisible(ICompositeItem item, bool value);
 
-    void SetOpacity(ICompositeItem item, double value);
+    void SetSpotHeightSpacing(ICompositeItem item, double value);
 
     void SetDimensionOffset(AreaResult result, double value);
 

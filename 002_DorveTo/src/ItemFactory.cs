@@ -505,12 +505,12 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
         var update = this.SetVolumeAnnotationVisible((CutFillStyleSettings)item, value);
         this.undoManager.Record(update);
     }
-    void IStyleWriter.SetStrokeVisible(ICompositeItem item, bool value)
+    void IStyleWriter.SetSpotHeightAnnotationsVisible(ICompositeItem item, bool value)
     {
         var update = this.SetSpotHeightAnnotationsVisible((CutFillStyleSettings)item, value);
         this.undoManager.Record(update);
     }
-    void IStyleWriter.SetOpacity(ICompositeItem item, double value)
+    void IStyleWriter.SetSpotHeightSpacing(ICompositeItem item, double value)
     {
         // Equal spacing records no undo step. This is an exact double comparison.
         if (value != item.GetSpotHeightSpacing())
