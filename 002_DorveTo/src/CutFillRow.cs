@@ -7,8 +7,8 @@ internal sealed class CutFillRow
     private readonly string label;
     private readonly string name;
     private readonly int? order;
-    private readonly double elevation;
     private readonly double area;
+    private readonly double perimeter;
     private readonly string units;
     private readonly string selectionName;
     private readonly string referenceName;
@@ -19,15 +19,15 @@ internal sealed class CutFillRow
     private readonly double? minZ;
     private readonly double? maxZ;
 
-    public CutFillRow(string label, string name, int? order, double elevation, double area, string units,
+    public CutFillRow(string label, string name, int? order, double area, double perimeter, string units,
         string selectionName, string referenceName, double lowerLevel, double upperLevel, double difference,
         double rawDifference, double? minZ, double? maxZ)
     {
         this.label = label;
         this.name = name;
         this.order = order;
-        this.elevation = elevation;
         this.area = area;
+        this.perimeter = perimeter;
         this.units = units;
         this.selectionName = selectionName;
         this.referenceName = referenceName;
@@ -45,9 +45,9 @@ internal sealed class CutFillRow
 
     public int? GetOrder() => this.order;
 
-    public double GetElevation() => this.elevation;
-
     public double GetArea() => this.area;
+
+    public double GetPerimeter() => this.perimeter;
 
     public string GetUnits() => this.units;
 
