@@ -204,7 +204,7 @@ internal sealed class CutFillMapPresenter : CutFillMapFeatureService, IStatusNot
             // same colour to both slots of each pair for Discrete.
             var cutFillColors = first.GetMaxCutColor() == first.GetMinCutColor() ? CutFillColors.Discrete : CutFillColors.Gradient;
             var minDif = _unitSettings.LengthToDisplay(first.GetMinFillDifference());
-            var opacity = _unitSettings.LengthToDisplay(first.GetMaxFillDifference());
+            var maxDifference = _unitSettings.LengthToDisplay(first.GetMaxFillDifference());
             // A missing excluded value is reported as -1.
             var excludedValue = first.GetReferenceStateId() ?? -1;
             // ExcludeNull must hold for every selected item, while all other settings come from
@@ -226,7 +226,7 @@ internal sealed class CutFillMapPresenter : CutFillMapFeatureService, IStatusNot
             {
                 CutFillColors = cutFillColors,
                 ExcludeNull = excludeNull,
-                Opacity = opacity,
+                Opacity = maxDifference,
                 MaxValueForMinDifferenceForDisplay = maxValueForMinDifferenceForDisplay,
                 MinDifferenceForDisplay = minDif,
                 ExcludedValue = excludedValue
