@@ -10,7 +10,7 @@ internal interface IImportValidator
     /// This follows the Try pattern: envelope is always assigned, and the return value says whether
     /// it is meaningful.
     /// </summary>
-    bool TryParseScale(string text, double scale, out Envelope envelope);
+    bool TryParseScale(string text, double offsetZ, out Envelope envelope);
 
     bool IsSupportedFormat(string path);
 

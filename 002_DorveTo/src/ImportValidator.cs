@@ -55,10 +55,10 @@ internal sealed class ImportValidator : IImportValidator
         return _target.ContainsExtent( bounds, out _ );
     }
 
-    bool IImportValidator.TryParseScale( string path, double scale, out Envelope bounds )
+    bool IImportValidator.TryParseScale( string path, double offsetZ, out Envelope bounds )
     {
         CompoundCoordinateSystem coordinateSystem = ResolveCoordinateSystem( path );
-        using( IElevationGrid grid = _coordinateSystemFactory.CreateCoordinateSystem( path, coordinateSystem, (float)scale ) )
+        using( IElevationGrid grid = _coordinateSystemFactory.CreateCoordinateSystem( path, coordinateSystem, (float)offsetZ ) )
         {
             // The bounds are assigned before any check, so callers get them even when the method
             // returns false.
