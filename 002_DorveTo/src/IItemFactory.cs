@@ -155,9 +155,9 @@ internal interface IItemFactory
         int drawOrder,
         DorveTo.Core.Engine.Domain.Navigation.Position position);
     /// <summary>
-    /// Major and minor contour lines each have their own colour, interval, label colour and width,
-    /// toggled by showMajor and showMinor. Intervals are in drawing units, so an interval of 1 with
-    /// a base elevation of 100 puts lines at 101, 102 and so on.
+    /// Cut and fill each have their own min and max colour and min and max difference; the name,
+    /// volume and spot-height annotations are toggled by showNameAnnotation, showVolumeAnnotation
+    /// and showSpotHeightAnnotations, and spotHeightSpacing sets the spot-height spacing.
     /// </summary>
     ICompositeItem CreateContourLabel(
         string name,
@@ -166,25 +166,25 @@ internal interface IItemFactory
         int drawOrder,
         bool isVisible,
         int count,
-        ReadOnlyPointList points,
-        float value,
-        DorveTo.Core.Common.Toolkit.Color.Color majorColor,
-        DorveTo.Core.Common.Toolkit.Color.Color minorColor,
-        double majorInterval,
-        double minorInterval,
-        DorveTo.Core.Common.Toolkit.Color.Color majorLabelColor,
-        DorveTo.Core.Common.Toolkit.Color.Color minorLabelColor,
-        double majorWidth,
-        double minorWidth,
-        System.Collections.Generic.IList<MeasurementRecord2> records,
-        bool showMajor,
-        bool showMinor,
-        bool showLabels,
-        System.Nullable<int> labelIndex,
-        Surface2 surface,
-        System.Nullable<DorveTo.Core.Common.Toolkit.Color.Color> textColor,
-        System.Nullable<DorveTo.Core.Common.Domain.Drawing.TextSize> textSize,
-        double baseElevation);
+        ReadOnlyPointList clipPolygon,
+        float imageTransparency,
+        DorveTo.Core.Common.Toolkit.Color.Color minCutColor,
+        DorveTo.Core.Common.Toolkit.Color.Color maxCutColor,
+        double minCutDifference,
+        double maxCutDifference,
+        DorveTo.Core.Common.Toolkit.Color.Color minFillColor,
+        DorveTo.Core.Common.Toolkit.Color.Color maxFillColor,
+        double minFillDifference,
+        double maxFillDifference,
+        System.Collections.Generic.IList<MeasurementRecord2> volumeHistory,
+        bool showNameAnnotation,
+        bool showVolumeAnnotation,
+        bool showSpotHeightAnnotations,
+        System.Nullable<int> referenceStateId,
+        Surface2 referenceTin,
+        System.Nullable<DorveTo.Core.Common.Toolkit.Color.Color> annotationColor,
+        System.Nullable<DorveTo.Core.Common.Domain.Drawing.TextSize> annotationSize,
+        double spotHeightSpacing);
     /// <summary>
     /// A null index or selectedIndex means no contour is chosen.
     /// </summary>
