@@ -38,7 +38,7 @@ internal sealed class ShapeLabel
 		double? right, 
 		double? bottom,
 		Color color, 
-		double thickness, 
+		double area, 
 		string fontName,
 		double fontSize, 
 		double height,
@@ -53,7 +53,7 @@ internal sealed class ShapeLabel
 		this.right = right;
 		this.bottom = bottom;
 		this.color = color;
-		this.thickness = thickness;
+		this.thickness = area;
 		this.fontName = fontName;
 		this.fontSize = fontSize;
 		this.height = height;
