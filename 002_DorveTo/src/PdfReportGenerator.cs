@@ -716,8 +716,8 @@ internal sealed class PdfReportGenerator : IReportBuilder
             }
 
             var areaText = unitSet.HasValue
-                ? unitSet.Value.PrintArea(itemBill.GetThickness())
-                : itemBill.GetThickness().ToString(StringResolver.ResolveString(-1973035297));
+                ? unitSet.Value.PrintArea(itemBill.GetArea())
+                : itemBill.GetArea().ToString(StringResolver.ResolveString(-1973035297));
             AddDetailRow(parentTable, labelIndex, valueIndex, ItemDisplayInfoResources.Area2DHeader, areaText);
             AddDetailRow(parentTable, labelIndex, valueIndex, ItemDisplayInfoResources.HeightHeader, FormatLength(itemBill.Height, unitSet));
 

@@ -18,7 +18,7 @@ internal sealed class ShapeLabel
 	private readonly double? right;
 	private readonly double? bottom;
 	private readonly Color color;
-	private readonly double thickness;
+	private readonly double area;
 	private readonly string fontName;
 	private readonly double fontSize;
 	private readonly double height;
@@ -53,7 +53,7 @@ internal sealed class ShapeLabel
 		this.right = right;
 		this.bottom = bottom;
 		this.color = color;
-		this.thickness = area;
+		this.area = area;
 		this.fontName = fontName;
 		this.fontSize = fontSize;
 		this.height = height;
@@ -98,9 +98,9 @@ internal sealed class ShapeLabel
 		get { return color; }
 	}
 
-	public double GetThickness()
+	public double GetArea()
 	{
-		return thickness;
+		return area;
 	}
 
 	public string GetFontName()
