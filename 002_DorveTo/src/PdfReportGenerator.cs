@@ -358,10 +358,10 @@ internal sealed class PdfReportGenerator : IReportBuilder
                 unique.Add(itemBill.GetSubtitle(), new Tuple<Color, double, double?, double?, double?, double?>(
                     itemBill.Color, 
                     itemBill.GetFontSize(), 
-                    itemBill.GetLeft(), 
-                    itemBill.GetTop(), 
-                    itemBill.GetRight(),
-                    itemBill.GetBottom()));
+                    itemBill.GetDensity(), 
+                    itemBill.GetMass(), 
+                    itemBill.GetUnitPrice(),
+                    itemBill.GetTotalPrice()));
                 continue;
             }
 
@@ -373,10 +373,10 @@ internal sealed class PdfReportGenerator : IReportBuilder
             unique[itemBill.GetSubtitle()] = new Tuple<Color, double, double?, double?, double?, double?>(
                 itemBill.Color,
                 itemBill.GetFontSize() + entity.Item2,
-                itemBill.GetLeft(),
-                itemBill.GetTop() + entity.Item4,
-                itemBill.GetRight(), 
-                itemBill.GetBottom() + entity.Item6);
+                itemBill.GetDensity(),
+                itemBill.GetMass() + entity.Item4,
+                itemBill.GetUnitPrice(), 
+                itemBill.GetTotalPrice() + entity.Item6);
             continue;
         }
 
@@ -510,10 +510,10 @@ internal sealed class PdfReportGenerator : IReportBuilder
         pileTable.Rows.VerticalAlignment = VerticalAlignment.Center;
         pileTable.Rows.Alignment = RowAlignment.Left;
         pileTable.KeepTogether = true;
-        // Here the optional columns depend on per-pile tonnage (GetTop) and value (GetBottom), not
+        // Here the optional columns depend on per-pile tonnage (GetMass) and value (GetTotalPrice), not
         // on the merged totals.
-        var anyDensity = itemBillArray.Any(entity => entity.GetTop().HasValue);
-        var anyValue = itemBillArray.Any(entity => entity.GetBottom().HasValue);
+        var anyDensity = itemBillArray.Any(entity => entity.GetMass().HasValue);
+        var anyValue = itemBillArray.Any(entity => entity.GetTotalPrice().HasValue);
         var valueColumn = anyDensity ? 5 : 4;
         // The 25 mm of each omitted column goes to the name column, keeping the total at 167 mm.
         // For example, 25 + 12 + 55 + 25 + 25 + 25 = 167.
@@ -581,12 +581,12 @@ internal sealed class PdfReportGenerator : IReportBuilder
             row.Cells[3].AddParagraph(itemBill.GetFontSize().ToString("F2")).Format.Alignment = ParagraphAlignment.Right;
             if(anyDensity)
             {
-                var tonnageString = itemBill.GetTop()?.ToString("F2") ?? StringResolver.ResolveString(-1973303491);
+                var tonnageString = itemBill.GetMass()?.ToString("F2") ?? StringResolver.ResolveString(-1973303491);
                 row.Cells[4].AddParagraph(tonnageString).Format.Alignment = ParagraphAlignment.Right;
             }
             if(anyValue)
             {
-                row.Cells[valueColumn].AddParagraph(GetPriceString(itemBill.GetBottom())).Format.Alignment = ParagraphAlignment.Right;
+                row.Cells[valueColumn].AddParagraph(GetPriceString(itemBill.GetTotalPrice())).Format.Alignment = ParagraphAlignment.Right;
             }
         }
     }
@@ -605,10 +605,10 @@ internal sealed class PdfReportGenerator : IReportBuilder
                 continue;
             }
 
-            var anyWeight = itemBill.GetTop().HasValue;
-            var anyDensity = itemBill.GetLeft().HasValue;
-            var anyValue = itemBill.GetBottom().HasValue;
-            var anyPrice = itemBill.GetRight().HasValue;
+            var anyWeight = itemBill.GetMass().HasValue;
+            var anyDensity = itemBill.GetDensity().HasValue;
+            var anyValue = itemBill.GetTotalPrice().HasValue;
+            var anyPrice = itemBill.GetUnitPrice().HasValue;
 
             var objectImageWidth = Unit.FromMillimeter(65);
             // GetRotation must have a value here. It is the real length that the 65 mm wide pile
@@ -688,30 +688,30 @@ internal sealed class PdfReportGenerator : IReportBuilder
             if (anyDensity)
             {
                 var densityText = unitSet.HasValue
-                    ? itemBill.GetLeft().Value.ToString(unitSet.Value.NumberFormat) + StringResolver.ResolveString(-1973307195) + MeasurementSystemHelper.Abbreviation(unitSet.Value.DensityUnit)
-                    : itemBill.GetLeft().Value.ToString(StringResolver.ResolveString(-1973035297));
+                    ? itemBill.GetDensity().Value.ToString(unitSet.Value.NumberFormat) + StringResolver.ResolveString(-1973307195) + MeasurementSystemHelper.Abbreviation(unitSet.Value.DensityUnit)
+                    : itemBill.GetDensity().Value.ToString(StringResolver.ResolveString(-1973035297));
                 AddDetailRow(parentTable, labelIndex, valueIndex, StringResources.Density, densityText);
             }
 
             if (anyWeight)
             {
                 var tonnageText = unitSet.HasValue
-                    ? itemBill.GetTop().Value.ToString(unitSet.Value.NumberFormat) + StringResolver.ResolveString(-1973307195) + MeasurementSystemHelper.Abbreviation(unitSet.Value.MassUnit)
-                    : itemBill.GetTop().Value.ToString(StringResolver.ResolveString(-1973035297));
+                    ? itemBill.GetMass().Value.ToString(unitSet.Value.NumberFormat) + StringResolver.ResolveString(-1973307195) + MeasurementSystemHelper.Abbreviation(unitSet.Value.MassUnit)
+                    : itemBill.GetMass().Value.ToString(StringResolver.ResolveString(-1973035297));
                 AddDetailRow(parentTable, labelIndex, valueIndex, StringResources.Tonnage, tonnageText);
             }
 
             if (anyPrice)
             {
                 var valuePerTonText = unitSet.HasValue
-                    ? itemBill.GetRight().Value.ToString(unitSet.Value.NumberFormat) + StringResolver.ResolveString(-1973307195) + currency + "/" + MeasurementSystemHelper.Abbreviation(unitSet.Value.MassUnit)
-                    : itemBill.GetRight().Value.ToString(StringResolver.ResolveString(-1973035297));
+                    ? itemBill.GetUnitPrice().Value.ToString(unitSet.Value.NumberFormat) + StringResolver.ResolveString(-1973307195) + currency + "/" + MeasurementSystemHelper.Abbreviation(unitSet.Value.MassUnit)
+                    : itemBill.GetUnitPrice().Value.ToString(StringResolver.ResolveString(-1973035297));
                 AddDetailRow(parentTable, labelIndex, valueIndex, StringResources.ValuePerTon, valuePerTonText);
             }
 
             if (anyValue)
             {
-                var valueText = GetPriceString(itemBill.GetBottom()) + StringResolver.ResolveString(-1973307195) + currency;
+                var valueText = GetPriceString(itemBill.GetTotalPrice()) + StringResolver.ResolveString(-1973307195) + currency;
                 AddDetailRow(parentTable, labelIndex, valueIndex, StringResources.Value, valueText);
             }
 

@@ -10,13 +10,13 @@ internal sealed class ShapeLabel
 	private readonly string title;
 	private readonly string subtitle;
 	/// <summary>
-	/// The four edges are nullable so a label can leave any side unset; nothing here checks that
-	/// left is below right or top below bottom.
+	/// Density, mass, unit price and total price are nullable so a label can leave any of them
+	/// unset (the material may have no density or no price).
 	/// </summary>
-	private readonly double? left;
-	private readonly double? top;
-	private readonly double? right;
-	private readonly double? bottom;
+	private readonly double? density;
+	private readonly double? mass;
+	private readonly double? unitPrice;
+	private readonly double? totalPrice;
 	private readonly Color color;
 	private readonly double area;
 	private readonly string fontName;
@@ -33,10 +33,10 @@ internal sealed class ShapeLabel
 	public ShapeLabel(
 		string title, 
 		string subtitle, 
-		double? left, 
-		double? top, 
-		double? right, 
-		double? bottom,
+		double? density, 
+		double? mass, 
+		double? unitPrice, 
+		double? totalPrice,
 		Color color, 
 		double area, 
 		string fontName,
@@ -48,10 +48,10 @@ internal sealed class ShapeLabel
 	{
 		this.title = title;
 		this.subtitle = subtitle;
-		this.left = left;
-		this.top = top;
-		this.right = right;
-		this.bottom = bottom;
+		this.density = density;
+		this.mass = mass;
+		this.unitPrice = unitPrice;
+		this.totalPrice = totalPrice;
 		this.color = color;
 		this.area = area;
 		this.fontName = fontName;
@@ -73,24 +73,24 @@ internal sealed class ShapeLabel
 		return subtitle;
 	}
 
-	public double? GetLeft()
+	public double? GetDensity()
 	{
-		return left;
+		return density;
 	}
 
-	public double? GetTop()
+	public double? GetMass()
 	{
-		return top;
+		return mass;
 	}
 
-	public double? GetRight()
+	public double? GetUnitPrice()
 	{
-		return right;
+		return unitPrice;
 	}
 
-	public double? GetBottom()
+	public double? GetTotalPrice()
 	{
-		return bottom;
+		return totalPrice;
 	}
 
 	public Color Color
