@@ -357,7 +357,7 @@ internal sealed class PdfReportGenerator : IReportBuilder
             {
                 unique.Add(itemBill.GetSubtitle(), new Tuple<Color, double, double?, double?, double?, double?>(
                     itemBill.Color, 
-                    itemBill.GetFontSize(), 
+                    itemBill.GetVolume(), 
                     itemBill.GetDensity(), 
                     itemBill.GetMass(), 
                     itemBill.GetUnitPrice(),
@@ -372,7 +372,7 @@ internal sealed class PdfReportGenerator : IReportBuilder
             // value, the summed tonnage or value for that material becomes null.
             unique[itemBill.GetSubtitle()] = new Tuple<Color, double, double?, double?, double?, double?>(
                 itemBill.Color,
-                itemBill.GetFontSize() + entity.Item2,
+                itemBill.GetVolume() + entity.Item2,
                 itemBill.GetDensity(),
                 itemBill.GetMass() + entity.Item4,
                 itemBill.GetUnitPrice(), 
@@ -578,7 +578,7 @@ internal sealed class PdfReportGenerator : IReportBuilder
             indicatorImage.Height = Unit.FromMillimeter(3);
             indicatorImage.LockAspectRatio = true;
             row.Cells[2].AddParagraph(itemBill.GetSubtitle());
-            row.Cells[3].AddParagraph(itemBill.GetFontSize().ToString("F2")).Format.Alignment = ParagraphAlignment.Right;
+            row.Cells[3].AddParagraph(itemBill.GetVolume().ToString("F2")).Format.Alignment = ParagraphAlignment.Right;
             if(anyDensity)
             {
                 var tonnageString = itemBill.GetMass()?.ToString("F2") ?? StringResolver.ResolveString(-1973303491);
@@ -681,8 +681,8 @@ internal sealed class PdfReportGenerator : IReportBuilder
             AddDetailRow(parentTable, labelIndex, valueIndex, StringResources.Material, itemBill.GetSubtitle());
 
             var volumeText = unitSet.HasValue
-                ? unitSet.Value.PrintVolume(itemBill.GetFontSize())
-                : itemBill.GetFontSize().ToString(StringResolver.ResolveString(-1973035297));
+                ? unitSet.Value.PrintVolume(itemBill.GetVolume())
+                : itemBill.GetVolume().ToString(StringResolver.ResolveString(-1973035297));
             AddDetailRow(parentTable, labelIndex, valueIndex, StringResources.Volume, volumeText);
 
             if (anyDensity)

@@ -20,7 +20,7 @@ internal sealed class ShapeLabel
 	private readonly Color color;
 	private readonly double area;
 	private readonly string fontName;
-	private readonly double fontSize;
+	private readonly double volume;
 	private readonly double height;
 	private readonly string tooltip;
 	private readonly string hint;
@@ -40,7 +40,7 @@ internal sealed class ShapeLabel
 		Color color, 
 		double area, 
 		string fontName,
-		double fontSize, 
+		double volume, 
 		double height,
 		string tooltip,
 		string hint,
@@ -55,7 +55,7 @@ internal sealed class ShapeLabel
 		this.color = color;
 		this.area = area;
 		this.fontName = fontName;
-		this.fontSize = fontSize;
+		this.volume = volume;
 		this.height = height;
 		this.tooltip = tooltip;
 		this.hint = hint;
@@ -108,9 +108,9 @@ internal sealed class ShapeLabel
 		return fontName;
 	}
 
-	public double GetFontSize()
+	public double GetVolume()
 	{
-		return fontSize;
+		return volume;
 	}
 
 	public double Height
