@@ -677,7 +677,7 @@ internal sealed class PdfReportGenerator : IReportBuilder
             pileNameCell.Borders.Bottom.Color = ReportStyles.HeaderGray();
             pileNameCell.Borders.Bottom.Width = ReportStyles.ThickRuleWidth();
 
-            AddDetailRow(parentTable, labelIndex, valueIndex, StringResources.Reference, itemBill.GetTooltip());
+            AddDetailRow(parentTable, labelIndex, valueIndex, StringResources.Reference, itemBill.GetReferenceName());
             AddDetailRow(parentTable, labelIndex, valueIndex, StringResources.Material, itemBill.GetSubtitle());
 
             var volumeText = unitSet.HasValue

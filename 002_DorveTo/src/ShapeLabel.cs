@@ -22,7 +22,7 @@ internal sealed class ShapeLabel
 	private readonly string fontName;
 	private readonly double volume;
 	private readonly double height;
-	private readonly string tooltip;
+	private readonly string referenceName;
 	private readonly string hint;
 	/// <summary>
 	/// Nullable so a missing rotation stays distinct from an explicit zero angle.
@@ -42,7 +42,7 @@ internal sealed class ShapeLabel
 		string fontName,
 		double volume, 
 		double height,
-		string tooltip,
+		string referenceName,
 		string hint,
 		double? rotation)
 	{
@@ -57,7 +57,7 @@ internal sealed class ShapeLabel
 		this.fontName = fontName;
 		this.volume = volume;
 		this.height = height;
-		this.tooltip = tooltip;
+		this.referenceName = referenceName;
 		this.hint = hint;
 		this.rotation = rotation;
 	}
@@ -118,9 +118,9 @@ internal sealed class ShapeLabel
 		get { return height; }
 	}
 
-	public string GetTooltip()
+	public string GetReferenceName()
 	{
-		return tooltip;
+		return referenceName;
 	}
 
 	public string GetHint()
