@@ -598,9 +598,9 @@ internal sealed class PdfReportGenerator : IReportBuilder
         for (var index = 0; index < itemBillArray.Count; index++)
         {
             var itemBill = itemBillArray[index];
-            // The hint is used as the path of the pile image. Piles without one get no detail
+            // GetImagePath is the path of the pile image. Piles without one get no detail
             // sheet.
-            if (string.IsNullOrEmpty(itemBill.GetHint()))
+            if (string.IsNullOrEmpty(itemBill.GetImagePath()))
             {
                 continue;
             }
@@ -665,7 +665,7 @@ internal sealed class PdfReportGenerator : IReportBuilder
             // rows.
             imageCell.MergeDown = imageRowSpan;
             imageCell.MergeRight = 2;
-            var objectImage = imageCell.AddParagraph().AddImage(ImageSource.FromFile(itemBill.GetHint()));
+            var objectImage = imageCell.AddParagraph().AddImage(ImageSource.FromFile(itemBill.GetImagePath()));
             objectImage.LockAspectRatio = true;
             objectImage.Width = objectImageWidth;
 

@@ -23,7 +23,7 @@ internal sealed class ShapeLabel
 	private readonly double volume;
 	private readonly double height;
 	private readonly string referenceName;
-	private readonly string hint;
+	private readonly string imagePath;
 	/// <summary>
 	/// Nullable so a missing rotation stays distinct from an explicit zero angle.
 	/// </summary>
@@ -43,7 +43,7 @@ internal sealed class ShapeLabel
 		double volume, 
 		double height,
 		string referenceName,
-		string hint,
+		string imagePath,
 		double? rotation)
 	{
 		this.title = title;
@@ -58,7 +58,7 @@ internal sealed class ShapeLabel
 		this.volume = volume;
 		this.height = height;
 		this.referenceName = referenceName;
-		this.hint = hint;
+		this.imagePath = imagePath;
 		this.rotation = rotation;
 	}
 	
@@ -123,9 +123,9 @@ internal sealed class ShapeLabel
 		return referenceName;
 	}
 
-	public string GetHint()
+	public string GetImagePath()
 	{
-		return hint;
+		return imagePath;
 	}
 
 	public double? GetRotation()

@@ -34,7 +34,7 @@ namespace DorveTo.Tests.ImportExport
         }
 
         // ShapeLabel carries a pile as: title, material, density, tonnage, price per ton, value, colour, ...,
-        // volume, ..., the pile's image (the hint).
+        // volume, ..., the pile's image (the image path).
         private ShapeLabel Pile(string title, double volume, double tonnage) =>
             new ShapeLabel(title, "Gravel", 1.8, tonnage, 12.0, tonnage * 12.0, Color.FromRgb(200, 120, 40), 1.0, "Arial", volume, 3.5,
                 title, Png(title + ".png"), 0);
