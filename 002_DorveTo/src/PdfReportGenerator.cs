@@ -611,10 +611,10 @@ internal sealed class PdfReportGenerator : IReportBuilder
             var anyPrice = itemBill.GetUnitPrice().HasValue;
 
             var objectImageWidth = Unit.FromMillimeter(65);
-            // GetRotation must have a value here. It is the real length that the 65 mm wide pile
+            // GetImageEdge must have a value here. It is the real length that the 65 mm wide pile
             // image covers, and it is used to size the scale bar.
             var (graphValueIndicatorWidth, graphValueIndicatorValue) = 
-                PickNiceNumber(itemBill.GetRotation().Value, objectImageWidth, Unit.FromMillimeter(25));
+                PickNiceNumber(itemBill.GetImageEdge().Value, objectImageWidth, Unit.FromMillimeter(25));
 
             var parentTable = section.AddTable();
             parentTable.Borders.Color = ReportStyles.MutedGray();

@@ -25,9 +25,9 @@ internal sealed class ShapeLabel
 	private readonly string referenceName;
 	private readonly string imagePath;
 	/// <summary>
-	/// Nullable so a missing rotation stays distinct from an explicit zero angle.
+	/// Nullable: a label without a pile image has no edge length.
 	/// </summary>
-	private readonly double? rotation;
+	private readonly double? imageEdge;
 
 	//=================================================================================================================
 	public ShapeLabel(
@@ -44,7 +44,7 @@ internal sealed class ShapeLabel
 		double height,
 		string referenceName,
 		string imagePath,
-		double? rotation)
+		double? imageEdge)
 	{
 		this.title = title;
 		this.subtitle = subtitle;
@@ -59,7 +59,7 @@ internal sealed class ShapeLabel
 		this.height = height;
 		this.referenceName = referenceName;
 		this.imagePath = imagePath;
-		this.rotation = rotation;
+		this.imageEdge = imageEdge;
 	}
 	
 	/**************************************************************************************************************/
@@ -128,8 +128,8 @@ internal sealed class ShapeLabel
 		return imagePath;
 	}
 
-	public double? GetRotation()
+	public double? GetImageEdge()
 	{
-		return rotation;
+		return imageEdge;
 	}
 }
