@@ -502,7 +502,7 @@ internal sealed partial class ExportViewModel2 : IExportService4, IStatusStreams
     /// Returns null when the item has no record, or when neither side of the record matches the
     /// current index.
     /// </summary>
-    private ShapeLabel CreateShapeLabel(IScopedItem item, string caption, double? labelValue)
+    private ShapeLabel CreateShapeLabel(IScopedItem item, string imagePath, double? imageEdge)
     {
         var surface = item.GetSurface();
         var label = LabelHelper.GetDisplayName(item);
@@ -590,7 +590,7 @@ internal sealed partial class ExportViewModel2 : IExportService4, IStatusStreams
         // stores.
         var width = this.unitSettings.LengthToDisplay(Math.Abs(record.GetWidth()));
         return new ShapeLabel(label, material.Name, density, mass, unitPrice, totalPrice, material.Color, area,
-            selectionName, convertedDifference, width, referenceName, caption, labelValue);
+            selectionName, convertedDifference, width, referenceName, imagePath, imageEdge);
     }
 
     /// <summary>
