@@ -116,14 +116,9 @@ namespace DorveTo.Core.Common.Toolkit.Serialization
         public static void JsonSerializeObjectToFile<T>(this T objectToSerialize, string fileName) where T : class
         {
             var json = Newtonsoft.Json.JsonConvert.SerializeObject(objectToSerialize, Newtonsoft.Json.Formatting.Indented);
-            // IOException from the write is rethrown, so a failed write reaches the caller;
-            // serialization errors and access-denied errors also propagate.
-            try
-            {
-                File.WriteAllText(fileName, json);
-            }
-            catch (IOException)
-            { throw; }
+            // Every error of the write, IOException included, reaches the caller, as serialization
+            // errors do.
+            File.WriteAllText(fileName, json);
         }
 
         /// <summary>
