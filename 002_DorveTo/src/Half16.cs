@@ -240,32 +240,31 @@ internal struct Half16 : ISerializable, IComparable<Half16>, IFormattable, IEqua
         bool parsed = float.TryParse(s, out value);
         // On failure float.TryParse yields 0, so the result is zero. A parsed value beyond the
         // half range also gives zero and returns false.
-        try
-        {
-            result = (Half16)value;
-        }
-        catch (ArithmeticException)
-        {
-            result = default(Half16);
-            return false;
-        }
-        return parsed;
+        return TryConvert(value, out result) && parsed;
     }
 
     public static bool TryParse(string s, NumberStyles style, IFormatProvider provider, out Half16 result)
     {
         float value;
         bool parsed = float.TryParse(s, style, provider, out value);
+        return TryConvert(value, out result) && parsed;
+    }
+
+    /// <summary>
+    /// Narrows a float to a half; a value beyond the half range gives zero and false.
+    /// </summary>
+    private static bool TryConvert(float value, out Half16 result)
+    {
         try
         {
             result = (Half16)value;
+            return true;
         }
         catch (ArithmeticException)
         {
             result = default(Half16);
             return false;
         }
-        return parsed;
     }
 
     public static byte[] GetBytes(Half16 value)
