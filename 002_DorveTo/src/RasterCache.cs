@@ -300,9 +300,10 @@ internal sealed partial class RasterCache : ICoordinateSystemFactory2, ILifecycl
             return null;
         }
 
-        // This dataset is disposed on both the reprojection branch and the direct-read path.
+        // The dataset is read only for its projection, so it is closed at once on either path.
         var dataset = Gdal.Open(fileName, Access.GA_ReadOnly);
         var projectionWkt = DatasetExtensions.GetProjectionWkt(dataset);
+        dataset.Dispose();
         var localHorizontal = this._horizontalCsConverter.FindHorizontalSystem(projectionWkt);
 
         // Reprojection happens only when both systems are known, differ, and neither one is local;
@@ -314,7 +315,6 @@ internal sealed partial class RasterCache : ICoordinateSystemFactory2, ILifecycl
             && localHorizontal.Type != HorizontalCoordinateSystemType.Local
             && targetHorizontalCs.Type != HorizontalCoordinateSystemType.Local)
         {
-            dataset.Dispose();
             var pair = new Tuple<string, HorizontalCoordinateSystem>(fileName, targetHorizontalCs);
             if (!this._tempConvertedFiles.ContainsKey(pair))
             {
@@ -326,7 +326,6 @@ internal sealed partial class RasterCache : ICoordinateSystemFactory2, ILifecycl
             return converted;
         }
 
-        dataset.Dispose();
         var result = new RasterColorReader(fileName, this._globalProgressParallel);
 
         return result;
