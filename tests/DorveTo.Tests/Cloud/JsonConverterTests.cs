@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json;
 using Xunit;
@@ -74,6 +75,18 @@ namespace DorveTo.Tests.Cloud
             Assert.Throws<ApiException>(() => Write(converter, new DateTime(1969, 12, 31, 0, 0, 0, DateTimeKind.Utc)));
             Assert.Throws<ApiException>(() => Read(converter, "null", typeof(DateTime)));
             Assert.Throws<ApiException>(() => Read(converter, "-5", typeof(DateTime)));
+        }
+
+        [DataContract(Name = "point")]
+        private class Named { }
+
+        private sealed class Derived : Named { }
+
+        [Fact]
+        public void DataContractIsTakenFromTheNearestTypeThatHasOne()
+        {
+            Assert.Equal("point", ConverterFactory.GetDataContract(typeof(Derived)).Name);
+            Assert.Null(ConverterFactory.GetDataContract(typeof(JsonConverterTests)));
         }
     }
 }
