@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using DorveTo.Tests.ModelB;
 using Xunit;
 
@@ -53,6 +54,29 @@ namespace DorveTo.Tests.Geometry
             var ring = Assert.Single(rings);
             Assert.Contains(new Vector32(4d, 3d, 5d), ring);
             Assert.Equal(4, ring.Distinct().Count());
+        }
+
+        [Fact]
+        public async Task LeavingAHalfDrawnCircleAsksFirst()
+        {
+            var asked = 0;
+            var stubs = new Dictionary<Type, object>
+            {
+                [typeof(ISelectionState)] = Stub<ISelectionState>.Create(("GetSelectedKfl", _ => new Vector32(0d, 0d, 0d))),
+                [typeof(IFileDialogService)] = Stub<IFileDialogService>.Create(("ExistsAsync", _ => { asked++; return Task.FromResult(false); })),
+            };
+            var locator = Stub<IServiceLocator>.Create(typeof(IServiceLocator).GetMethods()
+                .Select(m => (m.Name, (Func<object[], object>)(_ => Idle(stubs, m.ReturnType)))).ToArray());
+            var tool = new BoundaryCircleDrawingTool(locator, Stub<ElevationGrid2>.Create(), Stub<IUnitSettings2>.Create(), Stub<ISnapCalculator>.Create(),
+                Stub<IConverterFactory>.Create(), Stub<DrawingStyle>.Create(), Stub<EdgeColorizer>.Create(), Stub<ISelectionState>.Create(),
+                Stub<ILineDrawingState>.Create(), Stub<IDirtyState>.Create(), Stub<IPagedSource>.Create());
+
+            // The first click fixes the circle's start; leaving then asks, and the answer no keeps the tool.
+            Call(tool, "RefreshLocation");
+            Call(tool, "PublishCurrentSelection");
+
+            Assert.False(await ((IInputController)tool).ConfirmAsync());
+            Assert.Equal(1, asked);
         }
 
         private static void Call(object tool, string name) =>
