@@ -115,13 +115,14 @@ internal sealed class BoundaryCircleDrawingTool : SurveyMapViewModelBase
     }
 
     /// <summary>
-    /// Removes the circle preview from the layer but keeps the reference. UpdatePreview may later
-    /// update that removed object instead of creating a new one.
+    /// With no start point, UpdatePreview takes the circle preview, the radius line and its label
+    /// off the layer.
     /// </summary>
     protected override void ResetDrawingState()
     {
         startPoint = null;
         SetDrawingMode(BreaklineStatus.None);
+        UpdatePreview();
         if (circlePreview != null)
         {
             graphicsLayer.Visit(circlePreview);

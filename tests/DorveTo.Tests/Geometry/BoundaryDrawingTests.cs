@@ -79,6 +79,39 @@ namespace DorveTo.Tests.Geometry
             Assert.Equal(1, asked);
         }
 
+        [Fact]
+        public void LeavingTheCircleToolTakesItsPreviewOffTheMap()
+        {
+            Vector32? cursor = new Vector32(0d, 0d, 0d);
+            var shown = new List<object>();
+            var removed = new List<object>();
+            var stubs = new Dictionary<Type, object>
+            {
+                [typeof(ISelectionState)] = Stub<ISelectionState>.Create(("GetSelectedKfl", _ => cursor)),
+                [typeof(IDrawingFactory)] = Stub<IDrawingFactory>.Create(
+                    ("CreateLine", _ => { shown.Add(Stub<IActiveSelectionView>.Create()); return shown[^1]; }),
+                    ("CreateText", _ => { shown.Add(Stub<ChildItem>.Create()); return shown[^1]; })),
+                [typeof(GraphicsLayer)] = Stub<GraphicsLayer>.Create(("Visit", a => { removed.Add(a[0]); return null; })),
+            };
+            var locator = Stub<IServiceLocator>.Create(typeof(IServiceLocator).GetMethods()
+                .Select(m => (m.Name, (Func<object[], object>)(_ => Idle(stubs, m.ReturnType)))).ToArray());
+            var tool = new BoundaryCircleDrawingTool(locator, Stub<ElevationGrid2>.Create(), Stub<IUnitSettings2>.Create(), Stub<ISnapCalculator>.Create(),
+                Stub<IConverterFactory>.Create(), Stub<DrawingStyle>.Create(), Stub<EdgeColorizer>.Create(),
+                Stub<ISelectionState>.Create(("FindSelectedItem", a => new Vector32(((Point2D)a[0]).X, ((Point2D)a[0]).Y, 0d))),
+                Stub<ILineDrawingState>.Create(("IsSnapping", _ => true)), Stub<IDirtyState>.Create(), Stub<IPagedSource>.Create());
+
+            // With length snapping on, a started circle shows its outline, its radius and the radius's length.
+            Call(tool, "RefreshLocation");
+            Call(tool, "PublishCurrentSelection");
+            cursor = new Vector32(4d, 0d, 0d);
+            Call(tool, "RefreshLocation");
+            Call(tool, "UpdatePreview");
+            ((IInputController)tool).Deactivate();
+
+            Assert.Equal(3, shown.Count);
+            Assert.All(shown, item => Assert.Contains(item, removed));
+        }
+
         private static void Call(object tool, string name) =>
             tool.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tool, null);
 
