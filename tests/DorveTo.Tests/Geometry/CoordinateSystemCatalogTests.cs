@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using DorveTo.Core.Common.Domain.CoordinateSystem;
 using DorveTo.Core.Common.Domain.MeasurementSystem;
 using DorveTo.Tests.ModelB;
@@ -57,6 +58,19 @@ namespace DorveTo.Tests.Geometry
             Assert.Equal(3857, catalog.FindHorizontalSystem(withoutCode).Epsg);
             Assert.Null(catalog.LookupHorizontalSystem(2056));
             Assert.Null(catalog.FindHorizontalSystem("PROJCS[\"nowhere\"]"));
+        }
+
+        [Fact]
+        public void ACopyOfACatalogueSystemIsFoundInASetHoldingTheOriginal()
+        {
+            HorizontalCoordinateSystem utm33 = Refreshed().LookupHorizontalSystem(32633);
+            GeographicBBox area = utm33.UsageArea;
+            var copy = new HorizontalCoordinateSystem(utm33.Wkt, utm33.MeasurementSystem, utm33.Epsg, utm33.Type, utm33.Name,
+                new GeographicBBox(area.WestLongitude, area.SouthLatitude, area.EastLongitude, area.NorthLatitude),
+                utm33.UsageDescription, utm33.AxisX, utm33.AxisY);
+
+            Assert.Equal(utm33, copy);
+            Assert.Contains(copy, new HashSet<HorizontalCoordinateSystem> { utm33 });
         }
 
         [Fact]

@@ -112,9 +112,8 @@ internal class HorizontalCoordinateSystem : IEquatable<HorizontalCoordinateSyste
         }
 
         /// <summary>
-        /// The hash mixes in usage area, usage description and axis fields, which Equals ignores.
-        /// Two instances that Equals reports as equal can therefore produce different hashes when
-        /// those fields differ.
+        /// The hash takes the same fields as Equals, so instances that Equals reports as equal hash
+        /// alike.
         /// </summary>
         public override int GetHashCode() {
             unchecked {
@@ -123,11 +122,6 @@ internal class HorizontalCoordinateSystem : IEquatable<HorizontalCoordinateSyste
                 hashCode = (hashCode * 397) ^ (Wkt != null ? Wkt.GetHashCode() : 0);
                 hashCode = (hashCode * 397) ^ Epsg;
                 hashCode = (hashCode * 397) ^ (int)Type;
-                hashCode = (hashCode * 397) ^ UsageArea.GetHashCode();
-                hashCode = (hashCode * 397) ^ (UsageDescription != null ? UsageDescription.GetHashCode() : 0);
-                hashCode = (hashCode * 397) ^ AxisX.GetHashCode();
-                // AxisY does not take part in the hash; only AxisX is mixed in.
-                hashCode = (hashCode * 397) ^ AxisX.GetHashCode();
                 return hashCode;
             }
         }
