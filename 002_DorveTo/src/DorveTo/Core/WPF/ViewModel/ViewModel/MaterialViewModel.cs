@@ -148,10 +148,11 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel
             if (_mustPropagateChangesToService)
             {
                 await this._materialFeatureService.SetCurrencySymbol(currencySymbol);
-                // The labels are rebuilt only after the store has accepted the symbol, because
-                // they embed CurrencySymbol.
-                RefreshNumberFormats();
             }
+
+            // The labels embed CurrencySymbol, so they are rebuilt for a symbol from the store too;
+            // one the user sets is rebuilt only after the store has accepted it.
+            RefreshNumberFormats();
         }
 
         private async void SetUndefinedMaterialColor(Color undefinedMaterialColor)
