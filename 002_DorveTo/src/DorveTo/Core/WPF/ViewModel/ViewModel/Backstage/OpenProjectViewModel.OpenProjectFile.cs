@@ -29,16 +29,20 @@ namespace DorveTo.Core.WPF.ViewModel.ViewModel.Backstage
             // Disables the Open Project button while the project is currently loading ...
             CanOpenProjectFileFlag.SetState(false);
 
-            var response = await openProjectfunc();
-            if(response.HasWarnings() || response.HasErrors())
+            try
             {
-                // Warnings alone are enough to show the start screen again, the same as errors.
-                ShowBackstageTab(true);
+                var response = await openProjectfunc();
+                if(response.HasWarnings() || response.HasErrors())
+                {
+                    // Warnings alone are enough to show the start screen again, the same as errors.
+                    ShowBackstageTab(true);
+                }
             }
-
-            // Runs only after the open returns; if openProjectfunc throws, this line is skipped
-            // and the flag stays false.
-            CanOpenProjectFileFlag.SetState(true);
+            finally
+            {
+                // Runs whether the open returns or throws, so a failed open blocks no later one.
+                CanOpenProjectFileFlag.SetState(true);
+            }
         }
     }
 }
