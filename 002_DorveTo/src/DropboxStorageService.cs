@@ -773,7 +773,7 @@ internal sealed class DropboxStorageService : IDropboxService
                     DropboxAppName.GetText(),
                     _localListeningUriAuth.ToString(),
                     state,
-                    tokenAccessType: TokenAccessType.Online).ToString());
+                    tokenAccessType: TokenAccessType.Offline).ToString());
 
                 await ListenCallback(httpListener, ct);
 
