@@ -299,7 +299,7 @@ internal sealed partial class ItemFactory : IItemCountStream, IStyleWriter, IEnt
     {
         // Skips the change when both the current and the new color are fully transparent, so no
         // undo step is recorded for an edit that changes nothing visible.
-        if (style.ContourLineColor.Alpha != 0 || value.Alpha != 0)
+        if (style.TinLineColor.Alpha != 0 || value.Alpha != 0)
         {
             var update = this.SetTinLineColor((TinSurfaceStyle)style, value);
             this.undoManager.Record(update);

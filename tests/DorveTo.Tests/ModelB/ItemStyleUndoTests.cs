@@ -29,5 +29,21 @@ namespace DorveTo.Tests.ModelB
             history.Redo();
             Assert.Equal(Colors.Red, point.GetSymbolColor());
         }
+
+        [Fact]
+        public void TinLineColourTurnsTransparentWhileContourColourIsTransparent()
+        {
+            var order = new IdOrderResolver();
+            IStyleWriter writer = new ItemFactory(Stub<EdgeColorizer>.Create(), Stub<IObjectSource>.Create(("GetPayload", _ => new object())), null,
+                Stub<IFlushable>.Create(), order, null, null, null, null, null, null, new ChangeTracker(order), null);
+            var clear = Color.FromArgb(0, 0, 0, 0);
+            var style = new TinSurfaceStyle(new ItemProperty<Color>(PropertyType.TinLineColor, Colors.Red),
+                new ItemProperty<Color>(PropertyType.ContourLineColor, clear));
+            style.SetTinFeatures(new System.Collections.Generic.List<IActiveSelectionView>());
+
+            writer.SetArrowColor(style, clear);
+
+            Assert.Equal(clear, style.TinLineColor);
+        }
     }
 }
