@@ -115,7 +115,9 @@ internal sealed class ItemQuadRenderer : IRefreshable, IItemDispatcher {
          GlApi.BindBuffer(BufferTarget.ArrayBuffer, this.scaleBuffer);
          GlApi.VertexAttribPointer(2, 4, GlDataType.Float, false, 0, 0);
          using (this.scopeTracer.BeginScope(StringResolver.ResolveString(-1973129512))) {
-            GlApi.DrawArrays(GlPrimitiveMode.TriangleStrip, 0, this.quadCount * 4);
+            for (int index = 0; index < this.quadCount; ++index) {
+               GlApi.DrawArrays(GlPrimitiveMode.TriangleStrip, index * 4, 4);
+            }
          }
       }
       
