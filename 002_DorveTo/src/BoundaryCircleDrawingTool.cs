@@ -115,18 +115,12 @@ internal sealed class BoundaryCircleDrawingTool : SurveyMapViewModelBase
     }
 
     /// <summary>
-    /// With no start point, UpdatePreview takes the circle preview, the radius line and its label
-    /// off the layer.
+    /// Leaves drawing mode as a cancel does: with no start point, UpdatePreview takes the circle
+    /// preview, the radius line and its label off the layer.
     /// </summary>
     protected override void ResetDrawingState()
     {
-        startPoint = null;
-        SetDrawingMode(BreaklineStatus.None);
-        UpdatePreview();
-        if (circlePreview != null)
-        {
-            graphicsLayer.Visit(circlePreview);
-        }
+        OnExitDrawingMode();
         measurementSource?.Dispose();
     }
 
