@@ -10,9 +10,9 @@ internal static class LandXmlReader
     {
 	var landXmlSerializer = new XmlSerializer( typeof( LandXML ) );
 
-	// OpenOrCreate means a missing path creates an empty file, and deserializing that file then
-	// throws. Shared read and write access lets other processes keep the file open.
-	using ( var fileStream = File.Open( pathToXmlData, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite ) )
+	// A missing path throws and creates no file; read access alone opens a read-only file.
+	// Shared read and write access lets other processes keep the file open.
+	using ( var fileStream = File.Open( pathToXmlData, FileMode.Open, FileAccess.Read, FileShare.ReadWrite ) )
 	using ( var reader = new NamespaceFreeXmlReader( fileStream ) )
 	{
 	    return ( LandXML )landXmlSerializer.Deserialize( reader );

@@ -103,5 +103,14 @@ namespace DorveTo.Tests.ImportExport
             Assert.NotNull(result.ValidationMessage);
             Assert.Empty(result.GetItems());
         }
+
+        [Fact]
+        public void AMissingFileIsNotValidAndIsNotCreated()
+        {
+            string path = Path.Combine(folder, "missing.xml");
+
+            Assert.False(((IStringValidator)new LandXmlImporter()).Validate(path));
+            Assert.False(File.Exists(path));
+        }
     }
 }
