@@ -119,6 +119,10 @@ sealed class MapTileDownloader : IMapTileDownloader
             }
             throw;
         }
+        catch (RequestFailedException)
+        {
+            throw new TileDownloadException(new Exception());
+        }
 
         return _imageLoader.Load(response.Value);
     }
