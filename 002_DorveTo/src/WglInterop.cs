@@ -158,10 +158,9 @@ internal sealed partial class WglInterop {
                     }
                 }
             }
+            // Read under the lock, so it cannot overlap another thread filling or clearing the set.
+            return extensions.Count > 0 && extensions.ContainsKey(name);
         }
-        // This read happens after the lock is released, so it can overlap another thread filling
-        // or clearing the set.
-        return extensions.Count > 0 && extensions.ContainsKey(name);
     }
 
     /// <summary>
