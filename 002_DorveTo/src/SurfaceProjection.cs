@@ -11,9 +11,14 @@ internal static class SurfaceProjection
 
         Vector33 offset = GeometryHelper.Difference(point, surface.Value.Origin);
         // The ray runs horizontally, away from the origin in XY; only the hit's Z is kept, so X
-        // and Y stay put.
-        Direction3D direction = VectorExtensions2.ToUnitVector(new Vector33(offset.X, offset.Y, 0d));
-        Facet ray = new Facet(point, direction);
+        // and Y stay put. A point straight above or below the origin has no such direction and
+        // takes the origin's height.
+        Direction3D? direction = VectorExtensions2.TryToUnitVector(new Vector33(offset.X, offset.Y, 0d));
+        if (!direction.HasValue)
+        {
+            return new Vector32(point.X, point.Y, surface.Value.Origin.Z);
+        }
+        Facet ray = new Facet(point, direction.Value);
         Measurement2 plane = surface.Value;
         Vector32? hit = plane.FindOrigin(ray);
         if (!hit.HasValue)

@@ -55,6 +55,17 @@ namespace DorveTo.Tests.Geometry
         }
 
         [Fact]
+        public void APointStraightAboveTheSurfaceOriginTakesTheOriginHeight()
+        {
+            // The surface runs from (0, 0, 10) one down for each one along X.
+            var surface = new Measurement2(new Vector32(0d, 0d, 10d), new Vector33(1d, 0d, -1d));
+
+            Assert.Equal(7d, SurfaceProjection.ProjectToSurface(surface, new Vector32(3d, 0d, 50d)).Value.Z, 6);
+            Vector32 above = SurfaceProjection.ProjectToSurface(surface, new Vector32(0d, 0d, 50d)).Value;
+            Assert.Equal(new[] { 0d, 0d, 10d }, new[] { above.X, above.Y, above.Z });
+        }
+
+        [Fact]
         public void AFlippedEdgeCanBeFlippedBack()
         {
             Surface2 tin = ContourBuilder.BuildShape(new List<Vector32>
