@@ -495,7 +495,7 @@ internal sealed class ArcDrawingTool : SurveyMapViewModelBase
         var bisector = new PlanePoint(mid, new Vector2D(chord.GetScaleY(), -chord.GetScaleX()));
 
         Point2D cursor = GeometryHelper.ToPoint2D(GetCurrentLocation().GetFirst());
-        double offset = bisector.DistanceTo(cursor);
+        double offset = VectorMath.Dot(GeometryHelper.VectorBetween(bisector.Origin, cursor), bisector.Direction);
         Point2D apex = bisector.Origin + VectorMath.Scale(bisector.Direction, offset);
 
         // The apex takes the mean of the endpoint elevations, e.g. Z 10 and 14 give 12.

@@ -112,6 +112,36 @@ namespace DorveTo.Tests.Geometry
             Assert.All(shown, item => Assert.Contains(item, removed));
         }
 
+        [Fact]
+        public void AnArcPassesThroughTheBulgePointPicked()
+        {
+            Vector32? cursor = null;
+            var arcs = new List<ItemList>();
+            var stubs = new Dictionary<Type, object>
+            {
+                [typeof(ISelectionState)] = Stub<ISelectionState>.Create(("GetSelectedKfl", _ => cursor)),
+            };
+            var locator = Stub<IServiceLocator>.Create(typeof(IServiceLocator).GetMethods()
+                .Select(m => (m.Name, (Func<object[], object>)(_ => Idle(stubs, m.ReturnType)))).ToArray());
+            var heights = Stub<IMeasurementSource>.Create(("GetCoordinateWithValue", a => new Vector32(((Point2D)a[0]).X, ((Point2D)a[0]).Y, 0d)));
+            var tool = new ArcDrawingTool(locator, Stub<IConverterFactory>.Create(("CreateFromHpu", a => { arcs.Add((ItemList)a[0]); return null; })),
+                Stub<DrawingStyle>.Create(), Stub<IDrawingFactory>.Create(), Stub<EdgeColorizer>.Create(), Stub<ISelectionState>.Create(),
+                Stub<GraphicsLayer>.Create(), Stub<IStyleWriter>.Create(), Stub<IObservableList>.Create(), Stub<IDirtyState>.Create(),
+                Stub<IPagedSource>.Create(("GetItemAt", _ => heights)));
+
+            // The tool follows the cursor as it does once started. Start (0,0), end (2,0), then the
+            // bulge picked at (1,-1): the half circle below the chord.
+            typeof(SurveyMapViewModelBase).GetMethod("Subscribe", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tool, null);
+            foreach (var point in new[] { (0d, 0d), (2d, 0d), (1d, -1d) })
+            {
+                cursor = new Vector32(point.Item1, point.Item2, 0d);
+                Call(tool, "RefreshLocation");
+                Call(tool, "PublishCurrentSelection");
+            }
+
+            Assert.Contains(Assert.Single(arcs), p => Math.Abs(p.X - 1d) < 1e-6 && Math.Abs(p.Y + 1d) < 1e-6);
+        }
+
         private static void Call(object tool, string name) =>
             tool.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tool, null);
 
