@@ -386,29 +386,40 @@ internal sealed partial class TerrainExportService : IExportService2, IStatusStr
                     var tileCount = Math.Ceiling(bounds.GetWidth() / tileExtent) * Math.Ceiling(bounds.GetHeight() / tileExtent);
                     var tileIndex = 0d;
                     var tileStep = 1d / tileCount;
-                    for (var rowStart = 0; rowStart < rows; rowStart += tileSize)
+                    // A cancellation or a failed write leaves the loop by an exception; the writers
+                    // are disposed first, so the file is no longer held open when it is deleted.
+                    try
                     {
-                        var rowEnd = Math.Min(rowStart + tileSpan, rows - 1);
-                        var rowCount = rowEnd - rowStart + 1;
-                        for (var columnStart = 0; columnStart < columns; columnStart += tileSize)
+                        for (var rowStart = 0; rowStart < rows; rowStart += tileSize)
                         {
-                            var columnEnd = Math.Min(columnStart + tileSpan, columns - 1);
-                            var columnCount = columnEnd - columnStart + 1;
-                            var tileBounds = GetExpandedRect(bounds, columnStart, columnEnd, rowStart, rowEnd, pixelSize);
-                            if (isImage)
+                            var rowEnd = Math.Min(rowStart + tileSpan, rows - 1);
+                            var rowCount = rowEnd - rowStart + 1;
+                            for (var columnStart = 0; columnStart < columns; columnStart += tileSize)
                             {
-                                var colors = ExportTerrainImages(rasterGrid, tileBounds, columnCount, rowCount, pixelSize, boundary);
-                                imageWriter.FillSheet(columnStart, rowStart, columnCount, rowCount, colors);
-                            }
-                            else
-                            {
-                                var elevations = ExportTerrainElevations(measurementSource, tileBounds, columnCount, rowCount, pixelSize, boundary);
-                                elevationWriter.WriteBlock(columnStart, rowStart, columnCount, rowCount, elevations);
-                            }
+                                var columnEnd = Math.Min(columnStart + tileSpan, columns - 1);
+                                var columnCount = columnEnd - columnStart + 1;
+                                var tileBounds = GetExpandedRect(bounds, columnStart, columnEnd, rowStart, rowEnd, pixelSize);
+                                if (isImage)
+                                {
+                                    var colors = ExportTerrainImages(rasterGrid, tileBounds, columnCount, rowCount, pixelSize, boundary);
+                                    imageWriter.FillSheet(columnStart, rowStart, columnCount, rowCount, colors);
+                                }
+                                else
+                                {
+                                    var elevations = ExportTerrainElevations(measurementSource, tileBounds, columnCount, rowCount, pixelSize, boundary);
+                                    elevationWriter.WriteBlock(columnStart, rowStart, columnCount, rowCount, elevations);
+                                }
 
-                            tileIndex += 1d;
-                            await reportTileProgress(index, tileStep * tileIndex);
+                                tileIndex += 1d;
+                                await reportTileProgress(index, tileStep * tileIndex);
+                            }
                         }
+                    }
+                    catch (Exception)
+                    {
+                        elevationWriter?.Dispose();
+                        imageWriter?.Dispose();
+                        throw;
                     }
 
                     // A failure to flush the elevation grid is reported to the user and the

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using DorveTo.Core.Common.Domain.Export;
 using DorveTo.Core.Common.Domain.MeasurementSystem;
@@ -28,6 +29,46 @@ namespace DorveTo.Tests.Geometry
         [Fact]
         public async Task ASlopeInsideABoundaryIsExportedAsAGeoTiffOfItsHeights()
         {
+            string path = Path.Combine(folder, "slope.tif");
+            var reported = new List<double>();
+            var reporter = Stub<IProgressReporter>.Create(("OnStartAsync", _ => (Func<double, Task>)(p => { reported.Add(p); return Task.CompletedTask; })));
+
+            await Service(path, reporter, new RasterCache(new CoordinateSystemCatalog2(null))).ExportElevation(TerrainElevationExportFormat.Tif);
+
+            // The tiles fill the bar to 0.9; the check's last tenth follows gdalinfo's progress marks,
+            // the last one read being "90..." (97.5%).
+            Assert.Equal(0.9975, reported.Max(), 9);
+            using (Dataset dataset = Gdal.Open(path, Access.GA_ReadOnly))
+            {
+                // 6 x 6 cells of 1 m, north up from (2, 8).
+                double[] transform = DatasetExtensions.GetGeoTransform(dataset);
+                Assert.Equal(new[] { 2d, 1, 0, 8, 0, -1 }, transform.Select(v => Math.Round(v, 9)));
+                var cells = new float[36];
+                dataset.ReadRaster(0, 0, 6, 6, cells, 6, 6, 1, new[] { 1 }, 0, 0, 0, null);
+                // Inside the boundary a cell holds the ground's height, x; outside it, no-data. The
+                // south row lies wholly inside; the north row leaves the triangle at its east end.
+                Assert.Equal(new float[] { 2, 3, 4, 5, 6, 7 }, cells.Skip(30));
+                Assert.Equal(2f, cells[0]);
+                Assert.Equal(-99999f, cells[5]);
+            }
+        }
+
+        [Fact]
+        public async Task CancellingWhileTilesAreWrittenDisposesTheWriter()
+        {
+            var disposed = false;
+            var writer = Stub<IProjectSession>.Create(("Dispose", _ => { disposed = true; return null; }));
+            var rasters = Stub<ICoordinateSystemFactory2>.Create(("CreateProjection", _ => writer));
+            // The user cancels the progress dialog at the first tile.
+            var reporter = Stub<IProgressReporter>.Create(("OnStartAsync", _ => (Func<double, Task>)(p => Task.FromCanceled(new CancellationToken(true)))));
+
+            await Service(Path.Combine(folder, "cancelled.tif"), reporter, rasters).ExportElevation(TerrainElevationExportFormat.Tif);
+
+            Assert.True(disposed);
+        }
+
+        private static IExportService2 Service(string path, IProgressReporter reporter, ICoordinateSystemFactory2 rasters)
+        {
             // The ground rises 1 m per metre eastwards (z = x) over the 10 x 10 square.
             var states = VolumeTests.States(ContourBuilder.BuildShape(new List<Vector32>
             {
@@ -47,11 +88,7 @@ namespace DorveTo.Tests.Geometry
                 ("GetPoints", _ => new[] { boundary }),
                 ("GetGroups", _ => new List<IScalableItem>()),
                 ("GetLayers", _ => new List<IAttachable2> { model }));
-            string path = Path.Combine(folder, "slope.tif");
-            var reported = new List<double>();
-            var reporter = Stub<IProgressReporter>.Create(("OnStartAsync", _ => (Func<double, Task>)(p => { reported.Add(p); return Task.CompletedTask; })));
-            var rasters = new RasterCache(new CoordinateSystemCatalog2(null));
-            IExportService2 service = new TerrainExportService(
+            return new TerrainExportService(
                 Stub<IUnitSettings2>.Create(("GetUnitSetOrDefault", _ => MeasurementSystemFacade.GetDefaultUnitSet(MeasurementSystem.Metric))),
                 Stub<IExportFormatSelector>.Create(),
                 Stub<IInputModeGuard>.Create(("CanEnterMode", _ => Task.FromResult(true))),
@@ -69,25 +106,6 @@ namespace DorveTo.Tests.Geometry
                 Stub<IAsyncNameChecker>.Create(),
                 Stub<IHorizontalSystemProvider>.Create(),
                 Stub<IToastPresenter>.Create());
-
-            await service.ExportElevation(TerrainElevationExportFormat.Tif);
-
-            // The tiles fill the bar to 0.9; the check's last tenth follows gdalinfo's progress marks,
-            // the last one read being "90..." (97.5%).
-            Assert.Equal(0.9975, reported.Max(), 9);
-            using (Dataset dataset = Gdal.Open(path, Access.GA_ReadOnly))
-            {
-                // 6 x 6 cells of 1 m, north up from (2, 8).
-                double[] transform = DatasetExtensions.GetGeoTransform(dataset);
-                Assert.Equal(new[] { 2d, 1, 0, 8, 0, -1 }, transform.Select(v => Math.Round(v, 9)));
-                var cells = new float[36];
-                dataset.ReadRaster(0, 0, 6, 6, cells, 6, 6, 1, new[] { 1 }, 0, 0, 0, null);
-                // Inside the boundary a cell holds the ground's height, x; outside it, no-data. The
-                // south row lies wholly inside; the north row leaves the triangle at its east end.
-                Assert.Equal(new float[] { 2, 3, 4, 5, 6, 7 }, cells.Skip(30));
-                Assert.Equal(2f, cells[0]);
-                Assert.Equal(-99999f, cells[5]);
-            }
         }
     }
 }
