@@ -792,9 +792,9 @@ static class PathMerger
 
         if (current.Count >= 2)
         {
-            // The trailing run is kept only with keepAll or when the path started on the boundary.
+            // The trailing run is kept only with keepAll or when it did not start strictly inside.
             // This matches the rule applied to runs closed inside the loop.
-            if (keepAll || nearIndex.IsWithinTolerance(firstPoint))
+            if (keepAll || !startsInside)
             {
                 var part = GeometryExtensions4.MakeValidPath(current);
                 if (part != null)
