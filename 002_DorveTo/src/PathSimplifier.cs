@@ -33,7 +33,7 @@ internal static class PathSimplifier
             points.Add(points[0]);
         }
 
-        foreach (var point in index.GetItems())
+        foreach (var point in points)
         {
             if (runs.Count == 0)
             {
@@ -70,7 +70,7 @@ internal static class PathSimplifier
             {
                 offset = first.Count - 1;
                 runs.Remove(first);
-                runs[runs.Count - 1] = last.Concat(first).ToList();
+                runs[runs.Count - 1] = last.Concat(first.Skip(1)).ToList();
             }
         }
 

@@ -20,5 +20,18 @@ namespace DorveTo.Tests.Geometry
 
             Assert.Equal(new[] { new Point2D(0d, 5d), new Point2D(5d, 5d) }, Assert.Single(pieces));
         }
+
+        [Fact]
+        public void ClosedPolygonReductionTakesTheClosingEdgeIntoAccount()
+        {
+            // (0,5) lies on the closing edge (0,10)-(0,0), so it goes; the result runs round to index 0.
+            var polygon = new ReadOnlyPointList(new[] { new Point2D(0d, 0d), new Point2D(10d, 0d), new Point2D(10d, 10d), new Point2D(0d, 10d), new Point2D(0d, 5d) });
+            Assert.Equal(new[] { 0, 1, 2, 3, 0 }, PathSimplifier.SimplifyPath(polygon, 0.01));
+
+            // The first vertex (0,5) lies on the edge (0,10)-(0,0) that the join across the start
+            // makes: the result starts and ends at index 1.
+            polygon = new ReadOnlyPointList(new[] { new Point2D(0d, 5d), new Point2D(0d, 0d), new Point2D(10d, 0d), new Point2D(10d, 10d), new Point2D(0d, 10d) });
+            Assert.Equal(new[] { 1, 2, 3, 4, 1 }, PathSimplifier.SimplifyPath(polygon, 0.01));
+        }
     }
 }
