@@ -38,6 +38,11 @@ sealed class SpatialBucketIndex
 
     public List<ReadOnlyPointList> GetAllBucketItems()
     {
+        // A small polygon has no buckets; like Contains, it stands whole for itself.
+        if (isSmallDataset)
+        {
+            return new List<ReadOnlyPointList>() { GetAllItems() };
+        }
         var items = new List<ReadOnlyPointList>();
         foreach (var bucket in buckets.Values)
         {

@@ -33,5 +33,13 @@ namespace DorveTo.Tests.Geometry
             polygon = new ReadOnlyPointList(new[] { new Point2D(0d, 5d), new Point2D(0d, 0d), new Point2D(10d, 0d), new Point2D(10d, 10d), new Point2D(0d, 10d) });
             Assert.Equal(new[] { 1, 2, 3, 4, 1 }, PathSimplifier.SimplifyPath(polygon, 0.01));
         }
+
+        [Fact]
+        public void SmallRegionListsItselfAsItsBucketItems()
+        {
+            var index = new SpatialBucketIndex(Square);
+
+            Assert.Same(Square, Assert.Single(index.GetAllBucketItems()));
+        }
     }
 }
