@@ -783,9 +783,10 @@ static class PathMerger
             }
         }
 
-        // When nothing was cut off and the open run holds as many points as the path, the path is
-        // taken to lie wholly inside. Null signals this to ClipToRegion.
-        if (parts.Count == 0 && current.Count == path.Count)
+        // When nothing was cut off and the open run starts where the path does and holds as many
+        // points as the path, the path is taken to lie wholly inside. Null signals this to
+        // ClipToRegion.
+        if (parts.Count == 0 && current.Count == path.Count && current[0] == path[0])
         {
             return null;
         }

@@ -22,6 +22,17 @@ namespace DorveTo.Tests.Geometry
         }
 
         [Fact]
+        public void PathWithOnlyItsFirstVertexOutsideIsNotTakenAsWhollyInside()
+        {
+            // The run inside, (0,5)-(5,5), holds as many points as the path but starts at the edge.
+            var path = new ReadOnlyFrameList(new[] { new Point2D(-10d, 5d), new Point2D(5d, 5d) });
+
+            var pieces = PathMerger.FindCrossingsFor(Square, path, false);
+
+            Assert.Equal(new[] { new Point2D(0d, 5d), new Point2D(5d, 5d) }, Assert.Single(pieces));
+        }
+
+        [Fact]
         public void ClosedPolygonReductionTakesTheClosingEdgeIntoAccount()
         {
             // (0,5) lies on the closing edge (0,10)-(0,0), so it goes; the result runs round to index 0.
