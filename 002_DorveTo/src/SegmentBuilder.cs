@@ -3,7 +3,7 @@ using System.Linq;
 
 internal static class SegmentBuilder
 {
-	public static void BuildSegments(ReadOnlyPointList points)
+	public static List<GridSpec> BuildSegments(ReadOnlyPointList points)
 	{
 		ReadOnlyPointList original = points;
 		// Coordinates are rounded to 4 decimals first, so 1.23456 becomes 1.2346.
@@ -32,6 +32,7 @@ internal static class SegmentBuilder
 			specs.Add(new GridSpec(previous, index, segment));
 			previous = index;
 		}
+		return specs;
 	}
 
 	private static Point2D RoundPoint(Point2D point)

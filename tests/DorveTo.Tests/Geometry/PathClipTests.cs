@@ -52,5 +52,18 @@ namespace DorveTo.Tests.Geometry
 
             Assert.Same(Square, Assert.Single(index.GetAllBucketItems()));
         }
+
+        [Fact]
+        public void EachCornerGivesABisectorSegmentFromThePreviousEdge()
+        {
+            var specs = SegmentBuilder.BuildSegments(Square);
+
+            Assert.Equal(4, specs.Count);
+            // Corner (0,0) joins the closing edge 3 to edge 0; its bisector points into the square.
+            Assert.Equal((3, 0), (specs[0].GetFirstValue(), specs[0].GetSecondValue()));
+            Assert.Equal(new Point2D(0d, 0d), specs[0].GetSource().Start);
+            Assert.Equal(7.0711, specs[0].GetSource().End.X, 4);
+            Assert.Equal(7.0711, specs[0].GetSource().End.Y, 4);
+        }
     }
 }
