@@ -175,17 +175,17 @@ internal sealed class SymbolStyleSynchronizer : IDrawingStyleEditor
     }
 
     /// <summary>
-    /// Sets the Tin line color of the Draw Styling.
+    /// Sets the Contour line color of the Draw Styling.
     /// </summary>
     /// <param name="color">The color to be set.</param>
     /// <returns>A completed task.</returns>
     Task IDrawingStyleEditor.SetHaloColor(Color color)
     {
-        // The stored default changes unless both the current TIN line colour and the new colour
-        // have zero alpha; a transparent colour still reaches the selected markers.
-        if (settings.TinLineColor.Alpha != 0 || color.Alpha != 0)
+        // The stored default changes unless both the current contour line colour and the new
+        // colour have zero alpha; a transparent colour still reaches the selected markers.
+        if (settings.ContourLineColor.Alpha != 0 || color.Alpha != 0)
         {
-            settings.SetTinLineColor(color);
+            settings.SetContourLineColor(color);
         }
 
         ForEachSelectedMarker(m => styleWriter.SetArrowHeadColor(m, color));
@@ -207,18 +207,18 @@ internal sealed class SymbolStyleSynchronizer : IDrawingStyleEditor
 
 
     /// <summary>
-    /// Sets the Contour line color of the Draw Styling.
+    /// Sets the Tin line color of the Draw Styling.
     /// </summary>
     /// <param name="color">The color to be set.</param>
     /// <returns>A completed task.</returns>
     Task IDrawingStyleEditor.SetLabelColor(Color color)
     {
-        // As with the TIN colour, the default is written unless both the stored contour colour and
+        // As with the contour colour, the default is written unless both the stored TIN colour and
         // the new colour are fully transparent; the selected markers receive the colour either
         // way.
-        if (settings.ContourLineColor.Alpha != 0 || color.Alpha != 0)
+        if (settings.TinLineColor.Alpha != 0 || color.Alpha != 0)
         {
-        settings.SetContourLineColor(color);
+        settings.SetTinLineColor(color);
         }
         ForEachSelectedMarker(m => styleWriter.SetArrowColor(m, color));
         return Task.CompletedTask;

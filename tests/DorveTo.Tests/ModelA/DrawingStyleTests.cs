@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.Reactive.Subjects;
 using System.Threading.Tasks;
 using DorveTo.Core.Common.Domain.Drawing;
+using DorveTo.Core.Common.Domain.Property;
 using DorveTo.Core.Common.Toolkit.Color;
 using DorveTo.Core.Engine.Logic.Impl.UserSetting;
+using DorveTo.Tests.ModelB;
 using Xunit;
 
 namespace DorveTo.Tests.ModelA
@@ -59,6 +61,29 @@ namespace DorveTo.Tests.ModelA
             Assert.True(style.ShowSurfaceContours);
             // Only the polyline colour changed: points keep the survey-object colour.
             Assert.Equal(Colors.Yellow, style.PointSymbolColor);
+        }
+
+        [Fact]
+        public async Task SurfaceColoursPickedForASelectedSurfaceBecomeTheDefaults()
+        {
+            DrawingStyle defaults = new DrawingStylingSettingService(new Store());
+            var order = new IdOrderResolver();
+            IStyleWriter writer = new ItemFactory(Stub<EdgeColorizer>.Create(), Stub<IObjectSource>.Create(("GetPayload", _ => new object())), null,
+                Stub<IFlushable>.Create(), order, null, null, null, null, null, null, new ChangeTracker(order), null);
+            var surface = new TinSurfaceStyle(new ItemProperty<Color>(PropertyType.TinLineColor, Colors.Yellow),
+                new ItemProperty<Color>(PropertyType.ContourLineColor, Colors.Black));
+            surface.SetTinFeatures(new List<IActiveSelectionView>());
+            surface.SetContourFeatures(new List<IActiveSelectionView>());
+            var node = Stub<ITreeNode>.Create(("get_SelectedItem", _ => (IPropertyProvider)surface));
+            IDrawingStyleEditor editor = new SymbolStyleSynchronizer(null, defaults, Stub<IObservableList>.Create(), writer,
+                Stub<IItemCollection3>.Create(("GetItems", _ => new[] { node })));
+
+            // The styling tab sends the TIN line colour through SetLabelColor, the contour line colour through SetHaloColor.
+            await editor.SetLabelColor(Colors.Red);
+            await editor.SetHaloColor(Colors.Blue);
+
+            Assert.Equal((Colors.Red, Colors.Blue), (surface.TinLineColor, surface.ContourLineColor));
+            Assert.Equal((Colors.Red, Colors.Blue), (defaults.TinLineColor, defaults.ContourLineColor));
         }
     }
 }
