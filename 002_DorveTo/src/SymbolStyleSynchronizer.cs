@@ -75,7 +75,7 @@ internal sealed class SymbolStyleSynchronizer : IDrawingStyleEditor
     }
 
     /// <summary>
-    /// Sets the point symbol color of the Draw Styling.
+    /// Sets the polyline color of the Draw Styling.
     /// </summary>
     /// <param name="color">The color to be set.</param>
     /// <returns>A completed task.</returns>
@@ -83,7 +83,7 @@ internal sealed class SymbolStyleSynchronizer : IDrawingStyleEditor
     {
         // The default is stored first so it holds even when nothing is selected; the selected
         // items are then restyled under one notification suspension.
-        settings.SetPointSymbolColor(color);
+        settings.SetPolylineColor(color);
         ForEachSelectedStyledItem(
             p => styleWriter.SetLineColor(p, color),
             l => styleWriter.SetCircleColor(l, color),
@@ -138,13 +138,13 @@ internal sealed class SymbolStyleSynchronizer : IDrawingStyleEditor
     }
 
     /// <summary>
-    /// Sets the polyline color of the Draw Styling.
+    /// Sets the point symbol color of the Draw Styling.
     /// </summary>
     /// <param name="color">The color to be set.</param>
     /// <returns>A completed task.</returns>
     Task IDrawingStyleEditor.UpdateBaseFillColorAsync(Color color)
     {
-        settings.SetPolylineColor(color);
+        settings.SetPointSymbolColor(color);
         ForEachSelectedItem(item =>
         {
             if (item is PointElement point)

@@ -67,16 +67,11 @@ namespace DorveTo.Tests.ModelA
         public async Task SurfaceColoursPickedForASelectedSurfaceBecomeTheDefaults()
         {
             DrawingStyle defaults = new DrawingStylingSettingService(new Store());
-            var order = new IdOrderResolver();
-            IStyleWriter writer = new ItemFactory(Stub<EdgeColorizer>.Create(), Stub<IObjectSource>.Create(("GetPayload", _ => new object())), null,
-                Stub<IFlushable>.Create(), order, null, null, null, null, null, null, new ChangeTracker(order), null);
             var surface = new TinSurfaceStyle(new ItemProperty<Color>(PropertyType.TinLineColor, Colors.Yellow),
                 new ItemProperty<Color>(PropertyType.ContourLineColor, Colors.Black));
             surface.SetTinFeatures(new List<IActiveSelectionView>());
             surface.SetContourFeatures(new List<IActiveSelectionView>());
-            var node = Stub<ITreeNode>.Create(("get_SelectedItem", _ => (IPropertyProvider)surface));
-            IDrawingStyleEditor editor = new SymbolStyleSynchronizer(null, defaults, Stub<IObservableList>.Create(), writer,
-                Stub<IItemCollection3>.Create(("GetItems", _ => new[] { node })));
+            IDrawingStyleEditor editor = Editor(defaults, surface);
 
             // The styling tab sends the TIN line colour through SetLabelColor, the contour line colour through SetHaloColor.
             await editor.SetLabelColor(Colors.Red);
@@ -84,6 +79,32 @@ namespace DorveTo.Tests.ModelA
 
             Assert.Equal((Colors.Red, Colors.Blue), (surface.TinLineColor, surface.ContourLineColor));
             Assert.Equal((Colors.Red, Colors.Blue), (defaults.TinLineColor, defaults.ContourLineColor));
+        }
+
+        [Fact]
+        public async Task PointAndLineColoursPickedForTheSelectionBecomeTheDefaults()
+        {
+            DrawingStyle defaults = new DrawingStylingSettingService(new Store());
+            var point = new PointSymbolItem(new ItemProperty<Color>(PropertyType.SymbolColor, Colors.Yellow));
+            var line = new PolylineProperties(new ItemProperty<Color>(PropertyType.LineColor, Colors.Yellow));
+            IDrawingStyleEditor editor = Editor(defaults, point, line);
+
+            // The styling tab sends the line colour through SetStrokeColor, the point colour through UpdateBaseFillColorAsync.
+            await editor.SetStrokeColor(Colors.Red);
+            await editor.UpdateBaseFillColorAsync(Colors.Blue);
+
+            Assert.Equal((Colors.Blue, Colors.Red), (point.GetSymbolColor(), line.GetColor()));
+            Assert.Equal((Colors.Blue, Colors.Red), (defaults.PointSymbolColor, defaults.PolylineColor));
+        }
+
+        /// <summary>The styling tab's editor over the given selection, restyling it through ItemFactory.</summary>
+        private static IDrawingStyleEditor Editor(DrawingStyle defaults, params IPropertyProvider[] selected)
+        {
+            var order = new IdOrderResolver();
+            IStyleWriter writer = new ItemFactory(Stub<EdgeColorizer>.Create(), Stub<IObjectSource>.Create(("GetPayload", _ => new object())), null,
+                Stub<IFlushable>.Create(), order, null, null, null, null, null, null, new ChangeTracker(order), null);
+            var nodes = System.Array.ConvertAll(selected, item => Stub<ITreeNode>.Create(("get_SelectedItem", _ => item)));
+            return new SymbolStyleSynchronizer(null, defaults, Stub<IObservableList>.Create(), writer, Stub<IItemCollection3>.Create(("GetItems", _ => nodes)));
         }
     }
 }
