@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using DorveTo.Vs.WPF.ViewModel.ProjectContent;
 using Xunit;
 
 namespace DorveTo.Tests.ModelB
@@ -33,6 +34,16 @@ namespace DorveTo.Tests.ModelB
 
             // Only items that can be shown or hidden are hidden.
             Assert.Equal(new (IPropertyProvider, string, object)[] { (line, "checked", false), (line, "label", "North wall") }, written);
+        }
+
+        [Fact]
+        public void LayerWithVisibleItemsAndOneWithoutToggleIsVisible()
+        {
+            var layer = new ProjectLayerViewModel(1, "Walls", true, true, false);
+            layer.ProjectItems.Add(new ProjectItemViewModel(1, "Wall", 1, false, true, null, false, null));
+            layer.ProjectItems.Add(new ProjectItemViewModel(2, "Note", null, false, null, null, false, null));
+
+            Assert.True(layer.LayerVisibility);
         }
     }
 }

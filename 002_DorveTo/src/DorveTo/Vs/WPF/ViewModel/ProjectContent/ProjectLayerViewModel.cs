@@ -172,8 +172,8 @@ namespace DorveTo.Vs.WPF.ViewModel.ProjectContent
         }
 
         /// <summary>
-        /// Tri-state summary for a layer checkbox: true if all items are visible, false if all are
-        /// hidden or the layer is empty, null if mixed.
+        /// Tri-state summary for a layer checkbox, over the items with a visibility toggle: true if
+        /// all are visible, false if all are hidden or there are none, null if mixed.
         /// </summary>
         private bool? GetLayerVisibility()
         {
@@ -181,8 +181,9 @@ namespace DorveTo.Vs.WPF.ViewModel.ProjectContent
             var falseFound = false;
             foreach (var item in ProjectItems)
             {
-                // Items with no visibility toggle report IsVisible false, so here they count as
-                // hidden.
+                // Items with no visibility toggle report IsVisible false, so they are skipped.
+                if (!item.CanSetVisibility) { continue; }
+
                 if (item.IsVisible) { trueFound = true; }
                 else { falseFound = true; }
 
