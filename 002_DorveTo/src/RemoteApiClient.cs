@@ -1,9 +1,11 @@
 using System;
+using System.Net;
 using System.Net.Http;
 using System.Net.Http.Formatting;
 using System.Security;
 using System.Threading;
 using System.Threading.Tasks;
+using DorveTo.Core.Common.Domain.Proxy;
 
 /// <summary>
 /// Wraps one HttpClient and turns transport failures into null responses; every other exception
@@ -157,12 +159,21 @@ internal sealed class RemoteApiClient : IResettable, IHttpApiClient
 
     /// <summary>
     /// A new handler is made per client, so disposing the client on Reset also releases its
-    /// handler.
+    /// handler. The handler goes through the stored HTTP proxy when that is the chosen option, else
+    /// through the system's default proxy.
     /// </summary>
     private void CreateHttpClient()
     {
         System.Net.Http.HttpMessageHandler handler;
-        handler = new System.Net.Http.HttpClientHandler ();
+        handler = new System.Net.Http.HttpClientHandler
+        {
+            Proxy = proxySettings.GetProxyOption() == ProxyServerOption.HttpProxy
+                ? new WebProxy(proxySettings.GetProxyHost(), proxySettings.GetProxyPort())
+                {
+                    Credentials = new NetworkCredential(proxySettings.GetProxyUser(), proxySettings.GetProxyPassword())
+                }
+                : null
+        };
 
         httpClient = new System.Net.Http.HttpClient (handler);
     }

@@ -2,12 +2,15 @@ using System;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading.Tasks;
+using DorveTo.Core.Common.Domain.Proxy;
+using DorveTo.Tests.ModelB;
 using Xunit;
 
 namespace DorveTo.Tests.Cloud
 {
-    /// <summary>The web API client hands back an error status as a response, and a host that can't be reached as none.</summary>
+    /// <summary>The web API client hands back an error status as a response, and a host that can't be reached as none; with an HTTP proxy chosen, requests go through it.</summary>
     public class RemoteApiClientTests
     {
         private static int FreePort()
@@ -33,7 +36,7 @@ namespace DorveTo.Tests.Cloud
                 context.Response.Close();
             });
 
-            IHttpApiClient client = new RemoteApiClient(null);
+            IHttpApiClient client = new RemoteApiClient(Stub<IProxySettings>.Create());
             var response = await client.GetAsync(prefix + "api/licence");
             await served;
 
@@ -43,9 +46,38 @@ namespace DorveTo.Tests.Cloud
         }
 
         [Fact]
+        public async Task RequestsGoThroughTheChosenHttpProxy()
+        {
+            var proxy = new TcpListener(IPAddress.Loopback, 0);
+            proxy.Start();
+            var served = Task.Run(async () =>
+            {
+                using var connection = await proxy.AcceptTcpClientAsync();
+                var stream = connection.GetStream();
+                var buffer = new byte[4096];
+                var request = Encoding.ASCII.GetString(buffer, 0, await stream.ReadAsync(buffer));
+                await stream.WriteAsync(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 0\r\nConnection: close\r\n\r\n"));
+                return request;
+            });
+
+            IHttpApiClient client = new RemoteApiClient(Stub<IProxySettings>.Create(
+                ("GetProxyOption", _ => ProxyServerOption.HttpProxy),
+                ("GetProxyHost", _ => "127.0.0.1"),
+                ("GetProxyPort", _ => ((IPEndPoint)proxy.LocalEndpoint).Port),
+                ("GetProxyUser", _ => ""),
+                ("GetProxyPassword", _ => "")));
+            var response = await client.GetAsync("http://licence.dorveto.invalid/api/licence");
+            proxy.Stop();
+
+            Assert.NotNull(response);
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.StartsWith("GET http://licence.dorveto.invalid/api/licence HTTP/1.1", await served);
+        }
+
+        [Fact]
         public async Task UnreachableHostGivesNoResponse()
         {
-            IHttpApiClient client = new RemoteApiClient(null);
+            IHttpApiClient client = new RemoteApiClient(Stub<IProxySettings>.Create());
             var response = await client.PostAsync($"http://127.0.0.1:{FreePort()}/api/report", new StringContent("{}"));
 
             Assert.Null(response);
