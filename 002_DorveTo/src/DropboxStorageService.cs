@@ -777,7 +777,7 @@ internal sealed class DropboxStorageService : IDropboxService
 
                 await ListenCallback(httpListener, ct);
 
-                var requestPayload = await ListenOAuth2Result(httpListener);
+                var requestPayload = await ListenOAuth2Result(httpListener, ct);
                 var redirectUri = requestPayload.Item1;
                 var httpListenerContext = requestPayload.Item2;
                 httpListenerResponse = httpListenerContext.Response;
@@ -881,21 +881,32 @@ internal sealed class DropboxStorageService : IDropboxService
         var context = contextTask.Result;
         while (context.Request.Url.AbsolutePath != _localListeningUriAuth.AbsolutePath)
         {
-            context = await httpListener.GetContextAsync();
+            context = await GetContextAsync(httpListener, ct);
         }
 
         await ReturnResponseWithContent(context.Response, StringResolver.ResolveString(-1973042732));
     }
 
-    private async Task<(Uri, HttpListenerContext)> ListenOAuth2Result(HttpListener httpListener)
+    private async Task<(Uri, HttpListenerContext)> ListenOAuth2Result(HttpListener httpListener, CancellationToken ct)
     {
-        var context = await httpListener.GetContextAsync();
+        var context = await GetContextAsync(httpListener, ct);
         while (context.Request.Url.AbsolutePath != _localListeningUriAuthCallback.AbsolutePath)
         {
-            context = await httpListener.GetContextAsync();
+            context = await GetContextAsync(httpListener, ct);
         }
 
         return (new Uri(context.Request.QueryString[StringResolver.ResolveString(-1973043140)]), context);
+    }
+
+    private static async Task<HttpListenerContext> GetContextAsync(HttpListener httpListener, CancellationToken ct)
+    {
+        var contextTask = httpListener.GetContextAsync();
+        if (await Task.WhenAny(contextTask, TaskHelper.WhenCancelled(ct)) != contextTask)
+        {
+            throw new TaskCanceledException();
+        }
+
+        return contextTask.Result;
     }
 
     private static bool DropboxAppClientMatchesSyncSettings(

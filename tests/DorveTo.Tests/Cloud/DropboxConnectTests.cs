@@ -1,5 +1,10 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
 using DorveTo.Core.Common.Domain.Storage;
 using DorveTo.Core.WPF.ViewModel.ViewModel.Dropbox;
@@ -14,7 +19,8 @@ namespace DorveTo.Tests.Cloud
     /// Dropbox service (the sign-in is a stand-in here) and keeps the account's token in the
     /// connection store, which then holds the account; disconnecting drops the token and the
     /// account's project list is read again. The ribbon's "connect your Dropbox" button shows while no
-    /// account is connected.
+    /// account is connected. Cancelling the sign-in while its loopback listener waits for the
+    /// browser ends the wait.
     /// </summary>
     public class DropboxConnectTests
     {
@@ -42,6 +48,25 @@ namespace DorveTo.Tests.Cloud
             await connections.ConnectAsync(account);
             Assert.Null(store.GetSecondaryConnection());
             Assert.Equal(new[] { "signed in", "projects" }, signals);
+        }
+
+        [Fact]
+        public async Task CancellingTheSignInAfterTheFirstRedirectEndsTheWait()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            using var listener = new HttpListener();
+            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+            listener.Start();
+            using var cancel = new CancellationTokenSource();
+
+            var wait = (Task)typeof(DropboxStorageService).GetMethod("ListenOAuth2Result", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(new DropboxStorageService(), new object[] { listener, cancel.Token });
+            cancel.Cancel();
+
+            await Assert.ThrowsAsync<TaskCanceledException>(() => wait.WaitAsync(TimeSpan.FromSeconds(5)));
         }
 
         [Fact]
