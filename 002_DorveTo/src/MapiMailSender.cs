@@ -69,14 +69,14 @@ public sealed partial class MapiMailSender
 
         msg.Count = fileCount;
 
-        QErrorCodes = MAPISendMail(new IntPtr(0), new IntPtr(0), msg, flags, 0);
+        var errorCode = QErrorCodes = MAPISendMail(new IntPtr(0), new IntPtr(0), msg, flags, 0);
 
         if (QErrorCodes > 1)
             System.Windows.MessageBox.Show("MAPISendMail failed! " + GetErrorMessage(), "Send Log");
 
         DeAllocateRecipients(ref msg);
 
-        return QErrorCodes;
+        return errorCode;
     }
 
     public string GetErrorMessage()
