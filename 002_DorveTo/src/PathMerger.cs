@@ -98,16 +98,27 @@ static class PathMerger
             temlist.RemoveAt(0);
 
             var hasMergedSplittedPolygon = false;
+            var merged = -1;
             var tem1 = new List<ItemGroup>();
 
             foreach (var shape in shapes)
             {
-                // A path that merges with several shapes is merged into each of them. It is added
-                // as a new shape only when it merged with none.
-                var temshape = SplitGroup(shape, firstShape);
+                // A path that merges with several shapes joins them into one: once it has merged
+                // with a shape, each further shape is merged into that group by its outline (the
+                // group keeps its holes; the shape's own are not carried). It is added as a new
+                // shape only when it merged with none.
+                var temshape = merged < 0 ? SplitGroup(shape, firstShape) : SplitGroup(tem1[merged], shape.GetPrimary());
                 if (temshape.Count == 1)
                 {
-                    tem1.Add(temshape.First());
+                    if (merged < 0)
+                    {
+                        merged = tem1.Count;
+                        tem1.Add(temshape.First());
+                    }
+                    else
+                    {
+                        tem1[merged] = temshape.First();
+                    }
                     hasMergedSplittedPolygon = true;
                 }
                 else

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Xunit;
 
 namespace DorveTo.Tests.Geometry
@@ -30,6 +31,20 @@ namespace DorveTo.Tests.Geometry
             var pieces = PathMerger.FindCrossingsFor(Square, path, false);
 
             Assert.Equal(new[] { new Point2D(0d, 5d), new Point2D(5d, 5d) }, Assert.Single(pieces));
+        }
+
+        [Fact]
+        public void PathOverlappingTwoSeparateShapesJoinsThemIntoOneCluster()
+        {
+            var left = new ReadOnlyPointList(new[] { new Point2D(0d, 0d), new Point2D(2d, 0d), new Point2D(2d, 2d), new Point2D(0d, 2d) });
+            var right = new ReadOnlyPointList(new[] { new Point2D(5d, 0d), new Point2D(7d, 0d), new Point2D(7d, 2d), new Point2D(5d, 2d) });
+            // Reaches from inside the left square into the right one.
+            var bridge = new ReadOnlyPointList(new[] { new Point2D(1d, 0.5d), new Point2D(6d, 0.5d), new Point2D(6d, 1.5d), new Point2D(1d, 1.5d) });
+
+            var clusters = PathMerger.ClusterPaths(new List<ReadOnlyPointList> { left, right, bridge });
+
+            // 4 + 4 + 5 less the two 1 x 1 overlaps.
+            Assert.Equal(11d, Assert.Single(clusters).GetArea(), 9);
         }
 
         [Fact]
