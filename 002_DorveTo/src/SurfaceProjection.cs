@@ -39,10 +39,10 @@ internal static class SurfaceProjection
         Facet ray = new Facet(point, Direction3D.UnitZ());
         Measurement2 plane = surface.Value;
         Vector32? hit = plane.FindOrigin(ray);
-        if (hit.HasValue)
+        if (hit.HasValue && hit.Value != surface.Value.Origin)
         {
             // A hit more than 90 degrees from the bounds vector, as seen from the origin, counts
-            // as behind the surface and is dropped.
+            // as behind the surface and is dropped; a hit at the origin itself is kept.
             if (VectorExtensions2.AngularDistance(GeometryHelper.Difference(surface.Value.Origin, hit.Value), surface.Value.Bounds).ToDegrees() > 90d)
             {
                 return null;

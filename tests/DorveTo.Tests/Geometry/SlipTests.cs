@@ -66,6 +66,16 @@ namespace DorveTo.Tests.Geometry
         }
 
         [Fact]
+        public void AHitAtTheSurfaceOriginIsKept()
+        {
+            var surface = new Measurement2(new Vector32(0d, 0d, 10d), new Vector33(1d, 0d, -1d));
+
+            // A point at the origin's height meets the surface's line at the origin itself.
+            Vector32 hit = SurfaceProjection.ValidateSurfaceHit(surface, new Vector32(5d, 5d, 10d)).Value;
+            Assert.Equal(new[] { 0d, 0d, 10d }, new[] { hit.X, hit.Y, hit.Z });
+        }
+
+        [Fact]
         public void AFlippedEdgeCanBeFlippedBack()
         {
             Surface2 tin = ContourBuilder.BuildShape(new List<Vector32>
