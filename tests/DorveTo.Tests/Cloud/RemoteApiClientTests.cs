@@ -66,12 +66,12 @@ namespace DorveTo.Tests.Cloud
                 ("GetProxyPort", _ => ((IPEndPoint)proxy.LocalEndpoint).Port),
                 ("GetProxyUser", _ => ""),
                 ("GetProxyPassword", _ => "")));
-            var response = await client.GetAsync("http://licence.dorveto.invalid/api/licence");
+            var response = await client.GetAsync("http://api.dorveto.invalid/logo");
             proxy.Stop();
 
             Assert.NotNull(response);
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-            Assert.StartsWith("GET http://licence.dorveto.invalid/api/licence HTTP/1.1", await served);
+            Assert.StartsWith("GET http://api.dorveto.invalid/logo HTTP/1.1", await served);
         }
 
         [Fact]
