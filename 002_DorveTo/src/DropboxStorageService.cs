@@ -870,15 +870,7 @@ internal sealed class DropboxStorageService : IDropboxService
 
     private async Task ListenCallback(HttpListener httpListener, CancellationToken ct)
     {
-        var cancelTask = TaskHelper.WhenCancelled(ct);
-        var contextTask = httpListener.GetContextAsync();
-        var result = await Task.WhenAny(contextTask, cancelTask);
-        if (result == cancelTask)
-        {
-            throw new TaskCanceledException();
-        }
-
-        var context = contextTask.Result;
+        var context = await GetContextAsync(httpListener, ct);
         while (context.Request.Url.AbsolutePath != _localListeningUriAuth.AbsolutePath)
         {
             context = await GetContextAsync(httpListener, ct);
